@@ -1,0 +1,13 @@
+using System.Web;
+
+namespace LMSBankApi.Models
+{
+    public class TransactionData
+    {
+        public double Processingamount { get; set; }
+        public double Paidamount { get; set; }
+        public double FailCancelledamount { get; set; }
+        public double Awaitingamount { get; set; }
+        public string createddate { get; set; }
+    }
+}
