@@ -7,7 +7,6 @@ using System.IO;
 using System.Net.Http;
 using System.Web;
 using System.Web.Http;
-using System.Web.Http.Cors;
 using System.Web.Http.Results;
 
 namespace LMSBankApi.Controllers

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using System.Web.Http;
 
-using Microsoft.Owin;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
@@ -17,7 +16,6 @@ using LMSBankApi.OracleServices;
 using LMSBankApi.Services;
 using DataTable = System.Data.DataTable;
 using LMSBankApi.Models;
-using Oracle.ManagedDataAccess.Types;
 
 
 namespace LMSBankApi.Controllers

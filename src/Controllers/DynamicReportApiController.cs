@@ -1,6 +1,5 @@
 using LMSBankApi.DAL;
 using LMSBankApi.Services;
-using Microsoft.Owin.Security.Provider;
 using Oracle.ManagedDataAccess.Client;
 using System;
 using System.Collections.Generic;

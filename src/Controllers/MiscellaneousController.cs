@@ -11,7 +11,6 @@ using System.Net.Http;
 using System.Text;
 using System.Web;
 using System.Web.Http;
-using System.Web.Http.Cors;
 using System.Web.UI;
 using ExcelDataReader;
 using static System.Net.Mime.MediaTypeNames;

@@ -1,5 +1,4 @@
 using LMSBankApi.DAL;
-using LMSBankApi.ExceptionFilter;
 using LMSBankApi.Models;
 using LMSBankApi.OracleServices;
 using LMSBankApi.Services;

@@ -1,7 +1,5 @@
-using LMSBankApi.BAL;
 using LMSBankApi.DAL;
 using LMSBankApi.Models;
-using LMSBankApi.OracleDAL;
 using LMSBankApi.OracleServices;
 using LMSBankApi.Services;
 using Newtonsoft.Json;

@@ -12,8 +12,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ExcelDataReader;
 using Oracle.ManagedDataAccess;
-using LMSBankApi.ExternalServices;
-using LMSBankApi.AuthServices;
 using Google.Apis.Auth;
 using Google.Apis.PlayIntegrity.v1;
 using Google.Apis.PlayIntegrity.v1.Data;

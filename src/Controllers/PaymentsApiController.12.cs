@@ -13,7 +13,6 @@ using System.Data.OleDb;
 using System.Security.Policy;
 using static System.Net.Mime.MediaTypeNames;
 using System.ServiceModel;
-using LMSBankApi.Entities;
 
 namespace LMSBankApi.Controllers
 {

@@ -1,7 +1,5 @@
 using LMSBankApi.DAL;
-using LMSBankApi.HelperService;
 using LMSBankApi.Models;
-using LMSBankApi.Models.Requestpayload.Response;
 using LMSBankApi.Services;
 using ExcelDataReader;
 using Newtonsoft.Json;

@@ -10,9 +10,8 @@ using System.Web.Http;
 
 namespace LMSBankApi.Controllers
 {
-    [RoutePrefix("api/PaymentsApi")]
     [Authorize]
-    public class PaymentsApiController : ApiController
+    public partial class PaymentsApiController : ApiController
     {
         [HttpPost]
         [Route("GetAcccounts")]

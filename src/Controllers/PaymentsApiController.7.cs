@@ -1,4 +1,3 @@
-using AngularJSAuthentication.API;
 using ExcelDataReader;
 using LMSBankApi.DAL;
 using LMSBankApi.Models;
@@ -12,23 +11,17 @@ using System.Data;
 using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
-using static LMSBankApi.Models.Payment;
-using Microsoft.Owin.Security.OAuth;
 using System.Text;
 using System.Web;
 using Google.Apis.Services;
 using Google.Apis.Auth.OAuth2;
 using System.IO;
 using System.Data.SqlClient;
-using static LMSBankApi.Controllers.ReconsilationController;
 using System.ServiceModel.Channels;
-using static LMSBankApi.Controllers.AccountOpeningController;
-using Microsoft.Owin;
 using System.Net.Http.Headers;
 using System.Collections;
 using static LMSBankApi.Services.CommanCls;
 using ExcelDataReader.Log;
-using System.Web.Http.Cors;
 
 namespace LMSBankApi.Controllers
 {

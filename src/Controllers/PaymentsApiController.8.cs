@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
 using LMSBankApi.Services;
-using LMSBankApi.ThirdPartyModel;
 using System.IO;
 using Oracle.ManagedDataAccess.Client;
 using System.Data;

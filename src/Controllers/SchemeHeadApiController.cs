@@ -1,6 +1,5 @@
 using LMSBankApi.DAL;
 using LMSBankApi.Models;
-using LMSBankApi.OracleModels;
 using LMSBankApi.OracleServices;
 using LMSBankApi.Services;
 using Oracle.ManagedDataAccess.Client;

@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Web.Http;
 using LMSBankApi.Models;
 using LMSBankApi.OracleServices;
-using System.Web.Http.Cors;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Web;

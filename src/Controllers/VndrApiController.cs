@@ -1,6 +1,7 @@
 using Google.Apis.PlayIntegrity.v1.Data;
 using LMSBankApi.DAL;
 using LMSBankApi.VendorModels;
+using sftpFiles = LMSBankApi.VendorModels.sftpFiles;
 using LMSBankApi.Services;
 using LMSBankApi.OracleServices;
 

@@ -1,5 +1,3 @@
-using CRUD_operations;
-using DataRef.LIB;
 using LMSBankApi;
 using LMSBankApi.Controllers;
 using LMSBankApi.Services;

@@ -6,7 +6,6 @@ using System.Dynamic;
 using System.IO;
 using System.Linq;
 using static LMSBankApi.Services.CommanCls;
-using static LMSBankApi.Services.ReachFin;
 using LMSBankApi.Services;
 using System.Configuration;
 using LMSBankApi.Models;
@@ -25,7 +24,6 @@ namespace LMSBankApi.OracleServices
 
         List<object> lstNotionalAccountSweepParams = new List<object>();
 
-        private clsEncr decrypt = new clsEncr();
 
 
         #region ReverseSweep

@@ -1,5 +1,3 @@
-using LMS.BusinessObjects.Sweeps;
-using LMS.Common;
 using LMSBankApi.DAL;
 using Microsoft.CSharp.RuntimeBinder;
 using Oracle.ManagedDataAccess.Client;

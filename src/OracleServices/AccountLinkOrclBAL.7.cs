@@ -1,5 +1,4 @@
 using LMSBankApi.DAL;
-using LMSBankApi.LoggerDAL;
 using LMSBankApi.Services;
 using Oracle.ManagedDataAccess.Client;
 using System.Data;
@@ -12,7 +11,6 @@ using System.Web.Http;
 using System.Web;
 using System.Data.SqlClient;
 using System.Net.Mail;
-using Oracle.ManagedDataAccess.Types;
 
 namespace LMSBankApi.OracleServices
 {

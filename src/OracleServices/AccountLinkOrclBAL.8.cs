@@ -1,11 +1,5 @@
-using LMSBankApi.BankingCon;
-using LMSBankApi.BankingCore;
-using LMSBankApi.ClsSweepingMst;
-using LMSBankApi.ClsTimerClosing;
-using LMSBankApi.Entity;
 using LMSBankApi.Models;
 using Newtonsoft.Json;
-using SmartCollect.ApplicationGateway.Models;
 using System.Dynamic;
 
 namespace LMSBankApi.OracleServices

@@ -2,7 +2,6 @@ using LMSBankApi.DAL;
 using LMSBankApi.Models;
 using LMSBankApi.Services;
 using Oracle.ManagedDataAccess.Client;
-using Oracle.ManagedDataAccess.Types;
 using System;
 using System.Data;
 using System.Linq;

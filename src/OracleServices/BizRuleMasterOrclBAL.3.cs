@@ -4,12 +4,9 @@ using System.Linq;
 using System.Web;
 using LMSBankApi.Models;
 using System.Net.Http;
-using Oracle.ManagedDataAccess.Types;
 using System.Text;
 using System.Security;
 using System.Web.UI.WebControls;
-using LMSBank.Utility;
-using LMSBankApi.OracleDAO;
 
 namespace LMSBankApi.OracleServices
 {

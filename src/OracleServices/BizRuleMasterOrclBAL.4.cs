@@ -14,7 +14,6 @@ namespace LMSBankApi.OracleServices
     public partial class BizRuleMasterOrclBAL
     {
 
-        BizRule objbizrule = new BizRule();
         #region Finacle Entry
         /// <summary>
         /// Builds one rows document with a BizRuleFinResult element per NEFT item, in list order.

@@ -14,7 +14,7 @@ namespace LMSBankApi.OracleServices
     /// Each public method decrypts its encrypted arguments, calls one Oracle procedure through the
     /// cmd field and maps the result. The cmd field is replaced on every call.
     /// </summary>
-    public class BizRuleMasterOrclBAL
+    public partial class BizRuleMasterOrclBAL
     {
         OracleCommand cmd;
         BizRule objbizrule = new BizRule();

@@ -1,7 +1,6 @@
 using LMSBankApi.DAL;
 using LMSBankApi.Models;
 using LMSBankApi.Services;
-using Oracle.ManagedDataAccess.Types;
 using System;
 using System.Collections.Generic;
 using System.Configuration;

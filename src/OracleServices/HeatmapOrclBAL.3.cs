@@ -14,7 +14,7 @@ namespace LMSBankApi.OracleServices
     /// Each method decrypts the caller's ids, runs one stored procedure that returns a ref cursor,
     /// and maps its rows to dashboard models; every failure is logged and then rethrown.
     /// </summary>
-    public class HeatmapOrclBAL
+    public partial class HeatmapOrclBAL
     {
         public List<TotalTransactionStatusCount> GetTotalTransactionStatusCount(string type, string Userid, string customerid)
         {

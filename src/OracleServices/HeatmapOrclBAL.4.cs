@@ -15,7 +15,7 @@ namespace LMSBankApi.OracleServices
     /// receives with AES, calls one Oracle procedure that returns a ref cursor, and maps the rows
     /// to models. Any account number in the result is AES-encrypted again before it is returned.
     /// </summary>
-    public class HeatmapOrclBAL
+    public partial class HeatmapOrclBAL
     {
 
        

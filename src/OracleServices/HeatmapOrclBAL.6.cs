@@ -11,9 +11,7 @@ using LMSBankApi.DAL;
 using System.Net.Http.Headers;
 using System.Dynamic;
 using static LMSBankApi.DAL.ClsOracleDataBase;
-using static LMSBankApi.DAL.SQLServerDB;//for using connection of sql server
 using System.Data.SqlClient;
-using static LMSBankApi.OracleServices.CommanClsOrcl;
 
 namespace LMSBankApi.OracleServices
 {

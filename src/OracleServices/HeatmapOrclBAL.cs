@@ -1,7 +1,6 @@
 using LMSBankApi.Models;
 using LMSBankApi.DAL;
 using LMSBankApi.Services;
-using LMSBankApi.sbmwcl;
 using Oracle.ManagedDataAccess.Client;
 using System;
 using System.Collections.Generic;
@@ -24,7 +23,7 @@ namespace LMSBankApi.OracleServices
     /// stored procedure that returns one ref cursor, and maps each row of that cursor to a model.
     /// Every step is logged, and every failure is logged and then rethrown.
     /// </summary>
-    public class HeatmapOrclBAL
+    public partial class HeatmapOrclBAL
     {
         public List<Heatmap> GetDistrictWiseDetails(string customerid)
         {

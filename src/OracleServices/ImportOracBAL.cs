@@ -11,11 +11,9 @@ using LMSBankApi.DAL;
 using System.Web;
 using LMSBankApi.Services;
 using Renci.SshNet;
-using LMSBankApi.GenericResponse;
 using System.Net.Sockets;
 using Renci.SshNet.Sftp;
 using System.Net.Mail;
-using LMSBankApi.Enums;
 using System.Data.OleDb;
 using ExcelDataReader;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using LMSBankApi.Constants;
 using LMSBankApi.DAL;
 using LMSBankApi.Models;
 using Oracle.ManagedDataAccess.Client;

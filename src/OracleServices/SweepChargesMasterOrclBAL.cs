@@ -1,6 +1,5 @@
 using LMSBankApi.DAL;
 using LMSBankApi.Models;
-using LMSBankApi.services;
 using Oracle.ManagedDataAccess.Client;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using LMSBankApi.Services;
 using Microsoft.SqlServer.Server;
 using Newtonsoft.Json.Linq;
 using Oracle.ManagedDataAccess.Client;
-using Oracle.ManagedDataAccess.Types;
 using Renci.SshNet;
 using System;
 using System.Collections.Generic;

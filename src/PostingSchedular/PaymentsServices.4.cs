@@ -1,4 +1,3 @@
-using LMSBankApi.Data;
 using LMSBankApi.Models;
 using Newtonsoft.Json;
 using System;
@@ -9,14 +8,8 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Web.Http;
 using Oracle.ManagedDataAccess.Client;
-using static PostingSchedular.Models.IftTransferResponseModel;
 using LMSBankApi.Common;
-using static PostingSchedular.Models.NiftTransferResponseModel;
-using static LMSBankApi.Common.ApiToken;
 using System.Web.Http.Results;
-using static PostingSchedular.Models.RTGSResponsesModel;
-using static PostingSchedular.Models.ImpsResponseModel;
-using PostingSchedular.Models;
 
 namespace PostingSchedular
 {

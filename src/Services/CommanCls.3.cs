@@ -1,9 +1,5 @@
 using Google.Apis.Json;
-using Google.Apis.PlayIntegrity.Models;
 using LMSBankApi.APIModels;
-using LMSBankApi.APIModels.NEFT;
-using LMSBankApi.BAL;
-using LMSBankApi.Models.APIModels;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
 using ExcelDataReader;
-using LMSBankApi.DATABASE;
-using LMSBankApi.FIRS;
 using LMSBankApi.Models;
 using Microsoft.Win32;
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using LMSBankApi.CustomException;
 using LMSBankApi.DAL;
 using LMSBankApi.Models;
 using System;

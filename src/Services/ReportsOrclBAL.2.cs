@@ -6,10 +6,8 @@ using System.Linq;
 using System.Web;
 using System.Web.Http.Filters;
 using LMSBankApi.DAL;
-using LMSBankApi.Util;
 using Oracle.ManagedDataAccess.Client;
 using System.Security.Cryptography;
-using Microsoft.Owin.Security;
 using Newtonsoft.Json;
 using LMSBankApi.Services;
 

@@ -1,5 +1,4 @@
 using Google.Apis.Auth.OAuth2;
-using LMSBankApi.BAL;
 using LMSBankApi.DAL;
 using LMSBankApi.Models;
 using Newtonsoft.Json.Linq;
