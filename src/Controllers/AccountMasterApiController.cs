@@ -418,7 +418,7 @@ namespace LMSBankApi.Controllers
             try
             {
                 _AccountOrclBalObj = new AccountMasterOrclBAL();
-                customerList = _AccountOrclBalObj.GetBranchNamewithZALTAVIA("branch", uid);
+                customerList = _AccountOrclBalObj.GetBranchNamewithBDBL("branch", uid);
             }
             catch (Exception ex)
             {

@@ -1190,7 +1190,7 @@ namespace LMSBankApi.Controllers
 
                     trans.Commit();
 
-                    return Ok(new l<DataTable, int, bool, int>(dt1, totalcnt, lastStageCompleted, importid1));
+                    return Ok(new Tuple<DataTable, int, bool, int>(dt1, totalcnt, lastStageCompleted, importid1));
 
                 }
                 catch (Exception)
@@ -1370,7 +1370,7 @@ namespace LMSBankApi.Controllers
                     row["PAYEENAME"] = clsEncr.Decrypt(row["PAYEENAME"].ToString());
                 }
                 CommanCls.informationLog("AdminExpensePaymentApiController", "GetTemplateFilePaymentData", "Function End ", "Step 5 End");
-                return Ok(new m<DataTable, int>(dt, totalcnt));
+                return Ok(new Tuple<DataTable, int>(dt, totalcnt));
             }
             catch (Exception ex)
             {

@@ -26,6 +26,7 @@ using Oracle.ManagedDataAccess.Client;
 using Renci.SshNet.Messages;
 using Renci.SshNet.Sftp;
 using static LMSBankApi.BeneficiaryModels.UploadBenef;
+using CstmrTxInf = LMSBankApi.BeneficiaryModels.CstmrTxInf;
 
 namespace LMSBankApi.Controllers
 {
@@ -1855,7 +1856,7 @@ namespace LMSBankApi.Controllers
                 if (s != "")
                 {
 
-                    dynamic stuff = System.Web.Helpers.Json.Decode(s);
+                    dynamic stuff = Newtonsoft.Json.JsonConvert.DeserializeObject<List<System.Dynamic.ExpandoObject>>(s);
 
                     foreach (var stateItem in stuff)
                     {
@@ -1868,7 +1869,7 @@ namespace LMSBankApi.Controllers
                         string s1 = CommanCls.callMivivoConnectApi("LocationAPI/GetDistrictLGD", getDistrict, new Dictionary<string, string>(), "post");
                         if (s1 != "")
                         {
-                            dynamic stuff1 = System.Web.Helpers.Json.Decode(s1);
+                            dynamic stuff1 = Newtonsoft.Json.JsonConvert.DeserializeObject<List<System.Dynamic.ExpandoObject>>(s1);
                             foreach (var dct in stuff1)
                             {
                                 orclcmd = new OracleCommand();
@@ -1883,7 +1884,7 @@ namespace LMSBankApi.Controllers
                                 string s2 = CommanCls.callMivivoConnectApi("LocationAPI/GetBlockLGD", getBlock, new Dictionary<string, string>(), "post");
                                 if (s2 != "")
                                 {
-                                    dynamic block = System.Web.Helpers.Json.Decode(s2);
+                                    dynamic block = Newtonsoft.Json.JsonConvert.DeserializeObject<List<System.Dynamic.ExpandoObject>>(s2);
                                     foreach (var blk in block)
                                     {
                                         orclcmd = new OracleCommand();
@@ -1900,7 +1901,7 @@ namespace LMSBankApi.Controllers
                                         string panch = CommanCls.callMivivoConnectApi("LocationAPI/GetPanchayatLGD", getPanchayat, new Dictionary<string, string>(), "post");
                                         if (panch != "")
                                         {
-                                            dynamic block1 = System.Web.Helpers.Json.Decode(panch);
+                                            dynamic block1 = Newtonsoft.Json.JsonConvert.DeserializeObject<List<System.Dynamic.ExpandoObject>>(panch);
                                             foreach (var blk1 in block1)
                                             {
                                                 orclcmd = new OracleCommand();

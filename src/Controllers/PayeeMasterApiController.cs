@@ -1365,7 +1365,7 @@ namespace LMSBankApi.Controllers
         private (DataTable, int) GetPayeeUploadGridData(ImportOracBAL import, string userId,string moduleName,int pageNo, int pageSize, clsEncr encryptDecrypt)
         {
             int totalElements = 0;
-            DataTable dt = import.GetImportFileDataPayee(userId, moduleName, pageNo, pageSize, ref totalElements);
+            DataTable dt = import.GetImportFileDataPayee(userId, moduleName, pageNo, pageSize, ref totalElements, 0);
 
             foreach (DataRow row in dt.Rows)
             {

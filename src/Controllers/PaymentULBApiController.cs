@@ -1,3 +1,4 @@
+using ExcelDataReader;
 using LMSBankApi.DAL;
 using LMSBankApi.Models;
 using LMSBankApi.OracleServices;

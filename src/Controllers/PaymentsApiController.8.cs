@@ -145,7 +145,7 @@ namespace LMSBankApi.Controllers
                     //Get Inserted data
                     int totalRecords = 0;
 
-                    DataTable dt = imp.GetImportFileDataPayments(userId,moduleName, pageNo, pageSize, out totalRecords, 0, Convert.ToInt32(MobileAuthentication), ulbid == "undefined" ? 0 : Convert.ToInt32( ulbid), childId == "undefined" ? 0 : Convert.ToInt32(childId), conn, tran);
+                    DataTable dt = imp.GetImportFileDataPayments(userId,moduleName, pageNo, pageSize, ref totalRecords, 0, Convert.ToInt32(MobileAuthentication), ulbid == "undefined" ? 0 : Convert.ToInt32( ulbid), childId == "undefined" ? 0 : Convert.ToInt32(childId), conn, tran);
 
                     foreach (DataRow dr in dt.Rows)
                     {
@@ -229,7 +229,7 @@ namespace LMSBankApi.Controllers
                 int totalRecords = 0;
 
 
-                DataTable dt = imp.GetTemplateFilePaymentData(userId, importid, pageNo, pageSize, out totalRecords);
+                DataTable dt = imp.GetTemplateFilePaymentData(userId, importid, pageNo, pageSize, ref totalRecords);
 
                 foreach (DataRow dr in dt.Rows)
                 {
@@ -293,7 +293,7 @@ namespace LMSBankApi.Controllers
                     int userId1 = Convert.ToInt32(c.DecryptStringAES(userId));
                     string moduleName = "Upload Payments";
                     CommanCls.informationLog("PaymentsApiController", "ApproveRejectFile", "Call GetImportFileDataPayments Method to get payemnts data ", "Step 2");
-                    DataTable dt = imp.GetImportFileDataPayments(userId, "Payments", 1, 5, out totalRecords, iid, mobileAuthentication, ulbId == "undefined" ? 0 : Convert.ToInt32(ulbId), childId == "undefined" ? 0 : Convert.ToInt32(childId), conn, tran);
+                    DataTable dt = imp.GetImportFileDataPayments(userId, "Payments", 1, 5, ref totalRecords, iid, mobileAuthentication, ulbId == "undefined" ? 0 : Convert.ToInt32(ulbId), childId == "undefined" ? 0 : Convert.ToInt32(childId), conn, tran);
                     //Maker checker flow
                     CommanCls.informationLog("PaymentsApiController", "ApproveRejectFile", "Call GetNextWorkflowDetailsForPaymentApproval", "Step 2.1");
                     DataTable dtWorkflow = CommanCls.GetNextWorkflowDetailsForPaymentApproval(iid, moduleName, approveReject);
@@ -396,7 +396,7 @@ namespace LMSBankApi.Controllers
                 if (IsHeadersMatched)
                 {
                     //Check valid File
-                    string xmlpath = GetXmlPath(uploadPayments, headerColumns, out strb, FileName, UserId, importId);
+                    string xmlpath = GetXmlPath(uploadPayments, headerColumns, ref strb, FileName, UserId, importId);
                     if (xmlpath.Length > 0)
                     {
                         if (uploadPayments.Count() == rowCount)

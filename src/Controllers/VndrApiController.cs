@@ -2,6 +2,8 @@ using Google.Apis.PlayIntegrity.v1.Data;
 using LMSBankApi.DAL;
 using LMSBankApi.VendorModels;
 using sftpFiles = LMSBankApi.VendorModels.sftpFiles;
+using CstmrTxInf = LMSBankApi.VendorModels.CstmrTxInf;
+using FinInstnId = LMSBankApi.VendorModels.FinInstnId;
 using LMSBankApi.Services;
 using LMSBankApi.OracleServices;
 

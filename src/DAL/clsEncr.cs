@@ -29,9 +29,9 @@ namespace LMSBankApi.DAL
                 return Encoding.Unicode.GetString(Transform(encryptor.CreateDecryptor(), cipherBytes));
         }
 
-        public string DecryptString(string cipherText)
+        public static string DecryptString(string cipherText)
         {
-            return Decrypt(cipherText);
+            return new clsEncr().Decrypt(cipherText);
         }
 
         // A value that does not decrypt is taken as plain text and returned as it is.
@@ -60,12 +60,20 @@ namespace LMSBankApi.DAL
                 return Convert.ToBase64String(Transform(aes.CreateEncryptor(), Encoding.UTF8.GetBytes(plainText)));
         }
 
+        // A field that does not decrypt under the key gives "keyError".
         public string DecryptStringAES(string cipherText)
         {
             if (string.IsNullOrEmpty(cipherText)) return cipherText;
-            byte[] cipherBytes = Convert.FromBase64String(cipherText.Replace(" ", "+"));
-            using (Aes aes = FieldAes())
-                return Encoding.UTF8.GetString(Transform(aes.CreateDecryptor(), cipherBytes));
+            try
+            {
+                byte[] cipherBytes = Convert.FromBase64String(cipherText.Replace(" ", "+"));
+                using (Aes aes = FieldAes())
+                    return Encoding.UTF8.GetString(Transform(aes.CreateDecryptor(), cipherBytes));
+            }
+            catch (Exception ex) when (ex is FormatException || ex is CryptographicException)
+            {
+                return "keyError";
+            }
         }
 
         // Reads the database credentials that ClsOracleDataBase keeps in its own files; the

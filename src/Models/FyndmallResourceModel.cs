@@ -489,6 +489,18 @@ namespace LMSBankApi.Models
         public double currentbalance { get; set; }
     }
     /// <summary>
+    /// One org-chart tile; fromId refers to the id of the parent tile.
+    /// </summary>
+    public class nodesTiles
+    {
+        public string name { get; set; }
+        public string id { get; set; }
+        public string layout { get; set; }
+        public string fromId { get; set; }
+        public string title { get; set; }
+        public string description { get; set; }
+    }
+    /// <summary>
     /// Arrow holds each link as a list of strings.
     /// </summary>
     public class LstnodesTiles

@@ -98,13 +98,13 @@ namespace LMSBankApi.OracleServices
                         cmdd.Parameters.Add("v_Email", OracleDbType.Varchar2).Value = email;
                         cmdd.Parameters.Add("v_resetpass", OracleDbType.Int32).Value = loginModel.PassExpiry == 0 ? 1 : 0;
                         cmdd.Parameters.Add("v_ismobile", OracleDbType.Int32).Value = ismobile != "yes" ? 0 : 1;
-                        bool ss = ClsOracleDataBase.ExecuteNonQuery("UDPUpdateCurrentLoginDate", cmdd);
+                        bool ss = ClsOracleDataBase.ExecuteNonQuery("UDPUpdateCurrentLoginDate", cmdd) > 0;
                     }
                     else
                     {
                         OracleCommand cmdds = new OracleCommand();
                         cmdds.Parameters.Add("v_Id", OracleDbType.Varchar2).Value = loginModel.UserId;
-                        bool ss = ClsOracleDataBase.ExecuteNonQuery("UDPUpdateUserDormantStatus", cmdds);
+                        bool ss = ClsOracleDataBase.ExecuteNonQuery("UDPUpdateUserDormantStatus", cmdds) > 0;
                         loginModel.ErrorMsg = "User is dormanted.Please Contact Administrator";
                         loginModel.isDormant = 1;
                         loginModel.UserStatus = 0;

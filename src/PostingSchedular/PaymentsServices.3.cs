@@ -8,10 +8,13 @@ using System.Dynamic;
 using System.Net.Http;
 using System.Security.Cryptography.X509Certificates;
 
+using static LMSBankApi.Services.CommanCls;
 namespace PostingSchedular
 {
     partial class PaymentsServices
     {
+        private int cntrDummyPayments;
+
         /// <summary>
         /// Sends one internal transfer and always returns a response rather than throwing; the
         /// outcome is carried in status and transactionStatus ("Successful"/"SUCCESSFUL", "Failed"

@@ -140,5 +140,13 @@ namespace PostingSchedular
             }
             return request;
         }
+
+        /// <summary>
+        /// Writes one line to the shared error log under this class's name.
+        /// </summary>
+        private void WriteToErrorLog(string functionName, string message)
+        {
+            LMSBankApi.Services.CommanCls.logerrors("PaymentsServices", functionName, message);
+        }
     }
 }

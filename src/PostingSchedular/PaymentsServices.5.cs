@@ -5,6 +5,7 @@ using System.Dynamic;
 using Newtonsoft.Json;
 using LMSBankApi.DAL;
 
+using static LMSBankApi.Services.CommanCls;
 namespace PostingSchedular
 {
     partial class PaymentsServices

@@ -11,10 +11,13 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using Newtonsoft.Json.Linq;
 
+using static LMSBankApi.Services.CommanCls;
 namespace PostingSchedular
 {
     partial class PaymentsServices
     {
+        private int cntrDummyPaymentStatus;
+
         /// <summary>
         /// Asks the core API for the status of an earlier internal transfer and maps the answer to
         /// "Successful" or "Failed". Any exception outside the parsing steps gives "Status Error",
@@ -119,6 +122,100 @@ namespace PostingSchedular
                 objFundTransfer.apiblob = e.Message;
                 objFundTransfer.apirequestblob = "";
                 objFundTransfer.refNo = objFundTransferBean.refNo;
+            }
+            return objFundTransfer;
+        }
+
+        /// <summary>
+        /// Asks the core API for the status of an earlier NEFT/RTGS transfer by its TransRef. The
+        /// entry for that reference (or the first one) gives "Successful", "Failed" or "Pending"
+        /// and its UTR; an error reply gives "Failed" with its text, and any exception outside
+        /// the parsing steps gives "Status Error". The endpoint comes from neftStatusCheckUrl.
+        /// </summary>
+        public FundTranResponse neftRtgsTransferStatusCheck(FundTransferRequest objFundTransferBean)
+        {
+            FundTranResponse objFundTransfer = new FundTranResponse();
+
+            if (ConfigurationManager.AppSettings["isDevMode"] == "true")
+            {
+                objFundTransfer.status = "Successful";
+                objFundTransfer.transactionStatus = "S";
+                objFundTransfer.apiblob = "";
+                objFundTransfer.apirequestblob = "";
+                objFundTransfer.refNo = objFundTransferBean.refNo;
+                return objFundTransfer;
+            }
+
+            try
+            {
+                WriteToErrorLog("neftRtgsTransferStatusCheck", "neft status started");
+                string sessionID = DateTime.Now.ToString("ffff") + "gfms-" + DateTime.Now.ToString("ffff") + "s";
+                Dictionary<string, string> objHeaderPara = new Dictionary<string, string>();
+                objHeaderPara.Add("x-session-id", sessionID);
+
+                dynamic rqstdata = new ExpandoObject();
+                rqstdata.Data = new ExpandoObject();
+                rqstdata.Data.Header = new ExpandoObject();
+                rqstdata.Data.Header.EntityId = ConfigurationManager.AppSettings["neftEntityId"];
+                rqstdata.Data.Header.FunctionId = ConfigurationManager.AppSettings["neftFunctionId"];
+                rqstdata.Data.Header.Action = ConfigurationManager.AppSettings["neftAction"];
+                rqstdata.Data.Header.ModuleId = ConfigurationManager.AppSettings["neftModuleId"];
+                rqstdata.Data.Header.UserId = ConfigurationManager.AppSettings["neftUserId"];
+                rqstdata.Data.Header.HostCode = ConfigurationManager.AppSettings["neftHostCode"];
+                rqstdata.Data.Header.Source = ConfigurationManager.AppSettings["neftSource"];
+                rqstdata.Data.TxnDet = new ExpandoObject();
+                rqstdata.Data.TxnDet.TxnBranch = ConfigurationManager.AppSettings["apiNeftFromBranch"];
+                rqstdata.Data.TxnDet.HostCode = ConfigurationManager.AppSettings["neftHostCode"];
+                rqstdata.Data.TxnDet.SourceCode = ConfigurationManager.AppSettings["neftSource"];
+                rqstdata.Data.TxnDet.NetworkCode = ConfigurationManager.AppSettings["neftNetworkCode"];
+                rqstdata.Data.TxnDet.TxnRefNo = objFundTransferBean.TransRef;
+
+                objFundTransfer.apirequestblob = extractRequest(objHeaderPara, rqstdata);
+
+                string apiResponse = callLMSConnectApi(ConfigurationManager.AppSettings["neftStatusCheckUrl"], rqstdata, objHeaderPara, "post");
+
+                string Response = decrypt(apiResponse);
+                objFundTransfer.apiblob = Response;
+                objFundTransfer.refNo = objFundTransferBean.refNo;
+                objFundTransfer.TranRefNo = objFundTransferBean.TransRef;
+
+                try
+                {
+                    NeftResp jsonOb = JsonConvert.DeserializeObject<NeftResp>(Response.Replace("\\", ""));
+                    List<NeftRespNeftHistoryDetailList> history = jsonOb.Data.TxnDet.NeftHistoryDetailList ?? new List<NeftRespNeftHistoryDetailList>();
+                    NeftRespNeftHistoryDetailList entry = history.Find(h => h.TxnRefno == objFundTransferBean.TransRef) ?? (history.Count > 0 ? history[0] : null);
+                    string txnStatus = entry != null ? entry.TxnStatus : jsonOb.Data.TxnDet.TransactionStatus;
+                    string upperStatus = (txnStatus ?? "").ToUpper();
+                    objFundTransfer.status = upperStatus == "SUCCESS" || upperStatus == "SUCCESSFUL" ? "Successful"
+                        : (upperStatus.Contains("FAIL") || upperStatus.Contains("REJECT") ? "Failed" : "Pending");
+                    objFundTransfer.transactionStatus = txnStatus;
+                    objFundTransfer.UtrRefNo = entry != null ? entry.UtrRefNo : null;
+                }
+                catch
+                {
+                    try
+                    {
+                        var jsonOb = JsonConvert.DeserializeObject<IFTBadReq>(Response.Replace("\\\"", "\"").Replace("\\\\", "\\"));
+                        var jsonObjMessage = JsonConvert.DeserializeObject<NEFTStatError>(jsonOb.message.Replace("\\", "").Replace("\"{", "{").Replace("}\"", "}"));
+                        objFundTransfer.status = "Failed";
+                        objFundTransfer.transactionStatus = ExtractMessageFromNEFTStatusError(jsonObjMessage);
+                    }
+                    catch
+                    {
+                        objFundTransfer.status = "Failed";
+                        objFundTransfer.transactionStatus = "Failed";
+                    }
+                }
+                WriteToErrorLog("neftRtgsTransferStatusCheck", "neft status end");
+            }
+            catch (System.Exception e)
+            {
+                objFundTransfer.status = "Status Error";
+                objFundTransfer.transactionStatus = "Status Error";
+                objFundTransfer.apiblob = e.Message;
+                objFundTransfer.apirequestblob = "";
+                objFundTransfer.refNo = objFundTransferBean.refNo;
+                WriteToErrorLog("neftRtgsTransferStatusCheck", e.Message);
             }
             return objFundTransfer;
         }

@@ -67,5 +67,41 @@ namespace LMSBankApi.Services
 
             return pathList;
         }
+
+        /// <summary>
+        /// Writes the rows as an XML BulkUploadTtum array to a new file with the given extension in
+        /// the temp folder and returns its full path.
+        /// </summary>
+        public static string createTtum(List<BulkUploadTtum> lstbulkUploadTtum, string fileExtension)
+        {
+            string fullFilePath = Path.Combine(Path.GetTempPath(), "BulkTtum" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + "." + fileExtension);
+            System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(BulkUploadTtum[]));
+            using (StreamWriter writer = new StreamWriter(fullFilePath))
+            {
+                serializer.Serialize(writer, lstbulkUploadTtum.ToArray());
+            }
+            return fullFilePath;
+        }
+
+        /// <summary>
+        /// Uploads one local file over SFTP into remoteDirectory (the login folder when empty),
+        /// keeping its file name.
+        /// </summary>
+        public static void sftp(string host, string userName, string password, string localFilePath, string remoteDirectory)
+        {
+            using (SftpClient client = new SftpClient(host, userName, password))
+            {
+                client.Connect();
+                if (!string.IsNullOrEmpty(remoteDirectory))
+                {
+                    client.ChangeDirectory(remoteDirectory);
+                }
+                using (FileStream fileStream = File.OpenRead(localFilePath))
+                {
+                    client.UploadFile(fileStream, Path.GetFileName(localFilePath));
+                }
+                client.Disconnect();
+            }
+        }
     }
 }

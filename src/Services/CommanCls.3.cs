@@ -287,6 +287,73 @@ namespace LMSBankApi.Services
             return getDataFromAPIPost(apiUrl + methodUrl, parameters, headers, "post", true, true);
         }
 
+        /// <summary>
+        /// Queues the transfers through ADDTOTRANSACTIONQUEUE as XML rows with status I, in
+        /// batches of 1000, on the caller's connection and optional transaction.
+        /// </summary>
+        public static void InsertIntoTransactionQueue(List<TransactionQueue> transactions, OracleConnection conn, OracleTransaction trans = null)
+        {
+            try
+            {
+                StringBuilder sb = new StringBuilder();
+                sb.Append("<rows>");
+                OracleCommand cmd = new OracleCommand();
+                var n = 0;
+                foreach (var transaction in transactions)
+                {
+                    n++;
+                    sb.Append(
+                         "<xmldata> " +
+                         "<debitAcctNo>" + transaction.debitAcctNo + "</debitAcctNo>" +
+                         "<creditAcctNo>" + transaction.creditAcctNo + "</creditAcctNo>" +
+                         "<refNo>" + transaction.refNo + "</refNo>" +
+                         "<txnAmount>" + transaction.txnAmount + "</txnAmount>" +
+                         "<transParticular>" + transaction.transParticular + "</transParticular>" +
+                         "<tranRemarks>" + transaction.tranRemarks + "</tranRemarks>" +
+                         "<Remarks>" + transaction.Remarks + "</Remarks>" +
+                         "<tranId>" + transaction.tranId + "</tranId>" +
+                         "<debitIfsc>" + transaction.debitIfsc + "</debitIfsc>" +
+                         "<creditIfsc>" + transaction.creditIfsc + "</creditIfsc>" +
+                         "<debitAccName>" + transaction.debitAccName + "</debitAccName>" +
+                         "<creditAccName>" + transaction.creditAccName + "</creditAccName>" +
+                         "<creditAccCode>" + transaction.creditAccCode + "</creditAccCode>" +
+                         "<creditAccAddress>" + transaction.creditAccAddress + "</creditAccAddress>" +
+                         "<creditAccEmailId>" + transaction.creditAccEmailId + "</creditAccEmailId>" +
+                         "<transactionMode>" + transaction.transactionMode + "</transactionMode>" +
+                         "<debitAccMobile>" + transaction.debitAccMobile + "</debitAccMobile>" +
+                         "<creditAccMobile>" + transaction.creditAccMobile + "</creditAccMobile>" +
+                         "<mmid>" + transaction.mmid + "</mmid>" +
+                         "<batchId>" + transaction.batchId + "</batchId>" +
+                         "<status>I</status>" +
+                         "<solId>" + transaction.solId + "</solId>" +
+                         "<creditsolId>" + transaction.creditsolId + "</creditsolId>" +
+                         "<moduleName>" + transaction.moduleName + "</moduleName>" +
+                         "<currentBalance>" + transaction.DebitAccountCurrentBalance + "</currentBalance>" +
+                         "<DebitIsNotionalPoolAccount>" + transaction.DebitIsNotionalPoolAccount + "</DebitIsNotionalPoolAccount>" +
+                         "<CreditIsNotionalPoolAccount>" + transaction.CreditIsNotionalPoolAccount + "</CreditIsNotionalPoolAccount>" +
+                         "<DebitNotionalAccountNumber>" + transaction.DebitNotionalAccountNumber + "</DebitNotionalAccountNumber>" +
+                         "<CreditNotionalAccountNumber>" + transaction.CreditNotionalAccountNumber + "</CreditNotionalAccountNumber>" +
+                         "<TdsMatchId>" + transaction.tdsMatchId + "</TdsMatchId>" +
+                         "<IsTds>" + transaction.isTds + "</IsTds>" +
+                         "</xmldata>");
+                    if ((n % 1000) == 0 || n == transactions.Count)
+                    {
+                        sb.Append("</rows>");
+                        cmd = new OracleCommand();
+                        cmd.Parameters.Add("p_xmlData", OracleDbType.Clob).Value = sb.ToString();
+                        ClsOracleDataBase.GetTransactionDataTable("ADDTOTRANSACTIONQUEUE", cmd, conn, trans, "");
+                        sb = new StringBuilder();
+                        sb.Append("<rows>");
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                logerrors("CommanCls", "AddToTransactionQueue", ex);
+                throw;
+            }
+        }
+
         public static DataTable ReadExcelFileData(string filePath)
         {
             var stream = File.Open(filePath, FileMode.Open, FileAccess.Read);

@@ -92,10 +92,10 @@ namespace LMSBankApi.Services
 
 
                 // The request is recorded before posting, so it is kept even when the call fails.
-                res.apirequestblob = extractRequest(typeof(CommanCls), headerParams, apiRequest);
+                res.apirequestblob = extractRequest(headerParams, apiRequest);
 
                 string url = "/prov/v1/query/fcodlimitmaintenance";
-                string encryptedLimit = callLMSConnectApi(typeof(CommanCls), url, apiRequest, headerParams, "post");
+                string encryptedLimit = callLMSConnectApi(url, apiRequest, headerParams, "post");
                 string apiLimitResponse = decrypt(encryptedLimit);
                 res.apiblob = apiLimitResponse;
                 res.refNo = objFundTransferBean.RefNum;

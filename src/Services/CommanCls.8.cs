@@ -6,6 +6,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 
 namespace LMSBankApi.Services
@@ -265,6 +266,120 @@ namespace LMSBankApi.Services
             {
                 logerrors("CommanCls", "getDataFromAPIPost", ex.Message);
                 throw ex;
+            }
+            return response;
+        }
+
+        /// <summary>
+        /// Runs an async call on the thread pool and blocks until it ends, so no request context is
+        /// captured; an exception comes out as thrown, not wrapped.
+        /// </summary>
+        private static T RunSync<T>(Func<Task<T>> func)
+        {
+            return Task.Run(func).GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Sends the parameters as an application/x-www-form-urlencoded body ("Get" sends them as
+        /// the query string) and returns the body on success, else an empty string. Transport
+        /// errors are logged and rethrown.
+        /// </summary>
+        public static string getDataFromAPIURLENC(string url, Dictionary<string, string> parameters, Dictionary<string, string> headers, string ApiVerb)
+        {
+            logerrors("CommanCls", "getDataFromAPIURLENC", url);
+            string response = "";
+            try
+            {
+                using (HttpClient httpClient = new HttpClient())
+                {
+                    FormUrlEncodedContent data = new FormUrlEncodedContent(parameters ?? new Dictionary<string, string>());
+                    if (headers != null)
+                    {
+                        foreach (KeyValuePair<string, string> item in headers)
+                        {
+                            httpClient.DefaultRequestHeaders.Add(item.Key, item.Value);
+                        }
+                    }
+                    httpClient.Timeout = new TimeSpan(0, 5, 60);
+
+                    HttpResponseMessage Apresponse;
+                    if (ApiVerb == "Get")
+                    {
+                        string query = data.ReadAsStringAsync().Result;
+                        string getUrl = query == "" ? url : url + (url.Contains("?") ? "&" : "?") + query;
+                        Apresponse = RunSync(async () => await httpClient.GetAsync(getUrl));
+                    }
+                    else
+                    {
+                        Apresponse = RunSync(async () => await httpClient.PostAsync(url, data));
+                    }
+                    if (Apresponse.IsSuccessStatusCode)
+                    {
+                        response = Apresponse.Content.ReadAsStringAsync().Result;
+                    }
+                    else
+                    {
+                        logerrors("CommanCls", "getDataFromAPIURLENC", Apresponse.ToString());
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                logerrors("CommanCls", "getDataFromAPIURLENC", ex.Message);
+                throw;
+            }
+            return response;
+        }
+
+        /// <summary>
+        /// Sends the parameters as a JSON object body ("Get" sends them as the query string) and
+        /// returns the body on success, else an empty string. Transport errors are logged and
+        /// rethrown.
+        /// </summary>
+        public static string getDataFromAPIPFMS(string url, Dictionary<string, string> parameters, Dictionary<string, string> headers, string ApiVerb)
+        {
+            logerrors("CommanCls", "getDataFromAPIPFMS", url);
+            string response = "";
+            try
+            {
+                using (HttpClient httpClient = new HttpClient())
+                {
+                    httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                    if (headers != null)
+                    {
+                        foreach (KeyValuePair<string, string> item in headers)
+                        {
+                            httpClient.DefaultRequestHeaders.Add(item.Key, item.Value);
+                        }
+                    }
+                    httpClient.Timeout = new TimeSpan(0, 5, 60);
+
+                    HttpResponseMessage Apresponse;
+                    if (ApiVerb == "Get")
+                    {
+                        string query = new FormUrlEncodedContent(parameters ?? new Dictionary<string, string>()).ReadAsStringAsync().Result;
+                        string getUrl = query == "" ? url : url + (url.Contains("?") ? "&" : "?") + query;
+                        Apresponse = RunSync(async () => await httpClient.GetAsync(getUrl));
+                    }
+                    else
+                    {
+                        var data = new StringContent(JsonConvert.SerializeObject(parameters ?? new Dictionary<string, string>()), Encoding.UTF8, "application/json");
+                        Apresponse = RunSync(async () => await httpClient.PostAsync(url, data));
+                    }
+                    if (Apresponse.IsSuccessStatusCode)
+                    {
+                        response = Apresponse.Content.ReadAsStringAsync().Result;
+                    }
+                    else
+                    {
+                        logerrors("CommanCls", "getDataFromAPIPFMS", Apresponse.ToString());
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                logerrors("CommanCls", "getDataFromAPIPFMS", ex.Message);
+                throw;
             }
             return response;
         }

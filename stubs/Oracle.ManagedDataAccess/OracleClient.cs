@@ -163,6 +163,7 @@ namespace Oracle.ManagedDataAccess.Client
         public OracleParameter Add(string name, OracleDbType type, int size) { return Add(new OracleParameter(name, type, size)); }
         public OracleParameter Add(string name, object value) { return Add(new OracleParameter(name, value)); }
         public OracleParameter Add(string name, OracleDbType type, object value, ParameterDirection direction) { return Add(new OracleParameter(name, type, value, direction)); }
+        public OracleParameter Add(string name, OracleDbType type, ParameterDirection direction) { return Add(new OracleParameter(name, type, null, direction)); }
         public OracleParameter AddWithValue(string name, object value) { return Add(name, value); }
 
         public void Clear() { items.Clear(); }
@@ -261,23 +262,34 @@ namespace Oracle.ManagedDataAccess.Client
             cmd.CommandText = sql.Append(")").ToString();
             var tables = new List<DataTable>();
             var outputs = Parameters.List.Where(p => p.Direction != ParameterDirection.Input).ToList();
-            var values = new List<KeyValuePair<string, object>>();
+            var names = new List<string>();
+            var rows = new List<object[]>();
+            var cursorColumns = new List<int>();
             using (var reader = cmd.ExecuteReader())
             {
-                if (reader.Read())
-                    for (int i = 0; i < reader.FieldCount; i++)
-                        values.Add(new KeyValuePair<string, object>(reader.GetName(i).ToLowerInvariant(), reader.GetValue(i)));
+                for (int i = 0; i < reader.FieldCount; i++)
+                {
+                    names.Add(reader.GetName(i).ToLowerInvariant());
+                    if (reader.GetDataTypeName(i) == "refcursor") cursorColumns.Add(i);
+                }
+                while (reader.Read())
+                {
+                    var row = new object[reader.FieldCount];
+                    reader.GetValues(row);
+                    rows.Add(row);
+                }
             }
+            var used = new HashSet<int>();
             // Each output takes the function's result column of its own name, else the one at its place.
             for (int i = 0; i < outputs.Count; i++)
             {
-                var byName = values.FindIndex(v => v.Key == outputs[i].PgName);
-                int at = byName >= 0 ? byName : i;
-                object value = at < values.Count ? values[at].Value : DBNull.Value;
+                int at = names.IndexOf(outputs[i].PgName);
+                if (at < 0) at = i;
+                used.Add(at);
+                object value = rows.Count > 0 && at < names.Count ? rows[0][at] : DBNull.Value;
                 if (outputs[i].IsCursor)
                 {
-                    var table = value is string ? Fetch(pg, (string)value) : new DataTable();
-                    tables.Add(table);
+                    tables.Add(value is string ? Fetch(pg, (string)value) : new DataTable());
                     outputs[i].Value = DBNull.Value;
                 }
                 else
@@ -285,6 +297,11 @@ namespace Oracle.ManagedDataAccess.Client
                     outputs[i].Value = value;
                 }
             }
+            // Cursors that the function returns beyond the declared outputs are implicit results.
+            for (int r = 0; r < rows.Count; r++)
+                foreach (int c in cursorColumns)
+                    if ((r > 0 || !used.Contains(c)) && rows[r][c] is string)
+                        tables.Add(Fetch(pg, (string)rows[r][c]));
             return tables;
         }
 

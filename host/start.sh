@@ -1,0 +1,55 @@
+#!/usr/bin/env bash
+# Starts LMSBankApi on http://127.0.0.1:8080: PostgreSQL (with db/ loaded), the app under
+# fastcgi-mono-server4, and nginx in front of it. Stop it with host/stop.sh.
+set -euo pipefail
+ROOT="$(cd "$(dirname "$0")/.." && pwd)"
+RUN="$ROOT/run"
+mkdir -p "$RUN/nginx" "$ROOT/App_Data/logs" "$ROOT/App_Data/files" "$ROOT/App_Data/reports" "$ROOT/App_Data/sftp" "$ROOT/App_Data/mivivo"
+
+bash "$ROOT/db/load.sh"
+
+[ -f "$ROOT/bin/LMSBankApi.dll" ] || dotnet build "$ROOT/LMSBankApi.csproj" -nologo -v q
+bash "$ROOT/host/stop.sh" >/dev/null 2>&1 || true
+
+cd "$ROOT"
+MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$ROOT" /socket=tcp:127.0.0.1:9000 \
+    > "$RUN/fastcgi.log" 2>&1 &
+echo $! > "$RUN/fastcgi.pid"
+
+cat > "$RUN/nginx.conf" <<CONF
+worker_processes 1;
+pid $RUN/nginx.pid;
+error_log $RUN/nginx-error.log;
+events { worker_connections 64; }
+http {
+    access_log $RUN/nginx-access.log;
+    client_body_temp_path $RUN/nginx/body;
+    fastcgi_temp_path $RUN/nginx/fastcgi;
+    proxy_temp_path $RUN/nginx/proxy;
+    uwsgi_temp_path $RUN/nginx/uwsgi;
+    scgi_temp_path $RUN/nginx/scgi;
+    client_max_body_size 50m;
+    server {
+        listen 127.0.0.1:8080;
+        root $ROOT;
+        location / {
+            fastcgi_pass 127.0.0.1:9000;
+            include /etc/nginx/fastcgi_params;
+            fastcgi_param PATH_INFO "";
+            fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+        }
+    }
+}
+CONF
+nginx -c "$RUN/nginx.conf"
+
+for i in $(seq 1 90); do
+    code=$(curl -s -o /dev/null -w '%{http_code}' http://127.0.0.1:8080/api/UserLoginAPi/GetTodayDate || true)
+    if [ "$code" != "000" ] && [ "$code" != "502" ] && [ "$code" != "504" ]; then
+        echo "LMSBankApi is up on http://127.0.0.1:8080"
+        exit 0
+    fi
+    sleep 1
+done
+echo "LMSBankApi did not start; see $RUN/fastcgi.log" >&2
+exit 1

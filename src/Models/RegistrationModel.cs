@@ -1,0 +1,6 @@
+namespace LMSBankApi.Models
+{
+    public class RegistrationModel
+    {
+    }
+}
