@@ -660,6 +660,19 @@ begin
                     else 'Invalid mPIN. ' || (3 - v_count) || ' attempt(s) left.' end as "RESULT";
 end $$;
 
+-- ResetMobilePinAttempt: clears the wrong-mPIN count.
+create or replace function resetmobilepinattempt(v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_found int;
+begin
+    update usermaster set mpinattempts = 0 where userid = v_userid and isdelete = 0
+    returning userid into v_found;
+    open v_cursor for
+        select case when v_found is null then 'Error: User does not exist'
+                    else 'mPIN attempts reset.' end as "RESULT";
+end $$;
+
 -- ValidateMpin: status 'TRUE' when the mPIN (and the device, if one was registered) match and the
 -- mPIN is not blocked; a right mPIN clears the wrong-attempt count.
 create or replace function validate_user_login(p_mpin text, p_userid int, p_deviceid text, v_cursor inout refcursor)

@@ -40,10 +40,10 @@ namespace LMSBankApi.Tests
             }
         }
 
-        public static HttpResponseMessage Send(HttpMethod method, string path, string token, HttpContent body = null)
+        public static HttpResponseMessage Send(HttpMethod method, string path, string token, HttpContent body = null, string scheme = "Bearer")
         {
             var request = new HttpRequestMessage(method, path) { Content = body };
-            if (token != null) request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
+            if (token != null) request.Headers.Authorization = new AuthenticationHeaderValue(scheme, token);
             return Client.SendAsync(request).Result;
         }
 

@@ -437,7 +437,7 @@ namespace LMSBankApi.OracleServices
                 cmd = new OracleCommand();
                 cmd.Parameters.Add("v_userId", OracleDbType.Int32).Value = id;
                 cmd.Parameters.Add("v_cursor", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
-                DataTable dt = ClsOracleDataBase.GetDataTable("HANDLEMOBILEPINATTEMPT", cmd, "");
+                DataTable dt = ClsOracleDataBase.GetDataTable("RESETMOBILEPINATTEMPT", cmd, "");
                 if (dt != null && dt.Rows.Count > 0)
                 {
                     result = dt.Rows[0]["RESULT"].ToString() ?? "Error: Something went wrong";
