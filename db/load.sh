@@ -12,6 +12,6 @@ psql_admin -tc "select 1 from pg_roles where rolname = 'lmsbank'" | grep -q 1 \
 psql_admin -tc "select 1 from pg_database where datname = 'lmsbank'" | grep -q 1 \
     || psql_admin -c "create database lmsbank owner lmsbank"
 for f in "$DB"/*.sql; do
-    PGPASSWORD=lmsbank psql -h 127.0.0.1 -U lmsbank -d lmsbank -v ON_ERROR_STOP=1 -q -f "$f" >/dev/null
+    PGPASSWORD=lmsbank PGOPTIONS=--client-min-messages=warning psql -h 127.0.0.1 -U lmsbank -d lmsbank -v ON_ERROR_STOP=1 -q -f "$f" >/dev/null
 done
 echo "database lmsbank loaded"
