@@ -332,56 +332,11 @@ namespace LMSBankApi.Services
         }
 
         /// <summary>
-        /// Sends the parameters as a JSON object body ("Get" sends them as the query string) and
-        /// returns the body on success, else an empty string. Transport errors are logged and
-        /// rethrown.
+        /// Sends the parameters as a JSON object body, as getDataFromAPIPost does without encryption.
         /// </summary>
         public static string getDataFromAPIPFMS(string url, Dictionary<string, string> parameters, Dictionary<string, string> headers, string ApiVerb)
         {
-            logerrors("CommanCls", "getDataFromAPIPFMS", url);
-            string response = "";
-            try
-            {
-                using (HttpClient httpClient = new HttpClient())
-                {
-                    httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-                    if (headers != null)
-                    {
-                        foreach (KeyValuePair<string, string> item in headers)
-                        {
-                            httpClient.DefaultRequestHeaders.Add(item.Key, item.Value);
-                        }
-                    }
-                    httpClient.Timeout = new TimeSpan(0, 5, 60);
-
-                    HttpResponseMessage Apresponse;
-                    if (ApiVerb == "Get")
-                    {
-                        string query = new FormUrlEncodedContent(parameters ?? new Dictionary<string, string>()).ReadAsStringAsync().Result;
-                        string getUrl = query == "" ? url : url + (url.Contains("?") ? "&" : "?") + query;
-                        Apresponse = RunSync(async () => await httpClient.GetAsync(getUrl));
-                    }
-                    else
-                    {
-                        var data = new StringContent(JsonConvert.SerializeObject(parameters ?? new Dictionary<string, string>()), Encoding.UTF8, "application/json");
-                        Apresponse = RunSync(async () => await httpClient.PostAsync(url, data));
-                    }
-                    if (Apresponse.IsSuccessStatusCode)
-                    {
-                        response = Apresponse.Content.ReadAsStringAsync().Result;
-                    }
-                    else
-                    {
-                        logerrors("CommanCls", "getDataFromAPIPFMS", Apresponse.ToString());
-                    }
-                }
-            }
-            catch (Exception ex)
-            {
-                logerrors("CommanCls", "getDataFromAPIPFMS", ex.Message);
-                throw;
-            }
-            return response;
+            return getDataFromAPIPost(url, parameters, headers, ApiVerb, false, true);
         }
 
         public static string getToken()
