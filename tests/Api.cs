@@ -3,7 +3,9 @@ using System.Configuration;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Text;
 using LMSBankApi.DAL;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace LMSBankApi.Tests
@@ -53,6 +55,15 @@ namespace LMSBankApi.Tests
             var text = response.Content.ReadAsStringAsync().Result;
             if (response.StatusCode != HttpStatusCode.OK) throw new HttpRequestException(response.StatusCode + ": " + text);
             return JToken.Parse(text);
+        }
+
+        public static JToken Post(string path, object body)
+        {
+            var content = new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json");
+            var response = Send(HttpMethod.Post, path, AdminToken, content);
+            var text = response.Content.ReadAsStringAsync().Result;
+            if (response.StatusCode != HttpStatusCode.OK) throw new HttpRequestException(response.StatusCode + ": " + text);
+            return text.Length == 0 ? null : JToken.Parse(text);
         }
     }
 }
