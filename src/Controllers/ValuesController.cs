@@ -41,13 +41,13 @@ namespace LMSBankApi.Controllers
                     httpClient.DefaultRequestHeaders.Add("Password", Password);
                 }
 
-                var postTask = httpClient.PostAsJsonAsync("https://limits.bank.example//LimitApi/api/GetLimit/GetLimitUtilizationPost?AccountNumber=1508104000031976", 1508104000031976);
+                var postTask = httpClient.PostAsJsonAsync(System.Configuration.ConfigurationManager.AppSettings["LimitApiURL"] + "//LimitApi/api/GetLimit/GetLimitUtilizationPost?AccountNumber=1508104000031976", 1508104000031976);
                 var respp = new Dictionary<string, string>();
                 var headr = new Dictionary<string, string>();
                 headr.Add("UserID", UserID);
                 headr.Add("Password", Password);
 
-                string rr = CommanCls.getDataFromAPIPFMS("https://limits.bank.example//LimitApi/api/GetLimit/GetLimitUtilizationPost?AccountNumber=1508104000031976", respp, headr, "post");
+                string rr = CommanCls.getDataFromAPIPFMS(System.Configuration.ConfigurationManager.AppSettings["LimitApiURL"] + "//LimitApi/api/GetLimit/GetLimitUtilizationPost?AccountNumber=1508104000031976", respp, headr, "post");
 
                 var response = postTask.Result;
 

@@ -279,7 +279,8 @@ namespace LMSBankApi.Services
             string apiRandomValue = new Random(1000).Next(9999).ToString();
             
             string apiXRequestId = strDateTime + "gfms-" + apiRandomValue +"s";
-           
+            // The Funds/... and Account/... callers pass no headers.
+            headers = headers ?? new Dictionary<string, string>();
             headers.Add("x-message-id", ConfigurationManager.AppSettings["apiXMessageId"]);
             headers.Add("x-user-id", ConfigurationManager.AppSettings["apiXUserId"]);
             headers.Add("x-channel-id", ConfigurationManager.AppSettings["apiXChannelId"]);
