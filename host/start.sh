@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts LMSBankApi on http://127.0.0.1:8080: PostgreSQL (with db/ loaded), the bank gateway
-# stand-in on 127.0.0.1:8090, sshd for SFTP on 127.0.0.1:22, the app under fastcgi-mono-server4,
-# and nginx in front of it. Stop it with host/stop.sh.
+# stand-in on 127.0.0.1:8090 (reached through nginx as 127.0.0.1:8080/gateway, /crypto, /mivivo,
+# /limits), sshd for SFTP on 127.0.0.1:22, the app under fastcgi-mono-server4, and nginx in front
+# of them. Stop it with host/stop.sh.
 set -euo pipefail
 ROOT="$(cd "$(dirname "$0")/.." && pwd)"
 RUN="$ROOT/run"
@@ -68,6 +69,10 @@ http {
     server {
         listen 127.0.0.1:8080;
         root $ROOT;
+        # The bank's outside services (stubs/BankGateway), as the settings name them.
+        location ~ ^/(gateway|crypto|mivivo|limits)/ {
+            proxy_pass http://127.0.0.1:8090;
+        }
         location / {
             fastcgi_pass 127.0.0.1:9000;
             include /etc/nginx/fastcgi_params;

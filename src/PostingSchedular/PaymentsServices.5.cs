@@ -93,7 +93,8 @@ namespace PostingSchedular
                 string callresult = callLMSConnectApi("/prov/v1/transaction/neftrtgs", rqstdata, headersdict, "post");
                 // Backslashes are removed from the decrypted reply before it is stored and parsed
                 // as JSON.
-                string decryptedresult = decrypt(callresult).Replace("\\", "");
+                string decryptedraw = decrypt(callresult);
+                string decryptedresult = decryptedraw.Replace("\\", "");
                 fundTranResponse.apiblob = decryptedresult;
                 fundTranResponse.refNo = objFundTransferBean.refNo;
                 try
@@ -117,7 +118,7 @@ namespace PostingSchedular
                         // escaped string. The escaped quotes and backslashes are undone first,
                         // then the quotes around the inner braces are stripped so the message
                         // parses as NEFTError.
-                        IFTBadReq iFTBadReq = JsonConvert.DeserializeObject<IFTBadReq>(decryptedresult.Replace("\\\"", "\"").Replace("\\\\", "\\"));
+                        IFTBadReq iFTBadReq = JsonConvert.DeserializeObject<IFTBadReq>(decryptedraw.Replace("\\\"", "\"").Replace("\\\\", "\\"));
                         NEFTError errorReq = JsonConvert.DeserializeObject<NEFTError>(iFTBadReq.message.Replace("\\", "").Replace("\"{", "{").Replace("}\"", "}"));
                         fundTranResponse.status = "Failed";
                         fundTranResponse.transactionStatus = ExtractMessageFromNEFTError(errorReq);
