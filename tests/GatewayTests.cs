@@ -20,7 +20,8 @@ namespace LMSBankApi.Tests
         static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
         const string Pool = "100000000003", Vendor = "100000000004", Frozen = "100000000006";
 
-        static string Unique(string prefix) { return prefix + DateTime.Now.Ticks; }
+        static int made;
+        static string Unique(string prefix) { return prefix + DateTime.Now.Ticks + "-" + ++made; }
 
         static string Stored(string plain) { return new clsEncr().Encrypt(plain); }
 
@@ -151,6 +152,8 @@ namespace LMSBankApi.Tests
             Assert.Equal("Nariman Point", branch.BranchName);
             Assert.Null(CommanCls.validateBranch("ZZZZ0009999"));
             Assert.Null(CommanCls.validateBranch("PQRS0002002")); // a NEFT-only branch, asked for RTGS
+            var status = CommanCls.ValidateNeftRtgs(new List<object> { new { ifscCode = "PQRS0002002", transactionType = "NEFT" }, new { ifscCode = "PQRS0002002", transactionType = "RTGS" } });
+            Assert.Equal(new[] { "ACTIVE", "INACTIVE" }, status.Select(s => s.bankIfscStatus));
         }
 
         [Fact]
