@@ -383,3 +383,481 @@ begin
         from rolemaster r join usermaster u on u.userid = r.updatedby
         where r.roleid = v_roleid and r.updateddate is not null;
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Site configuration (one site-wide row)
+-- ---------------------------------------------------------------------------------------------
+create table if not exists siteconfiguration (
+    siteconfid                 serial primary key,
+    sweepmethod                varchar(50),
+    sweeptransactiontocustomer varchar(50),
+    isfinancialyear            varchar(10),
+    datefrom                   date,
+    dateto                     date,
+    cbsintegration             varchar(50),
+    bodsweepexecutiontype      int not null default 0,
+    bodtime                    varchar(10),
+    eodsweepexecutiontype      int not null default 0,
+    eodtime                    varchar(10),
+    createdby                  int,
+    createddate                timestamp not null default localtimestamp,
+    updatedby                  int,
+    updateddate                timestamp
+);
+
+-- A date as the page sends it: yyyy-MM-dd, or MM-dd-yyyy as GetSiteConfiguration gives it out.
+create or replace function lms_configdate(p_value text) returns date
+language plpgsql immutable as $$
+begin
+    if p_value is null or trim(p_value) = '' then
+        return null;
+    elsif trim(p_value) ~ '^\d{4}-\d{1,2}-\d{1,2}' then
+        return to_date(substr(trim(p_value), 1, 10), 'YYYY-MM-DD');
+    elsif trim(p_value) ~ '^\d{1,2}[-/]\d{1,2}[-/]\d{4}' then
+        return to_date(replace(substr(trim(p_value), 1, 10), '/', '-'), 'MM-DD-YYYY');
+    end if;
+    raise exception 'Invalid date %', p_value;
+end $$;
+
+-- A time of day HH:MM (or HH:MM:SS); null stays null.
+create or replace function lms_configtime(p_value text, p_label text) returns text
+language plpgsql immutable as $$
+begin
+    if p_value is null or trim(p_value) = '' then
+        return null;
+    end if;
+    if trim(p_value) !~ '^([01]?\d|2[0-3]):[0-5]\d(:[0-5]\d)?$' then
+        raise exception 'Invalid % time %', p_label, p_value;
+    end if;
+    return trim(p_value);
+end $$;
+
+-- Adds (v_siteconfid 0) or updates the site configuration. There is one: an add when a row
+-- already exists updates that row. The cursor's "currentId" is its id.
+create or replace function addeditsiteconfiguration(v_siteconfid int, v_sweepmethod text, v_sweeptransactiontocustomer text,
+                                                    v_isfinancialyear text, v_datefrom text, v_dateto text,
+                                                    v_cbsintegration text, v_createdby int, v_updtedby int,
+                                                    v_bodexecutiontype int, v_bodtime text, v_eodexecutiontype int,
+                                                    v_eodtime text, v_message inout refcursor)
+language plpgsql as $$
+declare
+    v_id int := nullif(v_siteconfid, 0);
+    v_from date := lms_configdate(v_datefrom);
+    v_to date := lms_configdate(v_dateto);
+begin
+    if v_from is not null and v_to is not null and v_from > v_to then
+        raise exception 'Date From must not be after Date To';
+    end if;
+    if v_id is null then
+        select min(siteconfid) into v_id from siteconfiguration;
+    elsif not exists (select 1 from siteconfiguration where siteconfid = v_id) then
+        raise exception 'Site configuration % does not exist', v_id;
+    end if;
+    if v_id is null then
+        insert into siteconfiguration (sweepmethod, sweeptransactiontocustomer, isfinancialyear, datefrom, dateto,
+                                       cbsintegration, bodsweepexecutiontype, bodtime, eodsweepexecutiontype, eodtime, createdby)
+        values (v_sweepmethod, v_sweeptransactiontocustomer, v_isfinancialyear, v_from, v_to, v_cbsintegration,
+                coalesce(v_bodexecutiontype, 0), lms_configtime(v_bodtime, 'BOD'), coalesce(v_eodexecutiontype, 0),
+                lms_configtime(v_eodtime, 'EOD'), v_createdby)
+        returning siteconfid into v_id;
+    else
+        update siteconfiguration
+           set sweepmethod = v_sweepmethod, sweeptransactiontocustomer = v_sweeptransactiontocustomer,
+               isfinancialyear = v_isfinancialyear, datefrom = v_from, dateto = v_to, cbsintegration = v_cbsintegration,
+               bodsweepexecutiontype = coalesce(v_bodexecutiontype, 0), bodtime = lms_configtime(v_bodtime, 'BOD'),
+               eodsweepexecutiontype = coalesce(v_eodexecutiontype, 0), eodtime = lms_configtime(v_eodtime, 'EOD'),
+               updatedby = coalesce(nullif(v_updtedby, 0), nullif(v_createdby, 0)), updateddate = localtimestamp
+         where siteconfid = v_id;
+    end if;
+    open v_message for select v_id as "currentId";
+end $$;
+
+-- The site configuration (none before the first save). v_userid is not needed to answer.
+create or replace function getsiteconfiguration(v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select s.siteconfid as "SiteconfId", s.sweepmethod as "sweepMethod",
+               s.sweeptransactiontocustomer as "sweepTransactionToCustomer", s.isfinancialyear as "IsFinancialyear",
+               s.datefrom as "DateFrom", s.dateto as "DateTo", s.cbsintegration as "CBSIntegration",
+               s.createdby as "CreatedBy", s.createddate as "CREATEDDATE", s.updatedby as "UPDATEDBY",
+               s.updateddate as "UpdatedDate", s.bodsweepexecutiontype as "BODSweepExecutionType",
+               s.bodtime as "bodtime", s.eodsweepexecutiontype as "EODsweepexecutiontype", s.eodtime as "eodtime"
+        from siteconfiguration s
+        order by s.siteconfid limit 1;
+end $$;
+
+-- Creator (cursor 1) and last updater (cursor 2) of the site configuration; stored (encrypted) names.
+create or replace function getcreatednupatedsiteconfiguratoin(v_siteconfid int, v_cursor1 inout refcursor, v_cursor2 inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor1 for
+        select u.firstname as "FirstName", u.lastname as "LastName",
+               to_char(s.createddate, 'DD-MM-YYYY HH12:MI AM') as "CreatedDate"
+        from siteconfiguration s join usermaster u on u.userid = s.createdby
+        where s.siteconfid = v_siteconfid;
+    open v_cursor2 for
+        select u.firstname as "FirstName", u.lastname as "LastName",
+               to_char(s.updateddate, 'DD-MM-YYYY HH12:MI AM') as "UpdatedDate"
+        from siteconfiguration s join usermaster u on u.userid = s.updatedby
+        where s.siteconfid = v_siteconfid and s.updateddate is not null;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Admin configuration and BOD/EOD configuration: the live row and the edits a checker reviews.
+-- A maker saves an edit (pending, review status 1 or 4); the checker's update with an approved
+-- status (2, 5) applies the edit's values to the live row (its creator the maker of the first
+-- edit, its updater the checker), a rejected one (3, 6, 9) only closes the edit. Another status keeps the edit pending with the values sent.
+-- ---------------------------------------------------------------------------------------------
+create table if not exists admin_config_master (
+    adminid               serial primary key,
+    adminexpense          numeric(18, 4) not null default 0,
+    ulbaandoe             numeric(18, 4) not null default 0,
+    ulbiec                numeric(18, 4) not null default 0,
+    aoe                   numeric(18, 4) not null default 0,
+    ice                   numeric(18, 4) not null default 0,
+    area                  numeric(18, 4) not null default 0,
+    auditvalue            numeric(18, 4) not null default 0,
+    tax                   numeric(18, 4) not null default 0,
+    populationpercentage  numeric(18, 4) not null default 0,
+    bod                   varchar(10),
+    eod                   varchar(10),
+    authfingerprintamount numeric(18, 2),
+    shgreserve            numeric(18, 4),
+    coolingperiod         int,
+    neftsuccessdays       int,
+    status                int not null default 1,
+    reviewstatus          int not null default 2,
+    createdby             int,
+    createddate           timestamp not null default localtimestamp,
+    updatedby             int,
+    updateddate           timestamp
+);
+
+create table if not exists adminconfigeditmaster (
+    admineditid           serial primary key,
+    adminid               int not null default 0,
+    adminexpense          numeric(18, 4) not null default 0,
+    ulbaandoe             numeric(18, 4) not null default 0,
+    ulbiec                numeric(18, 4) not null default 0,
+    aoe                   numeric(18, 4) not null default 0,
+    ice                   numeric(18, 4) not null default 0,
+    area                  numeric(18, 4) not null default 0,
+    auditvalue            numeric(18, 4) not null default 0,
+    tax                   numeric(18, 4) not null default 0,
+    populationpercentage  numeric(18, 4) not null default 0,
+    bod                   varchar(10),
+    eod                   varchar(10),
+    authfingerprintamount numeric(18, 2),
+    shgreserve            numeric(18, 4),
+    coolingperiod         int,
+    neftsuccessdays       int,
+    status                int not null default 1,
+    reviewstatus          int not null default 4,
+    createdby             int,
+    createddate           timestamp not null default localtimestamp,
+    updatedby             int,
+    updateddate           timestamp
+);
+
+create or replace function lms_int(p_value text) returns int
+language sql immutable as $$
+    select case when trim(coalesce(p_value, '')) ~ '^-?\d+$' then trim(p_value)::int end
+$$;
+
+-- Columns of the admin configuration as the code reads them; firstname / UpdatedName the stored
+-- (encrypted) first names of creator and updater.
+create or replace function getadminconfigmaster(v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select a.adminid as "AdminId", a.adminexpense as "AdminExpense", a.ulbiec as "ulbiec",
+               a.ulbaandoe as "ulbaandoe", a.status as "status", a.reviewstatus as "ReviewStatus",
+               c.firstname as "firstname", a.createddate as "CreatedDate", u.firstname as "UpdatedName",
+               a.updateddate as "UpdatedDate", coalesce(a.createdby, 0) as "CreatedBy",
+               coalesce(a.updatedby, 0) as "UpdatedBy", a.aoe as "AOE", a.area as "Area", a.ice as "ICE",
+               a.auditvalue as "AuditValue", a.tax as "Tax", a.populationpercentage as "PopulationPercentage",
+               coalesce(a.bod, '00:00') as "BOD", coalesce(a.eod, '00:00') as "EOD",
+               a.authfingerprintamount as "AuthFingerPrintAmount", a.shgreserve as "SHGRESERVE",
+               a.coolingperiod as "CoolingPeriod", a.neftsuccessdays as "NEFTSuccessDays"
+        from admin_config_master a
+        left join usermaster c on c.userid = a.createdby
+        left join usermaster u on u.userid = a.updatedby
+        order by a.adminid limit 1;
+end $$;
+
+-- The latest edit, whatever its review status.
+create or replace function getadminconfigeditmaster(v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select e.admineditid as "AdminEditId", e.adminid as "AdminId", e.adminexpense as "AdminExpense",
+               e.ulbiec as "ulbiec", e.ulbaandoe as "ulbaandoe", e.aoe as "AOE", e.area as "Area", e.ice as "ICE",
+               e.auditvalue as "AuditValue", e.tax as "Tax", e.populationpercentage as "PopulationPercentage",
+               e.status as "status", e.reviewstatus as "ReviewStatus", c.firstname as "firstname",
+               e.createddate as "CreatedDate", coalesce(e.createdby, 0) as "CreatedBy",
+               coalesce(e.updatedby, 0) as "UpdatedBy", u.firstname as "UpdatedName", e.updateddate as "UpdatedDate",
+               coalesce(e.bod, '00:00') as "BOD", coalesce(e.eod, '00:00') as "EOD",
+               e.authfingerprintamount as "AuthFingerPrintAmount", e.shgreserve as "SHGRESERVE",
+               e.coolingperiod as "CoolingPeriod", e.neftsuccessdays as "NEFTSuccessDays"
+        from adminconfigeditmaster e
+        left join usermaster c on c.userid = e.createdby
+        left join usermaster u on u.userid = e.updatedby
+        order by e.admineditid desc limit 1;
+end $$;
+
+-- The maker's edit: updates the pending edit (p_admineditid, or the one pending) or adds one.
+create or replace function saveadminconfigeditmaster(p_admineditid int, p_adminid int, p_adminexpense numeric,
+        p_ulbaoe numeric, p_ulbaec numeric, p_status int, p_reviewstatus int, p_createdby text, p_updtedby text,
+        p_aoe numeric, p_ice numeric, p_area numeric, p_auditvalue numeric, p_tax numeric,
+        p_populationpercentage numeric, p_bod text, p_eod text, p_authfingerprintamount numeric,
+        p_shgreserve numeric, p_coolingperiod int, p_neftsuccessdays int, p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_id int;
+    v_user int := coalesce(nullif(lms_int(p_updtedby), 0), lms_int(p_createdby));
+begin
+    select admineditid into v_id from adminconfigeditmaster
+    where reviewstatus in (1, 4) and (coalesce(p_admineditid, 0) = 0 or admineditid = p_admineditid)
+    order by admineditid desc limit 1;
+    if v_id is null then
+        insert into adminconfigeditmaster (adminid, adminexpense, ulbaandoe, ulbiec, aoe, ice, area, auditvalue, tax,
+                                           populationpercentage, bod, eod, authfingerprintamount, shgreserve,
+                                           coolingperiod, neftsuccessdays, status, reviewstatus, createdby)
+        values (coalesce(p_adminid, 0), coalesce(p_adminexpense, 0), coalesce(p_ulbaoe, 0), coalesce(p_ulbaec, 0),
+                coalesce(p_aoe, 0), coalesce(p_ice, 0), coalesce(p_area, 0), coalesce(p_auditvalue, 0), coalesce(p_tax, 0),
+                coalesce(p_populationpercentage, 0), lms_configtime(p_bod, 'BOD'), lms_configtime(p_eod, 'EOD'),
+                p_authfingerprintamount, p_shgreserve, p_coolingperiod, p_neftsuccessdays, coalesce(p_status, 1),
+                case when coalesce(p_reviewstatus, 0) in (1, 4) then p_reviewstatus
+                     when exists (select 1 from admin_config_master) then 4 else 1 end,
+                v_user)
+        returning admineditid into v_id;
+    else
+        update adminconfigeditmaster
+           set adminid = coalesce(p_adminid, 0), adminexpense = coalesce(p_adminexpense, 0), ulbaandoe = coalesce(p_ulbaoe, 0),
+               ulbiec = coalesce(p_ulbaec, 0), aoe = coalesce(p_aoe, 0), ice = coalesce(p_ice, 0), area = coalesce(p_area, 0),
+               auditvalue = coalesce(p_auditvalue, 0), tax = coalesce(p_tax, 0),
+               populationpercentage = coalesce(p_populationpercentage, 0), bod = lms_configtime(p_bod, 'BOD'),
+               eod = lms_configtime(p_eod, 'EOD'), authfingerprintamount = p_authfingerprintamount,
+               shgreserve = p_shgreserve, coolingperiod = p_coolingperiod, neftsuccessdays = p_neftsuccessdays,
+               status = coalesce(p_status, 1), updatedby = v_user, updateddate = localtimestamp
+         where admineditid = v_id;
+    end if;
+    open p_cursor for select v_id as "currentId";
+end $$;
+
+-- The checker's decision on an edit (see the note above); an unknown or closed edit is refused.
+create or replace function updateadminconfigeditmaster(p_admineditid int, p_adminid int, p_adminexpense numeric,
+        p_ulbaoe numeric, p_ulbaec numeric, p_status int, p_reviewstatus int, p_loggedinuser int, p_createdby text,
+        p_updtedby text, p_aoe numeric, p_ice numeric, p_area numeric, p_auditvalue numeric, p_tax numeric,
+        p_populationpercentage numeric, p_bod text, p_eod text, p_authfingerprintamount numeric,
+        p_shgreserve numeric, p_coolingperiod int, p_neftsuccessdays int, p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    e adminconfigeditmaster%rowtype;
+    v_live int;
+begin
+    select * into e from adminconfigeditmaster where admineditid = p_admineditid;
+    if e.admineditid is null or e.reviewstatus not in (1, 4) then
+        raise exception 'No pending admin configuration edit %', p_admineditid;
+    end if;
+    if p_reviewstatus in (2, 5) then
+        select adminid into v_live from admin_config_master order by adminid limit 1;
+        if v_live is null then
+            insert into admin_config_master (createdby) values (coalesce(e.createdby, p_loggedinuser)) returning adminid into v_live;
+        end if;
+        update admin_config_master
+           set updatedby = p_loggedinuser, updateddate = localtimestamp, adminexpense = e.adminexpense, ulbaandoe = e.ulbaandoe, ulbiec = e.ulbiec, aoe = e.aoe, ice = e.ice,
+               area = e.area, auditvalue = e.auditvalue, tax = e.tax, populationpercentage = e.populationpercentage,
+               bod = e.bod, eod = e.eod, authfingerprintamount = e.authfingerprintamount, shgreserve = e.shgreserve,
+               coolingperiod = e.coolingperiod, neftsuccessdays = e.neftsuccessdays, status = e.status,
+               reviewstatus = p_reviewstatus
+         where adminid = v_live;
+        update adminconfigeditmaster set adminid = v_live, reviewstatus = p_reviewstatus,
+                                         updatedby = p_loggedinuser, updateddate = localtimestamp
+         where admineditid = e.admineditid;
+    elsif p_reviewstatus in (3, 6, 9) then
+        update adminconfigeditmaster set reviewstatus = p_reviewstatus, updatedby = p_loggedinuser, updateddate = localtimestamp
+         where admineditid = e.admineditid;
+    else
+        perform saveadminconfigeditmaster(p_admineditid, p_adminid, p_adminexpense, p_ulbaoe, p_ulbaec, p_status,
+                                          p_reviewstatus, p_createdby, p_updtedby, p_aoe, p_ice, p_area, p_auditvalue,
+                                          p_tax, p_populationpercentage, p_bod, p_eod, p_authfingerprintamount,
+                                          p_shgreserve, p_coolingperiod, p_neftsuccessdays, null);
+    end if;
+    open p_cursor for select e.admineditid as "currentId";
+end $$;
+
+create table if not exists bodeodconfigmaster (
+    bodeodid     serial primary key,
+    bod          varchar(10) not null,
+    eod          varchar(10) not null,
+    status       int not null default 1,
+    reviewstatus int not null default 2,
+    createdby    int,
+    createddate  timestamp not null default localtimestamp,
+    updatedby    int,
+    updateddate  timestamp
+);
+
+create table if not exists bodeodconfigmasteredited (
+    editbodeodid serial primary key,
+    bodeodid     int not null default 0,
+    bod          varchar(10) not null,
+    eod          varchar(10) not null,
+    status       int not null default 1,
+    reviewstatus int not null default 4,
+    createdby    int,
+    createddate  timestamp not null default localtimestamp,
+    updatedby    int,
+    updateddate  timestamp
+);
+
+create or replace function getbodneodconfigmaster(v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select b.bodeodid as "BODEODID", b.bod as "BOD", b.eod as "EOD", b.status as "status",
+               b.reviewstatus as "ReviewStatus", c.firstname as "firstname", b.createddate as "CreatedDate",
+               u.firstname as "UpdatedName", b.updateddate as "UpdatedDate", b.createdby as "CreatedBy",
+               b.updatedby as "UpdatedBy"
+        from bodeodconfigmaster b
+        left join usermaster c on c.userid = b.createdby
+        left join usermaster u on u.userid = b.updatedby
+        order by b.bodeodid limit 1;
+end $$;
+
+create or replace function getbodneodconfigeditmaster(v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select e.editbodeodid as "EDITBODEODID", e.bodeodid as "BODEODID", e.status as "status",
+               e.reviewstatus as "ReviewStatus", c.firstname as "firstname", e.createddate as "CreatedDate",
+               e.createdby as "CreatedBy", e.updatedby as "UpdatedBy", u.firstname as "UpdatedName",
+               e.updateddate as "UpdatedDate", e.bod as "BOD", e.eod as "EOD"
+        from bodeodconfigmasteredited e
+        left join usermaster c on c.userid = e.createdby
+        left join usermaster u on u.userid = e.updatedby
+        order by e.editbodeodid desc limit 1;
+end $$;
+
+-- The maker's edit of BOD/EOD: both times are required, BOD before EOD.
+create or replace function savebodneodconfigeditmaster(p_bodeodeditid int, p_bodeodid int, p_status int, p_reviewstatus int,
+                                                       p_createdby text, p_updtedby text, p_bod text, p_eod text,
+                                                       p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_id int;
+    v_bod text := lms_configtime(p_bod, 'BOD');
+    v_eod text := lms_configtime(p_eod, 'EOD');
+    v_user int := coalesce(nullif(lms_int(p_updtedby), 0), lms_int(p_createdby));
+begin
+    if v_bod is null or v_eod is null then
+        raise exception 'BOD and EOD times are required';
+    end if;
+    if v_bod::time >= v_eod::time then
+        raise exception 'BOD time % must be before EOD time %', v_bod, v_eod;
+    end if;
+    select editbodeodid into v_id from bodeodconfigmasteredited
+    where reviewstatus in (1, 4) and (coalesce(p_bodeodeditid, 0) = 0 or editbodeodid = p_bodeodeditid)
+    order by editbodeodid desc limit 1;
+    if v_id is null then
+        insert into bodeodconfigmasteredited (bodeodid, bod, eod, status, reviewstatus, createdby)
+        values (coalesce(p_bodeodid, 0), v_bod, v_eod, coalesce(p_status, 1),
+                case when coalesce(p_reviewstatus, 0) in (1, 4) then p_reviewstatus
+                     when exists (select 1 from bodeodconfigmaster) then 4 else 1 end, v_user)
+        returning editbodeodid into v_id;
+    else
+        update bodeodconfigmasteredited
+           set bodeodid = coalesce(p_bodeodid, 0), bod = v_bod, eod = v_eod, status = coalesce(p_status, 1),
+               updatedby = v_user, updateddate = localtimestamp
+         where editbodeodid = v_id;
+    end if;
+    open p_cursor for select v_id as "currentId";
+end $$;
+
+create or replace function updatebodneodconfigeditmaster(p_bodeodeditid int, p_bodeodid int, p_status int, p_reviewstatus int,
+                                                         p_loggedinuser int, p_createdby text, p_updtedby text,
+                                                         p_bod text, p_eod text, p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    e bodeodconfigmasteredited%rowtype;
+    v_live int;
+begin
+    select * into e from bodeodconfigmasteredited where editbodeodid = p_bodeodeditid;
+    if e.editbodeodid is null or e.reviewstatus not in (1, 4) then
+        raise exception 'No pending BOD/EOD configuration edit %', p_bodeodeditid;
+    end if;
+    if p_reviewstatus in (2, 5) then
+        select bodeodid into v_live from bodeodconfigmaster order by bodeodid limit 1;
+        if v_live is null then
+            insert into bodeodconfigmaster (bod, eod, createdby)
+            values (e.bod, e.eod, coalesce(e.createdby, p_loggedinuser)) returning bodeodid into v_live;
+        end if;
+        update bodeodconfigmaster set bod = e.bod, eod = e.eod, status = e.status, reviewstatus = p_reviewstatus,
+                                      updatedby = p_loggedinuser, updateddate = localtimestamp
+         where bodeodid = v_live;
+        update bodeodconfigmasteredited set bodeodid = v_live, reviewstatus = p_reviewstatus,
+                                            updatedby = p_loggedinuser, updateddate = localtimestamp
+         where editbodeodid = e.editbodeodid;
+    elsif p_reviewstatus in (3, 6, 9) then
+        update bodeodconfigmasteredited set reviewstatus = p_reviewstatus, updatedby = p_loggedinuser, updateddate = localtimestamp
+         where editbodeodid = e.editbodeodid;
+    else
+        perform savebodneodconfigeditmaster(p_bodeodeditid, p_bodeodid, p_status, p_reviewstatus, p_createdby, p_updtedby,
+                                            p_bod, p_eod, null);
+    end if;
+    open p_cursor for select e.editbodeodid as "currentId";
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- E-mail / SMS templates
+-- ---------------------------------------------------------------------------------------------
+create table if not exists otptemplateconfig (
+    id           serial primary key,
+    templatecode varchar(100) not null unique,
+    smsmessage   text not null,
+    createdby    int,
+    createddate  timestamp not null default localtimestamp,
+    updatedby    int,
+    updateddate  timestamp
+);
+
+-- Adds (v_id 0) or updates a template; code and message are required, the code unique (any case).
+create or replace function udpinsertupdateotptemplateconfig(v_id int, v_smsmessage text, v_templatecode text,
+                                                            v_createdby int, v_updatedby int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_newid int := nullif(v_id, 0);
+begin
+    if trim(coalesce(v_templatecode, '')) = '' or trim(coalesce(v_smsmessage, '')) = '' then
+        raise exception 'Template code and message are required';
+    end if;
+    if exists (select 1 from otptemplateconfig where upper(templatecode) = upper(trim(v_templatecode))
+               and id <> coalesce(v_newid, 0)) then
+        raise exception 'Template code % already exists', v_templatecode;
+    end if;
+    if v_newid is null then
+        insert into otptemplateconfig (templatecode, smsmessage, createdby)
+        values (trim(v_templatecode), v_smsmessage, v_createdby) returning id into v_newid;
+    else
+        update otptemplateconfig set templatecode = trim(v_templatecode), smsmessage = v_smsmessage,
+                                     updatedby = coalesce(v_updatedby, v_createdby), updateddate = localtimestamp
+         where id = v_newid;
+        if not found then
+            raise exception 'Template % does not exist', v_newid;
+        end if;
+    end if;
+    open v_cursor for select v_newid as "currentId";
+end $$;
+
+-- v_id 0: every template; else that one.
+create or replace function udpgetotptemplates(v_id int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select t.id as "id", t.smsmessage as "smsMessage", t.templatecode as "templateCode"
+        from otptemplateconfig t
+        where coalesce(v_id, 0) = 0 or t.id = v_id
+        order by t.templatecode;
+end $$;

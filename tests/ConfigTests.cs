@@ -1,0 +1,129 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace LMSBankApi.Tests
+{
+    public class ConfigTests
+    {
+        static string Q(string value) { return Uri.EscapeDataString(value); }
+
+        static JToken SaveSite(int id, string sweepMethod, string dateFrom, string dateTo)
+        {
+            return Api.Post("/api/SiteConfigration/AddEditSiteConfigration", new
+            {
+                SiteConfId = id, SweepMethod = sweepMethod, SweepTransactionToCustomer = "Yes", IsFinancialYear = "No",
+                DateFrom = dateFrom, DateTo = dateTo, CBSIntegration = "Yes",
+                CreatedBy = id == 0 ? Api.Field("1") : null, UpdatedBy = id == 0 ? null : Api.Field("1"),
+                BODExecutionType = "1", BODTime = "09:00", EODExecutionType = "2", EODTime = "18:00"
+            });
+        }
+
+        [Fact]
+        public void SiteConfiguration_SaveGetEditAndDates()
+        {
+            var current = Api.Get("/api/SiteConfigration/GetSiteConfiguration?UserID=" + Q(Api.Field("1")));
+            var saved = SaveSite((int)current["SiteConfId"], "Real Time", "2026-04-01", "2027-03-31");
+            int id = (int)saved["SiteConfId"];
+            Assert.True(id > 0);
+
+            var site = Api.Get("/api/SiteConfigration/GetSiteConfiguration?UserID=" + Q(Api.Field("1")));
+            Assert.Equal(id, (int)site["SiteConfId"]);
+            Assert.Equal("Real Time", (string)site["SweepMethod"]);
+            Assert.Equal("04-01-2026", (string)site["DateFrom"]);
+            Assert.Equal("18:00", (string)site["EODTime"]);
+
+            string method = "Scheduled " + DateTime.Now.Ticks % 1000;
+            Assert.Equal("Updated Successfully", (string)SaveSite(id, method, "04-01-2026", "03-31-2027")["message"]);
+            Assert.Equal(method, (string)Api.Get("/api/SiteConfigration/GetSiteConfiguration?UserID=" + Q(Api.Field("1")))["SweepMethod"]);
+            var dates = Api.Get("/api/SiteConfigration/GetCreatedByUpdatedBysiteconfiguration?SiteConfId=" + Q(Api.Field(id.ToString())));
+            Assert.Contains(dates, d => (string)d["UpdatedDate"] != null && (string)d["UserName"] == "System Administrator");
+
+            // A period that ends before it starts is refused and nothing changes.
+            Assert.Throws<HttpRequestException>(() => SaveSite(id, "Other", "2027-04-01", "2026-03-31"));
+            Assert.Equal(method, (string)Api.Get("/api/SiteConfigration/GetSiteConfiguration?UserID=" + Q(Api.Field("1")))["SweepMethod"]);
+        }
+
+        static object AdminEdit(int editId, int reviewStatus, double adminExpense)
+        {
+            return new
+            {
+                AdminEditId = editId, AdminId = 0, AdminExpense = adminExpense, Ulbaoe = 3, UlbIec = 4, Status = 1, ReviewStatus = reviewStatus,
+                CreatedBy = 1, UpdatedBy = 1, AOE = 5, ICE = 6, Area = 7, AuditValue = 8, Tax = 9, PopulationPercentage = 10,
+                BOD = "00:00", EOD = "23:59", AuthFingerPrintAmount = 100000, SHGReserve = 2, CoolingPeriod = 3, NEFTSuccessDays = 2
+            };
+        }
+
+        [Fact]
+        public void AdminConfiguration_EditIsAppliedOnlyWhenApproved()
+        {
+            double expense = 1 + DateTime.Now.Ticks % 50;
+            Api.Post("/api/AdminConfigMasterApi/SaveAdminConfigMasterEditDetails", AdminEdit(0, 4, expense));
+            var edit = Api.Get("/api/AdminConfigMasterApi/GetAdminConfigEditData");
+            Assert.Equal(expense, (double)edit["AdminExpense"]);
+            Assert.Equal(4, (int)edit["ReviewStatus"]);
+            int editId = (int)edit["AdminEditId"];
+
+            Api.Post("/api/AdminConfigMasterApi/SaveAdminConfigMasterDetails", AdminEdit(editId, 5, expense));
+            var live = Api.Get("/api/AdminConfigMasterApi/GetAdminConfigData");
+            Assert.Equal(expense, (double)live["AdminExpense"]);
+            Assert.Equal(100000, (double)live["AuthFingerPrintAmount"]);
+            Assert.Equal("23:59", (string)live["EOD"]);
+            Assert.Equal("System", (string)live["UpdatedName"]);
+
+            // A rejected edit leaves the live values; a closed edit cannot be decided again.
+            Api.Post("/api/AdminConfigMasterApi/SaveAdminConfigMasterEditDetails", AdminEdit(0, 4, expense + 1));
+            int rejectedId = (int)Api.Get("/api/AdminConfigMasterApi/GetAdminConfigEditData")["AdminEditId"];
+            Api.Post("/api/AdminConfigMasterApi/SaveAdminConfigMasterDetails", AdminEdit(rejectedId, 6, expense + 1));
+            Assert.Equal(6, (int)Api.Get("/api/AdminConfigMasterApi/GetAdminConfigEditData")["ReviewStatus"]);
+            Assert.Equal(expense, (double)Api.Get("/api/AdminConfigMasterApi/GetAdminConfigData")["AdminExpense"]);
+            Assert.Throws<HttpRequestException>(() => Api.Post("/api/AdminConfigMasterApi/SaveAdminConfigMasterDetails", AdminEdit(rejectedId, 5, expense + 1)));
+            Assert.Equal(expense, (double)Api.Get("/api/AdminConfigMasterApi/GetAdminConfigData")["AdminExpense"]);
+        }
+
+        static object BodEod(int editId, int reviewStatus, string bod, string eod)
+        {
+            return new { EDITBODEODID = editId, BODEODID = 0, Status = 1, ReviewStatus = reviewStatus, CreatedBy = 1, UpdatedBy = 1, BOD = bod, EOD = eod };
+        }
+
+        [Fact]
+        public void BodEodConfiguration_EditThenApprove()
+        {
+            string bod = "00:0" + DateTime.Now.Ticks % 10;
+            Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterEditDetails", BodEod(0, 4, bod, "23:59"));
+            var edit = Api.Get("/api/BODNEODConfigMasterApi/GetBODNEODConfigEditData");
+            Assert.Equal(bod, (string)edit["BOD"]);
+            Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterDetails", BodEod((int)edit["EDITBODEODID"], 5, bod, "23:59"));
+            var live = Api.Get("/api/BODNEODConfigMasterApi/GetBODNEODConfigData");
+            Assert.Equal(bod, (string)live["BOD"]);
+            Assert.Equal("23:59", (string)live["EOD"]);
+            Assert.Equal(5, (int)live["ReviewStatus"]);
+        }
+
+        [Fact]
+        public void BodEodConfiguration_RefusesBadTimes()
+        {
+            Assert.Throws<HttpRequestException>(() => Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterEditDetails", BodEod(0, 4, "20:00", "08:00")));
+            Assert.Throws<HttpRequestException>(() => Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterEditDetails", BodEod(0, 4, "25:00", "23:00")));
+            Assert.NotEqual("20:00", (string)Api.Get("/api/BODNEODConfigMasterApi/GetBODNEODConfigEditData")["BOD"]);
+        }
+
+        [Fact]
+        public void OtpTemplate_AddListEditAndDuplicateCode()
+        {
+            string code = "OTP" + DateTime.Now.Ticks;
+            var added = Api.Post("/api/OTPTemplateConfigMasterApi/AddOTPTemplateConfig", new { Id = "0", SmsMessage = "Your OTP is {0}", TemplateCode = code, CreatedBy = "1" });
+            Assert.Equal("Email/SMS template Added Successfully", (string)added["msg"]);
+            string id = (string)Api.Get("/api/OTPTemplateConfigMasterApi/GetOTPTemplates?id=" + Q(Api.Field("0"))).Single(t => (string)t["TemplateCode"] == code)["Id"];
+
+            var edited = Api.Post("/api/OTPTemplateConfigMasterApi/AddOTPTemplateConfig", new { Id = id, SmsMessage = "OTP {0}, valid 5 minutes", TemplateCode = code, CreatedBy = "1", UpdatedBy = "1" });
+            Assert.Equal("Email/SMS template Updated Successfully", (string)edited["msg"]);
+            Assert.Equal("OTP {0}, valid 5 minutes", (string)Api.Get("/api/OTPTemplateConfigMasterApi/GetOTPTemplates?id=" + Q(Api.Field(id))).Single()["SmsMessage"]);
+
+            Assert.Throws<HttpRequestException>(() => Api.Post("/api/OTPTemplateConfigMasterApi/AddOTPTemplateConfig", new { Id = "0", SmsMessage = "Again", TemplateCode = code.ToLower(), CreatedBy = "1" }));
+            Assert.Single(Api.Get("/api/OTPTemplateConfigMasterApi/GetOTPTemplates?id=" + Q(Api.Field("0"))), t => ((string)t["TemplateCode"]).ToUpper() == code.ToUpper());
+        }
+    }
+}
