@@ -861,3 +861,164 @@ begin
         where coalesce(v_id, 0) = 0 or t.id = v_id
         order by t.templatecode;
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Workflow configuration: the stages of a module's workflow for a customer (customermaster of
+-- 30_customers.sql), with the roles that act at each stage.
+-- ---------------------------------------------------------------------------------------------
+-- The modules a workflow can be configured for.
+create or replace function menumodulelistforworkflow(v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select m.moduleid as "MODULEID", m.modulename as "MODULENAME" from modulemaster m
+        where m.isworkflow = 1 and m.isactive = 1 order by m.menuid, m.sortorder, m.moduleid;
+end $$;
+
+-- The roles a customer's workflow stages can name: every active role (roles are not per customer).
+create or replace function rolesforworkflow(v_customerid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select r.roleid as "roleId", r.rolename as "roleName" from rolemaster r
+        where r.isactive = 1 order by r.rolename;
+end $$;
+
+-- The customers a workflow can be configured for: those not deleted and not refused (a new one
+-- waiting for its checker included, so that its workflow can be ready).
+-- v_userid is not needed to answer. The cursor comes first, as the code adds it.
+create or replace function getcustomerlistforworkflow(v_cursor inout refcursor, v_userid int)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select c.custpkid as "CUSTPKID", c.customername as "CUSTOMERNAME" from customermaster c
+        where c.isdelete = 0 and c.reviewstatus not in (3, 8)
+        order by c.customername;
+end $$;
+
+-- The text of the element p_name in the element p_node, unescaped; null when it is missing.
+create or replace function lms_xmltext(p_node xml, p_name text) returns text
+language sql immutable as $$
+    select replace(replace(replace(replace(replace((xpath('/*/' || p_name || '/text()', p_node))[1]::text,
+           '&lt;', '<'), '&gt;', '>'), '&quot;', '"'), '&apos;', ''''), '&amp;', '&')
+$$;
+
+-- Saves the stages in p_xmldata (<rows><WORKFLOWCONFIG>...</WORKFLOWCONFIG></rows>): a stage is
+-- kept per module, customer and stage number, so a stage sent again is updated. The roles come
+-- as "[roleName:A,B]" and must all exist. Answers one text: the success message or the first
+-- error found, in which case nothing is saved.
+create or replace function sendworkflowconfig(p_userid int, p_xmldata text, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    x xml;
+    s record;
+    v_id int;
+    v_role text;
+    v_error text;
+    v_count int := 0;
+begin
+    if p_xmldata is null then
+        v_error := 'No workflow stages were sent';
+    else
+        x := xmlparse(document p_xmldata);
+    end if;
+    create temp table if not exists lms_wfstages (modid int, custid int, roleid int, stagename text, stageno int,
+        approvename text, rejectname text, afterreject int, params text, rolenames text[]) on commit drop;
+    delete from lms_wfstages;
+    if v_error is null then
+        insert into lms_wfstages
+        select lms_int(lms_xmltext(e, 'workFlowModuleId')), coalesce(lms_int(lms_xmltext(e, 'customerId')), 0),
+               lms_int(lms_xmltext(e, 'workFlowRoleId')), trim(lms_xmltext(e, 'workFlowStageName')),
+               lms_int(lms_xmltext(e, 'workFlowStageNumber')), trim(lms_xmltext(e, 'approveButtonName')),
+               trim(lms_xmltext(e, 'rejectButtonName')), coalesce(lms_int(lms_xmltext(e, 'stageNumberAfterRejection')), 0),
+               coalesce(lms_xmltext(e, 'workflowParamaters'), '[roleName:]'), null
+        from unnest(xpath('/rows/WORKFLOWCONFIG', x)) e;
+    end if;
+    update lms_wfstages set rolenames = array(select trim(n) from unnest(string_to_array(
+                            regexp_replace(params, '^\[roleName:(.*)\]$', '\1'), ',')) n where trim(n) <> '');
+    if v_error is null and not exists (select 1 from lms_wfstages) then
+        v_error := 'No workflow stages were sent';
+    end if;
+    if v_error is null then
+        for s in select * from lms_wfstages loop
+            if s.modid is null or not exists (select 1 from modulemaster m where m.moduleid = s.modid and m.isworkflow = 1) then
+                v_error := 'Module ' || coalesce(s.modid::text, '') || ' has no workflow'; exit;
+            elsif s.custid <> 0 and not exists (select 1 from customermaster c where c.custpkid = s.custid and c.isdelete = 0) then
+                v_error := 'Customer ' || s.custid || ' does not exist'; exit;
+            elsif coalesce(s.stagename, '') = '' or coalesce(s.stageno, 0) <= 0 then
+                v_error := 'Every stage needs a name and a stage number above 0'; exit;
+            elsif s.afterreject < 0 or s.afterreject >= s.stageno then
+                v_error := 'Stage ' || s.stageno || ' can only go back to an earlier stage after rejection'; exit;
+            elsif (select count(*) from lms_wfstages t where t.modid = s.modid and t.custid = s.custid and t.stageno = s.stageno) > 1 then
+                v_error := 'Stage number ' || s.stageno || ' is sent twice'; exit;
+            elsif cardinality(s.rolenames) = 0 then
+                v_error := 'Stage ' || s.stagename || ' needs at least one role'; exit;
+            end if;
+            foreach v_role in array s.rolenames loop
+                if not exists (select 1 from rolemaster r where upper(trim(r.rolename)) = upper(v_role)) then
+                    v_error := 'Role ' || v_role || ' does not exist'; exit;
+                end if;
+            end loop;
+            exit when v_error is not null;
+        end loop;
+    end if;
+    if v_error is null then
+        for s in select * from lms_wfstages order by modid, custid, stageno loop
+            select workflowconfigid into v_id from workflowconfig
+            where workflowmoduleid = s.modid and customerid = s.custid and workflowstagenumber = s.stageno and isdelete = 0;
+            if v_id is null then
+                insert into workflowconfig (workflowmoduleid, customerid, workflowroleid, workflowstagename, workflowstagenumber,
+                                            approvebuttonname, rejectbuttonname, stagenumberafterrejection, workflowparamaters, createdby)
+                values (s.modid, s.custid, nullif(s.roleid, 0), s.stagename, s.stageno, s.approvename, s.rejectname,
+                        s.afterreject, s.params, p_userid)
+                returning workflowconfigid into v_id;
+            else
+                update workflowconfig
+                   set workflowroleid = nullif(s.roleid, 0), workflowstagename = s.stagename, approvebuttonname = s.approvename,
+                       rejectbuttonname = s.rejectname, stagenumberafterrejection = s.afterreject,
+                       workflowparamaters = s.params, updatedby = p_userid, updateddate = localtimestamp
+                 where workflowconfigid = v_id;
+                delete from workflowconfigrole where workflowconfigid = v_id;
+            end if;
+            insert into workflowconfigrole (workflowconfigid, roleid)
+            select distinct v_id, r.roleid from rolemaster r
+            where upper(trim(r.rolename)) in (select upper(n) from unnest(s.rolenames) n);
+            v_count := v_count + 1;
+        end loop;
+    end if;
+    open v_cursor for
+        select coalesce(v_error, 'Workflow configuration saved successfully (' || v_count || ' stage(s))') as "Result";
+end $$;
+
+-- The stages of a module (0: every module) for a customer, in stage order. p_userid is not needed.
+create or replace function getworkflowconfig(p_userid int, p_workflowmoduleid text, p_customerid text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select w.workflowconfigid as "WORKFLOWCONFIGID", w.workflowmoduleid as "WORKFLOWMODULEID",
+               w.workflowstagename as "WORKFLOWSTAGENAME", w.workflowstagenumber as "WORKFLOWSTAGENUMBER",
+               w.approvebuttonname as "APPROVEBUTTONNAME", w.rejectbuttonname as "REJECTBUTTONNAME",
+               w.stagenumberafterrejection as "STAGENUMBERAFTERREJECTION", m.modulename as "MODULENAME",
+               w.workflowparamaters as "WORKFLOWPARAMATERS", c.customername as "CUSTOMERNAME"
+        from workflowconfig w
+        join modulemaster m on m.moduleid = w.workflowmoduleid
+        left join customermaster c on c.custpkid = w.customerid
+        where w.isdelete = 0
+          and (coalesce(lms_int(p_workflowmoduleid), 0) = 0 or w.workflowmoduleid = lms_int(p_workflowmoduleid))
+          and w.customerid = coalesce(lms_int(p_customerid), 0)
+        order by m.menuid, m.sortorder, w.workflowmoduleid, w.workflowstagenumber;
+end $$;
+
+-- Removes one stage (it is kept, marked deleted, for the records that went through it).
+create or replace function removeworkflowconfig(p_workflowconfigid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    n int;
+begin
+    update workflowconfig set isdelete = 1, updateddate = localtimestamp
+     where workflowconfigid = p_workflowconfigid and isdelete = 0;
+    get diagnostics n = row_count;
+    open v_cursor for
+        select case when n > 0 then 'Workflow stage removed successfully'
+                    else 'Workflow stage not found' end as "Result";
+end $$;

@@ -125,5 +125,31 @@ namespace LMSBankApi.Tests
             Assert.Throws<HttpRequestException>(() => Api.Post("/api/OTPTemplateConfigMasterApi/AddOTPTemplateConfig", new { Id = "0", SmsMessage = "Again", TemplateCode = code.ToLower(), CreatedBy = "1" }));
             Assert.Single(Api.Get("/api/OTPTemplateConfigMasterApi/GetOTPTemplates?id=" + Q(Api.Field("0"))), t => ((string)t["TemplateCode"]).ToUpper() == code.ToUpper());
         }
+
+        const int SchemeRuleExecution = 37;
+
+        static object Stage(int number, string name, int afterRejection, params string[] roles)
+        {
+            return new
+            {
+                workFlowModuleId = SchemeRuleExecution, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = number,
+                approveButtonName = "Approve", rejectButtonName = "Reject & Return", stageNumberAfterRejection = afterRejection,
+                workflowParamaters = roles, enLoginUserId = Api.Field("1"), customerId = 0
+            };
+        }
+
+        static JToken Stages()
+        {
+            return Api.Post("/api/WorkFlowConfigApi/GetWorkflowConfig", new { enLoginUserId = Api.Field("1"), workFlowModuleId = SchemeRuleExecution, customerId = 0 });
+        }
+
+        [Fact]
+        public void Workflow_ModulesAndRolesToChooseFrom()
+        {
+            var modules = Api.Get("/api/WorkFlowConfigApi/GetMenuModuleListForWorkFlow");
+            Assert.Contains(modules, m => (int)m["moduleID"] == SchemeRuleExecution && (string)m["moduleName"] == "Scheme Rule Execution");
+            Assert.DoesNotContain(modules, m => (string)m["moduleName"] == "Role Master");
+            Assert.Contains(Api.Get("/api/WorkFlowConfigApi/GetRolesForWorkFlow?customerId=" + Q(Api.Field("0"))), r => (string)r["roleName"] == "Administrator");
+        }
     }
 }
