@@ -640,3 +640,636 @@ begin
           and (coalesce(v_customerid, 0) <> 0 or c.status = 1)
         order by c.customername;
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Delete, bulk authorize, audit history
+-- ---------------------------------------------------------------------------------------------
+-- True when table p_table has a column p_column holding p_id in a row not deleted. Tables of later
+-- areas are looked at only once they exist.
+create or replace function lms_customerinuse(p_table text, p_column text, p_id int) returns boolean
+language plpgsql stable as $$
+declare
+    v_found boolean;
+    v_hasdelete boolean;
+begin
+    if to_regclass(p_table) is null or not exists (select 1 from information_schema.columns
+                                                   where table_schema = current_schema()
+                                                     and table_name = p_table and column_name = p_column) then
+        return false;
+    end if;
+    v_hasdelete := exists (select 1 from information_schema.columns where table_schema = current_schema()
+                           and table_name = p_table and column_name = 'isdelete');
+    execute format('select exists (select 1 from %I where %I::text = $1::text%s)', p_table, p_column,
+                   case when v_hasdelete then ' and coalesce(isdelete, 0) = 0' else '' end)
+    into v_found using p_id;
+    return v_found;
+end $$;
+
+-- DeleteCustomer: 1 in use by accounts and account links, 2 by accounts, 3 by account links,
+-- 5 by users; else the deletion goes to the checker (reviewstatus 7) and the answer is 4; a
+-- customer that was never approved (pending addition) is deleted at once (0).
+create or replace function deletecustomer(v_custpkid int, v_loggedinuser int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_acc boolean := lms_customerinuse('accountmaster', 'customerid', v_custpkid);
+    v_link boolean := lms_customerinuse('accountlinkmaster', 'customerid', v_custpkid);
+    v_user boolean := lms_customerinuse('usermaster', 'customerid', v_custpkid)
+                      or lms_customerinuse('usercustomermapping', 'customerid', v_custpkid);
+    v_result int;
+    old customermaster;
+    new customermaster;
+begin
+    select * into old from customermaster where custpkid = v_custpkid and isdelete = 0;
+    if old.custpkid is null then
+        v_result := 0;
+    elsif v_acc and v_link then v_result := 1;
+    elsif v_acc then v_result := 2;
+    elsif v_link then v_result := 3;
+    elsif v_user then v_result := 5;
+    else
+        if old.reviewstatus in (1, 3) then
+            update customermaster set isdelete = 1, status = 0, reviewstatus = 8,
+                   updatedby = v_loggedinuser, updateddate = localtimestamp
+             where custpkid = v_custpkid returning * into new;
+            v_result := 0;
+        else
+            update customermaster set reviewstatus = 7, updatedby = v_loggedinuser, updateddate = localtimestamp
+             where custpkid = v_custpkid returning * into new;
+            v_result := 4;
+        end if;
+        perform lms_customeraudit(v_custpkid, 2, v_loggedinuser, old, new);
+    end if;
+    open v_cursor for select v_result as "Result";
+end $$;
+
+-- The checker's decision for one customer of a bulk authorization: v_status 1 approves, 0 rejects
+-- the pending step (v_reviewstatus: the customer's review state as listed).
+create or replace function bulkcustomerauthorize(v_custpkid int, v_reviewstatus int, v_status int, v_userid int) returns void
+language plpgsql as $$
+declare
+    v_now int;
+begin
+    select reviewstatus into v_now from customermaster where custpkid = v_custpkid and isdelete = 0;
+    if v_now in (1, 4, 7) then
+        perform lms_customerreview(v_custpkid,
+            case v_now when 1 then case when v_status = 1 then 2 else 3 end
+                       when 4 then case when v_status = 1 then 5 else 6 end
+                       else case when v_status = 1 then 8 else 9 end end,
+            v_userid);
+    end if;
+end $$;
+
+-- Every change of one customer, oldest first.
+create or replace function udpgetcutomeraudithistory(v_custpkid int, v_userloginid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select c.customername as "CustomerName", a.fieldname as "fieldName", a.oldvalue as "oldValue",
+               a.newvalue as "newValue", a.action as "action", a.createddate as "createdDate",
+               coalesce(lms_username(a.createdby), '') as "CreatedBy"
+        from customeraudit a join customermaster c on c.custpkid = a.custpkid
+        where a.custpkid = v_custpkid
+        order by a.id;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Bulk upload (UploadCustomer, UploadCustomerFromService, GetAndInsertImportFileData)
+-- ---------------------------------------------------------------------------------------------
+-- Uploaded files of every master (ImportOracBAL): who, when, how many rows, what failed.
+create table if not exists importdetails (
+    importid           serial primary key,
+    filename           varchar(300) not null,
+    originalfilename   varchar(300),
+    mastername         varchar(50) not null,
+    importedby         int,
+    importeddate       timestamp not null default localtimestamp,
+    downloadfolderpath varchar(500),
+    customerid         int,
+    schemeid           int,
+    billid             int,
+    totalcount         int,
+    failuredetail      text,
+    status             varchar(50) not null default 'Uploaded',
+    updatedby          int,
+    updateddate        timestamp
+);
+create index if not exists importdetails_master_idx on importdetails (mastername, importedby);
+
+create or replace function udpinsertimportdetails(v_filename text, v_importedby int, v_originalfilename text,
+    v_mastername text, v_importid inout refcursor, v_downloadfolderpath text, v_customerid int,
+    v_schemeid int, v_billid int)
+language plpgsql as $$
+declare
+    v_id int;
+begin
+    insert into importdetails (filename, originalfilename, mastername, importedby, downloadfolderpath,
+                               customerid, schemeid, billid)
+    values (v_filename, v_originalfilename, v_mastername, v_importedby, v_downloadfolderpath,
+            v_customerid, v_schemeid, v_billid)
+    returning importid into v_id;
+    open v_importid for select v_id as "currentId";
+end $$;
+
+-- The user's uploads of one master, newest first.
+create or replace function udpgetimportfiledata(v_userid int, v_mastertype text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select i.importid as "ImportId", i.filename as "FileName", i.originalfilename as "OriginalFileName",
+               to_char(i.importeddate, 'DD-MM-YYYY HH12:MI AM') as "ImportedDate",
+               coalesce(lms_username(i.importedby), '') as "ImportedBy", i.totalcount as "TotalCount",
+               i.failuredetail as "FailureDetail", i.status as "Status"
+        from importdetails i
+        where i.importedby = v_userid and i.mastername = v_mastertype
+        order by i.importid desc;
+end $$;
+
+-- The outcome of an upload: v_totalcount -1 marks it failed; a failure detail (the error file) marks
+-- it processed with errors.
+create or replace function udpupdateimportdata(v_filename text, v_updatedby int, v_failuredetail text,
+                                               v_totalcount int, v_importid int) returns int
+language plpgsql as $$
+declare
+    n int;
+begin
+    update importdetails
+       set totalcount = v_totalcount,
+           failuredetail = coalesce(nullif(btrim(v_failuredetail), ''), failuredetail),
+           status = case when v_totalcount = -1 then 'Failed'
+                         when nullif(btrim(v_failuredetail), '') is not null then 'Processed with errors'
+                         else 'Processed' end,
+           updatedby = v_updatedby, updateddate = localtimestamp
+     where importid = v_importid;
+    get diagnostics n = row_count;
+    return n;
+end $$;
+
+-- The id of a country, a state of a country or a city of a state by name (0 when none).
+create or replace function udpvalidatestatecity(v_flag text, v_countryname text, v_statename text,
+    v_cityname text, v_icountryid int, v_istateid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select coalesce(case v_flag
+            when 'Country' then (select countryid from countrymaster where upper(countryname) = upper(btrim(v_countryname)))
+            when 'State' then (select stateid from statemaster where countryid = v_icountryid
+                                                             and upper(statename) = upper(btrim(v_statename)))
+            when 'City' then (select cityid from citymaster where stateid = v_istateid
+                                                           and upper(cityname) = upper(btrim(v_cityname)))
+            end, 0) as "Id";
+end $$;
+
+-- The rows of an upload (validated by the caller) become customers pending the checker's approval.
+-- The state and city come by name. Answers the count of customers made as Message.
+create or replace function udpuploadcustomer(v_uploadcustomerxml text, v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    r record;
+    v_n int := 0;
+    new customermaster;
+begin
+    for r in
+        select btrim(x.customerid) as customerid, btrim(x.branchname) as branchname, btrim(x.customername) as customername,
+               btrim(x.gstin) as gstin, btrim(x.contactperson) as contactperson, btrim(x.corporationcode) as corporationcode,
+               btrim(x.dateofestablishment) as dateofestablishment, btrim(x.email) as email,
+               btrim(x.mobilenumber) as mobilenumber, x.description, x.address1, x.address2,
+               s.countryid, s.stateid, ci.cityid, btrim(x.pincode) as pincode
+        from xmltable('/UploadCustomer/Rows' passing xmlparse(document v_uploadcustomerxml)
+                      columns customerid text path 'CustomerId', branchname text path 'BranchName',
+                              customername text path 'CustomerName', gstin text path 'GSTIN',
+                              contactperson text path 'ContactPerson', corporationcode text path 'CorporationCode',
+                              dateofestablishment text path 'DateOfEstablishment', email text path 'Email',
+                              mobilenumber text path 'MobileNumber', description text path 'Description',
+                              address1 text path 'Address1', address2 text path 'Address2',
+                              state text path 'State', city text path 'City', pincode text path 'PinCode') x
+        left join statemaster s on upper(s.statename) = upper(btrim(x.state))
+        left join citymaster ci on ci.stateid = s.stateid and upper(ci.cityname) = upper(btrim(x.city))
+    loop
+        insert into customermaster (customerid, branchname, customername, gstin, contactperson, corporationcode,
+               dateofestablishment, email, mobilenumber, address1, address2, countryid, stateid, cityid,
+               pincode, description, status, reviewstatus, messagedatetime, createdby)
+        values (r.customerid, nullif(r.branchname, ''), r.customername, r.gstin, r.contactperson, r.corporationcode,
+               lms_todate(r.dateofestablishment), r.email, r.mobilenumber, nullif(r.address1, ''),
+               nullif(r.address2, ''), r.countryid, r.stateid, r.cityid, nullif(r.pincode, ''),
+               nullif(r.description, ''), 2, 1, localtimestamp, v_userid)
+        returning * into new;
+        perform lms_customeraudit(new.custpkid, 0, v_userid, null, new);
+        v_n := v_n + 1;
+    end loop;
+    open v_cursor for select v_n::text as "Message";
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Lookups: LGD state and district codes, schemes
+-- ---------------------------------------------------------------------------------------------
+create table if not exists lgdstatecode (
+    statelgdcodeid serial primary key,
+    statename      varchar(100) not null,
+    statelgdcode   int not null unique
+);
+create table if not exists lgddistrictcode (
+    districtlgdcodeid serial primary key,
+    districtname      varchar(100) not null,
+    districtlgdcode   int not null unique,
+    statelgdcode      int not null references lgdstatecode (statelgdcode)
+);
+insert into lgdstatecode (statelgdcodeid, statename, statelgdcode) values
+    (1, 'Maharashtra', 27), (2, 'Gujarat', 24), (3, 'Karnataka', 29)
+on conflict do nothing;
+insert into lgddistrictcode (districtlgdcodeid, districtname, districtlgdcode, statelgdcode) values
+    (1, 'Mumbai', 482, 27), (2, 'Pune', 490, 27), (3, 'Nagpur', 505, 27),
+    (4, 'Ahmedabad', 438, 24), (5, 'Surat', 466, 24), (6, 'Bengaluru Urban', 572, 29)
+on conflict do nothing;
+select setval('lgdstatecode_statelgdcodeid_seq', greatest((select max(statelgdcodeid) from lgdstatecode), 1));
+select setval('lgddistrictcode_districtlgdcodeid_seq', greatest((select max(districtlgdcodeid) from lgddistrictcode), 1));
+
+create or replace function getstatecodelist(v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select statelgdcodeid as "statelgdcodeid", statename as "statename", statelgdcode as "statelgdcode"
+        from lgdstatecode order by statename;
+end $$;
+
+create or replace function getdistrictcodelist(v_statelgdcode int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select districtlgdcodeid as "districtlgdcodeid", districtname as "districtname",
+               districtlgdcode as "districtlgdcode"
+        from lgddistrictcode where statelgdcode = v_statelgdcode order by districtname;
+end $$;
+
+-- 'Valid' when the state code is known and the district code is one of its districts.
+create or replace function validatedsclgdcode(p_statelgdcode int, p_districtlgdcode int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select case when not exists (select 1 from lgdstatecode where statelgdcode = p_statelgdcode)
+                        then 'Invalid State LGD Code'
+                    when not exists (select 1 from lgddistrictcode where statelgdcode = p_statelgdcode
+                                                                  and districtlgdcode = p_districtlgdcode)
+                        then 'Invalid District LGD Code'
+                    else 'Valid' end as "message";
+end $$;
+
+-- The schemes of a customer. Schemes are saved by the scheme area (db/45); until its table
+-- schememaster exists the list is empty.
+create or replace function getallschemes(v_custid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    if to_regclass('schememaster') is not null
+       and exists (select 1 from information_schema.columns where table_schema = current_schema()
+                   and table_name = 'schememaster' and column_name = 'customerid') then
+        open v_cursor for execute
+            'select schemeid as "SCHEMEHEADID", schemename as "SCHEMENAME" from schememaster
+             where customerid = $1 order by schemename' using v_custid;
+    else
+        open v_cursor for select null::int as "SCHEMEHEADID", null::text as "SCHEMENAME" where false;
+    end if;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- DSC: signatories, the enrolment file, its workflow and the signing token
+-- ---------------------------------------------------------------------------------------------
+-- A certificate date as the code hands it over: MM-dd-yyyy (ExtractDscData) or yyyy-MM-dd.
+create or replace function lms_dscdate(p text) returns date
+language sql immutable as $$
+    select case when p is null or btrim(p) = '' then null
+                when p ~ '^\d{2}-\d{2}-\d{4}' then to_date(substr(p, 1, 10), 'MM-DD-YYYY')
+                else substr(p, 1, 10)::date end
+$$;
+
+-- Next number of the day for a module ('001', '002', ...), for file and message ids.
+create table if not exists dailysequence (
+    modulename varchar(50) not null,
+    seqdate    date not null,
+    lastvalue  int not null,
+    primary key (modulename, seqdate)
+);
+
+create or replace function lms_nextdailyseq(p_module text) returns text
+language plpgsql as $$
+declare
+    v int;
+begin
+    insert into dailysequence (modulename, seqdate, lastvalue) values (p_module, current_date, 1)
+    on conflict (modulename, seqdate) do update set lastvalue = dailysequence.lastvalue + 1
+    returning lastvalue into v;
+    return lpad(v::text, 3, '0');
+end $$;
+
+create or replace function getdailyseqkeyformodule(p_modulename text) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for select lms_nextdailyseq(p_modulename) as "SeqKey";
+    return next c;
+end $$;
+
+create or replace function getdailyseqkeyfordsc() returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for select lms_nextdailyseq('DSCEnroll') as "SeqKey";
+    return next c;
+end $$;
+
+-- Saves the signatories of a customer from the XML of createSignatoriesXml: a row with
+-- DSCSIGNATORIESID 0 is new; AddCanc 'Canc' asks for an enrolled signatory's cancellation.
+create or replace function savedscdetails(v_digitalsignatories text, v_custpkid int) returns void
+language plpgsql as $$
+declare
+    r record;
+begin
+    for r in
+        select * from xmltable('/rows/xmldata' passing xmlparse(document v_digitalsignatories)
+            columns id bigint path 'DSCSIGNATORIESID', startdate text path 'startDate', enddate text path 'endDate',
+                    partyname text path 'partyName', certificatenumber text path 'certificateNumber',
+                    certificateissuer text path 'certificateIssuer', certificatethumbprint text path 'certificateThumbPrint',
+                    aadharnumber text path 'aadharNumber', pannumber text path 'panNumber',
+                    designation text path 'designation', department text path 'department',
+                    subdepartment text path 'subDepartment', streetname text path 'streetName',
+                    buildingnumber text path 'buildingNumber', postalcode text path 'postalCode',
+                    townname text path 'townName', districtcensuscode text path 'districtCensusCode',
+                    statecensuscode text path 'stateCensusCode', phonenumber text path 'phoneNumber',
+                    mobilenumber text path 'mobileNumber', emailaddress text path 'emailAddress',
+                    minamtdbttran text path 'minAmtDbtTran', maxamtdbttran text path 'maxAmtDbtTran',
+                    addcanc text path 'AddCanc', approvalstatus text path 'ApprovalStatus')
+    loop
+        if coalesce(r.id, 0) = 0 then
+            insert into dscsignatories (custpkid, startdate, enddate, partyname, certificatenumber,
+                   certificateissuer, certificatethumbprint, aadharnumber, pannumber, designation,
+                   department, subdepartment, streetname, buildingnumber, postalcode, townname,
+                   districtcensuscode, statecensuscode, phonenumber, mobilenumber, emailaddress,
+                   minamtdbttran, maxamtdbttran, addcanc, approvalstatus, reviewstatus)
+            values (v_custpkid, lms_dscdate(r.startdate), lms_dscdate(r.enddate), btrim(r.partyname),
+                   btrim(r.certificatenumber), btrim(r.certificateissuer), btrim(r.certificatethumbprint),
+                   btrim(r.aadharnumber), btrim(r.pannumber), btrim(r.designation), btrim(r.department),
+                   btrim(r.subdepartment), btrim(r.streetname), btrim(r.buildingnumber), btrim(r.postalcode),
+                   btrim(r.townname), btrim(r.districtcensuscode), btrim(r.statecensuscode),
+                   btrim(r.phonenumber), btrim(r.mobilenumber), btrim(r.emailaddress),
+                   coalesce(nullif(btrim(r.minamtdbttran), '')::bigint, 0),
+                   coalesce(nullif(btrim(r.maxamtdbttran), '')::bigint, 0),
+                   coalesce(nullif(btrim(r.addcanc), ''), 'Add'), nullif(btrim(r.approvalstatus), ''), 1);
+        elsif btrim(r.addcanc) = 'Canc' then
+            update dscsignatories set addcanc = 'Canc', reviewstatus = 1, updateddate = localtimestamp
+             where dscsignatoriesid = r.id and custpkid = v_custpkid;
+        else
+            update dscsignatories
+               set startdate = lms_dscdate(r.startdate), enddate = lms_dscdate(r.enddate),
+                   partyname = btrim(r.partyname), certificatenumber = btrim(r.certificatenumber),
+                   certificateissuer = btrim(r.certificateissuer),
+                   certificatethumbprint = btrim(r.certificatethumbprint), aadharnumber = btrim(r.aadharnumber),
+                   pannumber = btrim(r.pannumber), designation = btrim(r.designation),
+                   department = btrim(r.department), subdepartment = btrim(r.subdepartment),
+                   streetname = btrim(r.streetname), buildingnumber = btrim(r.buildingnumber),
+                   postalcode = btrim(r.postalcode), townname = btrim(r.townname),
+                   districtcensuscode = btrim(r.districtcensuscode), statecensuscode = btrim(r.statecensuscode),
+                   phonenumber = btrim(r.phonenumber), mobilenumber = btrim(r.mobilenumber),
+                   emailaddress = btrim(r.emailaddress),
+                   minamtdbttran = coalesce(nullif(btrim(r.minamtdbttran), '')::bigint, 0),
+                   maxamtdbttran = coalesce(nullif(btrim(r.maxamtdbttran), '')::bigint, 0),
+                   addcanc = coalesce(nullif(btrim(r.addcanc), ''), addcanc), reviewstatus = 1,
+                   updateddate = localtimestamp
+             where dscsignatoriesid = r.id and custpkid = v_custpkid;
+        end if;
+    end loop;
+end $$;
+
+-- GetDsc: the customer's signatories (implicit result).
+create or replace function getdscdetails(v_custpkid int) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for select * from lms_signatoryrows(v_custpkid);
+    return next c;
+end $$;
+
+-- Removes a signatory that is not enrolled yet; an enrolled one is cancelled through SaveDscDetails.
+create or replace function deletesignatorydsc(p_dscsignatoriesid int, p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_review int;
+begin
+    select reviewstatus into v_review from dscsignatories where dscsignatoriesid = p_dscsignatoriesid and isdelete = 0;
+    if v_review is null then
+        open p_cursor for select 'Signatory not found.'::text as "message";
+    elsif v_review = 2 then
+        open p_cursor for select 'Signatory is enrolled; request its cancellation instead.'::text as "message";
+    else
+        update dscsignatories set isdelete = 1, updateddate = localtimestamp where dscsignatoriesid = p_dscsignatoriesid;
+        open p_cursor for select 'Signatory deleted successfully.'::text as "message";
+    end if;
+end $$;
+
+-- Registers files handed to the outside (one xmldata a file); answers FileId and FileName of each.
+create or replace function insertintosftpfileregister(p_xmldata text) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+    v_ids bigint[] := '{}';
+    r record;
+    v_id bigint;
+begin
+    for r in
+        select * from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata)
+            columns filename text path 'fileName', filetype text path 'fileType', affectedids text path 'afftectedIds',
+                    batchid text path 'batchid', filepath text path 'filePath', sftpfilepath text path 'sftpFilePath')
+    loop
+        insert into sftpfileregister (filename, filetype, affectedids, batchid, filestoragepath, sftpfilepath,
+                                      customerid, status, messageid, mivivoxmlfilepath)
+        values (r.filename, r.filetype, r.affectedids, r.batchid, r.filepath, r.sftpfilepath,
+                case when r.filetype = 'DSCEnroll' and r.affectedids ~ '^\d+$' then r.affectedids::int end,
+                'Inserted', r.filename, r.filepath)
+        returning fileid into v_id;
+        v_ids := v_ids || v_id;
+    end loop;
+    open c for select f.fileid as "FileId", f.filename as "FileName" from sftpfileregister f
+               where f.fileid = any (v_ids) order by f.fileid;
+    return next c;
+end $$;
+
+create or replace function updatesftpdetailsdsc(p_status text, p_fileid bigint) returns void
+language plpgsql as $$
+begin
+    update sftpfileregister set status = p_status, updateddate = localtimestamp where fileid = p_fileid;
+end $$;
+
+-- The customer's latest file of a module (getSftpDetails): p_moduleprimarykey is the customer id.
+create or replace function getsftpdetailsfordsc(p_moduleprimarykey text, p_modulename text) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select f.fileid as "fileId", f.customerid as "customerid", coalesce(f.mivivoxmlfilepath, '') as "mivivoXmlfilePath",
+               f.status as "status", f.messageid as "messageId"
+        from sftpfileregister f
+        where f.filetype = p_modulename and f.customerid::text = btrim(p_moduleprimarykey)
+        order by f.fileid desc limit 1;
+    return next c;
+end $$;
+
+-- The DSC state of the customer and the id of its latest enrolment file (0 when none).
+create or replace function getdscfilestatus(p_customerid int, p_cursor inout refcursor, p_fileid out bigint)
+language plpgsql as $$
+begin
+    p_fileid := coalesce((select max(f.fileid) from sftpfileregister f
+                          where f.filetype = 'DSCEnroll' and f.customerid = p_customerid), 0);
+    open p_cursor for select s.dscstatus as "dscstatus" from lms_customerdscstatus(p_customerid) s;
+end $$;
+
+-- The enrolment file of a customer for the copy to the outside (GetDSCDetailsForSFTP).
+create or replace function getdscdetailsforsftp(p_customeid text, p_data inout refcursor)
+language plpgsql as $$
+begin
+    open p_data for
+        select f.filestoragepath as "FILESTORAGEPATH", c.modeltype as "MODELTYPE", c.customertype as "CUSTOMERTYPE"
+        from sftpfileregister f join customermaster c on c.custpkid = f.customerid
+        where f.filetype = 'DSCEnroll' and f.customerid::text = btrim(p_customeid)
+        order by f.fileid desc limit 1;
+end $$;
+
+-- The checker's decision on the customer's pending signatories: 'A' enrols the added ones and
+-- removes the cancelled ones, 'R' rejects them.
+create or replace function udpapproverejectdsc(v_customerid text, v_approvereject text, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    n int;
+begin
+    if v_approvereject = 'A' then
+        update dscsignatories set isdelete = case when addcanc = 'Canc' then 1 else isdelete end,
+               reviewstatus = 2, updateddate = localtimestamp
+         where custpkid::text = btrim(v_customerid) and isdelete = 0 and reviewstatus = 1;
+    else
+        update dscsignatories set reviewstatus = 3, updateddate = localtimestamp
+         where custpkid::text = btrim(v_customerid) and isdelete = 0 and reviewstatus = 1;
+    end if;
+    get diagnostics n = row_count;
+    open v_cursor for select n as "Count";
+end $$;
+
+-- Approval workflow of records of a module (approveRejectWorkflow, GetWorkFlowStatus): 'I' puts a
+-- record up for approval, 'A' approves it, 'R' rejects it; one stage name a record.
+create table if not exists workflowrecordstatus (
+    modulename       varchar(50) not null,
+    moduleprimarykey bigint not null,
+    customerid       int,
+    stagenumber      int not null,
+    workflowstagename varchar(50) not null,
+    lastactionby     int,
+    updateddate      timestamp not null default localtimestamp,
+    primary key (modulename, moduleprimarykey)
+);
+
+create or replace function lms_workflowrows(p_xmldata text) returns table (modulename text, moduleprimarykey bigint,
+                                                                           userid int, aprovereject text, customerid int)
+language sql immutable as $$
+    select x.modulename, x.moduleprimarykey, x.userid, coalesce(x.aprovereject, ''), x.customerid
+    from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata)
+                  columns modulename text path 'moduleName', moduleprimarykey bigint path 'modulePrimaryKey',
+                          userid int path 'userId', aprovereject text path 'aproveReject',
+                          customerid int path 'customerId') x
+$$;
+
+create or replace function approverejectworkflow(p_xmldata text) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+    r record;
+    v_stage int;
+    v_name text;
+begin
+    create temp table if not exists lms_workflowresult (modulename text, moduleprimarykey bigint,
+                                                        workflowstagename text, workflowstagenumber int) on commit drop;
+    delete from lms_workflowresult;
+    for r in select * from lms_workflowrows(p_xmldata) loop
+        select w.stagenumber, w.workflowstagename into v_stage, v_name from workflowrecordstatus w
+        where w.modulename = r.modulename and w.moduleprimarykey = r.moduleprimarykey;
+        if r.aprovereject = 'I' then
+            v_stage := 1; v_name := 'Pending Approval';
+        elsif r.aprovereject = 'A' and v_stage = 1 then
+            v_stage := 2; v_name := 'Approved';
+        elsif r.aprovereject = 'R' and v_stage = 1 then
+            v_stage := 0; v_name := 'Rejected';
+        end if;
+        if v_name is not null then
+            insert into workflowrecordstatus (modulename, moduleprimarykey, customerid, stagenumber,
+                                              workflowstagename, lastactionby)
+            values (r.modulename, r.moduleprimarykey, r.customerid, v_stage, v_name, r.userid)
+            on conflict (modulename, moduleprimarykey) do update
+               set stagenumber = excluded.stagenumber, workflowstagename = excluded.workflowstagename,
+                   lastactionby = excluded.lastactionby, updateddate = localtimestamp;
+            insert into lms_workflowresult values (r.modulename, r.moduleprimarykey, v_name, v_stage);
+        end if;
+    end loop;
+    open c for select modulename as "moduleName", moduleprimarykey as "modulePrimaryKey",
+                      workflowstagename as "workFlowStageName", workflowstagenumber as "workFlowStageNumber"
+               from lms_workflowresult;
+    return next c;
+end $$;
+
+create or replace function getworkflowstatus(p_xmldata text) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select w.modulename as "moduleName", w.moduleprimarykey as "modulePrimaryKey",
+               w.workflowstagename as "WORKFLOWSTAGENAME", w.stagenumber as "workFlowStageNumber"
+        from lms_workflowrows(p_xmldata) r
+        join workflowrecordstatus w on w.modulename = r.modulename and w.moduleprimarykey = r.moduleprimarykey;
+    return next c;
+end $$;
+
+-- Signing tokens of approved files (checkToken, ExpireToken). The approval makes one (with the
+-- file's path and message id); the signer's later check finds it while it is live (30 minutes),
+-- for the same user, and uses it up.
+create table if not exists signingtoken (
+    tokenid           bigserial primary key,
+    modulename        varchar(50) not null,
+    filekey           bigint not null,
+    userid            int not null,
+    messageid         varchar(100),
+    mivivoxmlfilepath varchar(500),
+    customerid        int,
+    createddate       timestamp not null default localtimestamp,
+    isexpired         int not null default 0
+);
+create index if not exists signingtoken_key_idx on signingtoken (modulename, filekey);
+
+create or replace function checktoken(p_userid int, p_key int, p_messageid text, p_modulename text,
+                                      p_mivivoxmlfilepath text, p_customerid int) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+    t signingtoken;
+begin
+    if p_mivivoxmlfilepath is not null then
+        update signingtoken set isexpired = 1 where modulename = p_modulename and filekey = p_key and isexpired = 0;
+        insert into signingtoken (modulename, filekey, userid, messageid, mivivoxmlfilepath, customerid)
+        values (p_modulename, p_key, p_userid, p_messageid, p_mivivoxmlfilepath, p_customerid)
+        returning * into t;
+    else
+        update signingtoken s set isexpired = 1
+         where s.tokenid = (select x.tokenid from signingtoken x
+                            where x.modulename = p_modulename and x.filekey = p_key and x.userid = p_userid
+                              and x.isexpired = 0 and x.createddate > localtimestamp - interval '30 minutes'
+                            order by x.tokenid desc limit 1)
+        returning s.* into t;
+    end if;
+    open c for select t.customerid as "customerid", t.mivivoxmlfilepath as "mivivoXmlfilePath",
+                      t.messageid as "messageId"
+               where t.tokenid is not null;
+    return next c;
+end $$;
+
+create or replace function expiretoken(p_userid int, p_key int, p_modulename text) returns void
+language plpgsql as $$
+begin
+    update signingtoken set isexpired = 1 where modulename = p_modulename and filekey = p_key and isexpired = 0;
+end $$;
