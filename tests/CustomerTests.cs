@@ -16,6 +16,8 @@ namespace LMSBankApi.Tests
     public class CustomerTests
     {
         static readonly string Run = DateTime.Now.Ticks.ToString().Substring(8);
+        /// <summary>The tree the host runs in (its relative paths start there).</summary>
+        static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
         static int serial;
 
         /// <summary>A GSTIN of the form the upload checks, unique to the run and n.</summary>
@@ -212,6 +214,162 @@ namespace LMSBankApi.Tests
             Assert.Equal(1, check(code.ToLower(), "0"));
             Assert.Equal(0, check(code, Id(saved)));
             Assert.Equal(0, check("NOSUCH" + Run, "0"));
+        }
+
+        // ---- DSC ----------------------------------------------------------------------------
+
+        /// <summary>A self-signed signing certificate made here (by openssl: Mono has no CertificateRequest), with its private key.</summary>
+        static X509Certificate2 MakeCertificate(string name)
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "lmscert" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                Func<string, string> openssl = args =>
+                {
+                    var start = new System.Diagnostics.ProcessStartInfo("openssl", args) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardError = true };
+                    using (var process = System.Diagnostics.Process.Start(start))
+                    {
+                        var error = process.StandardError.ReadToEnd();
+                        process.WaitForExit();
+                        Assert.True(process.ExitCode == 0, error);
+                        return error;
+                    }
+                };
+                openssl("req -x509 -newkey rsa:2048 -nodes -keyout key.pem -out cert.pem -days 365 -subj \"/O=LMS Tests/CN=" + name + "\"");
+                openssl("pkcs12 -export -out cert.pfx -inkey key.pem -in cert.pem -passout pass:x -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
+                return new X509Certificate2(File.ReadAllBytes(Path.Combine(dir, "cert.pfx")), "x", X509KeyStorageFlags.Exportable);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        static string SaveSignatory(string custId, X509Certificate2 cert, long signatoryId = 0, string addCanc = "Add")
+        {
+            // the enrolment file goes to the SFTP replica folder, which the host start makes
+            Directory.CreateDirectory(Path.Combine(Root, "App_Data/sftp/LMS/DSCEnrollmentData/ToMIVIVO"));
+            return (string)Api.Post("/api/CustomerMasterApi/SaveDscDetails", new[] { new {
+                DSCsignatoriesId = signatoryId, CustIdForDsc = custId, UserId = Api.Field("1"), AddCanc = addCanc,
+                startDate = cert.NotBefore.ToString("MM-dd-yyyy"), endDate = cert.NotAfter.ToString("MM-dd-yyyy"),
+                partyName = cert.GetNameInfo(X509NameType.SimpleName, false), certificateNumber = cert.SerialNumber,
+                certificateIssuer = cert.GetNameInfo(X509NameType.SimpleName, true), certificateThumbPrint = cert.Thumbprint,
+                aadharNumber = "123412341234", panNumber = "ABCDE1234F", designation = "Officer", department = "Finance",
+                postalCode = "411001", townName = "Pune", districtCensusCode = "490", stateCensusCode = "27",
+                mobileNumber = "9876543210", emailAddress = "signer@example.org", minAmtDbtTran = 0, maxAmtDbtTran = 500000 } });
+        }
+
+        static JToken Dsc(string custId) { return Api.Get("/api/CustomerMasterApi/GetDsc?editedcustId=" + Q(custId)); }
+        static JToken DscFileStatus(string custId) { return Api.Get("/api/CustomerMasterApi/GetDscFileStatus?Customerid=" + Q(custId) + "&userid=" + Q("1")); }
+        static string ApproveReject(string custId, string decision)
+        {
+            return (string)Api.Get("/api/CustomerMasterApi/ApproveRejectDSC?userId=" + Q("1") + "&customerId=" + Q(custId) + "&approveReject=" + decision);
+        }
+        static int Token(string custId) { return (int)Api.Post("/api/CustomerMasterApi/GetTocken?userId=" + Q("1") + "&key=" + Q(custId), null); }
+
+        [Fact]
+        public void Dsc_EnrolmentIsApprovedThenSignedOnceWithAToken()
+        {
+            var id = Id(NewCustomer());
+            var cert = MakeCertificate("Signer " + Run);
+            Assert.Equal("Signataries saved successfully.", SaveSignatory(id, cert));
+
+            var signatory = Dsc(id).Single();
+            Assert.Equal(cert.Thumbprint, (string)signatory["certificateThumbPrint"]);
+            Assert.Equal(cert.NotAfter.ToString("yyyy-MM-dd"), (string)signatory["endDate"]);
+            Assert.Equal("Pending Approval", (string)signatory["DscStatus"]);
+            var status = DscFileStatus(id);
+            Assert.Equal("Pending Approval", (string)status["status"]);
+            Assert.Equal(1, (int)status["showApproveDSC"]);
+
+            Assert.Equal("Approved", ApproveReject(id, "A"));
+            Assert.Equal("Pending Signature", (string)DscFileStatus(id)["status"]);
+
+            Assert.Equal(1, Token(id));
+            Assert.Equal("2", (string)Dsc(id).Single()["ReviewStatus"]);
+            status = DscFileStatus(id);
+            Assert.Equal("Approved", (string)status["status"]);
+            Assert.Equal(0, (int)status["showApproveDSC"]);
+            var file = Directory.GetFiles(Path.Combine(Root, "App_Data/sftp"), "DSCEnrollLMSDSCENRREQ*.xml")
+                                .Select(f => new XmlDocument { InnerXml = File.ReadAllText(f) })
+                                .Single(x => x.InnerXml.Contains(cert.Thumbprint));
+            Assert.Equal("ADDN", file.SelectSingleNode("//TxTp").InnerText);
+
+            // the token is used up
+            Assert.Equal(0, Token(id));
+        }
+
+        [Fact]
+        public void Dsc_DeleteRejectAndExpiredToken()
+        {
+            var id = Id(NewCustomer());
+            var cert = MakeCertificate("Second " + Run);
+            SaveSignatory(id, cert);
+            var signatoryId = ((long)Dsc(id).Single()["DSCsignatoriesId"]).ToString();
+            Assert.Equal("Signatory deleted successfully.",
+                         (string)Api.Get("/api/CustomerMasterApi/DeleteSignatoryById?DscSignatoryId=" + Q(signatoryId)));
+            Assert.Empty(Dsc(id));
+
+            SaveSignatory(id, cert);
+            Assert.Equal("Approved", ApproveReject(id, "A"));
+            Api.Post("/api/CustomerMasterApi/ExpireTocken?userId=" + Q("1") + "&key=" + Q(id), null);
+            Assert.Equal(0, Token(id));
+            Assert.Equal("1", (string)Dsc(id).Single()["ReviewStatus"]);
+
+            var other = Id(NewCustomer());
+            SaveSignatory(other, MakeCertificate("Third " + Run));
+            Assert.Equal("Rejected", ApproveReject(other, "R"));
+            var status = DscFileStatus(other);
+            Assert.Equal("Rejected", (string)status["status"]);
+            Assert.Equal(0, (int)status["showApproveDSC"]);
+        }
+
+        [Fact]
+        public void DscCertificate_UploadGivesTheThumbprintAndKeepsTheFile()
+        {
+            var cert = MakeCertificate("Upload " + Run);
+            Func<string, string> upload = path =>
+            {
+                var form = new MultipartFormDataContent();
+                form.Add(new ByteArrayContent(cert.Export(X509ContentType.Cert)), "file", "signer" + Run + ".cer");
+                var response = Api.Send(HttpMethod.Post, path, null, form);
+                Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+                return (string)JToken.Parse(response.Content.ReadAsStringAsync().Result);
+            };
+            Assert.Equal(cert.Thumbprint, upload("/api/CustomerMasterApi/PostFileSignature"));
+            var saved = upload("/api/CustomerMasterApi/PostDscCertificate");
+            Assert.Equal(cert.RawData, File.ReadAllBytes(Path.Combine(Root, saved)));
+        }
+
+        [Fact]
+        public void SignXml_SignsTheDocumentWithTheCertificatesKey()
+        {
+            var cert = MakeCertificate("Xml " + Run);
+            var doc = new XmlDocument { PreserveWhitespace = true };
+            doc.LoadXml("<Document><MsgId>LMS" + Run + "</MsgId></Document>");
+            CustomerMasterApiController.SignXml(doc, cert.GetRSAPrivateKey());
+
+            var signed = new SignedXml(doc);
+            signed.LoadXml((XmlElement)doc.GetElementsByTagName("Signature")[0]);
+            Assert.True(signed.CheckSignature(cert, true));
+            doc.DocumentElement.FirstChild.InnerText = "changed";
+            signed = new SignedXml(doc);
+            signed.LoadXml((XmlElement)doc.GetElementsByTagName("Signature")[0]);
+            Assert.False(signed.CheckSignature(cert, true));
+        }
+
+        [Fact]
+        public void Lookups_LgdCodesAndTheirCheck()
+        {
+            Assert.Contains(Api.Get("/api/CustomerMasterApi/GetStateCodeList"), s => (string)s["statename"] == "Maharashtra" && (int)s["statelgdcode"] == 27);
+            var districts = Api.Get("/api/CustomerMasterApi/GetDistrictCodeList?statelgdcode=" + Q("27")).Select(d => (string)d["districtname"]);
+            Assert.Equal(new[] { "Mumbai", "Nagpur", "Pune" }, districts);
+            Func<string, string, string> check = (state, district) =>
+                (string)Api.Get("/api/CustomerMasterApi/ValidateDSCLGDCode?StateLGDCode=" + Q(state) + "&DistrictLGDCode=" + Q(district));
+            Assert.Equal("Valid", check("27", "490"));
+            Assert.Equal("Invalid District LGD Code", check("24", "490"));
+            Assert.Equal("Invalid State LGD Code", check("99", "490"));
         }
     }
 }

@@ -1424,12 +1424,11 @@ namespace LMSBankApi.Controllers
                         Len = S1.Read(imgData, 0, Len);
                         S1.Close();
 
-                        X509Certificate2 cert = new X509Certificate2();
                         byte[] tmp = imgData;
-                        cert.Import(tmp);
+                        X509Certificate2 cert = new X509Certificate2(tmp);
                         result = cert.Thumbprint;
                         X509Store store = new X509Store();
-                        store.Open(OpenFlags.MaxAllowed);
+                        store.Open(OpenFlags.MaxAllowed | OpenFlags.ReadWrite);
                         store.Add(cert);
                         store.Close();
                     }
