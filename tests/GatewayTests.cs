@@ -157,6 +157,17 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void LimitUtilisationComesFromTheAccountsOdLimitAndBalance()
+        {
+            var limit = Api.Get("/api/Values?UserID=lms&Password=lms").Single();
+            var account = Account("1508104000031976");
+            Assert.Equal("1508104000031976", (string)limit["AccountNumber"]);
+            Assert.Equal(account.OdLimit, (double)limit["TotalLimit"]);
+            Assert.Equal(Math.Max(0, -account.BalanceBook), (double)limit["UtilizedLimit"]);
+            Assert.Equal(account.OdLimit - (double)limit["UtilizedLimit"], (double)limit["AvailableLimit"]);
+        }
+
+        [Fact]
         public void EncryptionServiceRoundTrips()
         {
             string text = "{\"AccountId\":\"" + Pool + "\"} " + Unique("x");
