@@ -540,8 +540,9 @@ namespace BankGateway
                 o["Response"] = remitter == null ? "Remitter account does not exist" : "Mobile number is not registered for the account";
                 return o;
             }
-            // The MMID is the bank's code followed by the account's last three digits.
-            o["RemitterMMID"] = "9" + (FindIfsc(remitter.Ifsc) == null ? "000" : ((string)FindIfsc(remitter.Ifsc)["BankCode"]).PadLeft(3, '0')) + remitter.AccountId.Substring(Math.Max(0, remitter.AccountId.Length - 3));
+            // The MMID: 9, the last three digits of the branch code, the last three of the account.
+            string branch = FindIfsc(remitter.Ifsc) == null ? "000" : ((string)FindIfsc(remitter.Ifsc)["BankCode"]).PadLeft(3, '0');
+            o["RemitterMMID"] = "9" + branch.Substring(branch.Length - 3) + remitter.AccountId.Substring(Math.Max(0, remitter.AccountId.Length - 3));
             if (kind == "MMID") { o["ActCode"] = "0"; o["Response"] = "Success"; return o; }
             try
             {
@@ -630,8 +631,8 @@ namespace BankGateway
                     var i = FindIfsc((string)args["IFSCCode"]);
                     Json(c, i == null ? new object[0] : new object[]
                     {
-                        new { BankName = (string)i["BankName"], BranchName = (string)i["BranchName"], BranchCode = (string)i["BankCode"], IFSCCode = (string)i["IFSCCode"],
-                              MICRCode = (string)i["PinCode"] + (string)i["BankCode"], Address1 = (string)i["Address"], Address2 = "", Country = "India",
+                        new { BankName = (string)i["BankName"], Correspondent = (string)i["BankName"], BranchName = (string)i["BranchName"], BranchCode = (string)i["BankCode"], solId = (string)i["BankCode"], IFSCCode = (string)i["IFSCCode"],
+                              MICRCode = (string)i["MICRCode"], Address1 = (string)i["Address"], Address2 = "", Country = "India",
                               State = (string)i["State"], City = (string)i["City"], District = (string)i["District"] }
                     }); return;
             }
