@@ -12,8 +12,8 @@ using Xunit;
 namespace LMSBankApi.Tests
 {
     /// <summary>
-    /// The outside services as the code reaches them: the bank gateway stand-in on 127.0.0.1:8090
-    /// (accounts of stubs/BankGateway/bank.json) and sshd for SFTP.
+    /// The outside services as the code reaches them: the bank gateway stand-in behind the host's
+    /// nginx (accounts of stubs/BankGateway/bank.json) and sshd for SFTP.
     /// </summary>
     public class GatewayTests
     {
