@@ -15,7 +15,7 @@ namespace LMSBankApi.Tests
     {
         public const string Admin = "admin@lmsbank.local";
         public const string AdminPassword = "Admin@12345";
-        static readonly HttpClient Client = new HttpClient { BaseAddress = new System.Uri(ConfigurationManager.AppSettings["BaseUrl"]) };
+        static readonly HttpClient Client = new HttpClient { BaseAddress = new System.Uri(ConfigurationManager.AppSettings["HostUrl"]) };
         static string adminToken;
 
         public static string Field(string plain) { return new clsEncr().EncryptStringAES(plain); }
