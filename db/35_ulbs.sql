@@ -585,3 +585,425 @@ begin
         p_message := 'Limit sent to checker for review';
     end if;
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Wards
+-- ---------------------------------------------------------------------------------------------
+create table if not exists wardmaster (
+    wardid       serial primary key,
+    wardnumber   varchar(50) not null,
+    wardname     varchar(200) not null,
+    ulbid        int not null references ulbmaster (id),
+    childulbid   int references ulbchild (id),
+    status       int not null default 2,
+    reviewstatus int not null default 1,
+    isdelete     int not null default 0,
+    createdby    int,
+    createddate  timestamp not null default localtimestamp,
+    updatedby    int,
+    updateddate  timestamp
+);
+create index if not exists wardmaster_ulbid_idx on wardmaster (ulbid);
+
+-- The changed values of a ward while an edit waits for the checker.
+create table if not exists wardmasteredit (
+    wardid      int primary key references wardmaster (wardid),
+    wardnumber  varchar(50),
+    wardname    varchar(200),
+    ulbid       int,
+    createdby   int,
+    createddate timestamp not null default localtimestamp
+);
+
+-- Saves a ward (maker and checker as for ULBs); answers Message and CurrentId (0 when refused).
+create or replace function udpinsertupdatewardmaster(
+    p_wardid int, p_wardnumber text, p_wardname text, p_ulb text, p_reviewstatus int,
+    p_wardmasterstatus text, p_loggedinuser int, p_createdby text, p_updtedby text, p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_id int := coalesce(p_wardid, 0);
+    v_ulb int := lms35_int(p_ulb);
+    v_status int := coalesce(lms35_int(p_wardmasterstatus), 2);
+    v_review int := coalesce(nullif(p_reviewstatus, 0), 1);
+    v_user int := coalesce(nullif(p_loggedinuser, 0), lms35_int(p_updtedby), lms35_int(p_createdby));
+    v_msg text;
+begin
+    if (v_id = 0 or v_review = 4)
+       and (btrim(coalesce(p_wardnumber, '')) = '' or btrim(coalesce(p_wardname, '')) = '' or v_ulb is null) then
+        v_msg := 'Ward number, ward name and ULB are required';
+        v_id := 0;
+    elsif (v_id = 0 or v_review = 4)
+          and not exists (select 1 from ulbmaster where id = v_ulb and isdelete = 0) then
+        v_msg := 'ULB not found';
+        v_id := 0;
+    elsif (v_id = 0 or v_review = 4)
+          and exists (select 1 from wardmaster where ulbid = v_ulb and lower(wardnumber) = lower(btrim(p_wardnumber))
+                                                 and isdelete = 0 and wardid <> v_id) then
+        v_msg := 'Ward number already exists for this ULB';
+        v_id := 0;
+    elsif v_id = 0 then
+        insert into wardmaster (wardnumber, wardname, ulbid, status, reviewstatus, createdby)
+        values (btrim(p_wardnumber), btrim(p_wardname), v_ulb, v_status, v_review, v_user)
+        returning wardid into v_id;
+        v_msg := case when v_status = 2 then 'Ward details have been sent to checker for review'
+                      else 'Ward details saved successfully' end;
+    elsif not exists (select 1 from wardmaster where wardid = v_id and isdelete = 0) then
+        v_msg := 'Ward not found';
+        v_id := 0;
+    elsif v_review = 4 then
+        insert into wardmasteredit (wardid, wardnumber, wardname, ulbid, createdby)
+        values (v_id, btrim(p_wardnumber), btrim(p_wardname), v_ulb, v_user)
+        on conflict (wardid) do update set wardnumber = excluded.wardnumber, wardname = excluded.wardname,
+               ulbid = excluded.ulbid, createdby = excluded.createdby, createddate = localtimestamp;
+        update wardmaster set reviewstatus = 4, updatedby = v_user, updateddate = localtimestamp where wardid = v_id;
+        v_msg := 'Ward details have been sent to checker for review';
+    elsif v_review = 5 then
+        update wardmaster w set wardnumber = e.wardnumber, wardname = e.wardname, ulbid = e.ulbid
+          from wardmasteredit e where e.wardid = w.wardid and w.wardid = v_id;
+        delete from wardmasteredit where wardid = v_id;
+        update wardmaster set status = v_status, reviewstatus = 5, updatedby = v_user, updateddate = localtimestamp
+         where wardid = v_id;
+        v_msg := 'Ward details approved successfully';
+    elsif v_review = 6 then
+        delete from wardmasteredit where wardid = v_id;
+        update wardmaster set status = v_status, reviewstatus = 6, updatedby = v_user, updateddate = localtimestamp
+         where wardid = v_id;
+        v_msg := 'Ward details rejected successfully';
+    else
+        update wardmaster set status = case when v_review = 7 then status else v_status end, reviewstatus = v_review,
+               isdelete = case when v_review = 8 then 1 else isdelete end,
+               updatedby = v_user, updateddate = localtimestamp
+         where wardid = v_id;
+        v_msg := case v_review when 2 then 'Ward details approved successfully'
+                               when 3 then 'Ward details rejected successfully'
+                               when 7 then 'Ward details have been sent to checker for review'
+                               when 8 then 'Ward deleted successfully'
+                               when 9 then 'Ward details rejected successfully'
+                               else 'Ward details saved successfully' end;
+    end if;
+    open p_cursor for select v_msg as "Message", v_id as "CurrentId";
+end $$;
+
+-- The wards the user sees (of his ULBs, not deleted) with the grid's filters.
+create or replace function lms35_wardrows(
+    p_userid int, p_wardid int, p_wardnumber text, p_wardname text, p_ulb text, p_status text,
+    p_requesttype text, p_createdby text, p_createddate timestamp)
+returns table (wardid int, wardnumber varchar, wardname varchar, ulbid int, ulbname varchar, status int,
+               reviewstatus int, createdby int, createdname text, sortdate timestamp)
+language sql stable as $$
+    select w.wardid, w.wardnumber, w.wardname, w.ulbid, m.ulbname, w.status, w.reviewstatus, w.createdby,
+           lms35_username(w.createdby), coalesce(w.updateddate, w.createddate)
+      from wardmaster w join ulbmaster m on m.id = w.ulbid
+     where w.isdelete = 0
+       and w.ulbid in (select lms35_userulbs(p_userid))
+       and (coalesce(p_wardid, 0) = 0 or w.wardid = p_wardid)
+       and (coalesce(p_wardnumber, '') = '' or w.wardnumber ilike '%' || p_wardnumber || '%')
+       and (coalesce(p_wardname, '') = '' or w.wardname ilike '%' || p_wardname || '%')
+       and (coalesce(p_ulb, '') = '' or w.ulbid::text = p_ulb or m.ulbname ilike '%' || p_ulb || '%')
+       and (coalesce(p_status, '') = '' or w.status::text = p_status or lms35_statustype(w.status) ilike p_status)
+       and (coalesce(p_requesttype, '') = '' or w.reviewstatus::text = p_requesttype)
+       and (coalesce(p_createdby, '') = '' or lms35_username(w.createdby) = p_createdby or w.createdby::text = p_createdby)
+       and (p_createddate is null or w.createddate::date = p_createddate::date)
+$$;
+
+-- One page of wards (sorted as asked, newest first by default); then the count.
+create or replace function getwardmaster(
+    v_userid int, v_wardid int, v_pageno int, v_pagesize int, v_wardnumber text, v_wardname text, v_ulb text,
+    v_status text, v_requesttype text, v_createdby text, v_createddate timestamp, v_sortorder text,
+    v_cursor inout refcursor, v_cursor1 inout refcursor)
+language plpgsql as $$
+declare
+    v_size int := case when coalesce(v_pagesize, 0) > 0 then v_pagesize else 2147483647 end;
+    v_offset int := greatest(coalesce(v_pageno, 1) - 1, 0) * (case when coalesce(v_pagesize, 0) > 0 then v_pagesize else 0 end);
+begin
+    open v_cursor for execute format(
+        'select wardid as "WardId", wardnumber as "WardNumber", wardname as "WardName", ulbid as "ULBid",
+                ulbname as "ULBName", lms35_statustype(status) as "Status", reviewstatus as "ReviewStatus",
+                status as "WardMasterStatus", lms35_requesttype(reviewstatus) as "RequestType",
+                createdname as "CreatedName", createdby as "Createdby", sortdate as "sortdate"
+           from lms35_wardrows($1, $2, $3, $4, $5, $6, $7, $8, $9)
+          order by %s, wardid desc limit $10 offset $11',
+        lms35_orderby(v_sortorder, array['wardnumber', 'wardname', 'ulbname', 'status', 'reviewstatus', 'sortdate', 'createdname'],
+                      'sortdate desc'))
+        using v_userid, v_wardid, v_wardnumber, v_wardname, v_ulb, v_status, v_requesttype, v_createdby, v_createddate,
+              v_size, v_offset;
+    open v_cursor1 for
+        select count(*) as "count"
+          from lms35_wardrows(v_userid, v_wardid, v_wardnumber, v_wardname, v_ulb, v_status, v_requesttype, v_createdby, v_createddate);
+end $$;
+
+-- Every ward that the filters match, for the export.
+create or replace function getwardmasterforexport(
+    v_userid int, v_wardid int, v_wardnumber text, v_wardname text, v_ulb text, v_status text,
+    v_requesttype text, v_createdby text, v_createddate timestamp, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select wardid as "WardId", wardnumber as "WardNumber", wardname as "WardName", ulbid as "ULB",
+               ulbname as "ULBName", lms35_statustype(status) as "Status", reviewstatus as "ReviewStatus",
+               lms35_requesttype(reviewstatus) as "RequestType", createdname as "CreatedName",
+               createdby as "Createdby", sortdate as "sortdate"
+          from lms35_wardrows(v_userid, v_wardid, v_wardnumber, v_wardname, v_ulb, v_status, v_requesttype,
+                              v_createdby, v_createddate)
+         order by sortdate desc, wardid desc;
+end $$;
+
+-- Who made the ward and when; then who changed it last and when.
+create or replace function getcreatednupateddateofwardmaster(v_wardid int, v_cursor inout refcursor, v_cursor1 inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select u.firstname as "FirstName", u.lastname as "LastName", w.createddate as "CreatedDate"
+          from wardmaster w join usermaster u on u.userid = w.createdby
+         where w.wardid = v_wardid;
+    open v_cursor1 for
+        select u.firstname as "FirstName", u.lastname as "LastName", w.updateddate as "UpdatedDate"
+          from wardmaster w join usermaster u on u.userid = w.updatedby
+         where w.wardid = v_wardid and w.updateddate is not null;
+end $$;
+
+-- A ward as its waiting edit would make it, or as it stands when no edit waits.
+create or replace function geteditedwardbyid(v_wardid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select w.wardid as "WardId", coalesce(e.wardnumber, w.wardnumber) as "WardNumber",
+               coalesce(e.wardname, w.wardname) as "WardName", coalesce(e.ulbid, w.ulbid) as "ULBId",
+               m.ulbname as "ULBName", w.childulbid as "CHILDULBID", w.createdby as "CreatedBy",
+               w.status as "WardMasterStatus", w.reviewstatus as "ReviewStatus"
+          from wardmaster w
+          left join wardmasteredit e on e.wardid = w.wardid
+          join ulbmaster m on m.id = coalesce(e.ulbid, w.ulbid)
+         where w.wardid = v_wardid and w.isdelete = 0;
+end $$;
+
+-- Deletes a ward at once, or asks the checker (review 7); answers the message.
+create or replace function deleteward(v_wardid int, v_loggedinuserid int, v_reviewstatus int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_msg text;
+begin
+    if not exists (select 1 from wardmaster where wardid = v_wardid and isdelete = 0) then
+        v_msg := 'Ward not found';
+    elsif v_reviewstatus = 7 then
+        update wardmaster set reviewstatus = 7, updatedby = v_loggedinuserid, updateddate = localtimestamp
+         where wardid = v_wardid;
+        v_msg := 'Ward delete request has been sent to checker for review';
+    else
+        update wardmaster set isdelete = 1, status = 0, reviewstatus = 8, updatedby = v_loggedinuserid,
+                              updateddate = localtimestamp
+         where wardid = v_wardid;
+        delete from wardmasteredit where wardid = v_wardid;
+        v_msg := 'Ward deleted successfully';
+    end if;
+    open v_cursor for select v_msg as "Message";
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Talathis (village accountants), kept by the user who makes them
+-- ---------------------------------------------------------------------------------------------
+-- password: as the code hands it over (GetUserForTalathi compares it with clsEncr.Encrypt of the
+-- typed password, so the form sends the stored form).
+create table if not exists talathimaster (
+    talathiid     serial primary key,
+    name          varchar(200) not null,
+    mobilenumber  varchar(20),
+    email         varchar(200),
+    password      text,
+    city          varchar(100),
+    urlcode       varchar(100),
+    talathistatus varchar(50),
+    status        int not null default 2,
+    reviewstatus  int not null default 1,
+    isdelete      int not null default 0,
+    userid        int,          -- the user the talathi works for (the maker)
+    createdby     int,
+    createddate   timestamp not null default localtimestamp,
+    updatedby     int,
+    updateddate   timestamp
+);
+create index if not exists talathimaster_email_idx on talathimaster (lower(email));
+
+-- The changed values of a talathi while an edit waits for the checker.
+create table if not exists talathimasteredit (
+    talathiid     int primary key references talathimaster (talathiid),
+    name          varchar(200),
+    mobilenumber  varchar(20),
+    email         varchar(200),
+    password      text,
+    city          varchar(100),
+    urlcode       varchar(100),
+    talathistatus varchar(50),
+    createdby     int,
+    createddate   timestamp not null default localtimestamp
+);
+
+-- Saves a talathi (maker and checker as for ULBs); answers the row as saved.
+create or replace function insertupdatetalathimaster(
+    v_talathiid text, v_name text, v_mobilenumber text, v_email text, v_password text, v_city text,
+    v_urlcode text, v_talathistatus text, v_status int, v_reviewstatus int, v_isdelete text, v_userid int,
+    v_updtedby text, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_id int := coalesce(lms35_int(v_talathiid), 0);
+    v_st int := coalesce(v_status, 2);
+    v_review int := coalesce(nullif(v_reviewstatus, 0), 1);
+begin
+    if v_id = 0 then
+        if btrim(coalesce(v_name, '')) = '' then
+            raise exception 'Talathi name is required';
+        end if;
+        insert into talathimaster (name, mobilenumber, email, password, city, urlcode, talathistatus, status,
+                                   reviewstatus, isdelete, userid, createdby)
+        values (btrim(v_name), v_mobilenumber, v_email, v_password, v_city, v_urlcode, v_talathistatus, v_st,
+                v_review, coalesce(lms35_int(v_isdelete), 0), v_userid, v_userid)
+        returning talathiid into v_id;
+    elsif v_review = 4 then
+        insert into talathimasteredit (talathiid, name, mobilenumber, email, password, city, urlcode, talathistatus, createdby)
+        values (v_id, btrim(v_name), v_mobilenumber, v_email, v_password, v_city, v_urlcode, v_talathistatus, v_userid)
+        on conflict (talathiid) do update set name = excluded.name, mobilenumber = excluded.mobilenumber,
+               email = excluded.email, password = excluded.password, city = excluded.city, urlcode = excluded.urlcode,
+               talathistatus = excluded.talathistatus, createdby = excluded.createdby, createddate = localtimestamp;
+        update talathimaster set reviewstatus = 4, updatedby = lms35_int(v_updtedby), updateddate = localtimestamp
+         where talathiid = v_id;
+    elsif v_review = 5 then
+        update talathimaster t set name = e.name, mobilenumber = e.mobilenumber, email = e.email,
+               password = e.password, city = e.city, urlcode = e.urlcode, talathistatus = e.talathistatus
+          from talathimasteredit e where e.talathiid = t.talathiid and t.talathiid = v_id;
+        delete from talathimasteredit where talathiid = v_id;
+        update talathimaster set status = v_st, reviewstatus = 5, updatedby = lms35_int(v_updtedby),
+                                 updateddate = localtimestamp
+         where talathiid = v_id;
+    else
+        if v_review = 6 then
+            delete from talathimasteredit where talathiid = v_id;
+        end if;
+        update talathimaster set status = case when v_review = 7 then status else v_st end, reviewstatus = v_review,
+               isdelete = case when v_review = 8 then 1 else coalesce(lms35_int(v_isdelete), isdelete) end,
+               updatedby = lms35_int(v_updtedby), updateddate = localtimestamp
+         where talathiid = v_id;
+    end if;
+    open v_cursor for select talathiid as "Talathiid", name as "Name", status as "Status", reviewstatus as "Reviewstatus"
+                        from talathimaster where talathiid = v_id;
+end $$;
+
+-- The columns every talathi cursor gives.
+create or replace function lms35_talathirows(p_userid int)
+returns table (talathiid int, name varchar, mobilenumber varchar, email varchar, password text, city varchar,
+               urlcode varchar, talathistatus varchar, createddate timestamp, updateddate timestamp, createdby int,
+               status int, reviewstatus int, createdname text, sortdate timestamp)
+language sql stable as $$
+    -- createdname: the maker's user name (the code shows it as it comes)
+    select t.talathiid, t.name, t.mobilenumber, t.email, t.password, t.city, t.urlcode, t.talathistatus,
+           t.createddate, t.updateddate, t.createdby, t.status, t.reviewstatus,
+           (select u.username::text from usermaster u where u.userid = t.createdby),
+           coalesce(t.updateddate, t.createddate)
+      from talathimaster t
+     where t.isdelete = 0
+       and (p_userid is null or t.userid = p_userid
+            or not exists (select 1 from usermaster u where u.userid = p_userid
+                            and (coalesce(u.ulbid, 0) <> 0 or coalesce(u.ulbids, '') <> '')))
+$$;
+
+-- The talathis of the user (a user bound to no ULB sees all).
+create or replace function gettalathidata(v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select talathiid as "Talathiid", name as "Name", mobilenumber as "MobileNumber", email as "Email",
+               password as "Password", city as "City", urlcode as "UrlCode", talathistatus as "TalathiStatus",
+               createddate as "createddate", updateddate as "updateddate", createdby as "createdby",
+               status as "Status", reviewstatus as "Reviewstatus"
+          from lms35_talathirows(v_userid)
+         order by sortdate desc, talathiid desc;
+end $$;
+
+-- One page of the user's talathis with the grid's filters; then the count.
+create or replace function gettalathidatabysorting(
+    v_userid int, v_talathiid int, v_pageno int, v_pagesize int, v_name text, v_mobilenumber text, v_email text,
+    v_city text, v_urlcode text, v_talathistatus text, v_status text, v_requesttype text, v_createdby text,
+    v_createddate timestamp, v_sortorder text, v_cursor inout refcursor, v_cursor1 inout refcursor)
+language plpgsql as $$
+declare
+    v_size int := case when coalesce(v_pagesize, 0) > 0 then v_pagesize else 2147483647 end;
+    v_offset int := greatest(coalesce(v_pageno, 1) - 1, 0) * (case when coalesce(v_pagesize, 0) > 0 then v_pagesize else 0 end);
+    v_where text := '(coalesce($2, 0) = 0 or talathiid = $2)
+        and (coalesce($3, '''') = '''' or name ilike ''%'' || $3 || ''%'')
+        and (coalesce($4, '''') = '''' or mobilenumber like ''%'' || $4 || ''%'')
+        and (coalesce($5, '''') = '''' or email ilike ''%'' || $5 || ''%'')
+        and (coalesce($6, '''') = '''' or city ilike ''%'' || $6 || ''%'')
+        and (coalesce($7, '''') = '''' or urlcode ilike ''%'' || $7 || ''%'')
+        and (coalesce($8, '''') = '''' or talathistatus ilike $8)
+        and (coalesce($9, '''') = '''' or status::text = $9 or lms35_statustype(status) ilike $9)
+        and (coalesce($10, '''') = '''' or reviewstatus::text = $10)
+        and (coalesce($11, '''') = '''' or createdby::text = $11 or createdname = $11)
+        and ($12 is null or createddate::date = $12::date)';
+begin
+    open v_cursor for execute format(
+        'select talathiid as "Talathiid", name as "Name", mobilenumber as "MobileNumber", email as "Email",
+                password as "Password", city as "City", urlcode as "UrlCode", talathistatus as "TalathiStatus",
+                createddate as "createddate", createdby as "createdby", status as "Status",
+                reviewstatus as "reviewstatus", lms35_requesttype(reviewstatus) as "requesttype",
+                createdname as "createdname"
+           from lms35_talathirows($1) where %s
+          order by %s, talathiid desc limit $13 offset $14',
+        v_where,
+        lms35_orderby(v_sortorder, array['name', 'mobilenumber', 'email', 'city', 'urlcode', 'talathistatus', 'status',
+                                         'reviewstatus', 'createddate'], 'sortdate desc'))
+        using v_userid, v_talathiid, v_name, v_mobilenumber, v_email, v_city, v_urlcode, v_talathistatus, v_status,
+              v_requesttype, v_createdby, v_createddate, v_size, v_offset;
+    open v_cursor1 for execute 'select count(*) as "count" from lms35_talathirows($1) where ' || v_where
+        using v_userid, v_talathiid, v_name, v_mobilenumber, v_email, v_city, v_urlcode, v_talathistatus, v_status,
+              v_requesttype, v_createdby, v_createddate;
+end $$;
+
+-- One talathi as it stands.
+create or replace function gettalathidatabyid(v_talathid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select talathiid as "Talathiid", name as "Name", mobilenumber as "MobileNumber", email as "Email",
+               password as "Password", city as "City", urlcode as "UrlCode", talathistatus as "TalathiStatus",
+               createddate as "createddate", updateddate as "updateddate", createdby as "createdby",
+               status as "Status", reviewstatus as "Reviewstatus"
+          from talathimaster where talathiid = v_talathid and isdelete = 0;
+end $$;
+
+-- One talathi as its waiting edit would make it, or as it stands when no edit waits.
+create or replace function geteditedtalathimasterbyid(v_talathid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select t.talathiid as "Talathiid", coalesce(e.name, t.name) as "Name",
+               coalesce(e.mobilenumber, t.mobilenumber) as "MobileNumber", coalesce(e.email, t.email) as "Email",
+               coalesce(e.password, t.password) as "Password", coalesce(e.city, t.city) as "City",
+               coalesce(e.urlcode, t.urlcode) as "UrlCode", coalesce(e.talathistatus, t.talathistatus) as "TalathiStatus",
+               t.createddate as "createddate", coalesce(e.createddate, t.updateddate) as "updateddate",
+               t.createdby as "createdby", t.status as "Status", t.reviewstatus as "Reviewstatus"
+          from talathimaster t left join talathimasteredit e on e.talathiid = t.talathiid
+         where t.talathiid = v_talathid and t.isdelete = 0;
+end $$;
+
+-- The user an active talathi works for, found by his e-mail and (stored form of) password.
+create or replace function getuserfortalathi(v_email text, v_password text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select t.userid as "userid"
+          from talathimaster t
+         where lower(t.email) = lower(btrim(v_email)) and t.password = v_password
+           and t.isdelete = 0 and t.status = 1
+         order by t.talathiid desc
+         limit 1;
+end $$;
+
+-- Deletes a talathi; answers the message (the code reads the first column).
+create or replace function deletetalathi(v_talathiid int, v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    update talathimaster set isdelete = 1, status = 0, reviewstatus = 8, updatedby = v_userid,
+                             updateddate = localtimestamp
+     where talathiid = v_talathiid and isdelete = 0;
+    open v_cursor for
+        select case when found then 'Talathi deleted successfully' else 'Talathi not found' end as "Message";
+end $$;

@@ -79,5 +79,114 @@ namespace LMSBankApi.Tests
             var report = Api.Get("/api/ULBMasterApi/GetUlbChildDetailsbyUlbAndUserId?ulbId=" + id + "&userid=" + Admin1);
             Assert.Equal(2, report.Count());
         }
+
+        static string Enc(string plain) { return Uri.EscapeDataString(Api.Field(plain)); }
+
+        static JToken SaveWard(string wardId, string number, string name, int ulb, int review, string status)
+        {
+            return Api.Post("/api/WardMasterApi/SaveWardDetails", new { WardId = wardId, WardNumber = number, WardName = name, ULB = ulb.ToString(),
+                                                                      ReviewStatus = review, WardMasterStatus = status, LoggedInUser = 1, CreatedBy = "1", UpdatedBy = "1" });
+        }
+
+        static JToken Wards(string number, string sort = "")
+        {
+            return Api.Get("/api/WardMasterApi/GetWardMasterData?id=" + Admin1 + "&WardId=0&PageNo=1&PageSize=10&WardNumber=" + Uri.EscapeDataString(number) +
+                           "&WardName=&ULB=&Status=&CreatedDate=&CreatedBy=&RequestType=&sortOrder=" + Uri.EscapeDataString(sort) + "&flag=");
+        }
+
+        [Fact]
+        public void Wards_SaveListExportEditAndDelete()
+        {
+            int ulb = ApprovedUlb("Ulb Wards " + Run);
+            Assert.Contains(Api.Get("/api/WardMasterApi/GetULBsList?UserId=" + Admin1), u => (string)u["AccountId"] == ulb.ToString());
+            string number = "W" + Run;
+            var saved = SaveWard("0", number, "North", ulb, 1, "2");
+            Assert.Equal("Ward details have been sent to checker for review", (string)saved["msg"]);
+            string id = ((int)saved["CurrentId"]).ToString();
+            SaveWard("0", number + "B", "South", ulb, 1, "2");
+
+            var rows = Wards(number, "WardName desc");
+            Assert.Equal(new[] { "South", "North" }, rows.Select(r => (string)r["WardName"]));
+            Assert.Equal(2, (int)rows[0]["WardListCount"]);
+            Assert.Equal("System", (string)rows[1]["CreatedName"]);
+            var export = Api.Get("/api/WardMasterApi/GetWardMasterExport?id=" + Admin1 + "&WardId=0&WardNumber=" + number + "&WardName=North&ULB=&Status=&CreatedDate=&CreatedBy=&RequestType=");
+            Assert.Equal(ulb.ToString(), (string)export.Single()["ULB"]);
+
+            // the checker approves; an edit waits beside the ward until it is approved
+            SaveWard(Api.Field(id), number, "North", ulb, 2, "1");
+            SaveWard(Api.Field(id), number, "North Renamed", ulb, 4, "2");
+            Assert.Equal("North", (string)Wards(number, "WardName asc")[0]["WardName"]);
+            var edited = Api.Get("/api/WardMasterApi/GetEditedWardIdId?WardId=" + Enc(id));
+            Assert.Equal("North Renamed", (string)edited["WardName"]);
+            Assert.Equal(Api.Field(id), (string)edited["WardId"]); // handed back encrypted
+            SaveWard(Api.Field(id), number, "North Renamed", ulb, 5, "1");
+            Assert.Contains(Wards(number), r => (string)r["WardName"] == "North Renamed" && (string)r["RequestType"] == "Edit Approved");
+            var who = Api.Get("/api/WardMasterApi/GetCreatedNUpatedDateOfWardMaster?WardId=" + Enc(id));
+            Assert.Equal("System Administrator", (string)who[0]["UserName"]);
+            Assert.NotNull((string)who[1]["UpdatedDate"]);
+
+            Assert.Equal("Ward deleted successfully", (string)Api.Get("/api/WardMasterApi/DeleteWardDataById?LoggedinUserId=" + Admin1 + "&WardId=" + Enc(id) + "&ReviewStatus=" + Enc("8")));
+            Assert.Single(Wards(number));
+        }
+
+        [Fact]
+        public void Wards_RefuseADuplicateNumberInTheSameUlbOnly()
+        {
+            int ulb = ApprovedUlb("Ulb Ward Dup " + Run);
+            int other = ApprovedUlb("Ulb Ward Dup Other " + Run);
+            string number = "D" + Run;
+            SaveWard("0", number, "East", ulb, 1, "2");
+            var dup = SaveWard("0", number.ToLower(), "East again", ulb, 1, "2");
+            Assert.Equal("Ward number already exists for this ULB", (string)dup["msg"]);
+            Assert.Equal(0, (int)dup["CurrentId"]);
+            Assert.NotEqual(0, (int)SaveWard("0", number, "East", other, 1, "2")["CurrentId"]);
+            Assert.Equal("ULB not found", (string)SaveWard("0", number + "X", "Nowhere", -1, 1, "2")["msg"]);
+        }
+
+        static JToken SaveTalathi(string id, string name, string status, int review, string password = null)
+        {
+            return Api.Post("/api/TalathiMasterApi/InsertUpdateTalathiMaster", new { Talathiid = id, Name = name, MobileNumber = "98765" + Run.Substring(Run.Length - 5),
+                Email = name.Replace(" ", "") + "@talathi.local", Password = password, City = "Pune", UrlCode = "T" + Run, TalathiStatus = "Active",
+                Status = status, Reviewstatus = review, Isdelete = "0", CreatedBy = Api.Field("1") });
+        }
+
+        [Fact]
+        public void Talathis_SaveListViewEditAndDelete()
+        {
+            string name = "Talathi " + Run;
+            Assert.Equal("Talathi information has been sent to checker for review", (string)SaveTalathi("0", name, "2", 1)["msg"]);
+            string id = (string)Api.Get("/api/TalathiMasterApi/GetTalathiData?UserId=" + Admin1).First(t => (string)t["Name"] == name)["Talathiid"];
+            Assert.Equal("Talathi verified Successfully", (string)SaveTalathi(id, name, "1", 2)["msg"]);
+
+            var page = Api.Get("/api/TalathiMasterApi/GetTalathiDataBySorting?Userid=" + Admin1 + "&Talathiid=0&PageNo=1&PageSize=5&Name=" + Uri.EscapeDataString(name) +
+                               "&Email=&MobileNumber=&City=&TalathiStatus=&Status=1&UrlCode=&CreatedDate=&CreatedBy=&RequestType=&sortOrder=Name%20asc").Single();
+            Assert.Equal("Add Approved", (string)page["RequestType"]);
+            Assert.Equal("admin", (string)page["Username"]);
+            Assert.Equal(1, (int)page["TalathiListCount"]);
+
+            SaveTalathi(id, name + " Edited", "2", 4);
+            Assert.Equal(name, (string)Api.Get("/api/TalathiMasterApi/GetTalathiDataById?TalathiId=" + Enc(id)).Single()["Name"]);
+            Assert.Equal(name + " Edited", (string)Api.Get("/api/TalathiMasterApi/GetEditedTalathiData?TalathiId=" + Enc(id)).Single()["Name"]);
+            Assert.Equal("Talathi verified Successfully", (string)SaveTalathi(id, name + " Edited", "1", 5)["msg"]);
+            Assert.Equal(name + " Edited", (string)Api.Get("/api/TalathiMasterApi/GetTalathiDataById?TalathiId=" + Enc(id)).Single()["Name"]);
+
+            Assert.Equal("Talathi deleted successfully", (string)Api.Get("/api/TalathiMasterApi/DeleteTalathi?talathiid=" + Enc(id) + "&userid=" + Admin1));
+            Assert.Empty(Api.Get("/api/TalathiMasterApi/GetTalathiDataById?TalathiId=" + Enc(id)));
+            Assert.Equal("Talathi not found", (string)Api.Get("/api/TalathiMasterApi/DeleteTalathi?talathiid=" + Enc(id) + "&userid=" + Admin1));
+        }
+
+        [Fact]
+        public void GetUserForTalathi_FindsTheUserOfAnActiveTalathiByEmailAndPassword()
+        {
+            string name = "Talathi User " + Run;
+            string email = name.Replace(" ", "") + "@talathi.local";
+            SaveTalathi("0", name, "2", 1, new DAL.clsEncr().Encrypt("Tal@123"));
+            string user = "/api/TalathiMasterApi/GetUserForTalathi?EmailId=" + Enc(email) + "&Password=";
+            Assert.Equal(0, (int)Api.Get(user + Enc("Tal@123"))); // not yet approved
+            string id = (string)Api.Get("/api/TalathiMasterApi/GetTalathiData?UserId=" + Admin1).First(t => (string)t["Name"] == name)["Talathiid"];
+            SaveTalathi(id, name, "1", 2);
+            Assert.Equal(1, (int)Api.Get(user + Enc("Tal@123")));
+            Assert.Equal(0, (int)Api.Get(user + Enc("wrong")));
+        }
     }
 }
