@@ -1007,3 +1007,196 @@ begin
     open v_cursor for
         select case when found then 'Talathi deleted successfully' else 'Talathi not found' end as "Message";
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- ULB fund management: limits under sanctions, their changes and approval; allocations
+-- ---------------------------------------------------------------------------------------------
+-- The limits the user sees, each as its waiting change would make it (EDITEDLimitId set) or as it
+-- stands, with the grid's filters.
+create or replace function lms35_fundrows(
+    p_userid int, p_createdby text, p_createddate timestamp, p_requesttype text, p_status text, p_sanctionamount text)
+returns table (editedlimitid int, ulblimitdetailid int, sanctionid int, sanctionamt numeric, ulbid int, ulbname varchar,
+               allocatedlimit numeric, balancelimit numeric, ulbaandoelimit numeric, ulbieclimit numeric,
+               reviewstatus int, status int, requesttype text, sortdate timestamp, firstname text, createdby int,
+               isusermapped int)
+language sql stable as $$
+    select e.editedlimitid, l.id, l.sanctionid, coalesce(e.sanctionamount, l.sanctionamount), l.ulbid, m.ulbname,
+           coalesce(e.allocatedlimit, l.allocatedlimit), coalesce(e.balancelimit, l.balancelimit),
+           coalesce(e.ulbaandoelimit, l.ulbaandoelimit), coalesce(e.ulbieclimit, l.ulbieclimit),
+           coalesce(e.reviewstatus, l.reviewstatus), coalesce(e.status, l.status),
+           lms35_requesttype(coalesce(e.reviewstatus, l.reviewstatus)),
+           coalesce(e.createddate, l.updateddate, l.createddate),
+           (select u.username::text from usermaster u where u.userid = coalesce(e.createdby, l.createdby)),
+           coalesce(e.createdby, l.createdby),
+           case when exists (select 1 from usermaster u where u.userid = p_userid
+                              and (u.ulbid = l.ulbid or l.ulbid::text = any (string_to_array(regexp_replace(coalesce(u.ulbids, ''), '\s', '', 'g'), ','))))
+                then 1 else 0 end
+      from ulblimitdetail l
+      join ulbmaster m on m.id = l.ulbid
+      left join ulblimitdetailedit e on e.ulblimitdetailid = l.id
+     where l.isdelete = 0 and m.isdelete = 0
+       and l.ulbid in (select lms35_userulbs(p_userid))
+       and (coalesce(p_createdby, '') = '' or coalesce(e.createdby, l.createdby)::text = p_createdby)
+       and (p_createddate is null or coalesce(e.createddate, l.createddate)::date = p_createddate::date)
+       and (coalesce(p_requesttype, '') = '' or coalesce(e.reviewstatus, l.reviewstatus)::text = p_requesttype)
+       and (coalesce(p_status, '') = '' or coalesce(e.status, l.status)::text = p_status)
+       and (coalesce(p_sanctionamount, '') = '' or coalesce(e.sanctionamount, l.sanctionamount) = lms35_num(p_sanctionamount))
+$$;
+
+-- One page of the fund limits (v_Id, the user's role mapping, does not narrow them); then the count.
+create or replace function getfundmanagementmaster(
+    v_userid int, v_id int, v_pageno int, v_pagesize int, v_createdby text, v_createddate timestamp,
+    v_requesttype text, v_status text, v_sactionamount text, v_sortorder text,
+    v_cursor inout refcursor, v_cursor1 inout refcursor)
+language plpgsql as $$
+declare
+    v_size int := case when coalesce(v_pagesize, 0) > 0 then v_pagesize else 2147483647 end;
+    v_offset int := greatest(coalesce(v_pageno, 1) - 1, 0) * (case when coalesce(v_pagesize, 0) > 0 then v_pagesize else 0 end);
+begin
+    open v_cursor for execute format(
+        'select editedlimitid as "EDITEDLimitId", ulblimitdetailid as "ULBLimitDetailID", sanctionid as "SANCTIONID",
+                sanctionamt as "SANCTIONAMT", ulbid as "ulbid", ulbname as "ULBName", allocatedlimit as "ALLOCATEDLIMIT",
+                balancelimit as "BALANCELIMIT", ulbaandoelimit as "ULBAANDOELimit", ulbieclimit as "ULBIECLimit",
+                reviewstatus as "ReviewStatus", status as "Status", requesttype as "RequestType", sortdate as "sortdate",
+                firstname as "Firstname", createdby as "CreatedBy", isusermapped as "IsUserMapped"
+           from lms35_fundrows($1, $2, $3, $4, $5, $6)
+          order by %s, ulblimitdetailid desc limit $7 offset $8',
+        lms35_orderby(v_sortorder, array['ulbname', 'sanctionamt', 'allocatedlimit', 'balancelimit', 'reviewstatus',
+                                         'status', 'sortdate'], 'sortdate desc'))
+        using v_userid, v_createdby, v_createddate, v_requesttype, v_status, v_sactionamount, v_size, v_offset;
+    open v_cursor1 for
+        select count(*) as "count"
+          from lms35_fundrows(v_userid, v_createdby, v_createddate, v_requesttype, v_status, v_sactionamount);
+end $$;
+
+-- The checker's answer on a limit: an approved change (review 2 or 5) becomes the limit, a
+-- rejected one (3 or 6) is dropped; a new limit (v_EDITEDLIMITID 0) of the ULB is approved or
+-- rejected itself. Answers the limit as it now stands.
+create or replace function ulbfundauthorize(
+    v_editedlimitid int, v_sanctionamount text, v_allocatedlimit text, v_balancelimit text, v_ulbaandoelimit text,
+    v_ulbieclimit text, v_ulbaccountid text, v_status text, v_reviewstatus text, v_loggedinuser int,
+    v_createdby text, v_updtedby text, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_review int := lms35_int(v_reviewstatus);
+    v_st int := coalesce(lms35_int(v_status), case when v_review in (3, 8) then 0 else 1 end);
+    v_limit int;
+begin
+    if coalesce(v_editedlimitid, 0) <> 0 then
+        select ulblimitdetailid into v_limit from ulblimitdetailedit where editedlimitid = v_editedlimitid;
+        if v_limit is null then
+            raise exception 'Changed limit % not found', v_editedlimitid;
+        end if;
+        if v_review in (2, 5) then
+            update ulblimitdetail set
+                   sanctionamount = coalesce(lms35_num(v_sanctionamount), sanctionamount),
+                   allocatedlimit = coalesce(lms35_num(v_allocatedlimit), allocatedlimit),
+                   balancelimit = coalesce(lms35_num(v_balancelimit), balancelimit),
+                   ulbaandoelimit = coalesce(lms35_num(v_ulbaandoelimit), ulbaandoelimit),
+                   ulbieclimit = coalesce(lms35_num(v_ulbieclimit), ulbieclimit)
+             where id = v_limit;
+        end if;
+        delete from ulblimitdetailedit where editedlimitid = v_editedlimitid;
+    else
+        select id into v_limit from ulblimitdetail
+         where ulbid = lms35_int(v_ulbaccountid) and isdelete = 0 and reviewstatus in (1, 4, 7)
+         order by id desc limit 1;
+        if v_limit is null then
+            raise exception 'No limit of ULB % waits for approval', v_ulbaccountid;
+        end if;
+        if v_review in (2, 5) then
+            update ulblimitdetail set
+                   sanctionamount = coalesce(lms35_num(v_sanctionamount), sanctionamount),
+                   allocatedlimit = coalesce(lms35_num(v_allocatedlimit), allocatedlimit),
+                   balancelimit = coalesce(lms35_num(v_balancelimit), balancelimit),
+                   ulbaandoelimit = coalesce(lms35_num(v_ulbaandoelimit), ulbaandoelimit),
+                   ulbieclimit = coalesce(lms35_num(v_ulbieclimit), ulbieclimit)
+             where id = v_limit;
+        end if;
+    end if;
+    update ulblimitdetail set status = v_st, reviewstatus = coalesce(v_review, reviewstatus),
+           isdelete = case when v_review = 8 then 1 else isdelete end,
+           updatedby = coalesce(v_loggedinuser, lms35_int(v_updtedby)), updateddate = localtimestamp
+     where id = v_limit;
+    open v_cursor for
+        select id as "ULBLimitDetailID", status as "Status", reviewstatus as "ReviewStatus",
+               allocatedlimit as "ALLOCATEDLIMIT", balancelimit as "BALANCELIMIT"
+          from ulblimitdetail where id = v_limit;
+end $$;
+
+-- Per ULB and financial year: the approved limit (sanction) and its parts, what was allocated of
+-- it, what was used and what is left. v_Id narrows it to one ULB.
+create or replace function lms35_allocationrows(p_userid int, p_ulb text, p_fy text)
+returns table (id int, ulbid int, ulbname varchar, financialyear varchar, sanction numeric, anoelimit numeric,
+               ieclimit numeric, projectlimit numeric, allocated numeric, allocatedanoe numeric, allocatediec numeric,
+               allocatedproject numeric, outstanding numeric, anoeoutstanding numeric, iecoutstanding numeric,
+               projectoutstanding numeric)
+language sql stable as $$
+    with lim as (
+        select l.ulbid, l.financialyear, min(l.id) as id, sum(l.allocatedlimit) as sanction,
+               sum(l.ulbaandoelimit) as anoe, sum(l.ulbieclimit) as iec
+          from ulblimitdetail l
+         where l.isdelete = 0 and l.status = 1
+         group by l.ulbid, l.financialyear),
+    alloc as (
+        select a.ulbid, a.financialyear, sum(a.amount) as amount, sum(a.anoeamount) as anoe, sum(a.iecamount) as iec,
+               sum(a.projectamount) as project, sum(a.outstandingamount) as outstanding,
+               sum(a.anoeoutstanding) as anoeout, sum(a.iecoutstanding) as iecout, sum(a.projectoutstanding) as projectout
+          from ulbfundallocation a
+         group by a.ulbid, a.financialyear)
+    select l.id, l.ulbid, m.ulbname, l.financialyear, l.sanction, l.anoe, l.iec, l.sanction - l.anoe - l.iec,
+           coalesce(a.amount, 0), coalesce(a.anoe, 0), coalesce(a.iec, 0), coalesce(a.project, 0),
+           coalesce(a.outstanding, 0), coalesce(a.anoeout, 0), coalesce(a.iecout, 0), coalesce(a.projectout, 0)
+      from lim l
+      join ulbmaster m on m.id = l.ulbid and m.isdelete = 0
+      left join alloc a on a.ulbid = l.ulbid and a.financialyear is not distinct from l.financialyear
+     where l.ulbid in (select lms35_userulbs(p_userid))
+       and (coalesce(p_ulb, '') = '' or l.ulbid = lms35_int(p_ulb))
+       and (coalesce(p_fy, '') = '' or l.financialyear = p_fy)
+$$;
+
+create or replace function getulbfundallocation(
+    v_userid int, v_id text, v_financialyear text, v_pageno int, v_pagesize int, v_sortorder text,
+    v_cursor inout refcursor, v_cursor1 inout refcursor)
+language plpgsql as $$
+declare
+    v_size int := case when coalesce(v_pagesize, 0) > 0 then v_pagesize else 2147483647 end;
+    v_offset int := greatest(coalesce(v_pageno, 1) - 1, 0) * (case when coalesce(v_pagesize, 0) > 0 then v_pagesize else 0 end);
+begin
+    open v_cursor for execute format(
+        'select id as "Id", ulbid as "UlbId", ulbname as "ulbname", financialyear as "FinancialYear",
+                sanction - allocated as "FundToBeReceived", allocated as "AllocatedFund",
+                allocated - outstanding as "UtilizedAmount", outstanding as "AvailableAmount",
+                sanction as "SanctionBudget",
+                ieclimit as "ULBIECAmount", allocatediec - iecoutstanding as "UtilizedIECAmount",
+                ieclimit - (allocatediec - iecoutstanding) as "UnutilizedIECAmount",
+                anoelimit as "ULBANOEAmount", allocatedanoe - anoeoutstanding as "UtilizedANOEAmount",
+                anoelimit - (allocatedanoe - anoeoutstanding) as "UnutilizedANOEAmount",
+                allocatediec as "AllocatedIEC", allocatedanoe as "AllocatedANOE",
+                anoeoutstanding as "FundAOEAvailableAmount", iecoutstanding as "FundIECAvailabeAmount",
+                projectoutstanding as "FundProjectAvailableAmount",
+                projectlimit - (allocatedproject - projectoutstanding) as "ProjectAvailableAmount",
+                allocatedproject as "ProjectFundAmount", allocatedproject - projectoutstanding as "ProjectUtilizedAmount",
+                projectlimit as "ProjectSanctionedAmount", sanction - (allocated - outstanding) as "AllocateFundUnutilized"
+           from lms35_allocationrows($1, $2, $3)
+          order by %s, ulbname, financialyear limit $4 offset $5',
+        lms35_orderby(v_sortorder, array['ulbname', 'financialyear', 'sanction', 'allocated', 'outstanding'],
+                      'financialyear desc'))
+        using v_userid, v_id, v_financialyear, v_size, v_offset;
+    open v_cursor1 for select count(*) as "count" from lms35_allocationrows(v_userid, v_id, v_financialyear);
+end $$;
+
+-- The allocations of one ULB in a financial year (every year when v_fy is empty), oldest first.
+create or replace function getallocatedfunddetails(v_id int, v_fy text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select a.id as "Id", to_char(a.allocateddate, 'DD-MM-YYYY') as "AllocatedBudgetDate",
+               a.amount as "AllocatedBudgetAmount", a.projectamount as "ULBPROJECTAMOUNT",
+               a.outstandingamount as "OUTSTANDINGAMT", a.anoeamount as "ULBANOEAmount",
+               a.anoeoutstanding as "AEOOUTSTANDINGAMT", a.iecamount as "ULBIECAmount",
+               a.iecoutstanding as "IECOUTSTANDINGAMT"
+          from ulbfundallocation a
+         where a.ulbid = v_id and (coalesce(v_fy, '') = '' or a.financialyear = v_fy)
+         order by a.allocateddate, a.id;
+end $$;

@@ -188,5 +188,155 @@ namespace LMSBankApi.Tests
             Assert.Equal(1, (int)Api.Get(user + Enc("Tal@123")));
             Assert.Equal(0, (int)Api.Get(user + Enc("wrong")));
         }
+
+        [Fact]
+        public void SaveULBDetails_EditWaitsForTheCheckerWhoApprovesOrRejectsIt()
+        {
+            string name = "Ulb Edit " + Run;
+            int id = ApprovedUlb(name);
+            string byId = "/api/ULBMasterApi/GetULBDataById?id=" + Admin1 + "&ULBID=" + id;
+            var zone = Api.Get("/api/ULBMasterApi/GetULBChildData?ulbId=" + Enc(id.ToString())).First(c => (string)c["Type"] == "2");
+
+            Save(Master(id.ToString(), name + " New", "2", "4"), new { Id = (string)zone["Id"], Name = "Zone Renamed", Type = "2", UpdateBy = "1" });
+            var view = Api.Get(byId);
+            Assert.Equal(name, (string)view["OldValue"].Single()["ULBName"]);
+            Assert.Equal(name + " New", (string)view["NewValue"].Single()["ULBName"]);
+            Assert.Equal("Zone Renamed", (string)Api.Get("/api/ULBMasterApi/GetULBChildData?ulbId=" + Enc(id.ToString())).First(c => (string)c["Id"] == (string)zone["Id"])["Name"]); // the name as last saved
+            Assert.Contains(Api.Get("/api/ULBMasterApi/GetULBList?userid=" + Admin1), u => (string)u["ULBName"] == name); // still in use meanwhile
+
+            Save(Master(id.ToString(), name + " New", "1", "6"), new { Id = (string)zone["Id"], Name = "Zone Renamed", Type = "2", UpdateBy = "1" });
+            Assert.Empty(Api.Get(byId)["NewValue"]);
+            Assert.Equal("Edit Rejected", (string)Grid(name).Single()["RequestType"]);
+
+            Save(Master(id.ToString(), name + " New", "2", "4"));
+            Save(Master(id.ToString(), name + " New", "1", "5"), new { Id = (string)zone["Id"], Name = "Zone Renamed", Type = "2", UpdateBy = "1" });
+            Assert.Equal(name + " New", (string)Api.Get(byId)["OldValue"].Single()["ULBName"]);
+            Assert.Contains(Api.Get("/api/ULBMasterApi/GetULBChildData?ulbId=" + Enc(id.ToString())), c => (string)c["Name"] == "Zone Renamed" && (string)c["Active"] == "1");
+        }
+
+        [Fact]
+        public void GetULBDeleteById_DeletesTheUlbAndAnswersNullForAnUnknownOne()
+        {
+            string name = "Ulb Delete " + Run;
+            int id = ApprovedUlb(name);
+            var deleted = Api.Get("/api/ULBMasterApi/GetULBDeleteById?id=" + Admin1 + "&ULBID=" + id);
+            Assert.Equal("ULB deleted successfully", (string)deleted["Message"]);
+            Assert.Equal("1", (string)deleted["IsDelete"]);
+            Assert.Empty(Grid(name));
+            Assert.DoesNotContain(Api.Get("/api/ULBMasterApi/GetULBList?userid=" + Admin1), u => (string)u["Id"] == id.ToString());
+            Assert.Equal(JTokenType.Null, Api.Get("/api/ULBMasterApi/GetULBDeleteById?id=" + Admin1 + "&ULBID=" + id).Type);
+        }
+
+        static JToken ChildLimits(int ulb) { return Api.Get("/api/ULBMasterApi/GetULBChildListbyId?ulbId=" + ulb); }
+
+        static void SetLimit(JToken child, decimal? limit, int status, int review, string remark = null)
+        {
+            var answer = Api.Post("/api/ULBMasterApi/UpdateULBChildLimit", new[] { new { ChildId = (int)child["ChildId"], UlbId = (int)child["UlbId"],
+                ChildLimitId = (int?)child["ChildLimitId"], ChildLimit = limit, Status = status, ReviewStatus = review, RejectionRemark = remark } });
+            Assert.Equal("", (string)answer["Message"]);
+        }
+
+        [Fact]
+        public void UpdateULBChildLimit_ALimitWaitsUntilApprovedAndARejectionKeepsTheOldOne()
+        {
+            int ulb = ApprovedUlb("Ulb Limits " + Run);
+            var zone = ChildLimits(ulb).Single(c => (int)c["ChildType"] == 2);
+            Assert.Equal(JTokenType.Null, zone["ChildLimitId"].Type);
+            Assert.Equal(0, (int)zone["Flag"]);
+
+            SetLimit(zone, 5000, 2, 1);
+            zone = ChildLimits(ulb).Single(c => (int)c["ChildType"] == 2);
+            Assert.Equal(5000m, (decimal)zone["ChildLimit"]);
+            Assert.Equal("0", (string)zone["Allocation"]);
+            Assert.Equal(1, (int)zone["Flag"]);
+
+            SetLimit(zone, 5000, 1, 2);
+            zone = ChildLimits(ulb).Single(c => (int)c["ChildType"] == 2);
+            Assert.Equal(0m, (decimal)zone["ChildLimit"]); // approved: nothing waits
+            Assert.Equal("5000.00", (string)zone["Allocation"]);
+            Assert.Equal(0, (int)zone["Flag"]);
+
+            SetLimit(zone, 8000, 2, 4);
+            SetLimit(ChildLimits(ulb).Single(c => (int)c["ChildType"] == 2), null, 1, 6, "Too high");
+            zone = ChildLimits(ulb).Single(c => (int)c["ChildType"] == 2);
+            Assert.Equal("5000.00", (string)zone["Allocation"]);
+            Assert.Equal("Too high", (string)zone["RejectionRemark"]);
+            Assert.Equal("Edit Rejected", (string)zone["RequestType"]);
+        }
+
+        /// <summary>A limit of the ULB under a sanction, as the budgets area's sanction save makes it.</summary>
+        static int Limit(int ulb, string fy, decimal allocated, decimal anoe, decimal iec)
+        {
+            return Convert.ToInt32(UserDb.Scalar(
+                "insert into ulblimitdetail (sanctionid, ulbid, financialyear, sanctionamount, allocatedlimit, balancelimit, ulbaandoelimit, ulbieclimit, status, reviewstatus, createdby) " +
+                "values (1, :0, :1, :2, :3, :4, :5, :6, 2, 1, 1) returning id", ulb, fy, allocated, allocated, allocated, anoe, iec));
+        }
+
+        static JToken FundRows(int ulb)
+        {
+            return new JArray(Api.Get("/api/ULBFundManagementApi/GetULBFundMaangement?UserId=" + Admin1 + "&Id=" + Enc("0") + "&PageNo=" + Enc("1") + "&PageSize=" + Enc("500") +
+                                      "&CreatedBy=&SactionAmount=&CreatedDate=&RequestType=&Status=&SortOrder=").Where(r => (int)r["ULBAccountId"] == ulb));
+        }
+
+        static string Authorize(int editedId, int ulb, string allocated, string status, int review)
+        {
+            return (string)Api.Post("/api/ULBFundManagementApi/ULBFundAuthorize", new { LimitId = editedId, SanctionAmount = allocated, AllocatedLimit = allocated,
+                BalanceLimit = allocated, ULBAANDOELimit = "1000", ULBIECLimit = "500", ULBAccountId = ulb, LimitMasterStatus = status, ReviewStatus = review,
+                UserId = Api.Field("1"), CreatedBy = "1" });
+        }
+
+        [Fact]
+        public void UlbFunds_ALimitIsListedAuthorizedAndItsChangeApproved()
+        {
+            int ulb = ApprovedUlb("Ulb Funds " + Run);
+            int limit = Limit(ulb, "2026-2027", 40000, 1000, 500);
+            var row = FundRows(ulb).Single();
+            Assert.Equal("Pending for Add", (string)row["RequestType"]);
+            Assert.Equal(limit, (int)row["UBLimitDetailId"]);
+
+            Assert.Equal("", Authorize(0, ulb, "40000", "1", 2));
+            Assert.Equal("Add Approved", (string)FundRows(ulb).Single()["RequestType"]);
+            Assert.Contains(Api.Get("/api/ULBMasterApi/GetULBList?userid=" + Admin1), u => (string)u["Id"] == ulb.ToString() && (string)u["Unutilized"] == "40000.00");
+
+            int edited = Convert.ToInt32(UserDb.Scalar("insert into ulblimitdetailedit (ulblimitdetailid, sanctionamount, allocatedlimit, balancelimit, ulbaandoelimit, ulbieclimit, createdby) " +
+                                                       "values (:0, 60000, 60000, 60000, 1000, 500, 1) returning editedlimitid", limit));
+            row = FundRows(ulb).Single();
+            Assert.Equal(edited, (int)row["LimitId"]);
+            Assert.Equal("60000.00", (string)row["AllocatedLimit"]);
+            Assert.Equal("", Authorize(edited, ulb, "60000", "1", 5));
+            row = FundRows(ulb).Single();
+            Assert.Equal(0, (int)row["LimitId"]);
+            Assert.Equal("60000.00", (string)row["AllocatedLimit"]);
+            Assert.Equal("Edit Approved", (string)row["RequestType"]);
+
+            // nothing waits any more: the error comes back as the code's message
+            Assert.Equal("Error connecting to Server please try after sometime.", Authorize(0, ulb, "60000", "1", 2));
+        }
+
+        [Fact]
+        public void UlbFunds_AllocatedAndUsedAmountsPerYearAndTheirDetails()
+        {
+            int ulb = ApprovedUlb("Ulb Allocated " + Run);
+            Limit(ulb, "2026-2027", 50000, 5000, 2000);
+            Authorize(0, ulb, "50000", "1", 2);
+            UserDb.Scalar("insert into ulbfundallocation (ulbid, financialyear, amount, anoeamount, iecamount, projectamount, outstandingamount, anoeoutstanding, iecoutstanding, projectoutstanding) " +
+                          "values (:0, '2026-2027', 20000, 2000, 1000, 17000, 15000, 1500, 1000, 12500) returning id", ulb);
+
+            var year = Api.Get("/api/ULBFundManagementApi/GetULBFundAllocated?UserId=" + Admin1 + "&Id=" + Enc(ulb.ToString()) + "&FinancialYear=2026-2027&PageNo=" + Enc("1") +
+                               "&PageSize=" + Enc("10") + "&SortOrder=").Single();
+            Assert.Equal("50000.00", (string)year["SanctionBudget"]);
+            Assert.Equal("20000.00", (string)year["AllocatedFund"]);
+            Assert.Equal("5000.00", (string)year["UtilizedAmount"]);
+            Assert.Equal("30000.00", (string)year["FundToBeReceived"]);
+            Assert.Equal("1000.00", (string)year["ULBANOEAmount"]); // the approved A&OE part
+            Assert.Equal(1, (int)year["ULBFundAllocatedCount"]);
+            Assert.Empty(Api.Get("/api/ULBFundManagementApi/GetULBFundAllocated?UserId=" + Admin1 + "&Id=" + Enc(ulb.ToString()) + "&FinancialYear=2025-2026&PageNo=" + Enc("1") +
+                                 "&PageSize=" + Enc("10") + "&SortOrder="));
+
+            var detail = Api.Get("/api/ULBFundManagementApi/GetAllocatedFundDetails?Id=" + Enc(ulb.ToString()) + "&fy=2026-2027").Single();
+            Assert.Equal("20000.00", (string)detail["AllocatedBudgetAmount"]);
+            Assert.Equal("15000.00", (string)detail["OutstandingAmount"]);
+            Assert.Single(Api.Get("/api/ULBFundManagementApi/GetAllocatedFundDetails?Id=" + Enc(ulb.ToString()) + "&fy=")); // every year
+        }
     }
 }
