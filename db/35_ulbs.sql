@@ -6,7 +6,9 @@
 -- 7 (delete); the checker answers with status 1 / review 2 (add approved), 0 / 3 (add rejected),
 -- 1 / 5 (edit approved), 1 / 6 (edit rejected), 0 / 8 (delete approved), 1 / 9 (delete rejected).
 -- An edit waits in the *edit table beside the master until the checker approves or rejects it.
--- A user whose usermaster row names no ULB (ulbid, ulbids) sees every ULB; a ULB user sees his own.
+-- A ULB belongs to the customer of the user who makes it (usermaster.bankcorpuser). A user whose
+-- usermaster row names his ULBs (ulbid, ulbids) sees those; a customer's user sees the customer's
+-- ULBs; a bank user sees every ULB.
 
 -- ---------------------------------------------------------------------------------------------
 -- Tables
@@ -23,6 +25,7 @@ create table if not exists ulbmaster (
     districtid       int,                    -- LGD district code id
     tax_allocation   int not null default 0,
     audit_allocation int not null default 0,
+    customerid       int,                    -- customermaster.custpkid
     status           int not null default 2, -- 1 active, 0 inactive, 2 waiting for the checker
     reviewstatus     int not null default 1,
     isdelete         int not null default 0,
@@ -87,9 +90,13 @@ create table if not exists ulbchildlimit (
     updateddate  timestamp
 );
 
--- Users may name their ULB and ULB child (the users area saves them).
+alter table ulbmaster add column if not exists customerid int; -- on a database loaded before it came
+create index if not exists ulbmaster_customerid_idx on ulbmaster (customerid);
+
+-- Users may name their ULB and ULB child and belong to a customer (the users area saves them).
 alter table usermaster add column if not exists ulbchildid int;
-alter table usermaster add column if not exists ulbids varchar(500);
+alter table usermaster add column if not exists ulbids varchar(1000);
+alter table usermaster add column if not exists bankcorpuser int not null default 0;
 
 -- ---------------------------------------------------------------------------------------------
 -- Helpers
@@ -124,20 +131,22 @@ language sql stable as $$
     select coalesce((select firstname from usermaster where userid = p_userid), '')
 $$;
 
--- The ULBs a user may see: his own (ulbid, ulbids), or every one when he names none.
+-- The ULBs a user may see: his own (ulbid, ulbids), else his customer's, else every one.
 create or replace function lms35_userulbs(p_userid int) returns setof int
 language plpgsql stable as $$
 declare
     u record;
 begin
-    select coalesce(ulbid, 0) as ulbid, coalesce(ulbids, '') as ulbids into u
-      from usermaster where userid = p_userid;
-    if not found or (u.ulbid = 0 and btrim(u.ulbids) = '') then
-        return query select id from ulbmaster;
-    else
+    select coalesce(ulbid, 0) as ulbid, coalesce(ulbids, '') as ulbids, coalesce(bankcorpuser, 0) as customerid
+      into u from usermaster where userid = p_userid;
+    if found and (u.ulbid <> 0 or btrim(u.ulbids) <> '') then
         return query select id from ulbmaster
                       where id = u.ulbid
                          or id::text = any (string_to_array(regexp_replace(u.ulbids, '\s', '', 'g'), ','));
+    elsif found and u.customerid <> 0 then
+        return query select id from ulbmaster where customerid = u.customerid;
+    else
+        return query select id from ulbmaster;
     end if;
 end $$;
 
@@ -183,10 +192,12 @@ begin
             v_msg := 'ULB name already exists';
         else
             insert into ulbmaster (ulbid, ulbname, population, area, longitude, latitude, stateid, districtid,
-                                   tax_allocation, audit_allocation, status, reviewstatus, createdby)
+                                   tax_allocation, audit_allocation, customerid, status, reviewstatus, createdby)
             values (p_ulbid, btrim(p_ulbname), p_population, p_area, p_longitude, p_latitude,
                     lms35_int(p_stateid), lms35_int(p_districtid), coalesce(lms35_int(p_tax_allocation), 0),
-                    coalesce(lms35_int(p_audit_allocation), 0), v_status, v_review, lms35_int(p_createdby))
+                    coalesce(lms35_int(p_audit_allocation), 0),
+                    (select nullif(bankcorpuser, 0) from usermaster where userid = lms35_int(p_createdby)),
+                    v_status, v_review, lms35_int(p_createdby))
             returning id into v_id;
             v_msg := case when v_status = 2 then 'ULB details have been sent to checker for review'
                           else 'ULB details saved successfully' end;
@@ -1199,4 +1210,50 @@ begin
           from ulbfundallocation a
          where a.ulbid = v_id and (coalesce(v_fy, '') = '' or a.financialyear = v_fy)
          order by a.allocateddate, a.id;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- States and districts of the ULB form (the LGD codes of the customers area)
+-- ---------------------------------------------------------------------------------------------
+-- The states: those of the user's ULBs when he is bound to ULBs, else every one.
+create or replace function getactivestatemaster(p_userid int, p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_bound boolean := exists (select 1 from usermaster where userid = p_userid
+                                  and (coalesce(ulbid, 0) <> 0 or coalesce(ulbids, '') <> ''));
+begin
+    open p_cursor for
+        select s.statelgdcodeid as "STATELGDCODEID", s.statename as "STATENAME"
+          from lgdstatecode s
+         where not v_bound
+            or s.statelgdcodeid in (select m.stateid from ulbmaster m where m.id in (select lms35_userulbs(p_userid)))
+         order by s.statename;
+end $$;
+
+-- The districts: those of the user's ULBs when he is bound to ULBs, else every one.
+create or replace function getactivedistrictmaster(p_userid int, p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_bound boolean := exists (select 1 from usermaster where userid = p_userid
+                                  and (coalesce(ulbid, 0) <> 0 or coalesce(ulbids, '') <> ''));
+begin
+    open p_cursor for
+        select d.districtlgdcodeid as "DISTRICTLGDCODEID", d.districtname as "DISTRICTNAME",
+               d.districtlgdcode as "DISTRICTLGDCODE", d.statelgdcode as "STATELGDCODE"
+          from lgddistrictcode d
+         where not v_bound
+            or d.districtlgdcodeid in (select m.districtid from ulbmaster m where m.id in (select lms35_userulbs(p_userid)))
+         order by d.districtname;
+end $$;
+
+-- The districts of a state, chosen by its id in the state list (STATELGDCODEID).
+create or replace function get_districts_by_state(p_stateid int, p_result inout refcursor)
+language plpgsql as $$
+begin
+    open p_result for
+        select d.districtlgdcodeid as "DISTRICTLGDCODEID", d.districtname as "DISTRICTNAME",
+               d.districtlgdcode as "DISTRICTLGDCODE", d.statelgdcode as "STATELGDCODE"
+          from lgddistrictcode d join lgdstatecode s on s.statelgdcode = d.statelgdcode
+         where s.statelgdcodeid = p_stateid
+         order by d.districtname;
 end $$;

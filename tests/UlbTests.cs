@@ -338,5 +338,49 @@ namespace LMSBankApi.Tests
             Assert.Equal("15000.00", (string)detail["OutstandingAmount"]);
             Assert.Single(Api.Get("/api/ULBFundManagementApi/GetAllocatedFundDetails?Id=" + Enc(ulb.ToString()) + "&fy=")); // every year
         }
+
+        /// <summary>A user bound to a ULB, a ULB child or a customer (as the users area saves them).</summary>
+        static int User(string tag, int? ulb, int? child, int customer)
+        {
+            return Convert.ToInt32(UserDb.Scalar("insert into usermaster (username, email, usertype, ulbid, ulbchildid, bankcorpuser) values (:0, :1, 2, :2, :3, :4) returning userid",
+                                                 "ulbtests" + tag, "ulbtests" + tag + Run + "@lmsbank.local", ulb, child, customer));
+        }
+
+        [Fact]
+        public void UlbLists_AUserSeesHisOwnUlbAndChildOrHisCustomersUlbs()
+        {
+            int mine = ApprovedUlb("Ulb Scope Mine " + Run);
+            int other = ApprovedUlb("Ulb Scope Other " + Run);
+            var children = Api.Get("/api/ULBMasterApi/GetULBChildData?ulbId=" + Enc(mine.ToString()));
+            int zone = int.Parse((string)children.First(c => (string)c["Type"] == "2")["Id"]);
+            int customer = (int)(DateTime.Now.Ticks % 1000000) + 1000000;
+            int ulbUser = User("ulb", mine, null, 0), childUser = User("child", mine, zone, 0), customerUser = User("cust", null, null, customer);
+            try
+            {
+                var list = Api.Get("/api/ULBMasterApi/GetULBList?userid=" + Enc(ulbUser.ToString())).Single();
+                Assert.Equal(mine.ToString(), (string)list["Id"]);
+                Assert.Equal(1, (int)list["IsUserUlbUser"]);
+                Assert.True((bool)list["parentTran"]);
+                Assert.Equal(2, Api.Get("/api/ULBMasterApi/Get_User_ULB_Details_For_Payment?ulbId=" + mine + "&userid=" + Enc(ulbUser.ToString())).Count());
+                Assert.Empty(Api.Get("/api/ULBMasterApi/Get_User_ULB_Details_For_Payment?ulbId=" + other + "&userid=" + Enc(ulbUser.ToString())));
+
+                var childList = Api.Get("/api/ULBMasterApi/GetULBList?userid=" + Enc(childUser.ToString())).Single();
+                Assert.Equal(1, (int)childList["IsUserChildUser"]);
+                Assert.False((bool)childList["parentTran"]);
+                Assert.Equal(zone, (int)Api.Get("/api/ULBMasterApi/GetUlbChildDetailsbyUlbAndUserId?ulbId=" + mine + "&userid=" + Enc(childUser.ToString())).Single()["Id"]);
+                Assert.Equal(zone, (int)Api.Get("/api/ULBMasterApi/GetULBListDashboard?userid=" + Enc(childUser.ToString())).Single()["UlbChild"].Single()["Id"]);
+
+                // a ULB made by a customer's user belongs to that customer
+                Assert.Empty(Api.Get("/api/WardMasterApi/GetULBsList?UserId=" + Enc(customerUser.ToString())));
+                string name = "Ulb Scope Customer " + Run;
+                Save(new { Id = "0", ULBName = name, Status = "1", ReviewStatus = "2", CreatedBy = customerUser.ToString() });
+                Assert.Equal(name, (string)Api.Get("/api/WardMasterApi/GetULBsList?UserId=" + Enc(customerUser.ToString())).Single()["ULBName"]);
+                Assert.Equal("No data found", (string)Api.Get("/api/ULBMasterApi/GetUlbListByUserForReports?userId=" + Enc(User("none", -1, null, 0).ToString()))["Message"]);
+            }
+            finally
+            {
+                UserDb.Scalar("delete from usermaster where username like 'ulbtests%' and email like :0 returning userid", "%" + Run + "@lmsbank.local");
+            }
+        }
     }
 }
