@@ -156,12 +156,17 @@ language sql stable as $$
     select nullif(ulbchildid, 0) from usermaster where userid = p_userid
 $$;
 
--- "Column [asc|desc]" as the grids send it, when the column is one of the result's; else the default.
+-- "Column [asc|desc]" when the column is one of the result's, or a bare "asc"/"desc" for the
+-- default column; else the default order.
 create or replace function lms35_orderby(p_sort text, p_columns text[], p_default text) returns text
 language plpgsql immutable as $$
 declare
     m text[];
 begin
+    if lower(btrim(coalesce(p_sort, ''))) in ('asc', 'desc') then
+        -- a bare direction turns the default order
+        return regexp_replace(p_default, '\s(asc|desc)$', '') || ' ' || lower(btrim(p_sort));
+    end if;
     m := regexp_match(btrim(coalesce(p_sort, '')), '^([A-Za-z_0-9]+)(\s+(asc|desc))?$', 'i');
     if m is null or not (lower(m[1]) = any (p_columns)) then
         return p_default;

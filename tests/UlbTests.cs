@@ -108,6 +108,7 @@ namespace LMSBankApi.Tests
             var rows = Wards(number, "WardName desc");
             Assert.Equal(new[] { "South", "North" }, rows.Select(r => (string)r["WardName"]));
             Assert.Equal(2, (int)rows[0]["WardListCount"]);
+            Assert.Equal("North", (string)Wards(number, "asc")[0]["WardName"]); // oldest first
             Assert.Equal("System", (string)rows[1]["CreatedName"]);
             var export = Api.Get("/api/WardMasterApi/GetWardMasterExport?id=" + Admin1 + "&WardId=0&WardNumber=" + number + "&WardName=North&ULB=&Status=&CreatedDate=&CreatedBy=&RequestType=");
             Assert.Equal(ulb.ToString(), (string)export.Single()["ULB"]);
