@@ -14,7 +14,7 @@ namespace LMSBankApi.Tests
         static object Master(string id, string name, string status, string review)
         {
             return new { Id = id, ULBID = "U" + Run, ULBName = name, Population = "12000", Area = "35", Longitude = "72.8", Latitude = "19.0",
-                         Status = status, ReviewStatus = review, CreatedBy = "1", UpdatedBy = "1", StateId = "27", DistrictId = "519",
+                         Status = status, ReviewStatus = review, CreatedBy = "1", UpdatedBy = "1", StateId = "1", DistrictId = "2",
                          Tax_allocation = true, Audit_allocation = false };
         }
 
@@ -364,6 +364,8 @@ namespace LMSBankApi.Tests
                 Assert.True((bool)list["parentTran"]);
                 Assert.Equal(2, Api.Get("/api/ULBMasterApi/Get_User_ULB_Details_For_Payment?ulbId=" + mine + "&userid=" + Enc(ulbUser.ToString())).Count());
                 Assert.Empty(Api.Get("/api/ULBMasterApi/Get_User_ULB_Details_For_Payment?ulbId=" + other + "&userid=" + Enc(ulbUser.ToString())));
+                Assert.Equal("Maharashtra", (string)Api.Get("/api/ULBMasterApi/GetStateList?userid=" + ulbUser).Single()["StateName"]);
+                Assert.Equal("Pune", (string)Api.Get("/api/ULBMasterApi/GetDistrictList?userid=" + ulbUser).Single()["DistrictName"]);
 
                 var childList = Api.Get("/api/ULBMasterApi/GetULBList?userid=" + Enc(childUser.ToString())).Single();
                 Assert.Equal(1, (int)childList["IsUserChildUser"]);
@@ -382,6 +384,16 @@ namespace LMSBankApi.Tests
             {
                 UserDb.Scalar("delete from usermaster where username like 'ulbtests%' and email like :0 returning userid", "%" + Run + "@lmsbank.local");
             }
+        }
+
+        [Fact]
+        public void StatesAndDistricts_ForTheUlbForm()
+        {
+            Assert.Contains(Api.Get("/api/ULBMasterApi/GetStateList?userid=1"), st => (string)st["StateName"] == "Gujarat" && (string)st["StateId"] == "2");
+            Assert.Contains(Api.Get("/api/ULBMasterApi/GetDistrictList?userid=1"), d => (string)d["DistrictName"] == "Surat" && (string)d["StateLgdCode"] == "24");
+            var maharashtra = Api.Get("/api/ULBMasterApi/getDistrictListByState?stateId=1").Select(d => (string)d["DistrictName"]);
+            Assert.Equal(new[] { "Mumbai", "Nagpur", "Pune" }, maharashtra);
+            Assert.Empty(Api.Get("/api/ULBMasterApi/getDistrictListByState?stateId=999"));
         }
     }
 }
