@@ -19,7 +19,10 @@ namespace LMSBankApi.DAL
 
         public static DataTable GetDataTable(string procedureName, SqlCommand command, string tableName = "")
         {
-            return ClsOracleDataBase.GetDataTable(procedureName, ToOracle(command), tableName);
+            OracleCommand oracleCommand = ToOracle(command);
+            DataTable table = ClsOracleDataBase.GetDataTable(procedureName, oracleCommand, tableName);
+            CopyOutputs(oracleCommand, command);
+            return table;
         }
 
         public static DataTable GetDataTableTransaction(string procedureName, SqlCommand command, string tableName = "")
@@ -29,7 +32,10 @@ namespace LMSBankApi.DAL
 
         public static DataSet GetDataSet(string procedureName, SqlCommand command)
         {
-            return ClsOracleDataBase.GetDataSet(procedureName, ToOracle(command));
+            OracleCommand oracleCommand = ToOracle(command);
+            DataSet dataSet = ClsOracleDataBase.GetDataSet(procedureName, oracleCommand);
+            CopyOutputs(oracleCommand, command);
+            return dataSet;
         }
 
         public static DataSet GetDataSetTransaction(string procedureName, SqlCommand command)

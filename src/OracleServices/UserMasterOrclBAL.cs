@@ -1414,7 +1414,7 @@ namespace LMSBankApi.OracleServices
                     Direction = ParameterDirection.Output
                 };
                 cmd.Parameters.Add(outputParam);
-                cmd.ExecuteNonQuery();
+                ClsOracleDataBase.ExecuteNonQuery("GetConcatenatedUsers", cmd);
 
                 string concatenatedItems = outputParam.Value.ToString();
                 if (!string.IsNullOrEmpty(concatenatedItems))

@@ -162,17 +162,17 @@ namespace LMSBankApi.Services
                 // Write Information log
                 CommanCls.informationLog("UserMasterBAL", "UserRegisteration", "User Registration process start", "Step 2");
                 cmd = new SqlCommand();
-                cmd.Parameters.AddWithValue("@FirstName", objuser.FirstName);
-                cmd.Parameters.AddWithValue("@MiddleName", objuser.MiddleName);
-                cmd.Parameters.AddWithValue("@LastName", objuser.LastName);
+                cmd.Parameters.AddWithValue("@FirstName", ObjclsEncr.Encrypt(objuser.FirstName));
+                cmd.Parameters.AddWithValue("@MiddleName", ObjclsEncr.Encrypt(objuser.MiddleName));
+                cmd.Parameters.AddWithValue("@LastName", ObjclsEncr.Encrypt(objuser.LastName));
                 cmd.Parameters.AddWithValue("@Password", ObjclsEncr.Encrypt(objuser.Password));
 
                 cmd.Parameters.AddWithValue("@Gender", objuser.Gender);
-                cmd.Parameters.AddWithValue("@BirthDate", objuser.BirthDate);
+                cmd.Parameters.AddWithValue("@BirthDate", ObjclsEncr.Encrypt(objuser.BirthDate));
 
-                cmd.Parameters.AddWithValue("@Email", objuser.EmailId);
-                cmd.Parameters.AddWithValue("@MobileNumber", objuser.MobileNumber);
-                cmd.Parameters.AddWithValue("@AltMobileNumber", objuser.AltMobileNumber);
+                cmd.Parameters.AddWithValue("@Email", ObjclsEncr.Encrypt(objuser.EmailId));
+                cmd.Parameters.AddWithValue("@MobileNumber", ObjclsEncr.Encrypt(objuser.MobileNumber));
+                cmd.Parameters.AddWithValue("@AltMobileNumber", ObjclsEncr.Encrypt(objuser.AltMobileNumber));
 
                 cmd.Parameters.AddWithValue("@Address", objuser.Address);
                 cmd.Parameters.AddWithValue("@AltAddress", objuser.AltAddress);

@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using LMSBankApi.DAL;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace LMSBankApi.Tests
+{
+    /// <summary>The jobs of api/UserMasterApi, driven through the host. Every user is made by the save job.</summary>
+    public class UserTests
+    {
+        static readonly clsEncr Enc = new clsEncr();
+        static readonly string Admin = Api.Field("1");
+        static int seq;
+
+        static string F(string plain) { return Api.Field(plain); }
+        static string Plain(JToken field) { return Enc.DecryptStringAES((string)field); }
+        static string Stored(string plain) { return Enc.Encrypt(plain); }
+
+        static string Job(string job, params string[] nameValues)
+        {
+            var query = new List<string>();
+            for (int i = 0; i < nameValues.Length; i += 2) query.Add(nameValues[i] + "=" + Uri.EscapeDataString(nameValues[i + 1] ?? ""));
+            return "/api/UserMasterApi/" + job + "?" + string.Join("&", query);
+        }
+
+        /// <summary>A new user as the user form sends it; names, e-mail and mobile are unique to the run.</summary>
+        class User
+        {
+            public string Id;   // plain
+            public string Email, Mobile, First, Password = "Welcome@123";
+            public JObject Form;
+
+            public User(string role = "1")
+            {
+                string tag = DateTime.Now.Ticks.ToString().Substring(8) + (++seq);
+                Email = "u" + tag + "@users.test";
+                Mobile = "7" + tag.PadLeft(9, '0').Substring(tag.Length > 9 ? tag.Length - 9 : 0);
+                First = "Usr" + tag;
+                Form = new JObject
+                {
+                    ["UserId"] = "0", ["RoleId"] = new JArray(new JObject { ["RoleId"] = role }), ["UserName"] = First,
+                    ["FirstName"] = First, ["MiddleName"] = "", ["LastName"] = "Tester", ["Password"] = Password,
+                    ["Gender"] = "F", ["BirthDate"] = "1990-05-01", ["EmailId"] = Email, ["EmailId2"] = "",
+                    ["AdUserId"] = "", ["MobileNumber"] = Mobile, ["AltMobileNumber"] = "", ["TransactionLimit"] = "5000",
+                    ["CountryId"] = 1, ["StateId"] = 1, ["CityId"] = 1, ["Pincode"] = "400001", ["IsActive"] = "1",
+                    ["limit"] = "", ["UserType"] = "2", ["BankCorpUser"] = "0", ["BranchUser"] = "0",
+                    ["CreatedBy"] = Admin, ["UpdatedBy"] = Admin, ["loggedInUser"] = Admin, ["reviewStatus"] = 1,
+                    ["NetBankingLoginId"] = "", ["ULBID"] = "", ["ULBChildID"] = "", ["EMPDESIGNATION"] = "Clerk",
+                    ["EMPGRADE"] = "A", ["AssociatedAcNoCustomer"] = new JArray()
+                };
+            }
+
+            public JToken Save(int reviewStatus = 1)
+            {
+                Form["reviewStatus"] = reviewStatus;
+                var saved = Api.Post("/api/UserMasterApi/SaveUserMasterDetails", Form);
+                if (Id == null && !((string)saved["msg"]).Contains("exist")) Id = Plain(saved["UserId"]);
+                Form["UserId"] = Id;
+                return saved;
+            }
+
+            public object Column(string column) { return UserDb.Scalar("select " + column + " from usermaster where userid = :0", int.Parse(Id)); }
+
+            public void Authorize(int status)
+            {
+                Api.Get(Job("UserMasterBulkAuthorize", "UserId", Admin, "UserMasterId", F(Id), "ReviewStatus", F(Column("reviewstatus").ToString()), "Status", F(status.ToString())));
+            }
+
+            public HttpStatusCode SignIn(string password = null) { return Api.RequestToken(Email, password ?? Password).StatusCode; }
+        }
+
+        static User Approved(string role = "1")
+        {
+            var u = new User(role);
+            u.Save();
+            u.Authorize(2);
+            return u;
+        }
+
+        [Fact]
+        public void SaveUserMasterDetails_StoresTheUserAsSignInReadsIt_AndApprovalLetsItSignIn()
+        {
+            var u = new User();
+            var saved = u.Save();
+            Assert.Equal("User details Saved Successfully", (string)saved["msg"]);
+            Assert.Equal(Stored(u.Email), u.Column("email"));
+            Assert.Equal(Stored(u.Password), u.Column("password"));
+            Assert.Equal(HttpStatusCode.BadRequest, u.SignIn());   // awaiting approval
+            u.Authorize(2);
+            Assert.Equal(2, Convert.ToInt32(u.Column("reviewstatus")));
+            Assert.Equal(HttpStatusCode.OK, u.SignIn());
+        }
+
+        [Fact]
+        public void SaveUserMasterDetails_RefusesATakenEmailOrMobileAndAWeakPassword()
+        {
+            var u = Approved();
+            var again = new User { Email = u.Email };
+            again.Form["EmailId"] = u.Email;
+            Assert.Equal("Email Id already exists", (string)again.Save()["msg"]);
+            var mobile = new User();
+            mobile.Form["MobileNumber"] = u.Mobile;
+            Assert.Equal("Mobile Number already exists", (string)mobile.Save()["msg"]);
+            var weak = new User();
+            weak.Form["Password"] = "weak";
+            Assert.Equal("-1", (string)weak.Save()["UserId"]);
+        }
+
+        [Fact]
+        public void GetUserData_ListsFiltersAndCountsUsers_GetEditedUserDataGivesOne()
+        {
+            var u = Approved();
+            var list = Api.Get(Job("GetUserData", "id", F("0"), "loginUserId", Admin, "PageNo", F("1"), "PageSize", F("10"),
+                "UserName", "", "Email", F(u.Email), "Mobile", "", "UserType", "", "CreatedBy", "", "CreatedDate", "", "RequestType", "",
+                "Status", "", "SortOrder", "", "flag", ""));
+            var row = list.Single();
+            Assert.Equal(u.Id, Plain(row["UserId"]));
+            Assert.Equal(u.First, (string)row["FirstName"]);
+            Assert.Equal(u.Mobile, Plain(row["MobileNumber"]));
+            Assert.Equal(1, (int)row["UserlistCount"]);
+            Assert.Equal("Administrator", Plain(row["RoleNames"]));
+            Assert.Equal("System", (string)row["CreatedName"]);
+
+            var all = Api.Get(Job("GetUserData", "id", F("0"), "loginUserId", Admin, "PageNo", F("1"), "PageSize", F("2"),
+                "UserName", "", "Email", "", "Mobile", "", "UserType", "", "CreatedBy", "", "CreatedDate", "", "RequestType", "", "Status", "", "SortOrder", "", "flag", ""));
+            Assert.Equal(2, all.Count());
+            Assert.True((int)all[0]["UserlistCount"] >= 3);
+
+            var edited = Api.Get(Job("GetEditedUserData", "id", F(u.Id), "flag", "Get")).Single();
+            Assert.Equal(u.Email, Plain(edited["EmailId"]));
+            Assert.Equal("1990-05-01", Plain(edited["BirthDate"]));
+            Assert.Equal("5000.00", (string)edited["TransactionLimit"]);
+            Assert.Equal("Clerk", (string)edited["EMPDESIGNATION"]);
+        }
+
+        [Fact]
+        public void GetUserListForExport_AndGetUserList_IncludeTheUser()
+        {
+            var u = Approved();
+            var export = Api.Get(Job("GetUserListForExport", "UserId", Admin));
+            Assert.Contains(export, r => (string)r["EmailId"] == u.Email && (string)r["UserName"] == u.First + " Tester");
+            var list = Api.Get(Job("GetUserList", "UserId", Admin));
+            Assert.Null((string)list[0]["ErrorMsg"]);
+            Assert.Contains(list, r => Plain(r["UserId"]) == u.Id);
+        }
+
+        [Fact]
+        public void Edit_AwaitsApproval_KeepsTheOldRoles_AndARejectionPutsThemBack()
+        {
+            int role2 = Convert.ToInt32(UserDb.Scalar("insert into rolemaster (rolename) values (:0) returning roleid", "UserTestsRole" + DateTime.Now.Ticks));
+            var u = Approved();
+            u.Form["RoleId"] = new JArray(new JObject { ["RoleId"] = role2.ToString() });
+            u.Form["LastName"] = "Edited";
+            Assert.Equal("User details Updated Successfully", (string)u.Save()["msg"]);
+            Assert.Equal(4, Convert.ToInt32(u.Column("reviewstatus")));
+            Assert.Equal(Stored("Edited"), u.Column("lastname"));
+            Func<string, string[]> roles = job => Api.Get(Job(job, "UserId", F(u.Id))).Select(r => Plain(r["RoleId"])).ToArray();
+            Assert.Equal(new[] { role2.ToString() }, roles("GetRoleByuserId"));
+            Assert.Equal(new[] { "1" }, roles("GetOldRoleByuserId"));
+            Assert.Equal(Stored("Tester"), UserDb.Scalar("select oldvalue from useraudithistory where userid = :0 and fieldname = 'LastName'", int.Parse(u.Id)));
+
+            Api.Post(Job("BulkUserAuthorize", "userID", Admin, "AuthorizeStatus", "3"),
+                new[] { new { UserId = F(u.Id), reviewStatus = 4 } });
+            Assert.Equal(6, Convert.ToInt32(u.Column("reviewstatus")));
+            Assert.Equal(new[] { "1" }, roles("GetRoleByuserId"));
+            Assert.Equal(HttpStatusCode.OK, u.SignIn());   // a rejected edit may still sign in
+        }
+
+        [Fact]
+        public void GetCreatedNUpdatedUserMaster_NamesTheMakerAndTheDates()
+        {
+            var u = Approved();
+            var dates = Api.Get(Job("GetCreatedNUpdatedUserMaster", "userId", F(u.Id)));
+            Assert.Equal("System Administrator", (string)dates[0]["UserName"]);
+            Assert.StartsWith(DateTime.Now.ToString("dd-MM-yyyy"), (string)dates[0]["CreatedDate"]);
+            Assert.StartsWith(DateTime.Now.ToString("dd-MM-yyyy"), (string)dates[1]["UpdatedDate"]);
+        }
+
+        [Fact]
+        public void DeleteUserMasterById_AsksForDeletion_ApprovalDeletesAndQueuesTheMakersEmail()
+        {
+            var u = Approved();
+            Assert.Equal("You cannot delete your own user", (string)Api.Get(Job("DeleteUserMasterById", "id", Admin, "loggedinUserId", Admin)));
+            var maker = Approved();
+            maker.SignIn();
+            Assert.Equal("User Delete Request Sent Successfully", (string)Api.Get(Job("DeleteUserMasterById", "id", F(u.Id), "loggedinUserId", F(maker.Id))));
+            Assert.Equal(7, Convert.ToInt32(u.Column("reviewstatus")));
+            Assert.Equal("User Delete Request Approved Successfully", (string)u.Save(8)["msg"]);
+            Assert.Equal(1, Convert.ToInt32(u.Column("isdelete")));
+            Assert.Equal(HttpStatusCode.BadRequest, u.SignIn());
+            Assert.Equal("User does not exist", (string)Api.Get(Job("DeleteUserMasterById", "id", F(u.Id), "loggedinUserId", Admin)));
+            Assert.Equal("Delete Request has Been Approved For " + u.First + " Tester",
+                UserDb.Scalar("select body from emailalerts where alerttypeid = :0 order by alertid desc", maker.Id));
+        }
+
+        [Fact]
+        public void Passwords_GetUpdateAndHistoryCheck()
+        {
+            var u = Approved();
+            Assert.Equal(u.Password, Plain(Api.Get(Job("GetUserPassword", "userId", F(u.Id)))));
+            Func<string, string, string> update = (current, next) =>
+                (string)Api.Post(Job("UpdatePassword", "userId", F(u.Id), "currentPass", F(current), "password", F(next)), null);
+            Assert.Equal("ERROR : Current password is incorrect", update("Wrong@1234", "Newpass@123"));
+            Assert.Equal("ERROR : New password must not be the same as any of the last 3 passwords", update(u.Password, u.Password));
+            Assert.Equal("Updated successfully", update(u.Password, "Newpass@123"));
+            Assert.Equal(HttpStatusCode.OK, u.SignIn("Newpass@123"));
+            Assert.True((bool)Api.Get(Job("fnUserPasswordExist", "Password", F(u.Password), "UserId", F(u.Id))));
+            Assert.False((bool)Api.Get(Job("fnUserPasswordExist", "Password", F("Never@1234"), "UserId", F(u.Id))));
+        }
+
+        [Fact]
+        public void UnlockUser_LetsALockedUserSignInAgain()
+        {
+            var u = Approved();
+            for (int i = 0; i < 3; i++) u.SignIn("Wrong@1234");
+            Assert.Equal(1, Convert.ToInt32(u.Column("userlocked")));
+            Assert.Equal(HttpStatusCode.BadRequest, u.SignIn());
+            Assert.Equal("User unlocked successfully", (string)Api.Get(Job("UnlockUser", "userId", F(u.Id))));
+            Assert.Equal(HttpStatusCode.OK, u.SignIn());
+        }
+
+        [Fact]
+        public void MobileEmailAndNetBankingChecks_FindOnlyOtherUsers()
+        {
+            var u = Approved();
+            u.Form["NetBankingLoginId"] = "nb" + u.First;
+            u.Save();
+            Func<string, string, string, int> exists = (id, email, mobile) =>
+                (int)Api.Get(Job("UDPISMOBILEEXISTS", "UserId", F(id), "Email", F(email), "Mobile", F(mobile), "userLogin", "nobody"));
+            Assert.Equal(1, exists("0", u.Email, "7000000000"));
+            Assert.Equal(2, exists("0", "free@users.test", u.Mobile));
+            Assert.Equal(0, exists(u.Id, u.Email, u.Mobile));
+            Assert.Equal(1, (int)Api.Get(Job("fnIsMobileExistsEditMode", "UserId", "0", "Mobile", Stored(u.Mobile))));
+            Assert.Equal(0, (int)Api.Get(Job("fnIsMobileExistsEditMode", "UserId", u.Id, "Mobile", Stored(u.Mobile))));
+            var other = new User();
+            other.Form["NetBankingLoginId"] = "nb" + u.First;
+            Assert.Equal("NetBanking Login Id already exists, Please enter new NetBanking Login Id.", (string)other.Save()["msg"]);
+        }
+
+        [Fact]
+        public void UserRegisteration_StoresANewUserOnceAndRefusesTheEmailAgain()
+        {
+            var u = new User();
+            var form = new { FirstName = u.First, MiddleName = "", LastName = "Tester", Password = u.Password, Gender = "M",
+                BirthDate = "1991-02-03", EmailId = u.Email, MobileNumber = u.Mobile, AltMobileNumber = "", Address = "Street 1",
+                AltAddress = "", CountryId = 1, StateId = 1, CityId = 1, Pincode = "400001" };
+            int id = int.Parse((string)Api.Post("/api/UserMasterApi/UserRegisteration", form)["UserId"]);
+            Assert.True(id > 2);
+            Assert.Equal(Stored(u.Email), UserDb.Scalar("select email from usermaster where userid = :0", id));
+            Assert.Equal(Stored(u.Password), UserDb.Scalar("select password from usermaster where userid = :0", id));
+            Assert.Equal("-1", (string)Api.Post("/api/UserMasterApi/UserRegisteration", form)["UserId"]);
+        }
+
+        [Fact]
+        public void DesignationAndGradeLists_GiveTheirEntries()
+        {
+            Assert.Contains(Api.Get("/api/UserMasterApi/GetDesignationList"), d => (string)d["Name"] == "Clerk");
+            Assert.Contains(Api.Get("/api/UserMasterApi/GetGradeList"), g => (string)g["Value"] == "A");
+        }
+
+        [Fact]
+        public void AddUserRoleAccessForAccount_KeepsTheRoleOfTheUserForTheAccount()
+        {
+            var u = Approved();
+            Api.Post("/api/UserMasterApi/AddUserRoleAccessForAccount",
+                new { UserRoleAccessDetails = new[] { new { UserId = int.Parse(u.Id), AccountId = 77, RoleId = 1 } } });
+            Assert.Equal(1, Convert.ToInt32(UserDb.Scalar("select roleid from useraccountroleaccess where userid = :0 and accountid = 77", int.Parse(u.Id))));
+        }
+
+        [Fact]
+        public void UserFiles_PostedFileCanBeDownloaded()
+        {
+            var content = new MultipartFormDataContent();
+            content.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("user file")), "file", "idproof.txt");
+            var response = Api.Send(HttpMethod.Post, "/api/UserMasterApi/PostUserFile", null, content);
+            string name = (string)JToken.Parse(response.Content.ReadAsStringAsync().Result);
+            Assert.StartsWith("idproof_", name);
+            var download = Api.Send(HttpMethod.Get, Job("DownloadUserFile", "filename", name), Api.AdminToken);
+            Assert.Equal("user file", download.Content.ReadAsStringAsync().Result);
+            Assert.Equal("not found", (string)Api.Get(Job("DownloadUserFile", "filename", "../Web.config")));
+        }
+    }
+}
