@@ -114,6 +114,56 @@ insert into empgrade (name, value) values
     ('Grade A', 'A'), ('Grade B', 'B'), ('Grade C', 'C'), ('Grade D', 'D')
 on conflict do nothing;
 
+-- clsEncr.Encrypt in the database, for the values that the code hands over in plain text but
+-- stores encrypted everywhere else (the bulk upload, the e-mail and mobile checks of the upload and
+-- of the edit form): AES-256-CBC, PKCS7, over UTF-16LE text, key and IV the first 48 bytes of
+-- PBKDF2-HMAC-SHA1 (1000 rounds) of the settings EncryptionKey and EncryptionSalt of Web.config.
+create extension if not exists pgcrypto;
+
+create or replace function lms_pbkdf2_sha1(p_pass bytea, p_salt bytea, p_iter int, p_len int) returns bytea
+language plpgsql immutable as $$
+declare
+    v_out bytea := ''::bytea;
+    v_block int := 1;
+    u bytea;
+    t bit(160);
+begin
+    while length(v_out) < p_len loop
+        u := hmac(p_salt || int4send(v_block), p_pass, 'sha1');
+        t := ('x' || encode(u, 'hex'))::bit(160);
+        for i in 2..p_iter loop
+            u := hmac(u, p_pass, 'sha1');
+            t := t # ('x' || encode(u, 'hex'))::bit(160);
+        end loop;
+        v_out := v_out || decode((select string_agg(lpad(to_hex(substring(t from w * 32 + 1 for 32)::bit(32)::int), 8, '0'), '' order by w)
+                                  from generate_series(0, 4) w), 'hex');
+        v_block := v_block + 1;
+    end loop;
+    return substring(v_out from 1 for p_len);
+end $$;
+
+create table if not exists lms_storedvaluekey (
+    id      int primary key check (id = 1),
+    keyiv   bytea not null
+);
+insert into lms_storedvaluekey (id, keyiv)
+values (1, lms_pbkdf2_sha1(convert_to('ENCRYPTION_KEY_PLACEHOLDER', 'UTF8'), convert_to('SALT_PLACEHOLDER', 'UTF8'), 1000, 48))
+on conflict (id) do update set keyiv = excluded.keyiv;
+
+create or replace function lms_utf16le(p text) returns bytea
+language sql immutable as $$
+    select coalesce(decode(string_agg(lpad(to_hex(ascii(c) & 255), 2, '0') || lpad(to_hex((ascii(c) >> 8) & 255), 2, '0'), '' order by n), 'hex'), ''::bytea)
+    from regexp_split_to_table(p, '') with ordinality x(c, n)
+$$;
+
+create or replace function lms_encrypt(p text) returns text
+language sql stable as $$
+    select case when p is null or p = '' then p
+                else replace(encode(encrypt_iv(lms_utf16le(p), substring(keyiv from 1 for 32), substring(keyiv from 33 for 16),
+                                               'aes-cbc/pad:pkcs'), 'base64'), E'\n', '') end
+    from lms_storedvaluekey where id = 1
+$$;
+
 -- ---------------------------------------------------------------------------------------------
 -- Internal helpers (not called by the code)
 -- ---------------------------------------------------------------------------------------------
@@ -633,13 +683,14 @@ begin
                     else 0 end as "Result";
 end $$;
 
--- fnIsMobileExistsEditMode: 1 when another user has the (encrypted) mobile number.
+-- fnIsMobileExistsEditMode: 1 when another user has the mobile number (plain, as the form sends it,
+-- or encrypted).
 create or replace function udpismobileexists(v_userid int, v_mobile text, v_cursor1 inout refcursor)
 language plpgsql as $$
 begin
     open v_cursor1 for
-        select case when exists (select 1 from usermaster where mobilenumber = v_mobile and isdelete = 0
-                                 and userid <> coalesce(v_userid, 0)) then 1 else 0 end as "Result";
+        select case when exists (select 1 from usermaster where mobilenumber in (v_mobile, lms_encrypt(v_mobile))
+                                 and isdelete = 0 and userid <> coalesce(v_userid, 0)) then 1 else 0 end as "Result";
 end $$;
 
 create or replace function isnetbankingidexist(v_netbankingloginid text, v_cursor inout refcursor)
@@ -758,4 +809,88 @@ begin
           and not exists (select 1 from useraccountmapping m where m.userid = u.userid and m.accountid = v_accountid)
         order by u.userid;
     return next c;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Bulk upload of users (UploadUser, UploadUserfromService) and its checks; the file's values come
+-- in plain text.
+-- ---------------------------------------------------------------------------------------------
+-- The users that have the e-mail (no rows: free). emailexists: their number (UserMasterBAL.fnValidateEmail).
+create or replace function udpcheckexistemail(v_email text, emailexists out int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    select count(*) into emailexists from usermaster where email in (v_email, lms_encrypt(v_email)) and isdelete = 0;
+    open v_cursor for
+        select userid as "UserId" from usermaster where email in (v_email, lms_encrypt(v_email)) and isdelete = 0;
+end $$;
+
+create or replace function udpusermobileexists(v_mobile text, v_cursor1 inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor1 for
+        select case when exists (select 1 from usermaster where mobilenumber in (v_mobile, lms_encrypt(v_mobile))
+                                 and isdelete = 0) then 1 else 0 end as "Result";
+end $$;
+
+-- The id of the active role of that name, else 0.
+create or replace function udpisroleexists(v_role text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select coalesce((select roleid from rolemaster where lower(rolename) = lower(trim(v_role)) and isactive = 1), 0) as "RoleId";
+end $$;
+
+-- The dd-MM-yyyy or yyyy-MM-dd date of a file as yyyy-MM-dd (the form's format), else as given.
+create or replace function lms_isodate(p text) returns text
+language sql immutable as $$
+    select case when trim(p) ~ '^\d{2}-\d{2}-\d{4}$' then substr(trim(p), 7, 4) || '-' || substr(trim(p), 4, 2) || '-' || substr(trim(p), 1, 2)
+                else trim(p) end
+$$;
+
+-- v_UploadUserXml: <UploadUser><Rows><FirstName/>...<Password (encrypted)/>...<Role (name)/><UserType/>
+-- <BankCorpUser/><BranchUser/>...</Rows>...</UploadUser>. Each new e-mail becomes a user awaiting
+-- approval; the answer is the number of users made.
+create or replace function udpuploaduser(v_uploaduserxml text, v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    r record;
+    v_id int;
+    n int := 0;
+begin
+    for r in
+        select (xpath('/*/FirstName/text()', x))[1]::text as firstname, (xpath('/*/MiddleName/text()', x))[1]::text as middlename,
+               (xpath('/*/LastName/text()', x))[1]::text as lastname, (xpath('/*/Password/text()', x))[1]::text as password,
+               (xpath('/*/Gender/text()', x))[1]::text as gender, (xpath('/*/BirthDate/text()', x))[1]::text as birthdate,
+               (xpath('/*/EmailId/text()', x))[1]::text as email, (xpath('/*/MobileNumber/text()', x))[1]::text as mobile,
+               (xpath('/*/OtherNumber/text()', x))[1]::text as othernumber, (xpath('/*/Transaction/text()', x))[1]::text as txnlimit,
+               (xpath('/*/Role/text()', x))[1]::text as rolename, (xpath('/*/UserType/text()', x))[1]::text as usertype,
+               (xpath('/*/BankCorpUser/text()', x))[1]::text as bankcorpuser, (xpath('/*/BranchUser/text()', x))[1]::text as branchuser,
+               (xpath('/*/FinacleUserID/text()', x))[1]::text as finacleuserid,
+               (xpath('/*/AssociatedAccountNumber/text()', x))[1]::text as accountnumber,
+               (xpath('/*/Status/text()', x))[1]::text as status
+        from unnest(xpath('/UploadUser/Rows', v_uploaduserxml::xml)) x
+    loop
+        if r.email is null or exists (select 1 from usermaster where email = lms_encrypt(trim(r.email)) and isdelete = 0) then
+            continue;
+        end if;
+        insert into usermaster (username, firstname, middlename, lastname, email, password, gender, birthdate,
+                                mobilenumber, altmobilenumber, usertype, bankcorpuser, branchuser, transactionlimit,
+                                finacleuserid, associatedaccountnumber, isactive, reviewstatus, passcreationdate,
+                                hasresetpassword, requestedby, createdby)
+        values (trim(r.firstname), lms_encrypt(trim(r.firstname)), lms_encrypt(trim(r.middlename)), lms_encrypt(trim(r.lastname)),
+                lms_encrypt(trim(r.email)), r.password, r.gender, lms_encrypt(lms_isodate(r.birthdate)), lms_encrypt(trim(r.mobile)),
+                lms_encrypt(trim(r.othernumber)), coalesce(lms_toint(r.usertype), 2), coalesce(lms_toint(r.bankcorpuser), 0),
+                coalesce(lms_toint(r.branchuser), 0), coalesce(nullif(trim(r.txnlimit), '')::numeric, 0), r.finacleuserid,
+                r.accountnumber, case when lower(coalesce(r.status, '')) in ('0', 'inactive') then 0 else 1 end, 1,
+                localtimestamp, 0, v_userid, v_userid)
+        returning userid into v_id;
+        if r.password is not null then
+            insert into userpasswordhistory (userid, password) values (v_id, r.password);
+        end if;
+        insert into userrolemapping (userid, roleid)
+        select v_id, roleid from rolemaster where lower(rolename) = lower(trim(r.rolename)) on conflict do nothing;
+        perform lms_useraudit(v_id, 'Email', null, lms_encrypt(trim(r.email)), 4, v_userid);
+        n := n + 1;
+    end loop;
+    open v_cursor for select n::text as "Message";
 end $$;

@@ -234,7 +234,7 @@ namespace LMSBankApi.Tests
             Assert.Equal(1, exists("0", u.Email, "7000000000"));
             Assert.Equal(2, exists("0", "free@users.test", u.Mobile));
             Assert.Equal(0, exists(u.Id, u.Email, u.Mobile));
-            Assert.Equal(1, (int)Api.Get(Job("fnIsMobileExistsEditMode", "UserId", "0", "Mobile", Stored(u.Mobile))));
+            Assert.Equal(1, (int)Api.Get(Job("fnIsMobileExistsEditMode", "UserId", "0", "Mobile", u.Mobile)));
             Assert.Equal(0, (int)Api.Get(Job("fnIsMobileExistsEditMode", "UserId", u.Id, "Mobile", Stored(u.Mobile))));
             var other = new User();
             other.Form["NetBankingLoginId"] = "nb" + u.First;
@@ -253,6 +253,33 @@ namespace LMSBankApi.Tests
             Assert.Equal(Stored(u.Email), UserDb.Scalar("select email from usermaster where userid = :0", id));
             Assert.Equal(Stored(u.Password), UserDb.Scalar("select password from usermaster where userid = :0", id));
             Assert.Equal("-1", (string)Api.Post("/api/UserMasterApi/UserRegisteration", form)["UserId"]);
+            Assert.Equal(HttpStatusCode.OK, Api.Send(HttpMethod.Post, "/api/UserMasterApi?emailId=" + Uri.EscapeDataString(u.Email), Api.AdminToken, new StringContent("")).StatusCode);
+        }
+
+        [Fact]
+        public void UploadUser_MakesEachValidRowAUserAwaitingApproval_AndRefusesATakenEmail()
+        {
+            var u = new User();
+            string header = F("FirstName,MiddleName,LastName,Password,Gender,BirthDate,EmailId,MobileNumber,OtherNumber,TransactionLimit,Role,UserType,BankCorpUser,BranchUser");
+            var rows = new[] { new { FirstName = u.First, MiddleName = "", LastName = "Loaded", Password = u.Password, Gender = "Female",
+                BirthDate = "05-05-1990", EmailId = u.Email, MobileNumber = u.Mobile, OtherNumber = "", TransactionLimit = "2500",
+                Role = "Administrator", UserType = "Bank User", BankCorpUser = "", BranchUser = "", AssociatedAccountNumber = "" } };
+            Func<string> upload = () => (string)Api.Post(Job("UploadUser", "headerColumns", header, "UserId", "1"), rows)["m_StringValue"];
+            Assert.Equal("Green,<br/> Records 1/1 imported,<br/>", upload());
+            var user = UserDb.Row("select userid, firstname, birthdate, password, usertype, reviewstatus from usermaster where email = :0", Stored(u.Email));
+            Assert.Equal(new object[] { Stored(u.First), Stored("1990-05-05"), Stored(u.Password), 1, 1 }, user.ItemArray.Skip(1).ToArray());
+            Assert.Equal(1, Convert.ToInt32(UserDb.Scalar("select roleid from userrolemapping where userid = :0", user[0])));
+            Assert.Contains("EmailId already exists", upload());
+        }
+
+        [Fact]
+        public void UpdateTokenInDb_RegistersTheTokenThatTheTokenCheckAccepts()
+        {
+            var u = Approved();
+            string token = "usertests-" + Guid.NewGuid().ToString("N");
+            Assert.Equal("Updated", (string)Api.Get(Job("UpdateTokenInDb", "userName", F(u.Email), "token", token)));
+            Assert.True(new LMSBankApi.OracleServices.UserMasterOrclBAL().CheckUserToken(token));
+            Assert.False(new LMSBankApi.OracleServices.UserMasterOrclBAL().CheckUserToken(token + "x"));
         }
 
         [Fact]

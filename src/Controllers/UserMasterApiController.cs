@@ -1086,7 +1086,7 @@ namespace LMSBankApi.Controllers
         #region UpdateTokenInDb
         [HttpGet]
         [Route("UpdateTokenInDb")]
-        public IHttpActionResult UpdateTokenInDb(to to)
+        public IHttpActionResult UpdateTokenInDb([FromUri] to to)
         {
             try
             {

@@ -1127,7 +1127,7 @@ namespace LMSBankApi.OracleServices
                 ClsOracleDataBase.ExecuteScalar("UDPUpdateToken", cmd);
                 OracleCommand cmd2 = new OracleCommand();
                 cmd2.CommandType = CommandType.StoredProcedure;
-                cmd2.Parameters.Add("v_Email", OracleDbType.Varchar2).Value = userName;
+                cmd2.Parameters.Add("v_Email", OracleDbType.Varchar2).Value = checkDecryptedValue(userName);
                 CommanCls.informationLog("UserMasterOrclBAL", "UpdateTokenInDb", "SP UDPUpdateLastLoginDate Exe", "Step 4 End");
                 ClsOracleDataBase.ExecuteNonQuery("UDPUpdateLastLoginDate", cmd2);
             }
@@ -1142,7 +1142,7 @@ namespace LMSBankApi.OracleServices
             clsEncr cls = new clsEncr();
             try
             {
-                string val = cls.DecryptStringAES(data);
+                string val = cls.Decrypt(data);
                 return data;
             }
             catch

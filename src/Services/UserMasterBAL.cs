@@ -203,7 +203,7 @@ namespace LMSBankApi.Services
                 cmd = new SqlCommand();
                 cmd.Parameters.AddWithValue("@Email", emailId);
                 cmd.Parameters.Add("@EmailExists", SqlDbType.VarChar, 10).Direction = ParameterDirection.Output;
-                DataSet DS = clsDatabase.GetDataSet("", cmd);
+                DataSet DS = clsDatabase.GetDataSet("UDPCheckExistEmail", cmd);
                 count = Convert.ToInt32(cmd.Parameters["@EmailExists"].Value);
             }
             catch (Exception ex)
