@@ -359,8 +359,10 @@ begin
                        requestedby = v_by, updatedby = coalesce(p_updateby, v_by), updateddate = localtimestamp
                  where userid = v_id;
                 if p_roleid ~ '<RoleId>' then
-                    delete from userrolemappingold where userid = v_id;
-                    insert into userrolemappingold (userid, roleid) select userid, roleid from userrolemapping where userid = v_id;
+                    if u.reviewstatus <> 4 then  -- a new edit request: keep the roles it started from
+                        delete from userrolemappingold where userid = v_id;
+                        insert into userrolemappingold (userid, roleid) select userid, roleid from userrolemapping where userid = v_id;
+                    end if;
                     perform lms_setuserroles(v_id, p_roleid);
                 end if;
                 perform lms_useraudit(v_id, 'FirstName', u.firstname, p_firstname, 1, v_by);
@@ -390,7 +392,7 @@ begin
         from unnest(xpath('/rows/AssociatedAcNoCustomer', v_xml::xml)) x
         where coalesce(lms_toint((xpath('/*/AccountId/text()', x))[1]::text), 0) <> 0;
     end if;
-    open v_cursor for select v_msg as "Message", case when v_saved or v_id <> 0 and v_msg not like '%exist%' then v_id else 0 end as "UserId";
+    open v_cursor for select v_msg as "Message", v_id as "UserId";
 end $$;
 
 -- The columns that GetUserData, GetEditedUserData and GetUesrListForExport read, one row a user.
@@ -893,4 +895,39 @@ begin
         n := n + 1;
     end loop;
     open v_cursor for select n::text as "Message";
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- The users' ULB lists (the ULB tables are the ULB area's, db/35_ulbs.sql)
+-- ---------------------------------------------------------------------------------------------
+-- GetULBList: the active ULBs the user may work with, with the number of their divisions (child
+-- type 1) and zones (type 2).
+create or replace function getactiveulbmaster(p_userid int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select m.id as "ID", m.ulbname as "ULBNAME",
+               case when exists (select 1 from ulbchild c where c.ulbid = m.id and c.isdelete = 0) then '1' else '0' end as "HASCHILD",
+               (select count(*) from ulbchild c where c.ulbid = m.id and c.isdelete = 0 and c.type = '1')::int as "DIVISIONCHILDRENCOUNT",
+               (select count(*) from ulbchild c where c.ulbid = m.id and c.isdelete = 0 and c.type = '2')::int as "ZONECHILDRENCOUNT"
+        from ulbmaster m
+        where m.isdelete = 0 and m.status = 1 and m.id in (select lms35_userulbs(p_userid))
+        order by m.ulbname;
+end $$;
+
+-- GetULBDetails: the active ULBs (of the user; 0: all), then their zones, then their divisions.
+create or replace function ulbdetails(p_userid int, p_cursor inout refcursor, p_cursorzones inout refcursor,
+                                      p_cursordivisions inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select m.id as "ULBID", m.ulbname as "ULBNAME" from ulbmaster m
+        where m.isdelete = 0 and m.status = 1 and (coalesce(p_userid, 0) = 0 or m.id in (select lms35_userulbs(p_userid)))
+        order by m.ulbname;
+    open p_cursorzones for
+        select c.ulbid as "ULBID", c.id as "zoneId", c.name as "ZoneName" from ulbchild c
+        where c.isdelete = 0 and c.type = '2' order by c.ulbid, c.id;
+    open p_cursordivisions for
+        select c.ulbid as "ULBID", c.id as "DivisionId", c.name as "DivisionName" from ulbchild c
+        where c.isdelete = 0 and c.type = '1' order by c.ulbid, c.id;
 end $$;

@@ -202,6 +202,7 @@ namespace LMSBankApi.Tests
         {
             var u = Approved();
             Assert.Equal(u.Password, Plain(Api.Get(Job("GetUserPassword", "userId", F(u.Id)))));
+            Assert.Equal(u.Password, (string)Api.Get(Job("GetDecryptPassword", "password", (string)u.Column("password"))));
             Func<string, string, string> update = (current, next) =>
                 (string)Api.Post(Job("UpdatePassword", "userId", F(u.Id), "currentPass", F(current), "password", F(next)), null);
             Assert.Equal("ERROR : Current password is incorrect", update("Wrong@1234", "Newpass@123"));
