@@ -16,7 +16,7 @@
 -- ---------------------------------------------------------------------------------------------
 alter table usermaster add column if not exists transactionlimit       numeric(18,2) not null default 0;
 alter table usermaster add column if not exists userlimit              int;
-alter table usermaster add column if not exists bankcorpuser           int not null default 0; -- the customer (user type 2)
+alter table usermaster add column if not exists customerid             int not null default 0; -- BankCorpUser: the customer (user type 2)
 alter table usermaster add column if not exists branchuser             int not null default 0; -- the branch (user type 3)
 alter table usermaster add column if not exists finacleuserid          varchar(100);
 alter table usermaster add column if not exists associatedaccountnumber varchar(100);
@@ -54,7 +54,7 @@ create table if not exists useraudithistory (
 create index if not exists useraudithistory_userid_idx on useraudithistory (userid);
 
 -- Customers a user works for (AddUpadateUserCustomer).
-create table if not exists usercustomer (
+create table if not exists usercustomermapping (
     userid      int not null references usermaster (userid),
     customerid  int not null,
     createdby   int,
@@ -295,7 +295,7 @@ begin
                                     netbankingloginid, password, gender, birthdate, mobilenumber, altmobilenumber,
                                     address, altaddress, countryid, stateid, cityid, pincode, employeeid, usertype,
                                     ulbid, isactive, userstatus, reviewstatus, passcreationdate, hasresetpassword,
-                                    transactionlimit, userlimit, bankcorpuser, branchuser, finacleuserid,
+                                    transactionlimit, userlimit, customerid, branchuser, finacleuserid,
                                     associatedaccountnumber, ismobileapp, uddstatus, ulbchildid, childuser,
                                     empdesignation, empgrade, ulbids, ifsccode, usercreationfilename,
                                     usercreationfilepath, requestedby, createdby, createddate)
@@ -346,7 +346,7 @@ begin
                        userstatus = coalesce(lms_toint(p_userstatus), userstatus),
                        reviewstatus = case when v_status = 7 then 7 when u.reviewstatus in (1, 3) then 1 else 4 end,
                        transactionlimit = coalesce(p_transactionlimit, 0), userlimit = p_limit,
-                       bankcorpuser = coalesce(p_bankcorpuser, 0), branchuser = coalesce(p_branchuser, 0),
+                       customerid = coalesce(p_bankcorpuser, 0), branchuser = coalesce(p_branchuser, 0),
                        finacleuserid = p_finacleuserid, associatedaccountnumber = p_associatedacno,
                        ismobileapp = coalesce(lms_toint(p_ismobileapp), 0), uddstatus = coalesce(p_uddstatus, 0),
                        ulbchildid = nullif(p_ulbchildid, 0), childuser = coalesce(p_childuser, 0),
@@ -421,9 +421,9 @@ begin
            u.firstname || ' ' || u.lastname, u.gender, u.email, u.email2, u.aduserid, u.mobilenumber,
            u.altmobilenumber, coalesce(u.countryid, 0), coalesce(u.stateid, 0), coalesce(u.cityid, 0),
            s.statename::text, c.cityname::text, u.isactive, u.address, u.altaddress, u.userlimit, u.birthdate, u.pincode,
-           u.usertype, u.bankcorpuser, u.branchuser, null::text, u.transactionlimit,
+           u.usertype, u.customerid, u.branchuser, null::text, u.transactionlimit,
            u.createddate, cu.firstname, uu.firstname, u.updateddate,
-           lms_usertypename(u.usertype), lms_usertypename(u.usertype), u.reviewstatus, null::text, null::text,
+           lms_usertypename(u.usertype), lms_usertypename(u.usertype), u.reviewstatus, cm.customername::text, bm.branchname::text,
            lms_reviewgroup(u.reviewstatus), lms_requesttype(u.reviewstatus), u.createdby, u.updatedby,
            u.finacleuserid, u.associatedaccountnumber, u.userlocked, u.childuser, u.netbankingloginid,
            u.ismobileapp, u.userstatus, u.uddstatus, u.ulbid, u.ulbchildid, u.empdesignation, u.empgrade,
@@ -435,7 +435,9 @@ begin
     left join statemaster s on s.stateid = u.stateid
     left join citymaster c on c.cityid = u.cityid
     left join usermaster cu on cu.userid = u.createdby
-    left join usermaster uu on uu.userid = u.updatedby;
+    left join usermaster uu on uu.userid = u.updatedby
+    left join customermaster cm on cm.custpkid = u.customerid
+    left join branchmaster bm on bm.branchid = u.branchuser;
 end $$;
 
 -- GetUserData: one page of users and their count (two result sets). v_userid > 0 gives that user.
@@ -509,7 +511,7 @@ end $$;
 -- GetUserList: the ids of the customers the user works for, comma-separated.
 create or replace function getconcatenatedusers(v_userid int, p_concatenated_items out text)
 language sql as $$
-    select string_agg(customerid::text, ',' order by customerid) from usercustomer where userid = v_userid
+    select string_agg(customerid::text, ',' order by customerid) from usercustomermapping where userid = v_userid
 $$;
 
 -- GetCreatedNUpdatedUserMaster: who made the user and when; when it was last changed.
@@ -785,8 +787,8 @@ begin
     if not exists (select 1 from usermaster where userid = v_userid and isdelete = 0) then
         v_msg := 'User does not exist';
     else
-        delete from usercustomer where userid = v_userid;
-        insert into usercustomer (userid, customerid)
+        delete from usercustomermapping where userid = v_userid;
+        insert into usercustomermapping (userid, customerid)
         select distinct coalesce(lms_toint((xpath('/*/UserId/text()', x))[1]::text), v_userid),
                lms_toint((xpath('/*/CustomerId/text()', x))[1]::text)
         from unnest(xpath('/UserCustomer/Rows', v_xmldata::xml)) x
@@ -876,7 +878,7 @@ begin
             continue;
         end if;
         insert into usermaster (username, firstname, middlename, lastname, email, password, gender, birthdate,
-                                mobilenumber, altmobilenumber, usertype, bankcorpuser, branchuser, transactionlimit,
+                                mobilenumber, altmobilenumber, usertype, customerid, branchuser, transactionlimit,
                                 finacleuserid, associatedaccountnumber, isactive, reviewstatus, passcreationdate,
                                 hasresetpassword, requestedby, createdby)
         values (trim(r.firstname), lms_encrypt(trim(r.firstname)), lms_encrypt(trim(r.middlename)), lms_encrypt(trim(r.lastname)),
@@ -930,4 +932,67 @@ begin
     open p_cursordivisions for
         select c.ulbid as "ULBID", c.id as "DivisionId", c.name as "DivisionName" from ulbchild c
         where c.isdelete = 0 and c.type = '1' order by c.ulbid, c.id;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Customers and branches of users (the tables are the customers' area's, db/30_customers.sql)
+-- ---------------------------------------------------------------------------------------------
+-- GetCustomerListForUser: every active customer; ucUserId is the user when he works for it.
+create or replace function udpgetcustomerlistforuser(v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select c.customername as "CustomerName", c.custpkid as "CustPkId", m.userid as "ucUserId",
+               c.countryid as "CountryId", c.stateid as "StateId", c.cityid as "CityId",
+               c.corporationcode as "CorporationCode", ci.cityname as "CityName", s.statename as "StateName",
+               c.status as "status"
+        from customermaster c
+        left join usercustomermapping m on m.customerid = c.custpkid and m.userid = v_userid
+        left join statemaster s on s.stateid = c.stateid
+        left join citymaster ci on ci.cityid = c.cityid
+        where c.isdelete = 0 and (c.status = 1 or m.userid is not null)
+        order by c.customername;
+end $$;
+
+-- GetCustomerListForDropdown: the active customers that the signed-in user (v_userid) works for (all
+-- of them when he is mapped to none), and those the edited user (v_uid) already works for.
+create or replace function udpgetcustomerlistfordropdownwithuser(v_uid int, v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_mapped boolean := exists (select 1 from usercustomermapping where userid = v_userid);
+begin
+    open v_cursor for
+        select c.custpkid as "CustPkId", c.customername as "CustomerName", c.status as "status"
+        from customermaster c
+        where c.isdelete = 0
+          and ((c.status = 1 and (not v_mapped or c.custpkid in (select customerid from usercustomermapping where userid = v_userid)))
+               or c.custpkid in (select customerid from usercustomermapping where userid = v_uid))
+        order by c.customername;
+end $$;
+
+-- The upload's checks: the id of the active customer / branch of that name, else 0.
+create or replace function udpgetcustidbycustomername(v_customername text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select coalesce((select min(custpkid) from customermaster where lower(customername) = lower(trim(v_customername))
+                         and isdelete = 0 and status = 1), 0) as "CustPkId";
+end $$;
+
+create or replace function udpgetbranchidbybranchname(v_flag text, v_branchname text, v_branchcode text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select coalesce((select min(branchid) from branchmaster
+                         where (lower(branchname) = lower(trim(v_branchname)) or branchcode = trim(v_branchcode))
+                           and isdelete = 0 and status = 1), 0) as "BranchId";
+end $$;
+
+create or replace function udpgetbranchidbybranchnameforuser(v_flag text, v_branchname text, v_branchcode text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select branchid as "branchid" from branchmaster
+        where (lower(branchname) = lower(trim(v_branchname)) or branchcode = trim(v_branchcode)) and isdelete = 0 and status = 1
+        order by branchid limit 1;
 end $$;

@@ -273,6 +273,63 @@ namespace LMSBankApi.Tests
             Assert.Contains("EmailId already exists", upload());
         }
 
+        /// <summary>An approved customer, made by the customers' own save and authorization jobs.</summary>
+        static JToken ApprovedCustomer()
+        {
+            var saved = CustomerTests.NewCustomer();
+            Api.Post("/api/CustomerMasterApi/CustomerBulkAuthorize?UserId=" + Uri.EscapeDataString(Admin) + "&AuthorizeStatus=1",
+                     new[] { new { CustPkId = Plain(saved["CustPkId"]), ReviewStatus = 1 } });
+            return saved;
+        }
+
+        [Fact]
+        public void UserCustomerMapping_SavedCustomersAreListedAsSelected()
+        {
+            var customer = ApprovedCustomer();
+            string custId = Plain(customer["CustPkId"]);
+            var u = Approved();
+            var saved = Api.Post("/api/UserMasterApi/AddUpadateUserCustomer", new
+            {
+                UserId = int.Parse(u.Id), CustomerId = 0,
+                UserCustomerlist = new[] { new { UserId = u.Id, CustomerId = custId } }
+            });
+            Assert.Equal("User customer mapping saved successfully", (string)saved["msg"]);
+            var listed = Api.Get(Job("GetCustomerListForUser", "UserId", F(u.Id)));
+            var mine = listed.Single(c => Plain(c["CustomerId"]) == custId);
+            Assert.True((bool)mine["isCustomerSelected"]);
+            Assert.Equal("Active", (string)mine["Status"]);
+            Assert.Contains(listed, c => !(bool)c["isCustomerSelected"]);
+            Assert.Equal(new[] { custId }, Api.Get(Job("GetCustomerListForDropdown", "Id", "null", "UserId", F(u.Id))).Select(c => Plain(c["CustPkId"])).ToArray());
+            Assert.Contains(Api.Get(Job("GetCustomerListForDropdown", "Id", F(u.Id), "UserId", Admin)), c => Plain(c["CustPkId"]) == custId);
+            Assert.Equal("User does not exist", (string)Api.Post("/api/UserMasterApi/AddUpadateUserCustomer",
+                new { UserId = 999999, CustomerId = 0, UserCustomerlist = new object[0] })["msg"]);
+        }
+
+        [Fact]
+        public void GovernmentAndBranchUsers_AreListedWithTheirCustomerAndBranch()
+        {
+            var customer = ApprovedCustomer();
+            var u = new User();
+            u.Form["BankCorpUser"] = Plain(customer["CustPkId"]);
+            u.Save();
+            var row = Api.Get(Job("GetEditedUserData", "id", F(u.Id), "flag", "Get")).Single();
+            Assert.Equal((string)customer["CustomerName"], (string)Api.Get(Job("GetUserData", "id", F(u.Id), "loginUserId", Admin, "PageNo", F("1"),
+                "PageSize", F("10"), "UserName", "", "Email", "", "Mobile", "", "UserType", "", "CreatedBy", "", "CreatedDate", "",
+                "RequestType", "", "Status", "", "SortOrder", "", "flag", "")).Single()["CustomerName"]);
+            Assert.Equal(Plain(customer["CustPkId"]), (string)row["BankCorpUser"]);
+
+            var b = new User();
+            string header = F("FirstName,MiddleName,LastName,Password,Gender,BirthDate,EmailId,MobileNumber,OtherNumber,TransactionLimit,Role,UserType,BankCorpUser,BranchUser");
+            Func<string, string, string, string> upload = (type, corp, branch) => (string)Api.Post(Job("UploadUser", "headerColumns", header, "UserId", "1"),
+                new[] { new { FirstName = b.First, MiddleName = "", LastName = "Branch", Password = b.Password, Gender = "Male", BirthDate = "05-05-1990",
+                    EmailId = b.Email, MobileNumber = b.Mobile, OtherNumber = "", TransactionLimit = "", Role = "Administrator", UserType = type,
+                    BankCorpUser = corp, BranchUser = branch, AssociatedAccountNumber = "" } })["m_StringValue"];
+            Assert.Contains("Please enter correct Branch User", upload("Branch User", "", "No Such Branch"));
+            Assert.Contains("Please enter correct Bank Corporate User", upload("Corporate User", "No Such Customer", ""));
+            Assert.Equal("Green,<br/> Records 1/1 imported,<br/>", upload("Branch User", "", "Pune Camp"));
+            Assert.Equal(new object[] { 3, 2 }, UserDb.Row("select usertype, branchuser from usermaster where email = :0", Stored(b.Email)).ItemArray);
+        }
+
         [Fact]
         public void UpdateTokenInDb_RegistersTheTokenThatTheTokenCheckAccepts()
         {
