@@ -584,7 +584,7 @@ namespace LMSBankApi.Services
                 String checkStatus = encryptDecrypt.DecryptStringAES(status);
                 String Id = encryptDecrypt.DecryptStringAES(id);
                 cmd = new OracleCommand();
-                cmd.Parameters.Add("v_AccountId", OracleDbType.Int32).Value = Convert.ToInt32(id);
+                cmd.Parameters.Add("v_AccountId", OracleDbType.Int32).Value = Convert.ToInt32(Id);
                 cmd.Parameters.Add("v_userId", OracleDbType.Int32).Value = Convert.ToInt32(loginId);
                 cmd.Parameters.Add("iv_accountStatus", OracleDbType.Int32).Value = checkStatus;
                 cmd.Parameters.Add("v_Message", OracleDbType.RefCursor).Direction = ParameterDirection.Output;

@@ -610,8 +610,7 @@ namespace LMSBankApi.Services
                 List<TypeMaster> typeMasters = new List<TypeMaster>();
                 CommanCls.informationLog("AccountMasterApiController", "GetTypeMaster", "SP executed","Step 3");
                
-                // No parameters are added for this procedure, and the command object is passed as
-                // it currently stands.
+                cmd = new SqlCommand();
                 data = clsDatabase.GetDataTable("GetTypeMaster", cmd, "");
 
                 foreach (DataRow dr in data.Rows)
