@@ -15,8 +15,9 @@
 --   BulkAccountAuthorize: status 1 approves, 0 rejects the pending step. An account is in use
 --   once approved (review 2, 5, 6, 8, 9) and active (accountstatus 1, else 0).
 --
--- Customers (customermaster, db/30_customers.sql), branches (branchmaster, db/30_customers.sql)
--- and ULBs (ulbmaster, db/35_ulbs.sql) are read here; PL/pgSQL bodies bind late.
+-- Customers (customermaster, db/30_customers.sql), branches (branchmaster, db/30_customers.sql),
+-- ULBs (ulbmaster, db/35_ulbs.sql) and the LGD lookups with their procedures (districtlgd,
+-- GetStateCodeList and the like, db/52_beneficiaries.sql) are read here; PL/pgSQL bodies bind late.
 
 -- ---------------------------------------------------------------------------------------------
 -- Tables
@@ -125,26 +126,6 @@ create table if not exists accountproperties (
     createddate               timestamp not null default localtimestamp
 );
 
--- LGD codes of the places an account is in (the MIVIVO / PFMS account fields).
-create table if not exists lgdstate (
-    stateid   int primary key,      -- the state's LGD code
-    statename varchar(100) not null
-);
-create table if not exists lgddistrict (
-    districtlgdcodeid serial primary key,
-    statelgdcode      int not null references lgdstate (stateid),
-    districtlgdcode   int not null unique,
-    districtname      varchar(100) not null
-);
-create table if not exists lgdtehsil (
-    id serial primary key, tehsillgdcode int not null unique, tehsilname varchar(100) not null);
-create table if not exists lgdblock (
-    id serial primary key, blocklgdcode int not null unique, blockname varchar(100) not null);
-create table if not exists lgdtown (
-    id serial primary key, townlgdcode int not null unique, townname varchar(100) not null);
-create table if not exists lgdvillage (
-    id serial primary key, villagelgdcode int not null unique, villagename varchar(100) not null);
-
 -- The bank's core banking accounts ("Finacle DB" of CommanCls.checkBalanceFromFinacleDb and
 -- GetAccoundDetails): the outside bank's own data, which no job of this application makes.
 -- foracid is the plain account number as the bank knows it; encforacid is the same number as
@@ -176,25 +157,6 @@ insert into typemaster (typeid, type, value) values
     (8, 'SweepDirection', 'Upward'), (9, 'SweepDirection', 'Downward'),
     (10, 'TriggerPoint', 'EOD'), (11, 'TriggerPoint', 'MOD')
 on conflict do nothing;
-
-insert into lgdstate (stateid, statename) values (16, 'Tripura'), (27, 'Maharashtra')
-on conflict do nothing;
-insert into lgddistrict (districtlgdcodeid, statelgdcode, districtlgdcode, districtname) values
-    (1, 16, 255, 'Dhalai'), (2, 16, 258, 'West Tripura'), (3, 27, 518, 'Nagpur'), (4, 27, 519, 'Pune')
-on conflict do nothing;
-insert into lgdtehsil (id, tehsillgdcode, tehsilname) values (1, 4150, 'Haveli'), (2, 4151, 'Mulshi')
-on conflict do nothing;
-insert into lgdblock (id, blocklgdcode, blockname) values (1, 4327, 'Haveli'), (2, 4301, 'Kamptee')
-on conflict do nothing;
-insert into lgdtown (id, townlgdcode, townname) values (1, 802976, 'Pune'), (2, 802931, 'Nagpur')
-on conflict do nothing;
-insert into lgdvillage (id, villagelgdcode, villagename) values (1, 180001, 'Wagholi'), (2, 180002, 'Lohegaon')
-on conflict do nothing;
-select setval('lgddistrict_districtlgdcodeid_seq', greatest((select max(districtlgdcodeid) from lgddistrict), 1));
-select setval('lgdtehsil_id_seq', greatest((select max(id) from lgdtehsil), 1));
-select setval('lgdblock_id_seq', greatest((select max(id) from lgdblock), 1));
-select setval('lgdtown_id_seq', greatest((select max(id) from lgdtown), 1));
-select setval('lgdvillage_id_seq', greatest((select max(id) from lgdvillage), 1));
 
 -- Core banking accounts: those of the bank gateway stand-in (stubs/BankGateway/bank.json), with
 -- their opening balances; encforacid is clsEncr.Encrypt of the number.
@@ -700,41 +662,10 @@ begin
          order by a.accountid;
 end $$;
 
-create or replace function getstatecodelist(v_cursor inout refcursor) language plpgsql as $$
-begin
-    open v_cursor for select stateid as "STATEID", statename from lgdstate order by statename;
-end $$;
-
-create or replace function getdistrictcodelist(v_statelgdcode int, v_cursor inout refcursor) language plpgsql as $$
-begin
-    open v_cursor for select districtlgdcodeid, districtname, districtlgdcode from lgddistrict
-                       where statelgdcode = v_statelgdcode order by districtname;
-end $$;
-
 -- The district of an LGD district code; no row for an unknown code.
 create or replace function getdistrictname(v_dstcd text, v_cursor inout refcursor) language plpgsql as $$
 begin
-    open v_cursor for select districtname from lgddistrict where districtlgdcode::text = v_dstcd;
-end $$;
-
-create or replace function gettehsilcode(v_cursor inout refcursor) language plpgsql as $$
-begin
-    open v_cursor for select id, tehsilname, tehsillgdcode from lgdtehsil order by tehsilname;
-end $$;
-
-create or replace function getblockcodelist(v_cursor inout refcursor) language plpgsql as $$
-begin
-    open v_cursor for select id, blockname, blocklgdcode from lgdblock order by blockname;
-end $$;
-
-create or replace function gettowncodelist(v_cursor inout refcursor) language plpgsql as $$
-begin
-    open v_cursor for select id, townname, townlgdcode from lgdtown order by townname;
-end $$;
-
-create or replace function getvillagecodelist(v_cursor inout refcursor) language plpgsql as $$
-begin
-    open v_cursor for select id, villagename, villagelgdcode from lgdvillage order by villagename;
+    open v_cursor for select districtname from districtlgd where districtlgdcode::text = trim(v_dstcd);
 end $$;
 
 -- ---------------------------------------------------------------------------------------------
@@ -886,7 +817,7 @@ begin
         select case when b.isnew then 'Branch saved successfully' else 'Branch already exists' end as "Message",
                br.branchid as "CurrentBranchId", coalesce(s.statename, p_state) as "State",
                coalesce(br.district, p_district) as "District", br.stateid as "StateId",
-               (select d.districtlgdcode from lgddistrict d where lower(d.districtname) = lower(br.district) limit 1) as "DistrictId",
+               (select d.districtlgdcode from districtlgd d where lower(d.districtname) = lower(br.district) limit 1) as "DistrictId",
                br.branchname as "BranchName"
           from branchmaster br left join statemaster s on s.stateid = br.stateid
          where br.branchid = b.branchid;
