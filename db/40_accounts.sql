@@ -128,11 +128,10 @@ create table if not exists accountproperties (
 
 -- The bank's core banking accounts ("Finacle DB" of CommanCls.checkBalanceFromFinacleDb and
 -- GetAccoundDetails): the outside bank's own data, which no job of this application makes.
--- foracid is the plain account number as the bank knows it; encforacid is the same number as
--- this application stores it (clsEncr.Encrypt), so the bank's rows meet accountmaster.
+-- foracid is the plain account number as the bank knows it; lms_encrypt(foracid) is the same
+-- number as this application stores it, so the bank's rows meet accountmaster.
 create table if not exists finaclegam (
     foracid       varchar(20) primary key,
-    encforacid    text not null,
     acct_name     varchar(100),
     clr_bal_amt   numeric(20, 2) not null default 0,
     address_line1 varchar(200),
@@ -159,17 +158,17 @@ insert into typemaster (typeid, type, value) values
 on conflict do nothing;
 
 -- Core banking accounts: those of the bank gateway stand-in (stubs/BankGateway/bank.json), with
--- their opening balances; encforacid is clsEncr.Encrypt of the number.
-insert into finaclegam (foracid, encforacid, acct_name, clr_bal_amt, address_line1, address_line2, ifsc_code, sol_desc) values
-    ('100000000001', 'evWRyjZl1xwgvIlLiiuYHp2WcTZpYziGrAeGPVqZ9pg=', 'Municipal Council Treasury', 5000000.00,
+-- their opening balances.
+insert into finaclegam (foracid, acct_name, clr_bal_amt, address_line1, address_line2, ifsc_code, sol_desc) values
+    ('100000000001', 'Municipal Council Treasury', 5000000.00,
      '1 Bank Street', 'Mumbai 400001', 'LMSB0000001', 'Fort'),
-    ('100000000002', 'evWRyjZl1xwgvIlLiiuYHseWXB/e6EHorL/aFQv0Akg=', 'Ward Works Account', 250000.00,
+    ('100000000002', 'Ward Works Account', 250000.00,
      '1 Bank Street', 'Mumbai 400001', 'LMSB0000001', 'Fort'),
-    ('100000000003', 'evWRyjZl1xwgvIlLiiuYHo3L1x9c1MdLS8vxO4Dq40w=', 'Scheme Pool Account', 1000000.00,
+    ('100000000003', 'Scheme Pool Account', 1000000.00,
      '12 FC Road', 'Pune 411005', 'LMSB0000002', 'Shivaji Nagar'),
-    ('100000000004', 'evWRyjZl1xwgvIlLiiuYHoUCre3zRElNViK1kAUsYbA=', 'Vendor Payments Account', 10000.00,
+    ('100000000004', 'Vendor Payments Account', 10000.00,
      '12 FC Road', 'Pune 411005', 'LMSB0000002', 'Shivaji Nagar'),
-    ('100000000005', 'evWRyjZl1xwgvIlLiiuYHhRUwPbIHo7UrTlcyiCd+Go=', 'Charges and GST Account', 0.00,
+    ('100000000005', 'Charges and GST Account', 0.00,
      '1 Bank Street', 'Mumbai 400001', 'LMSB0000001', 'Fort')
 on conflict do nothing;
 
@@ -541,24 +540,26 @@ end $$;
 -- ---------------------------------------------------------------------------------------------
 -- Duplicate, SNA and branch checks
 -- ---------------------------------------------------------------------------------------------
--- 1 when another account has this number (ciphertext); acnumber gives the number as stored.
+-- 1 when another account has this number (as stored, or in plain text as the upload gives it);
+-- acnumber gives the number as stored.
 create or replace function udpisaccountumberinused(v_accountnumber text, v_accountid int, v_branchid int,
     v_cursor inout refcursor)
 language plpgsql as $$
 begin
     open v_cursor for
-        select case when exists (select 1 from accountmaster where accountnumber = v_accountnumber
+        select case when exists (select 1 from accountmaster where accountnumber in (v_accountnumber, lms_storedform(v_accountnumber))
                                     and accountid <> coalesce(v_accountid, 0)) then 1 else 0 end as result,
-               v_accountnumber as acnumber;
+               lms_storedform(v_accountnumber) as acnumber;
 end $$;
 
--- 1 when another account of the customer has this name (ciphertext), else 0.
-create or replace function udpisaccountnameinused(v_accountname text, v_accountid int, v_customerid text,
-    v_cursor inout refcursor)
+-- 1 when another account of the customer has this name (in plain text, or as stored), else 0.
+-- (UploadAccount gives no customer: its third argument is the cursor.)
+create or replace function udpisaccountnameinused(v_accountname text, v_accountid int, v_customerid text default null,
+    v_cursor inout refcursor default null)
 language plpgsql as $$
 begin
     open v_cursor for
-        select case when exists (select 1 from accountmaster where accountname = v_accountname
+        select case when exists (select 1 from accountmaster where accountname in (v_accountname, lms_encrypt(trim(v_accountname)))
                                     and accountid <> coalesce(v_accountid, 0)
                                     and (nullif(v_customerid, '0') is null or customerid = v_customerid::int))
                     then 1 else 0 end as result;
@@ -747,7 +748,7 @@ begin
                    ((xpath('/xmldata/CurrentBalance/text()', r))[1]::text)::numeric as bal
               from unnest(xpath('/rows/xmldata', v_xmldata::xml)) r) x
       join finaclegam f on f.foracid = x.acno
-     where a.accountnumber = f.encforacid;
+     where a.accountnumber = lms_encrypt(f.foracid);
     get diagnostics n = row_count;
     open v_message for select n || ' account balances updated' as "Message";
 end $$;
@@ -761,7 +762,7 @@ begin
         select f.address_line1 as "ADDRESS_LINE1", f.address_line2 as "ADDRESS_LINE2",
                f.ifsc_code as "IFSC_CODE", f.sol_desc as "SOL_DESC", a.accountname as "AccountName"
           from finaclegam f
-          left join lateral (select accountname from accountmaster m where m.accountnumber = f.encforacid
+          left join lateral (select accountname from accountmaster m where m.accountnumber = lms_encrypt(f.foracid)
                               order by m.accountid limit 1) a on true
          where f.foracid = v_accountnumber;
 end $$;
@@ -837,4 +838,100 @@ begin
         nullif(p_cityid, 0), null, p_isrtgsenable, p_loggedinuser);
     open p_cursor for select case when b.isnew then 'Branch saved successfully' else 'Branch already exists' end as "Message",
                              b.branchid as "CurrentBranchId";
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Bulk upload of accounts (UploadAccount; UploadAccountFromService hands its rows on too)
+-- ---------------------------------------------------------------------------------------------
+-- The upload hands its values over in plain text and the procedures store them as the rest of
+-- the application does: clsEncr.Encrypt, AES-256-CBC over UTF-16LE text, Base64, under the key and
+-- IV that Rfc2898DeriveBytes gives for the settings EncryptionKey and EncryptionSalt of Web.config
+-- (change these two constants with them). Nothing here decrypts.
+create extension if not exists pgcrypto;
+
+create or replace function lms_encrypt(p text) returns text language sql immutable as $$
+    select case when p is null or p = '' then p else
+        replace(encode(encrypt_iv(
+            (select coalesce(string_agg(decode(lpad(to_hex(ascii(c) % 256), 2, '0') || lpad(to_hex(ascii(c) / 256), 2, '0'), 'hex'),
+                                        ''::bytea order by i), ''::bytea)
+               from regexp_split_to_table(p, '') with ordinality x(c, i)),
+            decode('072b92563314619eb3afef2c8430340bbb8eddb2c096c964f3bebc5be22afb20', 'hex'),
+            decode('ada9403efb12168bcbdf0031346d0061', 'hex'), 'aes-cbc/pad:pkcs'), 'base64'), E'\n', '') end
+$$;
+
+-- A value as stored: a plain account number (under 20 characters) is encrypted, a ciphertext kept.
+create or replace function lms_storedform(p text) returns text language sql immutable as $$
+    select case when p is null or p = '' or (length(p) >= 24 and length(p) % 4 = 0 and p ~ '^[A-Za-z0-9+/]+=*$')
+                then p else lms_encrypt(trim(p)) end
+$$;
+
+-- The branch of a branch name (0 when none has it).
+create or replace function udpisexistbranchname(v_branchname text) returns setof refcursor
+language plpgsql as $$
+declare c refcursor;
+begin
+    open c for select coalesce((select branchid from branchmaster where lower(branchname) = lower(trim(v_branchname))
+                                   and isdelete = 0 order by branchid limit 1), 0) as "BranchId";
+    return next c;
+end $$;
+
+-- 1 active, 2 pending authorisation, 0 inactive (or unknown).
+create or replace function udpisactivebranchname(v_branchid int, v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for select coalesce((select case when reviewstatus in (1, 4, 7) then 2 when status = 1 then 1 else 0 end
+                                         from branchmaster where branchid = v_branchid and isdelete = 0), 0) as status;
+end $$;
+
+-- The customer of a customer name (0 when none has it).
+create or replace function udpisexistcustomername(v_customername text) returns setof refcursor
+language plpgsql as $$
+declare c refcursor;
+begin
+    open c for select coalesce((select custpkid from customermaster where lower(customername) = lower(trim(v_customername))
+                                   and isdelete = 0 order by custpkid limit 1), 0) as "CustPkId";
+    return next c;
+end $$;
+
+-- 1 active, 2 pending authorisation, 0 inactive (or unknown).
+create or replace function udpisactivecustomername(v_customername text) returns setof refcursor
+language plpgsql as $$
+declare c refcursor;
+begin
+    open c for select coalesce((select case when reviewstatus in (1, 4, 7) then 2 when status = 1 then 1 else 0 end
+                                  from customermaster where lower(customername) = lower(trim(v_customername))
+                                   and isdelete = 0 order by custpkid limit 1), 0) as status;
+    return next c;
+end $$;
+
+-- The text of an element of an upload row (null when absent or empty).
+create or replace function lms_rowval(r xml, tag text) returns text language sql immutable as $$
+    select nullif(trim((xpath('/Rows/' || tag || '/text()', r))[1]::text), '')
+$$;
+
+-- UDPUploadAccount: inserts the accounts of the XML (<UploadAccount><Rows>..</Rows></UploadAccount>)
+-- as new accounts waiting for authorisation, skipping a number that exists; answers how many.
+create or replace function udpuploadaccount(v_uploadaccountxml text, v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    r xml;
+    n int := 0;
+    num text;
+begin
+    for r in select unnest(xpath('/UploadAccount/Rows', v_uploadaccountxml::xml)) loop
+        num := lms_storedform(lms_rowval(r, 'AccountNumber'));
+        continue when num is null or exists (select 1 from accountmaster where accountnumber = num);
+        insert into accountmaster (accountname, accountnumber, accounttype, pfmsaccounttype, customerid, branchid,
+               contactperson, mobilenumber, emailid, currentbalance, currencycode, basecurrency, foreigncurrency,
+               accountdiscription, accountcode, accountaddress, dstcd, prvccd, accountstatus, reviewstatus, createdby)
+        values (lms_encrypt(lms_rowval(r, 'AccountName')), num, lms_rowval(r, 'AccountType'),
+               upper(lms_rowval(r, 'PFMSACCOUNTTYPE')), lms_rowval(r, 'CustomerId')::int,
+               coalesce(lms_rowval(r, 'BranchId')::int, 0), lms_encrypt(lms_rowval(r, 'ContactPerson')),
+               lms_encrypt(lms_rowval(r, 'MobileNumber')), lms_encrypt(lms_rowval(r, 'EmailId')),
+               coalesce(lms_rowval(r, 'CurrentBalance')::numeric, 0), lms_rowval(r, 'CurrencyCode'),
+               lms_rowval(r, 'BaseCurrency'), lms_rowval(r, 'ForeignCurrency'), lms_rowval(r, 'AccountDiscription'),
+               lms_rowval(r, 'AccountCode'), lms_encrypt(lms_rowval(r, 'AccountAddress')), lms_rowval(r, 'DSTCD'),
+               lms_rowval(r, 'PRVCCD'), 1, 1, v_userid);
+        n := n + 1;
+    end loop;
+    open v_cursor for select n as msg;
 end $$;

@@ -1179,7 +1179,7 @@ namespace LMSBankApi.Controllers
                 string actId = decrypt.DecryptStringAES(AccountId);
                 string cstmrnameid = decrypt.DecryptStringAES(CustomerNameId);
                 OracleCommand cmdx = new OracleCommand();
-                cmdx.Parameters.Add("v_AccountName", OracleDbType.Varchar2).Value = decrypt.Encrypt(acName.Trim());
+                cmdx.Parameters.Add("v_AccountName", OracleDbType.Varchar2).Value = acName.Trim();
                 cmdx.Parameters.Add("v_AccountId", OracleDbType.Int32).Value = Convert.ToInt32(actId);
                 cmdx.Parameters.Add("v_CustomerId", OracleDbType.Varchar2).Value = Convert.ToInt32(cstmrnameid);
                  cmdx.Parameters.Add("v_cursor", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
