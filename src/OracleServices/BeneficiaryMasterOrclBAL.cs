@@ -337,7 +337,7 @@ namespace LMSBankApi.OracleServices
                     {
                         response.Add(new BeneficiaryCreatedUpdated
                         {
-                            UserName = ds.Tables[0].Rows[0]["FirstName"].ToString() + " " + ds.Tables[0].Rows[0]["LastName"].ToString(),
+                            UserName = decrypt.Decrypt(ds.Tables[0].Rows[0]["FirstName"].ToString()) + " " + decrypt.Decrypt(ds.Tables[0].Rows[0]["LastName"].ToString()),
                             CreatedDate = ds.Tables[0].Rows[0]["CreatedDate"].ToString()
                         });
                     }
@@ -353,7 +353,7 @@ namespace LMSBankApi.OracleServices
                     {
                         response.Add(new BeneficiaryCreatedUpdated
                         {
-                            UserName = ds.Tables[1].Rows[0]["FirstName"].ToString() + " " + ds.Tables[1].Rows[0]["LastName"].ToString(),
+                            UserName = decrypt.Decrypt(ds.Tables[1].Rows[0]["FirstName"].ToString()) + " " + decrypt.Decrypt(ds.Tables[1].Rows[0]["LastName"].ToString()),
                             UpdatedDate = ds.Tables[1].Rows[0]["UpdatedDate"].ToString()
                         });
                     }
