@@ -501,3 +501,494 @@ begin
      where importid = v_importid;
     return 1;
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Customers as the beneficiary pages see them (customermaster: the customers' area)
+-- ---------------------------------------------------------------------------------------------
+-- The active customers; MODELTYPE 1 REAT, 2 DBT through MIVIVO, 9 no MIVIVO.
+create or replace function getcustomerlistforbenef(v_userid int, v_modulename text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select c.custpkid as "CUSTPKID", c.customername as "CUSTOMERNAME",
+               coalesce(nullif(c.modeltype, '')::int, 2) as "MODELTYPE"
+        from customermaster c
+        where c.isdelete = 0 and c.status = 1
+        order by c.customername;
+end $$;
+
+create or replace function getmodeltypebynopfms(v_customername text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select c.modeltype as "MODELTYPE" from customermaster c
+        where c.customername = v_customername and c.isdelete = 0 order by c.custpkid limit 1;
+end $$;
+
+create or replace function getcustomerdetailsforbeneficiaryfile(p_customerid bigint) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select coalesce(c.intiatingpartyname, c.customername) as "INTIATINGPARTYNAME", c.customername as "CUSTOMERNAME",
+               c.intiatingpartyid as "INTIATINGPARTYID"
+        from customermaster c where c.custpkid = p_customerid;
+    return next c;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Workflow steps of a record (approveRejectWorkflow, GetWorkFlowStatus, GetWorkflowStageNames).
+-- The stages come from workflowconfig (module, customer, stage number and name, the stage to go
+-- back to on a rejection, 0: rejected) and their roles from workflowconfigrole. Stage 1 is the
+-- maker's: a record starts (I) there and waits at stage 2; each approval (A) by a user holding a
+-- role of the waiting stage moves it on, past the last stage it is "Approved"; a rejection (R)
+-- sends it back. A module with no stages for the customer approves at once.
+-- ---------------------------------------------------------------------------------------------
+create table if not exists workflowaction (
+    id               serial primary key,
+    modulename       varchar(150) not null,
+    moduleprimarykey bigint not null,
+    customerid       int,
+    userid           int,
+    action           varchar(1) not null,   -- I start, A approve, R reject
+    stagenumber      int not null,          -- the stage acted at
+    nextstage        int not null,          -- the stage it waits at afterwards; 0 done (approved or rejected)
+    stagename        varchar(200) not null, -- the record's status afterwards
+    createddate      timestamp not null default localtimestamp
+);
+create index if not exists workflowaction_record_idx on workflowaction (modulename, moduleprimarykey, id);
+
+create or replace function lms_wf_stages(p_module text, p_customerid int)
+returns table (stagenumber int, stagename text, afterrejection int, workflowconfigid int)
+language plpgsql stable as $$
+begin
+    if to_regclass('workflowconfig') is null then return; end if;  -- the configuration area not loaded
+    return query
+    select w.workflowstagenumber, w.workflowstagename::text, w.stagenumberafterrejection, w.workflowconfigid
+    from workflowconfig w join modulemaster m on m.moduleid = w.workflowmoduleid
+    where m.modulename = p_module and w.customerid = coalesce(p_customerid, 0) and w.isdelete = 0
+    order by w.workflowstagenumber;
+end $$;
+
+-- 1 when the user holds a role of the stage.
+create or replace function lms_wf_userinstage(p_workflowconfigid int, p_userid int) returns int
+language plpgsql stable as $$
+begin
+    if to_regclass('workflowconfigrole') is null then return 0; end if;
+    return case when exists (select 1 from workflowconfigrole r join userrolemapping u on u.roleid = r.roleid
+                             where r.workflowconfigid = p_workflowconfigid and u.userid = p_userid) then 1 else 0 end;
+end $$;
+
+-- The stage a record waits at (0: not started or done).
+create or replace function lms_wf_waiting(p_module text, p_key bigint) returns int
+language sql stable as $$
+    select coalesce((select a.nextstage from workflowaction a where a.modulename = p_module and a.moduleprimarykey = p_key
+                     order by a.id desc limit 1), 0)
+$$;
+
+-- Records one step and answers the record's status afterwards; null when the user may not act.
+create or replace function lms_wf_act(p_module text, p_key bigint, p_customerid int, p_userid int, p_action text) returns text
+language plpgsql as $$
+declare
+    v_wait int;
+    v_next int;
+    v_name text;
+    v_stage record;
+begin
+    if p_action = 'I' then
+        v_wait := 1;
+    else
+        v_wait := lms_wf_waiting(p_module, p_key);
+        select * into v_stage from lms_wf_stages(p_module, p_customerid) s where s.stagenumber = v_wait;
+        if v_wait = 0 or v_stage is null or lms_wf_userinstage(v_stage.workflowconfigid, p_userid) = 0 then
+            return null;
+        end if;
+    end if;
+    if p_action = 'R' then
+        v_next := coalesce(v_stage.afterrejection, 0);
+    else
+        select min(s.stagenumber) into v_next from lms_wf_stages(p_module, p_customerid) s where s.stagenumber > v_wait;
+        v_next := coalesce(v_next, 0);
+    end if;
+    if v_next = 0 then
+        v_name := case when p_action = 'R' then 'Rejected' else 'Approved' end;
+    else
+        select s.stagename into v_name from lms_wf_stages(p_module, p_customerid) s where s.stagenumber = v_next;
+    end if;
+    insert into workflowaction (modulename, moduleprimarykey, customerid, userid, action, stagenumber, nextstage, stagename)
+    values (p_module, p_key, p_customerid, p_userid, p_action, v_wait, v_next, v_name);
+    return v_name;
+end $$;
+
+-- The record's steps as the lists hand them on ("action:user:stage" newest first, then
+-- "|module|the stage it waits at|1 when the user holds a role of that stage"); '' when not started.
+create or replace function lms_wf_path(p_module text, p_key bigint, p_customerid int, p_userid int) returns text
+language plpgsql stable as $$
+declare
+    v_steps text;
+    v_wait int;
+    v_can int;
+begin
+    select string_agg(a.action || ':' || a.userid || ':' || a.stagenumber, ',' order by a.id desc) into v_steps
+    from workflowaction a where a.modulename = p_module and a.moduleprimarykey = p_key;
+    if v_steps is null then return ''; end if;
+    v_wait := lms_wf_waiting(p_module, p_key);
+    select coalesce(max(lms_wf_userinstage(s.workflowconfigid, p_userid)), 0) into v_can
+    from lms_wf_stages(p_module, p_customerid) s where s.stagenumber = v_wait and v_wait > 0;
+    return v_steps || '|' || p_module || '|' || v_wait || '|' || coalesce(v_can, 0);
+end $$;
+
+-- p_xmlData: <rows><xmldata><moduleName/><modulePrimaryKey/><userId/><aproveReject/><customerId/></xmldata>...
+-- Answers a row a record that moved: modulePrimaryKey and workFlowStageName (its status now).
+create or replace function approverejectworkflow(p_xmldata text) returns setof refcursor
+language plpgsql as $$
+declare
+    r xml;
+    v_name text;
+    c refcursor;
+begin
+    create temporary table if not exists lms_wf_result (moduleprimarykey bigint, workflowstagename text) on commit drop;
+    delete from lms_wf_result;
+    for r in select unnest(xpath('/rows/xmldata', p_xmldata::xml)) loop
+        v_name := lms_wf_act(lms_benef_xml(r, 'moduleName'), lms_benef_xml(r, 'modulePrimaryKey')::bigint,
+                             lms_benef_xml(r, 'customerId')::int, lms_benef_xml(r, 'userId')::int, lms_benef_xml(r, 'aproveReject'));
+        if v_name is not null then
+            insert into lms_wf_result values (lms_benef_xml(r, 'modulePrimaryKey')::bigint, v_name);
+        end if;
+    end loop;
+    open c for select moduleprimarykey as "modulePrimaryKey", workflowstagename as "workFlowStageName" from lms_wf_result;
+    return next c;
+end $$;
+
+-- The stages of the module's workflow for the customer whose first (maker's) stage the user holds:
+-- none when the user may not start a record.
+create or replace function getworkflowstatus(p_xmldata text) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select s.stagenumber as "workFlowStageNumber", s.stagename as "workFlowStageName", x.customerid as "customerId"
+        from (select lms_benef_xml(r, 'moduleName') as modulename, lms_benef_xml(r, 'userId')::int as userid,
+                     lms_benef_xml(r, 'customerId')::int as customerid
+              from unnest(xpath('/rows/xmldata', p_xmldata::xml)) r) x
+        cross join lateral lms_wf_stages(x.modulename, x.customerid) s
+        where exists (select 1 from lms_wf_stages(x.modulename, x.customerid) f
+                      where f.stagenumber = (select min(stagenumber) from lms_wf_stages(x.modulename, x.customerid))
+                        and lms_wf_userinstage(f.workflowconfigid, x.userid) = 1);
+    return next c;
+end $$;
+
+-- The statuses a record of the module can have: its stages' names, then Approved and Rejected.
+create or replace function getworkflowstagenames(p_modulename text) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    if to_regclass('workflowconfig') is null then
+        open c for select n as "workFlowStageName" from (values ('Approved'), ('Rejected')) v(n);
+        return next c;
+        return;
+    end if;
+    open c for
+        select n as "workFlowStageName" from (
+            select w.workflowstagename::text as n, min(w.workflowstagenumber) as o
+            from workflowconfig w join modulemaster m on m.moduleid = w.workflowmoduleid
+            where m.modulename = p_modulename and w.isdelete = 0 and w.workflowstagenumber > 1
+            group by w.workflowstagename
+            union all select 'Approved', 1000 union all select 'Rejected', 1001) s
+        order by o, n;
+    return next c;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- MIVIVO beneficiaries (api/BenefApi): the records sent to CPSMS through MIVIVO, with the
+-- fields of its BeneficiaryData request. status is the workflow stage (approveRejectWorkflow),
+-- then "Pushed to mivivo queue" once Execute has written its file (fileid, batchid).
+-- cstmrpurpcd: A add, U update, D delete (the request sent).
+-- ---------------------------------------------------------------------------------------------
+create table if not exists beneficiary (
+    beneficiaryid  serial primary key,
+    customerid     bigint not null,
+    orgidcd        varchar(100), orgidnm varchar(200), orgidschmecd varchar(25), cstmrpurpcd varchar(1),
+    cstmrprtryid   varchar(100), cpsmsid varchar(50), tp varchar(10), titl varchar(10), nm varchar(100),
+    nmreglang      varchar(200), adrline1 varchar(150), adrline2 varchar(50), adrline3 varchar(50),
+    lctncd varchar(12), twncd varchar(12), blokcd varchar(12), subdvsncd varchar(12), dstcd varchar(5),
+    prvccd varchar(3), ctrycd varchar(3), pstcd varchar(6), gendr varchar(1), birthdt date,
+    reltncd varchar(1), reltnnm varchar(100), reltnnmreglang varchar(200), ctg varchar(20), rlg varchar(20),
+    yrofps varchar(4), phnenb varchar(10), mobnb varchar(10), emailadr varchar(200), bicfi varchar(100),
+    brnchid varchar(11), bban varchar(35), sose varchar(12),
+    fileid         int not null default 0,
+    isexecuted     int not null default 0,
+    status         varchar(100),
+    batchid        varchar(50),
+    mivivoerrors   text,            -- MIVIVO's reasons for refusing the record, '|' between them
+    isdelete       int not null default 0,
+    userid         int,
+    createddate    timestamp not null default localtimestamp,
+    updatedby      int,
+    updateddate    timestamp
+);
+create index if not exists beneficiary_customer_idx on beneficiary (customerid);
+
+-- What each change of a beneficiary asked for, as the page sent it.
+create table if not exists beneficiaryaudittrail (
+    auditid       serial primary key,
+    beneficiaryid int not null,
+    data          xml not null,
+    userid        int,
+    createddate   timestamp not null default localtimestamp
+);
+create index if not exists beneficiaryaudittrail_idx on beneficiaryaudittrail (beneficiaryid);
+
+-- Banks and branches by IFSC (ValidateIFSC, the MIVIVO bank list): a lookup.
+create table if not exists ifscmaster (
+    ifsccode   varchar(11) primary key,
+    bankname   varchar(100) not null,
+    branchname varchar(100),
+    city       varchar(100)
+);
+insert into ifscmaster (ifsccode, bankname, branchname, city) values
+    ('SBIN0000300', 'State Bank of India', 'Mumbai Main', 'Mumbai'),
+    ('SBIN0001234', 'State Bank of India', 'Pune Camp', 'Pune'),
+    ('HDFC0000001', 'HDFC Bank', 'Fort', 'Mumbai'),
+    ('ICIC0000002', 'ICICI Bank', 'Bandra Kurla', 'Mumbai'),
+    ('UTIB0000003', 'Axis Bank', 'Worli', 'Mumbai'),
+    ('BKID0000150', 'Bank of India', 'Shivajinagar', 'Pune')
+on conflict do nothing;
+
+-- 1 when the IFSC is known, else 0.
+create or replace function validateifsc(v_ifsc text) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for select case when exists (select 1 from ifscmaster where ifsccode = upper(trim(v_ifsc))) then 1 else 0 end as "IsValid";
+    return next c;
+end $$;
+
+create or replace function getmivivobankdetails() returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select bankname as "BankName", min(ifsccode) as "IFSCCode", left(min(ifsccode), 4) as "BankCode"
+        from ifscmaster group by bankname order by bankname;
+    return next c;
+end $$;
+
+-- A beneficiary row as the BenefApi lists read it, with its workflow steps for the user.
+create or replace function lms_benef_rows(p_userid int)
+returns table ("BeneficiaryId" int, "OrgIdCd" text, "OrgIdNm" text, "OrgIdSchmeCd" text, "CstmrPurpCd" text,
+    "CstmrPrTryId" text, "CPSMSId" text, "Tp" text, "Titl" text, "Nm" text, "NmRegLang" text, "AdrLine1" text,
+    "AdrLine2" text, "AdrLine3" text, "LctnCd" text, "TwnCd" text, "BlokCd" text, "SubDvsnCd" text, "DstCd" text,
+    "PrvcCd" text, "CtryCd" text, "PstCd" text, "Gendr" text, "BirthDt" date, "ReltnCd" text, "ReltnNm" text,
+    "ReltnNmRegLang" text, "Ctg" text, "Rlg" text, "YrOfPs" text, "PhneNb" text, "MobNb" text, "EmailAdr" text,
+    "BICFI" text, "BrnchId" text, "BBAN" text, "SOSE" text, "isExecuted" int, "userId" int, "actionuserids" text,
+    "status" text, "MODELTYPE" text, "batchId" text, "CustomerId" bigint, "CustomerName" text, "FileId" int,
+    sortdate timestamp)
+language plpgsql stable as $$
+begin
+    return query
+    select b.beneficiaryid, b.orgidcd::text, b.orgidnm::text, b.orgidschmecd::text, b.cstmrpurpcd::text, b.cstmrprtryid::text,
+           b.cpsmsid::text, b.tp::text, b.titl::text, b.nm::text, b.nmreglang::text, b.adrline1::text, b.adrline2::text,
+           b.adrline3::text, b.lctncd::text, b.twncd::text, b.blokcd::text, b.subdvsncd::text, b.dstcd::text, b.prvccd::text,
+           b.ctrycd::text, b.pstcd::text, b.gendr::text, b.birthdt, b.reltncd::text, b.reltnnm::text, b.reltnnmreglang::text,
+           b.ctg::text, b.rlg::text, b.yrofps::text, b.phnenb::text, b.mobnb::text, b.emailadr::text, b.bicfi::text,
+           b.brnchid::text, b.bban::text, b.sose::text, b.isexecuted, b.userid,
+           lms_wf_path('Beneficiaries', b.beneficiaryid, b.customerid::int, p_userid),
+           b.status::text, coalesce(nullif(c.modeltype, ''), '2')::text, b.batchid::text, b.customerid,
+           c.customername::text, b.fileid, coalesce(b.updateddate, b.createddate)
+    from beneficiary b left join customermaster c on c.custpkid = b.customerid
+    where b.isdelete = 0;
+end $$;
+
+-- "AllChecked,x,y": every row but x and y; "AllUnchecked,x,y" or "x,y": only x and y; "-1": none.
+create or replace function lms_benef_selected(p_ids text, p_id int) returns boolean language plpgsql immutable as $$
+declare
+    v_parts text[] := string_to_array(coalesce(p_ids, ''), ',');
+begin
+    if p_ids is null or p_ids = '' then return true; end if;
+    if v_parts[1] = 'AllChecked' then return not (p_id::text = any (v_parts[2:])); end if;
+    return p_id::text = any (v_parts);
+end $$;
+
+-- Adds, lists and picks MIVIVO beneficiaries (p_Action: add, update, delete, Execute,
+-- ApproveReject, anything else lists). add inserts the row (p_LastInsertedIdentity); update has
+-- had its fields written by UPDATEBeneficiary and delete marks the request D: each starts the
+-- workflow again (the caller). Execute gives the selected rows approved and not yet written to a
+-- file (not for model 9, which has no MIVIVO); ApproveReject the selected rows. The list is the
+-- page of the rows that the filters keep, newest first, with the count of them all.
+create or replace function addbeneficiary(
+    p_orgidcd text, p_orgidnm text, p_orgidschmecd text, p_cstmrpurpcd text, p_cstmrprtryid text, p_cpsmsid text,
+    p_tp text, p_titl text, p_nm text, p_nmreglang text, p_adrline1 text, p_adrline2 text, p_adrline3 text,
+    p_lctncd text, p_twncd text, p_blokcd text, p_subdvsncd text, p_dstcd text, p_prvccd text, p_ctrycd text,
+    p_pstcd text, p_gendr text, p_birthdt timestamp, p_reltncd text, p_reltnnm text, p_reltnnmreglang text,
+    p_ctg text, p_rlg text, p_yrofps text, p_phnenb text, p_mobnb text, p_emailadr text, p_bicfi text,
+    p_brnchid text, p_bban text, p_sose text, p_userid int, p_batchid int, p_action text, p_beneficiaryid int,
+    p_customerid bigint, p_pageno int, p_pagesize int, p_sortvalue text, p_filtercustomer text, p_filterorgidnm text,
+    p_filterorgidschmecd text, p_filtercstmrprtryid text, p_filtercpsmsid text, p_filternm text, p_filterstatus text,
+    p_ids text, p_canusercreate int,
+    out p_totalnoofrecords int, out p_lastinsertedidentity int, out p_result refcursor)
+language plpgsql as $$
+begin
+    if p_action = 'add' then
+        insert into beneficiary (customerid, orgidcd, orgidnm, orgidschmecd, cstmrpurpcd, cstmrprtryid, cpsmsid, tp, titl, nm,
+            nmreglang, adrline1, adrline2, adrline3, lctncd, twncd, blokcd, subdvsncd, dstcd, prvccd, ctrycd, pstcd, gendr,
+            birthdt, reltncd, reltnnm, reltnnmreglang, ctg, rlg, yrofps, phnenb, mobnb, emailadr, bicfi, brnchid, bban, sose,
+            status, userid)
+        values (p_customerid, p_orgidcd, p_orgidnm, p_orgidschmecd, case when p_cpsmsid is null then 'A' else 'U' end,
+            p_cstmrprtryid, p_cpsmsid, p_tp, p_titl, p_nm, p_nmreglang, p_adrline1, p_adrline2, p_adrline3, p_lctncd, p_twncd,
+            p_blokcd, p_subdvsncd, p_dstcd, p_prvccd, p_ctrycd, p_pstcd, p_gendr, p_birthdt::date, p_reltncd, p_reltnnm,
+            p_reltnnmreglang, p_ctg, p_rlg, p_yrofps, p_phnenb, p_mobnb, p_emailadr, p_bicfi, p_brnchid, p_bban, p_sose,
+            'Inserted', p_userid)
+        returning beneficiaryid into p_lastinsertedidentity;
+    elsif p_action in ('update', 'delete') then
+        update beneficiary set cstmrpurpcd = p_cstmrpurpcd, isexecuted = 0, updatedby = p_userid, updateddate = localtimestamp
+         where beneficiaryid = p_beneficiaryid;
+        p_lastinsertedidentity := p_beneficiaryid;
+    end if;
+
+    create temporary table if not exists lms_benef_list on commit drop as select * from lms_benef_rows(0) where false;
+    delete from lms_benef_list;
+    if p_action = 'Execute' then
+        insert into lms_benef_list select * from lms_benef_rows(p_userid) r
+        where lms_benef_selected(p_ids, r."BeneficiaryId") and r.status = 'Approved' and r."isExecuted" = 0 and r."MODELTYPE" <> '9';
+    elsif p_action = 'ApproveReject' then
+        insert into lms_benef_list select * from lms_benef_rows(p_userid) r
+        where lms_benef_selected(p_ids, r."BeneficiaryId") and r.status not in ('Approved', 'Rejected', 'Pushed to mivivo queue')
+          and (p_filtercustomer is null or r."CustomerName" ilike '%' || p_filtercustomer || '%')
+          and (p_filterstatus is null or r.status = p_filterstatus);
+    else
+        insert into lms_benef_list select * from lms_benef_rows(p_userid) r
+        where (p_customerid is null or p_customerid = 0 or p_action in ('add', 'update', 'delete') or r."CustomerId" = p_customerid)
+          and (p_filtercustomer is null or r."CustomerName" ilike '%' || p_filtercustomer || '%')
+          and (p_filterorgidnm is null or r."OrgIdNm" ilike '%' || p_filterorgidnm || '%')
+          and (p_filterorgidschmecd is null or r."OrgIdSchmeCd" ilike '%' || p_filterorgidschmecd || '%')
+          and (p_filtercstmrprtryid is null or r."CstmrPrTryId" ilike '%' || p_filtercstmrprtryid || '%')
+          and (p_filtercpsmsid is null or r."CPSMSId" ilike '%' || p_filtercpsmsid || '%')
+          and (p_filternm is null or r."Nm" ilike '%' || p_filternm || '%')
+          and (p_filterstatus is null or r.status = p_filterstatus)
+          and (p_action not in ('add', 'update', 'delete') or r."BeneficiaryId" = p_lastinsertedidentity
+               or (p_filtercustomer is null and p_filternm is null and p_filterstatus is null));
+    end if;
+    select count(*) into p_totalnoofrecords from lms_benef_list;
+    if p_action in ('Execute', 'ApproveReject') then
+        open p_result for select * from lms_benef_list order by "BeneficiaryId";
+    else
+        open p_result for
+            select * from lms_benef_list
+            order by case when p_action in ('add', 'update', 'delete') and "BeneficiaryId" = p_lastinsertedidentity then 0 else 1 end,
+                     case when lower(coalesce(p_sortvalue, '')) like '%asc%' then sortdate end asc,
+                     sortdate desc, "BeneficiaryId" desc
+            offset (greatest(coalesce(p_pageno, 1), 1) - 1) * coalesce(nullif(p_pagesize, 0), 5)
+            limit coalesce(nullif(p_pagesize, 0), 5);
+    end if;
+end $$;
+
+-- Writes the rows that the caller hands back (its changes and the status, file and batch that the
+-- workflow and Execute gave them). p_xmlData: <rows><xmldata><BeneficiaryId/>...<Status/>...</xmldata>.
+create or replace function updatebeneficiary(p_xmldata text) returns int language plpgsql as $$
+declare
+    r xml;
+    n int := 0;
+    v_status text;
+begin
+    for r in select unnest(xpath('/rows/xmldata', p_xmldata::xml)) loop
+        v_status := lms_benef_xml(r, 'Status');
+        update beneficiary set
+            orgidcd = lms_benef_xml(r, 'OrgIdCd'), orgidnm = lms_benef_xml(r, 'OrgIdNm'), orgidschmecd = lms_benef_xml(r, 'OrgIdSchmeCd'),
+            cstmrpurpcd = coalesce(lms_benef_xml(r, 'CstmrPurpCd'), cstmrpurpcd), cstmrprtryid = lms_benef_xml(r, 'CstmrPrTryId'),
+            cpsmsid = lms_benef_xml(r, 'CPSMSId'), tp = lms_benef_xml(r, 'Tp'), titl = lms_benef_xml(r, 'Titl'), nm = lms_benef_xml(r, 'Nm'),
+            nmreglang = lms_benef_xml(r, 'NmRegLang'), adrline1 = lms_benef_xml(r, 'AdrLine1'), adrline2 = lms_benef_xml(r, 'AdrLine2'),
+            adrline3 = lms_benef_xml(r, 'AdrLine3'), lctncd = lms_benef_xml(r, 'LctnCd'), twncd = lms_benef_xml(r, 'TwnCd'),
+            blokcd = lms_benef_xml(r, 'BlokCd'), subdvsncd = lms_benef_xml(r, 'SubDvsnCd'), dstcd = lms_benef_xml(r, 'DstCd'),
+            prvccd = lms_benef_xml(r, 'PrvcCd'), ctrycd = lms_benef_xml(r, 'CtryCd'), pstcd = lms_benef_xml(r, 'PstCd'),
+            gendr = lms_benef_xml(r, 'Gendr'), birthdt = lms_benef_date(lms_benef_xml(r, 'BirthDt')), reltncd = lms_benef_xml(r, 'ReltnCd'),
+            reltnnm = lms_benef_xml(r, 'ReltnNm'), reltnnmreglang = lms_benef_xml(r, 'ReltnNmRegLang'), ctg = lms_benef_xml(r, 'Ctg'),
+            rlg = lms_benef_xml(r, 'Rlg'), yrofps = lms_benef_xml(r, 'YrOfPs'), phnenb = lms_benef_xml(r, 'PhneNb'),
+            mobnb = lms_benef_xml(r, 'MobNb'), emailadr = lms_benef_xml(r, 'EmailAdr'), bicfi = lms_benef_xml(r, 'BICFI'),
+            brnchid = lms_benef_xml(r, 'BrnchId'), bban = lms_benef_xml(r, 'BBAN'), sose = lms_benef_xml(r, 'SOSE'),
+            fileid = coalesce(lms_benef_xml(r, 'fileId')::int, fileid),
+            status = coalesce(v_status, status),
+            isexecuted = case when v_status = 'Pushed to mivivo queue' then 1 else coalesce(lms_benef_xml(r, 'isExecuted')::int, isexecuted) end,
+            batchid = lms_benef_xml(r, 'batchId'),
+            updatedby = lms_benef_xml(r, 'userId')::int, updateddate = localtimestamp
+        where beneficiaryid = lms_benef_xml(r, 'BeneficiaryId')::int;
+        n := n + 1;
+    end loop;
+    return n;
+end $$;
+
+create or replace function addbeneficiarytoaudittrail(p_xmldata text) returns int language plpgsql as $$
+declare
+    r xml;
+    n int := 0;
+begin
+    for r in select unnest(xpath('/rows/xmldata', p_xmldata::xml)) loop
+        insert into beneficiaryaudittrail (beneficiaryid, data, userid)
+        values (lms_benef_xml(r, 'BeneficiaryId')::int, r, lms_benef_xml(r, 'userId')::int);
+        n := n + 1;
+    end loop;
+    return n;
+end $$;
+
+-- The rows that UploadBenefFromService checked (<UploadBenef><Rows>...</Rows>): each is added and
+-- starts its workflow like one added on the page. Message: the number added.
+create or replace function udpuploadbenef(v_uploadbenefxml text, v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    r xml;
+    n int := 0;
+    v_id int;
+    v_customer int;
+begin
+    for r in select unnest(xpath('/UploadBenef/Rows', v_uploadbenefxml::xml)) loop
+        v_customer := lms_benef_xml(r, 'CustomerId')::int;
+        insert into beneficiary (customerid, cpsmsid, orgidcd, orgidnm, orgidschmecd, cstmrpurpcd, cstmrprtryid, tp, titl, nm,
+            nmreglang, adrline1, adrline2, adrline3, lctncd, twncd, blokcd, subdvsncd, dstcd, prvccd, ctrycd, pstcd, gendr,
+            birthdt, reltncd, reltnnm, reltnnmreglang, ctg, rlg, yrofps, phnenb, mobnb, emailadr, bicfi, brnchid, bban, sose,
+            status, userid)
+        values (v_customer, lms_benef_xml(r, 'CPSMSId'), lms_benef_xml(r, 'OrgIdCd'), lms_benef_xml(r, 'OrgIdNm'),
+            lms_benef_xml(r, 'OrgIdSchmeCd'), case when lms_benef_xml(r, 'CPSMSId') is null then 'A' else 'U' end,
+            lms_benef_xml(r, 'CstmrPrTryId'), lms_benef_xml(r, 'Tp'), lms_benef_xml(r, 'Titl'), lms_benef_xml(r, 'Nm'),
+            lms_benef_xml(r, 'NmRegLang'), lms_benef_xml(r, 'AdrLine1'), lms_benef_xml(r, 'AdrLine2'), lms_benef_xml(r, 'AdrLine3'),
+            lms_benef_xml(r, 'LctnCd'), lms_benef_xml(r, 'TwnCd'), lms_benef_xml(r, 'BlokCd'), lms_benef_xml(r, 'SubDvsnCd'),
+            lms_benef_xml(r, 'DstCd'), lms_benef_xml(r, 'PrvcCd'), lms_benef_xml(r, 'CtryCd'), lms_benef_xml(r, 'PstCd'),
+            lms_benef_xml(r, 'Gendr'), lms_benef_date(lms_benef_xml(r, 'BirthDt')), lms_benef_xml(r, 'ReltnCd'),
+            lms_benef_xml(r, 'ReltnNm'), lms_benef_xml(r, 'ReltnNmRegLang'), lms_benef_xml(r, 'Ctg'), lms_benef_xml(r, 'Rlg'),
+            lms_benef_xml(r, 'YrOfPs'), lms_benef_xml(r, 'PhneNb'), lms_benef_xml(r, 'MobNb'), lms_benef_xml(r, 'EmailAdr'),
+            lms_benef_xml(r, 'BICFI'), lms_benef_xml(r, 'BrnchId'), lms_benef_xml(r, 'BBAN'), lms_benef_xml(r, 'SOSE'),
+            'Inserted', v_userid)
+        returning beneficiaryid into v_id;
+        update beneficiary set status = lms_wf_act('Beneficiaries', v_id, v_customer, v_userid, 'I') where beneficiaryid = v_id;
+        n := n + 1;
+    end loop;
+    open v_cursor for select n::text as "Message";
+end $$;
+
+-- The customer's beneficiaries that payments may go to: approved ones.
+create or replace function getcustomgetbeneficiaryforpayments(v_customerid bigint) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select b.beneficiaryid::text as "beneficiaryId", b.nm as "beneficiaryName", b.cpsmsid as "CPSMSId",
+               b.bicfi as "bankName", b.brnchid as "ifscCode", b.bban as "accountNumber", b.sose as "aadhaarNumber",
+               b.mobnb as "mobileNumber", b.status as "status"
+        from beneficiary b
+        where b.customerid = v_customerid and b.isdelete = 0 and b.cstmrpurpcd <> 'D'
+          and b.status in ('Approved', 'Pushed to mivivo queue')
+        order by b.nm;
+    return next c;
+end $$;
+
+-- MIVIVO's reasons for refusing the beneficiary, numbered.
+create or replace function downloadbeneficiarymivivoerrors(v_beneficiaryid int, v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for
+        select e.rn as "RN", trim(e.item) as "ITEM"
+        from beneficiary b, unnest(string_to_array(b.mivivoerrors, '|')) with ordinality as e(item, rn)
+        where b.beneficiaryid = v_beneficiaryid and trim(e.item) <> ''
+        order by e.rn;
+end $$;

@@ -158,10 +158,15 @@ namespace LMSBankApi.Tests
             string stored = JToken.Parse(response.Content.ReadAsStringAsync().Result).ToString();
             Assert.StartsWith("benef_", stored);
 
-            var files = Api.Get(Master + "GetAndInsertImportFileData?userId=" + AdminId.Replace("+", "%2B").Replace("/", "%2F").Replace("=", "%3D") + "&fileName=" + E(stored));
+            var files = Api.Get(Master + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored));
             var file = files.First();
             Assert.Equal(stored, (string)file["FileName"]);
             Assert.Equal("benef_" + stored.Split('_')[1] + ".xlsx", (string)file["OriginalFileName"]);
+
+            form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(new byte[] { 4, 5 }), "file", "mivivo.xlsx");
+            stored = JToken.Parse(Api.Send(HttpMethod.Post, Benef + "PostFile", null, form).Content.ReadAsStringAsync().Result).ToString();
+            Assert.Equal(stored, (string)Api.Get(Benef + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored)).First()["FileName"]);
         }
 
         [Fact]
@@ -170,6 +175,22 @@ namespace LMSBankApi.Tests
             var result = (string)Api.Post(Master + "UploadBeneficiaryFromService?headerColumns=" + Uri.EscapeDataString("Customer Name,Shoe Size") + "&UserId=1&FileName=b.xlsx&importId=0",
                 new object[0]);
             Assert.Equal("Red,@Shoe Size,  Column does not belong to the table ,<br/>", result);
+        }
+    
+
+        [Fact]
+        public void ValidateIfscAndBankList_AnswerFromTheBankLookup()
+        {
+            Assert.Equal(1, (int)Api.Post(Benef + "valiDateIFSC?IFSC=HDFC0000001", null));
+            Assert.Equal(0, (int)Api.Post(Benef + "valiDateIFSC?IFSC=XXXX0000000", null));
+            Assert.Contains(Api.Get(Benef + "GetMivivoBankDetails"), b => (string)b["BankName"] == "State Bank of India");
+        }
+
+        [Fact]
+        public void UploadBenef_RefusesAColumnThatDoesNotBelong()
+        {
+            var result = Api.Post(Benef + "UploadBenefFromService?headerColumns=" + Uri.EscapeDataString("CustomerName,Colour") + "&UserId=1&FileName=b.xlsx&importId=0", new object[0]);
+            Assert.Equal("Red,@Colour,  Column does not belong to the table ,<br/>", (string)result["m_StringValue"]);
         }
     }
 }
