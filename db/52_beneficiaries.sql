@@ -408,7 +408,7 @@ end $$;
 
 -- The text of one element of an XML row, entities decoded.
 create or replace function lms_benef_xml(p_row xml, p_name text) returns text language sql immutable as $$
-    select nullif((xpath('string(' || p_name || ')', p_row))[1]::text, '')
+    select nullif(x.v, '') from xmltable('/*' passing p_row columns v text path p_name) x
 $$;
 
 -- The rows that UploadBeneficiaryFromService checked, as <UploadBeneficiary><Rows>...</Rows>.
@@ -441,65 +441,77 @@ begin
 end $$;
 
 -- ---------------------------------------------------------------------------------------------
--- Uploaded files (ImportOracBAL: InsertImportData, GetImportFileData, UpdateImportData)
+-- Uploaded files (ImportOracBAL: InsertImportData, GetImportFileData, UpdateImportData). The
+-- customers' area (30_customers.sql) makes the same table and procedures for its upload; these are
+-- the same, so that either file alone serves the beneficiary uploads.
 -- ---------------------------------------------------------------------------------------------
 create table if not exists importdetails (
     importid           serial primary key,
     filename           varchar(300) not null,
     originalfilename   varchar(300),
     mastername         varchar(50) not null,
+    importedby         int,
+    importeddate       timestamp not null default localtimestamp,
     downloadfolderpath varchar(500),
     customerid         int,
     schemeid           int,
     billid             int,
     totalcount         int,
-    failuredetail      varchar(500),
-    status             varchar(20) not null default 'Uploaded',
-    importedby         int,
-    importeddate       timestamp not null default localtimestamp,
+    failuredetail      text,
+    status             varchar(50) not null default 'Uploaded',
     updatedby          int,
     updateddate        timestamp
 );
-create index if not exists importdetails_user_idx on importdetails (importedby, mastername);
+create index if not exists importdetails_master_idx on importdetails (mastername, importedby);
 
-create or replace function udpinsertimportdetails(v_filename text, v_importedby int, v_originalfilename text, v_mastername text,
-    v_importid inout refcursor, v_downloadfolderpath text, v_customerid int, v_schemeid int, v_billid int)
+create or replace function udpinsertimportdetails(v_filename text, v_importedby int, v_originalfilename text,
+    v_mastername text, v_importid inout refcursor, v_downloadfolderpath text, v_customerid int,
+    v_schemeid int, v_billid int)
 language plpgsql as $$
 declare
     v_id int;
 begin
-    insert into importdetails (filename, originalfilename, mastername, downloadfolderpath, customerid, schemeid, billid, importedby)
-    values (v_filename, v_originalfilename, v_mastername, v_downloadfolderpath, v_customerid, v_schemeid, v_billid, v_importedby)
+    insert into importdetails (filename, originalfilename, mastername, importedby, downloadfolderpath,
+                               customerid, schemeid, billid)
+    values (v_filename, v_originalfilename, v_mastername, v_importedby, v_downloadfolderpath,
+            v_customerid, v_schemeid, v_billid)
     returning importid into v_id;
     open v_importid for select v_id as "currentId";
 end $$;
 
--- The user's uploads of one kind, newest first.
+-- The user's uploads of one master, newest first.
 create or replace function udpgetimportfiledata(v_userid int, v_mastertype text, v_cursor inout refcursor)
 language plpgsql as $$
 begin
     open v_cursor for
         select i.importid as "ImportId", i.filename as "FileName", i.originalfilename as "OriginalFileName",
-               i.mastername as "MasterName", i.totalcount as "TotalCount", i.failuredetail as "FailureDetail",
-               i.status as "Status", coalesce(u.username, '') as "ImportedBy",
-               to_char(i.importeddate, 'DD-MM-YYYY HH12:MI AM') as "ImportedDate"
-        from importdetails i left join usermaster u on u.userid = i.importedby
+               to_char(i.importeddate, 'DD-MM-YYYY HH12:MI AM') as "ImportedDate",
+               coalesce((select u.username from usermaster u where u.userid = i.importedby), '') as "ImportedBy",
+               i.totalcount as "TotalCount", i.failuredetail as "FailureDetail", i.status as "Status"
+        from importdetails i
         where i.importedby = v_userid and i.mastername = v_mastertype
         order by i.importid desc;
 end $$;
 
--- The outcome of an upload: the error file (blank when none) and the number of rows. The file name
--- that the callers pass is the upload's name with a time stamp, not a file; the stored one stays.
-create or replace function udpupdateimportdata(v_filename text, v_updatedby int, v_failuredetail text, v_totalcount int, v_importid int)
-returns int language plpgsql as $$
+-- The outcome of an upload: v_totalcount -1 marks it failed; a failure detail (the error file) marks
+-- it processed with errors. The file name that the callers pass is the upload's name with a time
+-- stamp, not a file; the stored one stays.
+create or replace function udpupdateimportdata(v_filename text, v_updatedby int, v_failuredetail text,
+                                               v_totalcount int, v_importid int) returns int
+language plpgsql as $$
+declare
+    n int;
 begin
     update importdetails
-       set failuredetail = nullif(trim(coalesce(v_failuredetail, '')), ''),
-           totalcount = v_totalcount,
-           status = case when nullif(trim(coalesce(v_failuredetail, '')), '') is null then 'Imported' else 'Failed' end,
+       set totalcount = v_totalcount,
+           failuredetail = coalesce(nullif(btrim(v_failuredetail), ''), failuredetail),
+           status = case when v_totalcount = -1 then 'Failed'
+                         when nullif(btrim(v_failuredetail), '') is not null then 'Processed with errors'
+                         else 'Processed' end,
            updatedby = v_updatedby, updateddate = localtimestamp
      where importid = v_importid;
-    return 1;
+    get diagnostics n = row_count;
+    return n;
 end $$;
 
 -- ---------------------------------------------------------------------------------------------
@@ -540,10 +552,12 @@ end $$;
 -- ---------------------------------------------------------------------------------------------
 -- Workflow steps of a record (approveRejectWorkflow, GetWorkFlowStatus, GetWorkflowStageNames).
 -- The stages come from workflowconfig (module, customer, stage number and name, the stage to go
--- back to on a rejection, 0: rejected) and their roles from workflowconfigrole. Stage 1 is the
--- maker's: a record starts (I) there and waits at stage 2; each approval (A) by a user holding a
--- role of the waiting stage moves it on, past the last stage it is "Approved"; a rejection (R)
--- sends it back. A module with no stages for the customer approves at once.
+-- back to on a rejection, 0: rejected) and their roles from workflowconfigrole (the configuration
+-- area). Stage 1 is the maker's: a record starts (I) there and waits at the next stage; each
+-- approval (A) by a user holding a role of the waiting stage moves it on, past the last stage it is
+-- "Approved"; a rejection (R) sends it back. With no stages for the module and customer, a record
+-- waits "Pending Approval" for any user's approval, as the customers' area (30_customers.sql)
+-- answers for its DSC files.
 -- ---------------------------------------------------------------------------------------------
 create table if not exists workflowaction (
     id               serial primary key,
@@ -559,11 +573,12 @@ create table if not exists workflowaction (
 );
 create index if not exists workflowaction_record_idx on workflowaction (modulename, moduleprimarykey, id);
 
+-- The configured stages; none when the configuration area is not loaded.
 create or replace function lms_wf_stages(p_module text, p_customerid int)
 returns table (stagenumber int, stagename text, afterrejection int, workflowconfigid int)
 language plpgsql stable as $$
 begin
-    if to_regclass('workflowconfig') is null then return; end if;  -- the configuration area not loaded
+    if to_regclass('workflowconfig') is null then return; end if;
     return query
     select w.workflowstagenumber, w.workflowstagename::text, w.stagenumberafterrejection, w.workflowconfigid
     from workflowconfig w join modulemaster m on m.moduleid = w.workflowmoduleid
@@ -571,20 +586,30 @@ begin
     order by w.workflowstagenumber;
 end $$;
 
--- 1 when the user holds a role of the stage.
+-- The stages a record goes through: the configured ones, else a maker's (1) and "Pending Approval" (2).
+create or replace function lms_wf_path_stages(p_module text, p_customerid int)
+returns table (stagenumber int, stagename text, afterrejection int, workflowconfigid int)
+language plpgsql stable as $$
+begin
+    return query select * from lms_wf_stages(p_module, p_customerid);
+    if not found then
+        return query values (1, 'Inserted'::text, 0, 0), (2, 'Pending Approval'::text, 0, 0);
+    end if;
+end $$;
+
+-- 1 when the user holds a role of the stage (any user, for a stage that is not configured).
 create or replace function lms_wf_userinstage(p_workflowconfigid int, p_userid int) returns int
 language plpgsql stable as $$
 begin
-    if to_regclass('workflowconfigrole') is null then return 0; end if;
+    if coalesce(p_workflowconfigid, 0) = 0 then return 1; end if;
     return case when exists (select 1 from workflowconfigrole r join userrolemapping u on u.roleid = r.roleid
                              where r.workflowconfigid = p_workflowconfigid and u.userid = p_userid) then 1 else 0 end;
 end $$;
 
--- The stage a record waits at (0: not started or done).
-create or replace function lms_wf_waiting(p_module text, p_key bigint) returns int
+-- The last step of a record.
+create or replace function lms_wf_last(p_module text, p_key bigint) returns workflowaction
 language sql stable as $$
-    select coalesce((select a.nextstage from workflowaction a where a.modulename = p_module and a.moduleprimarykey = p_key
-                     order by a.id desc limit 1), 0)
+    select * from workflowaction a where a.modulename = p_module and a.moduleprimarykey = p_key order by a.id desc limit 1
 $$;
 
 -- Records one step and answers the record's status afterwards; null when the user may not act.
@@ -598,23 +623,25 @@ declare
 begin
     if p_action = 'I' then
         v_wait := 1;
-    else
-        v_wait := lms_wf_waiting(p_module, p_key);
-        select * into v_stage from lms_wf_stages(p_module, p_customerid) s where s.stagenumber = v_wait;
+    elsif p_action in ('A', 'R') then
+        v_wait := coalesce((lms_wf_last(p_module, p_key)).nextstage, 0);
+        select * into v_stage from lms_wf_path_stages(p_module, p_customerid) s where s.stagenumber = v_wait;
         if v_wait = 0 or v_stage is null or lms_wf_userinstage(v_stage.workflowconfigid, p_userid) = 0 then
             return null;
         end if;
+    else
+        return null;
     end if;
     if p_action = 'R' then
         v_next := coalesce(v_stage.afterrejection, 0);
     else
-        select min(s.stagenumber) into v_next from lms_wf_stages(p_module, p_customerid) s where s.stagenumber > v_wait;
+        select min(s.stagenumber) into v_next from lms_wf_path_stages(p_module, p_customerid) s where s.stagenumber > v_wait;
         v_next := coalesce(v_next, 0);
     end if;
     if v_next = 0 then
         v_name := case when p_action = 'R' then 'Rejected' else 'Approved' end;
     else
-        select s.stagename into v_name from lms_wf_stages(p_module, p_customerid) s where s.stagenumber = v_next;
+        select s.stagename into v_name from lms_wf_path_stages(p_module, p_customerid) s where s.stagenumber = v_next;
     end if;
     insert into workflowaction (modulename, moduleprimarykey, customerid, userid, action, stagenumber, nextstage, stagename)
     values (p_module, p_key, p_customerid, p_userid, p_action, v_wait, v_next, v_name);
@@ -633,50 +660,66 @@ begin
     select string_agg(a.action || ':' || a.userid || ':' || a.stagenumber, ',' order by a.id desc) into v_steps
     from workflowaction a where a.modulename = p_module and a.moduleprimarykey = p_key;
     if v_steps is null then return ''; end if;
-    v_wait := lms_wf_waiting(p_module, p_key);
-    select coalesce(max(lms_wf_userinstage(s.workflowconfigid, p_userid)), 0) into v_can
-    from lms_wf_stages(p_module, p_customerid) s where s.stagenumber = v_wait and v_wait > 0;
+    v_wait := coalesce((lms_wf_last(p_module, p_key)).nextstage, 0);
+    select max(lms_wf_userinstage(s.workflowconfigid, p_userid)) into v_can
+    from lms_wf_path_stages(p_module, p_customerid) s where s.stagenumber = v_wait and v_wait > 0;
     return v_steps || '|' || p_module || '|' || v_wait || '|' || coalesce(v_can, 0);
 end $$;
 
--- p_xmlData: <rows><xmldata><moduleName/><modulePrimaryKey/><userId/><aproveReject/><customerId/></xmldata>...
--- Answers a row a record that moved: modulePrimaryKey and workFlowStageName (its status now).
+-- The rows of p_xmlData: <rows><xmldata><moduleName/><modulePrimaryKey/><userId/><aproveReject/><customerId/></xmldata>...
+create or replace function lms_wf_rows(p_xmldata text)
+returns table (modulename text, moduleprimarykey bigint, userid int, aprovereject text, customerid int)
+language sql immutable as $$
+    select x.modulename, x.moduleprimarykey, x.userid, coalesce(x.aprovereject, ''), x.customerid
+    from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata)
+                  columns modulename text path 'moduleName', moduleprimarykey bigint path 'modulePrimaryKey',
+                          userid int path 'userId', aprovereject text path 'aproveReject', customerid int path 'customerId') x
+$$;
+
+-- One step a row; answers a row a record that moved: its status now (workFlowStageName) and the
+-- stage it waits at (0 when done).
 create or replace function approverejectworkflow(p_xmldata text) returns setof refcursor
 language plpgsql as $$
 declare
-    r xml;
+    r record;
     v_name text;
     c refcursor;
 begin
-    create temporary table if not exists lms_wf_result (moduleprimarykey bigint, workflowstagename text) on commit drop;
+    create temporary table if not exists lms_wf_result (modulename text, moduleprimarykey bigint, workflowstagename text,
+                                                        workflowstagenumber int) on commit drop;
     delete from lms_wf_result;
-    for r in select unnest(xpath('/rows/xmldata', p_xmldata::xml)) loop
-        v_name := lms_wf_act(lms_benef_xml(r, 'moduleName'), lms_benef_xml(r, 'modulePrimaryKey')::bigint,
-                             lms_benef_xml(r, 'customerId')::int, lms_benef_xml(r, 'userId')::int, lms_benef_xml(r, 'aproveReject'));
+    for r in select * from lms_wf_rows(p_xmldata) loop
+        v_name := lms_wf_act(r.modulename, r.moduleprimarykey, r.customerid, r.userid, r.aprovereject);
         if v_name is not null then
-            insert into lms_wf_result values (lms_benef_xml(r, 'modulePrimaryKey')::bigint, v_name);
+            insert into lms_wf_result values (r.modulename, r.moduleprimarykey, v_name,
+                                              (lms_wf_last(r.modulename, r.moduleprimarykey)).nextstage);
         end if;
     end loop;
-    open c for select moduleprimarykey as "modulePrimaryKey", workflowstagename as "workFlowStageName" from lms_wf_result;
+    open c for select modulename as "moduleName", moduleprimarykey as "modulePrimaryKey",
+                      workflowstagename as "workFlowStageName", workflowstagenumber as "workFlowStageNumber"
+               from lms_wf_result;
     return next c;
 end $$;
 
--- The stages of the module's workflow for the customer whose first (maker's) stage the user holds:
--- none when the user may not start a record.
+-- A row with modulePrimaryKey: that record's status. A row without: the configured stages of the
+-- module for the customer when the user holds a role of the first (maker's) one, none when the user
+-- may not start a record.
 create or replace function getworkflowstatus(p_xmldata text) returns setof refcursor
 language plpgsql as $$
 declare
     c refcursor;
 begin
     open c for
-        select s.stagenumber as "workFlowStageNumber", s.stagename as "workFlowStageName", x.customerid as "customerId"
-        from (select lms_benef_xml(r, 'moduleName') as modulename, lms_benef_xml(r, 'userId')::int as userid,
-                     lms_benef_xml(r, 'customerId')::int as customerid
-              from unnest(xpath('/rows/xmldata', p_xmldata::xml)) r) x
-        cross join lateral lms_wf_stages(x.modulename, x.customerid) s
-        where exists (select 1 from lms_wf_stages(x.modulename, x.customerid) f
-                      where f.stagenumber = (select min(stagenumber) from lms_wf_stages(x.modulename, x.customerid))
-                        and lms_wf_userinstage(f.workflowconfigid, x.userid) = 1);
+        select r.modulename as "moduleName", r.moduleprimarykey as "modulePrimaryKey",
+               a.stagename::text as "workFlowStageName", a.nextstage as "workFlowStageNumber"
+        from lms_wf_rows(p_xmldata) r cross join lateral lms_wf_last(r.modulename, r.moduleprimarykey) a
+        where r.moduleprimarykey is not null and a.id is not null
+        union all
+        select r.modulename, null, s.stagename, s.stagenumber
+        from lms_wf_rows(p_xmldata) r cross join lateral lms_wf_stages(r.modulename, r.customerid) s
+        where r.moduleprimarykey is null
+          and lms_wf_userinstage((select f.workflowconfigid from lms_wf_stages(r.modulename, r.customerid) f
+                                  order by f.stagenumber limit 1), r.userid) = 1;
     return next c;
 end $$;
 
@@ -687,7 +730,7 @@ declare
     c refcursor;
 begin
     if to_regclass('workflowconfig') is null then
-        open c for select n as "workFlowStageName" from (values ('Approved'), ('Rejected')) v(n);
+        open c for select n as "workFlowStageName" from (values ('Pending Approval'), ('Approved'), ('Rejected')) v(n);
         return next c;
         return;
     end if;
@@ -697,7 +740,7 @@ begin
             from workflowconfig w join modulemaster m on m.moduleid = w.workflowmoduleid
             where m.modulename = p_modulename and w.isdelete = 0 and w.workflowstagenumber > 1
             group by w.workflowstagename
-            union all select 'Approved', 1000 union all select 'Rejected', 1001) s
+            union all select 'Pending Approval', 999 union all select 'Approved', 1000 union all select 'Rejected', 1001) s
         order by o, n;
     return next c;
 end $$;

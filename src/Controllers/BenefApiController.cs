@@ -576,6 +576,7 @@ namespace LMSBankApi.Controllers
                 filePath = System.Configuration.ConfigurationManager.AppSettings["BasePath"] + System.Configuration.ConfigurationManager.AppSettings["sourseSystemId"] + "/BeneficiaryData/ToCPSMS/" + fileName + ".xml";
 
                        }
+            Directory.CreateDirectory(Path.GetDirectoryName(filePath));
             File.WriteAllText(filePath, xmlString);
             return filePath;
 
