@@ -61,20 +61,20 @@ create table if not exists tehsillgd (
     tehsilname     varchar(150) not null
 );
 
-insert into statelgd (statelgdcode, statename) values (27, 'Maharashtra'), (24, 'Gujarat'), (29, 'Karnataka')
+-- The codes of the bank gateway stand-in's LocationAPI (stubs/BankGateway/bank.json), and the
+-- villages, towns and tehsils that no job makes.
+insert into statelgd (statelgdcode, statename) values (27, 'Maharashtra') on conflict do nothing;
+insert into districtlgd (statelgdcode, districtlgdcode, districtname) values (27, 519, 'Pune'), (27, 518, 'Nagpur')
 on conflict do nothing;
-insert into districtlgd (statelgdcode, districtlgdcode, districtname) values
-    (27, 521, 'Pune'), (27, 519, 'Mumbai'), (24, 438, 'Ahmadabad'), (29, 572, 'Bengaluru Urban')
-on conflict do nothing;
-insert into blocklgd (statelgdcode, districtlgdcode, blocklgdcode, blockname) values
-    (27, 521, 4240, 'Haveli'), (27, 521, 4241, 'Mulshi')
+insert into blocklgd (statelgdcode, districtlgdcode, blocklgdcode, blockname) values (27, 519, 4327, 'Haveli'), (27, 518, 4301, 'Kamptee')
 on conflict do nothing;
 insert into panchayatlgd (statelgdcode, districtlgdcode, blocklgdcode, panchayatlgdcode, panchayatname) values
-    (27, 521, 4240, 181234, 'Wagholi'), (27, 521, 4241, 181301, 'Paud')
+    (27, 519, 4327, 180001, 'Wagholi'), (27, 519, 4327, 180002, 'Lohegaon'), (27, 518, 4301, 181001, 'Koradi')
 on conflict do nothing;
-insert into villagelgd (villagelgdcode, villagename) values (556101, 'Wagholi'), (556102, 'Paud') on conflict do nothing;
-insert into townlgd (townlgdcode, townname) values (802001, 'Pune (M Corp.)') on conflict do nothing;
-insert into tehsillgd (tehsillgdcode, tehsilname) values (4240, 'Haveli'), (4241, 'Mulshi') on conflict do nothing;
+insert into villagelgd (villagelgdcode, villagename) values (556101, 'Wagholi'), (556102, 'Lohegaon'), (556201, 'Koradi')
+on conflict do nothing;
+insert into townlgd (townlgdcode, townname) values (802001, 'Pune (M Corp.)'), (802101, 'Kamptee (M Cl)') on conflict do nothing;
+insert into tehsillgd (tehsillgdcode, tehsilname) values (4327, 'Haveli'), (4301, 'Kamptee') on conflict do nothing;
 
 create or replace function getstatecodelist(v_cursor inout refcursor) language plpgsql as $$
 begin
@@ -785,7 +785,8 @@ create table if not exists beneficiaryaudittrail (
 );
 create index if not exists beneficiaryaudittrail_idx on beneficiaryaudittrail (beneficiaryid);
 
--- Banks and branches by IFSC (ValidateIFSC, the MIVIVO bank list): a lookup.
+-- Banks and branches by IFSC (ValidateIFSC, the MIVIVO bank list): a lookup, with the branches of
+-- the bank gateway stand-in's IFSC directory.
 create table if not exists ifscmaster (
     ifsccode   varchar(11) primary key,
     bankname   varchar(100) not null,
@@ -793,6 +794,10 @@ create table if not exists ifscmaster (
     city       varchar(100)
 );
 insert into ifscmaster (ifsccode, bankname, branchname, city) values
+    ('LMSB0000001', 'LMS Bank', 'Fort', 'Mumbai'),
+    ('LMSB0000002', 'LMS Bank', 'Shivaji Nagar', 'Pune'),
+    ('ABCD0001001', 'ABCD Bank', 'Nariman Point', 'Mumbai'),
+    ('PQRS0002002', 'PQRS Cooperative Bank', 'Sitabuldi', 'Nagpur'),
     ('SBIN0000300', 'State Bank of India', 'Mumbai Main', 'Mumbai'),
     ('SBIN0001234', 'State Bank of India', 'Pune Camp', 'Pune'),
     ('HDFC0000001', 'HDFC Bank', 'Fort', 'Mumbai'),
@@ -1034,4 +1039,10 @@ begin
         from beneficiary b, unnest(string_to_array(b.mivivoerrors, '|')) with ordinality as e(item, rn)
         where b.beneficiaryid = v_beneficiaryid and trim(e.item) <> ''
         order by e.rn;
+end $$;
+
+-- The IFSC of an account of the bank's core banking (finaclegam: the accounts' area), by number.
+create or replace function getbenefaccounddetails(v_accountnumber text, v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for select f.ifsc_code as "IFSC_CODE", f.acct_name as "ACCT_NAME" from finaclegam f where f.foracid = trim(v_accountnumber);
 end $$;

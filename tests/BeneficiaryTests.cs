@@ -31,8 +31,8 @@ namespace LMSBankApi.Tests
                 BeneficiaryId = id, CustomerId = customerId.ToString(), CustomerName = "Customer " + customerId,
                 BeneficiaryTitle = "Mr", BeneficiaryName = name, Gender = "M", BirthDate = "1990-05-17",
                 MobileNumber = "9876543210", Email = "benef@example.com", BankName = "State Bank", IFSCCode = ifsc,
-                BankAccountNumber = account, AadharNumber = "123412341234", StateLGDCode = "27", DistrictLGDCode = "521",
-                BlockLGDCode = "4240", PanchayatLGDCode = "181234", PinCode = "411001", Address = "1 Main Road",
+                BankAccountNumber = account, AadharNumber = "123412341234", StateLGDCode = "27", DistrictLGDCode = "519",
+                BlockLGDCode = "4327", PanchayatLGDCode = "180001", PinCode = "411001", Address = "1 Main Road",
                 IsActive = "1", loggedInUser = AdminId
             });
         }
@@ -53,18 +53,19 @@ namespace LMSBankApi.Tests
         public void LgdLookups_ListStatesDistrictsBlocksAndPanchayatsOfBothPages()
         {
             Assert.Contains(Api.Get(Master + "GetStateCodeList"), s => (int)s["statelgdcode"] == 27 && (string)s["statename"] == "Maharashtra");
-            Assert.Contains(Api.Get(Master + "GetDistrictCodeList?statelgdcode=27"), d => (string)d["districtname"] == "Pune" && (string)d["districtlgdcode"] == "521");
+            Assert.Contains(Api.Get(Master + "GetDistrictCodeList?statelgdcode=27"), d => (string)d["districtname"] == "Pune" && (string)d["districtlgdcode"] == "519");
             Assert.Empty(Api.Get(Master + "GetDistrictCodeList?statelgdcode=99"));
-            Assert.Equal(new[] { "Haveli", "Mulshi" }, Api.Get(Master + "GetBlockCodeList?distLGD=521").Select(b => (string)b["blockname"]).ToArray());
-            Assert.Equal("Wagholi", (string)Api.Get(Master + "GetPanchayatCodeList?blockLGD=4240").Single()["panchayatName"]);
+            Assert.Contains(Api.Get(Master + "GetBlockCodeList?distLGD=519"), b => (string)b["blockname"] == "Haveli");
+            Assert.Empty(Api.Get(Master + "GetBlockCodeList?distLGD=1"));
+            Assert.Contains(Api.Get(Master + "GetPanchayatCodeList?blockLGD=4327"), p => (string)p["panchayatName"] == "Lohegaon");
 
-            Assert.Contains(Api.Get(Benef + "GetStateCodeList"), s => (int)s["statelgdcode"] == 24);
-            Assert.Contains(Api.Get(Benef + "GetDistrictCodeList?statelgdcode=24"), d => (int)d["districtlgdcode"] == 438);
-            Assert.Contains(Api.Get(Benef + "GetBlockCodeList"), b => (int)b["blocklgdcode"] == 4241);
-            Assert.Contains(Api.Get(Benef + "GetVillageCodeList"), v => (string)v["villagename"] == "Paud");
+            Assert.Contains(Api.Get(Benef + "GetStateCodeList"), s => (int)s["statelgdcode"] == 27);
+            Assert.Contains(Api.Get(Benef + "GetDistrictCodeList?statelgdcode=27"), d => (int)d["districtlgdcode"] == 518);
+            Assert.Contains(Api.Get(Benef + "GetBlockCodeList"), b => (int)b["blocklgdcode"] == 4301);
+            Assert.Contains(Api.Get(Benef + "GetVillageCodeList"), v => (string)v["villagename"] == "Koradi");
             Assert.Contains(Api.Get(Benef + "GetTownCodeList"), t => (int)t["townlgdcode"] == 802001);
             Assert.Contains(Api.Get(Benef + "GetTehsilCode"), t => (string)t["tehsilname"] == "Haveli");
-            Assert.Equal(181301, (int)Api.Get(Benef + "GetPanchayatCodeList?BlockLGD=4241").Single()["PANCHAYATLGDCODE"]);
+            Assert.Equal(181001, (int)Api.Get(Benef + "GetPanchayatCodeList?BlockLGD=4301").Single()["PANCHAYATLGDCODE"]);
         }
 
         [Fact]
