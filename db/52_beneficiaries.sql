@@ -10,22 +10,10 @@
 -- requesttype: 1 create, 2 edit, 3 delete.
 
 -- ---------------------------------------------------------------------------------------------
--- LGD lookups (Local Government Directory codes). UpdateLGDCode refreshes them from MIVIVO's
--- LocationAPI; a few are seeded so that the lists and the uploads' checks work without it.
+-- LGD lookups (Local Government Directory codes). States and districts are the customers' area's
+-- (lgdstatecode, lgddistrictcode and their lists, 30_customers.sql); blocks, panchayats, villages,
+-- towns and tehsils are here. UpdateLGDCode refreshes states to panchayats from MIVIVO's LocationAPI.
 -- ---------------------------------------------------------------------------------------------
-create table if not exists statelgd (
-    statelgdcodeid serial primary key,
-    statelgdcode   int not null unique,
-    statename      varchar(100) not null
-);
-
-create table if not exists districtlgd (
-    districtlgdcodeid serial primary key,
-    statelgdcode      int not null,
-    districtlgdcode   int not null unique,
-    districtname      varchar(100) not null
-);
-
 create table if not exists blocklgd (
     blocklgdcodeid  serial primary key,
     statelgdcode    int,
@@ -61,11 +49,8 @@ create table if not exists tehsillgd (
     tehsilname     varchar(150) not null
 );
 
--- The codes of the bank gateway stand-in's LocationAPI (stubs/BankGateway/bank.json), and the
--- villages, towns and tehsils that no job makes.
-insert into statelgd (statelgdcode, statename) values (27, 'Maharashtra') on conflict do nothing;
-insert into districtlgd (statelgdcode, districtlgdcode, districtname) values (27, 519, 'Pune'), (27, 518, 'Nagpur')
-on conflict do nothing;
+-- The blocks and panchayats of the bank gateway stand-in's LocationAPI (stubs/BankGateway/bank.json),
+-- and the villages, towns and tehsils that no job makes.
 insert into blocklgd (statelgdcode, districtlgdcode, blocklgdcode, blockname) values (27, 519, 4327, 'Haveli'), (27, 518, 4301, 'Kamptee')
 on conflict do nothing;
 insert into panchayatlgd (statelgdcode, districtlgdcode, blocklgdcode, panchayatlgdcode, panchayatname) values
@@ -75,20 +60,6 @@ insert into villagelgd (villagelgdcode, villagename) values (556101, 'Wagholi'),
 on conflict do nothing;
 insert into townlgd (townlgdcode, townname) values (802001, 'Pune (M Corp.)'), (802101, 'Kamptee (M Cl)') on conflict do nothing;
 insert into tehsillgd (tehsillgdcode, tehsilname) values (4327, 'Haveli'), (4301, 'Kamptee') on conflict do nothing;
-
-create or replace function getstatecodelist(v_cursor inout refcursor) language plpgsql as $$
-begin
-    open v_cursor for
-        select statelgdcodeid as "statelgdcodeid", statename as "statename", statelgdcode as "statelgdcode"
-        from statelgd order by statename;
-end $$;
-
-create or replace function getdistrictcodelist(v_statelgdcode int, v_cursor inout refcursor) language plpgsql as $$
-begin
-    open v_cursor for
-        select districtlgdcodeid as "districtlgdcodeid", districtname as "districtname", districtlgdcode as "districtlgdcode"
-        from districtlgd where statelgdcode = v_statelgdcode order by districtname;
-end $$;
 
 -- BeneficiaryMasterApi: the blocks of a district; BenefApi: every block.
 create or replace function getblockcodelist(v_distlgd text, v_cursor inout refcursor) language plpgsql as $$
@@ -134,14 +105,14 @@ end $$;
 -- UpdateLGDCode: one upsert a code that MIVIVO's LocationAPI gives.
 create or replace function updatestatelgd(p_statelgdcode text, p_statename text) returns int language plpgsql as $$
 begin
-    insert into statelgd (statelgdcode, statename) values (p_statelgdcode::int, p_statename)
+    insert into lgdstatecode (statelgdcode, statename) values (p_statelgdcode::int, p_statename)
     on conflict (statelgdcode) do update set statename = excluded.statename;
     return 1;
 end $$;
 
 create or replace function updatedistrictlgd(p_statelgdcode text, p_districtlgdcode text, p_districtname text) returns int language plpgsql as $$
 begin
-    insert into districtlgd (statelgdcode, districtlgdcode, districtname) values (p_statelgdcode::int, p_districtlgdcode::int, p_districtname)
+    insert into lgddistrictcode (statelgdcode, districtlgdcode, districtname) values (p_statelgdcode::int, p_districtlgdcode::int, p_districtname)
     on conflict (districtlgdcode) do update set statelgdcode = excluded.statelgdcode, districtname = excluded.districtname;
     return 1;
 end $$;
@@ -224,8 +195,8 @@ select b.beneficiaryid as "BENEFICIARYID", b.beneficiaryname as "BENEFICIARYNAME
        b.createdby as "CREATEDBY", cu.username as "CreatedName", b.updatedby as "UPDATEDBY", uu.username as "UpdatedName",
        b.isdelete, b.createddate
 from beneficiarymaster b
-left join statelgd s on s.statelgdcode::text = b.statelgdcode
-left join districtlgd d on d.districtlgdcode::text = b.districtlgdcode
+left join lgdstatecode s on s.statelgdcode::text = b.statelgdcode
+left join lgddistrictcode d on d.districtlgdcode::text = b.districtlgdcode
 left join blocklgd bl on bl.blocklgdcode::text = b.blocklgdcode
 left join panchayatlgd p on p.panchayatlgdcode::text = b.panchayatlgdcode
 left join usermaster cu on cu.userid = b.createdby
@@ -441,80 +412,6 @@ begin
 end $$;
 
 -- ---------------------------------------------------------------------------------------------
--- Uploaded files (ImportOracBAL: InsertImportData, GetImportFileData, UpdateImportData). The
--- customers' area (30_customers.sql) makes the same table and procedures for its upload; these are
--- the same, so that either file alone serves the beneficiary uploads.
--- ---------------------------------------------------------------------------------------------
-create table if not exists importdetails (
-    importid           serial primary key,
-    filename           varchar(300) not null,
-    originalfilename   varchar(300),
-    mastername         varchar(50) not null,
-    importedby         int,
-    importeddate       timestamp not null default localtimestamp,
-    downloadfolderpath varchar(500),
-    customerid         int,
-    schemeid           int,
-    billid             int,
-    totalcount         int,
-    failuredetail      text,
-    status             varchar(50) not null default 'Uploaded',
-    updatedby          int,
-    updateddate        timestamp
-);
-create index if not exists importdetails_master_idx on importdetails (mastername, importedby);
-
-create or replace function udpinsertimportdetails(v_filename text, v_importedby int, v_originalfilename text,
-    v_mastername text, v_importid inout refcursor, v_downloadfolderpath text, v_customerid int,
-    v_schemeid int, v_billid int)
-language plpgsql as $$
-declare
-    v_id int;
-begin
-    insert into importdetails (filename, originalfilename, mastername, importedby, downloadfolderpath,
-                               customerid, schemeid, billid)
-    values (v_filename, v_originalfilename, v_mastername, v_importedby, v_downloadfolderpath,
-            v_customerid, v_schemeid, v_billid)
-    returning importid into v_id;
-    open v_importid for select v_id as "currentId";
-end $$;
-
--- The user's uploads of one master, newest first.
-create or replace function udpgetimportfiledata(v_userid int, v_mastertype text, v_cursor inout refcursor)
-language plpgsql as $$
-begin
-    open v_cursor for
-        select i.importid as "ImportId", i.filename as "FileName", i.originalfilename as "OriginalFileName",
-               to_char(i.importeddate, 'DD-MM-YYYY HH12:MI AM') as "ImportedDate",
-               coalesce((select u.username from usermaster u where u.userid = i.importedby), '') as "ImportedBy",
-               i.totalcount as "TotalCount", i.failuredetail as "FailureDetail", i.status as "Status"
-        from importdetails i
-        where i.importedby = v_userid and i.mastername = v_mastertype
-        order by i.importid desc;
-end $$;
-
--- The outcome of an upload: v_totalcount -1 marks it failed; a failure detail (the error file) marks
--- it processed with errors. The file name that the callers pass is the upload's name with a time
--- stamp, not a file; the stored one stays.
-create or replace function udpupdateimportdata(v_filename text, v_updatedby int, v_failuredetail text,
-                                               v_totalcount int, v_importid int) returns int
-language plpgsql as $$
-declare
-    n int;
-begin
-    update importdetails
-       set totalcount = v_totalcount,
-           failuredetail = coalesce(nullif(btrim(v_failuredetail), ''), failuredetail),
-           status = case when v_totalcount = -1 then 'Failed'
-                         when nullif(btrim(v_failuredetail), '') is not null then 'Processed with errors'
-                         else 'Processed' end,
-           updatedby = v_updatedby, updateddate = localtimestamp
-     where importid = v_importid;
-    get diagnostics n = row_count;
-    return n;
-end $$;
-
--- ---------------------------------------------------------------------------------------------
 -- Customers as the beneficiary pages see them (customermaster: the customers' area)
 -- ---------------------------------------------------------------------------------------------
 -- The active customers; MODELTYPE 1 REAT, 2 DBT through MIVIVO, 9 no MIVIVO.
@@ -556,8 +453,10 @@ end $$;
 -- area). Stage 1 is the maker's: a record starts (I) there and waits at the next stage; each
 -- approval (A) by a user holding a role of the waiting stage moves it on, past the last stage it is
 -- "Approved"; a rejection (R) sends it back. With no stages for the module and customer, a record
--- waits "Pending Approval" for any user's approval, as the customers' area (30_customers.sql)
--- answers for its DSC files.
+-- waits "Pending Approval" for any user's approval, as the customers' area answered for its DSC
+-- files. These procedures replace the customers' area's one-step ones of the same names (loaded
+-- later): the record's state stays in its workflowrecordstatus (stagenumber: the stage it waits at,
+-- 0 when done), and each step is kept in workflowaction for the lists' approval path.
 -- ---------------------------------------------------------------------------------------------
 create table if not exists workflowaction (
     id               serial primary key,
@@ -606,12 +505,6 @@ begin
                              where r.workflowconfigid = p_workflowconfigid and u.userid = p_userid) then 1 else 0 end;
 end $$;
 
--- The last step of a record.
-create or replace function lms_wf_last(p_module text, p_key bigint) returns workflowaction
-language sql stable as $$
-    select * from workflowaction a where a.modulename = p_module and a.moduleprimarykey = p_key order by a.id desc limit 1
-$$;
-
 -- Records one step and answers the record's status afterwards; null when the user may not act.
 create or replace function lms_wf_act(p_module text, p_key bigint, p_customerid int, p_userid int, p_action text) returns text
 language plpgsql as $$
@@ -624,7 +517,8 @@ begin
     if p_action = 'I' then
         v_wait := 1;
     elsif p_action in ('A', 'R') then
-        v_wait := coalesce((lms_wf_last(p_module, p_key)).nextstage, 0);
+        v_wait := coalesce((select w.stagenumber from workflowrecordstatus w
+                            where w.modulename = p_module and w.moduleprimarykey = p_key), 0);
         select * into v_stage from lms_wf_path_stages(p_module, p_customerid) s where s.stagenumber = v_wait;
         if v_wait = 0 or v_stage is null or lms_wf_userinstage(v_stage.workflowconfigid, p_userid) = 0 then
             return null;
@@ -645,6 +539,11 @@ begin
     end if;
     insert into workflowaction (modulename, moduleprimarykey, customerid, userid, action, stagenumber, nextstage, stagename)
     values (p_module, p_key, p_customerid, p_userid, p_action, v_wait, v_next, v_name);
+    insert into workflowrecordstatus (modulename, moduleprimarykey, customerid, stagenumber, workflowstagename, lastactionby)
+    values (p_module, p_key, p_customerid, v_next, v_name, p_userid)
+    on conflict (modulename, moduleprimarykey) do update
+       set customerid = excluded.customerid, stagenumber = excluded.stagenumber, workflowstagename = excluded.workflowstagename,
+           lastactionby = excluded.lastactionby, updateddate = localtimestamp;
     return v_name;
 end $$;
 
@@ -660,7 +559,8 @@ begin
     select string_agg(a.action || ':' || a.userid || ':' || a.stagenumber, ',' order by a.id desc) into v_steps
     from workflowaction a where a.modulename = p_module and a.moduleprimarykey = p_key;
     if v_steps is null then return ''; end if;
-    v_wait := coalesce((lms_wf_last(p_module, p_key)).nextstage, 0);
+    v_wait := coalesce((select w.stagenumber from workflowrecordstatus w
+                        where w.modulename = p_module and w.moduleprimarykey = p_key), 0);
     select max(lms_wf_userinstage(s.workflowconfigid, p_userid)) into v_can
     from lms_wf_path_stages(p_module, p_customerid) s where s.stagenumber = v_wait and v_wait > 0;
     return v_steps || '|' || p_module || '|' || v_wait || '|' || coalesce(v_can, 0);
@@ -691,8 +591,9 @@ begin
     for r in select * from lms_wf_rows(p_xmldata) loop
         v_name := lms_wf_act(r.modulename, r.moduleprimarykey, r.customerid, r.userid, r.aprovereject);
         if v_name is not null then
-            insert into lms_wf_result values (r.modulename, r.moduleprimarykey, v_name,
-                                              (lms_wf_last(r.modulename, r.moduleprimarykey)).nextstage);
+            insert into lms_wf_result
+            select r.modulename, r.moduleprimarykey, v_name, w.stagenumber from workflowrecordstatus w
+            where w.modulename = r.modulename and w.moduleprimarykey = r.moduleprimarykey;
         end if;
     end loop;
     open c for select modulename as "moduleName", moduleprimarykey as "modulePrimaryKey",
@@ -711,9 +612,9 @@ declare
 begin
     open c for
         select r.modulename as "moduleName", r.moduleprimarykey as "modulePrimaryKey",
-               a.stagename::text as "workFlowStageName", a.nextstage as "workFlowStageNumber"
-        from lms_wf_rows(p_xmldata) r cross join lateral lms_wf_last(r.modulename, r.moduleprimarykey) a
-        where r.moduleprimarykey is not null and a.id is not null
+               w.workflowstagename::text as "workFlowStageName", w.stagenumber as "workFlowStageNumber"
+        from lms_wf_rows(p_xmldata) r
+        join workflowrecordstatus w on w.modulename = r.modulename and w.moduleprimarykey = r.moduleprimarykey
         union all
         select r.modulename, null, s.stagename, s.stagenumber
         from lms_wf_rows(p_xmldata) r cross join lateral lms_wf_stages(r.modulename, r.customerid) s
