@@ -515,7 +515,7 @@ namespace LMSBankApi.OracleServices
                 {
                     // The file is opened read-only. It has to be closed before File.Move, because
                     // an open handle blocks the move on Windows.
-                    FileStream stream = File.Open(filePath + "\\" + _fileName, FileMode.Open, FileAccess.Read);
+                    FileStream stream = File.Open(Path.Combine(filePath, _fileName), FileMode.Open, FileAccess.Read);
                     // CreateReader picks the workbook format from the stream content.
                     IExcelDataReader excelReader = ExcelDataReader.ExcelReaderFactory.CreateReader(stream);
                     ExcelDataSetConfiguration conf = new ExcelDataSetConfiguration()
@@ -576,7 +576,11 @@ namespace LMSBankApi.OracleServices
 
                    // Rows go into the staging table "tblValidateFileUpload", tagged with this
                    // import id. The result is dynamic and must expose isError and message.
-                   outputParam = ClsOracleDataBase.bulkInsertForUploadUsingArrBinding(table, "tblValidate" + moduleName, currentId.ToString(), ClsOracleDataBase.getConnection());
+                   using (OracleConnection conn = ClsOracleDataBase.getConnection())
+                   {
+                       conn.Open();
+                       outputParam = ClsOracleDataBase.bulkInsertForUploadUsingArrBinding(table, "tblValidate" + moduleName, currentId.ToString(), conn, null, 1);
+                   }
                     // Closed before either move below, so the file is no longer held open.
                     stream.Close();
 
@@ -589,14 +593,14 @@ namespace LMSBankApi.OracleServices
 
                         // The file is archived after validation runs, whether or not validation
                         // reported row errors.
-                        File.Move(filePath + "\\" + _fileName, archivedFolder + "\\" + _fileName);
+                        File.Move(Path.Combine(filePath, _fileName), Path.Combine(archivedFolder, _fileName));
                         // Only the first cell of the first row is passed back as the message. An
                         // empty or null result leaves errorMessage unchanged.
                         if (dtError != null) { if (dtError.Rows.Count > 0) { errorMessage = dtError.Rows[0][0].ToString(); } }
                     }
                     else
                     {
-                        File.Move(filePath + "\\" + _fileName, errorFolder + "\\" + _fileName);
+                        File.Move(Path.Combine(filePath, _fileName), Path.Combine(errorFolder, _fileName));
                         // A total count of -1 marks the import as failed, and the loader's message
                         // is stored as the failure detail.
                         UpdateImportData(_fileName, _ImportedBy, outputParam.message, -1, currentId, ClsOracleDataBase.getConnection());
@@ -609,7 +613,7 @@ namespace LMSBankApi.OracleServices
                     // Any failure during reading, loading or validation moves the file to the
                     // error folder and records the exception message with count -1. The exception
                     // is logged and not rethrown, so the caller still gets the id.
-                    File.Move(filePath + "\\" + _fileName, errorFolder + "\\" + _fileName);
+                    File.Move(Path.Combine(filePath, _fileName), Path.Combine(errorFolder, _fileName));
                     UpdateImportData(_fileName, _ImportedBy, e.Message,-1, currentId, ClsOracleDataBase.getConnection());
                     CommanCls.logerrors("ImportOracBAL", "InsertImportDataFileUpload", e);
 
