@@ -432,6 +432,12 @@ begin
     end if;
     update tblvalidatefileupload set paymentstatus = case when v_error is null and status = 1 then 'Processing' end
      where fileid = p_importid and isheader = 0;
+    if v_error is null then
+        -- An accepted upload waits for approval (ApproveRejectFile) in the records' workflow.
+        perform approverejectworkflow(format('<rows><xmldata><moduleName>FileUpload</moduleName><modulePrimaryKey>%s</modulePrimaryKey>'
+            '<userId>%s</userId><aproveReject>I</aproveReject><customerId>%s</customerId></xmldata></rows>',
+            p_importid, p_userid, v_customerid));
+    end if;
     update importdetails
        set totalcount = v_total, successcount = v_total - v_failed, failcount = v_failed,
            status = case when v_error is null then 'Imported' else 'Failed' end,
@@ -458,11 +464,12 @@ begin
                coalesce(i.totalcount, 0) as "totalRecords", coalesce(i.successcount, 0) as "successRecords",
                coalesce(i.failcount, 0) as "failedRecords", i.failuredetail as "failureDetail",
                to_char(i.importeddate, 'DD-MM-YYYY HH24:MI:SS') as "importedDate",
-               u.username as "importedBy", i.importedby::text as "userId",
+               u.username as "importedBy", i.importedby::text as "userId", w.workflowstagename as "workflowStageName",
                ''::text as "actionuserids", 0 as "workflowStageNumber", 0 as "canApproveRecord"
         from importdetails i
         left join customermaster c on c.custpkid = i.customerid
         left join usermaster u on u.userid = i.importedby
+        left join workflowrecordstatus w on w.modulename = 'FileUpload' and w.moduleprimarykey = i.importid
         where i.mastername = 'FileUpload' and i.importedby = p_userid
         order by i.importid desc
         offset greatest(coalesce(p_pageno, 1) - 1, 0) * coalesce(p_pagesize, 5) limit coalesce(p_pagesize, 5);

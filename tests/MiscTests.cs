@@ -378,5 +378,22 @@ namespace LMSBankApi.Tests
             Assert.Contains(active.ToString(), ids);
             Assert.DoesNotContain(pending.ToString(), ids);
         }
+    
+
+        [Fact]
+        public void ApproveRejectFile_MovesAnAcceptedUploadOnFromPendingApproval()
+        {
+            int customer = MappedCustomer();
+            var first = Upload(customer, 0, new[] { "Asha", "300000000001", "Wadi", "10" })["importedData"].First();
+            Assert.Equal("Pending Approval", (string)first["workflowStageName"]);
+            string decide = "/api/MiscellaneousApi/ApproveRejectFile?userId=" + Enc(1) + "&customerId=" + Enc(customer) + "&fileName=x&iid=";
+            Assert.Empty(Api.Post(decide + (int)first["importId"] + "&approveReject=A", null));
+            var second = Upload(customer, 0, new[] { "Ravi", "300000000002", "Wadi", "10" })["importedData"];
+            Assert.Equal("Approved", (string)second.Single(u => (int)u["importId"] == (int)first["importId"])["workflowStageName"]);
+
+            Api.Post(decide + (int)second.First()["importId"] + "&approveReject=R&RejectionRemarks=wrong", null);
+            var third = Upload(customer, 0, new[] { "Mina", "300000000003", "Wadi", "10" })["importedData"];
+            Assert.Equal("Rejected", (string)third.Single(u => (int)u["importId"] == (int)second.First()["importId"])["workflowStageName"]);
+        }
     }
 }
