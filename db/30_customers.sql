@@ -1166,65 +1166,8 @@ create table if not exists workflowrecordstatus (
     primary key (modulename, moduleprimarykey)
 );
 
-create or replace function lms_workflowrows(p_xmldata text) returns table (modulename text, moduleprimarykey bigint,
-                                                                           userid int, aprovereject text, customerid int)
-language sql immutable as $$
-    select x.modulename, x.moduleprimarykey, x.userid, coalesce(x.aprovereject, ''), x.customerid
-    from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata)
-                  columns modulename text path 'moduleName', moduleprimarykey bigint path 'modulePrimaryKey',
-                          userid int path 'userId', aprovereject text path 'aproveReject',
-                          customerid int path 'customerId') x
-$$;
-
-create or replace function approverejectworkflow(p_xmldata text) returns setof refcursor
-language plpgsql as $$
-declare
-    c refcursor;
-    r record;
-    v_stage int;
-    v_name text;
-begin
-    create temp table if not exists lms_workflowresult (modulename text, moduleprimarykey bigint,
-                                                        workflowstagename text, workflowstagenumber int) on commit drop;
-    delete from lms_workflowresult;
-    for r in select * from lms_workflowrows(p_xmldata) loop
-        select w.stagenumber, w.workflowstagename into v_stage, v_name from workflowrecordstatus w
-        where w.modulename = r.modulename and w.moduleprimarykey = r.moduleprimarykey;
-        if r.aprovereject = 'I' then
-            v_stage := 1; v_name := 'Pending Approval';
-        elsif r.aprovereject = 'A' and v_stage = 1 then
-            v_stage := 2; v_name := 'Approved';
-        elsif r.aprovereject = 'R' and v_stage = 1 then
-            v_stage := 0; v_name := 'Rejected';
-        end if;
-        if v_name is not null then
-            insert into workflowrecordstatus (modulename, moduleprimarykey, customerid, stagenumber,
-                                              workflowstagename, lastactionby)
-            values (r.modulename, r.moduleprimarykey, r.customerid, v_stage, v_name, r.userid)
-            on conflict (modulename, moduleprimarykey) do update
-               set stagenumber = excluded.stagenumber, workflowstagename = excluded.workflowstagename,
-                   lastactionby = excluded.lastactionby, updateddate = localtimestamp;
-            insert into lms_workflowresult values (r.modulename, r.moduleprimarykey, v_name, v_stage);
-        end if;
-    end loop;
-    open c for select modulename as "moduleName", moduleprimarykey as "modulePrimaryKey",
-                      workflowstagename as "workFlowStageName", workflowstagenumber as "workFlowStageNumber"
-               from lms_workflowresult;
-    return next c;
-end $$;
-
-create or replace function getworkflowstatus(p_xmldata text) returns setof refcursor
-language plpgsql as $$
-declare
-    c refcursor;
-begin
-    open c for
-        select w.modulename as "moduleName", w.moduleprimarykey as "modulePrimaryKey",
-               w.workflowstagename as "WORKFLOWSTAGENAME", w.stagenumber as "workFlowStageNumber"
-        from lms_workflowrows(p_xmldata) r
-        join workflowrecordstatus w on w.modulename = r.modulename and w.moduleprimarykey = r.moduleprimarykey;
-    return next c;
-end $$;
+-- approveRejectWorkflow and GetWorkFlowStatus, which follow the configured stages, are in
+-- db/52_beneficiaries.sql.
 
 -- Signing tokens of approved files (checkToken, ExpireToken). The approval makes one (with the
 -- file's path and message id); the signer's later check finds it while it is live (30 minutes),

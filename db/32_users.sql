@@ -82,17 +82,8 @@ create table if not exists useraccountroleaccess (
     primary key (userid, accountid)
 );
 
--- E-mails queued for sending (EmailServiceOralBAL.InsertEmailAlerts); alerttypeid is the id of
--- the user (or other record) the alert is for.
-create table if not exists emailalerts (
-    alertid     serial primary key,
-    alerttypeid varchar(100),
-    subject     varchar(500),
-    body        text,
-    alerttype   int,
-    isprocessed int not null default 0,
-    createddate timestamp not null default localtimestamp
-);
+-- E-mails queued for sending (EmailServiceOralBAL.InsertEmailAlerts): the table emailalerts and
+-- udpinsertalerts are the alert queue's, in db/88_misc.sql.
 
 -- Lookups of the user form.
 create table if not exists empdesignation (
@@ -596,17 +587,6 @@ begin
         select (coalesce(u.requestedby, u.createdby) is distinct from v_loggedinuser) as "CheckerAccess",
                coalesce(u.requestedby, u.createdby) as "createdUserId"
         from usermaster u where u.userid = v_userid;
-end $$;
-
-create or replace function udpinsertalerts(v_senderemail text, v_subject text, v_body text, v_alerttype int,
-                                           v_cursor inout refcursor)
-language plpgsql as $$
-declare
-    v_id int;
-begin
-    insert into emailalerts (alerttypeid, subject, body, alerttype)
-    values (v_senderemail, v_subject, v_body, v_alerttype) returning alertid into v_id;
-    open v_cursor for select v_id as "AlertId";
 end $$;
 
 -- The SMS to a newly approved user. The password is put in the message only, never stored.

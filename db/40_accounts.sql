@@ -844,20 +844,7 @@ end $$;
 -- Bulk upload of accounts (UploadAccount; UploadAccountFromService hands its rows on too)
 -- ---------------------------------------------------------------------------------------------
 -- The upload hands its values over in plain text and the procedures store them as the rest of
--- the application does: clsEncr.Encrypt, AES-256-CBC over UTF-16LE text, Base64, under the key and
--- IV that Rfc2898DeriveBytes gives for the settings EncryptionKey and EncryptionSalt of Web.config
--- (change these two constants with them). Nothing here decrypts.
-create extension if not exists pgcrypto;
-
-create or replace function lms_encrypt(p text) returns text language sql immutable as $$
-    select case when p is null or p = '' then p else
-        replace(encode(encrypt_iv(
-            (select coalesce(string_agg(decode(lpad(to_hex(ascii(c) % 256), 2, '0') || lpad(to_hex(ascii(c) / 256), 2, '0'), 'hex'),
-                                        ''::bytea order by i), ''::bytea)
-               from regexp_split_to_table(p, '') with ordinality x(c, i)),
-            decode('072b92563314619eb3afef2c8430340bbb8eddb2c096c964f3bebc5be22afb20', 'hex'),
-            decode('ada9403efb12168bcbdf0031346d0061', 'hex'), 'aes-cbc/pad:pkcs'), 'base64'), E'\n', '') end
-$$;
+-- the application does, with lms_encrypt (db/32_users.sql: clsEncr.Encrypt in SQL). Nothing here decrypts.
 
 -- A value as stored: a plain account number (under 20 characters) is encrypted, a ciphertext kept.
 create or replace function lms_storedform(p text) returns text language sql immutable as $$

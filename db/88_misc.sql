@@ -67,6 +67,7 @@ create table if not exists emailalerts (
     createddate   timestamp not null default localtimestamp,
     processeddate timestamp
 );
+alter table emailalerts add column if not exists processeddate timestamp;
 create index if not exists emailalerts_pending_idx on emailalerts (alertid) where isprocessed = 0;
 
 -- ---------------------------------------------------------------------------------------------
