@@ -536,6 +536,7 @@ namespace LMSBankApi.Controllers
                         {
                             FundDisbursement _fundDisbursed = new FundDisbursement();
                             _fundDisbursed.solId = item;
+                            _fundDisbursed.Id = Convert.ToInt32(item);
                             _fundDisbursed.Status=Convert.ToInt32("3");
                             _fundDisbursed.UserId= userId;
                             _fundDisbursementOrcBal.UpdateFundDisbursement( _fundDisbursed);

@@ -374,6 +374,7 @@ namespace LMSBankApi.OracleServices
                                 isSweepExecutedSuccessfully = true;
                             }
 
+                            CommanCls.InsertIntoTransactionQueue(lstFundTransfer, conn, oraTran);
                             UpdateSweepTrackingBulkAfterTTUM(lstFinacleSweepParams, conn, oraTran);
                             WriteToSweepExecutionLog("ReverseSweepOnAccounts", "loop for fundTransferList Ends...", _isSweepLogEnabled);
                         }

@@ -494,6 +494,7 @@ namespace LMSBankApi.OracleServices
 
                     }
 
+                    CommanCls.InsertIntoTransactionQueue(postTransactionList, conn, trn);
                     UpdateSweepTrackingBulkAfterTTUM(lstFinacleSweepParams, conn, trn);
 
 
