@@ -254,6 +254,7 @@ end $$;
 -- creator (the creator's first name as clsEncr.Encrypt gives it), creation day. v_sortorder 'asc'
 -- lists the oldest first, else the newest. Pages count from 1; no page size: every row.
 -- v_cursor1 gives the number of rows the filters match. v_loginuserid is not needed to answer.
+-- lms_rolelist: the roles the filters match (internal helper).
 create or replace function lms_rolelist(v_rolename text, v_status text, v_createdby text, v_createddate timestamp)
 returns table (roleid int, rolename text, isactive int, firstname text, sortdate timestamp, userrolecount int)
 language sql stable as $$

@@ -151,5 +151,72 @@ namespace LMSBankApi.Tests
             Assert.DoesNotContain(modules, m => (string)m["moduleName"] == "Role Master");
             Assert.Contains(Api.Get("/api/WorkFlowConfigApi/GetRolesForWorkFlow?customerId=" + Q(Api.Field("0"))), r => (string)r["roleName"] == "Administrator");
         }
+
+        [Fact]
+        public void Workflow_SaveGetEditRemove()
+        {
+            string checker = "WF Checker " + DateTime.Now.Ticks;
+            string roleId = (string)Api.Post("/api/RoleMasterApi/CreateRole", new { roleID = "0", roleName = checker, isActive = "1", userId = 1 })["roleID"];
+            try
+            {
+                string result = (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { Stage(1, "Maker", 0, "Administrator"), Stage(2, "Checker", 1, checker, "administrator") });
+                Assert.StartsWith("Workflow configuration saved", result);
+                var stages = Stages();
+                Assert.Equal(new[] { "Maker", "Checker" }, stages.Select(s => (string)s["workFlowStageName"]));
+                Assert.Equal(checker + ",administrator", (string)stages[1]["roleName"]);
+                Assert.Equal("Reject & Return", (string)stages[1]["rejectButtonName"]);
+                Assert.Equal("Scheme Rule Execution", (string)stages[1]["moduleName"]);
+                Assert.Equal(1, (int)Api.Get("/api/RoleMasterApi/IsRoleInUsed?RoleId=" + Q(roleId)));
+
+                // Sending a stage number again edits that stage.
+                Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { Stage(2, "Final Checker", 0, checker) });
+                var edited = Stages();
+                Assert.Equal(2, edited.Count());
+                Assert.Equal((int)stages[1]["workFlowConfigId"], (int)edited[1]["workFlowConfigId"]);
+                Assert.Equal("Final Checker", (string)edited[1]["workFlowStageName"]);
+
+                foreach (var stage in edited)
+                    Assert.Equal("Workflow stage removed successfully", (string)Api.Post("/api/WorkFlowConfigApi/RemoveWorkflowConfig", new { workFlowConfigId = (int)stage["workFlowConfigId"] }));
+                Assert.Empty(Stages());
+                Assert.Equal(0, (int)Api.Get("/api/RoleMasterApi/IsRoleInUsed?RoleId=" + Q(roleId)));
+            }
+            finally
+            {
+                Api.Get("/api/RoleMasterApi/DeleteRoleById?RoleId=" + Q(roleId) + "&loginUserId=" + Q(Api.Field("1")));
+            }
+        }
+
+        [Fact]
+        public void Workflow_RefusesStagesItCannotRun()
+        {
+            Assert.Equal("Role No Such Role does not exist",
+                (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { Stage(1, "Maker", 0, "No Such Role") }));
+            Assert.Equal("Stage 1 can only go back to an earlier stage after rejection",
+                (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { Stage(1, "Maker", 1, "Administrator") }));
+            Assert.Equal("Stage Maker needs at least one role",
+                (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { Stage(1, "Maker", 0) }));
+            Assert.Empty(Stages());
+            Assert.Equal("Workflow stage not found", (string)Api.Post("/api/WorkFlowConfigApi/RemoveWorkflowConfig", new { workFlowConfigId = -1 }));
+        }
+
+        [Fact]
+        public void Workflow_ForACustomer_ListsTheCustomerAndNamesItInTheStages()
+        {
+            var customer = CustomerTests.NewCustomer();
+            string name = (string)customer["CustomerName"];
+            var listed = Api.Get("/api/WorkFlowConfigApi/GetCustomerListForWorkFlow?UserId=" + Q(Api.Field("1"))).Single(c => (string)c["CustomerName"] == name);
+            int customerId = int.Parse(new LMSBankApi.DAL.clsEncr().DecryptStringAES((string)listed["CustPkId"]));
+
+            var stage = new
+            {
+                workFlowModuleId = SchemeRuleExecution, workFlowStageName = "Maker", workFlowStageNumber = 1, approveButtonName = "Approve",
+                rejectButtonName = "Reject", stageNumberAfterRejection = 0, workflowParamaters = new[] { "Administrator" },
+                enLoginUserId = Api.Field("1"), customerId = customerId
+            };
+            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { stage }));
+            var saved = Api.Post("/api/WorkFlowConfigApi/GetWorkflowConfig", new { enLoginUserId = Api.Field("1"), workFlowModuleId = SchemeRuleExecution, customerId = customerId }).Single();
+            Assert.Equal(name, (string)saved["customerName"]);
+            Assert.Empty(Stages());
+        }
     }
 }
