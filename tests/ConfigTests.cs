@@ -88,16 +88,23 @@ namespace LMSBankApi.Tests
             return new { EDITBODEODID = editId, BODEODID = 0, Status = 1, ReviewStatus = reviewStatus, CreatedBy = 1, UpdatedBy = 1, BOD = bod, EOD = eod };
         }
 
-        [Fact]
-        public void BodEodConfiguration_EditThenApprove()
+        static JToken ApproveBodEod(string bod)
         {
-            string bod = "00:0" + DateTime.Now.Ticks % 10;
             Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterEditDetails", BodEod(0, 4, bod, "23:59"));
             var edit = Api.Get("/api/BODNEODConfigMasterApi/GetBODNEODConfigEditData");
             Assert.Equal(bod, (string)edit["BOD"]);
+            Assert.Equal(4, (int)edit["ReviewStatus"]);
             Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterDetails", BodEod((int)edit["EDITBODEODID"], 5, bod, "23:59"));
-            var live = Api.Get("/api/BODNEODConfigMasterApi/GetBODNEODConfigData");
-            Assert.Equal(bod, (string)live["BOD"]);
+            return Api.Get("/api/BODNEODConfigMasterApi/GetBODNEODConfigData");
+        }
+
+        [Fact]
+        public void BodEodConfiguration_EditThenApprove()
+        {
+            // Other areas' jobs run only between BOD and EOD, so the day stays open from 00:00 to 23:59.
+            Assert.Equal("00:01", (string)ApproveBodEod("00:01")["BOD"]);
+            var live = ApproveBodEod("00:00");
+            Assert.Equal("00:00", (string)live["BOD"]);
             Assert.Equal("23:59", (string)live["EOD"]);
             Assert.Equal(5, (int)live["ReviewStatus"]);
         }
