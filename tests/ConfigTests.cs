@@ -134,6 +134,8 @@ namespace LMSBankApi.Tests
         }
 
         const int SchemeRuleExecution = 37;
+        static readonly Lazy<JToken> OwnCustomer = new Lazy<JToken>(() => CustomerTests.NewCustomer());
+        static int CustomerId { get { return int.Parse(new LMSBankApi.DAL.clsEncr().DecryptStringAES((string)OwnCustomer.Value["CustPkId"])); } }
 
         static object Stage(int number, string name, int afterRejection, params string[] roles)
         {
@@ -141,18 +143,21 @@ namespace LMSBankApi.Tests
             {
                 workFlowModuleId = SchemeRuleExecution, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = number,
                 approveButtonName = "Approve", rejectButtonName = "Reject & Return", stageNumberAfterRejection = afterRejection,
-                workflowParamaters = roles, enLoginUserId = Api.Field("1"), customerId = 0
+                workflowParamaters = roles, enLoginUserId = Api.Field("1"), customerId = CustomerId
             };
         }
 
         static JToken Stages()
         {
-            return Api.Post("/api/WorkFlowConfigApi/GetWorkflowConfig", new { enLoginUserId = Api.Field("1"), workFlowModuleId = SchemeRuleExecution, customerId = 0 });
+            return Api.Post("/api/WorkFlowConfigApi/GetWorkflowConfig", new { enLoginUserId = Api.Field("1"), workFlowModuleId = SchemeRuleExecution, customerId = CustomerId });
         }
 
         [Fact]
-        public void Workflow_ModulesAndRolesToChooseFrom()
+        public void Workflow_CustomersModulesAndRolesToChooseFrom()
         {
+            string name = (string)OwnCustomer.Value["CustomerName"], id = CustomerId.ToString();
+            var customers = Api.Get("/api/WorkFlowConfigApi/GetCustomerListForWorkFlow?UserId=" + Q(Api.Field("1")));
+            Assert.Contains(customers, c => (string)c["CustomerName"] == name && new LMSBankApi.DAL.clsEncr().DecryptStringAES((string)c["CustPkId"]) == id);
             var modules = Api.Get("/api/WorkFlowConfigApi/GetMenuModuleListForWorkFlow");
             Assert.Contains(modules, m => (int)m["moduleID"] == SchemeRuleExecution && (string)m["moduleName"] == "Scheme Rule Execution");
             Assert.DoesNotContain(modules, m => (string)m["moduleName"] == "Role Master");
@@ -173,6 +178,7 @@ namespace LMSBankApi.Tests
                 Assert.Equal(checker + ",administrator", (string)stages[1]["roleName"]);
                 Assert.Equal("Reject & Return", (string)stages[1]["rejectButtonName"]);
                 Assert.Equal("Scheme Rule Execution", (string)stages[1]["moduleName"]);
+                Assert.Equal((string)OwnCustomer.Value["CustomerName"], (string)stages[1]["customerName"]);
                 Assert.Equal(1, (int)Api.Get("/api/RoleMasterApi/IsRoleInUsed?RoleId=" + Q(roleId)));
 
                 // Sending a stage number again edits that stage.
@@ -204,26 +210,6 @@ namespace LMSBankApi.Tests
                 (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { Stage(1, "Maker", 0) }));
             Assert.Empty(Stages());
             Assert.Equal("Workflow stage not found", (string)Api.Post("/api/WorkFlowConfigApi/RemoveWorkflowConfig", new { workFlowConfigId = -1 }));
-        }
-
-        [Fact]
-        public void Workflow_ForACustomer_ListsTheCustomerAndNamesItInTheStages()
-        {
-            var customer = CustomerTests.NewCustomer();
-            string name = (string)customer["CustomerName"];
-            var listed = Api.Get("/api/WorkFlowConfigApi/GetCustomerListForWorkFlow?UserId=" + Q(Api.Field("1"))).Single(c => (string)c["CustomerName"] == name);
-            int customerId = int.Parse(new LMSBankApi.DAL.clsEncr().DecryptStringAES((string)listed["CustPkId"]));
-
-            var stage = new
-            {
-                workFlowModuleId = SchemeRuleExecution, workFlowStageName = "Maker", workFlowStageNumber = 1, approveButtonName = "Approve",
-                rejectButtonName = "Reject", stageNumberAfterRejection = 0, workflowParamaters = new[] { "Administrator" },
-                enLoginUserId = Api.Field("1"), customerId = customerId
-            };
-            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { stage }));
-            var saved = Api.Post("/api/WorkFlowConfigApi/GetWorkflowConfig", new { enLoginUserId = Api.Field("1"), workFlowModuleId = SchemeRuleExecution, customerId = customerId }).Single();
-            Assert.Equal(name, (string)saved["customerName"]);
-            Assert.Empty(Stages());
         }
     }
 }

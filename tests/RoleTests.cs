@@ -70,7 +70,7 @@ namespace LMSBankApi.Tests
             Assert.Equal(1, (int)Api.Get("/api/RoleMasterApi/fnIsRoleNameDuplicate?RoleName=" + Q(Api.Field(" administrator ")) + "&RoleId=" + Q(Api.Field("0"))));
             Assert.Equal(0, (int)Api.Get("/api/RoleMasterApi/fnIsRoleNameDuplicate?RoleName=" + Q(Api.Field("Administrator")) + "&RoleId=" + Q(Api.Field("1"))));
             Assert.Throws<HttpRequestException>(() => Save("0", "ADMINISTRATOR", "1"));
-            Assert.Single(ListByName("Administrator"));
+            Assert.Single(Api.Get("/api/RoleMasterApi/GetRoles?roleId=" + Q(Api.Field("0"))), r => ((string)r["roleName"]).ToUpper() == "ADMINISTRATOR");
         }
 
         [Fact]
