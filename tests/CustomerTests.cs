@@ -371,5 +371,81 @@ namespace LMSBankApi.Tests
             Assert.Equal("Invalid District LGD Code", check("24", "490"));
             Assert.Equal("Invalid State LGD Code", check("99", "490"));
         }
+
+        // ---- Bulk upload ---------------------------------------------------------------------
+
+        const string Header = "CustomerId,CustomerName,GSTIN,CorporationCode,DateOfEstablishment,ContactPerson,MobileNumber,Email,Address1,Address2,Country,State,City,ZipCode,Description";
+
+        static object Row(int n, string city = "Pune")
+        {
+            return new
+            {
+                CustomerId = "U" + Run + n, CustomerName = "Upload " + Run + " " + n, GSTIN = Gstin(500 + n),
+                CorporationCode = "UC" + Run + n, DateOfEstablishment = "03-03-2001", ContactPerson = "Contact " + n,
+                MobileNumber = "9876543210", Email = "upload" + n + "@example.org", Address1 = "Street " + n, Address2 = "",
+                Country = "India", State = "Maharashtra", City = city, ZipCode = "411001", Description = "Uploaded",
+            };
+        }
+
+        static string Summary(JToken answer) { return (string)answer["m_StringValue"]; }
+
+        [Fact]
+        public void UploadCustomer_ImportsAValidFileWhollyAndAFileWithAnErrorNotAtAll()
+        {
+            var ok = Api.Post("/api/CustomerMasterApi/UploadCustomer?headerColumns=" + Q(Header) + "&UserId=" + Q("1"), new[] { Row(1), Row(2) });
+            Assert.StartsWith("Green,@Records 2 / 2 imported", Summary(ok));
+            var listed = List("Upload " + Run + " 1").Single();
+            Assert.Equal("Pending", (string)listed["Status"]);
+            Assert.Equal("Pune", (string)listed["City"]);
+            Assert.Equal("2001-03-03", (string)listed["DateOfEshtablishment"]);
+
+            var bad = Api.Post("/api/CustomerMasterApi/UploadCustomer?headerColumns=" + Q(Header) + "&UserId=" + Q("1"), new[] { Row(3), Row(4, "Surat") });
+            Assert.StartsWith("Red,@Records 0 / 2 imported", Summary(bad));
+            Assert.Contains("3 City Provided does not belong to the selected state.", Summary(bad));
+            Assert.Empty(List("Upload " + Run + " 3"));
+
+            // a second upload of the same codes is refused as a duplicate
+            var again = Api.Post("/api/CustomerMasterApi/UploadCustomer?headerColumns=" + Q(Header) + "&UserId=" + Q("1"), new[] { Row(1) });
+            Assert.Contains("Corporation code already Exists.", Summary(again));
+
+            var wrong = Api.Post("/api/CustomerMasterApi/UploadCustomer?headerColumns=" + Q("CustomerId,Colour") + "&UserId=" + Q("1"), new[] { Row(5) });
+            Assert.StartsWith("Red,@Colour,  Column does not belong to the table", Summary(wrong));
+        }
+
+        [Fact]
+        public void UploadFromService_RecordsTheImportAndItsErrors()
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(new byte[] { 80, 75, 3, 4 }), "file", "customers" + Run + ".xlsx");
+            var posted = Api.Send(HttpMethod.Post, "/api/CustomerMasterApi/PostFile", null, form);
+            var fileName = (string)JToken.Parse(posted.Content.ReadAsStringAsync().Result);
+            Assert.StartsWith("customers" + Run + "_", fileName);
+            Assert.True(File.Exists(Path.Combine(Root, "ImportFiles", fileName)));
+
+            var imports = Api.Get("/api/CustomerMasterApi/GetAndInsertImportFileData?userId=" + Q("1") + "&fileName=" + Q(fileName));
+            var import = imports.First(i => (string)i["FileName"] == fileName);
+            Assert.Equal("Uploaded", (string)import["Status"]);
+            int importId = (int)import["ImportId"];
+
+            var answer = Api.Post("/api/CustomerMasterApi/UploadCustomerFromService?headerColumns=" + Uri.EscapeDataString(Header) +
+                                  "&UserId=1&FileName=" + fileName + "&importId=" + importId, new[] { Row(11), Row(12, "Surat") });
+            Assert.StartsWith("Red,@Records 0 / 2 imported", Summary(answer));
+            var row = UserDbRow(importId);
+            Assert.Equal("Processed with errors", row["status"]);
+            Assert.Contains("City Provided does not belong to the selected state.", File.ReadAllText(Path.Combine(Root, (string)row["failuredetail"])));
+
+            var next = Api.Get("/api/CustomerMasterApi/GetAndInsertImportFileData?userId=" + Q("1") + "&fileName=" + Q(fileName)).First();
+            answer = Api.Post("/api/CustomerMasterApi/UploadCustomerFromService?headerColumns=" + Uri.EscapeDataString(Header) +
+                              "&UserId=1&FileName=" + fileName + "&importId=" + (int)next["ImportId"], new[] { Row(13) });
+            Assert.StartsWith("Green,@Records 1 / 1 imported", Summary(answer));
+            Assert.Equal("Processed", UserDbRow((int)next["ImportId"])["status"]);
+            Assert.Single(List("Upload " + Run + " 13"));
+        }
+
+        static System.Collections.Generic.Dictionary<string, object> UserDbRow(int importId)
+        {
+            var row = UserDb.Row("select status, failuredetail, totalcount from importdetails where importid = :0", importId);
+            return row.Table.Columns.Cast<System.Data.DataColumn>().ToDictionary(c => c.ColumnName, c => row[c]);
+        }
     }
 }

@@ -381,8 +381,10 @@ namespace  LMSBankApi.DAL
             {
                 string parameters = "procedureName - " + procedureName + " , " + Environment.NewLine + "command - " + JsonConvert.SerializeObject(GetRequiredCommandInfo(command));
                 CommanCls.informationLog(nameof(ClsOracleDataBase), nameof(ExecuteNonQuery), parameters, "start");
+                bool opened = connection.State != ConnectionState.Open;
                 try
                 {
+                    if (opened) connection.Open();
                     command.CommandType = CommandType.StoredProcedure;
                     command.CommandText = procedureName;
                     command.Connection = connection;
@@ -401,6 +403,7 @@ namespace  LMSBankApi.DAL
                 finally
                 {
                     command.Dispose();
+                    if (opened) connection.Close();
                 }
             }
             else
