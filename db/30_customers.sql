@@ -913,19 +913,41 @@ begin
                     else 'Valid' end as "message";
 end $$;
 
--- The schemes of a customer. Schemes are saved by the scheme area (db/45); until its table
--- schememaster exists the list is empty.
+-- True when the table of a later area exists with the column.
+create or replace function lms_hascolumn(p_table text, p_column text) returns boolean
+language sql stable as $$
+    select exists (select 1 from information_schema.columns
+                   where table_schema = current_schema() and table_name = p_table and column_name = p_column)
+$$;
+
+-- The scheme heads of a customer (GetSchemeNameList). Scheme heads are saved by the scheme area
+-- (db/45); until its table schemeheadmaster (schemeheadid, schemename[, customerid]) exists the
+-- list is empty.
 create or replace function getallschemes(v_custid int, v_cursor inout refcursor)
 language plpgsql as $$
 begin
-    if to_regclass('schememaster') is not null
-       and exists (select 1 from information_schema.columns where table_schema = current_schema()
-                   and table_name = 'schememaster' and column_name = 'customerid') then
-        open v_cursor for execute
-            'select schemeid as "SCHEMEHEADID", schemename as "SCHEMENAME" from schememaster
-             where customerid = $1 order by schemename' using v_custid;
+    if lms_hascolumn('schemeheadmaster', 'schemeheadid') and lms_hascolumn('schemeheadmaster', 'schemename') then
+        open v_cursor for execute format(
+            'select schemeheadid as "SCHEMEHEADID", schemename as "SCHEMENAME" from schemeheadmaster where %s order by schemename',
+            case when lms_hascolumn('schemeheadmaster', 'customerid') then 'customerid = $1' else '$1 is not null or true' end)
+        using v_custid;
     else
         open v_cursor for select null::int as "SCHEMEHEADID", null::text as "SCHEMENAME" where false;
+    end if;
+end $$;
+
+-- The limit ledger (GetLimitLedger): the limits configured for customers, newest first, with the
+-- customer's name. Limits are saved by the limits area (db/57); until its table limitconfigmaster
+-- (limitconfigmasterid, customerid, ...) exists the ledger is empty.
+create or replace function getlimitledger(v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    if lms_hascolumn('limitconfigmaster', 'limitconfigmasterid') and lms_hascolumn('limitconfigmaster', 'customerid') then
+        open v_cursor for execute
+            'select c.customername as "CustomerName", l.* from limitconfigmaster l
+             left join customermaster c on c.custpkid = l.customerid order by l.limitconfigmasterid desc';
+    else
+        open v_cursor for select null::text as "CustomerName", null::int as "LIMITCONFIGMASTERID" where false;
     end if;
 end $$;
 

@@ -89,6 +89,13 @@ namespace LMSBankApi.Tests
             Assert.Equal("Pending", (string)shown["Status"]);
             Assert.Equal(1, (int)shown["ReviewStatus"]);
             Assert.StartsWith("1234567890", Plain(shown["accountNumber"]));
+
+            // the checker verifies the addition: Status 1, ReviewStatus 2
+            var verify = (JObject)saved;
+            verify["CustPkId"] = Api.Field(id); verify["CustomerId"] = Api.Field((string)saved["CustomerId"]);
+            verify["LoggedInUser"] = Api.Field("1"); verify["accountNumber"] = null; verify["Status"] = "1"; verify["ReviewStatus"] = 2;
+            Assert.Equal("Customer verified Successfully", (string)Api.Post("/api/CustomerMasterApi/SaveCustomerMasterDetailsGlms", verify)["msg"]);
+            Assert.Equal("Active", (string)List(name).Single()["Status"]);
         }
 
         [Fact]
