@@ -666,15 +666,14 @@ begin
 end $$;
 
 -- DeleteCustomer: 1 in use by accounts and account links, 2 by accounts, 3 by account links,
--- 5 by users; else the deletion goes to the checker (reviewstatus 7) and the answer is 4; a
+-- 5 by users (a customer's users: usermaster.bankcorpuser, db/32_users.sql); else the deletion goes to the checker (reviewstatus 7) and the answer is 4; a
 -- customer that was never approved (pending addition) is deleted at once (0).
 create or replace function deletecustomer(v_custpkid int, v_loggedinuser int, v_cursor inout refcursor)
 language plpgsql as $$
 declare
     v_acc boolean := lms_customerinuse('accountmaster', 'customerid', v_custpkid);
     v_link boolean := lms_customerinuse('accountlinkmaster', 'customerid', v_custpkid);
-    v_user boolean := lms_customerinuse('usermaster', 'customerid', v_custpkid)
-                      or lms_customerinuse('usercustomermapping', 'customerid', v_custpkid);
+    v_user boolean := lms_customerinuse('usermaster', 'bankcorpuser', v_custpkid);
     v_result int;
     old customermaster;
     new customermaster;
