@@ -484,9 +484,24 @@ begin
     order by d.dscsignatoriesid;
 end $$;
 
+-- The customer a user belongs to (usermaster.bankcorpuser of the users' area, db/32_users.sql);
+-- 0 for a bank user, who sees every customer.
+create or replace function lms_usercustomer(p_userid int) returns int
+language plpgsql stable as $$
+declare
+    v int;
+begin
+    if not lms_hascolumn('usermaster', 'bankcorpuser') then
+        return 0;
+    end if;
+    execute 'select bankcorpuser from usermaster where userid = $1' into v using p_userid;
+    return coalesce(v, 0);
+end $$;
+
 -- The customer list (GetCustomerMasterData): filters by name, GSTIN, creator, creation date, model
 -- type, request type and status; a page of it, newest first unless v_sortorder is 'asc'; the count
--- of all that match; the signatories of v_customerid when one customer is asked for.
+-- of all that match; the signatories of v_customerid when one customer is asked for. A customer's
+-- user sees its own customer only.
 -- v_corporationcode is not a filter: the caller always sends the fixed code 'MMNUP' whatever the
 -- user typed, and corporation codes are unique, so filtering on it would hide every other customer.
 create or replace function getcustomermasterglms(
@@ -501,6 +516,7 @@ begin
     insert into lms_customerpage
     select r.* from lms_customerrows() r
     where r."isdelete" = 0
+      and (lms_usercustomer(v_userid) in (0, r."CustPkId"))
       and (coalesce(v_customerid, 0) = 0 or r."CustPkId" = v_customerid)
       and (v_customername is null or r."CustomerName" ilike '%' || v_customername || '%')
       and (v_gstin is null or r."GSTIN" ilike '%' || v_gstin || '%')
@@ -519,12 +535,14 @@ begin
     open v_cursor2 for select * from lms_signatoryrows(coalesce(v_customerid, 0));
 end $$;
 
--- Every customer not deleted, for the export (GetCustomerMasterExport).
+-- Every customer not deleted (a customer's user: its own), for the export (GetCustomerMasterExport).
 create or replace function getcustomermasterforexport(v_userid int, v_cursor inout refcursor)
 language plpgsql as $$
 begin
     open v_cursor for
-        select * from lms_customerrows() r where r."isdelete" = 0 order by r."sortdate" desc, r."CustPkId" desc;
+        select * from lms_customerrows() r
+        where r."isdelete" = 0 and lms_usercustomer(v_userid) in (0, r."CustPkId")
+        order by r."sortdate" desc, r."CustPkId" desc;
 end $$;
 
 -- Active customers by name (GetCustomerMasterList).
@@ -536,7 +554,7 @@ begin
         from customermaster c where c.isdelete = 0 and c.status = 1 order by c.customername;
 end $$;
 
--- Customers for a drop-down: the active ones, with the status of each.
+-- Customers for a drop-down: the active ones (a customer's user: its own), with the status of each.
 -- v_accid: the customer of that account stays in the list even when it is not active.
 create or replace function udpgetcustomerlistfordropdown(v_accid int, v_userid int, v_cursor inout refcursor)
 language plpgsql as $$
@@ -554,6 +572,7 @@ begin
         select c.custpkid as "CustPkId", c.customername as "CustomerName", c.status as "status"
         from customermaster c
         where c.isdelete = 0 and (c.status = 1 or c.custpkid = v_acccust)
+          and lms_usercustomer(v_userid) in (0, c.custpkid)
         order by c.customername;
 end $$;
 
@@ -614,7 +633,8 @@ begin
         from customermaster c where c.custpkid = v_customerid and c.updateddate is not null;
 end $$;
 
--- Customers for account linking and other modules: all not deleted, or the one asked for.
+-- Customers for account linking and other modules: the active ones, or the one asked for (a
+-- customer's user: its own only).
 create or replace function getcustomernameforaclink(v_userid int, v_customerid int, v_modulename text,
                                                     v_cursor inout refcursor)
 language plpgsql as $$
@@ -625,10 +645,12 @@ begin
         from customermaster c
         where c.isdelete = 0 and (coalesce(v_customerid, 0) = 0 or c.custpkid = v_customerid)
           and (coalesce(v_customerid, 0) <> 0 or c.status = 1)
+          and lms_usercustomer(v_userid) in (0, c.custpkid)
         order by c.customername;
 end $$;
 
--- Customers with their corporation codes: the active ones, or the one asked for.
+-- Customers with their corporation codes: the active ones, or the one asked for (a customer's
+-- user: its own only).
 create or replace function getcustomercorporationcode(v_userid int, v_customerid int, v_cursor inout refcursor)
 language plpgsql as $$
 begin
@@ -638,6 +660,7 @@ begin
         from customermaster c
         where c.isdelete = 0 and (coalesce(v_customerid, 0) = 0 or c.custpkid = v_customerid)
           and (coalesce(v_customerid, 0) <> 0 or c.status = 1)
+          and lms_usercustomer(v_userid) in (0, c.custpkid)
         order by c.customername;
 end $$;
 
