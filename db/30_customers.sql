@@ -1197,154 +1197,78 @@ begin
     open v_cursor for select n as "Count";
 end $$;
 
--- Workflow steps of a record (approveRejectWorkflow, GetWorkFlowStatus), the same as the
--- beneficiaries' area has them (db/52_beneficiaries.sql), so that either file alone serves: the stages
--- come from workflowconfig (db/25_config.sql); with none configured for the module and customer,
--- a record put up (I) waits "Pending Approval" for any user's approval (A, "Approved") or rejection
--- (R, "Rejected"), as the DSC enrolment files do.
-create table if not exists workflowaction (
-    id               serial primary key,
-    modulename       varchar(150) not null,
+-- Approval workflow of records of a module (approveRejectWorkflow, GetWorkFlowStatus): 'I' puts a
+-- record up for approval, 'A' approves it, 'R' rejects it; one stage name a record. The
+-- beneficiaries' area (db/52_beneficiaries.sql, loaded later) replaces these two procedures with
+-- ones that follow the configured stages, keeping each record's state in this table.
+create table if not exists workflowrecordstatus (
+    modulename       varchar(50) not null,
     moduleprimarykey bigint not null,
     customerid       int,
-    userid           int,
-    action           varchar(1) not null,   -- I start, A approve, R reject
-    stagenumber      int not null,          -- the stage acted at
-    nextstage        int not null,          -- the stage it waits at afterwards; 0 done (approved or rejected)
-    stagename        varchar(200) not null, -- the record's status afterwards
-    createddate      timestamp not null default localtimestamp
+    stagenumber      int not null,
+    workflowstagename varchar(50) not null,
+    lastactionby     int,
+    updateddate      timestamp not null default localtimestamp,
+    primary key (modulename, moduleprimarykey)
 );
-create index if not exists workflowaction_record_idx on workflowaction (modulename, moduleprimarykey, id);
 
--- The configured stages; none when the configuration area is not loaded.
-create or replace function lms_wf_stages(p_module text, p_customerid int)
-returns table (stagenumber int, stagename text, afterrejection int, workflowconfigid int)
-language plpgsql stable as $$
-begin
-    if to_regclass('workflowconfig') is null then return; end if;
-    return query
-    select w.workflowstagenumber, w.workflowstagename::text, w.stagenumberafterrejection, w.workflowconfigid
-    from workflowconfig w join modulemaster m on m.moduleid = w.workflowmoduleid
-    where m.modulename = p_module and w.customerid = coalesce(p_customerid, 0) and w.isdelete = 0
-    order by w.workflowstagenumber;
-end $$;
-
--- The stages a record goes through: the configured ones, else a maker's (1) and "Pending Approval" (2).
-create or replace function lms_wf_path_stages(p_module text, p_customerid int)
-returns table (stagenumber int, stagename text, afterrejection int, workflowconfigid int)
-language plpgsql stable as $$
-begin
-    return query select * from lms_wf_stages(p_module, p_customerid);
-    if not found then
-        return query values (1, 'Inserted'::text, 0, 0), (2, 'Pending Approval'::text, 0, 0);
-    end if;
-end $$;
-
--- 1 when the user holds a role of the stage (any user, for a stage that is not configured).
-create or replace function lms_wf_userinstage(p_workflowconfigid int, p_userid int) returns int
-language plpgsql stable as $$
-begin
-    if coalesce(p_workflowconfigid, 0) = 0 then return 1; end if;
-    return case when exists (select 1 from workflowconfigrole r join userrolemapping u on u.roleid = r.roleid
-                             where r.workflowconfigid = p_workflowconfigid and u.userid = p_userid) then 1 else 0 end;
-end $$;
-
--- The last step of a record.
-create or replace function lms_wf_last(p_module text, p_key bigint) returns workflowaction
-language sql stable as $$
-    select * from workflowaction a where a.modulename = p_module and a.moduleprimarykey = p_key order by a.id desc limit 1
-$$;
-
--- Records one step and answers the record's status afterwards; null when the user may not act.
-create or replace function lms_wf_act(p_module text, p_key bigint, p_customerid int, p_userid int, p_action text) returns text
-language plpgsql as $$
-declare
-    v_wait int;
-    v_next int;
-    v_name text;
-    v_stage record;
-begin
-    if p_action = 'I' then
-        v_wait := 1;
-    elsif p_action in ('A', 'R') then
-        v_wait := coalesce((lms_wf_last(p_module, p_key)).nextstage, 0);
-        select * into v_stage from lms_wf_path_stages(p_module, p_customerid) s where s.stagenumber = v_wait;
-        if v_wait = 0 or v_stage is null or lms_wf_userinstage(v_stage.workflowconfigid, p_userid) = 0 then
-            return null;
-        end if;
-    else
-        return null;
-    end if;
-    if p_action = 'R' then
-        v_next := coalesce(v_stage.afterrejection, 0);
-    else
-        select min(s.stagenumber) into v_next from lms_wf_path_stages(p_module, p_customerid) s where s.stagenumber > v_wait;
-        v_next := coalesce(v_next, 0);
-    end if;
-    if v_next = 0 then
-        v_name := case when p_action = 'R' then 'Rejected' else 'Approved' end;
-    else
-        select s.stagename into v_name from lms_wf_path_stages(p_module, p_customerid) s where s.stagenumber = v_next;
-    end if;
-    insert into workflowaction (modulename, moduleprimarykey, customerid, userid, action, stagenumber, nextstage, stagename)
-    values (p_module, p_key, p_customerid, p_userid, p_action, v_wait, v_next, v_name);
-    return v_name;
-end $$;
-
--- The rows of p_xmlData: <rows><xmldata><moduleName/><modulePrimaryKey/><userId/><aproveReject/><customerId/></xmldata>...
-create or replace function lms_wf_rows(p_xmldata text)
-returns table (modulename text, moduleprimarykey bigint, userid int, aprovereject text, customerid int)
+create or replace function lms_workflowrows(p_xmldata text) returns table (modulename text, moduleprimarykey bigint,
+                                                                           userid int, aprovereject text, customerid int)
 language sql immutable as $$
     select x.modulename, x.moduleprimarykey, x.userid, coalesce(x.aprovereject, ''), x.customerid
     from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata)
                   columns modulename text path 'moduleName', moduleprimarykey bigint path 'modulePrimaryKey',
-                          userid int path 'userId', aprovereject text path 'aproveReject', customerid int path 'customerId') x
+                          userid int path 'userId', aprovereject text path 'aproveReject',
+                          customerid int path 'customerId') x
 $$;
 
--- One step a row; answers a row a record that moved: its status now (workFlowStageName) and the
--- stage it waits at (0 when done).
 create or replace function approverejectworkflow(p_xmldata text) returns setof refcursor
 language plpgsql as $$
 declare
-    r record;
-    v_name text;
     c refcursor;
+    r record;
+    v_stage int;
+    v_name text;
 begin
-    create temporary table if not exists lms_wf_result (modulename text, moduleprimarykey bigint, workflowstagename text,
-                                                        workflowstagenumber int) on commit drop;
-    delete from lms_wf_result;
-    for r in select * from lms_wf_rows(p_xmldata) loop
-        v_name := lms_wf_act(r.modulename, r.moduleprimarykey, r.customerid, r.userid, r.aprovereject);
+    create temp table if not exists lms_workflowresult (modulename text, moduleprimarykey bigint,
+                                                        workflowstagename text, workflowstagenumber int) on commit drop;
+    delete from lms_workflowresult;
+    for r in select * from lms_workflowrows(p_xmldata) loop
+        select w.stagenumber, w.workflowstagename into v_stage, v_name from workflowrecordstatus w
+        where w.modulename = r.modulename and w.moduleprimarykey = r.moduleprimarykey;
+        if r.aprovereject = 'I' then
+            v_stage := 1; v_name := 'Pending Approval';
+        elsif r.aprovereject = 'A' and v_stage = 1 then
+            v_stage := 2; v_name := 'Approved';
+        elsif r.aprovereject = 'R' and v_stage = 1 then
+            v_stage := 0; v_name := 'Rejected';
+        end if;
         if v_name is not null then
-            insert into lms_wf_result values (r.modulename, r.moduleprimarykey, v_name,
-                                              (lms_wf_last(r.modulename, r.moduleprimarykey)).nextstage);
+            insert into workflowrecordstatus (modulename, moduleprimarykey, customerid, stagenumber,
+                                              workflowstagename, lastactionby)
+            values (r.modulename, r.moduleprimarykey, r.customerid, v_stage, v_name, r.userid)
+            on conflict (modulename, moduleprimarykey) do update
+               set stagenumber = excluded.stagenumber, workflowstagename = excluded.workflowstagename,
+                   lastactionby = excluded.lastactionby, updateddate = localtimestamp;
+            insert into lms_workflowresult values (r.modulename, r.moduleprimarykey, v_name, v_stage);
         end if;
     end loop;
     open c for select modulename as "moduleName", moduleprimarykey as "modulePrimaryKey",
                       workflowstagename as "workFlowStageName", workflowstagenumber as "workFlowStageNumber"
-               from lms_wf_result;
+               from lms_workflowresult;
     return next c;
 end $$;
 
--- A row with modulePrimaryKey: that record's status. A row without: the configured stages of the
--- module for the customer when the user holds a role of the first (maker's) one, none when the user
--- may not start a record.
 create or replace function getworkflowstatus(p_xmldata text) returns setof refcursor
 language plpgsql as $$
 declare
     c refcursor;
 begin
     open c for
-        select r.modulename as "moduleName", r.moduleprimarykey as "modulePrimaryKey",
-               a.stagename::text as "workFlowStageName", a.nextstage as "workFlowStageNumber"
-        from lms_wf_rows(p_xmldata) r cross join lateral lms_wf_last(r.modulename, r.moduleprimarykey) a
-        where r.moduleprimarykey is not null and a.id is not null
-        union all
-        select r.modulename, null, s.stagename, s.stagenumber
-        from lms_wf_rows(p_xmldata) r cross join lateral lms_wf_stages(r.modulename, r.customerid) s
-        where r.moduleprimarykey is null
-          and lms_wf_userinstage((select f.workflowconfigid from lms_wf_stages(r.modulename, r.customerid) f
-                                  order by f.stagenumber limit 1), r.userid) = 1;
+        select w.modulename as "moduleName", w.moduleprimarykey as "modulePrimaryKey",
+               w.workflowstagename as "WORKFLOWSTAGENAME", w.stagenumber as "workFlowStageNumber"
+        from lms_workflowrows(p_xmldata) r
+        join workflowrecordstatus w on w.modulename = r.modulename and w.moduleprimarykey = r.moduleprimarykey;
     return next c;
 end $$;
 
