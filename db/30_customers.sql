@@ -484,17 +484,18 @@ begin
     order by d.dscsignatoriesid;
 end $$;
 
--- The customer a user belongs to (usermaster.bankcorpuser of the users' area, db/32_users.sql);
+-- The customer a user belongs to (usermaster.customerid, the BankCorpUser of the users' area,
+-- db/32_users.sql);
 -- 0 for a bank user, who sees every customer.
 create or replace function lms_usercustomer(p_userid int) returns int
 language plpgsql stable as $$
 declare
     v int;
 begin
-    if not lms_hascolumn('usermaster', 'bankcorpuser') then
+    if not lms_hascolumn('usermaster', 'customerid') then
         return 0;
     end if;
-    execute 'select bankcorpuser from usermaster where userid = $1' into v using p_userid;
+    execute 'select customerid from usermaster where userid = $1' into v using p_userid;
     return coalesce(v, 0);
 end $$;
 
@@ -689,14 +690,16 @@ begin
 end $$;
 
 -- DeleteCustomer: 1 in use by accounts and account links, 2 by accounts, 3 by account links,
--- 5 by users (a customer's users: usermaster.bankcorpuser, db/32_users.sql); else the deletion goes to the checker (reviewstatus 7) and the answer is 4; a
+-- 5 by users (a customer's users, usermaster.customerid, or users mapped to it,
+-- usercustomermapping: db/32_users.sql); else the deletion goes to the checker (reviewstatus 7) and the answer is 4; a
 -- customer that was never approved (pending addition) is deleted at once (0).
 create or replace function deletecustomer(v_custpkid int, v_loggedinuser int, v_cursor inout refcursor)
 language plpgsql as $$
 declare
     v_acc boolean := lms_customerinuse('accountmaster', 'customerid', v_custpkid);
     v_link boolean := lms_customerinuse('accountlinkmaster', 'customerid', v_custpkid);
-    v_user boolean := lms_customerinuse('usermaster', 'bankcorpuser', v_custpkid);
+    v_user boolean := lms_customerinuse('usermaster', 'customerid', v_custpkid)
+                      or lms_customerinuse('usercustomermapping', 'customerid', v_custpkid);
     v_result int;
     old customermaster;
     new customermaster;

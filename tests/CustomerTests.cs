@@ -454,5 +454,36 @@ namespace LMSBankApi.Tests
             var row = UserDb.Row("select status, failuredetail, totalcount from importdetails where importid = :0", importId);
             return row.Table.Columns.Cast<System.Data.DataColumn>().ToDictionary(c => c.ColumnName, c => row[c]);
         }
+
+        [Fact]
+        public void ACustomersUser_KeepsItFromDeletionAndSeesOnlyIt()
+        {
+            var customer = NewCustomer();
+            var id = Id(customer);
+            Api.Post("/api/CustomerMasterApi/CustomerBulkAuthorize?UserId=" + Q("1") + "&AuthorizeStatus=1", new[] { new { CustPkId = id, ReviewStatus = 1 } });
+            var other = NewCustomer();
+            // a government (corporate) user of the customer, through the users' own save job
+            string tag = Run + System.Threading.Interlocked.Increment(ref serial);
+            var user = Api.Post("/api/UserMasterApi/SaveUserMasterDetails", new JObject
+            {
+                ["UserId"] = "0", ["RoleId"] = new JArray(new JObject { ["RoleId"] = "1" }), ["UserName"] = "Cust" + tag,
+                ["FirstName"] = "Cust" + tag, ["MiddleName"] = "", ["LastName"] = "User", ["Password"] = "Welcome@123",
+                ["Gender"] = "F", ["BirthDate"] = "1990-05-01", ["EmailId"] = "c" + tag + "@customers.test", ["EmailId2"] = "",
+                ["AdUserId"] = "", ["MobileNumber"] = "6" + tag.Substring(tag.Length - 9), ["AltMobileNumber"] = "",
+                ["TransactionLimit"] = "5000", ["CountryId"] = 1, ["StateId"] = 1, ["CityId"] = 1, ["Pincode"] = "400001",
+                ["IsActive"] = "1", ["limit"] = "", ["UserType"] = "2", ["BankCorpUser"] = id, ["BranchUser"] = "0",
+                ["CreatedBy"] = Api.Field("1"), ["UpdatedBy"] = Api.Field("1"), ["loggedInUser"] = Api.Field("1"), ["reviewStatus"] = 1,
+                ["NetBankingLoginId"] = "", ["ULBID"] = "", ["ULBChildID"] = "", ["EMPDESIGNATION"] = "Clerk", ["EMPGRADE"] = "A",
+                ["AssociatedAcNoCustomer"] = new JArray()
+            });
+            var userId = Plain(user["UserId"]);
+
+            Assert.Equal("You cannot delete the customer because it is in use in User Master.",
+                         (string)Api.Get("/api/CustomerMasterApi/DeleteCustomer?customerId=" + Q(id) + "&LoggedInUser=" + Q("1")));
+            var seen = Api.Get("/api/CustomerMasterApi/GetCustomerMasterData?Userid=" + Q(userId) + "&editCustomerId=" + Q("0") +
+                               "&PageNo=" + Q("1") + "&PageSize=" + Q("1000") + "&CustomerName=&GSTIN=&CorpCode=&ModelType=&CreatedBy=&CreateDate=&requestType=&status=&SortOrder=");
+            Assert.Equal(new[] { id }, seen.Select(c => Plain(c["CustPkId"])).ToArray());
+            Assert.Contains(List((string)other["CustomerName"]), c => Plain(c["CustPkId"]) == Id(other));
+        }
     }
 }
