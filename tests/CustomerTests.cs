@@ -374,9 +374,9 @@ namespace LMSBankApi.Tests
             Assert.Equal(new[] { "Mumbai", "Nagpur", "Pune" }, districts);
             Func<string, string, string> check = (state, district) =>
                 (string)Api.Get("/api/CustomerMasterApi/ValidateDSCLGDCode?StateLGDCode=" + Q(state) + "&DistrictLGDCode=" + Q(district));
-            Assert.Equal("Valid", check("27", "490"));
-            Assert.Equal("Invalid District LGD Code", check("24", "490"));
-            Assert.Equal("Invalid State LGD Code", check("99", "490"));
+            Assert.Equal("Valid", check("27", "519"));
+            Assert.Equal("Invalid District LGD Code", check("24", "519"));
+            Assert.Equal("Invalid State LGD Code", check("99", "519"));
         }
 
         // ---- Bulk upload ---------------------------------------------------------------------
