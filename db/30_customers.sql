@@ -485,8 +485,7 @@ begin
 end $$;
 
 -- The customer a user belongs to (usermaster.customerid, the BankCorpUser of the users' area,
--- db/32_users.sql);
--- 0 for a bank user, who sees every customer.
+-- db/32_users.sql); 0 for a bank user, who sees every customer.
 create or replace function lms_usercustomer(p_userid int) returns int
 language plpgsql stable as $$
 declare
@@ -689,10 +688,11 @@ begin
     return v_found;
 end $$;
 
--- DeleteCustomer: 1 in use by accounts and account links, 2 by accounts, 3 by account links,
--- 5 by users (a customer's users, usermaster.customerid, or users mapped to it,
--- usercustomermapping: db/32_users.sql); else the deletion goes to the checker (reviewstatus 7) and the answer is 4; a
--- customer that was never approved (pending addition) is deleted at once (0).
+-- DeleteCustomer: 1 in use by accounts and account links, 2 by accounts (accountmaster), 3 by
+-- account links (accountlinkmaster, once that area is loaded), 5 by users (a customer's users,
+-- usermaster.customerid, or users mapped to it, usercustomermapping); else the deletion goes to the
+-- checker (reviewstatus 7) and the answer is 4; a customer that was never approved (pending
+-- addition) is deleted at once (0).
 create or replace function deletecustomer(v_custpkid int, v_loggedinuser int, v_cursor inout refcursor)
 language plpgsql as $$
 declare
