@@ -2,7 +2,10 @@
 -- UserCustomerOrclBAL, the user-delete e-mails of EmailServiceOralBAL).
 --
 -- The user tables are those of db/20_users.sql, extended here. As there, values that the code
--- encrypts with clsEncr.Encrypt are kept as ciphertext and compared as ciphertext.
+-- encrypts with clsEncr.Encrypt are kept as ciphertext and compared as ciphertext. Values that the
+-- code hands over in plain text (the bulk upload, the upload's and the edit form's e-mail and mobile
+-- checks) are encrypted here with lms_encrypt (clsEncr.Encrypt in the database, db/40_accounts.sql).
+-- The user-delete e-mails go to the alert queue emailalerts (db/88_misc.sql).
 --
 -- Review status (the maker-checker workflow, as in the other masters):
 --   1 new, awaiting approval      2 new approved       3 new rejected
@@ -16,7 +19,7 @@
 -- ---------------------------------------------------------------------------------------------
 alter table usermaster add column if not exists transactionlimit       numeric(18,2) not null default 0;
 alter table usermaster add column if not exists userlimit              int;
-alter table usermaster add column if not exists customerid             int not null default 0; -- BankCorpUser: the customer (user type 2)
+alter table usermaster add column if not exists bankcorpuser           int not null default 0; -- the customer (user type 2)
 alter table usermaster add column if not exists branchuser             int not null default 0; -- the branch (user type 3)
 alter table usermaster add column if not exists finacleuserid          varchar(100);
 alter table usermaster add column if not exists associatedaccountnumber varchar(100);
@@ -82,18 +85,6 @@ create table if not exists useraccountroleaccess (
     primary key (userid, accountid)
 );
 
--- E-mails queued for sending (EmailServiceOralBAL.InsertEmailAlerts); alerttypeid is the id of
--- the user (or other record) the alert is for.
-create table if not exists emailalerts (
-    alertid     serial primary key,
-    alerttypeid varchar(100),
-    subject     varchar(500),
-    body        text,
-    alerttype   int,
-    isprocessed int not null default 0,
-    createddate timestamp not null default localtimestamp
-);
-
 -- Lookups of the user form.
 create table if not exists empdesignation (
     id    serial primary key,
@@ -113,56 +104,6 @@ on conflict do nothing;
 insert into empgrade (name, value) values
     ('Grade A', 'A'), ('Grade B', 'B'), ('Grade C', 'C'), ('Grade D', 'D')
 on conflict do nothing;
-
--- clsEncr.Encrypt in the database, for the values that the code hands over in plain text but
--- stores encrypted everywhere else (the bulk upload, the e-mail and mobile checks of the upload and
--- of the edit form): AES-256-CBC, PKCS7, over UTF-16LE text, key and IV the first 48 bytes of
--- PBKDF2-HMAC-SHA1 (1000 rounds) of the settings EncryptionKey and EncryptionSalt of Web.config.
-create extension if not exists pgcrypto;
-
-create or replace function lms_pbkdf2_sha1(p_pass bytea, p_salt bytea, p_iter int, p_len int) returns bytea
-language plpgsql immutable as $$
-declare
-    v_out bytea := ''::bytea;
-    v_block int := 1;
-    u bytea;
-    t bit(160);
-begin
-    while length(v_out) < p_len loop
-        u := hmac(p_salt || int4send(v_block), p_pass, 'sha1');
-        t := ('x' || encode(u, 'hex'))::bit(160);
-        for i in 2..p_iter loop
-            u := hmac(u, p_pass, 'sha1');
-            t := t # ('x' || encode(u, 'hex'))::bit(160);
-        end loop;
-        v_out := v_out || decode((select string_agg(lpad(to_hex(substring(t from w * 32 + 1 for 32)::bit(32)::int), 8, '0'), '' order by w)
-                                  from generate_series(0, 4) w), 'hex');
-        v_block := v_block + 1;
-    end loop;
-    return substring(v_out from 1 for p_len);
-end $$;
-
-create table if not exists lms_storedvaluekey (
-    id      int primary key check (id = 1),
-    keyiv   bytea not null
-);
-insert into lms_storedvaluekey (id, keyiv)
-values (1, lms_pbkdf2_sha1(convert_to('ENCRYPTION_KEY_PLACEHOLDER', 'UTF8'), convert_to('SALT_PLACEHOLDER', 'UTF8'), 1000, 48))
-on conflict (id) do update set keyiv = excluded.keyiv;
-
-create or replace function lms_utf16le(p text) returns bytea
-language sql immutable as $$
-    select coalesce(decode(string_agg(lpad(to_hex(ascii(c) & 255), 2, '0') || lpad(to_hex((ascii(c) >> 8) & 255), 2, '0'), '' order by n), 'hex'), ''::bytea)
-    from regexp_split_to_table(p, '') with ordinality x(c, n)
-$$;
-
-create or replace function lms_encrypt(p text) returns text
-language sql stable as $$
-    select case when p is null or p = '' then p
-                else replace(encode(encrypt_iv(lms_utf16le(p), substring(keyiv from 1 for 32), substring(keyiv from 33 for 16),
-                                               'aes-cbc/pad:pkcs'), 'base64'), E'\n', '') end
-    from lms_storedvaluekey where id = 1
-$$;
 
 -- ---------------------------------------------------------------------------------------------
 -- Internal helpers (not called by the code)
@@ -295,7 +236,7 @@ begin
                                     netbankingloginid, password, gender, birthdate, mobilenumber, altmobilenumber,
                                     address, altaddress, countryid, stateid, cityid, pincode, employeeid, usertype,
                                     ulbid, isactive, userstatus, reviewstatus, passcreationdate, hasresetpassword,
-                                    transactionlimit, userlimit, customerid, branchuser, finacleuserid,
+                                    transactionlimit, userlimit, bankcorpuser, branchuser, finacleuserid,
                                     associatedaccountnumber, ismobileapp, uddstatus, ulbchildid, childuser,
                                     empdesignation, empgrade, ulbids, ifsccode, usercreationfilename,
                                     usercreationfilepath, requestedby, createdby, createddate)
@@ -346,7 +287,7 @@ begin
                        userstatus = coalesce(lms_toint(p_userstatus), userstatus),
                        reviewstatus = case when v_status = 7 then 7 when u.reviewstatus in (1, 3) then 1 else 4 end,
                        transactionlimit = coalesce(p_transactionlimit, 0), userlimit = p_limit,
-                       customerid = coalesce(p_bankcorpuser, 0), branchuser = coalesce(p_branchuser, 0),
+                       bankcorpuser = coalesce(p_bankcorpuser, 0), branchuser = coalesce(p_branchuser, 0),
                        finacleuserid = p_finacleuserid, associatedaccountnumber = p_associatedacno,
                        ismobileapp = coalesce(lms_toint(p_ismobileapp), 0), uddstatus = coalesce(p_uddstatus, 0),
                        ulbchildid = nullif(p_ulbchildid, 0), childuser = coalesce(p_childuser, 0),
@@ -421,7 +362,7 @@ begin
            u.firstname || ' ' || u.lastname, u.gender, u.email, u.email2, u.aduserid, u.mobilenumber,
            u.altmobilenumber, coalesce(u.countryid, 0), coalesce(u.stateid, 0), coalesce(u.cityid, 0),
            s.statename::text, c.cityname::text, u.isactive, u.address, u.altaddress, u.userlimit, u.birthdate, u.pincode,
-           u.usertype, u.customerid, u.branchuser, null::text, u.transactionlimit,
+           u.usertype, u.bankcorpuser, u.branchuser, null::text, u.transactionlimit,
            u.createddate, cu.firstname, uu.firstname, u.updateddate,
            lms_usertypename(u.usertype), lms_usertypename(u.usertype), u.reviewstatus, cm.customername::text, bm.branchname::text,
            lms_reviewgroup(u.reviewstatus), lms_requesttype(u.reviewstatus), u.createdby, u.updatedby,
@@ -436,7 +377,7 @@ begin
     left join citymaster c on c.cityid = u.cityid
     left join usermaster cu on cu.userid = u.createdby
     left join usermaster uu on uu.userid = u.updatedby
-    left join customermaster cm on cm.custpkid = u.customerid
+    left join customermaster cm on cm.custpkid = u.bankcorpuser
     left join branchmaster bm on bm.branchid = u.branchuser;
 end $$;
 
@@ -596,17 +537,6 @@ begin
         select (coalesce(u.requestedby, u.createdby) is distinct from v_loggedinuser) as "CheckerAccess",
                coalesce(u.requestedby, u.createdby) as "createdUserId"
         from usermaster u where u.userid = v_userid;
-end $$;
-
-create or replace function udpinsertalerts(v_senderemail text, v_subject text, v_body text, v_alerttype int,
-                                           v_cursor inout refcursor)
-language plpgsql as $$
-declare
-    v_id int;
-begin
-    insert into emailalerts (alerttypeid, subject, body, alerttype)
-    values (v_senderemail, v_subject, v_body, v_alerttype) returning alertid into v_id;
-    open v_cursor for select v_id as "AlertId";
 end $$;
 
 -- The SMS to a newly approved user. The password is put in the message only, never stored.
@@ -878,7 +808,7 @@ begin
             continue;
         end if;
         insert into usermaster (username, firstname, middlename, lastname, email, password, gender, birthdate,
-                                mobilenumber, altmobilenumber, usertype, customerid, branchuser, transactionlimit,
+                                mobilenumber, altmobilenumber, usertype, bankcorpuser, branchuser, transactionlimit,
                                 finacleuserid, associatedaccountnumber, isactive, reviewstatus, passcreationdate,
                                 hasresetpassword, requestedby, createdby)
         values (trim(r.firstname), lms_encrypt(trim(r.firstname)), lms_encrypt(trim(r.middlename)), lms_encrypt(trim(r.lastname)),
