@@ -4,7 +4,7 @@
 -- The user tables are those of db/20_users.sql, extended here. As there, values that the code
 -- encrypts with clsEncr.Encrypt are kept as ciphertext and compared as ciphertext. Values that the
 -- code hands over in plain text (the bulk upload, the upload's and the edit form's e-mail and mobile
--- checks) are encrypted here with lms_encrypt (clsEncr.Encrypt in the database, db/40_accounts.sql).
+-- checks) are encrypted with lms_encrypt (clsEncr.Encrypt in the database, below; other areas use it too).
 -- The user-delete e-mails go to the alert queue emailalerts (db/88_misc.sql).
 --
 -- Review status (the maker-checker workflow, as in the other masters):
@@ -85,6 +85,9 @@ create table if not exists useraccountroleaccess (
     primary key (userid, accountid)
 );
 
+-- E-mails queued for sending (EmailServiceOralBAL.InsertEmailAlerts): the table emailalerts and
+-- udpinsertalerts are the alert queue's, in db/88_misc.sql.
+
 -- Lookups of the user form.
 create table if not exists empdesignation (
     id    serial primary key,
@@ -104,6 +107,56 @@ on conflict do nothing;
 insert into empgrade (name, value) values
     ('Grade A', 'A'), ('Grade B', 'B'), ('Grade C', 'C'), ('Grade D', 'D')
 on conflict do nothing;
+
+-- clsEncr.Encrypt in the database, for the values that the code hands over in plain text but
+-- stores encrypted everywhere else (the bulk upload, the e-mail and mobile checks of the upload and
+-- of the edit form): AES-256-CBC, PKCS7, over UTF-16LE text, key and IV the first 48 bytes of
+-- PBKDF2-HMAC-SHA1 (1000 rounds) of the settings EncryptionKey and EncryptionSalt of Web.config.
+create extension if not exists pgcrypto;
+
+create or replace function lms_pbkdf2_sha1(p_pass bytea, p_salt bytea, p_iter int, p_len int) returns bytea
+language plpgsql immutable as $$
+declare
+    v_out bytea := ''::bytea;
+    v_block int := 1;
+    u bytea;
+    t bit(160);
+begin
+    while length(v_out) < p_len loop
+        u := hmac(p_salt || int4send(v_block), p_pass, 'sha1');
+        t := ('x' || encode(u, 'hex'))::bit(160);
+        for i in 2..p_iter loop
+            u := hmac(u, p_pass, 'sha1');
+            t := t # ('x' || encode(u, 'hex'))::bit(160);
+        end loop;
+        v_out := v_out || decode((select string_agg(lpad(to_hex(substring(t from w * 32 + 1 for 32)::bit(32)::int), 8, '0'), '' order by w)
+                                  from generate_series(0, 4) w), 'hex');
+        v_block := v_block + 1;
+    end loop;
+    return substring(v_out from 1 for p_len);
+end $$;
+
+create table if not exists lms_storedvaluekey (
+    id      int primary key check (id = 1),
+    keyiv   bytea not null
+);
+insert into lms_storedvaluekey (id, keyiv)
+values (1, lms_pbkdf2_sha1(convert_to('ENCRYPTION_KEY_PLACEHOLDER', 'UTF8'), convert_to('SALT_PLACEHOLDER', 'UTF8'), 1000, 48))
+on conflict (id) do update set keyiv = excluded.keyiv;
+
+create or replace function lms_utf16le(p text) returns bytea
+language sql immutable as $$
+    select coalesce(decode(string_agg(lpad(to_hex(ascii(c) & 255), 2, '0') || lpad(to_hex((ascii(c) >> 8) & 255), 2, '0'), '' order by n), 'hex'), ''::bytea)
+    from regexp_split_to_table(p, '') with ordinality x(c, n)
+$$;
+
+create or replace function lms_encrypt(p text) returns text
+language sql stable as $$
+    select case when p is null or p = '' then p
+                else replace(encode(encrypt_iv(lms_utf16le(p), substring(keyiv from 1 for 32), substring(keyiv from 33 for 16),
+                                               'aes-cbc/pad:pkcs'), 'base64'), E'\n', '') end
+    from lms_storedvaluekey where id = 1
+$$;
 
 -- ---------------------------------------------------------------------------------------------
 -- Internal helpers (not called by the code)
