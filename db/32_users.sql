@@ -979,3 +979,76 @@ begin
         where (lower(branchname) = lower(trim(v_branchname)) or branchcode = trim(v_branchcode)) and isdelete = 0 and status = 1
         order by branchid limit 1;
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Accounts of users (accountmaster is the accounts area's, db/40_accounts.sql). Account numbers
+-- are stored encrypted; the form may give them plain or as stored.
+-- ---------------------------------------------------------------------------------------------
+-- SaveUserMasterDetails (GetXmlForAssociatedAcNo): the account of that number and its customer
+-- (the customer of that name, else the account's own).
+create or replace function getacidandcustidlist(v_corporatename text, v_associatedacnumber text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select coalesce((select min(c.custpkid) from customermaster c where c.isdelete = 0
+                         and lower(c.customername) = lower(trim(v_corporatename))), a.customerid, 0) as "CustomerId",
+               a.accountid as "AccountId"
+        from accountmaster a
+        where a.accountnumber in (trim(v_associatedacnumber), lms_encrypt(trim(v_associatedacnumber)))
+        order by a.accountid limit 1;
+end $$;
+
+-- GetUserAccountMappingData: the user's associated accounts.
+create or replace function getuseraccountmappingdata(v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select m.useraccountmappingid as "UserAccountmappingId", coalesce(c.customername, '') as "CorporateName",
+               a.accountnumber as "AssociatedAcNumber", m.status as "Status"
+        from useraccountmapping m
+        left join accountmaster a on a.accountid = m.accountid
+        left join customermaster c on c.custpkid = m.customerid
+        where m.userid = v_userid
+        order by m.useraccountmappingid;
+end $$;
+
+-- GetAssociatedAcList: the approved active accounts of the customer; with no customer (0), those of
+-- the customers the user works for (all, when he is mapped to none).
+create or replace function getassociatedaclist(v_userid int, v_customerid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_mapped boolean := exists (select 1 from usercustomermapping where userid = v_userid);
+begin
+    open v_cursor for
+        select a.accountid as "accountid", a.accountnumber as "accountnumber", a.accountname as "accountname"
+        from accountmaster a
+        where a.accountstatus = 1 and a.reviewstatus in (2, 5, 6, 8, 9)
+          and (case when coalesce(v_customerid, 0) <> 0 then a.customerid = v_customerid
+                    else not v_mapped or a.customerid in (select customerid from usercustomermapping where userid = v_userid) end)
+        order by a.accountid;
+end $$;
+
+-- GetAcccountListForUserRole (ManageAccess, through clsDatabase): the accounts the user has a role for.
+create or replace function accountlistforuserrole(userid int, v_cursor inout refcursor)
+language plpgsql as $$
+#variable_conflict use_variable
+begin
+    open v_cursor for
+        select a.accountid as "AccountId", (a.accountstatus = 1) as "AccountStatus", a.accounttype as "AccountType",
+               a.accountnumber as "AccountNumber", a.accountdiscription as "AccountDiscription",
+               a.currencycode as "CurrencyCode", a.basecurrency as "BaseCurrency", a.foreigncurrency as "ForeignCurrency",
+               a.currentbalance as "CurrentBalance"
+        from useraccountroleaccess r join accountmaster a on a.accountid = r.accountid
+        where r.userid = accountlistforuserrole.userid
+        order by a.accountid;
+end $$;
+
+-- The upload's check of a government user's associated account: the customer of the account.
+create or replace function checkaccountnumber(v_accountnumber text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select a.customerid as "CustomerId" from accountmaster a
+        where a.accountnumber in (trim(v_accountnumber), lms_encrypt(trim(v_accountnumber)))
+        order by a.accountid limit 1;
+end $$;

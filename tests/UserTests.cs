@@ -367,13 +367,51 @@ namespace LMSBankApi.Tests
             Assert.Contains(Api.Get("/api/UserMasterApi/GetGradeList"), g => (string)g["Value"] == "A");
         }
 
-        [Fact]
-        public void AddUserRoleAccessForAccount_KeepsTheRoleOfTheUserForTheAccount()
+        /// <summary>An approved account, made by the accounts' own save and authorization jobs; answers its id and number.</summary>
+        static string[] ApprovedAccount()
         {
+            string number = "8" + DateTime.Now.Ticks.ToString().Substring(6) + (++seq);
+            var saved = Api.Post("/api/AccountMasterApi/AddEditAccount", new
+            {
+                AccountId = "0", AccountName = "User Fund " + number, AccountNumber = number, AccountType = "SavingAccount",
+                BranchName = "1", AccountStatus = "1", ContactPerson = "Ravi Kumar", MobileNumber = "9876543210",
+                EmailId = "ravi@example.com", MIVIVOAccountType = "SNA", CurrencyCode = "INR", userId = Admin
+            });
+            string id = (string)saved["AccountId"];
+            Api.Get("/api/AccountMasterApi/BulkAuthorize?UserId=" + Uri.EscapeDataString(Admin) + "&accountId=" + Uri.EscapeDataString(F(id)) +
+                    "&ReviewStatus=" + Uri.EscapeDataString(F("1")) + "&Status=" + Uri.EscapeDataString(F("1")));
+            return new[] { id, number };
+        }
+
+        [Fact]
+        public void AddUserRoleAccessForAccount_GivesTheUserTheAccountsOfHisRoles()
+        {
+            var account = ApprovedAccount();
             var u = Approved();
             Api.Post("/api/UserMasterApi/AddUserRoleAccessForAccount",
-                new { UserRoleAccessDetails = new[] { new { UserId = int.Parse(u.Id), AccountId = 77, RoleId = 1 } } });
-            Assert.Equal(1, Convert.ToInt32(UserDb.Scalar("select roleid from useraccountroleaccess where userid = :0 and accountid = 77", int.Parse(u.Id))));
+                new { UserRoleAccessDetails = new[] { new { UserId = int.Parse(u.Id), AccountId = int.Parse(account[0]), RoleId = 1 } } });
+            var listed = Api.Get(Job("GetAcccountListForUserRole", "id", u.Id)).Single();
+            Assert.Equal(account[0], (string)listed["AccountId"]);
+            Assert.Equal("Active", (string)listed["AccountStatus"]);
+            Assert.Equal(Stored(account[1]), (string)listed["AccountNumber"]);
+        }
+
+        [Fact]
+        public void AssociatedAccounts_SavedWithTheUser_AreListedAndLeaveHimOutOfTheNonMappedUsers()
+        {
+            var account = ApprovedAccount();
+            var u = new User();
+            u.Form["AssociatedAcNoCustomer"] = new JArray(new JObject { ["CorporateName"] = "", ["AssociatedAcNumber"] = account[1], ["Status"] = "Active" });
+            u.Save();
+            u.Authorize(2);
+            var other = Approved();
+            var mapping = Api.Get(Job("GetUserAccountMappingData", "userid", F(u.Id))).Single();
+            Assert.Equal(Stored(account[1]), (string)mapping["AssociatedAcNumber"]);
+            Assert.Equal("Active", (string)mapping["Status"]);
+            var nonMapped = Api.Get(Job("GetUserNonMappedUser", "UserId", F(account[0]))).Select(r => Plain(r["UserId"])).ToList();
+            Assert.DoesNotContain(u.Id, nonMapped);
+            Assert.Contains(other.Id, nonMapped);
+            Assert.Contains(Api.Get(Job("GetAssociatedAcList", "UserId", F(u.Id), "Customerid", F("undefined"))), a => Plain(a["accountid"]) == account[0]);
         }
 
         [Fact]
