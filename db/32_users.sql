@@ -2,7 +2,10 @@
 -- UserCustomerOrclBAL, the user-delete e-mails of EmailServiceOralBAL).
 --
 -- The user tables are those of db/20_users.sql, extended here. As there, values that the code
--- encrypts with clsEncr.Encrypt are kept as ciphertext and compared as ciphertext.
+-- encrypts with clsEncr.Encrypt are kept as ciphertext and compared as ciphertext. Values that the
+-- code hands over in plain text (the bulk upload, the upload's and the edit form's e-mail and mobile
+-- checks) are encrypted with lms_encrypt (clsEncr.Encrypt in the database, below; other areas use it too).
+-- The user-delete e-mails go to the alert queue emailalerts (db/88_misc.sql).
 --
 -- Review status (the maker-checker workflow, as in the other masters):
 --   1 new, awaiting approval      2 new approved       3 new rejected
@@ -16,7 +19,7 @@
 -- ---------------------------------------------------------------------------------------------
 alter table usermaster add column if not exists transactionlimit       numeric(18,2) not null default 0;
 alter table usermaster add column if not exists userlimit              int;
-alter table usermaster add column if not exists customerid             int not null default 0; -- BankCorpUser: the customer (user type 2)
+alter table usermaster add column if not exists bankcorpuser           int not null default 0; -- the customer (user type 2)
 alter table usermaster add column if not exists branchuser             int not null default 0; -- the branch (user type 3)
 alter table usermaster add column if not exists finacleuserid          varchar(100);
 alter table usermaster add column if not exists associatedaccountnumber varchar(100);
@@ -286,7 +289,7 @@ begin
                                     netbankingloginid, password, gender, birthdate, mobilenumber, altmobilenumber,
                                     address, altaddress, countryid, stateid, cityid, pincode, employeeid, usertype,
                                     ulbid, isactive, userstatus, reviewstatus, passcreationdate, hasresetpassword,
-                                    transactionlimit, userlimit, customerid, branchuser, finacleuserid,
+                                    transactionlimit, userlimit, bankcorpuser, branchuser, finacleuserid,
                                     associatedaccountnumber, ismobileapp, uddstatus, ulbchildid, childuser,
                                     empdesignation, empgrade, ulbids, ifsccode, usercreationfilename,
                                     usercreationfilepath, requestedby, createdby, createddate)
@@ -337,7 +340,7 @@ begin
                        userstatus = coalesce(lms_toint(p_userstatus), userstatus),
                        reviewstatus = case when v_status = 7 then 7 when u.reviewstatus in (1, 3) then 1 else 4 end,
                        transactionlimit = coalesce(p_transactionlimit, 0), userlimit = p_limit,
-                       customerid = coalesce(p_bankcorpuser, 0), branchuser = coalesce(p_branchuser, 0),
+                       bankcorpuser = coalesce(p_bankcorpuser, 0), branchuser = coalesce(p_branchuser, 0),
                        finacleuserid = p_finacleuserid, associatedaccountnumber = p_associatedacno,
                        ismobileapp = coalesce(lms_toint(p_ismobileapp), 0), uddstatus = coalesce(p_uddstatus, 0),
                        ulbchildid = nullif(p_ulbchildid, 0), childuser = coalesce(p_childuser, 0),
@@ -412,7 +415,7 @@ begin
            u.firstname || ' ' || u.lastname, u.gender, u.email, u.email2, u.aduserid, u.mobilenumber,
            u.altmobilenumber, coalesce(u.countryid, 0), coalesce(u.stateid, 0), coalesce(u.cityid, 0),
            s.statename::text, c.cityname::text, u.isactive, u.address, u.altaddress, u.userlimit, u.birthdate, u.pincode,
-           u.usertype, u.customerid, u.branchuser, null::text, u.transactionlimit,
+           u.usertype, u.bankcorpuser, u.branchuser, null::text, u.transactionlimit,
            u.createddate, cu.firstname, uu.firstname, u.updateddate,
            lms_usertypename(u.usertype), lms_usertypename(u.usertype), u.reviewstatus, cm.customername::text, bm.branchname::text,
            lms_reviewgroup(u.reviewstatus), lms_requesttype(u.reviewstatus), u.createdby, u.updatedby,
@@ -427,7 +430,7 @@ begin
     left join citymaster c on c.cityid = u.cityid
     left join usermaster cu on cu.userid = u.createdby
     left join usermaster uu on uu.userid = u.updatedby
-    left join customermaster cm on cm.custpkid = u.customerid
+    left join customermaster cm on cm.custpkid = u.bankcorpuser
     left join branchmaster bm on bm.branchid = u.branchuser;
 end $$;
 
@@ -858,7 +861,7 @@ begin
             continue;
         end if;
         insert into usermaster (username, firstname, middlename, lastname, email, password, gender, birthdate,
-                                mobilenumber, altmobilenumber, usertype, customerid, branchuser, transactionlimit,
+                                mobilenumber, altmobilenumber, usertype, bankcorpuser, branchuser, transactionlimit,
                                 finacleuserid, associatedaccountnumber, isactive, reviewstatus, passcreationdate,
                                 hasresetpassword, requestedby, createdby)
         values (trim(r.firstname), lms_encrypt(trim(r.firstname)), lms_encrypt(trim(r.middlename)), lms_encrypt(trim(r.lastname)),
@@ -975,4 +978,77 @@ begin
         select branchid as "branchid" from branchmaster
         where (lower(branchname) = lower(trim(v_branchname)) or branchcode = trim(v_branchcode)) and isdelete = 0 and status = 1
         order by branchid limit 1;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Accounts of users (accountmaster is the accounts area's, db/40_accounts.sql). Account numbers
+-- are stored encrypted; the form may give them plain or as stored.
+-- ---------------------------------------------------------------------------------------------
+-- SaveUserMasterDetails (GetXmlForAssociatedAcNo): the account of that number and its customer
+-- (the customer of that name, else the account's own).
+create or replace function getacidandcustidlist(v_corporatename text, v_associatedacnumber text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select coalesce((select min(c.custpkid) from customermaster c where c.isdelete = 0
+                         and lower(c.customername) = lower(trim(v_corporatename))), a.customerid, 0) as "CustomerId",
+               a.accountid as "AccountId"
+        from accountmaster a
+        where a.accountnumber in (trim(v_associatedacnumber), lms_encrypt(trim(v_associatedacnumber)))
+        order by a.accountid limit 1;
+end $$;
+
+-- GetUserAccountMappingData: the user's associated accounts.
+create or replace function getuseraccountmappingdata(v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select m.useraccountmappingid as "UserAccountmappingId", coalesce(c.customername, '') as "CorporateName",
+               a.accountnumber as "AssociatedAcNumber", m.status as "Status"
+        from useraccountmapping m
+        left join accountmaster a on a.accountid = m.accountid
+        left join customermaster c on c.custpkid = m.customerid
+        where m.userid = v_userid
+        order by m.useraccountmappingid;
+end $$;
+
+-- GetAssociatedAcList: the approved active accounts of the customer; with no customer (0), those of
+-- the customers the user works for (all, when he is mapped to none).
+create or replace function getassociatedaclist(v_userid int, v_customerid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_mapped boolean := exists (select 1 from usercustomermapping where userid = v_userid);
+begin
+    open v_cursor for
+        select a.accountid as "accountid", a.accountnumber as "accountnumber", a.accountname as "accountname"
+        from accountmaster a
+        where a.accountstatus = 1 and a.reviewstatus in (2, 5, 6, 8, 9)
+          and (case when coalesce(v_customerid, 0) <> 0 then a.customerid = v_customerid
+                    else not v_mapped or a.customerid in (select customerid from usercustomermapping where userid = v_userid) end)
+        order by a.accountid;
+end $$;
+
+-- GetAcccountListForUserRole (ManageAccess, through clsDatabase): the accounts the user has a role for.
+create or replace function accountlistforuserrole(userid int, v_cursor inout refcursor)
+language plpgsql as $$
+#variable_conflict use_variable
+begin
+    open v_cursor for
+        select a.accountid as "AccountId", (a.accountstatus = 1) as "AccountStatus", a.accounttype as "AccountType",
+               a.accountnumber as "AccountNumber", a.accountdiscription as "AccountDiscription",
+               a.currencycode as "CurrencyCode", a.basecurrency as "BaseCurrency", a.foreigncurrency as "ForeignCurrency",
+               a.currentbalance as "CurrentBalance"
+        from useraccountroleaccess r join accountmaster a on a.accountid = r.accountid
+        where r.userid = accountlistforuserrole.userid
+        order by a.accountid;
+end $$;
+
+-- The upload's check of a government user's associated account: the customer of the account.
+create or replace function checkaccountnumber(v_accountnumber text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select a.customerid as "CustomerId" from accountmaster a
+        where a.accountnumber in (trim(v_accountnumber), lms_encrypt(trim(v_accountnumber)))
+        order by a.accountid limit 1;
 end $$;
