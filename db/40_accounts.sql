@@ -801,6 +801,17 @@ begin
     returning branchmaster.branchid into branchid;
 end $$;
 
+-- The LGD code of a district name (none while the LGD lookups are not loaded).
+create or replace function lms_districtcode(p_district text) returns int language plpgsql stable as $$
+declare code int;
+begin
+    if to_regclass('districtlgd') is not null then
+        execute 'select districtlgdcode from districtlgd where lower(districtname) = lower($1) limit 1'
+           into code using p_district;
+    end if;
+    return code;
+end $$;
+
 -- VALIDATEINSERT: the branch of a verified IFSC code (made if new), with its state and district.
 create or replace function validateinsert(p_bankname text, p_branchcode text, p_branchname text,
     p_ifsccode text, p_address1 text, p_state text, p_district text, p_city text, p_loggedinuser int,
@@ -818,7 +829,7 @@ begin
         select case when b.isnew then 'Branch saved successfully' else 'Branch already exists' end as "Message",
                br.branchid as "CurrentBranchId", coalesce(s.statename, p_state) as "State",
                coalesce(br.district, p_district) as "District", br.stateid as "StateId",
-               (select d.districtlgdcode from districtlgd d where lower(d.districtname) = lower(br.district) limit 1) as "DistrictId",
+               lms_districtcode(br.district) as "DistrictId",
                br.branchname as "BranchName"
           from branchmaster br left join statemaster s on s.stateid = br.stateid
          where br.branchid = b.branchid;
