@@ -16,8 +16,9 @@
 --   once approved (review 2, 5, 6, 8, 9) and active (accountstatus 1, else 0).
 --
 -- Customers (customermaster, db/30_customers.sql), branches (branchmaster, db/30_customers.sql),
--- ULBs (ulbmaster, db/35_ulbs.sql) and the LGD lookups with their procedures (districtlgd,
--- GetStateCodeList and the like, db/52_beneficiaries.sql) are read here; PL/pgSQL bodies bind late.
+-- ULBs (ulbmaster, db/35_ulbs.sql) and the LGD districts (lgddistrictcode, db/30_customers.sql)
+-- are read here. The LGD lookups of the account form (GetStateCodeList, GetDistrictCodeList,
+-- GetBlockCodeList, ...) are the procedures of db/30_customers.sql and db/52_beneficiaries.sql.
 
 -- ---------------------------------------------------------------------------------------------
 -- Tables
@@ -666,7 +667,7 @@ end $$;
 -- The district of an LGD district code; no row for an unknown code.
 create or replace function getdistrictname(v_dstcd text, v_cursor inout refcursor) language plpgsql as $$
 begin
-    open v_cursor for select districtname from districtlgd where districtlgdcode::text = trim(v_dstcd);
+    open v_cursor for select districtname from lgddistrictcode where districtlgdcode::text = trim(v_dstcd);
 end $$;
 
 -- ---------------------------------------------------------------------------------------------
@@ -801,17 +802,6 @@ begin
     returning branchmaster.branchid into branchid;
 end $$;
 
--- The LGD code of a district name (none while the LGD lookups are not loaded).
-create or replace function lms_districtcode(p_district text) returns int language plpgsql stable as $$
-declare code int;
-begin
-    if to_regclass('districtlgd') is not null then
-        execute 'select districtlgdcode from districtlgd where lower(districtname) = lower($1) limit 1'
-           into code using p_district;
-    end if;
-    return code;
-end $$;
-
 -- VALIDATEINSERT: the branch of a verified IFSC code (made if new), with its state and district.
 create or replace function validateinsert(p_bankname text, p_branchcode text, p_branchname text,
     p_ifsccode text, p_address1 text, p_state text, p_district text, p_city text, p_loggedinuser int,
@@ -829,7 +819,8 @@ begin
         select case when b.isnew then 'Branch saved successfully' else 'Branch already exists' end as "Message",
                br.branchid as "CurrentBranchId", coalesce(s.statename, p_state) as "State",
                coalesce(br.district, p_district) as "District", br.stateid as "StateId",
-               lms_districtcode(br.district) as "DistrictId",
+               (select d.districtlgdcode from lgddistrictcode d where lower(d.districtname) = lower(br.district)
+                 order by d.districtlgdcodeid limit 1) as "DistrictId",
                br.branchname as "BranchName"
           from branchmaster br left join statemaster s on s.stateid = br.stateid
          where br.branchid = b.branchid;
