@@ -333,14 +333,19 @@ begin
     return next c2;
 end $$;
 
--- UDPGetIndentAccountMaster: the accounts of the ULB that an indent (a ULB fund request) is for.
+-- UDPGetIndentAccountMaster: the accounts an indent (a fund disbursement request, saved by the
+-- account-link area in funddisbursement) moves money from and to; none while that table is missing.
 create or replace function udpgetindentaccountmaster(v_fundid int) returns setof refcursor
 language plpgsql as $$
 declare c refcursor;
 begin
-    open c for execute 'select * from (' || lms_accountselect() || ') l
-        where l."ULBID" = (select ulbid from ulbfundrequest where fundid = $2) order by sortdate desc'
-        using null::int, v_fundid;
+    if to_regclass('funddisbursement') is null then
+        open c for execute 'select * from (' || lms_accountselect() || ') l where false' using null::int;
+    else
+        open c for execute 'select * from (' || lms_accountselect() || ') l
+            where l."AccountId" in (select unnest(array[fromaccountid, toaccountid]) from funddisbursement where id = $2)
+            order by l."AccountId"' using null::int, v_fundid;
+    end if;
     return next c;
 end $$;
 
@@ -564,6 +569,18 @@ begin
                                     and accountid <> coalesce(v_accountid, 0)
                                     and (nullif(v_customerid, '0') is null or customerid = v_customerid::int))
                     then 1 else 0 end as result;
+end $$;
+
+-- '1' when the account is in an account link structure (the account-link area's
+-- accountlinkrelation), else '0'.
+create or replace function udpisaccountusedinaccountlinkmaster(v_accountid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare used boolean := false;
+begin
+    if to_regclass('accountlinkrelation') is not null then
+        execute 'select exists (select 1 from accountlinkrelation where accountid = $1)' into used using v_accountid;
+    end if;
+    open v_cursor for select case when used then '1' else '0' end as result;
 end $$;
 
 -- Count of SNA accounts (the state has one single nodal account).

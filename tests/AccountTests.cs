@@ -77,6 +77,9 @@ namespace LMSBankApi.Tests
             Assert.Equal("System", (string)row["UserName"]);
             Assert.Equal(1, (int)row["AccountlistCount"]);
             Assert.Contains(List(accountNumber: number), a => Plain((string)a["AccountId"]) == id);
+            Assert.Contains(List(accountNumber: number, status: "1"), a => Plain((string)a["AccountId"]) == id);
+            Assert.Empty(List(accountNumber: number, status: "2"));
+            Assert.Equal("0", (string)Api.Get(Base + "fnAccountExistinAccountLink?AccountId=" + Q(id)));
 
             var byId = Api.Get(Base + "GetAcccountListById?id=" + id);
             Assert.Equal("LMSB0000001", (string)byId["IFSCCode"]);
@@ -127,9 +130,10 @@ namespace LMSBankApi.Tests
         [Fact]
         public void DeactivationOfAnApprovedAccountWaitsForTheChecker()
         {
-            string id = Create("Holding " + seq, NewNumber(), "HOLDING");
+            string name = "Holding " + seq, id = Create(name, NewNumber(), "HOLDING");
             Authorize(id, 1, 1);
             Assert.Contains(Api.Get(Base + "fnGetHoldingAcc"), a => (string)a["AcId"] == id);
+            Assert.Contains(Api.Get(Base + "GetHoldingAccount?AccountType=HOLDING"), a => (string)a["accountname"] == name);
 
             string msg = (string)Api.Get(Base + "DeleteAccountListById?id=" + Q(id) + "&status=" + Q("InActive") + "&userId=" + Q("1"));
             Assert.Equal("Account deactivation sent for authorization", msg);
@@ -179,6 +183,7 @@ namespace LMSBankApi.Tests
                 GSTIN = "27AAAAA" + (seq % 10000).ToString("D4") + "A1Z5", ContactPerson = "Contact", CorporationCode = "UP" + seq,
                 DateOfEshtablishment = "2010-05-06", LoggedInUser = F("1"), Status = "1", CountryId = 1, StateId = 1, CityId = 1
             });
+            Assert.Contains(Api.Get(Base + "GetCustomerName"), c => (string)c["CustomerName"] == customer);
             string number = NewNumber(), name = "Uploaded " + seq;
             Func<object, string> upload = row => Api.Post(Base + "UploadAccount?headerColumns="
                 + Q("AccountName,AccountNumber,AccountType,CustomerName,BranchName,ContactPerson,MobileNumber,EmailId") + "&UserId=" + Q("1"),
@@ -212,10 +217,15 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
-        public void SnaAccountCheck()
+        public void SnaAndAdminExpenseAccounts()
         {
             Create("State Nodal " + seq, NewNumber(), "SNA");
             Assert.True((bool)Api.Get(Base + "CheckSingleSNAAccountExists"));
+
+            string number = NewNumber(), id = Create("Admin Expenses " + seq, number, "AEO");
+            Assert.DoesNotContain(Api.Get(Base + "fnGetAdminExpensesAcc"), a => (string)a["AcId"] == id);
+            Authorize(id, 1, 1);
+            Assert.Equal(number, (string)Api.Get(Base + "fnGetAdminExpensesAcc").Single(a => (string)a["AcId"] == id)["AcNo"]);
         }
 
         [Fact]
@@ -228,6 +238,8 @@ namespace LMSBankApi.Tests
             Assert.NotEmpty(Api.Get(Base + "GetVillageCodeList"));
             Assert.NotEmpty(Api.Get(Base + "GetTehsilCode"));
             Assert.Equal(0, (int)Api.Get(Base + "GetAcccountProperties?id=0")["AcPropertyId"]);
+            Assert.Contains("Approved", Api.Get(Base + "GetWorkflowStageNames?moduleName=" + Q("Account Master")).Select(n => (string)n));
+            Assert.Empty(Api.Get(Base + "GetIndentAccountList?IndentId=" + Q("0")));
         }
 
         [Fact]
@@ -238,7 +250,6 @@ namespace LMSBankApi.Tests
             var mumbai = branches.Single(b => (string)b["IFSCCode"] == "LMSB0000001");
             Assert.Equal("LMS Bank - Mumbai Main", (string)mumbai["BranchName"]);
             Assert.Equal("LMS Bank", (string)Api.Get(Base + "fnIsSelsavoBank?BranchId=" + Uri.EscapeDataString((string)mumbai["BranchId"])));
-            Assert.NotNull(Api.Get(Base + "GetCustomerName"));
         }
 
         [Fact]
