@@ -162,6 +162,9 @@ namespace LMSBankApi.Tests
             var again = Save(Body("0", name + " X", number));
             Assert.Equal("Account Number already exists", (string)again["msg"]);
             Assert.Equal("Account Name already exists", (string)Save(Body("0", name, NewNumber()))["msg"]);
+            string badNumber = NewNumber();
+            Assert.Contains("AccountName has special char", (string)Save(Body("0", "Bad#Name " + seq, badNumber))["msg"]);
+            Assert.Empty(List(accountNumber: badNumber));
 
             Func<string, string, int> numberInUse = (n, acId) => (int)Api.Get(Base + "fnDuplicateAccountNumber?AccountNumber=" + Q(n) + "&AccountId=" + Q(acId) + "&BranchId=" + Q("1"));
             Assert.Equal(1, numberInUse(number, "0"));
