@@ -323,5 +323,84 @@ namespace LMSBankApi.Tests
             Assert.Equal("1: Invalid IFSC" + Environment.NewLine + "2: Name mismatch" + Environment.NewLine,
                 (string)Api.Get(Benef + "DownloadBeneficiaryMivivoErrors?BeneficiaryId=" + E(id.ToString())));
         }
+
+        /// <summary>An upload's import id through PostFile and GetAndInsertImportFileData.</summary>
+        static int ImportId(string controller) { return (int)Imports(controller).First()["ImportId"]; }
+
+        /// <summary>The user's uploads, newest first, after one more file.</summary>
+        static JToken Imports(string controller)
+        {
+            var form = new System.Net.Http.MultipartFormDataContent();
+            form.Add(new System.Net.Http.ByteArrayContent(new byte[] { 1 }), "file", "upload.xlsx");
+            string stored = JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, controller + "PostFile", null, form).Content.ReadAsStringAsync().Result).ToString();
+            return Api.Get(controller + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored));
+        }
+
+        static object MasterRow(string customer, string name, string mobile)
+        {
+            return new
+            {
+                CustomerName = customer, BeneficiaryTitle = "Ms", BeneficiaryName = name, Gender = "F", BirthDate = "17-05-1990",
+                Email = "asha@example.com", BankName = "LMS Bank", IFSCCode = "LMSB0000002", BankAccountNumber = "7770" + Run,
+                AadharNumber = "123412341234", MobileNumber = mobile, StateLGDCode = "27",
+                DistrictLGDCode = (string)Api.Get(Master + "GetDistrictCodeList?statelgdcode=27").First()["districtlgdcode"],
+                Address = "2 Hill Road", PinCode = "411005"
+            };
+        }
+
+        [Fact]
+        public void MasterUpload_ImportsOnlyWhenEveryRowIsValidAndFilesTheErrors()
+        {
+            var customer = ActiveCustomer();
+            string name = "Upload " + Run, header = Uri.EscapeDataString("Customer Name,Beneficiary Name,Gender,Birth Date,Bank Name,IFSC Code,Bank Account Number,Mobile Number,State Code,District Code");
+            int import = ImportId(Master);
+            string refused = (string)Api.Post(Master + "UploadBeneficiaryFromService?headerColumns=" + header + "&UserId=1&FileName=upload.xlsx&importId=" + import,
+                new[] { MasterRow(customer.Item2, name, "9876543210"), MasterRow(customer.Item2, name + " B", "98765") });
+            Assert.StartsWith("Red,@Records 0 / 2 imported", refused);
+            Assert.Contains("3 Mobile Number length should be 10.", refused);
+            var file = Imports(Master).First(f => (int)f["ImportId"] == import);
+            Assert.Equal("Processed with errors", (string)file["Status"]);
+            Assert.Contains("Mobile Number length should be 10.", File.ReadAllText(Path.Combine(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../..")), (string)file["FailureDetail"])));
+
+            string imported = (string)Api.Post(Master + "UploadBeneficiaryFromService?headerColumns=" + header + "&UserId=1&FileName=upload.xlsx&importId=" + ImportId(Master),
+                new[] { MasterRow(customer.Item2, name, "9876543210") });
+            Assert.Equal("Green,@Records 1 / 1 imported,<br/>", imported);
+            var row = Api.Get(Master + "GetBeneficiaryData?userId=" + E("1") + "&BeneficiaryId=&PageNo=" + E("1") + "&PageSize=" + E("10") + "&Customername=" + E(customer.Item2)
+                + "&BeneficiaryName=" + E(name) + "&BankName=&AccountNumber=&CreatedBy=&CreatedDate=&RequestType=&Status=&SortOrder=&flag=").Single();
+            Assert.Equal(1, (int)row["reviewStatus"]);
+            Assert.Equal("1990-05-17", Enc.DecryptStringAES((string)row["BirthDate"]));
+        }
+
+        static object BenefRow(string customer, string name, string country)
+        {
+            return new
+            {
+                ExistingBeneficiaryinMIVIVO = "No", CPSMSId = "", CustomerName = customer, OrgIdCd = "AG" + Run, OrgIdNm = "Agency", OrgIdSchmeCd = "SCH1",
+                CstmrPrTryId = "SS" + Run, Tp = "IND", Titl = "Mr", Nm = name, NmRegLang = "", AdrLine1 = "1 Main Road", AdrLine2 = "", AdrLine3 = "",
+                LctnCd = "556101", TwnCd = "", BlokCd = "", SubDvsnCd = "", PrvcCd = "27",
+                DstCd = (string)Api.Get(Master + "GetDistrictCodeList?statelgdcode=27").First()["districtlgdcode"],
+                CtryCd = country, PstCd = "411001", Gendr = "M", BirthDt = "1990-01-02", ReltnCd = "F", ReltnNm = "Father", ReltnNmRegLang = "",
+                Ctg = "GEN", Rlg = "", YrOfPs = "", PhneNb = "", MobNb = "9876543210", EmailAdr = "", BICFI = "LMS Bank", BrnchId = "LMSB0000002",
+                BBAN = "4440" + Run, SOSE = ""
+            };
+        }
+
+        [Fact]
+        public void BenefUpload_AddsValidRowsThatStartTheirWorkflowAndRefusesAWrongCountry()
+        {
+            var customer = ActiveCustomer();
+            string header = Uri.EscapeDataString("ExistingBeneficiaryinMIVIVO,CustomerName,AgencyID,SchemeCode,BeneficiaryName,StateLGDCode,DistrictLGDCode,Country (must be 91),BankAccountNumber");
+            var refused = Api.Post(Benef + "UploadBenefFromService?headerColumns=" + header + "&UserId=1&FileName=benef.xlsx&importId=0",
+                new[] { BenefRow(customer.Item2, "Up " + Run, "92") });
+            Assert.Contains("1 Country code should be 91.", (string)refused["m_StringValue"]);
+            Assert.Null(Find(customer.Item1, "Up " + Run));
+
+            var imported = Api.Post(Benef + "UploadBenefFromService?headerColumns=" + header + "&UserId=1&FileName=benef.xlsx&importId=" + ImportId(Benef),
+                new[] { BenefRow(customer.Item2, "Up " + Run, "91") });
+            Assert.Equal("Green,@Records 1 / 1 imported,<br/>", (string)imported["m_StringValue"]);
+            var listed = Find(customer.Item1, "Up " + Run);
+            Assert.Equal("Pending Approval", (string)listed["status"]);
+            Assert.Equal(1, (int)listed["canApproveRecord"]);
+        }
     }
 }

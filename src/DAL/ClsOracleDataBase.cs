@@ -381,6 +381,7 @@ namespace  LMSBankApi.DAL
             {
                 string parameters = "procedureName - " + procedureName + " , " + Environment.NewLine + "command - " + JsonConvert.SerializeObject(GetRequiredCommandInfo(command));
                 CommanCls.informationLog(nameof(ClsOracleDataBase), nameof(ExecuteNonQuery), parameters, "start");
+                bool opened = connection.State != ConnectionState.Open;
                 try
                 {
                     command.CommandType = CommandType.StoredProcedure;
@@ -390,6 +391,7 @@ namespace  LMSBankApi.DAL
                     {
                         command.Transaction = transaction;
                     }
+                    if (opened) connection.Open();
                     command.ExecuteNonQuery();
                     return 1;
                 }
@@ -400,6 +402,7 @@ namespace  LMSBankApi.DAL
                 }
                 finally
                 {
+                    if (opened) connection.Close();
                     command.Dispose();
                 }
             }
