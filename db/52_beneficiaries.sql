@@ -49,13 +49,7 @@ create table if not exists tehsillgd (
     tehsilname     varchar(150) not null
 );
 
--- The blocks and panchayats of the bank gateway stand-in's LocationAPI (stubs/BankGateway/bank.json),
--- and the villages, towns and tehsils that no job makes.
-insert into blocklgd (statelgdcode, districtlgdcode, blocklgdcode, blockname) values (27, 519, 4327, 'Haveli'), (27, 518, 4301, 'Kamptee')
-on conflict do nothing;
-insert into panchayatlgd (statelgdcode, districtlgdcode, blocklgdcode, panchayatlgdcode, panchayatname) values
-    (27, 519, 4327, 180001, 'Wagholi'), (27, 519, 4327, 180002, 'Lohegaon'), (27, 518, 4301, 181001, 'Koradi')
-on conflict do nothing;
+-- The villages, towns and tehsils, which no job makes (UpdateLGDCode brings states to panchayats).
 insert into villagelgd (villagelgdcode, villagename) values (556101, 'Wagholi'), (556102, 'Lohegaon'), (556201, 'Koradi')
 on conflict do nothing;
 insert into townlgd (townlgdcode, townname) values (802001, 'Pune (M Corp.)'), (802101, 'Kamptee (M Cl)') on conflict do nothing;

@@ -51,6 +51,11 @@ namespace LMSBankApi.Tests
                 new[] { new { BeneficiaryId = (string)row["BeneficiaryId"], reviewStatus = (int)row["reviewStatus"] } });
         }
 
+        /// <summary>The LGD codes of MIVIVO's LocationAPI (the gateway stand-in), brought in once by UpdateLGDCode.</summary>
+        static readonly bool LgdLoaded = (string)Api.Get(Benef + "UpdateLGDCode") == "";
+
+        public BeneficiaryTests() { Assert.True(LgdLoaded); }
+
         [Fact]
         public void LgdLookups_ListStatesDistrictsBlocksAndPanchayatsOfBothPages()
         {
@@ -183,8 +188,10 @@ namespace LMSBankApi.Tests
     
 
         [Fact]
-        public void ValidateIfscAndBankList_AnswerFromTheBankLookup()
+        public void ValidateIfscBankListAndAccountIfsc_AnswerFromTheBankLookups()
         {
+            Assert.Equal("LMSB0000001", (string)Api.Get(Master + "fnGetAccountDetails?accountNumber=" + E("100000000001"))["accountIfsc"]);
+            Assert.Null((string)Api.Get(Master + "fnGetAccountDetails?accountNumber=" + E("999"))["accountIfsc"]);
             Assert.Equal(1, (int)Api.Post(Benef + "valiDateIFSC?IFSC=HDFC0000001", null));
             Assert.Equal(0, (int)Api.Post(Benef + "valiDateIFSC?IFSC=XXXX0000000", null));
             Assert.Contains(Api.Get(Benef + "GetMivivoBankDetails"), b => (string)b["BankName"] == "State Bank of India");
@@ -401,6 +408,45 @@ namespace LMSBankApi.Tests
             var listed = Find(customer.Item1, "Up " + Run);
             Assert.Equal("Pending Approval", (string)listed["status"]);
             Assert.Equal(1, (int)listed["canApproveRecord"]);
+        }
+
+        static object Stage(int customerId, int number, string name, int afterRejection)
+        {
+            return new
+            {
+                workFlowModuleId = 17, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = number, approveButtonName = "Approve",
+                rejectButtonName = "Reject", stageNumberAfterRejection = afterRejection, workflowParamaters = new[] { "Administrator" },
+                enLoginUserId = Api.Field("1"), customerId = customerId
+            };
+        }
+
+        [Fact]
+        public void ConfiguredWorkflow_MovesStageByStageAndOneUserApprovesOnce()
+        {
+            var customer = ActiveCustomer();
+            Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[]
+            {
+                Stage(customer.Item1, 1, "Maker", 0), Stage(customer.Item1, 2, "Checker " + Run, 1), Stage(customer.Item1, 3, "Approver " + Run, 2)
+            });
+            Assert.Equal(new[] { "Checker " + Run, "Approver " + Run, "Pending Approval", "Approved", "Rejected" },
+                Api.Get(Benef + "GetWorkflowStageNames?moduleName=Beneficiaries").Select(s => (string)s).Where(s => !s.Contains(" ") || s.EndsWith(Run) || s == "Pending Approval").ToArray());
+
+            var page = Api.Post(Benef + "GetBenef", Fields(customer.Item1, "Staged " + Run, "add"));
+            Assert.Equal("1", (string)page["canUserCreate"]);
+            Assert.Equal("0", (string)Api.Post(Benef + "GetBenef", Fields(ActiveCustomer().Item1, "Free " + Run, "add"))["canUserCreate"]);  // no stages
+            int id = (int)page["Benef"].First(b => (string)b["Nm"] == "Staged " + Run)["BeneficiaryId"];
+            var row = Find(customer.Item1, "Staged " + Run);
+            Assert.Equal("Checker " + Run, (string)row["status"]);
+            Assert.Equal(2, (int)row["workflowStageNumber"]);
+            Assert.Equal(1, (int)row["canApproveRecord"]);
+
+            Assert.Equal("Approver " + Run, (string)Decide(id, "A").Single()["status"]);
+            row = Find(customer.Item1, "Staged " + Run);
+            Assert.Equal(3, (int)row["workflowStageNumber"]);
+            Assert.Equal(0, (int)row["canApproveRecord"]);  // approved at the stage before
+            Assert.Empty(Decide(id, "A"));
+            Assert.Empty(Api.Post(Benef + "Execute?userId=" + E("1") + "&selectedIds=AllUnchecked," + id, new { PageNo = 1, PageSize = 50 }));
+            Assert.Equal("Approver " + Run, (string)Find(customer.Item1, "Staged " + Run)["status"]);
         }
     }
 }
