@@ -392,6 +392,7 @@ namespace  LMSBankApi.DAL
                     {
                         command.Transaction = transaction;
                     }
+                    if (opened) connection.Open();
                     command.ExecuteNonQuery();
                     return 1;
                 }
@@ -402,6 +403,7 @@ namespace  LMSBankApi.DAL
                 }
                 finally
                 {
+                    if (opened) connection.Close();
                     command.Dispose();
                     if (opened) connection.Close();
                 }
