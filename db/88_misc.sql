@@ -2,8 +2,8 @@
 -- details (api/AgencyWiseDetailsApi) and the e-mail alert queue (EmailServiceOralBAL).
 --
 -- This area owns: the customers' upload-file mappings (filemapping) and the fields they map to
--- (filemappingfield, a lookup), the miscellaneous uploads (miscellaneousdetails) and the alert
--- queue (emailalerts). Everything else it reads belongs to other areas.
+-- (filemappingfield, a lookup), the miscellaneous uploads (miscellaneousdetails) and the rows of
+-- file uploads (tblvalidatefileupload). Everything else it reads belongs to other areas.
 
 -- ---------------------------------------------------------------------------------------------
 -- Tables
@@ -54,19 +54,11 @@ create table if not exists miscellaneousdetails (
 );
 create index if not exists miscellaneousdetails_importedby_idx on miscellaneousdetails (importedby);
 
--- The e-mail alert queue: queued by InsertEmailAlerts, read by GetEmailAlerts, marked sent by
--- UpdateEmailProcessed. alerttypeid is the id of the recipient in the master that alerttype names
--- (AlertTypes: 1 usermaster, 2 customermaster); GetEmailAddress resolves it to an address.
-create table if not exists emailalerts (
-    alertid       serial primary key,
-    alerttypeid   varchar(50) not null,
-    subject       varchar(500),
-    body          text,
-    alerttype     int not null,
-    isprocessed   int not null default 0,
-    createddate   timestamp not null default localtimestamp,
-    processeddate timestamp
-);
+-- The e-mail alert queue (emailalerts, the users' file, with UDPInsertAlerts): GetEmailAlerts
+-- reads what is still to be sent, UpdateEmailProcessed marks it sent; GetEmailAddress resolves the
+-- recipient (alerttypeid in the master that alerttype names, AlertTypes: 1 usermaster,
+-- 2 customermaster).
+alter table if exists emailalerts add column if not exists processeddate timestamp;
 create index if not exists emailalerts_pending_idx on emailalerts (alertid) where isprocessed = 0;
 
 -- ---------------------------------------------------------------------------------------------
@@ -149,9 +141,14 @@ begin
         select case when v_found > 0 then 'Record deleted successfully' else 'Record not found' end as "Message";
 end $$;
 
--- Whether the user may see a customer: every customer, until the users' customer links land.
+-- Whether the user may see a customer: the customers the user works for (usercustomermapping); a
+-- user mapped to none (a bank user) sees every customer.
 create or replace function lms_misccustomervisible(p_userid int, p_customerid int) returns boolean
-language sql stable as $$ select true $$;
+language plpgsql stable as $$
+begin
+    return not exists (select 1 from usercustomermapping where userid = p_userid)
+        or exists (select 1 from usercustomermapping where userid = p_userid and customerid = p_customerid);
+end $$;
 
 create or replace function lms_filemappingrows(p_userid int)
 returns setof filemapping language sql stable as $$
@@ -252,18 +249,6 @@ $$;
 -- ---------------------------------------------------------------------------------------------
 -- E-mail alerts (EmailServiceOralBAL)
 -- ---------------------------------------------------------------------------------------------
-create or replace function udpinsertalerts(v_senderemail text, v_subject text, v_body text, v_alerttype int,
-                                           v_cursor inout refcursor)
-language plpgsql as $$
-declare
-    v_id int;
-begin
-    insert into emailalerts (alerttypeid, subject, body, alerttype)
-    values (v_senderemail, v_subject, v_body, v_alerttype)
-    returning alertid into v_id;
-    open v_cursor for select v_id as "AlertId";
-end $$;
-
 -- The alerts still to be sent, oldest first.
 create or replace function udpgetalerts(v_cursor inout refcursor)
 language plpgsql as $$

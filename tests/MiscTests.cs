@@ -395,5 +395,45 @@ namespace LMSBankApi.Tests
             var third = Upload(customer, 0, new[] { "Mina", "300000000003", "Wadi", "10" })["importedData"];
             Assert.Equal("Rejected", (string)third.Single(u => (int)u["importId"] == (int)second.First()["importId"])["workflowStageName"]);
         }
+    
+        [Fact]
+        public void AgencyWiseDetails_ListsTheAgenciesAndTheirApprovedActiveAccounts()
+        {
+            int customer = ActiveCustomer();
+            string stored = LoginUserFixture.Stored("5000" + Run.Substring(Run.Length - 8));
+            int account = Convert.ToInt32(UserDb.Scalar("insert into accountmaster (accountname, accountnumber, customerid, accountstatus, reviewstatus) values (:0, :1, :2, 1, 2) returning accountid",
+                                                        LoginUserFixture.Stored("Agency account"), stored, customer));
+            UserDb.Scalar("insert into accountmaster (accountname, accountnumber, customerid, accountstatus, reviewstatus) values (:0, :1, :2, 1, 1) returning accountid",
+                          LoginUserFixture.Stored("Pending account"), stored + "x", customer);
+            var dec = new LMSBankApi.DAL.clsEncr();
+
+            Assert.Contains(Api.Get("/api/AgencyWiseDetailsApi/GetCustomerListForAgencyWiseDetails?UserId=" + Enc(1)), c => dec.DecryptStringAES((string)c["CustPkId"]) == customer.ToString());
+            var accounts = Api.Get("/api/AgencyWiseDetailsApi/GetAccountListForAgencyWiseDetails?UserId=" + Enc(1))
+                .Where(a => dec.DecryptStringAES((string)a["CustPkId"]) == customer.ToString()).ToList();
+            Assert.Equal(account.ToString(), dec.DecryptStringAES((string)accounts.Single()["AccountId"]));
+            Assert.Equal(stored, dec.DecryptStringAES((string)accounts.Single()["AccountNumber"]));
+        }
+
+        [Fact]
+        public void FileMappings_AUserWhoWorksForCustomersSeesOnlyTheirs()
+        {
+            int mine = NewCustomer(), other = NewCustomer();
+            Save(Mapping(mine, "Mine", "Village"));
+            Save(Mapping(other, "Other", "Village"));
+            int user = Convert.ToInt32(UserDb.Scalar("insert into usermaster (username, email, usertype) values (:0, :1, 2) returning userid", "misc" + Run, LoginUserFixture.Stored("misc" + Run + "@lmsbank.local")));
+            try
+            {
+                UserDb.Scalar("insert into usercustomermapping (userid, customerid) values (:0, :1) returning userid", user, mine);
+                var seen = Api.Get("/api/MiscellaneousApi/GetFileMappingData?UserId=" + Enc(user)).Select(m => (int)m["CustPkId"]).Distinct().ToList();
+                Assert.Equal(new[] { mine }, seen);
+                Assert.Empty(Api.Get("/api/MiscellaneousApi/GenerateExcelFormat?userid=" + Enc(user) + "&CustId=" + Enc(other)));
+            }
+            finally
+            {
+                // a bare user of this test's own, kept out of the users' lists
+                UserDb.Scalar("delete from usercustomermapping where userid = :0 returning userid", user);
+                UserDb.Scalar("delete from usermaster where userid = :0 returning userid", user);
+            }
+        }
     }
 }
