@@ -2,8 +2,9 @@
 -- details (api/AgencyWiseDetailsApi) and the e-mail alert queue (EmailServiceOralBAL).
 --
 -- This area owns: the customers' upload-file mappings (filemapping) and the fields they map to
--- (filemappingfield, a lookup), the miscellaneous uploads (miscellaneousdetails) and the rows of
--- file uploads (tblvalidatefileupload). Everything else it reads belongs to other areas.
+-- (filemappingfield, a lookup), the miscellaneous uploads (miscellaneousdetails), the rows of file
+-- uploads (tblvalidatefileupload) and the alert queue (emailalerts). Everything else it reads
+-- belongs to other areas.
 
 -- ---------------------------------------------------------------------------------------------
 -- Tables
@@ -54,11 +55,20 @@ create table if not exists miscellaneousdetails (
 );
 create index if not exists miscellaneousdetails_importedby_idx on miscellaneousdetails (importedby);
 
--- The e-mail alert queue (emailalerts, the users' file, with UDPInsertAlerts): GetEmailAlerts
--- reads what is still to be sent, UpdateEmailProcessed marks it sent; GetEmailAddress resolves the
--- recipient (alerttypeid in the master that alerttype names, AlertTypes: 1 usermaster,
--- 2 customermaster).
-alter table if exists emailalerts add column if not exists processeddate timestamp;
+-- The e-mail alert queue: queued by InsertEmailAlerts, read by GetEmailAlerts, marked sent by
+-- UpdateEmailProcessed. alerttypeid is the id of the recipient in the master that alerttype names
+-- (AlertTypes: 1 usermaster, 2 customermaster); GetEmailAddress resolves it to an address.
+create table if not exists emailalerts (
+    alertid       serial primary key,
+    alerttypeid   varchar(50) not null,
+    subject       varchar(500),
+    body          text,
+    alerttype     int not null,
+    isprocessed   int not null default 0,
+    createddate   timestamp not null default localtimestamp,
+    processeddate timestamp
+);
+alter table emailalerts add column if not exists processeddate timestamp;
 create index if not exists emailalerts_pending_idx on emailalerts (alertid) where isprocessed = 0;
 
 -- ---------------------------------------------------------------------------------------------
@@ -249,6 +259,18 @@ $$;
 -- ---------------------------------------------------------------------------------------------
 -- E-mail alerts (EmailServiceOralBAL)
 -- ---------------------------------------------------------------------------------------------
+create or replace function udpinsertalerts(v_senderemail text, v_subject text, v_body text, v_alerttype int,
+                                           v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_id int;
+begin
+    insert into emailalerts (alerttypeid, subject, body, alerttype)
+    values (v_senderemail, v_subject, v_body, v_alerttype)
+    returning alertid into v_id;
+    open v_cursor for select v_id as "AlertId";
+end $$;
+
 -- The alerts still to be sent, oldest first.
 create or replace function udpgetalerts(v_cursor inout refcursor)
 language plpgsql as $$
