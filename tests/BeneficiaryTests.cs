@@ -51,6 +51,27 @@ namespace LMSBankApi.Tests
                 new[] { new { BeneficiaryId = (string)row["BeneficiaryId"], reviewStatus = (int)row["reviewStatus"] } });
         }
 
+        /// <summary>The LGD codes of MIVIVO's LocationAPI (the gateway stand-in), brought in once by UpdateLGDCode.</summary>
+        static readonly bool LgdLoaded = RefreshLgd();
+
+        /// <summary>
+        /// Runs UpdateLGDCode. The gateway stand-in numbers two districts other than the customers' area
+        /// seeds them (Pune, Nagpur), so the districts that the refresh adds are taken out again: the
+        /// other areas' tests count the seeded ones.
+        /// </summary>
+        static bool RefreshLgd()
+        {
+            var before = Api.Get(Master + "GetDistrictCodeList?statelgdcode=27").Select(d => (string)d["districtlgdcode"]).ToList();
+            bool done = (string)Api.Get(Benef + "UpdateLGDCode") == "";
+            var after = Api.Get(Master + "GetDistrictCodeList?statelgdcode=27").Select(d => (string)d["districtlgdcode"]).ToList();
+            Assert.Contains("519", after);
+            foreach (var added in after.Except(before))
+                UserDb.Scalar("delete from lgddistrictcode where districtlgdcode = :0 returning districtlgdcode", int.Parse(added));
+            return done;
+        }
+
+        public BeneficiaryTests() { Assert.True(LgdLoaded); }
+
         [Fact]
         public void LgdLookups_ListStatesDistrictsBlocksAndPanchayatsOfBothPages()
         {
@@ -183,8 +204,10 @@ namespace LMSBankApi.Tests
     
 
         [Fact]
-        public void ValidateIfscAndBankList_AnswerFromTheBankLookup()
+        public void ValidateIfscBankListAndAccountIfsc_AnswerFromTheBankLookups()
         {
+            Assert.Equal("LMSB0000001", (string)Api.Get(Master + "fnGetAccountDetails?accountNumber=" + E("100000000001"))["accountIfsc"]);
+            Assert.Null((string)Api.Get(Master + "fnGetAccountDetails?accountNumber=" + E("999"))["accountIfsc"]);
             Assert.Equal(1, (int)Api.Post(Benef + "valiDateIFSC?IFSC=HDFC0000001", null));
             Assert.Equal(0, (int)Api.Post(Benef + "valiDateIFSC?IFSC=XXXX0000000", null));
             Assert.Contains(Api.Get(Benef + "GetMivivoBankDetails"), b => (string)b["BankName"] == "State Bank of India");
@@ -322,6 +345,124 @@ namespace LMSBankApi.Tests
             UserDb.Scalar("update beneficiary set mivivoerrors = :0 where beneficiaryid = :1 returning beneficiaryid", "Invalid IFSC|Name mismatch", id);
             Assert.Equal("1: Invalid IFSC" + Environment.NewLine + "2: Name mismatch" + Environment.NewLine,
                 (string)Api.Get(Benef + "DownloadBeneficiaryMivivoErrors?BeneficiaryId=" + E(id.ToString())));
+        }
+
+        /// <summary>An upload's import id through PostFile and GetAndInsertImportFileData.</summary>
+        static int ImportId(string controller) { return (int)Imports(controller).First()["ImportId"]; }
+
+        /// <summary>The user's uploads, newest first, after one more file.</summary>
+        static JToken Imports(string controller)
+        {
+            var form = new System.Net.Http.MultipartFormDataContent();
+            form.Add(new System.Net.Http.ByteArrayContent(new byte[] { 1 }), "file", "upload.xlsx");
+            string stored = JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, controller + "PostFile", null, form).Content.ReadAsStringAsync().Result).ToString();
+            return Api.Get(controller + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored));
+        }
+
+        static object MasterRow(string customer, string name, string mobile)
+        {
+            return new
+            {
+                CustomerName = customer, BeneficiaryTitle = "Ms", BeneficiaryName = name, Gender = "F", BirthDate = "17-05-1990",
+                Email = "asha@example.com", BankName = "LMS Bank", IFSCCode = "LMSB0000002", BankAccountNumber = "7770" + Run,
+                AadharNumber = "123412341234", MobileNumber = mobile, StateLGDCode = "27",
+                DistrictLGDCode = (string)Api.Get(Master + "GetDistrictCodeList?statelgdcode=27").First()["districtlgdcode"],
+                Address = "2 Hill Road", PinCode = "411005"
+            };
+        }
+
+        [Fact]
+        public void MasterUpload_ImportsOnlyWhenEveryRowIsValidAndFilesTheErrors()
+        {
+            var customer = ActiveCustomer();
+            string name = "Upload " + Run, header = Uri.EscapeDataString("Customer Name,Beneficiary Name,Gender,Birth Date,Bank Name,IFSC Code,Bank Account Number,Mobile Number,State Code,District Code");
+            int import = ImportId(Master);
+            string refused = (string)Api.Post(Master + "UploadBeneficiaryFromService?headerColumns=" + header + "&UserId=1&FileName=upload.xlsx&importId=" + import,
+                new[] { MasterRow(customer.Item2, name, "9876543210"), MasterRow(customer.Item2, name + " B", "98765") });
+            Assert.StartsWith("Red,@Records 0 / 2 imported", refused);
+            Assert.Contains("3 Mobile Number length should be 10.", refused);
+            var file = Imports(Master).First(f => (int)f["ImportId"] == import);
+            Assert.Equal("Processed with errors", (string)file["Status"]);
+            Assert.Contains("Mobile Number length should be 10.", File.ReadAllText(Path.Combine(Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../..")), (string)file["FailureDetail"])));
+
+            string imported = (string)Api.Post(Master + "UploadBeneficiaryFromService?headerColumns=" + header + "&UserId=1&FileName=upload.xlsx&importId=" + ImportId(Master),
+                new[] { MasterRow(customer.Item2, name, "9876543210") });
+            Assert.Equal("Green,@Records 1 / 1 imported,<br/>", imported);
+            var row = Api.Get(Master + "GetBeneficiaryData?userId=" + E("1") + "&BeneficiaryId=&PageNo=" + E("1") + "&PageSize=" + E("10") + "&Customername=" + E(customer.Item2)
+                + "&BeneficiaryName=" + E(name) + "&BankName=&AccountNumber=&CreatedBy=&CreatedDate=&RequestType=&Status=&SortOrder=&flag=").Single();
+            Assert.Equal(1, (int)row["reviewStatus"]);
+            Assert.Equal("1990-05-17", Enc.DecryptStringAES((string)row["BirthDate"]));
+        }
+
+        static object BenefRow(string customer, string name, string country)
+        {
+            return new
+            {
+                ExistingBeneficiaryinMIVIVO = "No", CPSMSId = "", CustomerName = customer, OrgIdCd = "AG" + Run, OrgIdNm = "Agency", OrgIdSchmeCd = "SCH1",
+                CstmrPrTryId = "SS" + Run, Tp = "IND", Titl = "Mr", Nm = name, NmRegLang = "", AdrLine1 = "1 Main Road", AdrLine2 = "", AdrLine3 = "",
+                LctnCd = "556101", TwnCd = "", BlokCd = "", SubDvsnCd = "", PrvcCd = "27",
+                DstCd = (string)Api.Get(Master + "GetDistrictCodeList?statelgdcode=27").First()["districtlgdcode"],
+                CtryCd = country, PstCd = "411001", Gendr = "M", BirthDt = "1990-01-02", ReltnCd = "F", ReltnNm = "Father", ReltnNmRegLang = "",
+                Ctg = "GEN", Rlg = "", YrOfPs = "", PhneNb = "", MobNb = "9876543210", EmailAdr = "", BICFI = "LMS Bank", BrnchId = "LMSB0000002",
+                BBAN = "4440" + Run, SOSE = ""
+            };
+        }
+
+        [Fact]
+        public void BenefUpload_AddsValidRowsThatStartTheirWorkflowAndRefusesAWrongCountry()
+        {
+            var customer = ActiveCustomer();
+            string header = Uri.EscapeDataString("ExistingBeneficiaryinMIVIVO,CustomerName,AgencyID,SchemeCode,BeneficiaryName,StateLGDCode,DistrictLGDCode,Country (must be 91),BankAccountNumber");
+            var refused = Api.Post(Benef + "UploadBenefFromService?headerColumns=" + header + "&UserId=1&FileName=benef.xlsx&importId=0",
+                new[] { BenefRow(customer.Item2, "Up " + Run, "92") });
+            Assert.Contains("1 Country code should be 91.", (string)refused["m_StringValue"]);
+            Assert.Null(Find(customer.Item1, "Up " + Run));
+
+            var imported = Api.Post(Benef + "UploadBenefFromService?headerColumns=" + header + "&UserId=1&FileName=benef.xlsx&importId=" + ImportId(Benef),
+                new[] { BenefRow(customer.Item2, "Up " + Run, "91") });
+            Assert.Equal("Green,@Records 1 / 1 imported,<br/>", (string)imported["m_StringValue"]);
+            var listed = Find(customer.Item1, "Up " + Run);
+            Assert.Equal("Pending Approval", (string)listed["status"]);
+            Assert.Equal(1, (int)listed["canApproveRecord"]);
+        }
+
+        static object Stage(int customerId, int number, string name, int afterRejection)
+        {
+            return new
+            {
+                workFlowModuleId = 17, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = number, approveButtonName = "Approve",
+                rejectButtonName = "Reject", stageNumberAfterRejection = afterRejection, workflowParamaters = new[] { "Administrator" },
+                enLoginUserId = Api.Field("1"), customerId = customerId
+            };
+        }
+
+        [Fact]
+        public void ConfiguredWorkflow_MovesStageByStageAndOneUserApprovesOnce()
+        {
+            var customer = ActiveCustomer();
+            Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[]
+            {
+                Stage(customer.Item1, 1, "Maker", 0), Stage(customer.Item1, 2, "Checker " + Run, 1), Stage(customer.Item1, 3, "Approver " + Run, 2)
+            });
+            Assert.Equal(new[] { "Checker " + Run, "Approver " + Run, "Pending Approval", "Approved", "Rejected" },
+                Api.Get(Benef + "GetWorkflowStageNames?moduleName=Beneficiaries").Select(s => (string)s).Where(s => !s.Contains(" ") || s.EndsWith(Run) || s == "Pending Approval").ToArray());
+
+            var page = Api.Post(Benef + "GetBenef", Fields(customer.Item1, "Staged " + Run, "add"));
+            Assert.Equal("1", (string)page["canUserCreate"]);
+            Assert.Equal("0", (string)Api.Post(Benef + "GetBenef", Fields(ActiveCustomer().Item1, "Free " + Run, "add"))["canUserCreate"]);  // no stages
+            int id = (int)page["Benef"].First(b => (string)b["Nm"] == "Staged " + Run)["BeneficiaryId"];
+            var row = Find(customer.Item1, "Staged " + Run);
+            Assert.Equal("Checker " + Run, (string)row["status"]);
+            Assert.Equal(2, (int)row["workflowStageNumber"]);
+            Assert.Equal(1, (int)row["canApproveRecord"]);
+
+            Assert.Equal("Approver " + Run, (string)Decide(id, "A").Single()["status"]);
+            row = Find(customer.Item1, "Staged " + Run);
+            Assert.Equal(3, (int)row["workflowStageNumber"]);
+            Assert.Equal(0, (int)row["canApproveRecord"]);  // approved at the stage before
+            Assert.Empty(Decide(id, "A"));
+            Assert.Empty(Api.Post(Benef + "Execute?userId=" + E("1") + "&selectedIds=AllUnchecked," + id, new { PageNo = 1, PageSize = 50 }));
+            Assert.Equal("Approver " + Run, (string)Find(customer.Item1, "Staged " + Run)["status"]);
         }
     }
 }
