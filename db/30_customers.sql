@@ -698,7 +698,7 @@ language plpgsql as $$
 declare
     v_acc boolean := lms_customerinuse('accountmaster', 'customerid', v_custpkid);
     v_link boolean := lms_customerinuse('accountlinkmaster', 'customerid', v_custpkid);
-    v_user boolean := lms_customerinuse('usermaster', 'customerid', v_custpkid)
+    v_user boolean := lms_customerinuse('usermaster', 'bankcorpuser', v_custpkid)
                       or lms_customerinuse('usercustomermapping', 'customerid', v_custpkid);
     v_result int;
     old customermaster;
