@@ -484,17 +484,17 @@ begin
     order by d.dscsignatoriesid;
 end $$;
 
--- The customer a user belongs to (usermaster.customerid, the BankCorpUser of the users' area,
+-- The customer a user belongs to (usermaster.bankcorpuser, the BankCorpUser of the users' area,
 -- db/32_users.sql); 0 for a bank user, who sees every customer.
 create or replace function lms_usercustomer(p_userid int) returns int
 language plpgsql stable as $$
 declare
     v int;
 begin
-    if not lms_hascolumn('usermaster', 'customerid') then
+    if not lms_hascolumn('usermaster', 'bankcorpuser') then
         return 0;
     end if;
-    execute 'select customerid from usermaster where userid = $1' into v using p_userid;
+    execute 'select bankcorpuser from usermaster where userid = $1' into v using p_userid;
     return coalesce(v, 0);
 end $$;
 
