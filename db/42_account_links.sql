@@ -379,7 +379,8 @@ begin
 end $$;
 
 -- ---------------------------------------------------------------------------------------------
--- The accounts a link can hold
+-- The accounts a link can hold (whether a link holds an account: UDPISACCOUNTUsedINAccountLinkMaster,
+-- db/40_accounts.sql)
 -- ---------------------------------------------------------------------------------------------
 -- The approved accounts of the customer (all customers for 0), then the account types among them.
 create or replace function getaccountsforaccountlink(p_userid int, p_customerid int, cur inout refcursor,
@@ -411,16 +412,6 @@ begin
          where (coalesce(p_customerid, 0) = 0 or a.customerid = p_customerid)
            and a.reviewstatus in (2, 5, 6, 8, 9)
          order by 1, 2;
-end $$;
-
--- 1 when a live link holds the account, else 0.
-create or replace function udpisaccountusedinaccountlinkmaster(v_accountid int, v_cursor inout refcursor)
-language plpgsql as $$
-begin
-    open v_cursor for
-        select case when exists (select 1 from accountlinkrelation r join accountlinkmaster l on l.aclinkid = r.aclinkid
-                                  where r.accountid = v_accountid and l.isdelete = 0 and l.refaclinkid is null)
-                    then 1 else 0 end as "IsUsed";
 end $$;
 
 -- 1 when another live link of the customer (of any customer for 0) has the name.
@@ -553,7 +544,7 @@ begin
           left join usermaster cu on cu.userid = l.createdby
           left join usermaster me on me.userid = p_userid
          where l.isdelete = 0 and l.refaclinkid is null
-           and (coalesce(me.customerid, 0) = 0 or l.customerid = me.customerid)
+           and (coalesce(me.bankcorpuser, 0) = 0 or l.customerid = me.bankcorpuser)
          order by sortdate desc, l.aclinkid desc;
 end $$;
 
@@ -563,6 +554,9 @@ begin
     update accountlinkmaster set isdelete = 1, updatedby = v_loggedinuser, updateddate = localtimestamp
      where (aclinkid = v_acclinkid or refaclinkid = v_acclinkid) and isdelete = 0;
     if found then
+        -- the accounts are free again (UDPISACCOUNTUsedINAccountLinkMaster, db/40_accounts.sql)
+        delete from accountlinkrelation where aclinkid in (select aclinkid from accountlinkmaster
+                                                            where aclinkid = v_acclinkid or refaclinkid = v_acclinkid);
         open v_cursor for select 'Account link deleted successfully.' as "Message";
     else
         open v_cursor for select 'Account link not found.' as "Message";
