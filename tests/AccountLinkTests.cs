@@ -299,5 +299,60 @@ namespace LMSBankApi.Tests
             Assert.Equal(s.ChildNo, (string)q["creditacctno"]);
             Assert.Equal("NEFT", (string)q["transactionmode"]);
         }
+
+        [Fact]
+        public void PrioritySweepsRunTheListedLinksAndServiceSweepsAreQueued()
+        {
+            var s = new Setup();
+            string id = Id(s.Save("Priority " + seq));
+            Approve(id);
+            Property(id, s.Child, "Fixed Sweep", 400, reverse: true, direction: "Two-way Sweep");
+            string user = UserWithLimit("500000");
+            Assert.Equal("Sweep Execution done, Please check sweeep summary report.",
+                         (string)Api.Get(Base + "SweepExecuteonPriority?AccLinkIdList=" + id + "&UserId=" + Q(user)));
+            Assert.Equal(400m, (decimal)UserDb.Scalar("select txnamount from transactionqueue where debitacctno = :0", s.ChildNo));
+            Assert.Equal("Reverse Sweep Execution done, Please check sweeep summary report.",
+                         (string)Api.Post(Base + "ReverseSweepExecuteonPriority?UserId=" + Q(user), new[] { new { AclinkId = id, Priority = 1 } }));
+            Assert.Equal(400m, (decimal)UserDb.Scalar("select txnamount from transactionqueue where debitacctno = :0", s.ParentNo));
+
+            var handed = Api.Send(System.Net.Http.HttpMethod.Get, Base + "AddSweepListToServiceTable?triggerPoint=" + Q("EOD") + "&AcLinkIdList=" + Q(id), Api.AdminToken);
+            Assert.True(handed.IsSuccessStatusCode);
+            Assert.Equal("EOD", (string)UserDb.Scalar("select triggerpoint from sweepservicelist where aclinkid = :0", int.Parse(id)));
+        }
+
+        [Fact]
+        public void UploadFromServiceRecordsTheImportAndStoresTheGoodRows()
+        {
+            string customer = (string)CustomerTests.NewCustomer()["CustomerName"];
+            Api.Post("/api/CustomerMasterApi/CustomerBulkAuthorize?UserId=" + Q("1") + "&AuthorizeStatus=1",
+                     new[] { new { CustPkId = UserDb.Scalar("select custpkid from customermaster where customername = :0", customer).ToString(), ReviewStatus = 1 } });
+            var form = new System.Net.Http.MultipartFormDataContent();
+            form.Add(new System.Net.Http.ByteArrayContent(new byte[] { 80, 75, 3, 4 }), "file", "accounts" + seq + ".xlsx");
+            string file = (string)JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, Base + "PostFile", null, form).Content.ReadAsStringAsync().Result);
+            Assert.StartsWith("accounts" + seq + "_", file);
+            var import = Api.Get(Base + "GetAndInsertImportFileData?userId=" + Q("1") + "&fileName=" + Q(file)).First(i => (string)i["FileName"] == file);
+            Assert.Equal("Uploaded", (string)import["Status"]);
+
+            string number = "8" + (++seq).ToString("D11");
+            Func<string, string, object> row = (name, mobile) => new
+            {
+                AccountName = name, AccountNumber = number, AccountType = "SBA", MIVIVOAccountType = "SNA", CustomerName = customer,
+                BranchName = "Mumbai Main", ContactPerson = "Asha Rao", DstCd = "482", PrvcCd = "27", MobileNumber = mobile,
+                EmailId = "asha@example.com", AccountAddress = "1 Bank Street"
+            };
+            var answer = Api.Post(Base + "UploadAccountFromService?headerColumns=AccountName,AccountNumber,AccountType,MIVIVOAccountType,CustomerName,"
+                + "ContactPerson,DistrictCode,StateCode,MobileNumber,EmailId,AccountAddress&UserId=1&FileName=accounts.xlsx&importId=" + (int)import["ImportId"],
+                new[] { row("Uploaded " + seq, "9876543211"), row("Uploaded B " + seq, "98765") });
+            string summary = answer["m_StringValue"].ToString();
+            Assert.StartsWith("Red,<br/> Records 0/2 imported", summary);
+            Assert.Contains("3 Mobile Number must be 10 digits.", summary);
+
+            import = Api.Get(Base + "GetAndInsertImportFileData?userId=" + Q("1") + "&fileName=" + Q(file)).First();
+            answer = Api.Post(Base + "UploadAccountFromService?headerColumns=AccountName,AccountNumber,AccountType,MIVIVOAccountType,CustomerName,"
+                + "ContactPerson,DistrictCode,StateCode,MobileNumber,EmailId,AccountAddress&UserId=1&FileName=accounts.xlsx&importId=" + (int)import["ImportId"],
+                new[] { row("Uploaded " + seq, "9876543211") });
+            Assert.StartsWith("Green,<br/> Records 1/1 imported", answer["m_StringValue"].ToString());
+            Assert.Equal(1L, Convert.ToInt64(UserDb.Scalar("select count(*) from accountmaster where accountnumber = :0", Enc.Encrypt(number))));
+        }
     }
 }
