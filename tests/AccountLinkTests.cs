@@ -23,10 +23,10 @@ namespace LMSBankApi.Tests
         {
             public string CustomerId, Parent, Child, ParentNo, ChildNo;
 
-            public Setup(decimal parentBalance = 100000, decimal childBalance = 50000)
+            public Setup(decimal parentBalance = 100000, decimal childBalance = 50000, bool activeCustomer = true)
             {
                 CustomerId = Plain(CustomerTests.NewCustomer()["CustPkId"]);
-                Api.Post("/api/CustomerMasterApi/CustomerBulkAuthorize?UserId=" + Q("1") + "&AuthorizeStatus=1",
+                if (activeCustomer) Api.Post("/api/CustomerMasterApi/CustomerBulkAuthorize?UserId=" + Q("1") + "&AuthorizeStatus=1",
                          new[] { new { CustPkId = CustomerId, ReviewStatus = 1 } });
                 ParentNo = "8" + (++seq).ToString("D11"); ChildNo = "8" + (++seq).ToString("D11");
                 Parent = Account("Pool " + seq, ParentNo, parentBalance);
@@ -256,6 +256,13 @@ namespace LMSBankApi.Tests
             Api.Get(Base + "SweepOnAccounts?AclinkId=" + Q(id) + "&UserId=" + Q(user));
             Assert.Equal("Sweep Direction not set", Last(id));
             Assert.Equal(0L, Convert.ToInt64(UserDb.Scalar("select count(*) from transactionqueue where debitacctno = :0", s.ChildNo)));
+
+            // the link of a customer not approved (not active) is not swept
+            var pending = new Setup(activeCustomer: false);
+            string other = Id(pending.Save("Pending customer " + seq));
+            Approve(other);
+            Property(other, pending.Child, "Fixed Sweep", 300);
+            Assert.Equal("Customer is Inactive", (string)Api.Get(Base + "SweepOnAccounts?AclinkId=" + Q(other) + "&UserId=" + Q(user)));
         }
 
         static string Last(string linkId)
