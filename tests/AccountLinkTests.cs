@@ -361,5 +361,25 @@ namespace LMSBankApi.Tests
             Assert.StartsWith("Green,<br/> Records 1/1 imported", answer["m_StringValue"].ToString());
             Assert.Equal(1L, Convert.ToInt64(UserDb.Scalar("select count(*) from accountmaster where accountnumber = :0", Enc.Encrypt(number))));
         }
+
+        [Fact]
+        public void BulkTtumFileIsWrittenAndUploadedOverSftp()
+        {
+            string debit = "8" + (++seq).ToString("D11"), credit = "8" + (++seq).ToString("D11");
+            var legs = new System.Collections.Generic.List<LMSBankApi.Services.BulkUploadTtum>
+            {
+                new LMSBankApi.Services.BulkUploadTtum { foracid = debit, sol_id = "0001", part_tran_type = "D", tran_amt = "250.00", tran_particular = "CLMS" + seq },
+                new LMSBankApi.Services.BulkUploadTtum { foracid = credit, sol_id = "0002", part_tran_type = "C", tran_amt = "250.00", tran_particular = "CLMS" + seq }
+            };
+            string local = LMSBankApi.Services.CommanCls.createTtum(legs, "ttum");
+            Assert.EndsWith(".ttum", local);
+            var s = System.Configuration.ConfigurationManager.AppSettings;
+            LMSBankApi.Services.CommanCls.sftp(s["BulkTtumFtpServerHost"], s["BulkTtumFtpServerUname"], s["BulkTtumFtpServerPass"], local, s["BulkTtumFtpPath"]);
+            string root = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+            var doc = System.Xml.Linq.XDocument.Load(System.IO.Path.Combine(root, "run/sftp/upload", System.IO.Path.GetFileName(local)));
+            Assert.Equal(new[] { debit + "/D/INR", credit + "/C/INR" },
+                         doc.Root.Elements("BulkUploadTtum").Select(e => (string)e.Element("foracid") + "/" + (string)e.Element("part_tran_type") + "/" + (string)e.Element("tran_crncy_code")).ToArray());
+            System.IO.File.Delete(local);
+        }
     }
 }
