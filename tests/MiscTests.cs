@@ -435,5 +435,19 @@ namespace LMSBankApi.Tests
                 UserDb.Scalar("delete from usermaster where userid = :0 returning userid", user);
             }
         }
+    
+
+        [Fact]
+        public void FileUpload_AFileThatIsNoSheetIsSetAsideAndMarkedFailed()
+        {
+            int customer = MappedCustomer();
+            string stored = PostFile("broken_" + Run + ".xlsx", System.Text.Encoding.UTF8.GetBytes("not a sheet"));
+            var upload = Api.Get("/api/MiscellaneousApi/GetAndInsertImportFileData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&CustId=" + Enc(customer)
+                                 + "&SchemeId=&BillId=&pageNo=1&repaireFile=0")["importedData"].First();
+            Assert.Equal(stored, (string)upload["fileName"]);
+            Assert.Equal("Failed", (string)upload["status"]);
+            Assert.False(string.IsNullOrEmpty((string)upload["failureDetail"]));
+            Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../App_Data/files/error", stored)));
+        }
     }
 }

@@ -641,7 +641,11 @@ namespace LMSBankApi.OracleServices
                     cmd.Parameters.Add("v_TotalCount", OracleDbType.Int32).Value = totalCount;
                     cmd.Parameters.Add("v_ImportId", OracleDbType.Int32).Value = importId;
                     CommanCls.informationLog("AdminPayeeMasterApiController", "UpdateImportData", "SP UDPUpdateImportData", "Step 2");
+                    // Callers may hand over a connection of their own that is not open yet.
+                    bool opened = conn.State != ConnectionState.Open;
+                    if (opened) conn.Open();
                     ClsOracleDataBase.ExecuteNonQueryTransaction("UDPUpdateImportData", cmd, conn, tran);
+                    if (opened) conn.Close();
                }
                catch (Exception e)
                {
