@@ -404,7 +404,7 @@ namespace LMSBankApi.Tests
             int account = Convert.ToInt32(UserDb.Scalar("insert into accountmaster (accountname, accountnumber, customerid, accountstatus, reviewstatus) values (:0, :1, :2, 1, 2) returning accountid",
                                                         LoginUserFixture.Stored("Agency account"), stored, customer));
             UserDb.Scalar("insert into accountmaster (accountname, accountnumber, customerid, accountstatus, reviewstatus) values (:0, :1, :2, 1, 1) returning accountid",
-                          LoginUserFixture.Stored("Pending account"), stored + "x", customer);
+                          LoginUserFixture.Stored("Pending account"), LoginUserFixture.Stored("5001" + Run.Substring(Run.Length - 8)), customer);
             var dec = new LMSBankApi.DAL.clsEncr();
 
             Assert.Contains(Api.Get("/api/AgencyWiseDetailsApi/GetCustomerListForAgencyWiseDetails?UserId=" + Enc(1)), c => dec.DecryptStringAES((string)c["CustPkId"]) == customer.ToString());
