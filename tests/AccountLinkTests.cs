@@ -177,6 +177,11 @@ namespace LMSBankApi.Tests
             Assert.Equal(3, confirmed["AccLinkDetails"].Count());
             Assert.Equal("Tree B " + seq, (string)View(id, "GetAcccountMasterLinkEdited")["AccLink"]["AccLinkName"]);
             Assert.Equal(2, View(id)["AccLinkDetails"].Count());
+            int edited = Convert.ToInt32(UserDb.Scalar("select aclinkrelationid from accountlinkrelation where aclinkid = :0 and accountid = :1 and isedited = 1",
+                                                       int.Parse(id), int.Parse(third)));
+            Api.Post(Base + "AddAccountProperties", new { AcPropertyId = 0, AcLinkRelationId = edited, SweepMethod = "Fixed Sweep", FixedSweepAmount = 10, UserId = F("1") });
+            Assert.Equal(edited, (int)Api.Get(Base + "GetAllAccountPropertiesEdited?customerId=" + s.CustomerId).Single()["AcLinkRelationId"]);
+            Assert.Empty(Api.Get(Base + "GetAllAccountProperties?customerId=" + s.CustomerId));
 
             Assert.Equal("Are you sure you want to Reset to last approved change?", (string)Api.Get(Base + "ResetTreeLable?AcLinkId=" + Q(id) + "&LoginUserId=" + Q("1")));
             var reset = Api.Get(Base + "ResetTree?AcLinkId=" + Q(id) + "&LoginUserId=" + Q("1"));
@@ -199,7 +204,7 @@ namespace LMSBankApi.Tests
             Assert.True((bool)p["SweepStatus"]);
             Assert.Empty(Api.Get(Base + "GetAllAccountPropertiesEdited?customerId=" + s.CustomerId));
             Assert.Contains(Api.Get(Base + "GetAccoountLinkStatus"), x => (int)x["AccLinkStatusId"] == 2 && (string)x["AccLinkStatusName"] == "Approved");
-            Assert.NotNull(Api.Get(Base + "fnGetSweepMethodSiteConfiguration"));
+            Assert.Equal(Convert.ToInt64(UserDb.Scalar("select count(*) from siteconfiguration")), Api.Get(Base + "fnGetSweepMethodSiteConfiguration").Count());
         }
 
         [Fact]
