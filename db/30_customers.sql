@@ -690,7 +690,7 @@ end $$;
 
 -- DeleteCustomer: 1 in use by accounts and account links, 2 by accounts (accountmaster), 3 by
 -- account links (accountlinkmaster, once that area is loaded), 5 by users (a customer's users,
--- usermaster.customerid, or users mapped to it, usercustomermapping); else the deletion goes to the
+-- usermaster.bankcorpuser, or users mapped to it, usercustomermapping); else the deletion goes to the
 -- checker (reviewstatus 7) and the answer is 4; a customer that was never approved (pending
 -- addition) is deleted at once (0).
 create or replace function deletecustomer(v_custpkid int, v_loggedinuser int, v_cursor inout refcursor)

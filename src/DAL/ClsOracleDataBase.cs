@@ -392,7 +392,6 @@ namespace  LMSBankApi.DAL
                     {
                         command.Transaction = transaction;
                     }
-                    if (opened) connection.Open();
                     command.ExecuteNonQuery();
                     return 1;
                 }
@@ -405,7 +404,6 @@ namespace  LMSBankApi.DAL
                 {
                     if (opened) connection.Close();
                     command.Dispose();
-                    if (opened) connection.Close();
                 }
             }
             else
