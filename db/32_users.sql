@@ -421,7 +421,7 @@ begin
            lms_reviewgroup(u.reviewstatus), lms_requesttype(u.reviewstatus), u.createdby, u.updatedby,
            u.finacleuserid, u.associatedaccountnumber, u.userlocked, u.childuser, u.netbankingloginid,
            u.ismobileapp, u.userstatus, u.uddstatus, u.ulbid, u.ulbchildid, u.empdesignation, u.empgrade,
-           u.ulbids, u.usercreationfilename, u.usercreationfilepath, null::text, null::text,
+           u.ulbids, u.usercreationfilename, u.usercreationfilepath, um.ulbname::text, uc.name::text,
            case when u.isdormant = 1 or (p_dormantdays > 0 and u.lastlogindate < localtimestamp - make_interval(days => p_dormantdays))
                 then 1 else 0 end,
            u.ifsccode, u.isdelete
@@ -431,7 +431,9 @@ begin
     left join usermaster cu on cu.userid = u.createdby
     left join usermaster uu on uu.userid = u.updatedby
     left join customermaster cm on cm.custpkid = u.bankcorpuser
-    left join branchmaster bm on bm.branchid = u.branchuser;
+    left join branchmaster bm on bm.branchid = u.branchuser
+    left join ulbmaster um on um.id = u.ulbid
+    left join ulbchild uc on uc.id = u.ulbchildid;
 end $$;
 
 -- GetUserData: one page of users and their count (two result sets). v_userid > 0 gives that user.

@@ -306,6 +306,15 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void GetBankUserandCorporateUser_GivesBranchesOrCustomers()
+        {
+            var customer = ApprovedCustomer();
+            Assert.Contains(Api.Get(Job("GetBankUserandCorporateUser", "UserType", "1")), b => (string)b["BankCorporateName"] == "Pune Camp" && (int)b["BankCorporateId"] == 2);
+            Assert.Contains(Api.Get(Job("GetBankUserandCorporateUser", "UserType", "2")), c => (string)c["BankCorporateName"] == (string)customer["CustomerName"]);
+            Assert.Empty(Api.Get(Job("GetBankUserandCorporateUser", "UserType", "3")));
+        }
+
+        [Fact]
         public void GovernmentAndBranchUsers_AreListedWithTheirCustomerAndBranch()
         {
             var customer = ApprovedCustomer();
@@ -348,6 +357,32 @@ namespace LMSBankApi.Tests
                 "UserId", "1", "FileName", name, "importId", importId.ToString()), rows);
             Assert.Equal(Stored(u.First), UserDb.Scalar("select firstname from usermaster where email = :0", Stored(u.Email)));
             Assert.Equal(new object[] { "Processed", 1 }, UserDb.Row("select status, totalcount from importdetails where importid = :0", importId).ItemArray);
+        }
+
+        [Fact]
+        public void UlbLists_AUlbUserSeesHisUlbWithItsZonesAndDivisions()
+        {
+            string name = "User Ulb " + DateTime.Now.Ticks;
+            int ulb = UlbTests.ApprovedUlb(name);
+            var u = new User();
+            u.Form["ULBID"] = ulb.ToString();
+            u.Save();
+            var listed = Api.Get(Job("GetULBList", "userid", F(u.Id))).Single();
+            Assert.Equal(new[] { ulb.ToString(), name, "1" }, new[] { (string)listed["Id"], (string)listed["UlbName"], (string)listed["HasChild"] });
+            Assert.Equal(1, (int)listed["DivisionChildrenCount"]);
+            Assert.Equal(1, (int)listed["ZoneChildrenCount"]);
+            Assert.Contains(Api.Get(Job("GetULBList", "userid", Admin)), x => (string)x["Id"] == ulb.ToString());
+
+            var details = Api.Get(Job("GetULBDetails", "userid", F(u.Id))).Single(d => (string)d["ULBID"] == ulb.ToString());
+            Assert.Equal("Zone " + name, (string)details["UlbZones"].Single()["Name"]);
+            Assert.Equal("Division " + name, (string)details["UlbDivisions"].Single()["Name"]);
+            var children = Api.Get(Job("GetULBChildList", "ULBID", ulb.ToString()));
+            Assert.Equal("Division " + name, (string)children["DivisionChildren"].Single()["ChildUlbName"]);
+            Assert.Equal("Zone " + name, (string)children["ZoneChildren"].Single()["ChildUlbName"]);
+            Assert.Equal(ulb.ToString(), (string)Api.Get(Job("GetEditedUserData", "id", F(u.Id), "flag", "Get")).Single()["ULBID"]);
+            Assert.Equal(name, (string)Api.Get(Job("GetUserData", "id", F(u.Id), "loginUserId", Admin, "PageNo", F("1"), "PageSize", F("10"),
+                "UserName", "", "Email", "", "Mobile", "", "UserType", "", "CreatedBy", "", "CreatedDate", "", "RequestType", "", "Status", "",
+                "SortOrder", "", "flag", "")).Single()["UlbName"]);
         }
 
         [Fact]
