@@ -412,7 +412,7 @@ language plpgsql stable as $$
 begin
     return query
     select u.userid, lms_userroles(u.userid), lms_userroles(u.userid), u.firstname, u.middlename, u.lastname,
-           u.firstname || ' ' || u.lastname, u.gender, u.email, u.email2, u.aduserid, u.mobilenumber,
+           coalesce(u.firstname, '') || ' ' || coalesce(u.lastname, ''), u.gender, u.email, u.email2, u.aduserid, u.mobilenumber,
            u.altmobilenumber, coalesce(u.countryid, 0), coalesce(u.stateid, 0), coalesce(u.cityid, 0),
            s.statename::text, c.cityname::text, u.isactive, u.address, u.altaddress, u.userlimit, u.birthdate, u.pincode,
            u.usertype, u.bankcorpuser, u.branchuser, null::text, u.transactionlimit,

@@ -137,6 +137,37 @@ namespace LMSBankApi.Tests
             Assert.Equal("Clerk", (string)edited["EMPDESIGNATION"]);
         }
 
+        static JToken List(params string[] filters)
+        {
+            var query = new List<string> { "id", F("0"), "loginUserId", Admin, "PageNo", F("1"), "PageSize", F("50"), "UserName", "", "Email", "",
+                "Mobile", "", "UserType", "", "CreatedBy", "", "CreatedDate", "", "RequestType", "", "Status", "", "SortOrder", "", "flag", "" };
+            for (int i = 0; i < filters.Length; i += 2) query[query.IndexOf(filters[i]) + 1] = F(filters[i + 1]);
+            return Api.Get(Job("GetUserData", query.ToArray()));
+        }
+
+        [Fact]
+        public void GetUserData_FiltersByNameMobileTypeRequestAndStatus()
+        {
+            var pending = new User();
+            pending.Form["UserType"] = "1";
+            pending.Save();
+            var edited = Approved();
+            edited.Form["LastName"] = "Changed";
+            edited.Save();
+            Func<JToken, string[]> ids = list => list.Select(r => Plain(r["UserId"])).ToArray();
+            Assert.Equal(new[] { pending.Id }, ids(List("UserName", pending.First)));
+            Assert.Equal(new[] { edited.Id }, ids(List("Mobile", edited.Mobile)));
+            Assert.Contains(pending.Id, ids(List("UserType", "1", "Status", "1", "RequestType", "1")));
+            Assert.DoesNotContain(edited.Id, ids(List("UserType", "1")));
+            var editRequests = ids(List("RequestType", "2", "Status", "1"));
+            Assert.Contains(edited.Id, editRequests);
+            Assert.DoesNotContain(pending.Id, editRequests);
+            Assert.Equal("2", (string)List("Mobile", edited.Mobile).Single()["RequestType"]);
+            Assert.Empty(List("UserName", pending.First, "Status", "2"));
+            Assert.Equal(edited.Id, ids(List())[0]);                         // newest first
+            Assert.Contains(ids(List("SortOrder", "asc"))[0], new[] { "1", "2" });  // the seeded users are the oldest
+        }
+
         [Fact]
         public void GetUserListForExport_AndGetUserList_IncludeTheUser()
         {
@@ -163,6 +194,10 @@ namespace LMSBankApi.Tests
             Assert.Equal(new[] { "1" }, roles("GetOldRoleByuserId"));
             Assert.Equal(Stored("Tester"), UserDb.Scalar("select oldvalue from useraudithistory where userid = :0 and fieldname = 'LastName'", int.Parse(u.Id)));
 
+            Api.Post(Job("BulkUserAuthorize", "userID", Admin, "AuthorizeStatus", "3"),
+                new[] { new { UserId = F(u.Id), reviewStatus = 1 } });   // not the request the user has: left alone
+            Assert.Equal(4, Convert.ToInt32(u.Column("reviewstatus")));
+            Assert.Equal("A request of this user is awaiting authorization", (string)Api.Get(Job("DeleteUserMasterById", "id", F(u.Id), "loggedinUserId", Admin)));
             Api.Post(Job("BulkUserAuthorize", "userID", Admin, "AuthorizeStatus", "3"),
                 new[] { new { UserId = F(u.Id), reviewStatus = 4 } });
             Assert.Equal(6, Convert.ToInt32(u.Column("reviewstatus")));
