@@ -89,6 +89,13 @@ namespace LMSBankApi.Tests
             Assert.Equal("Pending", (string)shown["Status"]);
             Assert.Equal(1, (int)shown["ReviewStatus"]);
             Assert.StartsWith("1234567890", Plain(shown["accountNumber"]));
+
+            // the checker verifies the addition: Status 1, ReviewStatus 2
+            var verify = (JObject)saved;
+            verify["CustPkId"] = Api.Field(id); verify["CustomerId"] = Api.Field((string)saved["CustomerId"]);
+            verify["LoggedInUser"] = Api.Field("1"); verify["accountNumber"] = null; verify["Status"] = "1"; verify["ReviewStatus"] = 2;
+            Assert.Equal("Customer verified Successfully", (string)Api.Post("/api/CustomerMasterApi/SaveCustomerMasterDetailsGlms", verify)["msg"]);
+            Assert.Equal("Active", (string)List(name).Single()["Status"]);
         }
 
         [Fact]
@@ -367,9 +374,116 @@ namespace LMSBankApi.Tests
             Assert.Equal(new[] { "Mumbai", "Nagpur", "Pune" }, districts);
             Func<string, string, string> check = (state, district) =>
                 (string)Api.Get("/api/CustomerMasterApi/ValidateDSCLGDCode?StateLGDCode=" + Q(state) + "&DistrictLGDCode=" + Q(district));
-            Assert.Equal("Valid", check("27", "490"));
-            Assert.Equal("Invalid District LGD Code", check("24", "490"));
-            Assert.Equal("Invalid State LGD Code", check("99", "490"));
+            Assert.Equal("Valid", check("27", "519"));
+            Assert.Equal("Invalid District LGD Code", check("24", "519"));
+            Assert.Equal("Invalid State LGD Code", check("99", "519"));
+        }
+
+        // ---- Bulk upload ---------------------------------------------------------------------
+
+        const string Header = "CustomerId,CustomerName,GSTIN,CorporationCode,DateOfEstablishment,ContactPerson,MobileNumber,Email,Address1,Address2,Country,State,City,ZipCode,Description";
+
+        static object Row(int n, string city = "Pune")
+        {
+            return new
+            {
+                CustomerId = "U" + Run + n, CustomerName = "Upload " + Run + " " + n, GSTIN = Gstin(500 + n),
+                CorporationCode = "UC" + Run + n, DateOfEstablishment = "03-03-2001", ContactPerson = "Contact " + n,
+                MobileNumber = "9876543210", Email = "upload" + n + "@example.org", Address1 = "Street " + n, Address2 = "",
+                Country = "India", State = "Maharashtra", City = city, ZipCode = "411001", Description = "Uploaded",
+            };
+        }
+
+        static string Summary(JToken answer) { return (string)answer["m_StringValue"]; }
+
+        [Fact]
+        public void UploadCustomer_ImportsAValidFileWhollyAndAFileWithAnErrorNotAtAll()
+        {
+            var ok = Api.Post("/api/CustomerMasterApi/UploadCustomer?headerColumns=" + Q(Header) + "&UserId=" + Q("1"), new[] { Row(1), Row(2) });
+            Assert.StartsWith("Green,@Records 2 / 2 imported", Summary(ok));
+            var listed = List("Upload " + Run + " 1").Single();
+            Assert.Equal("Pending", (string)listed["Status"]);
+            Assert.Equal("Pune", (string)listed["City"]);
+            Assert.Equal("2001-03-03", (string)listed["DateOfEshtablishment"]);
+
+            var bad = Api.Post("/api/CustomerMasterApi/UploadCustomer?headerColumns=" + Q(Header) + "&UserId=" + Q("1"), new[] { Row(3), Row(4, "Surat") });
+            Assert.StartsWith("Red,@Records 0 / 2 imported", Summary(bad));
+            Assert.Contains("3 City Provided does not belong to the selected state.", Summary(bad));
+            Assert.Empty(List("Upload " + Run + " 3"));
+
+            // a second upload of the same codes is refused as a duplicate
+            var again = Api.Post("/api/CustomerMasterApi/UploadCustomer?headerColumns=" + Q(Header) + "&UserId=" + Q("1"), new[] { Row(1) });
+            Assert.Contains("Corporation code already Exists.", Summary(again));
+
+            var wrong = Api.Post("/api/CustomerMasterApi/UploadCustomer?headerColumns=" + Q("CustomerId,Colour") + "&UserId=" + Q("1"), new[] { Row(5) });
+            Assert.StartsWith("Red,@Colour,  Column does not belong to the table", Summary(wrong));
+        }
+
+        [Fact]
+        public void UploadFromService_RecordsTheImportAndItsErrors()
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(new byte[] { 80, 75, 3, 4 }), "file", "customers" + Run + ".xlsx");
+            var posted = Api.Send(HttpMethod.Post, "/api/CustomerMasterApi/PostFile", null, form);
+            var fileName = (string)JToken.Parse(posted.Content.ReadAsStringAsync().Result);
+            Assert.StartsWith("customers" + Run + "_", fileName);
+            Assert.True(File.Exists(Path.Combine(Root, "ImportFiles", fileName)));
+
+            var imports = Api.Get("/api/CustomerMasterApi/GetAndInsertImportFileData?userId=" + Q("1") + "&fileName=" + Q(fileName));
+            var import = imports.First(i => (string)i["FileName"] == fileName);
+            Assert.Equal("Uploaded", (string)import["Status"]);
+            int importId = (int)import["ImportId"];
+
+            var answer = Api.Post("/api/CustomerMasterApi/UploadCustomerFromService?headerColumns=" + Uri.EscapeDataString(Header) +
+                                  "&UserId=1&FileName=" + fileName + "&importId=" + importId, new[] { Row(11), Row(12, "Surat") });
+            Assert.StartsWith("Red,@Records 0 / 2 imported", Summary(answer));
+            var row = UserDbRow(importId);
+            Assert.Equal("Processed with errors", row["status"]);
+            Assert.Contains("City Provided does not belong to the selected state.", File.ReadAllText(Path.Combine(Root, (string)row["failuredetail"])));
+
+            var next = Api.Get("/api/CustomerMasterApi/GetAndInsertImportFileData?userId=" + Q("1") + "&fileName=" + Q(fileName)).First();
+            answer = Api.Post("/api/CustomerMasterApi/UploadCustomerFromService?headerColumns=" + Uri.EscapeDataString(Header) +
+                              "&UserId=1&FileName=" + fileName + "&importId=" + (int)next["ImportId"], new[] { Row(13) });
+            Assert.StartsWith("Green,@Records 1 / 1 imported", Summary(answer));
+            Assert.Equal("Processed", UserDbRow((int)next["ImportId"])["status"]);
+            Assert.Single(List("Upload " + Run + " 13"));
+        }
+
+        static System.Collections.Generic.Dictionary<string, object> UserDbRow(int importId)
+        {
+            var row = UserDb.Row("select status, failuredetail, totalcount from importdetails where importid = :0", importId);
+            return row.Table.Columns.Cast<System.Data.DataColumn>().ToDictionary(c => c.ColumnName, c => row[c]);
+        }
+
+        [Fact]
+        public void ACustomersUser_KeepsItFromDeletionAndSeesOnlyIt()
+        {
+            var customer = NewCustomer();
+            var id = Id(customer);
+            Api.Post("/api/CustomerMasterApi/CustomerBulkAuthorize?UserId=" + Q("1") + "&AuthorizeStatus=1", new[] { new { CustPkId = id, ReviewStatus = 1 } });
+            var other = NewCustomer();
+            // a government (corporate) user of the customer, through the users' own save job
+            string tag = Run + System.Threading.Interlocked.Increment(ref serial);
+            var user = Api.Post("/api/UserMasterApi/SaveUserMasterDetails", new JObject
+            {
+                ["UserId"] = "0", ["RoleId"] = new JArray(new JObject { ["RoleId"] = "1" }), ["UserName"] = "Cust" + tag,
+                ["FirstName"] = "Cust" + tag, ["MiddleName"] = "", ["LastName"] = "User", ["Password"] = "Welcome@123",
+                ["Gender"] = "F", ["BirthDate"] = "1990-05-01", ["EmailId"] = "c" + tag + "@customers.test", ["EmailId2"] = "",
+                ["AdUserId"] = "", ["MobileNumber"] = "6" + tag.Substring(tag.Length - 9), ["AltMobileNumber"] = "",
+                ["TransactionLimit"] = "5000", ["CountryId"] = 1, ["StateId"] = 1, ["CityId"] = 1, ["Pincode"] = "400001",
+                ["IsActive"] = "1", ["limit"] = "", ["UserType"] = "2", ["BankCorpUser"] = id, ["BranchUser"] = "0",
+                ["CreatedBy"] = Api.Field("1"), ["UpdatedBy"] = Api.Field("1"), ["loggedInUser"] = Api.Field("1"), ["reviewStatus"] = 1,
+                ["NetBankingLoginId"] = "", ["ULBID"] = "", ["ULBChildID"] = "", ["EMPDESIGNATION"] = "Clerk", ["EMPGRADE"] = "A",
+                ["AssociatedAcNoCustomer"] = new JArray()
+            });
+            var userId = Plain(user["UserId"]);
+
+            Assert.Equal("You cannot delete the customer because it is in use in User Master.",
+                         (string)Api.Get("/api/CustomerMasterApi/DeleteCustomer?customerId=" + Q(id) + "&LoggedInUser=" + Q("1")));
+            var seen = Api.Get("/api/CustomerMasterApi/GetCustomerMasterData?Userid=" + Q(userId) + "&editCustomerId=" + Q("0") +
+                               "&PageNo=" + Q("1") + "&PageSize=" + Q("1000") + "&CustomerName=&GSTIN=&CorpCode=&ModelType=&CreatedBy=&CreateDate=&requestType=&status=&SortOrder=");
+            Assert.Equal(new[] { id }, seen.Select(c => Plain(c["CustPkId"])).ToArray());
+            Assert.Contains(List((string)other["CustomerName"]), c => Plain(c["CustPkId"]) == Id(other));
         }
     }
 }

@@ -381,8 +381,10 @@ namespace  LMSBankApi.DAL
             {
                 string parameters = "procedureName - " + procedureName + " , " + Environment.NewLine + "command - " + JsonConvert.SerializeObject(GetRequiredCommandInfo(command));
                 CommanCls.informationLog(nameof(ClsOracleDataBase), nameof(ExecuteNonQuery), parameters, "start");
+                bool opened = connection.State != ConnectionState.Open;
                 try
                 {
+                    if (opened) connection.Open();
                     command.CommandType = CommandType.StoredProcedure;
                     command.CommandText = procedureName;
                     command.Connection = connection;
@@ -390,6 +392,7 @@ namespace  LMSBankApi.DAL
                     {
                         command.Transaction = transaction;
                     }
+                    if (opened) connection.Open();
                     command.ExecuteNonQuery();
                     return 1;
                 }
@@ -400,7 +403,9 @@ namespace  LMSBankApi.DAL
                 }
                 finally
                 {
+                    if (opened) connection.Close();
                     command.Dispose();
+                    if (opened) connection.Close();
                 }
             }
             else
