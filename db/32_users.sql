@@ -510,6 +510,14 @@ language sql as $$
     select string_agg(customerid::text, ',' order by customerid) from usercustomermapping where userid = v_userid
 $$;
 
+-- UserMasterOrclBAL.GetUserTransactionLimit (the schemes' checks): the user's transaction limit.
+create or replace function udpgetusertransactionlimit(v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select coalesce((select transactionlimit from usermaster where userid = v_userid and isdelete = 0), 0) as "TransactionLimit";
+end $$;
+
 -- GetCreatedNUpdatedUserMaster: who made the user and when; when it was last changed.
 create or replace function getcreatednupdatedusermaster(v_userid int, v_cursor inout refcursor, v_cursor2 inout refcursor)
 language plpgsql as $$

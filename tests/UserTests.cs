@@ -134,6 +134,7 @@ namespace LMSBankApi.Tests
             Assert.Equal(u.Email, Plain(edited["EmailId"]));
             Assert.Equal("1990-05-01", Plain(edited["BirthDate"]));
             Assert.Equal("5000.00", (string)edited["TransactionLimit"]);
+            Assert.Equal(5000d, new LMSBankApi.OracleServices.UserMasterOrclBAL().GetUserTransactionLimit(int.Parse(u.Id)));
             Assert.Equal("Clerk", (string)edited["EMPDESIGNATION"]);
         }
 
