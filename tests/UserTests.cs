@@ -96,6 +96,18 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void ApprovalThroughTheForm_TextsTheNewUserHisPassword()
+        {
+            var u = new User();
+            u.Save();
+            Assert.Equal("User details Approved Successfully", (string)u.Save(2)["msg"]);
+            string outbox = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../run/gateway/sms-outbox.txt"));
+            string sms = System.IO.File.ReadAllLines(outbox).Last(l => l.Contains("\t" + u.Mobile + "\t"));
+            Assert.Contains("Your GFMS user account has been approved. Your password is " + u.Password + ".", sms);
+            Assert.Equal(HttpStatusCode.OK, u.SignIn());
+        }
+
+        [Fact]
         public void SaveUserMasterDetails_RefusesATakenEmailOrMobileAndAWeakPassword()
         {
             var u = Approved();
