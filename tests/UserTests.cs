@@ -96,6 +96,18 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void ApprovalThroughTheForm_TextsTheNewUserHisPassword()
+        {
+            var u = new User();
+            u.Save();
+            Assert.Equal("User details Approved Successfully", (string)u.Save(2)["msg"]);
+            string outbox = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../run/gateway/sms-outbox.txt"));
+            string sms = System.IO.File.ReadAllLines(outbox).Last(l => l.Contains("\t" + u.Mobile + "\t"));
+            Assert.Contains("Your GFMS user account has been approved. Your password is " + u.Password + ".", sms);
+            Assert.Equal(HttpStatusCode.OK, u.SignIn());
+        }
+
+        [Fact]
         public void SaveUserMasterDetails_RefusesATakenEmailOrMobileAndAWeakPassword()
         {
             var u = Approved();
@@ -134,7 +146,39 @@ namespace LMSBankApi.Tests
             Assert.Equal(u.Email, Plain(edited["EmailId"]));
             Assert.Equal("1990-05-01", Plain(edited["BirthDate"]));
             Assert.Equal("5000.00", (string)edited["TransactionLimit"]);
+            Assert.Equal(5000d, new LMSBankApi.OracleServices.UserMasterOrclBAL().GetUserTransactionLimit(int.Parse(u.Id)));
             Assert.Equal("Clerk", (string)edited["EMPDESIGNATION"]);
+        }
+
+        static JToken List(params string[] filters)
+        {
+            var query = new List<string> { "id", F("0"), "loginUserId", Admin, "PageNo", F("1"), "PageSize", F("50"), "UserName", "", "Email", "",
+                "Mobile", "", "UserType", "", "CreatedBy", "", "CreatedDate", "", "RequestType", "", "Status", "", "SortOrder", "", "flag", "" };
+            for (int i = 0; i < filters.Length; i += 2) query[query.IndexOf(filters[i]) + 1] = F(filters[i + 1]);
+            return Api.Get(Job("GetUserData", query.ToArray()));
+        }
+
+        [Fact]
+        public void GetUserData_FiltersByNameMobileTypeRequestAndStatus()
+        {
+            var pending = new User();
+            pending.Form["UserType"] = "1";
+            pending.Save();
+            var edited = Approved();
+            edited.Form["LastName"] = "Changed";
+            edited.Save();
+            Func<JToken, string[]> ids = list => list.Select(r => Plain(r["UserId"])).ToArray();
+            Assert.Equal(new[] { pending.Id }, ids(List("UserName", pending.First)));
+            Assert.Equal(new[] { edited.Id }, ids(List("Mobile", edited.Mobile)));
+            Assert.Contains(pending.Id, ids(List("UserType", "1", "Status", "1", "RequestType", "1")));
+            Assert.DoesNotContain(edited.Id, ids(List("UserType", "1")));
+            var editRequests = ids(List("RequestType", "2", "Status", "1"));
+            Assert.Contains(edited.Id, editRequests);
+            Assert.DoesNotContain(pending.Id, editRequests);
+            Assert.Equal("2", (string)List("Mobile", edited.Mobile).Single()["RequestType"]);
+            Assert.Empty(List("UserName", pending.First, "Status", "2"));
+            Assert.Equal(edited.Id, ids(List())[0]);                         // newest first
+            Assert.Contains(ids(List("SortOrder", "asc"))[0], new[] { "1", "2" });  // the seeded users are the oldest
         }
 
         [Fact]
@@ -163,6 +207,10 @@ namespace LMSBankApi.Tests
             Assert.Equal(new[] { "1" }, roles("GetOldRoleByuserId"));
             Assert.Equal(Stored("Tester"), UserDb.Scalar("select oldvalue from useraudithistory where userid = :0 and fieldname = 'LastName'", int.Parse(u.Id)));
 
+            Api.Post(Job("BulkUserAuthorize", "userID", Admin, "AuthorizeStatus", "3"),
+                new[] { new { UserId = F(u.Id), reviewStatus = 1 } });   // not the request the user has: left alone
+            Assert.Equal(4, Convert.ToInt32(u.Column("reviewstatus")));
+            Assert.Equal("A request of this user is awaiting authorization", (string)Api.Get(Job("DeleteUserMasterById", "id", F(u.Id), "loggedinUserId", Admin)));
             Api.Post(Job("BulkUserAuthorize", "userID", Admin, "AuthorizeStatus", "3"),
                 new[] { new { UserId = F(u.Id), reviewStatus = 4 } });
             Assert.Equal(6, Convert.ToInt32(u.Column("reviewstatus")));
@@ -306,6 +354,15 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void GetBankUserandCorporateUser_GivesBranchesOrCustomers()
+        {
+            var customer = ApprovedCustomer();
+            Assert.Contains(Api.Get(Job("GetBankUserandCorporateUser", "UserType", "1")), b => (string)b["BankCorporateName"] == "Pune Camp" && (int)b["BankCorporateId"] == 2);
+            Assert.Contains(Api.Get(Job("GetBankUserandCorporateUser", "UserType", "2")), c => (string)c["BankCorporateName"] == (string)customer["CustomerName"]);
+            Assert.Empty(Api.Get(Job("GetBankUserandCorporateUser", "UserType", "3")));
+        }
+
+        [Fact]
         public void GovernmentAndBranchUsers_AreListedWithTheirCustomerAndBranch()
         {
             var customer = ApprovedCustomer();
@@ -348,6 +405,32 @@ namespace LMSBankApi.Tests
                 "UserId", "1", "FileName", name, "importId", importId.ToString()), rows);
             Assert.Equal(Stored(u.First), UserDb.Scalar("select firstname from usermaster where email = :0", Stored(u.Email)));
             Assert.Equal(new object[] { "Processed", 1 }, UserDb.Row("select status, totalcount from importdetails where importid = :0", importId).ItemArray);
+        }
+
+        [Fact]
+        public void UlbLists_AUlbUserSeesHisUlbWithItsZonesAndDivisions()
+        {
+            string name = "User Ulb " + DateTime.Now.Ticks;
+            int ulb = UlbTests.ApprovedUlb(name);
+            var u = new User();
+            u.Form["ULBID"] = ulb.ToString();
+            u.Save();
+            var listed = Api.Get(Job("GetULBList", "userid", F(u.Id))).Single();
+            Assert.Equal(new[] { ulb.ToString(), name, "1" }, new[] { (string)listed["Id"], (string)listed["UlbName"], (string)listed["HasChild"] });
+            Assert.Equal(1, (int)listed["DivisionChildrenCount"]);
+            Assert.Equal(1, (int)listed["ZoneChildrenCount"]);
+            Assert.Contains(Api.Get(Job("GetULBList", "userid", Admin)), x => (string)x["Id"] == ulb.ToString());
+
+            var details = Api.Get(Job("GetULBDetails", "userid", F(u.Id))).Single(d => (string)d["ULBID"] == ulb.ToString());
+            Assert.Equal("Zone " + name, (string)details["UlbZones"].Single()["Name"]);
+            Assert.Equal("Division " + name, (string)details["UlbDivisions"].Single()["Name"]);
+            var children = Api.Get(Job("GetULBChildList", "ULBID", ulb.ToString()));
+            Assert.Equal("Division " + name, (string)children["DivisionChildren"].Single()["ChildUlbName"]);
+            Assert.Equal("Zone " + name, (string)children["ZoneChildren"].Single()["ChildUlbName"]);
+            Assert.Equal(ulb.ToString(), (string)Api.Get(Job("GetEditedUserData", "id", F(u.Id), "flag", "Get")).Single()["ULBID"]);
+            Assert.Equal(name, (string)Api.Get(Job("GetUserData", "id", F(u.Id), "loginUserId", Admin, "PageNo", F("1"), "PageSize", F("10"),
+                "UserName", "", "Email", "", "Mobile", "", "UserType", "", "CreatedBy", "", "CreatedDate", "", "RequestType", "", "Status", "",
+                "SortOrder", "", "flag", "")).Single()["UlbName"]);
         }
 
         [Fact]
