@@ -333,17 +333,17 @@ begin
     return next c2;
 end $$;
 
--- UDPGetIndentAccountMaster: the accounts an indent (a fund disbursement request, saved by the
--- account-link area in funddisbursement) moves money from and to; none while that table is missing.
+-- UDPGetIndentAccountMaster: the accounts an indent (a fund disbursement request, indentmaster of
+-- db/42_account_links.sql) moves money from and to; none while that table is missing.
 create or replace function udpgetindentaccountmaster(v_fundid int) returns setof refcursor
 language plpgsql as $$
 declare c refcursor;
 begin
-    if to_regclass('funddisbursement') is null then
+    if to_regclass('indentmaster') is null then
         open c for execute 'select * from (' || lms_accountselect() || ') l where false' using null::int;
     else
         open c for execute 'select * from (' || lms_accountselect() || ') l
-            where l."AccountId" in (select unnest(array[fromaccountid, toaccountid]) from funddisbursement where id = $2)
+            where l."AccountId" in (select unnest(array[fromaccountid, toaccountid]) from indentmaster where indentid = $2)
             order by l."AccountId"' using null::int, v_fundid;
     end if;
     return next c;
@@ -571,8 +571,8 @@ begin
                     then 1 else 0 end as result;
 end $$;
 
--- '1' when the account is in an account link structure (the account-link area's
--- accountlinkrelation), else '0'.
+-- '1' when the account is in an account link structure (accountlinkrelation of
+-- db/42_account_links.sql, which gives this procedure its own body), else '0'.
 create or replace function udpisaccountusedinaccountlinkmaster(v_accountid int, v_cursor inout refcursor)
 language plpgsql as $$
 declare used boolean := false;
