@@ -192,6 +192,12 @@ namespace LMSBankApi.Tests
             form.Add(new ByteArrayContent(new byte[] { 4, 5 }), "file", "mivivo.xlsx");
             stored = JToken.Parse(Api.Send(HttpMethod.Post, Benef + "PostFile", null, form).Content.ReadAsStringAsync().Result).ToString();
             Assert.Equal(stored, (string)Api.Get(Benef + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored)).First()["FileName"]);
+
+            form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(new byte[] { 7, 8, 9 }), "file", "order.pdf");
+            var affidavit = JArray.Parse(Api.Send(HttpMethod.Post, Master + "PostOfficeOrderFile", null, form).Content.ReadAsStringAsync().Result);
+            Assert.Equal("order.pdf", (string)affidavit[0]);
+            Assert.Equal(new byte[] { 7, 8, 9 }, File.ReadAllBytes((string)affidavit[1]));
         }
 
         [Fact]

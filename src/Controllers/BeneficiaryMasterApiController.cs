@@ -369,6 +369,7 @@ namespace LMSBankApi.Controllers
                         string guid = System.Guid.NewGuid().ToString();
                         string filenamecombo = filenameoriginal + '_' + guid + '_' + time + extension;
                         string filePath = HttpContext.Current.Server.MapPath("~/AffidavitFile/" + filenamecombo);
+                        Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                         postedFile.SaveAs(filePath);
                         docfiles.Add(filePath);
                         filename = filenamecombo;
