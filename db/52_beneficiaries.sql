@@ -129,6 +129,15 @@ begin
     return 1;
 end $$;
 
+-- Whether the user works for the customer: a user mapped to customers (usercustomermapping, the
+-- users' area) works for those, a user mapped to none (the bank's) for every customer.
+create or replace function lms_benef_usercustomer(p_userid int, p_customerid bigint) returns boolean
+language plpgsql stable as $$
+begin
+    return not exists (select 1 from usercustomermapping m where m.userid = p_userid)
+        or exists (select 1 from usercustomermapping m where m.userid = p_userid and m.customerid = p_customerid);
+end $$;
+
 -- ---------------------------------------------------------------------------------------------
 -- Beneficiary master (api/BeneficiaryMasterApi)
 -- ---------------------------------------------------------------------------------------------
@@ -265,7 +274,7 @@ begin
     delete from lms_benef_page;
     insert into lms_benef_page
     select * from beneficiarymaster_list l
-    where l.isdelete = 0
+    where l.isdelete = 0 and lms_benef_usercustomer(p_userid, l."CUSTOMERID")
       and (p_beneficiaryid is null or p_beneficiaryid = 0 or l."BENEFICIARYID" = p_beneficiaryid)
       and (p_customername is null or l."CustomerName" ilike '%' || p_customername || '%')
       and (p_beneficiaryname is null or l."BENEFICIARYNAME" ilike '%' || p_beneficiaryname || '%')
@@ -292,12 +301,13 @@ begin
     open p_cursor for select * from beneficiarymaster_list where "BENEFICIARYID" = p_beneficiaryid and isdelete = 0;
 end $$;
 
--- Every beneficiary that the user may see, for the export.
+-- Every beneficiary of the customers the user works for, for the export.
 create or replace function getbeneficiarymasterexport(p_userid int) returns setof refcursor language plpgsql as $$
 declare
     c refcursor;
 begin
-    open c for select * from beneficiarymaster_list where isdelete = 0 order by sortdate desc, "BENEFICIARYID" desc;
+    open c for select * from beneficiarymaster_list where isdelete = 0 and lms_benef_usercustomer(p_userid, "CUSTOMERID")
+               order by sortdate desc, "BENEFICIARYID" desc;
     return next c;
 end $$;
 
@@ -408,7 +418,7 @@ end $$;
 -- ---------------------------------------------------------------------------------------------
 -- Customers as the beneficiary pages see them (customermaster: the customers' area)
 -- ---------------------------------------------------------------------------------------------
--- The active customers; MODELTYPE 1 REAT, 2 DBT through MIVIVO, 9 no MIVIVO.
+-- The active customers the user works for; MODELTYPE 1 REAT, 2 DBT through MIVIVO, 9 no MIVIVO.
 create or replace function getcustomerlistforbenef(v_userid int, v_modulename text, v_cursor inout refcursor)
 language plpgsql as $$
 begin
@@ -416,7 +426,7 @@ begin
         select c.custpkid as "CUSTPKID", c.customername as "CUSTOMERNAME",
                coalesce(nullif(c.modeltype, '')::int, 2) as "MODELTYPE"
         from customermaster c
-        where c.isdelete = 0 and c.status = 1
+        where c.isdelete = 0 and c.status = 1 and lms_benef_usercustomer(v_userid, c.custpkid)
         order by c.customername;
 end $$;
 
@@ -720,7 +730,8 @@ begin
     return next c;
 end $$;
 
--- A beneficiary row as the BenefApi lists read it, with its workflow steps for the user.
+-- The beneficiaries of the customers the user works for, as the BenefApi lists read them, with
+-- their workflow steps for the user.
 create or replace function lms_benef_rows(p_userid int)
 returns table ("BeneficiaryId" int, "OrgIdCd" text, "OrgIdNm" text, "OrgIdSchmeCd" text, "CstmrPurpCd" text,
     "CstmrPrTryId" text, "CPSMSId" text, "Tp" text, "Titl" text, "Nm" text, "NmRegLang" text, "AdrLine1" text,
@@ -743,7 +754,7 @@ begin
            b.status::text, coalesce(nullif(c.modeltype, ''), '2')::text, b.batchid::text, b.customerid,
            c.customername::text, b.fileid, coalesce(b.updateddate, b.createddate)
     from beneficiary b left join customermaster c on c.custpkid = b.customerid
-    where b.isdelete = 0;
+    where b.isdelete = 0 and lms_benef_usercustomer(p_userid, b.customerid);
 end $$;
 
 -- "AllChecked,x,y": every row but x and y; "AllUnchecked,x,y" or "x,y": only x and y; "-1": none.

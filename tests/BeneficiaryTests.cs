@@ -470,5 +470,36 @@ namespace LMSBankApi.Tests
             Assert.Empty(Api.Post(Benef + "Execute?userId=" + E("1") + "&selectedIds=AllUnchecked," + id, new { PageNo = 1, PageSize = 50 }));
             Assert.Equal("Approver " + Run, (string)Find(customer.Item1, "Staged " + Run)["status"]);
         }
+
+        [Fact]
+        public void CustomerUsers_SeeOnlyTheirCustomersAndTheirBeneficiaries()
+        {
+            var mine = ActiveCustomer();
+            var other = ActiveCustomer();
+            Add(mine.Item1, "Mine " + Run);
+            Add(other.Item1, "Other " + Run);
+            string tag = Run + System.Threading.Interlocked.Increment(ref serial);
+            var user = Api.Post("/api/UserMasterApi/SaveUserMasterDetails", new JObject
+            {
+                ["UserId"] = "0", ["RoleId"] = new JArray(new JObject { ["RoleId"] = "1" }), ["UserName"] = "B" + tag, ["FirstName"] = "B" + tag,
+                ["MiddleName"] = "", ["LastName"] = "Tester", ["Password"] = "Welcome@123", ["Gender"] = "F", ["BirthDate"] = "1990-05-01",
+                ["EmailId"] = "b" + tag + "@benef.test", ["EmailId2"] = "", ["AdUserId"] = "", ["MobileNumber"] = "6" + tag.PadLeft(9, '0').Substring(tag.Length > 9 ? tag.Length - 9 : 0),
+                ["AltMobileNumber"] = "", ["TransactionLimit"] = "5000", ["CountryId"] = 1, ["StateId"] = 1, ["CityId"] = 1, ["Pincode"] = "400001",
+                ["IsActive"] = "1", ["limit"] = "", ["UserType"] = "2", ["BankCorpUser"] = "0", ["BranchUser"] = "0", ["CreatedBy"] = Api.Field("1"),
+                ["UpdatedBy"] = Api.Field("1"), ["loggedInUser"] = Api.Field("1"), ["reviewStatus"] = 1, ["NetBankingLoginId"] = "", ["ULBID"] = "",
+                ["ULBChildID"] = "", ["EMPDESIGNATION"] = "Clerk", ["EMPGRADE"] = "A", ["AssociatedAcNoCustomer"] = new JArray()
+            });
+            string userId = Enc.DecryptStringAES((string)user["UserId"]);
+            Api.Post("/api/UserMasterApi/AddUpadateUserCustomer", new
+            {
+                UserId = int.Parse(userId), CustomerId = 0, UserCustomerlist = new[] { new { UserId = userId, CustomerId = mine.Item1.ToString() } }
+            });
+
+            Assert.Equal(new[] { mine.Item2 }, Api.Get(Benef + "GetCustomerListForBenef?userId=" + E(userId)).Select(c => (string)c["Customername"]).ToArray());
+            var seen = Api.Post(Benef + "GetBenef", new { userId = Api.Field(userId), Action = "get", PageNo = 1, PageSize = 500 })["Benef"].Select(b => (string)b["Nm"]).ToList();
+            Assert.Contains("Mine " + Run, seen);
+            Assert.DoesNotContain("Other " + Run, seen);
+            Assert.Contains(Api.Get(Benef + "GetCustomerListForBenef?userId=" + E("1")), c => (string)c["Customername"] == other.Item2);
+        }
     }
 }
