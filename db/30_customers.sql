@@ -484,9 +484,24 @@ begin
     order by d.dscsignatoriesid;
 end $$;
 
+-- The customer a user belongs to (usermaster.customerid, the BankCorpUser of the users' area,
+-- db/32_users.sql); 0 for a bank user, who sees every customer.
+create or replace function lms_usercustomer(p_userid int) returns int
+language plpgsql stable as $$
+declare
+    v int;
+begin
+    if not lms_hascolumn('usermaster', 'customerid') then
+        return 0;
+    end if;
+    execute 'select customerid from usermaster where userid = $1' into v using p_userid;
+    return coalesce(v, 0);
+end $$;
+
 -- The customer list (GetCustomerMasterData): filters by name, GSTIN, creator, creation date, model
 -- type, request type and status; a page of it, newest first unless v_sortorder is 'asc'; the count
--- of all that match; the signatories of v_customerid when one customer is asked for.
+-- of all that match; the signatories of v_customerid when one customer is asked for. A customer's
+-- user sees its own customer only.
 -- v_corporationcode is not a filter: the caller always sends the fixed code 'MMNUP' whatever the
 -- user typed, and corporation codes are unique, so filtering on it would hide every other customer.
 create or replace function getcustomermasterglms(
@@ -501,6 +516,7 @@ begin
     insert into lms_customerpage
     select r.* from lms_customerrows() r
     where r."isdelete" = 0
+      and (lms_usercustomer(v_userid) in (0, r."CustPkId"))
       and (coalesce(v_customerid, 0) = 0 or r."CustPkId" = v_customerid)
       and (v_customername is null or r."CustomerName" ilike '%' || v_customername || '%')
       and (v_gstin is null or r."GSTIN" ilike '%' || v_gstin || '%')
@@ -519,12 +535,14 @@ begin
     open v_cursor2 for select * from lms_signatoryrows(coalesce(v_customerid, 0));
 end $$;
 
--- Every customer not deleted, for the export (GetCustomerMasterExport).
+-- Every customer not deleted (a customer's user: its own), for the export (GetCustomerMasterExport).
 create or replace function getcustomermasterforexport(v_userid int, v_cursor inout refcursor)
 language plpgsql as $$
 begin
     open v_cursor for
-        select * from lms_customerrows() r where r."isdelete" = 0 order by r."sortdate" desc, r."CustPkId" desc;
+        select * from lms_customerrows() r
+        where r."isdelete" = 0 and lms_usercustomer(v_userid) in (0, r."CustPkId")
+        order by r."sortdate" desc, r."CustPkId" desc;
 end $$;
 
 -- Active customers by name (GetCustomerMasterList).
@@ -536,7 +554,7 @@ begin
         from customermaster c where c.isdelete = 0 and c.status = 1 order by c.customername;
 end $$;
 
--- Customers for a drop-down: the active ones, with the status of each.
+-- Customers for a drop-down: the active ones (a customer's user: its own), with the status of each.
 -- v_accid: the customer of that account stays in the list even when it is not active.
 create or replace function udpgetcustomerlistfordropdown(v_accid int, v_userid int, v_cursor inout refcursor)
 language plpgsql as $$
@@ -554,6 +572,7 @@ begin
         select c.custpkid as "CustPkId", c.customername as "CustomerName", c.status as "status"
         from customermaster c
         where c.isdelete = 0 and (c.status = 1 or c.custpkid = v_acccust)
+          and lms_usercustomer(v_userid) in (0, c.custpkid)
         order by c.customername;
 end $$;
 
@@ -614,7 +633,8 @@ begin
         from customermaster c where c.custpkid = v_customerid and c.updateddate is not null;
 end $$;
 
--- Customers for account linking and other modules: all not deleted, or the one asked for.
+-- Customers for account linking and other modules: the active ones, or the one asked for (a
+-- customer's user: its own only).
 create or replace function getcustomernameforaclink(v_userid int, v_customerid int, v_modulename text,
                                                     v_cursor inout refcursor)
 language plpgsql as $$
@@ -625,10 +645,12 @@ begin
         from customermaster c
         where c.isdelete = 0 and (coalesce(v_customerid, 0) = 0 or c.custpkid = v_customerid)
           and (coalesce(v_customerid, 0) <> 0 or c.status = 1)
+          and lms_usercustomer(v_userid) in (0, c.custpkid)
         order by c.customername;
 end $$;
 
--- Customers with their corporation codes: the active ones, or the one asked for.
+-- Customers with their corporation codes: the active ones, or the one asked for (a customer's
+-- user: its own only).
 create or replace function getcustomercorporationcode(v_userid int, v_customerid int, v_cursor inout refcursor)
 language plpgsql as $$
 begin
@@ -638,6 +660,7 @@ begin
         from customermaster c
         where c.isdelete = 0 and (coalesce(v_customerid, 0) = 0 or c.custpkid = v_customerid)
           and (coalesce(v_customerid, 0) <> 0 or c.status = 1)
+          and lms_usercustomer(v_userid) in (0, c.custpkid)
         order by c.customername;
 end $$;
 
@@ -665,15 +688,17 @@ begin
     return v_found;
 end $$;
 
--- DeleteCustomer: 1 in use by accounts and account links, 2 by accounts, 3 by account links,
--- 5 by users; else the deletion goes to the checker (reviewstatus 7) and the answer is 4; a
--- customer that was never approved (pending addition) is deleted at once (0).
+-- DeleteCustomer: 1 in use by accounts and account links, 2 by accounts (accountmaster), 3 by
+-- account links (accountlinkmaster, once that area is loaded), 5 by users (a customer's users,
+-- usermaster.customerid, or users mapped to it, usercustomermapping); else the deletion goes to the
+-- checker (reviewstatus 7) and the answer is 4; a customer that was never approved (pending
+-- addition) is deleted at once (0).
 create or replace function deletecustomer(v_custpkid int, v_loggedinuser int, v_cursor inout refcursor)
 language plpgsql as $$
 declare
     v_acc boolean := lms_customerinuse('accountmaster', 'customerid', v_custpkid);
     v_link boolean := lms_customerinuse('accountlinkmaster', 'customerid', v_custpkid);
-    v_user boolean := lms_customerinuse('usermaster', 'customerid', v_custpkid)
+    v_user boolean := lms_customerinuse('usermaster', 'bankcorpuser', v_custpkid)
                       or lms_customerinuse('usercustomermapping', 'customerid', v_custpkid);
     v_result int;
     old customermaster;
@@ -877,7 +902,7 @@ insert into lgdstatecode (statelgdcodeid, statename, statelgdcode) values
     (1, 'Maharashtra', 27), (2, 'Gujarat', 24), (3, 'Karnataka', 29)
 on conflict do nothing;
 insert into lgddistrictcode (districtlgdcodeid, districtname, districtlgdcode, statelgdcode) values
-    (1, 'Mumbai', 482, 27), (2, 'Pune', 490, 27), (3, 'Nagpur', 505, 27),
+    (1, 'Mumbai', 482, 27), (2, 'Pune', 519, 27), (3, 'Nagpur', 518, 27),
     (4, 'Ahmedabad', 438, 24), (5, 'Surat', 466, 24), (6, 'Bengaluru Urban', 572, 29)
 on conflict do nothing;
 select setval('lgdstatecode_statelgdcodeid_seq', greatest((select max(statelgdcodeid) from lgdstatecode), 1));
@@ -913,19 +938,41 @@ begin
                     else 'Valid' end as "message";
 end $$;
 
--- The schemes of a customer. Schemes are saved by the scheme area (db/45); until its table
--- schememaster exists the list is empty.
+-- True when the table of a later area exists with the column.
+create or replace function lms_hascolumn(p_table text, p_column text) returns boolean
+language sql stable as $$
+    select exists (select 1 from information_schema.columns
+                   where table_schema = current_schema() and table_name = p_table and column_name = p_column)
+$$;
+
+-- The scheme heads of a customer (GetSchemeNameList). Scheme heads are saved by the scheme area
+-- (db/45); until its table schemeheadmaster (schemeheadid, schemename[, customerid]) exists the
+-- list is empty.
 create or replace function getallschemes(v_custid int, v_cursor inout refcursor)
 language plpgsql as $$
 begin
-    if to_regclass('schememaster') is not null
-       and exists (select 1 from information_schema.columns where table_schema = current_schema()
-                   and table_name = 'schememaster' and column_name = 'customerid') then
-        open v_cursor for execute
-            'select schemeid as "SCHEMEHEADID", schemename as "SCHEMENAME" from schememaster
-             where customerid = $1 order by schemename' using v_custid;
+    if lms_hascolumn('schemeheadmaster', 'schemeheadid') and lms_hascolumn('schemeheadmaster', 'schemename') then
+        open v_cursor for execute format(
+            'select schemeheadid as "SCHEMEHEADID", schemename as "SCHEMENAME" from schemeheadmaster where %s order by schemename',
+            case when lms_hascolumn('schemeheadmaster', 'customerid') then 'customerid = $1' else '$1 is not null or true' end)
+        using v_custid;
     else
         open v_cursor for select null::int as "SCHEMEHEADID", null::text as "SCHEMENAME" where false;
+    end if;
+end $$;
+
+-- The limit ledger (GetLimitLedger): the limits configured for customers, newest first, with the
+-- customer's name. Limits are saved by the limits area (db/57); until its table limitconfigmaster
+-- (limitconfigmasterid, customerid, ...) exists the ledger is empty.
+create or replace function getlimitledger(v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    if lms_hascolumn('limitconfigmaster', 'limitconfigmasterid') and lms_hascolumn('limitconfigmaster', 'customerid') then
+        open v_cursor for execute
+            'select c.customername as "CustomerName", l.* from limitconfigmaster l
+             left join customermaster c on c.custpkid = l.customerid order by l.limitconfigmasterid desc';
+    else
+        open v_cursor for select null::text as "CustomerName", null::int as "LIMITCONFIGMASTERID" where false;
     end if;
 end $$;
 
@@ -1153,8 +1200,8 @@ begin
     open v_cursor for select n as "Count";
 end $$;
 
--- Approval workflow of records of a module (approveRejectWorkflow, GetWorkFlowStatus): 'I' puts a
--- record up for approval, 'A' approves it, 'R' rejects it; one stage name a record.
+-- The workflow state of each record of a module (approveRejectWorkflow, GetWorkFlowStatus):
+-- the stage it waits at and its name.
 create table if not exists workflowrecordstatus (
     modulename       varchar(50) not null,
     moduleprimarykey bigint not null,

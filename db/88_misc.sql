@@ -2,8 +2,9 @@
 -- details (api/AgencyWiseDetailsApi) and the e-mail alert queue (EmailServiceOralBAL).
 --
 -- This area owns: the customers' upload-file mappings (filemapping) and the fields they map to
--- (filemappingfield, a lookup), the miscellaneous uploads (miscellaneousdetails) and the alert
--- queue (emailalerts). Everything else it reads belongs to other areas.
+-- (filemappingfield, a lookup), the miscellaneous uploads (miscellaneousdetails), the rows of file
+-- uploads (tblvalidatefileupload) and the alert queue (emailalerts). Everything else it reads
+-- belongs to other areas.
 
 -- ---------------------------------------------------------------------------------------------
 -- Tables
@@ -150,9 +151,14 @@ begin
         select case when v_found > 0 then 'Record deleted successfully' else 'Record not found' end as "Message";
 end $$;
 
--- Whether the user may see a customer: every customer, until the users' customer links land.
+-- Whether the user may see a customer: the customers the user works for (usercustomermapping); a
+-- user mapped to none (a bank user) sees every customer.
 create or replace function lms_misccustomervisible(p_userid int, p_customerid int) returns boolean
-language sql stable as $$ select true $$;
+language plpgsql stable as $$
+begin
+    return not exists (select 1 from usercustomermapping where userid = p_userid)
+        or exists (select 1 from usercustomermapping where userid = p_userid and customerid = p_customerid);
+end $$;
 
 create or replace function lms_filemappingrows(p_userid int)
 returns setof filemapping language sql stable as $$

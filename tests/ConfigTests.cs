@@ -88,16 +88,23 @@ namespace LMSBankApi.Tests
             return new { EDITBODEODID = editId, BODEODID = 0, Status = 1, ReviewStatus = reviewStatus, CreatedBy = 1, UpdatedBy = 1, BOD = bod, EOD = eod };
         }
 
-        [Fact]
-        public void BodEodConfiguration_EditThenApprove()
+        static JToken ApproveBodEod(string bod)
         {
-            string bod = "00:0" + DateTime.Now.Ticks % 10;
             Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterEditDetails", BodEod(0, 4, bod, "23:59"));
             var edit = Api.Get("/api/BODNEODConfigMasterApi/GetBODNEODConfigEditData");
             Assert.Equal(bod, (string)edit["BOD"]);
+            Assert.Equal(4, (int)edit["ReviewStatus"]);
             Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterDetails", BodEod((int)edit["EDITBODEODID"], 5, bod, "23:59"));
-            var live = Api.Get("/api/BODNEODConfigMasterApi/GetBODNEODConfigData");
-            Assert.Equal(bod, (string)live["BOD"]);
+            return Api.Get("/api/BODNEODConfigMasterApi/GetBODNEODConfigData");
+        }
+
+        [Fact]
+        public void BodEodConfiguration_EditThenApprove()
+        {
+            // Other areas' jobs run only between BOD and EOD, so the day stays open from 00:00 to 23:59.
+            Assert.Equal("00:01", (string)ApproveBodEod("00:01")["BOD"]);
+            var live = ApproveBodEod("00:00");
+            Assert.Equal("00:00", (string)live["BOD"]);
             Assert.Equal("23:59", (string)live["EOD"]);
             Assert.Equal(5, (int)live["ReviewStatus"]);
         }
@@ -127,6 +134,8 @@ namespace LMSBankApi.Tests
         }
 
         const int SchemeRuleExecution = 37;
+        static readonly Lazy<JToken> OwnCustomer = new Lazy<JToken>(() => CustomerTests.NewCustomer());
+        static int CustomerId { get { return int.Parse(new LMSBankApi.DAL.clsEncr().DecryptStringAES((string)OwnCustomer.Value["CustPkId"])); } }
 
         static object Stage(int number, string name, int afterRejection, params string[] roles)
         {
@@ -134,22 +143,73 @@ namespace LMSBankApi.Tests
             {
                 workFlowModuleId = SchemeRuleExecution, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = number,
                 approveButtonName = "Approve", rejectButtonName = "Reject & Return", stageNumberAfterRejection = afterRejection,
-                workflowParamaters = roles, enLoginUserId = Api.Field("1"), customerId = 0
+                workflowParamaters = roles, enLoginUserId = Api.Field("1"), customerId = CustomerId
             };
         }
 
         static JToken Stages()
         {
-            return Api.Post("/api/WorkFlowConfigApi/GetWorkflowConfig", new { enLoginUserId = Api.Field("1"), workFlowModuleId = SchemeRuleExecution, customerId = 0 });
+            return Api.Post("/api/WorkFlowConfigApi/GetWorkflowConfig", new { enLoginUserId = Api.Field("1"), workFlowModuleId = SchemeRuleExecution, customerId = CustomerId });
         }
 
         [Fact]
-        public void Workflow_ModulesAndRolesToChooseFrom()
+        public void Workflow_CustomersModulesAndRolesToChooseFrom()
         {
+            string name = (string)OwnCustomer.Value["CustomerName"], id = CustomerId.ToString();
+            var customers = Api.Get("/api/WorkFlowConfigApi/GetCustomerListForWorkFlow?UserId=" + Q(Api.Field("1")));
+            Assert.Contains(customers, c => (string)c["CustomerName"] == name && new LMSBankApi.DAL.clsEncr().DecryptStringAES((string)c["CustPkId"]) == id);
             var modules = Api.Get("/api/WorkFlowConfigApi/GetMenuModuleListForWorkFlow");
             Assert.Contains(modules, m => (int)m["moduleID"] == SchemeRuleExecution && (string)m["moduleName"] == "Scheme Rule Execution");
             Assert.DoesNotContain(modules, m => (string)m["moduleName"] == "Role Master");
             Assert.Contains(Api.Get("/api/WorkFlowConfigApi/GetRolesForWorkFlow?customerId=" + Q(Api.Field("0"))), r => (string)r["roleName"] == "Administrator");
+        }
+
+        [Fact]
+        public void Workflow_SaveGetEditRemove()
+        {
+            string checker = "WF Checker " + DateTime.Now.Ticks;
+            string roleId = (string)Api.Post("/api/RoleMasterApi/CreateRole", new { roleID = "0", roleName = checker, isActive = "1", userId = 1 })["roleID"];
+            try
+            {
+                string result = (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { Stage(1, "Maker", 0, "Administrator"), Stage(2, "Checker", 1, checker, "administrator") });
+                Assert.StartsWith("Workflow configuration saved", result);
+                var stages = Stages();
+                Assert.Equal(new[] { "Maker", "Checker" }, stages.Select(s => (string)s["workFlowStageName"]));
+                Assert.Equal(checker + ",administrator", (string)stages[1]["roleName"]);
+                Assert.Equal("Reject & Return", (string)stages[1]["rejectButtonName"]);
+                Assert.Equal("Scheme Rule Execution", (string)stages[1]["moduleName"]);
+                Assert.Equal((string)OwnCustomer.Value["CustomerName"], (string)stages[1]["customerName"]);
+                Assert.Equal(1, (int)Api.Get("/api/RoleMasterApi/IsRoleInUsed?RoleId=" + Q(roleId)));
+
+                // Sending a stage number again edits that stage.
+                Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { Stage(2, "Final Checker", 0, checker) });
+                var edited = Stages();
+                Assert.Equal(2, edited.Count());
+                Assert.Equal((int)stages[1]["workFlowConfigId"], (int)edited[1]["workFlowConfigId"]);
+                Assert.Equal("Final Checker", (string)edited[1]["workFlowStageName"]);
+
+                foreach (var stage in edited)
+                    Assert.Equal("Workflow stage removed successfully", (string)Api.Post("/api/WorkFlowConfigApi/RemoveWorkflowConfig", new { workFlowConfigId = (int)stage["workFlowConfigId"] }));
+                Assert.Empty(Stages());
+                Assert.Equal(0, (int)Api.Get("/api/RoleMasterApi/IsRoleInUsed?RoleId=" + Q(roleId)));
+            }
+            finally
+            {
+                Api.Get("/api/RoleMasterApi/DeleteRoleById?RoleId=" + Q(roleId) + "&loginUserId=" + Q(Api.Field("1")));
+            }
+        }
+
+        [Fact]
+        public void Workflow_RefusesStagesItCannotRun()
+        {
+            Assert.Equal("Role No Such Role does not exist",
+                (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { Stage(1, "Maker", 0, "No Such Role") }));
+            Assert.Equal("Stage 1 can only go back to an earlier stage after rejection",
+                (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { Stage(1, "Maker", 1, "Administrator") }));
+            Assert.Equal("Stage Maker needs at least one role",
+                (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { Stage(1, "Maker", 0) }));
+            Assert.Empty(Stages());
+            Assert.Equal("Workflow stage not found", (string)Api.Post("/api/WorkFlowConfigApi/RemoveWorkflowConfig", new { workFlowConfigId = -1 }));
         }
     }
 }

@@ -384,6 +384,7 @@ namespace  LMSBankApi.DAL
                 bool opened = connection.State != ConnectionState.Open;
                 try
                 {
+                    if (opened) connection.Open();
                     command.CommandType = CommandType.StoredProcedure;
                     command.CommandText = procedureName;
                     command.Connection = connection;
@@ -404,6 +405,7 @@ namespace  LMSBankApi.DAL
                 {
                     if (opened) connection.Close();
                     command.Dispose();
+                    if (opened) connection.Close();
                 }
             }
             else
