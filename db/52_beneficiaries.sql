@@ -129,12 +129,18 @@ begin
     return 1;
 end $$;
 
--- Whether the user works for the customer: a user mapped to customers (usercustomermapping, the
--- users' area) works for those, a user mapped to none (the bank's) for every customer.
+-- Whether the user works for the customer: a customer's user (usermaster.bankcorpuser) or a user
+-- mapped to customers (usercustomermapping) works for those, any other user (the bank's) for every
+-- customer (the users' area keeps both).
 create or replace function lms_benef_usercustomer(p_userid int, p_customerid bigint) returns boolean
 language plpgsql stable as $$
+declare
+    v_own int := coalesce((select u.bankcorpuser from usermaster u where u.userid = p_userid), 0);
 begin
-    return not exists (select 1 from usercustomermapping m where m.userid = p_userid)
+    if v_own = 0 and not exists (select 1 from usercustomermapping m where m.userid = p_userid) then
+        return true;
+    end if;
+    return p_customerid = v_own
         or exists (select 1 from usercustomermapping m where m.userid = p_userid and m.customerid = p_customerid);
 end $$;
 

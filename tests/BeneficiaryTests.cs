@@ -52,23 +52,7 @@ namespace LMSBankApi.Tests
         }
 
         /// <summary>The LGD codes of MIVIVO's LocationAPI (the gateway stand-in), brought in once by UpdateLGDCode.</summary>
-        static readonly bool LgdLoaded = RefreshLgd();
-
-        /// <summary>
-        /// Runs UpdateLGDCode. The gateway stand-in numbers two districts other than the customers' area
-        /// seeds them (Pune, Nagpur), so the districts that the refresh adds are taken out again: the
-        /// other areas' tests count the seeded ones.
-        /// </summary>
-        static bool RefreshLgd()
-        {
-            var before = Api.Get(Master + "GetDistrictCodeList?statelgdcode=27").Select(d => (string)d["districtlgdcode"]).ToList();
-            bool done = (string)Api.Get(Benef + "UpdateLGDCode") == "";
-            var after = Api.Get(Master + "GetDistrictCodeList?statelgdcode=27").Select(d => (string)d["districtlgdcode"]).ToList();
-            Assert.Contains("519", after);
-            foreach (var added in after.Except(before))
-                UserDb.Scalar("delete from lgddistrictcode where districtlgdcode = :0 returning districtlgdcode", int.Parse(added));
-            return done;
-        }
+        static readonly bool LgdLoaded = (string)Api.Get(Benef + "UpdateLGDCode") == "";
 
         public BeneficiaryTests() { Assert.True(LgdLoaded); }
 
