@@ -289,8 +289,7 @@ begin
       and (p_createdby is null or l."CreatedName" ilike '%' || p_createdby || '%')
       and (p_createddate is null or l.createddate::date = p_createddate::date)
       and (p_requesttype is null or l."RequestType" = p_requesttype::text)
-      and (p_status is null or l."ReviewStatus"::text = p_status)
-      and (coalesce(p_flag, 'Get') <> 'Pending' or l."ReviewStatus" in (1, 4, 7, 10, 13));
+      and (p_status is null or l."ReviewStatus"::text = p_status);
     open c1 for
         select * from lms_benef_page
         order by case when lower(coalesce(p_sortorder, 'desc')) = 'asc' then sortdate end asc,
