@@ -453,6 +453,14 @@ namespace LMSBankApi.Tests
             Assert.Empty(Decide(id, "A"));
             Assert.Empty(Api.Post(Benef + "Execute?userId=" + E("1") + "&selectedIds=AllUnchecked," + id, new { PageNo = 1, PageSize = 50 }));
             Assert.Equal("Approver " + Run, (string)Find(customer.Item1, "Staged " + Run)["status"]);
+
+            // a rejection at the checker's stage sends the record back to the stage it names (the maker's);
+            // the page shows it rejected, and the user who rejected it may not act on it
+            int back = (int)Add(customer.Item1, "Back " + Run)["BeneficiaryId"];
+            Assert.Equal("Rejected", (string)Decide(back, "R").Single()["status"]);
+            row = Find(customer.Item1, "Back " + Run);
+            Assert.Equal(1, (int)row["workflowStageNumber"]);
+            Assert.Equal(0, (int)row["canApproveRecord"]);
         }
 
         [Fact]
