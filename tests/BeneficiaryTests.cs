@@ -52,23 +52,7 @@ namespace LMSBankApi.Tests
         }
 
         /// <summary>The LGD codes of MIVIVO's LocationAPI (the gateway stand-in), brought in once by UpdateLGDCode.</summary>
-        static readonly bool LgdLoaded = RefreshLgd();
-
-        /// <summary>
-        /// Runs UpdateLGDCode. The gateway stand-in numbers two districts other than the customers' area
-        /// seeds them (Pune, Nagpur), so the districts that the refresh adds are taken out again: the
-        /// other areas' tests count the seeded ones.
-        /// </summary>
-        static bool RefreshLgd()
-        {
-            var before = Api.Get(Master + "GetDistrictCodeList?statelgdcode=27").Select(d => (string)d["districtlgdcode"]).ToList();
-            bool done = (string)Api.Get(Benef + "UpdateLGDCode") == "";
-            var after = Api.Get(Master + "GetDistrictCodeList?statelgdcode=27").Select(d => (string)d["districtlgdcode"]).ToList();
-            Assert.Contains("519", after);
-            foreach (var added in after.Except(before))
-                UserDb.Scalar("delete from lgddistrictcode where districtlgdcode = :0 returning districtlgdcode", int.Parse(added));
-            return done;
-        }
+        static readonly bool LgdLoaded = (string)Api.Get(Benef + "UpdateLGDCode") == "";
 
         public BeneficiaryTests() { Assert.True(LgdLoaded); }
 
@@ -192,6 +176,12 @@ namespace LMSBankApi.Tests
             form.Add(new ByteArrayContent(new byte[] { 4, 5 }), "file", "mivivo.xlsx");
             stored = JToken.Parse(Api.Send(HttpMethod.Post, Benef + "PostFile", null, form).Content.ReadAsStringAsync().Result).ToString();
             Assert.Equal(stored, (string)Api.Get(Benef + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored)).First()["FileName"]);
+
+            form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(new byte[] { 7, 8, 9 }), "file", "order.pdf");
+            var affidavit = JArray.Parse(Api.Send(HttpMethod.Post, Master + "PostOfficeOrderFile", null, form).Content.ReadAsStringAsync().Result);
+            Assert.Equal("order.pdf", (string)affidavit[0]);
+            Assert.Equal(new byte[] { 7, 8, 9 }, File.ReadAllBytes((string)affidavit[1]));
         }
 
         [Fact]
@@ -463,6 +453,45 @@ namespace LMSBankApi.Tests
             Assert.Empty(Decide(id, "A"));
             Assert.Empty(Api.Post(Benef + "Execute?userId=" + E("1") + "&selectedIds=AllUnchecked," + id, new { PageNo = 1, PageSize = 50 }));
             Assert.Equal("Approver " + Run, (string)Find(customer.Item1, "Staged " + Run)["status"]);
+
+            // a rejection at the checker's stage sends the record back to the stage it names (the maker's);
+            // the page shows it rejected, and the user who rejected it may not act on it
+            int back = (int)Add(customer.Item1, "Back " + Run)["BeneficiaryId"];
+            Assert.Equal("Rejected", (string)Decide(back, "R").Single()["status"]);
+            row = Find(customer.Item1, "Back " + Run);
+            Assert.Equal(1, (int)row["workflowStageNumber"]);
+            Assert.Equal(0, (int)row["canApproveRecord"]);
+        }
+
+        [Fact]
+        public void CustomerUsers_SeeOnlyTheirCustomersAndTheirBeneficiaries()
+        {
+            var mine = ActiveCustomer();
+            var other = ActiveCustomer();
+            Add(mine.Item1, "Mine " + Run);
+            Add(other.Item1, "Other " + Run);
+            string tag = Run + System.Threading.Interlocked.Increment(ref serial);
+            var user = Api.Post("/api/UserMasterApi/SaveUserMasterDetails", new JObject
+            {
+                ["UserId"] = "0", ["RoleId"] = new JArray(new JObject { ["RoleId"] = "1" }), ["UserName"] = "B" + tag, ["FirstName"] = "B" + tag,
+                ["MiddleName"] = "", ["LastName"] = "Tester", ["Password"] = "Welcome@123", ["Gender"] = "F", ["BirthDate"] = "1990-05-01",
+                ["EmailId"] = "b" + tag + "@benef.test", ["EmailId2"] = "", ["AdUserId"] = "", ["MobileNumber"] = "6" + tag.PadLeft(9, '0').Substring(tag.Length > 9 ? tag.Length - 9 : 0),
+                ["AltMobileNumber"] = "", ["TransactionLimit"] = "5000", ["CountryId"] = 1, ["StateId"] = 1, ["CityId"] = 1, ["Pincode"] = "400001",
+                ["IsActive"] = "1", ["limit"] = "", ["UserType"] = "2", ["BankCorpUser"] = "0", ["BranchUser"] = "0", ["CreatedBy"] = Api.Field("1"),
+                ["UpdatedBy"] = Api.Field("1"), ["loggedInUser"] = Api.Field("1"), ["reviewStatus"] = 1, ["NetBankingLoginId"] = "", ["ULBID"] = "",
+                ["ULBChildID"] = "", ["EMPDESIGNATION"] = "Clerk", ["EMPGRADE"] = "A", ["AssociatedAcNoCustomer"] = new JArray()
+            });
+            string userId = Enc.DecryptStringAES((string)user["UserId"]);
+            Api.Post("/api/UserMasterApi/AddUpadateUserCustomer", new
+            {
+                UserId = int.Parse(userId), CustomerId = 0, UserCustomerlist = new[] { new { UserId = userId, CustomerId = mine.Item1.ToString() } }
+            });
+
+            Assert.Equal(new[] { mine.Item2 }, Api.Get(Benef + "GetCustomerListForBenef?userId=" + E(userId)).Select(c => (string)c["Customername"]).ToArray());
+            var seen = Api.Post(Benef + "GetBenef", new { userId = Api.Field(userId), Action = "get", PageNo = 1, PageSize = 500 })["Benef"].Select(b => (string)b["Nm"]).ToList();
+            Assert.Contains("Mine " + Run, seen);
+            Assert.DoesNotContain("Other " + Run, seen);
+            Assert.Contains(Api.Get(Benef + "GetCustomerListForBenef?userId=" + E("1")), c => (string)c["Customername"] == other.Item2);
         }
     }
 }
