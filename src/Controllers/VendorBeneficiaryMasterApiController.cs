@@ -361,6 +361,7 @@ namespace LMSBankApi.Controllers
             try
             {
                 HttpRequest request = HttpContext.Current.Request;
+                Directory.CreateDirectory(HttpContext.Current.Server.MapPath("~/AffidavitFile/"));
                 if (request.Files.Count > 0)
                 {
                     foreach (string file in request.Files)

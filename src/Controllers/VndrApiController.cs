@@ -557,6 +557,7 @@ namespace LMSBankApi.Controllers
             {
                 path = ConfigurationManager.AppSettings["BasePathMIVIVO"] + ConfigurationManager.AppSettings["sourseSystemId"] + "/VendorRegistrationData" + "/ToMIVIVO/" + fileName + ".xml";
             }
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, xmlString);
             return path;
         }
@@ -823,7 +824,7 @@ namespace LMSBankApi.Controllers
         [Route("UploadVndrFromService")]
         [HttpPost]
         public IHttpActionResult UploadVndrFromService
-            (List<UploadVndr> uploadVndr, List<FinInstnIdXml> finInstnIdXmls, string headerColumns, string accountHeaderColumns, string UserId, string FileName, int importId)
+            (List<UploadVndr> uploadVndr, [FromUri] List<FinInstnIdXml> finInstnIdXmls, string headerColumns, string accountHeaderColumns, string UserId, string FileName, int importId)
         {
             UserMasterOrclBAL userObj = new UserMasterOrclBAL();
             string[] fileExte = FileName.Split(Convert.ToChar("."));

@@ -641,7 +641,10 @@ namespace LMSBankApi.OracleServices
                     cmd.Parameters.Add("v_TotalCount", OracleDbType.Int32).Value = totalCount;
                     cmd.Parameters.Add("v_ImportId", OracleDbType.Int32).Value = importId;
                     CommanCls.informationLog("AdminPayeeMasterApiController", "UpdateImportData", "SP UDPUpdateImportData", "Step 2");
-                    ClsOracleDataBase.ExecuteNonQueryTransaction("UDPUpdateImportData", cmd, conn, tran);
+                    bool opened = conn.State != ConnectionState.Open;
+                    if (opened) conn.Open();
+                    try { ClsOracleDataBase.ExecuteNonQueryTransaction("UDPUpdateImportData", cmd, conn, tran); }
+                    finally { if (opened) conn.Close(); }
                }
                catch (Exception e)
                {

@@ -354,7 +354,7 @@ namespace LMSBankApi.OracleServices
                     {
                         lstckerUpdated.Add(new VendorBeneficiaryCreatedUpdated()
                         {
-                            UserName = dt.Tables[0].Rows[0]["FirstName"].ToString() + ' ' + dt.Tables[0].Rows[0]["LastName"].ToString(),
+                            UserName = decrypt.Decrypt(dt.Tables[0].Rows[0]["FirstName"].ToString()) + ' ' + decrypt.Decrypt(dt.Tables[0].Rows[0]["LastName"].ToString()),
                             CreatedDate = dt.Tables[0].Rows[0]["CreatedDate"].ToString()
                         });
                     }
@@ -371,7 +371,7 @@ namespace LMSBankApi.OracleServices
                     {
                         lstckerUpdated.Add(new VendorBeneficiaryCreatedUpdated()
                         {
-                            UserName = dt.Tables[1].Rows[0]["FirstName"].ToString() + ' ' + dt.Tables[1].Rows[0]["LastName"].ToString(),
+                            UserName = decrypt.Decrypt(dt.Tables[1].Rows[0]["FirstName"].ToString()) + ' ' + decrypt.Decrypt(dt.Tables[1].Rows[0]["LastName"].ToString()),
                             UpdatedDate = dt.Tables[1].Rows[0]["UpdatedDate"].ToString()
                         });
                     }
