@@ -295,6 +295,38 @@ namespace LMSBankApi.Tests
             Assert.DoesNotContain("NoVendor", xml);
         }
 
+        static void Workflow(int customerId, params string[] stageRoles)
+        {
+            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", stageRoles.Select((role, i) => new
+            {
+                workFlowModuleId = 18, workFlowRoleId = 0, workFlowStageName = i == 0 ? "Maker" : "Vendor Checker", workFlowStageNumber = i + 1,
+                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
+                workflowParamaters = new[] { role }, enLoginUserId = Api.Field("1"), customerId = customerId
+            }).ToArray()));
+        }
+
+        [Fact]
+        public void Workflow_ACheckerStageHoldsTheVendorForItsRoleAndAMakerOnlyWorkflowRegistersAtOnce()
+        {
+            string checker = "Vendor Checker " + Run;
+            string roleId = (string)Api.Post("/api/RoleMasterApi/CreateRole", new { roleID = "0", roleName = checker, isActive = "1", userId = 1 })["roleID"];
+            var held = VendorData.ActiveCustomer();
+            var direct = VendorData.ActiveCustomer();
+            Workflow(held.Item1, "Administrator", checker);
+            Workflow(direct.Item1, "Administrator");
+
+            var answer = Api.Post(Vndr + "GetVndr", Fields(held.Item1, "Held Vendor " + Run, "add"));
+            Assert.Equal("1", (string)answer["canUserCreate"]);
+            var row = answer["Vndr"].First(v => (string)v["NmRegLang"] == "Held Vendor " + Run);
+            Assert.Equal("Vendor Checker", (string)row["status"]);
+            Assert.Equal(0, (int)row["canApproveRecord"]);
+            Assert.Empty(Decide((int)row["VendorId"], "A"));  // the administrator holds no role of the checker's stage
+            Assert.Equal("Vendor Checker", (string)Find(held.Item1, "Held Vendor " + Run)["status"]);
+
+            Add(direct.Item1, "Direct Vendor " + Run);
+            Assert.Equal("Pushed to mivivo queue", (string)Find(direct.Item1, "Direct Vendor " + Run)["status"]);
+        }
+
         [Fact]
         public void Upload_AddsVendorsWithTheirAccountsAndRefusesAnUnknownCustomer()
         {
