@@ -16,8 +16,9 @@
 --   once approved (review 2, 5, 6, 8, 9) and active (accountstatus 1, else 0).
 --
 -- Customers (customermaster, db/30_customers.sql), branches (branchmaster, db/30_customers.sql),
--- ULBs (ulbmaster, db/35_ulbs.sql) and the LGD lookups with their procedures (districtlgd,
--- GetStateCodeList and the like, db/52_beneficiaries.sql) are read here; PL/pgSQL bodies bind late.
+-- ULBs (ulbmaster, db/35_ulbs.sql) and the LGD districts (lgddistrictcode, db/30_customers.sql)
+-- are read here. The LGD lookups of the account form (GetStateCodeList, GetDistrictCodeList,
+-- GetBlockCodeList, ...) are the procedures of db/30_customers.sql and db/52_beneficiaries.sql.
 
 -- ---------------------------------------------------------------------------------------------
 -- Tables
@@ -332,14 +333,19 @@ begin
     return next c2;
 end $$;
 
--- UDPGetIndentAccountMaster: the accounts of the ULB that an indent (a ULB fund request) is for.
+-- UDPGetIndentAccountMaster: the accounts an indent (a fund disbursement request, saved by the
+-- account-link area in funddisbursement) moves money from and to; none while that table is missing.
 create or replace function udpgetindentaccountmaster(v_fundid int) returns setof refcursor
 language plpgsql as $$
 declare c refcursor;
 begin
-    open c for execute 'select * from (' || lms_accountselect() || ') l
-        where l."ULBID" = (select ulbid from ulbfundrequest where fundid = $2) order by sortdate desc'
-        using null::int, v_fundid;
+    if to_regclass('funddisbursement') is null then
+        open c for execute 'select * from (' || lms_accountselect() || ') l where false' using null::int;
+    else
+        open c for execute 'select * from (' || lms_accountselect() || ') l
+            where l."AccountId" in (select unnest(array[fromaccountid, toaccountid]) from funddisbursement where id = $2)
+            order by l."AccountId"' using null::int, v_fundid;
+    end if;
     return next c;
 end $$;
 
@@ -565,6 +571,18 @@ begin
                     then 1 else 0 end as result;
 end $$;
 
+-- '1' when the account is in an account link structure (the account-link area's
+-- accountlinkrelation), else '0'.
+create or replace function udpisaccountusedinaccountlinkmaster(v_accountid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare used boolean := false;
+begin
+    if to_regclass('accountlinkrelation') is not null then
+        execute 'select exists (select 1 from accountlinkrelation where accountid = $1)' into used using v_accountid;
+    end if;
+    open v_cursor for select case when used then '1' else '0' end as result;
+end $$;
+
 -- Count of SNA accounts (the state has one single nodal account).
 create or replace function verifysinglesnaaccount(v_cursor inout refcursor) language plpgsql as $$
 begin
@@ -666,7 +684,7 @@ end $$;
 -- The district of an LGD district code; no row for an unknown code.
 create or replace function getdistrictname(v_dstcd text, v_cursor inout refcursor) language plpgsql as $$
 begin
-    open v_cursor for select districtname from districtlgd where districtlgdcode::text = trim(v_dstcd);
+    open v_cursor for select districtname from lgddistrictcode where districtlgdcode::text = trim(v_dstcd);
 end $$;
 
 -- ---------------------------------------------------------------------------------------------
@@ -818,7 +836,8 @@ begin
         select case when b.isnew then 'Branch saved successfully' else 'Branch already exists' end as "Message",
                br.branchid as "CurrentBranchId", coalesce(s.statename, p_state) as "State",
                coalesce(br.district, p_district) as "District", br.stateid as "StateId",
-               (select d.districtlgdcode from districtlgd d where lower(d.districtname) = lower(br.district) limit 1) as "DistrictId",
+               (select d.districtlgdcode from lgddistrictcode d where lower(d.districtname) = lower(br.district)
+                 order by d.districtlgdcodeid limit 1) as "DistrictId",
                br.branchname as "BranchName"
           from branchmaster br left join statemaster s on s.stateid = br.stateid
          where br.branchid = b.branchid;

@@ -643,8 +643,8 @@ namespace LMSBankApi.OracleServices
                     CommanCls.informationLog("AdminPayeeMasterApiController", "UpdateImportData", "SP UDPUpdateImportData", "Step 2");
                     bool opened = conn.State != ConnectionState.Open;
                     if (opened) conn.Open();
-                    try { ClsOracleDataBase.ExecuteNonQueryTransaction("UDPUpdateImportData", cmd, conn, tran); }
-                    finally { if (opened) conn.Close(); }
+                    ClsOracleDataBase.ExecuteNonQueryTransaction("UDPUpdateImportData", cmd, conn, tran);
+                    if (opened) conn.Close();
                }
                catch (Exception e)
                {
