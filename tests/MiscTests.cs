@@ -404,7 +404,7 @@ namespace LMSBankApi.Tests
             int account = Convert.ToInt32(UserDb.Scalar("insert into accountmaster (accountname, accountnumber, customerid, accountstatus, reviewstatus) values (:0, :1, :2, 1, 2) returning accountid",
                                                         LoginUserFixture.Stored("Agency account"), stored, customer));
             UserDb.Scalar("insert into accountmaster (accountname, accountnumber, customerid, accountstatus, reviewstatus) values (:0, :1, :2, 1, 1) returning accountid",
-                          LoginUserFixture.Stored("Pending account"), stored + "x", customer);
+                          LoginUserFixture.Stored("Pending account"), LoginUserFixture.Stored("5001" + Run.Substring(Run.Length - 8)), customer);
             var dec = new LMSBankApi.DAL.clsEncr();
 
             Assert.Contains(Api.Get("/api/AgencyWiseDetailsApi/GetCustomerListForAgencyWiseDetails?UserId=" + Enc(1)), c => dec.DecryptStringAES((string)c["CustPkId"]) == customer.ToString());
@@ -434,6 +434,20 @@ namespace LMSBankApi.Tests
                 UserDb.Scalar("delete from usercustomermapping where userid = :0 returning userid", user);
                 UserDb.Scalar("delete from usermaster where userid = :0 returning userid", user);
             }
+        }
+    
+
+        [Fact]
+        public void FileUpload_AFileThatIsNoSheetIsSetAsideAndMarkedFailed()
+        {
+            int customer = MappedCustomer();
+            string stored = PostFile("broken_" + Run + ".xlsx", System.Text.Encoding.UTF8.GetBytes("not a sheet"));
+            var upload = Api.Get("/api/MiscellaneousApi/GetAndInsertImportFileData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&CustId=" + Enc(customer)
+                                 + "&SchemeId=&BillId=&pageNo=1&repaireFile=0")["importedData"].First();
+            Assert.Equal(stored, (string)upload["fileName"]);
+            Assert.Equal("Failed", (string)upload["status"]);
+            Assert.False(string.IsNullOrEmpty((string)upload["failureDetail"]));
+            Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../App_Data/files/error", stored)));
         }
     }
 }
