@@ -753,6 +753,15 @@ begin
          order by r.scaclinkrelationid;
 end $$;
 
+-- UDPGetUserTransactionLimit (UserMasterOrclBAL.GetUserTransactionLimit, read by the scheme sweep):
+-- the most one transfer of the user may move; 0 for no limit.
+create or replace function udpgetusertransactionlimit(v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select coalesce((select transactionlimit from usermaster where userid = v_userid), 0) as "TransactionLimit";
+end $$;
+
 create or replace function updateschemesweepmaster(v_userid int, v_sclinkid int, v_cursor inout refcursor)
 language plpgsql as $$
 declare
