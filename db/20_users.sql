@@ -600,12 +600,12 @@ begin
     open v_cursor for select v_result as "Result";
 end $$;
 
--- The "password changed" SMS. MOBILE_NO is the stored (encrypted) mobile number.
+-- The "password changed" SMS. MOBILE_NO is the mobile number in plain text, for the SMS.
 create or replace function generateresetpasswordsms(v_userid int, v_cursor inout refcursor)
 language plpgsql as $$
 begin
     open v_cursor for
-        select u.mobilenumber as "MOBILE_NO",
+        select lms_acl_plain(u.mobilenumber) as "MOBILE_NO",
                'Your GFMS password was changed on ' || to_char(coalesce(u.passcreationdate, localtimestamp), 'DD-MM-YYYY HH24:MI')
                || '. If you did not do this, please contact your branch.' as "MESSAGE"
         from usermaster u where u.userid = v_userid and u.isdelete = 0 and u.mobilenumber is not null;

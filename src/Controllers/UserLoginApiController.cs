@@ -259,7 +259,7 @@ namespace LMSBankApi.Controllers
 
                 if (dtOtpData != null && dtOtpData.Rows.Count > 0)
                 {
-                    string mobilenumber = dtOtpData.Rows[0]["MOBILE_NO"].ToString().Trim() ?? "";
+                    string mobilenumber = clsEnc.Decrypt(dtOtpData.Rows[0]["MOBILE_NO"].ToString().Trim()) ?? "";
                     string smsmessage = dtOtpData.Rows[0]["MESSAGE"].ToString().Trim() ?? "";
 
                     bool isdevmode = Convert.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["isDevMode"] ?? "true");
