@@ -446,7 +446,8 @@ begin
            c.createdby, c.updatedby, c.createddate, lms_username(c.createdby), c.updateddate,
            lms_username(c.updatedby), c.reviewstatus, c.sweepexecutionapproval,
            c.funddisbursementapproval, 0, ''::text, lms_customerrequesttype(c.reviewstatus),
-           c.reasonnarration::text, null::text,
+           c.reasonnarration::text,
+           (select h.schemename::text from schemeheadmaster h where h.schemeheadid = c.schemeheadid),
            coalesce((select d.dscstatus from lms_customerdscstatus(c.custpkid) d), 'Not Enrolled'),
            coalesce((select d.reviewstatus::text from lms_customerdscstatus(c.custpkid) d), ''),
            c.customertype::text, c.modeltype::text, c.transactionprocess, c.intiatingpartyid::text,
@@ -902,7 +903,7 @@ insert into lgdstatecode (statelgdcodeid, statename, statelgdcode) values
     (1, 'Maharashtra', 27), (2, 'Gujarat', 24), (3, 'Karnataka', 29)
 on conflict do nothing;
 insert into lgddistrictcode (districtlgdcodeid, districtname, districtlgdcode, statelgdcode) values
-    (1, 'Mumbai', 482, 27), (2, 'Pune', 519, 27), (3, 'Nagpur', 518, 27),
+    (1, 'Mumbai', 482, 27), (2, 'Pune', 490, 27), (3, 'Nagpur', 505, 27),
     (4, 'Ahmedabad', 438, 24), (5, 'Surat', 466, 24), (6, 'Bengaluru Urban', 572, 29)
 on conflict do nothing;
 select setval('lgdstatecode_statelgdcodeid_seq', greatest((select max(statelgdcodeid) from lgdstatecode), 1));
@@ -945,20 +946,16 @@ language sql stable as $$
                    where table_schema = current_schema() and table_name = p_table and column_name = p_column)
 $$;
 
--- The scheme heads of a customer (GetSchemeNameList). Scheme heads are saved by the scheme area
--- (db/45); until its table schemeheadmaster (schemeheadid, schemename[, customerid]) exists the
--- list is empty.
+-- The scheme heads a customer may take (GetSchemeNameList): the active ones (schemeheadmaster of
+-- the schemes' area, db/45_schemes.sql) and the customer's own.
 create or replace function getallschemes(v_custid int, v_cursor inout refcursor)
 language plpgsql as $$
 begin
-    if lms_hascolumn('schemeheadmaster', 'schemeheadid') and lms_hascolumn('schemeheadmaster', 'schemename') then
-        open v_cursor for execute format(
-            'select schemeheadid as "SCHEMEHEADID", schemename as "SCHEMENAME" from schemeheadmaster where %s order by schemename',
-            case when lms_hascolumn('schemeheadmaster', 'customerid') then 'customerid = $1' else '$1 is not null or true' end)
-        using v_custid;
-    else
-        open v_cursor for select null::int as "SCHEMEHEADID", null::text as "SCHEMENAME" where false;
-    end if;
+    open v_cursor for
+        select h.schemeheadid as "SCHEMEHEADID", h.schemename as "SCHEMENAME" from schemeheadmaster h
+        where h.isdelete = 0
+          and (h.status = 1 or h.schemeheadid = (select c.schemeheadid from customermaster c where c.custpkid = v_custid))
+        order by h.schemename;
 end $$;
 
 -- The limit ledger (GetLimitLedger): the limits configured for customers, newest first, with the

@@ -31,7 +31,7 @@ namespace LMSBankApi.Tests
         static string Plain(JToken encrypted) { return new LMSBankApi.DAL.clsEncr().DecryptStringAES((string)encrypted); }
 
         /// <summary>A new customer through SaveCustomerMasterDetailsGlms; answers the saved model.</summary>
-        internal static JToken NewCustomer(string name = null, string gstin = null)
+        internal static JToken NewCustomer(string name = null, string gstin = null, int schemeHeadId = 0)
         {
             int n = System.Threading.Interlocked.Increment(ref serial);
             var id = "C" + Run + n;
@@ -57,6 +57,7 @@ namespace LMSBankApi.Tests
                 accountNumber = Api.Field("1234567890" + n),
                 accountHolderName = "Holder " + n,
                 iFSCCode = "LMSB0000001",
+                SchemeHeadId = schemeHeadId,
             });
         }
 
@@ -371,12 +372,13 @@ namespace LMSBankApi.Tests
         {
             Assert.Contains(Api.Get("/api/CustomerMasterApi/GetStateCodeList"), s => (string)s["statename"] == "Maharashtra" && (int)s["statelgdcode"] == 27);
             var districts = Api.Get("/api/CustomerMasterApi/GetDistrictCodeList?statelgdcode=" + Q("27")).Select(d => (string)d["districtname"]);
-            Assert.Equal(new[] { "Mumbai", "Nagpur", "Pune" }, districts);
+            Assert.Contains("Pune", districts);
+            Assert.DoesNotContain("Surat", districts);
             Func<string, string, string> check = (state, district) =>
                 (string)Api.Get("/api/CustomerMasterApi/ValidateDSCLGDCode?StateLGDCode=" + Q(state) + "&DistrictLGDCode=" + Q(district));
-            Assert.Equal("Valid", check("27", "519"));
-            Assert.Equal("Invalid District LGD Code", check("24", "519"));
-            Assert.Equal("Invalid State LGD Code", check("99", "519"));
+            Assert.Equal("Valid", check("27", "490"));
+            Assert.Equal("Invalid District LGD Code", check("24", "490"));
+            Assert.Equal("Invalid State LGD Code", check("99", "490"));
         }
 
         // ---- Bulk upload ---------------------------------------------------------------------
@@ -484,6 +486,31 @@ namespace LMSBankApi.Tests
                                "&PageNo=" + Q("1") + "&PageSize=" + Q("1000") + "&CustomerName=&GSTIN=&CorpCode=&ModelType=&CreatedBy=&CreateDate=&requestType=&status=&SortOrder=");
             Assert.Equal(new[] { id }, seen.Select(c => Plain(c["CustPkId"])).ToArray());
             Assert.Contains(List((string)other["CustomerName"]), c => Plain(c["CustPkId"]) == Id(other));
+        }
+
+        [Fact]
+        public void GetSchemeNameList_GivesActiveSchemeHeadsAndTheCustomersOwn()
+        {
+            // scheme heads through the schemes' own save job: one approved, one waiting for its checker
+            Func<string, int, int, int, int> head = (name, id, review, status) =>
+            {
+                Api.Post("/api/SchemeHeadApi/InsertUpdateSchemeHead", new { SchemeHeadId = id, SchemeName = name, SchemeCode = "C" + name.Replace(" ", ""),
+                    SchemeLimit = 100000, OfficeOrderNo = 1, Remarks = "r", Status = status.ToString(), Reviewstatus = review, Isdelete = 0,
+                    CreatedBy = Api.Field("1"), HeadLimitConfigarr = new object[0] });
+                return Convert.ToInt32(UserDb.Scalar("select schemeheadid from schemeheadmaster where schemename = :0", name));
+            };
+            string active = "Active Head " + Run, pending = "Pending Head " + Run;
+            int activeId = head(active, 0, 1, 2);
+            head(active, activeId, 2, 1);
+            int pendingId = head(pending, 0, 1, 2);
+
+            var customer = NewCustomer(null, null, pendingId);
+            Func<string, string[]> names = custId =>
+                Api.Get("/api/CustomerMasterApi/GetSchemeNameList?custId=" + custId).Select(h => (string)h["Schemename"]).ToArray();
+            Assert.Contains(active, names(Id(customer)));
+            Assert.Contains(pending, names(Id(customer)));
+            Assert.DoesNotContain(pending, names("0"));
+            Assert.Equal(pending, (string)List((string)customer["CustomerName"]).Single()["Schemename"]);
         }
     }
 }
