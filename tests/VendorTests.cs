@@ -15,6 +15,8 @@ namespace LMSBankApi.Tests
         public static readonly string Run = DateTime.Now.Ticks.ToString().Substring(8);
         static int serial;
 
+        public static readonly string Pune = (string)Api.Get("/api/VndrApi/GetDistrictCodeList?statelgdcode=27").First(d => (string)d["districtname"] == "Pune")["districtlgdcode"];
+
         public static string E(string plain) { return Uri.EscapeDataString(Enc.EncryptStringAES(plain)); }
         public static string D(JToken cipher) { return Enc.DecryptStringAES((string)cipher); }
 
@@ -63,7 +65,7 @@ namespace LMSBankApi.Tests
                 BeneficiaryId = id, CustomerId = customerId.ToString(), CustomerName = "Customer " + customerId,
                 BeneficiaryTitle = "M/s", BeneficiaryName = name, Gender = "M", BirthDate = "1985-03-04",
                 MobileNumber = "9876501234", Email = "vendor@example.com", BankName = "State Bank", IFSCCode = "SBIN0000300",
-                BankAccountNumber = account, AadharNumber = "123412341234", StateLGDCode = "27", DistrictLGDCode = "490",
+                BankAccountNumber = account, AadharNumber = "123412341234", StateLGDCode = "27", DistrictLGDCode = VendorData.Pune,
                 BlockLGDCode = "4327", PanchayatLGDCode = "180001", PinCode = "411001", Address = "2 Market Road",
                 IsActive = "1", loggedInUser = Api.Field("1")
             });
@@ -179,7 +181,7 @@ namespace LMSBankApi.Tests
             {
                 CustomerName = customer.Item2, BeneficiaryTitle = "M/s", BeneficiaryName = n, Gender = gender, BirthDate = "04-03-1985",
                 Email = "", BankName = "State Bank", IFSCCode = "SBIN0000300", BankAccountNumber = account, AadharNumber = "",
-                MobileNumber = "9876501234", StateLGDCode = "27", DistrictLGDCode = "490", Address = "3 Lane", PinCode = "411001"
+                MobileNumber = "9876501234", StateLGDCode = "27", DistrictLGDCode = VendorData.Pune, Address = "3 Lane", PinCode = "411001"
             };
             string header = Uri.EscapeDataString("Customer Name,Beneficiary Name,Gender,Bank Name,IFSC Code,Bank Account Number,Mobile Number,State Code,District Code");
             string query = "UploadBeneficiaryFromService?headerColumns=" + header + "&UserId=1&FileName=vendorup.xlsx&importId=";
@@ -210,7 +212,7 @@ namespace LMSBankApi.Tests
                 userId = Api.Field("1"), Action = action, VendorId = id, CustomerId = customerId, Id = "", Cd = "", MIVIVOId = "",
                 NmRegLang = name, Tp = "O", BirthDt = "1980-06-07", ReltnCd = "N", ReltnNm = "", SOSE = "", GSTNb = "27ABCDE1234F1Z5",
                 PANNb = "ABCDE1234F", SrvcTaxNb = "", TINNb = "", TANNb = "", AdrLine1 = "4 Ring Road", AdrLine2 = "", AdrLine3 = "",
-                CityNm = "Pune", CtryCd = "91", PrvcCd = "27", DstCd = "490", PstCd = "411001", MobNb = "9876512345", PhneNb = "",
+                CityNm = "Pune", CtryCd = "91", PrvcCd = "27", DstCd = VendorData.Pune, PstCd = "411001", MobNb = "9876512345", PhneNb = "",
                 EmailAdr = "", status = status, prevstatus = status, PageNo = 1, PageSize = 50, filterNmRegLang = action == "get" ? name : null,
                 FinInstnId = accounts ?? new[] { new { FinInstnIdId = 0, BBAN = "4440" + Run, AcctActn = "A", BICFI = "LMS Bank", BrnchId = "LMSB0000002" } }
             };
@@ -236,7 +238,7 @@ namespace LMSBankApi.Tests
             var stages = Api.Get(Vndr + "GetWorkflowStageNames?moduleName=Vendor").Select(s => (string)s).ToList();
             Assert.Equal(new[] { "Approved", "Rejected" }, stages.Skip(stages.Count - 2));
             Assert.Contains(Api.Get(Vndr + "GetStateCodeList"), s => (string)s["statename"] == "Maharashtra");
-            Assert.Contains(Api.Get(Vndr + "GetDistrictCodeList?statelgdcode=27"), d => (int)d["districtlgdcode"] == 490);
+            Assert.Contains(Api.Get(Vndr + "GetDistrictCodeList?statelgdcode=27"), d => (string)d["districtname"] == "Nagpur");
             Assert.Equal(1, (int)Api.Post(Vndr + "valiDateIFSC?IFSC=LMSB0000002", null));
             Assert.Equal(0, (int)Api.Post(Vndr + "valiDateIFSC?IFSC=ZZZZ0000000", null));
         }
@@ -281,6 +283,9 @@ namespace LMSBankApi.Tests
             Assert.Equal("Rejected", (string)Decide(no, "R").Single()["status"]);
             Assert.Empty(Decide(no, "A"));
             Assert.Equal("Rejected", (string)Find(customer.Item1, "No Vendor " + Run)["status"]);
+
+            Assert.Empty(Api.Post(Vndr + "Execute?userId=" + E("1") + "&selectedIds=AllUnchecked," + yes, new { BirthDt = "", PageNo = 1, PageSize = 50 }));
+            Assert.Equal("Pending Approval", (string)Find(customer.Item1, "Yes Vendor " + Run)["status"]);  // only approved vendors are registered
 
             Decide(yes, "A");
             var pushed = Find(customer.Item1, "Yes Vendor " + Run);
@@ -338,7 +343,7 @@ namespace LMSBankApi.Tests
             {
                 isVendorExist = "No", MIVIVOId = "", CustomerName = c, NmRegLang = name, Tp = "O", BirthDt = "", ReltnCd = "N", ReltnNm = "",
                 SOSE = "", GSTNb = "", PANNb = "ABCDE1234F", SrvcTaxNb = "", TINNb = "", TANNb = "", AdrLine1 = "5 Hill Road", AdrLine2 = "",
-                AdrLine3 = "", CityNm = "Pune", CtryCd = "91", PrvcCd = "27", DstCd = "490", PstCd = "411001", MobNb = "", PhneNb = "", EmailAdr = ""
+                AdrLine3 = "", CityNm = "Pune", CtryCd = "91", PrvcCd = "27", DstCd = VendorData.Pune, PstCd = "411001", MobNb = "", PhneNb = "", EmailAdr = ""
             };
             string query = "UploadVndrFromService?headerColumns=CustomerName,VendorName,VendorType&accountHeaderColumns=VendorName,AccountNumber"
                 + "&UserId=1&FileName=vendors.xlsx&finInstnIdXmls[0].NmRegLang=" + Uri.EscapeDataString(name)
