@@ -355,9 +355,15 @@ namespace LMSBankApi.Tests
             Assert.Equal("4450" + Run, (string)added["FinInstnId"].Single()["BBAN"]);
             Assert.Equal("Processed", (string)UserDb.Scalar("select status from importdetails where importid = :0", importId));
 
-            var refused = (string)Api.Post(Vndr + query + "0", new[] { row("Nobody " + Run) })["m_StringValue"];
+            stored = VendorData.PostFile(Vndr + "PostFile", "vendors.xlsx");
+            importId = (int)Api.Get(Vndr + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored)).First()["ImportId"];
+            var refused = (string)Api.Post(Vndr + query + importId, new[] { row("Nobody " + Run) })["m_StringValue"];
             Assert.StartsWith("Red,@Records 0 / 1 imported", refused);
             Assert.Contains("2 Customer is Invalid.", refused);
+            var import = UserDb.Row("select status, failuredetail from importdetails where importid = :0", importId);
+            Assert.Equal("Processed with errors", (string)import["status"]);
+            string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+            Assert.Contains("2 Customer is Invalid.", File.ReadAllText(Path.Combine(root, (string)import["failuredetail"])));
         }
 
         [Fact]
