@@ -334,18 +334,14 @@ begin
 end $$;
 
 -- UDPGetIndentAccountMaster: the accounts an indent (a fund disbursement request, indentmaster of
--- db/42_account_links.sql) moves money from and to; none while that table is missing.
+-- db/42_account_links.sql) moves money from and to.
 create or replace function udpgetindentaccountmaster(v_fundid int) returns setof refcursor
 language plpgsql as $$
 declare c refcursor;
 begin
-    if to_regclass('indentmaster') is null then
-        open c for execute 'select * from (' || lms_accountselect() || ') l where false' using null::int;
-    else
-        open c for execute 'select * from (' || lms_accountselect() || ') l
-            where l."AccountId" in (select unnest(array[fromaccountid, toaccountid]) from indentmaster where indentid = $2)
-            order by l."AccountId"' using null::int, v_fundid;
-    end if;
+    open c for execute 'select * from (' || lms_accountselect() || ') l
+        where l."AccountId" in (select unnest(array[fromaccountid, toaccountid]) from indentmaster where indentid = $2)
+        order by l."AccountId"' using null::int, v_fundid;
     return next c;
 end $$;
 
@@ -571,16 +567,14 @@ begin
                     then 1 else 0 end as result;
 end $$;
 
--- '1' when the account is in an account link structure (accountlinkrelation of
--- db/42_account_links.sql, which gives this procedure its own body), else '0'.
+-- 1 when a live account link structure (db/42_account_links.sql) holds the account, else 0.
 create or replace function udpisaccountusedinaccountlinkmaster(v_accountid int, v_cursor inout refcursor)
 language plpgsql as $$
-declare used boolean := false;
 begin
-    if to_regclass('accountlinkrelation') is not null then
-        execute 'select exists (select 1 from accountlinkrelation where accountid = $1)' into used using v_accountid;
-    end if;
-    open v_cursor for select case when used then '1' else '0' end as result;
+    open v_cursor for
+        select case when exists (select 1 from accountlinkrelation r join accountlinkmaster l on l.aclinkid = r.aclinkid
+                                  where r.accountid = v_accountid and l.isdelete = 0 and l.refaclinkid is null)
+                    then 1 else 0 end as "IsUsed";
 end $$;
 
 -- Count of SNA accounts (the state has one single nodal account).

@@ -232,6 +232,18 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void IndentListsTheAccountsItMovesMoneyBetween()
+        {
+            string from = Create("Indent From " + seq, NewNumber()), to = Create("Indent To " + seq, NewNumber());
+            // no job of the application makes an indent: one is written as its form would
+            int indent = Convert.ToInt32(UserDb.Row("insert into indentmaster (customerid, fromaccountid, toaccountid, amount, createdby) " +
+                                                    "values (3707, :0, :1, 100, 1) returning indentid", int.Parse(from), int.Parse(to))[0]);
+            var ids = Api.Get(Base + "GetIndentAccountList?IndentId=" + Q(indent.ToString())).Select(a => (string)a["AccountId"]);
+            Assert.Equal(new[] { from, to }, ids);
+            Assert.Empty(Api.Get(Base + "GetIndentAccountList?IndentId=" + Q("0")));
+        }
+
+        [Fact]
         public void LookupsOfTheAccountForm()
         {
             Assert.Contains(Api.Get(Base + "GetAcccountType"), t => (string)t["AccountTypeName"] == "Saving A/c");
@@ -242,7 +254,7 @@ namespace LMSBankApi.Tests
             Assert.NotEmpty(Api.Get(Base + "GetTehsilCode"));
             Assert.Equal(0, (int)Api.Get(Base + "GetAcccountProperties?id=0")["AcPropertyId"]);
             Assert.Contains("Approved", Api.Get(Base + "GetWorkflowStageNames?moduleName=" + Q("Account Master")).Select(n => (string)n));
-            Assert.Empty(Api.Get(Base + "GetIndentAccountList?IndentId=" + Q("0")));
+
         }
 
         [Fact]
