@@ -629,18 +629,13 @@ begin
          where l.schacclinkid = v_scaccountid and l.updateddate is not null;
 end $$;
 
--- GetStructorType: the transfer kinds of the links (accountlinkstructure of the account-link area,
--- db/42_account_links.sql; none until it is loaded).
+-- GetStructorType: the transfer kinds of the links (accountlinkstructure, db/42_account_links.sql).
 create or replace function getstructortype() returns setof refcursor
 language plpgsql as $$
 declare
     c refcursor;
 begin
-    if to_regclass('accountlinkstructure') is null then
-        open c for select null::int as "Strid", null::text as "StrName" where false;
-    else
-        open c for execute 'select structureid as "Strid", structurename as "StrName" from accountlinkstructure order by structureid';
-    end if;
+    open c for select structureid as "Strid", structurename as "StrName" from accountlinkstructure order by structureid;
     return next c;
 end $$;
 

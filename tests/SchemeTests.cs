@@ -198,7 +198,7 @@ namespace LMSBankApi.Tests
             int root = NewAccount(), child = NewAccount();
             var parents = Api.Get(Sm + "GetAcccountListForSchemeParentAccount?UserId=" + Q("1") + "&CustomerId=")["AccountsList"];
             Assert.Contains(parents, a => Plain(a["AccountId"]) == root.ToString());
-            Assert.IsType<JArray>(Api.Get(Sm + "GetStructorType"));
+            Assert.Contains(Api.Get(Sm + "GetStructorType"), t => (int)t["StructorId"] == 2 && (string)t["StructorName"] == "NEFT");
 
             var saved = SaveTree(0, customer, scheme, 1, Tree(root, child));
             Assert.Equal("Scheme account link saved successfully", (string)saved["msg"]);
@@ -270,6 +270,65 @@ namespace LMSBankApi.Tests
                         link, child));
                 }
             }
+        }
+
+        /// <summary>An approved account that the bank knows with this balance; answers its id.</summary>
+        static int BankAccount(decimal balance)
+        {
+            string number = "7" + (++seq).ToString("D11");
+            UserDb.Row("insert into finaclegam (foracid, acct_name, clr_bal_amt, ifsc_code) values (:0, :1, :2, 'LMSB0000001')", number, "Scheme Sweep " + seq, balance);
+            var saved = (JObject)Api.Post("/api/AccountMasterApi/AddEditAccount", new
+            {
+                AccountId = "0", AccountName = Name("Scheme Sweep Ac"), AccountNumber = number, AccountType = "SavingAccount",
+                BranchName = "1", AccountStatus = "1", ContactPerson = "Ravi Kumar", MobileNumber = "9876543210",
+                EmailId = "ravi@example.com", MIVIVOAccountType = "SNA", CurrencyCode = "INR", userId = F("1")
+            });
+            string id = (string)saved["AccountId"];
+            Api.Get("/api/AccountMasterApi/BulkAuthorize?UserId=" + Q("1") + "&accountId=" + Q(id) + "&ReviewStatus=" + Q("1") + "&Status=" + Q("1"));
+            return int.Parse(id);
+        }
+
+        /// <summary>The sweep properties of the accounts, through an account link of the account-link jobs.</summary>
+        static void SweepProperties(int customer, int parent, int child, string method, double childAmount)
+        {
+            var link = Api.Post("/api/AccountMasterApi/AccountLink", new
+            {
+                AccLink = new { AclinkId = "0", CustomerId = customer.ToString(), OutputJson = "{}", AccLinkName = Name("Scheme props"), status = "1",
+                                Comments = "", Oldcomment = "", UserId = F("1"), StructorId = 1, Priority = 3, oldAccStatus = "1",
+                                stageWorkFlowName = "", moduleName = "Account Link" },
+                AccLinkDetails = new[] { new { AcLinkRelationId = 0, AccountId = parent, ParentId = -1, BlockId = 1 },
+                                         new { AcLinkRelationId = 0, AccountId = child, ParentId = 1, BlockId = 2 } }
+            });
+            int linkId = int.Parse(Plain(link["AccLink"]["AclinkId"]));
+            foreach (var node in new[] { new { Account = parent, Method = method, Amount = 0.0 }, new { Account = child, Method = "", Amount = childAmount } })
+            {
+                int relation = Convert.ToInt32(UserDb.Scalar("select aclinkrelationid from accountlinkrelation where aclinkid = :0 and accountid = :1 and isedited = 0", linkId, node.Account));
+                Api.Post("/api/AccountMasterApi/AddAccountProperties", new
+                {
+                    AcPropertyId = 0, AcLinkRelationId = relation, AccountType = "Child", SweepMethod = node.Method, FixedSweepAmount = node.Amount,
+                    TargetBalanceAmount = node.Amount, Frequency = "Daily", FrequencyDay = "", FrequencyTime = "", SweepPriority = 1,
+                    SweepDirection = "One-way (child to parent)", ReverseSweep = false, TriggerPoint = "MOD", SweepStatus = true, UserId = F("1"), StructorId = 1
+                });
+            }
+        }
+
+        static decimal Balance(int account) { return Convert.ToDecimal(UserDb.Scalar("select currentbalance from accountmaster where accountid = :0", account)); }
+
+        [Fact]
+        public void Sweep_MovesTheChildsFixedAmountFromTheParentWithinTheUsersLimit()
+        {
+            int customer = NewCustomer(true), scheme = NewScheme(Name("Scheme Swept"), customer);
+            int parent = BankAccount(1000), child = BankAccount(50);
+            SweepProperties(customer, parent, child, "Fixed Sweep", 300);
+            int link = (int)SaveTree(0, customer, scheme, 1, Tree(parent, child))["SchemeAccountLink"]["SchemeAclinkId"];
+            Func<string, string> sweep = user => (string)Api.Get(Sm + "SweepOnSchemeAccounts?ScAclinkId=" + Q(link.ToString()) + "&UserId=" + Q(user) + "&SchemeId=" + Q(scheme.ToString()));
+
+            Assert.Equal("Sweep Execution Successful, please check sweep summary report for more detail.", sweep("1"));
+            Assert.Equal(700m, Balance(parent));
+            Assert.Equal(350m, Balance(child));
+            var swept = UserDb.Row("select t.amount, t.transactionstatus from schemesweeptracking t join schemesweepmaster m on m.sweepid = t.sweepid where m.schacclinkid = :0", link);
+            Assert.Equal(300m, Convert.ToDecimal(swept[0]));
+            Assert.Equal("S", (string)swept[1]);
         }
 
         [Fact]
