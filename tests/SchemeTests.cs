@@ -312,6 +312,23 @@ namespace LMSBankApi.Tests
             }
         }
 
+        /// <summary>A user through the user form with this transaction limit; answers its id.</summary>
+        static string UserWithLimit(string limit)
+        {
+            string tag = (++seq).ToString();
+            var saved = Api.Post("/api/UserMasterApi/SaveUserMasterDetails", new JObject
+            {
+                ["UserId"] = "0", ["RoleId"] = new JArray(new JObject { ["RoleId"] = "1" }), ["UserName"] = "Sc" + tag, ["FirstName"] = "Sc" + tag,
+                ["MiddleName"] = "", ["LastName"] = "Schemer", ["Password"] = "Welcome@123", ["Gender"] = "F", ["BirthDate"] = "1990-05-01",
+                ["EmailId"] = "sc" + tag + "@schemes.test", ["EmailId2"] = "", ["AdUserId"] = "", ["MobileNumber"] = "7" + tag.Substring(tag.Length - 9),
+                ["AltMobileNumber"] = "", ["TransactionLimit"] = limit, ["CountryId"] = 1, ["StateId"] = 1, ["CityId"] = 1, ["Pincode"] = "400001",
+                ["IsActive"] = "1", ["limit"] = "", ["UserType"] = "2", ["BankCorpUser"] = "0", ["BranchUser"] = "0", ["CreatedBy"] = F("1"),
+                ["UpdatedBy"] = F("1"), ["loggedInUser"] = F("1"), ["reviewStatus"] = 1, ["NetBankingLoginId"] = "", ["ULBID"] = "",
+                ["ULBChildID"] = "", ["EMPDESIGNATION"] = "Clerk", ["EMPGRADE"] = "A", ["AssociatedAcNoCustomer"] = new JArray()
+            });
+            return Plain(saved["UserId"]);
+        }
+
         static decimal Balance(int account) { return Convert.ToDecimal(UserDb.Scalar("select currentbalance from accountmaster where accountid = :0", account)); }
 
         [Fact]
@@ -329,6 +346,12 @@ namespace LMSBankApi.Tests
             var swept = UserDb.Row("select t.amount, t.transactionstatus from schemesweeptracking t join schemesweepmaster m on m.sweepid = t.sweepid where m.schacclinkid = :0", link);
             Assert.Equal(300m, Convert.ToDecimal(swept[0]));
             Assert.Equal("S", (string)swept[1]);
+
+            // a user whose transaction limit is below the fixed amount moves nothing
+            Assert.Equal("Sweep Execution Unsuccessful, please check sweep summary report for more detail.", sweep(UserWithLimit("200")));
+            Assert.Equal(700m, Balance(parent));
+            Assert.Equal("User Transaction limit exceeds", (string)UserDb.Scalar(
+                "select t.message from schemesweeptracking t join schemesweepmaster m on m.sweepid = t.sweepid where m.schacclinkid = :0 order by t.transactionid desc", link));
         }
 
         [Fact]
