@@ -412,7 +412,7 @@ language plpgsql stable as $$
 begin
     return query
     select u.userid, lms_userroles(u.userid), lms_userroles(u.userid), u.firstname, u.middlename, u.lastname,
-           u.firstname || ' ' || u.lastname, u.gender, u.email, u.email2, u.aduserid, u.mobilenumber,
+           coalesce(u.firstname, '') || ' ' || coalesce(u.lastname, ''), u.gender, u.email, u.email2, u.aduserid, u.mobilenumber,
            u.altmobilenumber, coalesce(u.countryid, 0), coalesce(u.stateid, 0), coalesce(u.cityid, 0),
            s.statename::text, c.cityname::text, u.isactive, u.address, u.altaddress, u.userlimit, u.birthdate, u.pincode,
            u.usertype, u.bankcorpuser, u.branchuser, null::text, u.transactionlimit,
@@ -421,7 +421,7 @@ begin
            lms_reviewgroup(u.reviewstatus), lms_requesttype(u.reviewstatus), u.createdby, u.updatedby,
            u.finacleuserid, u.associatedaccountnumber, u.userlocked, u.childuser, u.netbankingloginid,
            u.ismobileapp, u.userstatus, u.uddstatus, u.ulbid, u.ulbchildid, u.empdesignation, u.empgrade,
-           u.ulbids, u.usercreationfilename, u.usercreationfilepath, null::text, null::text,
+           u.ulbids, u.usercreationfilename, u.usercreationfilepath, um.ulbname::text, uc.name::text,
            case when u.isdormant = 1 or (p_dormantdays > 0 and u.lastlogindate < localtimestamp - make_interval(days => p_dormantdays))
                 then 1 else 0 end,
            u.ifsccode, u.isdelete
@@ -431,7 +431,9 @@ begin
     left join usermaster cu on cu.userid = u.createdby
     left join usermaster uu on uu.userid = u.updatedby
     left join customermaster cm on cm.custpkid = u.bankcorpuser
-    left join branchmaster bm on bm.branchid = u.branchuser;
+    left join branchmaster bm on bm.branchid = u.branchuser
+    left join ulbmaster um on um.id = u.ulbid
+    left join ulbchild uc on uc.id = u.ulbchildid;
 end $$;
 
 -- GetUserData: one page of users and their count (two result sets). v_userid > 0 gives that user.
@@ -507,6 +509,14 @@ create or replace function getconcatenatedusers(v_userid int, p_concatenated_ite
 language sql as $$
     select string_agg(customerid::text, ',' order by customerid) from usercustomermapping where userid = v_userid
 $$;
+
+-- UserMasterOrclBAL.GetUserTransactionLimit (the schemes' checks): the user's transaction limit.
+create or replace function udpgetusertransactionlimit(v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select coalesce((select transactionlimit from usermaster where userid = v_userid and isdelete = 0), 0) as "TransactionLimit";
+end $$;
 
 -- GetCreatedNUpdatedUserMaster: who made the user and when; when it was last changed.
 create or replace function getcreatednupdatedusermaster(v_userid int, v_cursor inout refcursor, v_cursor2 inout refcursor)
