@@ -15,7 +15,8 @@
 -- moves money down the tree (or up, for a parent overdrawn) in accountmaster.currentbalance and
 -- records its run (schemesweepmaster), each transfer (schemesweeptracking) and its interest.
 -- The sweep method and amounts of an account are its account properties (accountproperties,
--- db/40_accounts.sql).
+-- db/40_accounts.sql); the user's transaction limit is the users area's (UDPGetUserTransactionLimit,
+-- db/32_users.sql).
 --
 -- A scheme head (schemeheadmaster) is a government scheme with its code, limit and office order;
 -- its components (sub-schemes, limitheadcomponent) are the heads of its limits. The maker and the
@@ -746,15 +747,6 @@ begin
           left join lateral lms45_sweepprops(r.accountid) sp on true
          where r.schacclinkid = v_sclinkid
          order by r.scaclinkrelationid;
-end $$;
-
--- UDPGetUserTransactionLimit (UserMasterOrclBAL.GetUserTransactionLimit, read by the scheme sweep):
--- the most one transfer of the user may move; 0 for no limit.
-create or replace function udpgetusertransactionlimit(v_userid int, v_cursor inout refcursor)
-language plpgsql as $$
-begin
-    open v_cursor for
-        select coalesce((select transactionlimit from usermaster where userid = v_userid), 0) as "TransactionLimit";
 end $$;
 
 create or replace function updateschemesweepmaster(v_userid int, v_sclinkid int, v_cursor inout refcursor)
