@@ -289,7 +289,7 @@ namespace LMSBankApi.Tests
         }
 
         /// <summary>The sweep properties of the accounts, through an account link of the account-link jobs.</summary>
-        static void SweepProperties(int customer, int parent, int child, string method, double childAmount)
+        static void SweepProperties(int customer, int parent, int child, string method, double childAmount, double childPercent = 0)
         {
             var link = Api.Post("/api/AccountMasterApi/AccountLink", new
             {
@@ -300,13 +300,14 @@ namespace LMSBankApi.Tests
                                          new { AcLinkRelationId = 0, AccountId = child, ParentId = 1, BlockId = 2 } }
             });
             int linkId = int.Parse(Plain(link["AccLink"]["AclinkId"]));
-            foreach (var node in new[] { new { Account = parent, Method = method, Amount = 0.0 }, new { Account = child, Method = "", Amount = childAmount } })
+            foreach (var node in new[] { new { Account = parent, Method = method, Amount = 0.0, Percent = 0.0 },
+                                     new { Account = child, Method = "", Amount = childAmount, Percent = childPercent } })
             {
                 int relation = Convert.ToInt32(UserDb.Scalar("select aclinkrelationid from accountlinkrelation where aclinkid = :0 and accountid = :1 and isedited = 0", linkId, node.Account));
                 Api.Post("/api/AccountMasterApi/AddAccountProperties", new
                 {
                     AcPropertyId = 0, AcLinkRelationId = relation, AccountType = "Child", SweepMethod = node.Method, FixedSweepAmount = node.Amount,
-                    TargetBalanceAmount = node.Amount, Frequency = "Daily", FrequencyDay = "", FrequencyTime = "", SweepPriority = 1,
+                    FixedSweepPercentAmt = node.Percent, TargetBalanceAmount = node.Amount, Frequency = "Daily", FrequencyDay = "", FrequencyTime = "", SweepPriority = 1,
                     SweepDirection = "One-way (child to parent)", ReverseSweep = false, TriggerPoint = "MOD", SweepStatus = true, UserId = F("1"), StructorId = 1
                 });
             }
@@ -352,6 +353,19 @@ namespace LMSBankApi.Tests
             Assert.Equal(700m, Balance(parent));
             Assert.Equal("User Transaction limit exceeds", (string)UserDb.Scalar(
                 "select t.message from schemesweeptracking t join schemesweepmaster m on m.sweepid = t.sweepid where m.schacclinkid = :0 order by t.transactionid desc", link));
+        }
+
+        [Fact]
+        public void SweepByPercent_MovesTheChildsShareOfTheParentsBalance()
+        {
+            int customer = NewCustomer(true), scheme = NewScheme(Name("Scheme Percent"), customer);
+            int parent = BankAccount(2000), child = BankAccount(50);
+            SweepProperties(customer, parent, child, "Fixed Sweep Percent", 0, 10);
+            int link = (int)SaveTree(0, customer, scheme, 1, Tree(parent, child))["SchemeAccountLink"]["SchemeAclinkId"];
+            Assert.Equal("Sweep Execution Successful, please check sweep summary report for more detail.",
+                (string)Api.Get(Sm + "SweepOnSchemeAccounts?ScAclinkId=" + Q(link.ToString()) + "&UserId=" + Q("1") + "&SchemeId=" + Q(scheme.ToString())));
+            Assert.Equal(1800m, Balance(parent));
+            Assert.Equal(250m, Balance(child));
         }
 
         [Fact]
