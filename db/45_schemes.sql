@@ -785,7 +785,7 @@ $$;
 
 -- SchemeSweepOnAccounts: moves the amount of the sweep method from one account to the other: the
 -- child's fixed amount ("Fixed Sweep") or its percentage of the parent's balance ("Fixed Sweep
--- Percent").
+-- Percent"); the scheme's swept total (smsweepamount) grows by it.
 create or replace function schemesweeponaccounts(v_scaclinkid int, v_sweepmethod text, v_fromaccount int,
     v_toaccount int, v_isbalancepositive int, v_accountrelationid int, v_transactionid int) returns void
 language plpgsql as $$
@@ -806,6 +806,8 @@ begin
     update accountmaster set currentbalance = currentbalance + v_amount where accountid = v_toaccount;
     update schemesweeptracking set amount = v_amount, transactionstatus = 'S', message = 'Swept', updateddate = localtimestamp
      where transactionid = v_transactionid;
+    update schememaster set smsweepamount = smsweepamount + v_amount
+     where smschemeid = (select schemeid from schemeaccountlinkmaster where schacclinkid = v_scaclinkid);
 end $$;
 
 -- AddSchemeAccountSweepIntrest: interest at the given rate (percent) on the amount of a transfer.

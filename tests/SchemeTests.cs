@@ -347,6 +347,7 @@ namespace LMSBankApi.Tests
             var swept = UserDb.Row("select t.amount, t.transactionstatus from schemesweeptracking t join schemesweepmaster m on m.sweepid = t.sweepid where m.schacclinkid = :0", link);
             Assert.Equal(300m, Convert.ToDecimal(swept[0]));
             Assert.Equal("S", (string)swept[1]);
+            Assert.Equal("300.00", (string)Scheme(scheme)["SweepAmount"]);
 
             // a user whose transaction limit is below the fixed amount moves nothing
             Assert.Equal("Sweep Execution Unsuccessful, please check sweep summary report for more detail.", sweep(UserWithLimit("200")));
