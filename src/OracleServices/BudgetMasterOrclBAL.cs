@@ -403,7 +403,7 @@ namespace LMSBankApi.OracleServices
                 cmd.Parameters.Add("v_ReviewStatus", OracleDbType.Int32).Value = Convert.ToInt32(ReviewStatus);
                 cmd.Parameters.Add("v_cursor", OracleDbType.RefCursor).Direction = System.Data.ParameterDirection.Output;
                 CommanCls.informationLog("BudgetMasterOrclBAL", "DeletebudgetDataById", "SP DeletebudgetDataById", "Step 3");
-                DataTable dt = ClsOracleDataBase.GetDataTable("DeleteBranch", cmd, "delete");
+                DataTable dt = ClsOracleDataBase.GetDataTable("DeleteBudget", cmd, "delete");
                 msg = dt.Rows[0]["Message"].ToString();
 
             }
