@@ -693,7 +693,7 @@ begin
            w.isshgapplicable, coalesce(m.ulbname, w.ulb), w.ulbid, w.ulbchildid, w.shgid, null::text,
            w.workordercreateby, w.workorderapplicableby, lms35_statustype(w.status), w.reviewstatus,
            lms35_requesttype(w.reviewstatus), u.firstname, w.createdby, w.updatedby, w.createddate, w.updateddate,
-           w.wardid, wd.wardnumber::text, w.worktype, w.womendays, w.parentid, w.workorderstatus, w.startdate, w.enddate,
+           w.wardid, wd.wardname::text, w.worktype, w.womendays, w.parentid, w.workorderstatus, w.startdate, w.enddate,
            case when w.parentid is null and w.closeworkorder = 0 and w.amount > lms55_subtotal(w.workorderid) then 1 else 0 end,
            w.closeworkorder, w.remark, w.reason
       from workordermaster w

@@ -248,7 +248,7 @@ namespace LMSBankApi.Services
                 cmd = new OracleCommand();
                 cmd.Parameters.Add("v_WorkOrderId", OracleDbType.Int32).Value = WorkOrderId;
                 cmd.Parameters.Add("v_cursor", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
-                dt = ClsOracleDataBase.GetDataTable("GetBranchMaster", cmd, "branchMaster");
+                dt = ClsOracleDataBase.GetDataTable("GetWorkOrderById", cmd, "branchMaster");
                 if (dt.Rows.Count > 0)
                 {
                     workorder.WorkOrderId = dt.Rows[0]["WorkOrderId"].ToString();
@@ -318,7 +318,7 @@ namespace LMSBankApi.Services
                 }
 
                 cmd = new OracleCommand();
-                string workorderId;
+                string workorderId = "0";
                 // "0" marks a new work order.
                 if (workOrder.WorkOrderId != "0")
                 {
@@ -333,7 +333,7 @@ namespace LMSBankApi.Services
                 var woNumber = string.IsNullOrWhiteSpace(workOrder.SubWorkOrderNumber) ? workOrder.WorkOrderNumber : workOrder.SubWorkOrderNumber;
                 // A sub-order, meaning one with ParentId > 0, is always sent with id 0, so the
                 // procedure treats it as a new row. The parent link travels in p_ParentId instead.
-                cmd.Parameters.Add("p_WorkOrderId", OracleDbType.Int32).Value = workOrder.ParentId > 0 ? 0 : Convert.ToInt32( workOrder.WorkOrderId);
+                cmd.Parameters.Add("p_WorkOrderId", OracleDbType.Int32).Value = workOrder.ParentId > 0 ? 0 : Convert.ToInt32(workorderId);
                 cmd.Parameters.Add("p_WorkOrderNumber", OracleDbType.Varchar2).Value = woNumber;
                 cmd.Parameters.Add("p_Amount", OracleDbType.Varchar2).Value = workOrder.Amount;
                 cmd.Parameters.Add("p_SchemeId", OracleDbType.Varchar2).Value = workOrder.SchemeId;

@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace LMSBankApi.Tests
+{
+    /// <summary>Work orders and their sub work orders, lookups, export and letter files.</summary>
+    public class WorkOrderTests
+    {
+        static readonly string Run = DateTime.Now.Ticks.ToString();
+        static string Enc(string plain) { return Uri.EscapeDataString(Api.Field(plain)); }
+
+        static JToken Save(string id, string number, string amount, int ulbId, int? parentId = null, string subNumber = null, int review = 1, string wardId = "")
+        {
+            return Api.Post("/api/WorkOrderApi/SaveWorkOrderDetails", new
+            {
+                WorkOrderId = id, WorkOrderNumber = number, SubWorkOrderNumber = subNumber, Amount = amount, ULB = ulbId.ToString(),
+                ReviewStatus = review, WorkOrderStatus = "1", WorkOrderCreateBy = "Engineer", WorkOrderApplicableBy = "Contractor",
+                IsSHGApplicable = 0, WardId = wardId, WorkType = "Road", WOMenDays = "20", StartDate = "2026-01-01", EndDate = "2026-06-30",
+                LoggedInUser = 1, CreatedBy = "1", UpdatedBy = "1", Remark = "", ParentId = parentId, Reason = ""
+            });
+        }
+
+        static JToken List(string number)
+        {
+            return Api.Get("/api/WorkOrderApi/GetWorkOrderData?id=" + Enc("1") + "&WorkOrderId=0&PageNo=1&PageSize=10&WorkOrderNumber=" +
+                           Uri.EscapeDataString(number) + "&SchemeName=&ULB=&Status=&CreatedDate=&CreatedBy=&RequestType=&sortOrder=&flag=");
+        }
+
+        [Fact]
+        public void SaveWorkOrderDetails_SavesListsEditsAndDeletesAWorkOrder()
+        {
+            string ulbName = "Ulb WOa " + Run;
+            int ulbId = UlbTests.ApprovedUlb(ulbName);
+            string ward = "WW" + Run;
+            var ws = new { WardId = "0", WardNumber = ward, WardName = "North " + ward, ULB = ulbId.ToString(), ReviewStatus = 1, WardMasterStatus = "2",
+                           LoggedInUser = 1, CreatedBy = "1", UpdatedBy = "1" };
+            string wardId = ((int)Api.Post("/api/WardMasterApi/SaveWardDetails", ws)["CurrentId"]).ToString();
+            Api.Post("/api/WardMasterApi/SaveWardDetails", new { WardId = Api.Field(wardId), ws.WardNumber, ws.WardName, ws.ULB, ReviewStatus = 2,
+                                                                 WardMasterStatus = "1", ws.LoggedInUser, ws.CreatedBy, ws.UpdatedBy });
+            Assert.Contains(Api.Get("/api/WorkOrderApi/GetWardList?UserId=" + Enc("1")), w => (string)w["WardName"] == ward);
+
+            string number = "WO-" + Run;
+            var saved = Save("0", number, "50000", ulbId, wardId: wardId);
+            Assert.Equal("Work order saved successfully", (string)saved["msg"]);
+            Assert.False((bool)saved["isError"]);
+            int id = (int)saved["CurrentWorkOrderId"];
+
+            var row = List(number).Single();
+            Assert.Equal(ulbName, (string)row["ULB"]);
+            Assert.Equal("North " + ward, (string)row["WardName"]);
+            Assert.Equal("50000.00", (string)row["Amount"]);
+            Assert.Equal("Pending for Add", (string)row["RequestType"]);
+            Assert.Equal(1, (int)row["CanCreateSubWO"]);
+
+            var edit = Api.Get("/api/WorkOrderApi/GetEditedWorkOrderId?WorkOrderId=" + Enc(id.ToString()) + "&CreatedSubWO=false");
+            Assert.Equal(ulbId, (int)edit["UlbId"]);
+            Assert.Equal("2026-06-30", (string)edit["EndDate"]);
+            var updated = Save((string)edit["WorkOrderId"], number, "60000", ulbId, review: 4, wardId: wardId);
+            Assert.Equal("Work order updated successfully", (string)updated["msg"]);
+            Assert.Equal("60000.00", (string)Api.Get("/api/WorkOrderApi/GetWorkOrderById?WorkOrderId=" + id)["Amount"]);
+            Assert.Equal(2, Api.Get("/api/WorkOrderApi/GetCreatedNUpatedDateOfWorkOrderMaster?WorkOrderId=" + Enc(id.ToString())).Count());
+
+            string del = "/api/WorkOrderApi/DeleteWorkOrderDataById?WorkorderId=" + Enc(id.ToString()) + "&LoggedinUserId=" + Enc("1") + "&ReviewStatus=" + Enc("8");
+            Assert.Equal("Work order deleted successfully", (string)Api.Get(del));
+            Assert.Empty(List(number));
+        }
+
+        [Fact]
+        public void SubWorkOrders_StayWithinTheParentAmountAndKeepTheParentFromDeletion()
+        {
+            int ulbId = UlbTests.ApprovedUlb("Ulb WOb " + Run);
+            string number = "WOP-" + Run;
+            int parent = (int)Save("0", number, "10000", ulbId)["CurrentWorkOrderId"];
+            var form = Api.Get("/api/WorkOrderApi/GetEditedWorkOrderId?WorkOrderId=" + Enc(parent.ToString()) + "&CreatedSubWO=true");
+            Assert.Equal(parent, (int)form["ParentId"]);
+
+            var sub = Save((string)form["WorkOrderId"], number, "6000", ulbId, parent, number + "-1");
+            Assert.Equal("Sub work order saved successfully", (string)sub["msg"]);
+            Assert.Equal(number + "-1", (string)sub["WorkOrderNumber"]);
+            var excess = Save((string)form["WorkOrderId"], number, "4001", ulbId, parent, number + "-2");
+            Assert.True((bool)excess["isError"]);
+            Assert.Equal("Sub work order amounts exceed the work order amount", (string)excess["msg"]);
+            var subs = Api.Get("/api/WorkOrderApi/GetSubWorKOrderDetails?WorkOrderId=" + parent);
+            Assert.Equal(number + "-1", (string)subs.Single()["WorkOrderNumber"]);
+            Assert.Equal("6000.00", (string)List(number).First(r => (int)r["WorkOrderId"] == parent)["SubWorkOrderTotalAmount"]);
+
+            Assert.Equal("Work order has sub work orders and cannot be deleted",
+                         (string)Api.Get("/api/WorkOrderApi/DeleteWorkOrderDataById?WorkorderId=" + Enc(parent.ToString()) + "&LoggedinUserId=" + Enc("1") + "&ReviewStatus=" + Enc("8")));
+        }
+
+        [Fact]
+        public void SaveWorkOrderDetails_RefusesADuplicateNumber()
+        {
+            int ulbId = UlbTests.ApprovedUlb("Ulb WOc " + Run);
+            string number = "WOD-" + Run;
+            Save("0", number, "100", ulbId);
+            var dup = Save("0", number.ToLower(), "200", ulbId);
+            Assert.True((bool)dup["isError"]);
+            Assert.Equal("Work order number already exists", (string)dup["msg"]);
+            Assert.Single(List(number));
+        }
+
+        [Fact]
+        public void WorkOrderLookups_AnswerForTheUserAndTheExportListsBranches()
+        {
+            Assert.Equal("", (string)Api.Get("/api/WorkOrderApi/GetULBName?UserId=" + Enc("1")));  // the administrator acts for no ULB
+            Assert.IsType<JArray>(Api.Get("/api/WorkOrderApi/GetSHGList?userId=" + Enc("1")));
+            Assert.IsType<JArray>(Api.Get("/api/WorkOrderApi/GetSchemeNameList?custId=1"));
+            Assert.Empty(Api.Get("/api/WorkOrderApi/GetSubSchemeList?SchemeId=0"));
+            Assert.Null((string)Api.Get("/api/WorkOrderApi/GetUserULB?userId=" + Enc("1"))["ULBName"]);
+            var export = Api.Get("/api/WorkOrderApi/GetWorkOrderMasterExport?BranchId=&BankName=&BranchName=Mumbai&BranchCode=&BICCode=&Correspondent=" +
+                                 "&CreatedDate=&CreatedName=&RequestType=&BranchNewStatus=&sortOrder=&UserId=" + Enc("1"));
+            Assert.Equal("Mumbai Main", (string)export.Single()["BranchName"]);
+        }
+
+        [Fact]
+        public void WorkOrderLetters_AreUploadedAndDownloaded()
+        {
+            // The folder of the setting WorkOrderOfficeLetter, in the tree the host runs in.
+            string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", ".."));
+            Directory.CreateDirectory(Path.Combine(root, "App_Data", "files", "officeorder"));
+            var form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("letter " + Run)), "file", "letter.pdf");
+            var posted = Api.Send(HttpMethod.Post, "/api/WorkOrderApi/PostWorkOrderFile", null, form);
+            Assert.Equal(HttpStatusCode.OK, posted.StatusCode);
+            string name = JToken.Parse(posted.Content.ReadAsStringAsync().Result).ToString();
+            Assert.StartsWith("letter_", name);
+
+            var got = Api.Send(HttpMethod.Get, "/api/WorkOrderApi/DownloadWorkOrderFile?filename=" + Uri.EscapeDataString(name), Api.AdminToken);
+            Assert.Equal("letter " + Run, got.Content.ReadAsStringAsync().Result);
+            Assert.Equal("not found", (string)Api.Get("/api/WorkOrderApi/DownloadWorkOrderFile?filename=..%2Fsecret.pdf"));
+        }
+    }
+}
