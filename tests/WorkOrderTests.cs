@@ -14,11 +14,12 @@ namespace LMSBankApi.Tests
         static readonly string Run = DateTime.Now.Ticks.ToString();
         static string Enc(string plain) { return Uri.EscapeDataString(Api.Field(plain)); }
 
-        static JToken Save(string id, string number, string amount, int ulbId, int? parentId = null, string subNumber = null, int review = 1, string wardId = "")
+        static JToken Save(string id, string number, string amount, int ulbId, int? parentId = null, string subNumber = null, int review = 1, string wardId = "",
+                           string schemeId = "", string subSchemeId = "")
         {
             return Api.Post("/api/WorkOrderApi/SaveWorkOrderDetails", new
             {
-                WorkOrderId = id, WorkOrderNumber = number, SubWorkOrderNumber = subNumber, Amount = amount, ULB = ulbId.ToString(),
+                WorkOrderId = id, WorkOrderNumber = number, SubWorkOrderNumber = subNumber, Amount = amount, SchemeId = schemeId, SubSchemeId = subSchemeId, ULB = ulbId.ToString(),
                 ReviewStatus = review, WorkOrderStatus = "1", WorkOrderCreateBy = "Engineer", WorkOrderApplicableBy = "Contractor",
                 IsSHGApplicable = 0, WardId = wardId, WorkType = "Road", WOMenDays = "20", StartDate = "2026-01-01", EndDate = "2026-06-30",
                 LoggedInUser = 1, CreatedBy = "1", UpdatedBy = "1", Remark = "", ParentId = parentId, Reason = ""
@@ -44,8 +45,19 @@ namespace LMSBankApi.Tests
                                                                  WardMasterStatus = "1", ws.LoggedInUser, ws.CreatedBy, ws.UpdatedBy });
             Assert.Contains(Api.Get("/api/WorkOrderApi/GetWardList?UserId=" + Enc("1")), w => (string)w["WardName"] == ward);
 
+            // the scheme head and its component (db/45_schemes.sql) the work order is paid from
+            string head = "WO Head " + Run;
+            Api.Post("/api/SchemeHeadApi/InsertUpdateSchemeHead", new
+            {
+                SchemeHeadId = 0, SchemeName = head, SchemeCode = "WOH" + Run, SchemeLimit = 500000, OfficeOrderNo = 7, Remarks = "", Status = "2",
+                Reviewstatus = 1, Isdelete = 0, CreatedBy = Api.Field("1"), HeadLimitConfigarr = new[] { new { SchemeSubHead = "Civil Works", Status = "N" } }
+            });
+            string headId = (string)Api.Get("/api/WorkOrderApi/GetSchemeNameList?custId=1").Single(h => (string)h["Schemename"] == head)["SchemeHeadId"];
+            var component = Api.Get("/api/WorkOrderApi/GetSubSchemeList?SchemeId=" + headId).Single();
+            Assert.Equal("Civil Works", (string)component["SubSchemename"]);
+
             string number = "WO-" + Run;
-            var saved = Save("0", number, "50000", ulbId, wardId: wardId);
+            var saved = Save("0", number, "50000", ulbId, wardId: wardId, schemeId: headId, subSchemeId: (string)component["SubSchemeId"]);
             Assert.Equal("Work order saved successfully", (string)saved["msg"]);
             Assert.False((bool)saved["isError"]);
             int id = (int)saved["CurrentWorkOrderId"];
@@ -53,6 +65,8 @@ namespace LMSBankApi.Tests
             var row = List(number).Single();
             Assert.Equal(ulbName, (string)row["ULB"]);
             Assert.Equal("North " + ward, (string)row["WardName"]);
+            Assert.Equal(head, (string)row["SchemeName"]);
+            Assert.Equal("Civil Works", (string)row["SubSchemeName"]);
             Assert.Equal("50000.00", (string)row["Amount"]);
             Assert.Equal("Pending for Add", (string)row["RequestType"]);
             Assert.Equal(1, (int)row["CanCreateSubWO"]);
@@ -60,7 +74,8 @@ namespace LMSBankApi.Tests
             var edit = Api.Get("/api/WorkOrderApi/GetEditedWorkOrderId?WorkOrderId=" + Enc(id.ToString()) + "&CreatedSubWO=false");
             Assert.Equal(ulbId, (int)edit["UlbId"]);
             Assert.Equal("2026-06-30", (string)edit["EndDate"]);
-            var updated = Save((string)edit["WorkOrderId"], number, "60000", ulbId, review: 4, wardId: wardId);
+            var updated = Save((string)edit["WorkOrderId"], number, "60000", ulbId, review: 4, wardId: wardId, schemeId: headId,
+                               subSchemeId: (string)component["SubSchemeId"]);
             Assert.Equal("Work order updated successfully", (string)updated["msg"]);
             Assert.Equal("60000.00", (string)Api.Get("/api/WorkOrderApi/GetWorkOrderById?WorkOrderId=" + id)["Amount"]);
             Assert.Equal(2, Api.Get("/api/WorkOrderApi/GetCreatedNUpatedDateOfWorkOrderMaster?WorkOrderId=" + Enc(id.ToString())).Count());
@@ -110,8 +125,6 @@ namespace LMSBankApi.Tests
         {
             Assert.Equal("", (string)Api.Get("/api/WorkOrderApi/GetULBName?UserId=" + Enc("1")));  // the administrator acts for no ULB
             Assert.IsType<JArray>(Api.Get("/api/WorkOrderApi/GetSHGList?userId=" + Enc("1")));
-            Assert.IsType<JArray>(Api.Get("/api/WorkOrderApi/GetSchemeNameList?custId=1"));
-            Assert.Empty(Api.Get("/api/WorkOrderApi/GetSubSchemeList?SchemeId=0"));
             Assert.Null((string)Api.Get("/api/WorkOrderApi/GetUserULB?userId=" + Enc("1"))["ULBName"]);
             var export = Api.Get("/api/WorkOrderApi/GetWorkOrderMasterExport?BranchId=&BankName=&BranchName=Mumbai&BranchCode=&BICCode=&Correspondent=" +
                                  "&CreatedDate=&CreatedName=&RequestType=&BranchNewStatus=&sortOrder=&UserId=" + Enc("1"));
