@@ -609,6 +609,7 @@ namespace LMSBankApi.Controllers
             {
                 string attachedFile = string.Empty;
                 string filename = null;
+                System.IO.Directory.CreateDirectory(HttpContext.Current.Server.MapPath("~/OfficeOrderLetters/"));
                 var httpRequest = HttpContext.Current.Request;
                 if (httpRequest.Files.Count > 0)
                 {
