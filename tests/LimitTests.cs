@@ -224,28 +224,33 @@ namespace LMSBankApi.Tests
             var import = Api.Get(Lm + "GetAndInsertImportFileData?userId=" + Q("1") + "&fileName=" + Q(file)).First(i => (string)i["FileName"] == file);
             Assert.Equal("Uploaded", (string)import["Status"]);
 
-            Func<string, string, object> row = (frequency, total) => new
+            Func<string, string, string, object> row = (frequency, total, year) => new
             {
-                CustomerName = a.Name, Frequency = frequency, FinancialYear = "2026", AccountNumber = a.Number, ControlSum = "0",
+                CustomerName = a.Name, Frequency = frequency, FinancialYear = year, AccountNumber = a.Number, ControlSum = "0",
                 TotalLimit = total, Amount = 25000, ChildAgencyLimit = "0", Renark = "uploaded"
             };
             string upload = Lm + "UploadLimitFromService?headerColumns=CustomerName,Frequency,FinancialYear,AccountNumber,ControlSum,TotalLimit,ExpenditureLimit,"
                             + "AllocationForChildAgencyLimit,Remarks&UserId=1&FileName=limits.xlsx&importId=" + (int)import["ImportId"];
-            string summary = Api.Post(upload, new[] { row("Monthly", "50000"), row("", "50000") })["m_StringValue"].ToString();
+            string summary = Api.Post(upload, new[] { row("Monthly", "50000", "2026"), row("", "50000", "2026") })["m_StringValue"].ToString();
             Assert.StartsWith("Red,<br/> Records 0/2 imported", summary);
             Assert.Contains("2 Frequency should be Yearly or Daily.", summary);
             Assert.Contains("3 Frequency is required . ", summary);
             Assert.Empty(a.List());
 
-            summary = Api.Post(upload, new[] { row("Yearly", "50000") })["m_StringValue"].ToString();
+            summary = Api.Post(upload, new[] { row("Yearly", "50000", "2026") })["m_StringValue"].ToString();
             Assert.StartsWith("Green,<br/> Records 1/1 imported", summary);
             var limit = a.List().Single();
             Assert.Equal(25000, (int)limit["Amount"]);
             Assert.Equal("50000", (string)limit["TotalLimit"]);
             Assert.Equal("Yearly", (string)limit["TenureDesc"]);
-            Assert.Contains("Limit already exists", Api.Post(upload, new[] { row("Yearly", "50000") })["m_StringValue"].ToString());
+            Assert.Contains("Limit already exists", Api.Post(upload, new[] { row("Yearly", "50000", "2026") })["m_StringValue"].ToString());
 
-            string bad = Api.Post(upload.Replace("ControlSum,", "Colour,"), new[] { row("Yearly", "50000") })["m_StringValue"].ToString();
+            // a customer of a scheme head: its agencies' total limits of a year stay within the head's limit
+            UserDb.Row("update customermaster set schemeheadid = :0 where custpkid = :1", NewSchemeHead(), a.Id);
+            Assert.Contains("2 Total Limit exceeds the scheme limit 500000", Api.Post(upload, new[] { row("Yearly", "500001", "2027") })["m_StringValue"].ToString());
+            Assert.StartsWith("Green", Api.Post(upload, new[] { row("Yearly", "500000", "2027") })["m_StringValue"].ToString());
+
+            string bad = Api.Post(upload.Replace("ControlSum,", "Colour,"), new[] { row("Yearly", "50000", "2026") })["m_StringValue"].ToString();
             Assert.Contains("Colour", bad);
             Assert.Contains("does not belong to the table", bad);
         }
