@@ -15,6 +15,8 @@ namespace LMSBankApi.Tests
         public static readonly string Run = DateTime.Now.Ticks.ToString().Substring(8);
         static int serial;
 
+        /// <summary>The LGD codes of MIVIVO's LocationAPI (the gateway stand-in), brought in by UpdateLGDCode.</summary>
+        static readonly bool LgdLoaded = (string)Api.Get("/api/BenefApi/UpdateLGDCode") == "";
         public static readonly string Pune = (string)Api.Get("/api/VndrApi/GetDistrictCodeList?statelgdcode=27").First(d => (string)d["districtname"] == "Pune")["districtlgdcode"];
 
         public static string E(string plain) { return Uri.EscapeDataString(Enc.EncryptStringAES(plain)); }
