@@ -15,7 +15,8 @@
 -- moves money down the tree (or up, for a parent overdrawn) in accountmaster.currentbalance and
 -- records its run (schemesweepmaster), each transfer (schemesweeptracking) and its interest.
 -- The sweep method and amounts of an account are its account properties (accountproperties,
--- db/40_accounts.sql).
+-- db/40_accounts.sql); the user's transaction limit is the users area's (UDPGetUserTransactionLimit,
+-- db/32_users.sql).
 --
 -- A scheme head (schemeheadmaster) is a government scheme with its code, limit and office order;
 -- its components (sub-schemes, limitheadcomponent) are the heads of its limits. The maker and the
@@ -629,18 +630,13 @@ begin
          where l.schacclinkid = v_scaccountid and l.updateddate is not null;
 end $$;
 
--- GetStructorType: the transfer kinds of the links (accountlinkstructure of the account-link area,
--- db/42_account_links.sql; none until it is loaded).
+-- GetStructorType: the transfer kinds of the links (accountlinkstructure, db/42_account_links.sql).
 create or replace function getstructortype() returns setof refcursor
 language plpgsql as $$
 declare
     c refcursor;
 begin
-    if to_regclass('accountlinkstructure') is null then
-        open c for select null::int as "Strid", null::text as "StrName" where false;
-    else
-        open c for execute 'select structureid as "Strid", structurename as "StrName" from accountlinkstructure order by structureid';
-    end if;
+    open c for select structureid as "Strid", structurename as "StrName" from accountlinkstructure order by structureid;
     return next c;
 end $$;
 
@@ -753,15 +749,6 @@ begin
          order by r.scaclinkrelationid;
 end $$;
 
--- UDPGetUserTransactionLimit (UserMasterOrclBAL.GetUserTransactionLimit, read by the scheme sweep):
--- the most one transfer of the user may move; 0 for no limit.
-create or replace function udpgetusertransactionlimit(v_userid int, v_cursor inout refcursor)
-language plpgsql as $$
-begin
-    open v_cursor for
-        select coalesce((select transactionlimit from usermaster where userid = v_userid), 0) as "TransactionLimit";
-end $$;
-
 create or replace function updateschemesweepmaster(v_userid int, v_sclinkid int, v_cursor inout refcursor)
 language plpgsql as $$
 declare
@@ -798,7 +785,7 @@ $$;
 
 -- SchemeSweepOnAccounts: moves the amount of the sweep method from one account to the other: the
 -- child's fixed amount ("Fixed Sweep") or its percentage of the parent's balance ("Fixed Sweep
--- Percent").
+-- Percent"); the scheme's swept total (smsweepamount) grows by it.
 create or replace function schemesweeponaccounts(v_scaclinkid int, v_sweepmethod text, v_fromaccount int,
     v_toaccount int, v_isbalancepositive int, v_accountrelationid int, v_transactionid int) returns void
 language plpgsql as $$
@@ -819,6 +806,8 @@ begin
     update accountmaster set currentbalance = currentbalance + v_amount where accountid = v_toaccount;
     update schemesweeptracking set amount = v_amount, transactionstatus = 'S', message = 'Swept', updateddate = localtimestamp
      where transactionid = v_transactionid;
+    update schememaster set smsweepamount = smsweepamount + v_amount
+     where smschemeid = (select schemeid from schemeaccountlinkmaster where schacclinkid = v_scaclinkid);
 end $$;
 
 -- AddSchemeAccountSweepIntrest: interest at the given rate (percent) on the amount of a transfer.
