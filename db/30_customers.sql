@@ -903,7 +903,7 @@ insert into lgdstatecode (statelgdcodeid, statename, statelgdcode) values
     (1, 'Maharashtra', 27), (2, 'Gujarat', 24), (3, 'Karnataka', 29)
 on conflict do nothing;
 insert into lgddistrictcode (districtlgdcodeid, districtname, districtlgdcode, statelgdcode) values
-    (1, 'Mumbai', 482, 27), (2, 'Pune', 490, 27), (3, 'Nagpur', 505, 27),
+    (1, 'Mumbai', 482, 27), (2, 'Pune', 519, 27), (3, 'Nagpur', 518, 27),
     (4, 'Ahmedabad', 438, 24), (5, 'Surat', 466, 24), (6, 'Bengaluru Urban', 572, 29)
 on conflict do nothing;
 select setval('lgdstatecode_statelgdcodeid_seq', greatest((select max(statelgdcodeid) from lgdstatecode), 1));
@@ -946,31 +946,25 @@ language sql stable as $$
                    where table_schema = current_schema() and table_name = p_table and column_name = p_column)
 $$;
 
--- The scheme heads a customer may take (GetSchemeNameList): the active ones (schemeheadmaster of
--- the schemes' area, db/45_schemes.sql) and the customer's own.
+-- Every scheme head not deleted (GETALLSCHEMES: GetSchemeNameList of the customers and of the work
+-- orders), from schemeheadmaster of the schemes' area (db/45_schemes.sql). A scheme head belongs
+-- to no customer, so v_custid does not narrow the list.
 create or replace function getallschemes(v_custid int, v_cursor inout refcursor)
 language plpgsql as $$
 begin
     open v_cursor for
         select h.schemeheadid as "SCHEMEHEADID", h.schemename as "SCHEMENAME" from schemeheadmaster h
         where h.isdelete = 0
-          and (h.status = 1 or h.schemeheadid = (select c.schemeheadid from customermaster c where c.custpkid = v_custid))
         order by h.schemename;
 end $$;
 
--- The limit ledger (GetLimitLedger): the limits configured for customers, newest first, with the
--- customer's name. Limits are saved by the limits area (db/57); until its table limitconfigmaster
--- (limitconfigmasterid, customerid, ...) exists the ledger is empty.
+-- The limit ledger (GetLimitLedger): every limit configured for a customer's account, newest first,
+-- as the limits' lists show them (lms57_limitrows of the limits' area, db/57_limits.sql).
 create or replace function getlimitledger(v_cursor inout refcursor)
 language plpgsql as $$
 begin
-    if lms_hascolumn('limitconfigmaster', 'limitconfigmasterid') and lms_hascolumn('limitconfigmaster', 'customerid') then
-        open v_cursor for execute
-            'select c.customername as "CustomerName", l.* from limitconfigmaster l
-             left join customermaster c on c.custpkid = l.customerid order by l.limitconfigmasterid desc';
-    else
-        open v_cursor for select null::text as "CustomerName", null::int as "LIMITCONFIGMASTERID" where false;
-    end if;
+    open v_cursor for
+        select * from lms57_limitrows(0) l order by l.limitconfigmasterid desc;
 end $$;
 
 -- ---------------------------------------------------------------------------------------------

@@ -376,9 +376,9 @@ namespace LMSBankApi.Tests
             Assert.DoesNotContain("Surat", districts);
             Func<string, string, string> check = (state, district) =>
                 (string)Api.Get("/api/CustomerMasterApi/ValidateDSCLGDCode?StateLGDCode=" + Q(state) + "&DistrictLGDCode=" + Q(district));
-            Assert.Equal("Valid", check("27", "490"));
-            Assert.Equal("Invalid District LGD Code", check("24", "490"));
-            Assert.Equal("Invalid State LGD Code", check("99", "490"));
+            Assert.Equal("Valid", check("27", "519"));
+            Assert.Equal("Invalid District LGD Code", check("24", "519"));
+            Assert.Equal("Invalid State LGD Code", check("99", "519"));
         }
 
         // ---- Bulk upload ---------------------------------------------------------------------
@@ -489,28 +489,48 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
-        public void GetSchemeNameList_GivesActiveSchemeHeadsAndTheCustomersOwn()
+        public void GetSchemeNameList_GivesTheSchemeHeadsAndTheListShowsTheCustomersOwn()
         {
-            // scheme heads through the schemes' own save job: one approved, one waiting for its checker
-            Func<string, int, int, int, int> head = (name, id, review, status) =>
-            {
-                Api.Post("/api/SchemeHeadApi/InsertUpdateSchemeHead", new { SchemeHeadId = id, SchemeName = name, SchemeCode = "C" + name.Replace(" ", ""),
-                    SchemeLimit = 100000, OfficeOrderNo = 1, Remarks = "r", Status = status.ToString(), Reviewstatus = review, Isdelete = 0,
-                    CreatedBy = Api.Field("1"), HeadLimitConfigarr = new object[0] });
-                return Convert.ToInt32(UserDb.Scalar("select schemeheadid from schemeheadmaster where schemename = :0", name));
-            };
-            string active = "Active Head " + Run, pending = "Pending Head " + Run;
-            int activeId = head(active, 0, 1, 2);
-            head(active, activeId, 2, 1);
-            int pendingId = head(pending, 0, 1, 2);
+            // a scheme head through the schemes' own save job
+            string name = "Cust Head " + Run;
+            Api.Post("/api/SchemeHeadApi/InsertUpdateSchemeHead", new { SchemeHeadId = 0, SchemeName = name, SchemeCode = "CH" + Run,
+                SchemeLimit = 100000, OfficeOrderNo = 1, Remarks = "r", Status = "2", Reviewstatus = 1, Isdelete = 0,
+                CreatedBy = Api.Field("1"), HeadLimitConfigarr = new object[0] });
+            var head = Api.Get("/api/CustomerMasterApi/GetSchemeNameList?custId=0").Single(h => (string)h["Schemename"] == name);
 
-            var customer = NewCustomer(null, null, pendingId);
-            Func<string, string[]> names = custId =>
-                Api.Get("/api/CustomerMasterApi/GetSchemeNameList?custId=" + custId).Select(h => (string)h["Schemename"]).ToArray();
-            Assert.Contains(active, names(Id(customer)));
-            Assert.Contains(pending, names(Id(customer)));
-            Assert.DoesNotContain(pending, names("0"));
-            Assert.Equal(pending, (string)List((string)customer["CustomerName"]).Single()["Schemename"]);
+            var customer = NewCustomer(null, null, (int)head["SchemeHeadId"]);
+            Assert.Equal(name, (string)List((string)customer["CustomerName"]).Single()["Schemename"]);
+        }
+
+        [Fact]
+        public void GetLimitLedger_ListsTheLimitsOfCustomers_AndAnAccountKeepsTheCustomerFromDeletion()
+        {
+            var customer = NewCustomer();
+            int id = int.Parse(Id(customer));
+            Api.Post("/api/CustomerMasterApi/CustomerBulkAuthorize?UserId=" + Q("1") + "&AuthorizeStatus=1", new[] { new { CustPkId = id.ToString(), ReviewStatus = 1 } });
+            // an approved account of the customer and a limit on it, through the accounts' and limits' own jobs
+            // (the core banking's account row is the gateway data that the account save checks)
+            string account = "8" + Run + System.Threading.Interlocked.Increment(ref serial);
+            UserDb.Row("insert into finaclegam (foracid, acct_name, clr_bal_amt, ifsc_code) values (:0, :1, 1000, 'LMSB0000001')", account, "Ledger " + Run);
+            string accountId = (string)Api.Post("/api/AccountMasterApi/AddEditAccount", new
+            {
+                AccountId = "0", AccountName = "Ledger " + Run, AccountNumber = account, AccountType = "SavingAccount", BranchName = "1",
+                AccountStatus = "1", ContactPerson = "Ravi Kumar", MobileNumber = "9876543210", EmailId = "ravi@example.com",
+                MIVIVOAccountType = "SNA", CurrencyCode = "INR", CustomerId = id.ToString(), userId = Api.Field("1")
+            })["AccountId"];
+            UserDb.Row("update accountmaster set customerid = :0 where accountid = :1", id, int.Parse(accountId));
+            Api.Get("/api/AccountMasterApi/BulkAuthorize?UserId=" + Q("1") + "&accountId=" + Q(accountId) + "&ReviewStatus=" + Q("1") + "&Status=" + Q("1"));
+            var saved = Api.Post("/api/LimitMasterApi/SubmitLimitConfig", new[] { new {
+                LIMITCONFIGMASTERID = 0, CustomerId = id, TransferType = "NEFT", TransferTypeDesc = "NEFT", Tenure = 1, TenureDesc = "Yearly",
+                AccountNumber = account, Amount = 45000, LoginUserId = 1, ReviewStatus = 1, FinYr = 2026, OfficeOrderNo = "7",
+                Remarks = "ledger " + Run, ControlSum = "0", TotalLimit = "90000", ChildAgencyLimit = "0" } })[0];
+            int limitId = (int)saved["LIMITCONFIGMASTERID"];
+
+            var row = Api.Get("/api/CustomerMasterApi/GetLimitLedger").Single(l => (int)l["limitconfigmasterid"] == limitId);
+            Assert.Equal((string)customer["CustomerName"], (string)row["customername"]);
+            Assert.Equal(45000, (int)row["amount"]);
+            Assert.Equal("You cannot delete the customer because it is in use in Account Master.",
+                         (string)Api.Get("/api/CustomerMasterApi/DeleteCustomer?customerId=" + Q(id.ToString()) + "&LoggedInUser=" + Q("1")));
         }
     }
 }
