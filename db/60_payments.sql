@@ -1,0 +1,538 @@
+-- =============================================================================================
+-- Payments (api/PaymentsApi) and the posting to the bank (PostingSchedular.PaymentsServices).
+-- Tables: paymentstracking (the payments; status is the workflow stage of module 'Payments', then
+-- the posting's outcome), paymentlimitledger (adjustLimitPayments), paymentotp (approval OTPs),
+-- holidaymaster (the holiday check). The queue is transactionqueue (db/42_account_links.sql);
+-- this file adds the posting's columns to it.
+-- =============================================================================================
+
+create table if not exists paymentstracking (
+    paymentstrackingid          serial primary key,
+    debitaccountid              int,
+    creditaccountid             int,
+    creditaccountnumber         text,            -- encrypted
+    amount                      numeric(20, 2) not null default 0,
+    comments                    varchar(500),
+    structureid                 int,
+    userid                      int,
+    batchid                     bigint not null default 0,
+    customerid                  bigint,
+    addhoqcrditacifsc           varchar(20),
+    addhoqcrditacname           text,            -- encrypted
+    addhoqcrditaccode           varchar(50),
+    addhoqcrditacaddress        varchar(500),
+    addhoqcrditmobile           text,
+    addhoqcrditacemailid        varchar(200),
+    debitisnotionalpoolaccount  varchar(5),
+    debitmappedaccountid        varchar(20),
+    creditisnotionalpoolaccount varchar(5),
+    creditmappedaccountid       varchar(20),
+    schemeid                    int,
+    subschemeid                 int,
+    workorderid                 int,
+    payeetype                   int,
+    payeeid                     int,
+    invoiceid                   varchar(100),
+    invoicefile                 varchar(500),
+    tds                         numeric(20, 2) not null default 0,
+    it                          numeric(20, 2) not null default 0,
+    igst                        numeric(20, 2) not null default 0,
+    cgst                        numeric(20, 2) not null default 0,
+    sgst                        numeric(20, 2) not null default 0,
+    secdep                      numeric(20, 2) not null default 0,
+    mobileauthentication        int not null default 0,
+    ulbid                       int,
+    childid                     int,
+    status                      varchar(200) not null default '',
+    isexecuted                  int not null default 0,
+    refnumber                   varchar(100),
+    postingstatus               varchar(50),
+    beforebalda                 numeric(20, 2), afterbalda numeric(20, 2), beforebalca numeric(20, 2), afterbalca numeric(20, 2),
+    approvedrejected            int not null default 0,
+    rejectionremark             varchar(500),
+    createddate                 timestamp not null default localtimestamp,
+    updatedby                   int,
+    updateddate                 timestamp
+);
+create index if not exists paymentstracking_customer_idx on paymentstracking (customerid);
+
+create table if not exists paymentlimitledger (
+    id          serial primary key,
+    userid      int,
+    paymentid   bigint,
+    debitcredit varchar(10),
+    amount      numeric(20, 2),
+    createddate timestamp not null default localtimestamp
+);
+
+-- The posting's result on the queue row (sp_updateTransactionQueue and its twins).
+alter table transactionqueue add column if not exists apiresponse text;
+alter table transactionqueue add column if not exists apirequest text;
+alter table transactionqueue add column if not exists transactionstatus varchar(4000);
+alter table transactionqueue add column if not exists poststatus varchar(50);
+alter table transactionqueue add column if not exists poststep int;
+alter table transactionqueue add column if not exists utrno varchar(100);
+alter table transactionqueue add column if not exists tranrefno varchar(100);
+
+-- ---------------------------------------------------------------------------------------------
+-- The payments list, add, approval and execution (ADDPAYMENTSTRACKING)
+-- ---------------------------------------------------------------------------------------------
+create or replace function lms_pay_ids(p_ids text) returns setof int language sql immutable as $$
+    select s::int from unnest(string_to_array(coalesce(p_ids, ''), ',')) s where s ~ '^\s*-?\d+\s*$'
+$$;
+
+create or replace function lms_pay_rows(p_userid int)
+returns table (paymentstrackingid int, debitaccountid int, debitachname text, creditaccountid int, creditachname text,
+               debitaccountnumber text, creditaccountnumber text, structureid int, structuretypename text, comments text,
+               amount numeric, isexecuted int, refnumber text, userid int, actionuserids text, status text,
+               debitifsc text, creditifsc text, debitachmobile text, creditachmobile text, debitbankname text,
+               creditbankname text, batchid bigint, solid text, creditsolid text, customerid bigint, customername text,
+               mmid text, creditachcode text, crdeitachaddress text, creditachemailid text,
+               debitisnotionalpoolaccount text, debitmappedaccountid text, creditisnotionalpoolaccount text,
+               creditmappedaccountid text, scheme text, subscheme text, workorder text, payeetype text,
+               mobileauthentication int, debitnotionalaccountnumber text, tds numeric, it numeric, cgst numeric,
+               sgst numeric, igst numeric, secdep numeric, jobcardnumber text, exeutiondate text)
+language sql stable as $$
+    select p.paymentstrackingid, p.debitaccountid, d.accountname, p.creditaccountid,
+           coalesce(c.accountname, p.addhoqcrditacname), d.accountnumber, coalesce(c.accountnumber, p.creditaccountnumber),
+           coalesce(p.structureid, 0), ''::text, coalesce(p.comments, ''), p.amount, p.isexecuted, coalesce(p.refnumber, ''),
+           p.userid, lms_wf_path('Payments', p.paymentstrackingid, 0, p_userid), p.status,
+           coalesce(db.ifsccode, ''), coalesce(cb.ifsccode, p.addhoqcrditacifsc, ''), coalesce(d.mobilenumber, ''),
+           coalesce(c.mobilenumber, ''), coalesce(d.bankname, db.bankname, ''),
+           coalesce(c.bankname, cb.bankname, (select i.bankname from ifscmaster i where i.ifsccode = p.addhoqcrditacifsc limit 1), ''),
+           p.batchid, coalesce(db.solid, ''), coalesce(cb.solid, ''), p.customerid, coalesce(cu.customername, ''), ''::text,
+           coalesce(p.addhoqcrditaccode, c.accountcode, ''), coalesce(p.addhoqcrditacaddress, ''), coalesce(p.addhoqcrditacemailid, ''),
+           coalesce(p.debitisnotionalpoolaccount, ''), coalesce(p.debitmappedaccountid, ''),
+           coalesce(p.creditisnotionalpoolaccount, ''), coalesce(p.creditmappedaccountid, ''),
+           coalesce((select s.smschemename from schememaster s where s.smschemeid = p.schemeid), ''),
+           ''::text, coalesce((select w.workordernumber from workordermaster w where w.workorderid = p.workorderid), ''),
+           coalesce(p.payeetype::text, ''), p.mobileauthentication, d.accountnumber,
+           p.tds, p.it, p.cgst, p.sgst, p.igst, p.secdep, ''::text, to_char(p.createddate, 'DD-MM-YYYY HH24:MI:SS')
+    from paymentstracking p
+    left join accountmaster d on d.accountid = p.debitaccountid
+    left join branchmaster db on db.branchid = d.branchid
+    left join accountmaster c on c.accountid = p.creditaccountid
+    left join branchmaster cb on cb.branchid = c.branchid
+    left join customermaster cu on cu.custpkid = p.customerid
+$$;
+
+create or replace function addpaymentstracking(
+    p_debitaccountid int, p_creditaccountid int, p_creditaccountnumber text, p_amount numeric, p_comments text,
+    p_structureid int, p_userid int, p_batchid bigint, p_action text, p_paymentstrackingid int, p_customerid bigint,
+    p_pageno int, p_pagesize int, p_sortvalue text, p_filterschemename text, p_filtersubschemename text,
+    p_filterworkorder text, p_filteramount text, p_filtercomments text, p_filterstatus text, p_ids text,
+    p_addhoqcrditacifsc text, p_addhoqcrditacname text, p_addhoqcrditaccode text, p_addhoqcrditacaddress text,
+    p_addhoqcrditmobile text, p_addhoqcrditacemailid text, p_debitisnotionalpoolaccount text,
+    p_debitmappedaccountid text, p_creditisnotionalpoolaccount text, p_creditmappedaccountid text,
+    p_canusercreate int, p_schemeid int, p_subschemeid int, p_workorderid int, p_payeetype int, p_payeeid int,
+    p_invoiceid text, p_invoicefile text, p_tds numeric, p_it numeric, p_igst numeric, p_cgst numeric, p_sgst numeric,
+    p_secdep numeric, p_mobileauthentication int, p_selectedulbid text, p_selectedchildid int,
+    p_totalnoofrecords out int, p_lastinsertedidentity out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_err text := '';
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+    v_page int := greatest(coalesce(p_pageno, 1), 1);
+begin
+    p_lastinsertedidentity := 0;
+    if p_action = 'add' then
+        if coalesce(p_canusercreate, 0) <> 1 then
+            v_err := 'You are not authorised to create a payment.';
+        elsif coalesce(p_amount, 0) <= 0 then
+            v_err := 'Amount must be greater than zero.';
+        elsif not exists (select 1 from accountmaster a where a.accountid = p_debitaccountid) then
+            v_err := 'Invalid debit account.';
+        elsif coalesce(p_invoiceid, '') <> '' and coalesce(p_payeeid, 0) <> 0 and exists (
+                select 1 from paymentstracking t where t.invoiceid = p_invoiceid and t.payeeid = p_payeeid and t.status <> 'Rejected') then
+            v_err := 'Invoice ' || p_invoiceid || ' is already paid to this payee.';
+        else
+            insert into paymentstracking (debitaccountid, creditaccountid, creditaccountnumber, amount, comments, structureid, userid,
+                batchid, customerid, addhoqcrditacifsc, addhoqcrditacname, addhoqcrditaccode, addhoqcrditacaddress, addhoqcrditmobile,
+                addhoqcrditacemailid, debitisnotionalpoolaccount, debitmappedaccountid, creditisnotionalpoolaccount,
+                creditmappedaccountid, schemeid, subschemeid, workorderid, payeetype, payeeid, invoiceid, invoicefile, tds, it,
+                igst, cgst, sgst, secdep, mobileauthentication, ulbid, childid)
+            values (p_debitaccountid, p_creditaccountid, p_creditaccountnumber, p_amount, p_comments, p_structureid, p_userid,
+                coalesce(p_batchid, 0), p_customerid, p_addhoqcrditacifsc, p_addhoqcrditacname, p_addhoqcrditaccode,
+                p_addhoqcrditacaddress, p_addhoqcrditmobile, p_addhoqcrditacemailid, p_debitisnotionalpoolaccount,
+                p_debitmappedaccountid, p_creditisnotionalpoolaccount, p_creditmappedaccountid, p_schemeid, p_subschemeid,
+                p_workorderid, p_payeetype, p_payeeid, p_invoiceid, p_invoicefile, coalesce(p_tds, 0), coalesce(p_it, 0),
+                coalesce(p_igst, 0), coalesce(p_cgst, 0), coalesce(p_sgst, 0), coalesce(p_secdep, 0),
+                coalesce(p_mobileauthentication, 0), lms_int(p_selectedulbid), p_selectedchildid)
+            returning paymentstrackingid into p_lastinsertedidentity;
+        end if;
+    end if;
+
+    create temporary table if not exists lms_pay_sel (id int) on commit drop;
+    delete from lms_pay_sel;
+    if p_action in ('ApproveReject', 'Execute') then
+        insert into lms_pay_sel select t.paymentstrackingid from paymentstracking t
+        where t.paymentstrackingid in (select lms_pay_ids(p_ids))
+          and (p_action = 'ApproveReject' or (t.isexecuted = 0 and t.status in ('', 'Approved')));
+        if p_action = 'Execute' then
+            update paymentstracking t set isexecuted = 1, updatedby = p_userid, updateddate = localtimestamp
+            where t.paymentstrackingid in (select id from lms_pay_sel);
+        end if;
+    else
+        insert into lms_pay_sel select t.paymentstrackingid from paymentstracking t
+        where (p_customerid is null or t.customerid = p_customerid)
+          and (coalesce(p_paymentstrackingid, 0) = 0 or t.paymentstrackingid = p_paymentstrackingid)
+          and (coalesce(p_filterstatus, '') = '' or t.status ilike '%' || p_filterstatus || '%')
+          and (coalesce(p_filtercomments, '') = '' or t.comments ilike '%' || p_filtercomments || '%')
+          and (coalesce(p_filteramount, '') = '' or t.amount::text like p_filteramount || '%');
+    end if;
+    select count(*) into p_totalnoofrecords from lms_pay_sel;
+    open p_cursor for
+        select r.*, v_err as errormsg from lms_pay_rows(p_userid) r
+        where r.paymentstrackingid in (select id from lms_pay_sel)
+        order by r.paymentstrackingid desc
+        offset case when p_action in ('ApproveReject', 'Execute') then 0 else (v_page - 1) * v_size end
+        limit case when p_action in ('ApproveReject', 'Execute') then null else v_size end;
+end $$;
+
+-- <rows><xmldata><PaymentsTrackingId/>..<Status/><RefNumber/>..<approvedRejected/><RejectionRemark/><UpdatedBy/></xmldata></rows>
+create or replace function updatepaymentstracking(p_xmldata text) returns void language plpgsql as $$
+begin
+    update paymentstracking p
+       set status = coalesce(x.status, ''), refnumber = coalesce(nullif(x.refnumber, ''), p.refnumber),
+           approvedrejected = coalesce(x.approvedrejected, 0), rejectionremark = coalesce(x.rejectionremark, p.rejectionremark),
+           updatedby = x.updatedby, updateddate = localtimestamp
+    from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata)
+                  columns id int path 'PaymentsTrackingId', status text path 'Status', refnumber text path 'RefNumber',
+                          approvedrejected int path 'approvedRejected', rejectionremark text path 'RejectionRemark',
+                          updatedby int path 'UpdatedBy') x
+    where p.paymentstrackingid = x.id;
+end $$;
+
+-- The stage a payment moves to on an approval (A) or rejection (R), without moving it.
+create or replace function getnextworkflowstageforpaymentapproval(p_paymentid int, p_modulename text, p_approvereject text,
+                                                                  p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_cust int;
+    v_wait int;
+    v_next int;
+    v_after int;
+begin
+    select coalesce(w.customerid, 0), w.stagenumber into v_cust, v_wait from workflowrecordstatus w
+    where w.modulename = p_modulename and w.moduleprimarykey = p_paymentid;
+    v_cust := coalesce(v_cust, 0);
+    v_wait := coalesce(v_wait, 0);
+    if upper(p_approvereject) = 'R' then
+        select s.afterrejection into v_after from lms_wf_path_stages(p_modulename, v_cust) s where s.stagenumber = v_wait;
+        v_next := coalesce(v_after, 0);
+    else
+        select min(s.stagenumber) into v_next from lms_wf_path_stages(p_modulename, v_cust) s where s.stagenumber > v_wait;
+        v_next := coalesce(v_next, 0);
+    end if;
+    open p_cursor for
+        select (select max(s.stagenumber) from lms_wf_path_stages(p_modulename, v_cust) s) as "LastWorkflowStageNumber",
+               v_next as "workFlowStageNumber",
+               coalesce((select s.workflowconfigid from lms_wf_path_stages(p_modulename, v_cust) s where s.stagenumber = v_wait), 0)
+                   as "workflowConfigId",
+               case when v_next = 0 then case when upper(p_approvereject) = 'R' then 'Rejected' else 'Approved' end
+                    else (select s.stagename from lms_wf_path_stages(p_modulename, v_cust) s where s.stagenumber = v_next) end
+                   as "workFlowStageName";
+end $$;
+
+-- Moves the payment one step (the workflow's own step, kept in workflowaction/workflowrecordstatus).
+create or replace function updateworkflow_afterpaymentstatuschange(p_paymentid int, p_modulename text, p_approvereject text,
+                                                                   p_workflowconfigid int, p_userid int)
+returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+    v_name text;
+begin
+    v_name := lms_wf_act(p_modulename, p_paymentid,
+                         coalesce((select w.customerid from workflowrecordstatus w
+                                   where w.modulename = p_modulename and w.moduleprimarykey = p_paymentid), 0),
+                         p_userid, upper(p_approvereject));
+    open c for select p_paymentid as "paymentId", v_name as "workFlowStageName";
+    return next c;
+end $$;
+
+create or replace function adjustlimitpayments(p_userid text, p_pid text, p_debitcredit text, p_amount text)
+returns void language plpgsql as $$
+begin
+    insert into paymentlimitledger (userid, paymentid, debitcredit, amount)
+    values (lms_int(p_userid), p_pid::bigint, p_debitcredit, p_amount::numeric);
+end $$;
+
+-- The TDS account of the debit account's customer (an account of type TDS).
+create or replace function gettdsaccountdetails(p_accountnumber text, p_cursor inout refcursor) language plpgsql as $$
+begin
+    open p_cursor for
+        select t.accountnumber, coalesce(b.ifsccode, '') as ifsccode, t.accountname, t.accountid
+        from accountmaster d join accountmaster t on t.customerid = d.customerid and t.accountid <> d.accountid
+        left join branchmaster b on b.branchid = t.branchid
+        where d.accountnumber = p_accountnumber and upper(coalesce(t.accounttype, '')) like '%TDS%'
+        order by t.accountid limit 1;
+end $$;
+
+create or replace function getchildtdsaccountdetails(p_accountnumber text, p_childulbid int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select t.accountnumber, coalesce(b.ifsccode, '') as ifsccode, t.accountname, t.accountid
+        from accountmaster t left join branchmaster b on b.branchid = t.branchid
+        where upper(coalesce(t.accounttype, '')) like '%TDS%'
+          and (t.ulbchildid = p_childulbid or t.customerid = (select d.customerid from accountmaster d where d.accountnumber = p_accountnumber limit 1))
+        order by (t.ulbchildid = p_childulbid) desc nulls last, t.accountid limit 1;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- The transaction queues as PaymentsServices reads them and writes their results back
+-- ---------------------------------------------------------------------------------------------
+-- A reference for the bank for each row that has none yet.
+create or replace function lms_pay_ref(p_id bigint) returns text language plpgsql as $$
+declare
+    v text;
+begin
+    select refno into v from transactionqueue where transactionqueueid = p_id;
+    if coalesce(v, '') = '' then
+        v := 'LMS' || lpad(p_id::text, 8, '0') || to_char(clock_timestamp(), 'YYMMDDHH24MISS');
+        update transactionqueue set refno = v where transactionqueueid = p_id;
+    end if;
+    return v;
+end $$;
+
+create or replace function lms_pay_queue(p_modules text[], p_particular text, p_id bigint, p_statuses text[])
+returns table ("debitAcctNo" text, "creditAcctNo" text, "txnAmount" text, "refNo" text, "transParticular" text,
+               "tranRemarks" text, "creditIfsc" text, "debitIfsc" text, "tranId" text, stanid text, "solId" text,
+               "transactionMode" text, "creditAccName" text, "debitAccName" text, "timestamp" text,
+               "TransactionQueueId" bigint, status text, "batchId" text, "TRANSREF" text)
+language plpgsql as $$
+begin
+    perform lms_pay_ref(q.transactionqueueid) from transactionqueue q
+    where lower(q.modulename) = any (p_modules) and (p_particular is null or q.transparticular = p_particular)
+      and (p_id is null or q.transactionqueueid = p_id) and q.status = any (p_statuses);
+    return query
+    select q.debitacctno::text, q.creditacctno::text, q.txnamount::text, q.refno::text, q.transparticular::text,
+           q.tranremarks::text, q.creditifsc::text, q.debitifsc::text, q.tranid::text, q.transactionqueueid::text,
+           q.solid::text, q.transactionmode::text, q.creditaccname::text, q.debitaccname::text,
+           to_char(q.createddate, 'YYYY-MM-DD"T"HH24:MI:SS'), q.transactionqueueid, q.status::text, q.batchid::text,
+           coalesce(nullif(q.tranrefno, ''), q.refno)::text
+    from transactionqueue q
+    where lower(q.modulename) = any (p_modules) and (p_particular is null or q.transparticular = p_particular)
+      and (p_id is null or q.transactionqueueid = p_id) and q.status = any (p_statuses)
+    order by q.transactionqueueid;
+end $$;
+
+-- Retry: the rows not yet posted or failed; status check: the rows posted and waiting.
+create or replace function gettransactionqueuebypaymnetid(p_paymenttrackingid int, p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['payments', 'payments tds'],
+        p_paymenttrackingid::text || case when p_istds = 1 then 'tds' else '' end, null, array['I', 'F', 'E']);
+end $$;
+
+create or replace function gettransactionqueuebytranid(p_transactionqueueid int, p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['payments', 'payments tds'], null, p_transactionqueueid, array['I', 'F', 'E']);
+end $$;
+
+create or replace function gettransactionqueuestatuscheckbypaymnetid(p_paymenttrackingid int, p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['payments', 'payments tds'],
+        p_paymenttrackingid::text || case when p_istds = 1 then 'tds' else '' end, null, array['P', 'S']);
+end $$;
+
+create or replace function gettransactionqueuestatuscheckbytranid(p_transactionqueueid int, p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['payments', 'payments tds'], null, p_transactionqueueid, array['P', 'S']);
+end $$;
+
+create or replace function getaeoniectransactionqueuebypaymentid(p_aeoandiecpaymentid int, p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aeo and iec payments'],
+        p_aeoandiecpaymentid::text || case when p_istds = 1 then 'tds' else '' end, null, array['I', 'F', 'E']);
+end $$;
+
+create or replace function getaeoniectransactionqueuebytransid(p_transactionqueueid int, p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aeo and iec payments'], null,
+        p_transactionqueueid, array['I', 'F', 'E']);
+end $$;
+
+create or replace function getaeoniectransactionqueuestatuscheckbyaeoniecpaymentid(p_aeoandiecpaymentid int, p_istds int,
+                                                                                   p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aeo and iec payments'],
+        p_aeoandiecpaymentid::text || case when p_istds = 1 then 'tds' else '' end, null, array['P', 'S']);
+end $$;
+
+create or replace function getaeoniectransactionqueuestatuscheckbyaeoniectransid(p_transactionqueueid int, p_istds int,
+                                                                                 p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aeo and iec payments'], null,
+        p_transactionqueueid, array['P', 'S']);
+end $$;
+
+create or replace function getadminexpensetransactionqueuebypaymnetid(p_adminexpensepaymenttrackingid int, p_istds int,
+                                                                      p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments'],
+        p_adminexpensepaymenttrackingid::text || case when p_istds = 1 then 'tds' else '' end, null, array['I', 'F', 'E']);
+end $$;
+
+create or replace function getadminexpensetransactionqueuebytransid(p_transactionqueueid int, p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments'], null,
+        p_transactionqueueid, array['I', 'F', 'E']);
+end $$;
+
+create or replace function getadminexptransactionqueuestatuscheckbypaymnetid(p_adminexpensepaymenttrackingid int, p_istds int,
+                                                                             p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments'],
+        p_adminexpensepaymenttrackingid::text || case when p_istds = 1 then 'tds' else '' end, null, array['P', 'S']);
+end $$;
+
+create or replace function getadminexptransactionqueuestatuscheckbytransid(p_transactionqueueid int, p_istds int,
+                                                                           p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments'], null,
+        p_transactionqueueid, array['P', 'S']);
+end $$;
+
+create or replace function getadjustmenttransactionqueuestatuscheckbytransid(p_transactionqueueid int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['adjustment', 'adjustment payments'], null, p_transactionqueueid, array['P', 'S']);
+end $$;
+
+create or replace function getretrysweepbyid(p_sweepid int, p_cursor inout refcursor) language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['sweep', 'sweep tds', 'schemesweep'], null, p_sweepid, array['I', 'F', 'E']);
+end $$;
+
+create or replace function getsweepstatuscheckbyid(p_sweepid bigint, p_cursor inout refcursor) language plpgsql as $$
+begin
+    open p_cursor for select * from lms_pay_queue(array['sweep', 'sweep tds', 'schemesweep'], null, p_sweepid, array['P', 'S']);
+end $$;
+
+-- Writes one posting's result: the row's status (S successful, P pending at the bank, F failed,
+-- E posting error), the bank's answer and references; the payment carries the outcome.
+create or replace function lms_pay_post(p_id text, p_ftretval text, p_ftreqval text, p_status text, p_transactionstatus text,
+                                        p_refno text, p_tranmode text, p_step int, p_utrno text, p_tranrefno text)
+returns void language plpgsql as $$
+declare
+    v_code text := case p_status when 'Successful' then 'S' when 'Pending' then 'P' when 'Failed' then 'F' else 'E' end;
+    q record;
+begin
+    update transactionqueue t
+       set status = v_code, poststatus = p_status, apiresponse = p_ftretval, apirequest = p_ftreqval,
+           transactionstatus = p_transactionstatus, refno = coalesce(nullif(p_refno, ''), t.refno),
+           transactionmode = coalesce(nullif(p_tranmode, ''), t.transactionmode), poststep = p_step,
+           utrno = coalesce(nullif(p_utrno, ''), t.utrno), tranrefno = coalesce(nullif(p_tranrefno, ''), t.tranrefno),
+           updateddate = localtimestamp
+     where t.transactionqueueid = p_id::bigint
+    returning * into q;
+    if q.transactionqueueid is not null and lower(q.modulename) = 'payments' and q.transparticular ~ '^\d+$' then
+        update paymentstracking set postingstatus = p_status, refnumber = q.refno, updateddate = localtimestamp
+        where paymentstrackingid = q.transparticular::int;
+    end if;
+end $$;
+
+create or replace function sp_updatetransactionqueue(p_transactionqueueid text, p_ftretval text, p_ftreqval text, p_status text,
+    p_transactionstatus text, p_refno text, p_tranmode text, p_step int, p_utrno text, p_tranrefno text)
+returns void language plpgsql as $$
+begin
+    perform lms_pay_post(p_transactionqueueid, p_ftretval, p_ftreqval, p_status, p_transactionstatus, p_refno, p_tranmode,
+                         p_step, p_utrno, p_tranrefno);
+end $$;
+
+create or replace function sp_updatetransactionqueuesweep(p_transactionqueueid text, p_ftretval text, p_ftreqval text,
+    p_status text, p_transactionstatus text, p_refno text, p_tranmode text, p_step int)
+returns void language plpgsql as $$
+begin
+    perform lms_pay_post(p_transactionqueueid, p_ftretval, p_ftreqval, p_status, p_transactionstatus, p_refno, p_tranmode,
+                         p_step, null, null);
+end $$;
+
+create or replace function sp_updateaeoniectransactionqueue(p_transactionqueueid text, p_ftretval text, p_ftreqval text,
+    p_status text, p_transactionstatus text, p_refno text, p_tranmode text, p_step int, p_utrno text, p_tranrefno text)
+returns void language plpgsql as $$
+begin
+    perform lms_pay_post(p_transactionqueueid, p_ftretval, p_ftreqval, p_status, p_transactionstatus, p_refno, p_tranmode,
+                         p_step, p_utrno, p_tranrefno);
+end $$;
+
+create or replace function sp_updateadminexptransactionqueue(p_transactionqueueid text, p_ftretval text, p_ftreqval text,
+    p_status text, p_transactionstatus text, p_refno text, p_tranmode text, p_step int, p_utrno text, p_tranrefno text)
+returns void language plpgsql as $$
+begin
+    perform lms_pay_post(p_transactionqueueid, p_ftretval, p_ftreqval, p_status, p_transactionstatus, p_refno, p_tranmode,
+                         p_step, p_utrno, p_tranrefno);
+end $$;
+
+create or replace function sp_updatereversaltransactionqueue(p_transactionqueueid text, p_ftretval text, p_ftreqval text,
+    p_status text, p_transactionstatus text, p_refno text, p_tranmode text, p_step int, p_utrno text, p_tranrefno text)
+returns void language plpgsql as $$
+begin
+    perform lms_pay_post(p_transactionqueueid, p_ftretval, p_ftreqval, p_status, p_transactionstatus, p_refno, p_tranmode,
+                         p_step, p_utrno, p_tranrefno);
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Lookups of the payment page
+-- ---------------------------------------------------------------------------------------------
+create or replace function getschemelist(p_cursor inout refcursor) language plpgsql as $$
+begin
+    open p_cursor for select s.smschemeid as schemeid, s.smschemename as schemename from schememaster s order by s.smschemename;
+end $$;
+
+create or replace function getulbaccountdetails(p_userid int, p_cursor inout refcursor) language plpgsql as $$
+begin
+    open p_cursor for
+        select a.accountid as "AccountId", a.accountnumber as "AccountNumber", coalesce(a.bankname, b.bankname) as "BankName",
+               b.ifsccode as "IFSC", a.accountname as "ACHName"
+        from usermaster u join accountmaster a on a.ulbid = u.ulbid left join branchmaster b on b.branchid = a.branchid
+        where u.userid = p_userid order by a.accountid limit 1;
+end $$;
+
+create or replace function getpaymentauthtype(p_paymentstrackingid int, p_cursor inout refcursor) language plpgsql as $$
+begin
+    open p_cursor for select coalesce((select p.mobileauthentication from paymentstracking p
+                                       where p.paymentstrackingid = p_paymentstrackingid), 0) as authtype;
+end $$;
+
+create or replace function checkduplicateinvoiceandpayee(p_inoviceid text, p_payeeid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for select p.paymentstrackingid from paymentstracking p
+                      where p.invoiceid = p_inoviceid and p.payeeid = p_payeeid and p.status <> 'Rejected';
+end $$;
+
+create or replace function lms_pay_accounts(p_custid int)
+returns table ("AccountId" int, "AccountNumber" text, "ACHName" text, "BankName" text, "IFSC" text, "ACHMobile" text,
+               "ACHEmail" text, "CustomerName" text, "IsNotionalPoolAccount" text, "MappedAccountId" int,
+               currentbalance numeric, customerid int, accounttype text, solid text)
+language sql stable as $$
+    select a.accountid, a.accountnumber, a.accountname, coalesce(a.bankname, b.bankname)::text, b.ifsccode::text, a.mobilenumber,
+           a.emailid, c.customername::text, case when a.mappedaccountid <> 0 then '1' else '0' end, a.mappedaccountid,
+           a.currentbalance, a.customerid, a.accounttype::text, b.solid::text
+    from accountmaster a left join branchmaster b on b.branchid = a.branchid left join customermaster c on c.custpkid = a.customerid
+    where a.accountstatus = 1 and (coalesce(p_custid, 0) = 0 or a.customerid = p_custid)
+    order by a.accountid
+$$;
+
+create or replace function getaccountnumberspayments(p_userid int, p_custid int, v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for select * from lms_pay_accounts(p_custid);
+end $$;
+
+create or replace function getcraccountnumberspayments(p_userid int, p_custid int, v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for select * from lms_pay_accounts(p_custid);
+end $$;
