@@ -38,11 +38,7 @@ namespace LMSBankApi.Tests
             string ulbName = "Ulb WOa " + Run;
             int ulbId = UlbTests.ApprovedUlb(ulbName);
             string ward = "WW" + Run;
-            var ws = new { WardId = "0", WardNumber = ward, WardName = "North " + ward, ULB = ulbId.ToString(), ReviewStatus = 1, WardMasterStatus = "2",
-                           LoggedInUser = 1, CreatedBy = "1", UpdatedBy = "1" };
-            string wardId = ((int)Api.Post("/api/WardMasterApi/SaveWardDetails", ws)["CurrentId"]).ToString();
-            Api.Post("/api/WardMasterApi/SaveWardDetails", new { WardId = Api.Field(wardId), ws.WardNumber, ws.WardName, ws.ULB, ReviewStatus = 2,
-                                                                 WardMasterStatus = "1", ws.LoggedInUser, ws.CreatedBy, ws.UpdatedBy });
+            string wardId = ApprovedWard(ulbId, ward);
             Assert.Contains(Api.Get("/api/WorkOrderApi/GetWardList?UserId=" + Enc("1")), w => (string)w["WardName"] == ward);
 
             // the scheme head and its component (db/45_schemes.sql) the work order is paid from
@@ -120,12 +116,54 @@ namespace LMSBankApi.Tests
             Assert.Single(List(number));
         }
 
-        [Fact]
-        public void WorkOrderLookups_AnswerForTheUserAndTheExportListsBranches()
+        static string ApprovedWard(int ulbId, string number)
         {
+            var ws = new { WardId = "0", WardNumber = number, WardName = "North " + number, ULB = ulbId.ToString(), ReviewStatus = 1, WardMasterStatus = "2",
+                           LoggedInUser = 1, CreatedBy = "1", UpdatedBy = "1" };
+            string wardId = ((int)Api.Post("/api/WardMasterApi/SaveWardDetails", ws)["CurrentId"]).ToString();
+            Api.Post("/api/WardMasterApi/SaveWardDetails", new { WardId = Api.Field(wardId), ws.WardNumber, ws.WardName, ws.ULB, ReviewStatus = 2,
+                                                                 WardMasterStatus = "1", ws.LoggedInUser, ws.CreatedBy, ws.UpdatedBy });
+            return wardId;
+        }
+
+        /// <summary>A user of the ULB, made through the users' own save job; answers its id.</summary>
+        static string UlbUser(int ulbId)
+        {
+            string tag = DateTime.Now.Ticks.ToString().Substring(9);
+            var form = new JObject
+            {
+                ["UserId"] = "0", ["RoleId"] = new JArray(new JObject { ["RoleId"] = "1" }), ["UserName"] = "Wo" + tag, ["FirstName"] = "Wo" + tag,
+                ["MiddleName"] = "", ["LastName"] = "Ulb", ["Password"] = "Welcome@123", ["Gender"] = "F", ["BirthDate"] = "1990-05-01",
+                ["EmailId"] = "wo" + tag + "@users.test", ["EmailId2"] = "", ["AdUserId"] = "", ["MobileNumber"] = "6" + tag, ["AltMobileNumber"] = "",
+                ["TransactionLimit"] = "5000", ["CountryId"] = 1, ["StateId"] = 1, ["CityId"] = 1, ["Pincode"] = "400001", ["IsActive"] = "1",
+                ["limit"] = "", ["UserType"] = "2", ["BankCorpUser"] = "0", ["BranchUser"] = "0", ["CreatedBy"] = Api.Field("1"),
+                ["UpdatedBy"] = Api.Field("1"), ["loggedInUser"] = Api.Field("1"), ["reviewStatus"] = 1, ["NetBankingLoginId"] = "",
+                ["ULBID"] = ulbId.ToString(), ["ULBChildID"] = "", ["EMPDESIGNATION"] = "Clerk", ["EMPGRADE"] = "A", ["AssociatedAcNoCustomer"] = new JArray()
+            };
+            return new LMSBankApi.DAL.clsEncr().DecryptStringAES((string)Api.Post("/api/UserMasterApi/SaveUserMasterDetails", form)["UserId"]);
+        }
+
+        [Fact]
+        public void WorkOrderLookups_AnswerForTheUsersUlbAndTheExportListsBranches()
+        {
+            string ulbName = "Ulb WOd " + Run;
+            int ulbId = UlbTests.ApprovedUlb(ulbName), otherUlb = UlbTests.ApprovedUlb("Ulb WOe " + Run);
+            string ward = "WL" + Run;
+            ApprovedWard(ulbId, ward);
+            ApprovedWard(otherUlb, ward + "X");
+            string user = UlbUser(ulbId);
+            Assert.Equal(ulbName, (string)Api.Get("/api/WorkOrderApi/GetULBName?UserId=" + Enc(user)));
+            Assert.Equal(ward, (string)Api.Get("/api/WorkOrderApi/GetWardList?UserId=" + Enc(user)).Single()["WardName"]);
+            Assert.Equal(ulbName, (string)Api.Get("/api/WorkOrderApi/GetUserULB?userId=" + Enc(user))["ULBName"]);
+            // a ULB's user sees the work orders of his ULB only
+            Save("0", "WOU-" + Run, "100", ulbId);
+            Save("0", "WOV-" + Run, "100", otherUlb);
+            var seen = Api.Get("/api/WorkOrderApi/GetWorkOrderData?id=" + Enc(user) + "&WorkOrderId=0&PageNo=1&PageSize=10&WorkOrderNumber=" + Run +
+                               "&SchemeName=&ULB=&Status=&CreatedDate=&CreatedBy=&RequestType=&sortOrder=&flag=");
+            Assert.Equal("WOU-" + Run, (string)seen.Single()["WorkOrderNumber"]);
+
             Assert.Equal("", (string)Api.Get("/api/WorkOrderApi/GetULBName?UserId=" + Enc("1")));  // the administrator acts for no ULB
             Assert.IsType<JArray>(Api.Get("/api/WorkOrderApi/GetSHGList?userId=" + Enc("1")));
-            Assert.Null((string)Api.Get("/api/WorkOrderApi/GetUserULB?userId=" + Enc("1"))["ULBName"]);
             var export = Api.Get("/api/WorkOrderApi/GetWorkOrderMasterExport?BranchId=&BankName=&BranchName=Mumbai&BranchCode=&BICCode=&Correspondent=" +
                                  "&CreatedDate=&CreatedName=&RequestType=&BranchNewStatus=&sortOrder=&UserId=" + Enc("1"));
             Assert.Equal("Mumbai Main", (string)export.Single()["BranchName"]);
