@@ -59,12 +59,12 @@ namespace LMSBankApi.Tests
             }
         }
 
-        static object Rule(Tree t, int ruleId, string name, string amount, int priority = 1)
+        static object Rule(Tree t, int ruleId, string name, string amount, int priority = 1, string type = "Fixed", string above = "1000")
         {
             return new
             {
-                RuleId = ruleId, SchemeId = t.Scheme, TransactionType = "Fixed", RuleName = name, FromAccountType = "Parent",
-                FromAccountNumber = t.Parent.ToString(), Field = "Balance", Condition = ">=", Value = "1000", ToAccountType = "Child",
+                RuleId = ruleId, SchemeId = t.Scheme, TransactionType = type, RuleName = name, FromAccountType = "Parent",
+                FromAccountNumber = t.Parent.ToString(), Field = "Balance", Condition = ">=", Value = above, ToAccountType = "Child",
                 ToSAccountNumber = t.Child.ToString(), TxValue = amount, Priority = priority, Frequency = "Daily", Status = "1",
                 CreatedBy = Api.Field("1"), UpdatedBy = Api.Field("1"), TransferType = 1
             };
@@ -136,9 +136,13 @@ namespace LMSBankApi.Tests
             Assert.Equal("2500.00", (string)ran["TransactionAmount"]);
             Assert.Equal("Pushed To Queue", (string)ran["ExecutionDetail"]);
 
-            var bulk = Api.Post(B + "BulkSaveBizRuleExecuteMaster", new[] { Listed(t, tooMuch) });
-            Assert.Equal(1, (int)bulk.Single()["IsFailed"]);
-            Assert.Equal("Insufficient balance", (string)bulk.Single()["ExecutionDetail"]);
+            int share = Save(Rule(t, 0, Name("Share Rule"), "10", 3, "Percentage"));
+            int unmet = Save(Rule(t, 0, Name("Unmet Rule"), "10", 4, above: "200000"));
+            var bulk = Api.Post(B + "BulkSaveBizRuleExecuteMaster", new[] { Listed(t, tooMuch), Listed(t, share), Listed(t, unmet) });
+            Assert.Equal(new[] { 1, 0, 1 }, bulk.Select(r => (int)r["IsFailed"]));
+            Assert.Equal("Insufficient balance", (string)bulk[0]["ExecutionDetail"]);
+            Assert.Equal("10000.00", (string)bulk[1]["TransactionAmount"]);  // 10 percent of the balance
+            Assert.Equal("Condition not met", (string)bulk[2]["ExecutionDetail"]);
 
             var report = Api.Get(B + "GetRuleSummaryReports?UserId=" + Q("1"));
             Assert.Equal("Pushed To Queue", (string)report.First(r => (int)r["RuleId"] == covered)["ExecutionDetail"]);
