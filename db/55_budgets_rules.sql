@@ -3,7 +3,9 @@
 --
 -- Budgets (budgetmaster) follow the maker-checker numbers of the other masters: the maker saves
 -- with review status 1 (add) or 4 (edit), the checker (UDPBUDGETAUTHORIZE) answers 2 (approved,
--- status 1) or 3 (rejected, status 0). A budget's estimate gives each ULB account its share
+-- status 1) or 3 (rejected, status 0), to an edit 5 or 6; the edit of an approved budget waits in
+-- budgetmasteredit until it is approved. One budget a financial year. A budget's estimate gives
+-- each ULB account its share
 -- (budgetestimatedetail). A sanction of an approved budget (budgetsanction) waits for the same
 -- checker; its ULB limits are the ULB area's ulblimitdetail rows (db/35_ulbs.sql), which the ULB
 -- fund checker approves there. The sanctions of a budget may not exceed its amount.
@@ -32,6 +34,17 @@ create table if not exists budgetmaster (
     createddate   timestamp not null default localtimestamp,
     updatedby     int,
     updateddate   timestamp
+);
+
+-- The values of an edit of an approved budget, applied when the checker approves it.
+create table if not exists budgetmasteredit (
+    budgetid      int primary key references budgetmaster (id),
+    financialyear varchar(20) not null,
+    fab           numeric(20, 2) not null default 0,
+    bsd           varchar(200),
+    tax           numeric(20, 2) not null default 0,
+    createdby     int,
+    createddate   timestamp not null default localtimestamp
 );
 
 -- The estimate of a budget: each ULB account's share.
@@ -223,7 +236,7 @@ language sql stable as $$
            cu.firstname, uu.firstname, b.createddate, b.updateddate,
            lms35_statustype(b.status), lms35_requesttype(b.reviewstatus), b.reviewstatus, b.createdby, b.updatedby,
            (select min(s.createddate) from budgetsanction s where s.budgetid = b.id and s.reviewstatus = 2),
-           case when b.status = 1 and b.reviewstatus in (2, 5) and b.fab - lms55_sanctioned(b.id, true) > 0 then 1 else 0 end,
+           case when b.status = 1 and b.reviewstatus in (2, 4, 5, 6) and b.fab - lms55_sanctioned(b.id, true) > 0 then 1 else 0 end,
            b.status
       from budgetmaster b
       left join usermaster cu on cu.userid = b.createdby
@@ -282,9 +295,11 @@ create or replace function geteditedbudgetmasterbyid(v_id int, v_cursor inout re
 language plpgsql as $$
 begin
     open v_cursor for
-        select id as "Id", financialyear as "FinancialYear", bsd as "bsd", fab as "fab", tax as "Tax",
-               createdby as "CreatedBy", updatedby as "UpdatedBy", status as "Status", reviewstatus as "ReviewStatus"
-          from budgetmaster where id = v_id and isdelete = 0;
+        select b.id as "Id", coalesce(e.financialyear, b.financialyear) as "FinancialYear", case when e.budgetid is null then b.bsd else e.bsd end as "bsd",
+               coalesce(e.fab, b.fab) as "fab", coalesce(e.tax, b.tax) as "Tax", b.createdby as "CreatedBy",
+               coalesce(e.createdby, b.updatedby) as "UpdatedBy", b.status as "Status", b.reviewstatus as "ReviewStatus"
+          from budgetmaster b left join budgetmasteredit e on e.budgetid = b.id
+         where b.id = v_id and b.isdelete = 0;
 end $$;
 
 -- Saves a budget: a new one (id 0) or an edit. One budget a financial year.
@@ -298,8 +313,9 @@ declare
 begin
     if coalesce(btrim(p_financialyear), '') = '' or lms55_num(p_allocatedamt) is null then
         v_msg := 'Financial year and allocated amount are required';
-    elsif exists (select 1 from budgetmaster where lower(financialyear) = lower(btrim(p_financialyear))
-                     and isdelete = 0 and reviewstatus <> 3 and id <> coalesce(p_id, 0)) then
+    elsif exists (select 1 from budgetmaster b left join budgetmasteredit e on e.budgetid = b.id
+                   where lower(btrim(p_financialyear)) in (lower(b.financialyear), lower(e.financialyear))
+                     and b.isdelete = 0 and b.reviewstatus <> 3 and b.id <> coalesce(p_id, 0)) then
         v_msg := 'Budget already exists for this financial year';
     elsif coalesce(p_id, 0) = 0 then
         insert into budgetmaster (financialyear, fab, bsd, tax, status, reviewstatus, createdby)
@@ -311,10 +327,22 @@ begin
         v_msg := 'Budget not found';
     elsif lms55_sanctioned(p_id, true) > lms55_num(p_allocatedamt) then
         v_msg := 'Allocated amount is less than the amount already sanctioned';
-    else
+    elsif (select reviewstatus from budgetmaster where id = p_id) in (1, 3) then
+        -- not approved yet: the maker changes it in place and it waits (again) as an add
         update budgetmaster set financialyear = btrim(p_financialyear), fab = lms55_num(p_allocatedamt), bsd = p_bsd,
-               tax = coalesce(lms55_num(p_tax), tax), status = 2, reviewstatus = coalesce(p_reviewstatus, 4),
+               tax = coalesce(lms55_num(p_tax), tax), status = 2, reviewstatus = 1,
                updatedby = coalesce(p_loggedinuser, lms35_int(p_updtedby)), updateddate = localtimestamp
+         where id = p_id;
+        v_id := p_id;
+        v_msg := 'Budget updated successfully';
+    else
+        insert into budgetmasteredit (budgetid, financialyear, fab, bsd, tax, createdby)
+        values (p_id, btrim(p_financialyear), lms55_num(p_allocatedamt), p_bsd, coalesce(lms55_num(p_tax), 0),
+                coalesce(p_loggedinuser, lms35_int(p_updtedby)))
+        on conflict (budgetid) do update set financialyear = excluded.financialyear, fab = excluded.fab, bsd = excluded.bsd,
+               tax = excluded.tax, createdby = excluded.createdby, createddate = localtimestamp;
+        update budgetmaster set reviewstatus = 4, updatedby = coalesce(p_loggedinuser, lms35_int(p_updtedby)),
+               updateddate = localtimestamp
          where id = p_id;
         v_id := p_id;
         v_msg := 'Budget updated successfully';
@@ -363,7 +391,7 @@ begin
     select * into v_b from budgetmaster where id = p_budgetid and isdelete = 0;
     if v_b.id is null then
         v_msg := 'Budget not found';
-    elsif v_b.status <> 1 or v_b.reviewstatus not in (2, 5) then
+    elsif v_b.status <> 1 or v_b.reviewstatus not in (2, 4, 5, 6) then
         v_msg := 'Budget is not approved';
     elsif v_amt is null or v_amt <= 0 then
         v_msg := 'Sanction amount is required';
@@ -462,6 +490,11 @@ begin
     if v_b.id is null then
         v_msg := 'Budget not found';
     elsif v_b.reviewstatus in (1, 4) then
+        if v_b.reviewstatus = 4 and p_reviewstatus = 2 then
+            update budgetmaster b set financialyear = e.financialyear, fab = e.fab, bsd = e.bsd, tax = e.tax
+              from budgetmasteredit e where e.budgetid = b.id and b.id = p_budgetid;
+        end if;
+        delete from budgetmasteredit where budgetid = p_budgetid;
         update budgetmaster set status = case when p_reviewstatus = 2 then 1 when v_b.reviewstatus = 4 then 1 else 0 end,
                reviewstatus = case when v_b.reviewstatus = 4 then p_reviewstatus + 3 else p_reviewstatus end,
                updatedby = p_loggedinuser, updateddate = localtimestamp

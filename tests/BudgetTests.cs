@@ -115,6 +115,16 @@ namespace LMSBankApi.Tests
             Assert.Equal("400000.00", (string)row["Allocated"]);
             Assert.Equal("600000.00", (string)row["Pending"]);
             Assert.Equal(1, (int)row["CanAllocateFund"]);
+
+            // an edit of the approved budget waits beside it; it may not go below what is sanctioned
+            Assert.Equal("Allocated amount is less than the amount already sanctioned", (string)SaveBudget(id.ToString(), fy, "300000", 4)["msg"]);
+            Assert.Equal("Budget updated successfully", (string)SaveBudget(id.ToString(), fy, "1200000", 4)["msg"]);
+            Assert.Equal("Pending for Edit", (string)Row(fy)["RequestType"]);
+            Assert.Equal("1000000.00", (string)Row(fy)["AllocatedAmount"]);
+            Assert.Equal("1200000.00", (string)Api.Get("/api/BudgetMasterApi/GetEditedBudgetInfoBy?Id=" + Enc(id.ToString()))["AllocatedAmount"]);
+            Assert.Equal("Budget approved successfully", Decide(id, "Approve"));
+            Assert.Equal("Edit Approved", (string)Row(fy)["RequestType"]);
+            Assert.Equal("1200000.00", (string)Row(fy)["AllocatedAmount"]);
         }
 
         [Fact]
