@@ -707,6 +707,19 @@ begin
     open p_cursor for select v_msg as "Message", v_err as "IsError", v_id as "CurrentId";
 end $$;
 
+-- The name (as stored) of a self-help group a work order names: a payee (db/50_payees.sql).
+create or replace function lms55_shgname(p_shgid text) returns text
+language plpgsql stable as $$
+declare
+    v text;
+begin
+    if lms35_int(p_shgid) is null or not lms_hascolumn('payeemaster', 'payeename') then
+        return null;
+    end if;
+    execute 'select payeename::text from payeemaster where payeeid = $1' into v using lms35_int(p_shgid);
+    return v;
+end $$;
+
 create or replace function lms55_workorderrows(p_userid int)
 returns table (workorderid int, workordernumber varchar, amount numeric, releasedamount numeric, subtotal numeric,
                schemeid int, schemename text, subschemeid int, subschemename text, lettername varchar, letterpath varchar,
@@ -723,7 +736,7 @@ begin
     return query
     select w.workorderid, w.workordernumber, w.amount, w.releasedamount, lms55_subtotal(w.workorderid),
            w.schemeid, h.schemename::text, w.subschemeid, c.headcomponent::text, w.workorderlettername, w.workorderletterpath,
-           w.isshgapplicable, coalesce(m.ulbname, w.ulb), w.ulbid, w.ulbchildid, w.shgid, null::text,
+           w.isshgapplicable, coalesce(m.ulbname, w.ulb), w.ulbid, w.ulbchildid, w.shgid, lms55_shgname(w.shgid),
            w.workordercreateby, w.workorderapplicableby, lms35_statustype(w.status), w.reviewstatus,
            lms35_requesttype(w.reviewstatus), u.firstname, w.createdby, w.updatedby, w.createddate, w.updateddate,
            w.wardid, wd.wardname::text, w.worktype, w.womendays, w.parentid, w.workorderstatus, w.startdate, w.enddate,
@@ -801,7 +814,7 @@ begin
                w.workordercreateby as "WorkOrderCreateBy", w.workorderapplicableby as "WorkOrderApplicableBy",
                w.schemeid as "SchemeId", h.schemename as "SchemeName", w.workorderlettername as "WorkOrderLetterName",
                w.workorderletterpath as "WorkOrderLetterPath", w.subschemeid as "SubSchemeId", c.headcomponent as "SubSchemeName",
-               w.shgid as "SHGId", null::text as "SHGName", w.isshgapplicable as "IsSHGApplicable",
+               w.shgid as "SHGId", lms55_shgname(w.shgid) as "SHGName", w.isshgapplicable as "IsSHGApplicable",
                coalesce(m.ulbname, w.ulb) as "ULBNAME", w.wardid as "WardId", w.worktype as "WorkType", w.womendays as "WOMenDays",
                coalesce(w.startdate, w.createddate::date) as "StartDate", coalesce(w.enddate, w.createddate::date) as "EndDate",
                w.createdby as "CreatedBy", w.closeworkorder as "CloseWorkOrder", w.remark as "Remark",
