@@ -1081,11 +1081,11 @@ begin
         return;
     end if;
     for v_to in
-        select lms35_int(v_toaccountid) where coalesce(v_singlemultiacc, 's') = 's' or v_toaccountid !~ '^\s*<'
+        select lms35_int(v_toaccountid) where coalesce(v_toaccountid, '') !~ '^\s*<'
         union all
         select (x.id)::int from xmltable('/rows/ChildAccountTable' passing xmlparse(document v_toaccountid)
                                          columns id text path 'ChildAccountId') x
-         where coalesce(v_singlemultiacc, 's') <> 's' and v_toaccountid ~ '^\s*<'
+         where v_toaccountid ~ '^\s*<'
     loop
         if coalesce(v_ruleid, 0) <> 0 and v_id = 0 then
             update bizrulemaster set schemeid = v_schemeid, transactiontype = v_transactiontype, rulename = btrim(v_rulename),

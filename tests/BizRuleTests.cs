@@ -59,13 +59,14 @@ namespace LMSBankApi.Tests
             }
         }
 
-        static object Rule(Tree t, int ruleId, string name, string amount, int priority = 1, string type = "Fixed", string above = "1000")
+        static object Rule(Tree t, int ruleId, string name, string amount, int priority = 1, string type = "Fixed", string above = "1000", int[] toMany = null)
         {
             return new
             {
                 RuleId = ruleId, SchemeId = t.Scheme, TransactionType = type, RuleName = name, FromAccountType = "Parent",
                 FromAccountNumber = t.Parent.ToString(), Field = "Balance", Condition = ">=", Value = above, ToAccountType = "Child",
-                ToSAccountNumber = t.Child.ToString(), TxValue = amount, Priority = priority, Frequency = "Daily", Status = "1",
+                ToSAccountNumber = t.Child.ToString(), TxValue = amount,
+                ToAccountNumber = toMany == null ? null : toMany.Select(a => new { AccountId = a }).ToArray(), Priority = priority, Frequency = "Daily", Status = "1",
                 CreatedBy = Api.Field("1"), UpdatedBy = Api.Field("1"), TransferType = 1
             };
         }
@@ -111,6 +112,10 @@ namespace LMSBankApi.Tests
 
             Assert.Equal("Rule Deleted Successfully.", (string)Api.Get(B + "DeleteBIZRuleMaster?RuleId=" + Q(id.ToString())));
             Assert.Empty(Rules(t));
+
+            // several credit accounts: a rule each
+            Save(Rule(t, 0, Name("Many"), "10", toMany: new[] { t.Child, t.Parent }));
+            Assert.Equal(new[] { t.Child, t.Parent }.OrderBy(a => a), Rules(t).Select(r => int.Parse((string)r["ToSAccountNumber"])).OrderBy(a => a));
         }
 
         [Fact]
