@@ -1253,7 +1253,7 @@ namespace LMSBankApi.Controllers
                                     {
                                         isProcessInserted = true;
                                     }
-                                    File.Move(folderAddress + "\\" + fileName, archivedFolderPath + "\\" + fileName);
+                                    File.Move(Path.Combine(folderAddress, fileName), Path.Combine(archivedFolderPath, fileName));
                                     if (dt != null)
                                     {
                                         if (dt.Rows.Count != 0)
@@ -1273,13 +1273,13 @@ namespace LMSBankApi.Controllers
                                 }
                                 else
                                 {
-                                    File.Move(folderAddress + "\\" + fileName, errorFolderPath + "\\" + fileName);
+                                    File.Move(Path.Combine(folderAddress, fileName), Path.Combine(errorFolderPath, fileName));
                                 }
                             }
                         }
                         catch (Exception Exe)
                         {
-                            File.Move(folderAddress + "\\" + fileName, errorFolderPath + "\\" + fileName);
+                            File.Move(Path.Combine(folderAddress, fileName), Path.Combine(errorFolderPath, fileName));
                         }
                     }
                     var tuple = GetPayeeUploadGridData(import, userId, moduleName, pageNo, pageSize, cleObj);

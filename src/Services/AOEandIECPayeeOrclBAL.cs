@@ -417,7 +417,7 @@ namespace LMSBankApi.Services
                 String new_status = encr.DecryptStringAES(status);
                 String new_id = encr.DecryptStringAES(id);
                 cmd = new OracleCommand();
-                cmd.Parameters.Add("v_PayeeId", OracleDbType.Int32).Value = Convert.ToInt32(id);
+                cmd.Parameters.Add("v_PayeeId", OracleDbType.Int32).Value = Convert.ToInt32(new_id);
                 cmd.Parameters.Add("v_userId", OracleDbType.Int32).Value = Convert.ToInt32(new_userId);
                 cmd.Parameters.Add("iv_payeeStatus", OracleDbType.Int32).Value = new_status;
                 cmd.Parameters.Add("v_Message", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
