@@ -42,6 +42,9 @@ create table if not exists payeemaster (
     updatedby      int,
     updateddate    timestamp
 );
+-- A self-help group is a payee of type SHG (the work orders of db/55 name them).
+alter table payeemaster add column if not exists isshg int
+    generated always as (case when upper(coalesce(payeetype, '')) = 'SHG' then 1 else 0 end) stored;
 create index if not exists payeemaster_account_idx on payeemaster (accountnumber);
 create index if not exists payeemaster_import_idx on payeemaster (importid);
 

@@ -188,6 +188,12 @@ namespace LMSBankApi.Tests
             }
             else
             {
+                // both pages ask the payee master's numbers and names
+                var other = NewPayee(Name(), Account());
+                Save(Payee, other);
+                Assert.Equal(1, (int)Api.Get(dupAccount + Enc((string)other["AccountNumber"]) + "&PayeeId=" + Enc(0)));
+                Assert.Equal(0, (int)Api.Get(dupAccount + Enc(account) + "&PayeeId=" + Enc(0)));
+                Assert.Equal(1, (int)Api.Get(api + "fnDuplicateAOEandIECPayeeName?PayeeName=" + Enc((string)other["PayeeName"]) + "&PayeeId=" + Enc(0)));
                 Assert.Equal(0, (int)Api.Get(api + "fnDuplicateAOEandIECPayeeName?PayeeName=" + Enc(name) + "&PayeeId=" + Enc(0)));
             }
             string check = api == Payee ? "CheckPayeeDuplicateIfscAndAccountNumber" : "CheckAEOPayeeDuplicateIfscAndAccountNumber";
@@ -195,6 +201,41 @@ namespace LMSBankApi.Tests
                                                            + "&IFSCCode=ABCD0001001&UserId=" + Enc(1)));
             Assert.Equal("", (string)Api.Get(api + check + "?payeeId=" + Enc(id) + "&AccountNumber=" + Uri.EscapeDataString(account)
                                              + "&IFSCCode=ABCD0001001&UserId=" + Enc(1)));
+        }
+
+        [Fact]
+        public void AoeJointAccountKeepsItsMembers()
+        {
+            var payee = NewPayee(Name(), Account());
+            payee["AccountType"] = "Joint";
+            payee["JointMembers"] = new JArray(new JObject { ["Id"] = 0, ["Name"] = "Member One", ["Isdelete"] = "0" },
+                                               new JObject { ["Id"] = 0, ["Name"] = "Member Two", ["Isdelete"] = "0" });
+            Save(Aoe, payee);
+            int id = (int)payee["PayeeId"];
+            var view = Edited(Aoe, id);
+            Assert.Equal("Joint", (string)view["AccountType"]);
+            Assert.Equal(new[] { "Member One", "Member Two" }, view["JointMembers"].Select(m => (string)m["Name"]).ToArray());
+            Assert.Equal(new clsEncr().Encrypt("Member One"), (string)UserDb.Scalar("select membername from payeejointmembers where payeeid = :0 order by memberid limit 1", id));
+
+            // a member marked deleted leaves the list, a renamed one keeps its place
+            int first = (int)view["JointMembers"][0]["Id"], second = (int)view["JointMembers"][1]["Id"];
+            payee["JointMembers"] = new JArray(new JObject { ["Id"] = first, ["Name"] = "Member Uno", ["Isdelete"] = "0" },
+                                               new JObject { ["Id"] = second, ["Name"] = "Member Two", ["Isdelete"] = "1" });
+            Save(Aoe, payee);
+            Assert.Equal(new[] { "Member Uno" }, Edited(Aoe, id)["JointMembers"].Select(m => (string)m["Name"]).ToArray());
+        }
+
+        [Fact]
+        public void AnShgPayeeIsASelfHelpGroupForWorkOrders()
+        {
+            var shg = NewPayee(Name(), Account());
+            shg["PayeeType"] = "SHG";
+            Save(Payee, shg);
+            var vendor = NewPayee(Name(), Account());
+            Save(Payee, vendor);
+            var groups = Api.Get("/api/WorkOrderApi/GetSHGList?userId=" + Enc(1));
+            Assert.Contains(groups, g => (int)g["SHGId"] == (int)shg["PayeeId"] && (string)g["SHGName"] == (string)shg["PayeeName"]);
+            Assert.DoesNotContain(groups, g => (int)g["SHGId"] == (int)vendor["PayeeId"]);
         }
 
         [Fact]
