@@ -349,6 +349,27 @@ namespace LMSBankApi.Tests
             Assert.Contains("valid Mobile Number", errors);
         }
 
+        [Theory]
+        [InlineData("Beneficiary", "Job Card Number,Ward")]
+        [InlineData("SHG", "")]
+        public void PayeeFileUpload_TheColumnsGiveTheLayout(string payeeType, string extra)
+        {
+            // an Aadhar column with a job card makes beneficiaries, without one self-help groups
+            string account = Account(), name = Name();
+            var header = new[] { "Payee Title", "Payee Name", "Email Id", "Mobile Number", "Address", "Bank Name", "Bank Account Number", "IFSC Code", "Aadhar Number" }
+                .Concat(extra.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)).ToArray();
+            var row = new[] { "Mrs", name, "", "9876543210", "", "ABCD Bank", account, "ABCD0001001", "432143214321", "JC77", "12" }.Take(header.Length).ToArray();
+            string stored = PostFile(Payee, "layout_" + Run + ".xlsx", Xlsx(header, row));
+            var answer = Api.Get(Payee + "GetAndInsertImportFilePayeeData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&pageNo=1&payeeType=" + payeeType);
+            Assert.True((bool)answer["isExetuteSP"]);
+            var payee = UserDb.Row("select payeeid, payeetype, aadharnumber, jobcardnumber, wardid, isshg from payeemaster where importid = :0", (int)answer["ImoprtId"]);
+            Assert.Equal(payeeType, (string)payee["payeetype"]);
+            Assert.Equal("432143214321", (string)payee["aadharnumber"]);
+            Assert.Equal(payeeType == "SHG" ? "" : "JC77", payee["jobcardnumber"].ToString());
+            Assert.Equal(payeeType == "SHG" ? 1 : 0, Convert.ToInt32(payee["isshg"]));
+            Assert.Equal(name, (string)Edited(Payee, Convert.ToInt32(payee["payeeid"]))["PayeeName"]);
+        }
+
         [Fact]
         public void AoeFileUpload_ValidRowsWaitForTheFilesApproval()
         {
