@@ -531,12 +531,18 @@ begin
     select d.v_message into v_message from deleteaccountbyid(v_accountid, v_userid, iv_accountstatus, v_message) d;
 end $$;
 
--- Business rules whose debit account is this account follow its status (the business-rule area
--- gives the body once its table exists; until then no rule refers to an account).
+-- The business rules (bizrulemaster, db/55_budgets_rules.sql) that move money from or to an
+-- inactive account stop (status 0); answers how many stopped.
 create or replace function changebizrulestatusbasedonaccount(v_accountid int, v_cursor inout refcursor)
 language plpgsql as $$
+declare n int := 0;
 begin
-    open v_cursor for select 0 as "Count";
+    if exists (select 1 from accountmaster where accountid = v_accountid and accountstatus = 0) then
+        update bizrulemaster set status = 0, updateddate = localtimestamp
+         where status = 1 and isdelete = 0 and v_accountid in (fromaccountid, toaccountid);
+        get diagnostics n = row_count;
+    end if;
+    open v_cursor for select n as "Count";
 end $$;
 
 -- ---------------------------------------------------------------------------------------------
