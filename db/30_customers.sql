@@ -903,7 +903,7 @@ insert into lgdstatecode (statelgdcodeid, statename, statelgdcode) values
     (1, 'Maharashtra', 27), (2, 'Gujarat', 24), (3, 'Karnataka', 29)
 on conflict do nothing;
 insert into lgddistrictcode (districtlgdcodeid, districtname, districtlgdcode, statelgdcode) values
-    (1, 'Mumbai', 482, 27), (2, 'Pune', 490, 27), (3, 'Nagpur', 505, 27),
+    (1, 'Mumbai', 482, 27), (2, 'Pune', 519, 27), (3, 'Nagpur', 518, 27),
     (4, 'Ahmedabad', 438, 24), (5, 'Surat', 466, 24), (6, 'Bengaluru Urban', 572, 29)
 on conflict do nothing;
 select setval('lgdstatecode_statelgdcodeid_seq', greatest((select max(statelgdcodeid) from lgdstatecode), 1));

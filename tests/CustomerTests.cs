@@ -264,7 +264,7 @@ namespace LMSBankApi.Tests
                 partyName = cert.GetNameInfo(X509NameType.SimpleName, false), certificateNumber = cert.SerialNumber,
                 certificateIssuer = cert.GetNameInfo(X509NameType.SimpleName, true), certificateThumbPrint = cert.Thumbprint,
                 aadharNumber = "123412341234", panNumber = "ABCDE1234F", designation = "Officer", department = "Finance",
-                postalCode = "411001", townName = "Pune", districtCensusCode = "490", stateCensusCode = "27",
+                postalCode = "411001", townName = "Pune", districtCensusCode = "519", stateCensusCode = "27",
                 mobileNumber = "9876543210", emailAddress = "signer@example.org", minAmtDbtTran = 0, maxAmtDbtTran = 500000 } });
         }
 
@@ -376,9 +376,9 @@ namespace LMSBankApi.Tests
             Assert.DoesNotContain("Surat", districts);
             Func<string, string, string> check = (state, district) =>
                 (string)Api.Get("/api/CustomerMasterApi/ValidateDSCLGDCode?StateLGDCode=" + Q(state) + "&DistrictLGDCode=" + Q(district));
-            Assert.Equal("Valid", check("27", "490"));
-            Assert.Equal("Invalid District LGD Code", check("24", "490"));
-            Assert.Equal("Invalid State LGD Code", check("99", "490"));
+            Assert.Equal("Valid", check("27", "519"));
+            Assert.Equal("Invalid District LGD Code", check("24", "519"));
+            Assert.Equal("Invalid State LGD Code", check("99", "519"));
         }
 
         // ---- Bulk upload ---------------------------------------------------------------------
