@@ -1204,7 +1204,7 @@ create table if not exists workflowrecordstatus (
     moduleprimarykey bigint not null,
     customerid       int,
     stagenumber      int not null,
-    workflowstagename varchar(50) not null,
+    workflowstagename varchar(200) not null,
     lastactionby     int,
     updateddate      timestamp not null default localtimestamp,
     primary key (modulename, moduleprimarykey)
