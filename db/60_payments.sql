@@ -536,3 +536,313 @@ create or replace function getcraccountnumberspayments(p_userid int, p_custid in
 begin
     open v_cursor for select * from lms_pay_accounts(p_custid);
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Payees, work orders, sub-schemes and ULBs of the payment pages
+-- ---------------------------------------------------------------------------------------------
+-- The active payees of a type ('' or 'All': every type) that a user may pay: his customer's (a bank
+-- user: every customer's), or those of a ULB's customer when a ULB is chosen.
+create or replace function lms_pay_payees(p_userid text, p_payeetype text, p_ulbid text)
+returns setof payeemaster language sql stable as $$
+    select p.* from payeemaster p
+     where p.isdelete = 0 and p.payeestatus = 1
+       and (coalesce(btrim(p_payeetype), '') in ('', '0', 'All') or upper(p.payeetype) = upper(btrim(p_payeetype)))
+       and (case when coalesce(lms35_int(p_ulbid), 0) > 0
+                 then p.customerid = coalesce((select customerid from ulbmaster where id = lms35_int(p_ulbid)), p.customerid)
+                 else lms45_usercustomer(coalesce(lms35_int(p_userid), 0)) in (0, p.customerid) end)
+     order by p.payeeid
+$$;
+
+create or replace function getpayeetype(v_userid text, v_payeetype text, v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for
+        select p.payeeid as "PAYEEID", p.payeename as "PAYEENAME", p.accountnumber as "ACCOUNTNUMBER", p.ifsccode as "IFSCCODE",
+               p.bankname as "BANKNAME", p.mobilenumber as "MOBILENUMBER", p.emailid as "EMAILID", p.reviewstatus as "REVIEWSTATUS",
+               p.jobcardnumber as "JobCardNumber"
+        from lms_pay_payees(v_userid, v_payeetype, null) p;
+end $$;
+
+create or replace function getprojectpayeetype(v_userid text, v_payeetype text, v_userulbid text, v_selectedchildid text,
+    v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for
+        select p.payeeid as "PAYEEID", p.payeename as "PAYEENAME", p.accountnumber as "ACCOUNTNUMBER", p.ifsccode as "IFSCCODE",
+               p.bankname as "BANKNAME", p.mobilenumber as "MOBILENUMBER", p.emailid as "EMAILID", p.reviewstatus as "REVIEWSTATUS",
+               p.jobcardnumber as "JobCardNumber"
+        from lms_pay_payees(v_userid, v_payeetype, v_userulbid) p;
+end $$;
+
+-- The payee with this (encrypted) account number; for a project payment also the bank account
+-- (accountmaster) the payment credits.
+create or replace function getpayeedetailsbyaccountnumber(v_accountnumber text, v_userid text, v_payeetype text,
+    v_paymenttype text, v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for
+        select p.payeeid as "PAYEEID", p.payeename as "PAYEENAME", p.accountnumber as "ACCOUNTNUMBER", p.bankname as "BANKNAME",
+               p.ifsccode as "IFSCCODE", p.mobilenumber as "MOBILENUMBER", p.emailid as "EMAILID", p.payeetype as "PAYEETYPE",
+               p.jobcardnumber as "JOBCARDNUMBER", a.accountid as "CREDITACCOUNTID",
+               coalesce(a.bankname, b.bankname, p.bankname) as "CREDITBANKNAME", coalesce(a.accountname, p.payeename) as "CREDITACHNAME",
+               coalesce(a.mobilenumber, p.mobilenumber) as "CREDITACHMOBILE", coalesce(a.emailid, p.emailid) as "CREDITACHEMAILID",
+               coalesce(b.ifsccode, p.ifsccode) as "CREDITIFSC"
+        from lms_pay_payees(v_userid, v_payeetype, null) p
+        left join lateral (select * from accountmaster x where x.accountnumber = p.accountnumber and x.accountstatus = 1
+                            order by x.accountid limit 1) a on true
+        left join branchmaster b on b.branchid = a.branchid
+        where p.accountnumber = v_accountnumber;
+end $$;
+
+-- The open work orders of a scheme head and component for the user's (or the chosen) ULB and
+-- child; type 'SHG' the orders a self-help group must share in, another type by its work type.
+create or replace function getworkorderlist(v_workordertype text, v_schemeid text, v_subschemeid text, v_userid text,
+    v_userulbid text, v_selectedchildid text, v_cursor inout refcursor) language plpgsql as $$
+declare
+    v_ulb int := coalesce(nullif(lms35_int(v_userulbid), 0), lms55_userulb(lms35_int(v_userid)));
+begin
+    open v_cursor for
+        select w.workorderid as "WORKORDERID", w.workordernumber as "WORKORDERNUMBER", w.amount as "AMOUNT",
+               coalesce(m.ulbname, w.ulb) as "ULBNAME", w.isshgapplicable as "ISSHGAPPLICABLE",
+               case when w.isshgapplicable = 1 then round(w.amount * coalesce((select shgreserve from admin_config_master
+                    where status = 1 order by adminid desc limit 1), 0) / 100, 2) else 0 end as "SHGReserve",
+               w.releasedamount as "WoUtilized"
+        from workordermaster w left join ulbmaster m on m.id = w.ulbid
+        where w.isdelete = 0 and w.workorderstatus = 1 and w.closeworkorder = 0
+          and (lms35_int(v_schemeid) is null or w.schemeid = lms35_int(v_schemeid))
+          and (lms35_int(v_subschemeid) is null or w.subschemeid = lms35_int(v_subschemeid))
+          and (v_ulb is null or w.ulbid = v_ulb)
+          and (coalesce(lms35_int(v_selectedchildid), 0) = 0 or w.ulbchildid = lms35_int(v_selectedchildid))
+          and (coalesce(btrim(v_workordertype), '') in ('', '0', 'All')
+               or (upper(btrim(v_workordertype)) = 'SHG' and w.isshgapplicable = 1)
+               or upper(w.worktype) = upper(btrim(v_workordertype)))
+        order by w.workorderid;
+end $$;
+
+create or replace function getsubschemelist(p_schemeid int, p_cursor inout refcursor) language plpgsql as $$
+begin
+    open p_cursor for
+        select c.schemeid, c.limitheadcomponentid, c.headcomponent from limitheadcomponent c
+        where c.schemeid = p_schemeid and c.isdelete = 0 order by c.headcomponent;
+end $$;
+
+create or replace function getworkorderdetailsbyid(p_workorderid text, v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for
+        select w.workorderid, w.worktype, w.startdate, w.enddate, w.womendays from workordermaster w
+        where w.workorderid = lms35_int(p_workorderid) and w.isdelete = 0;
+end $$;
+
+-- The ULBs a user may pay from.
+create or replace function get_user_ulb_details(p_userid text, p_result inout refcursor) language plpgsql as $$
+begin
+    open p_result for
+        select m.id as "ID", m.ulbname as "ULBNAME" from ulbmaster m
+        where m.id in (select lms35_userulbs(lms35_int(p_userid))) order by m.ulbname;
+end $$;
+
+-- The user's ULB, its (first) account and balance.
+create or replace function getuserulb(p_userid text, v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for
+        select a.accountid as "AccountId", m.ulbname as "Ulbname", coalesce(a.currentbalance, 0) as "CurrentBalance"
+        from ulbmaster m
+        left join lateral (select x.accountid, x.currentbalance from accountmaster x where x.ulbid = m.id
+                            order by x.accountid limit 1) a on true
+        where m.id = lms55_userulb(lms35_int(p_userid));
+end $$;
+
+-- The chosen ULB (else the user's) for a project payment: the account of the chosen child (else
+-- the ULB's), its balance, the ULB's allocated and unused limits, what the work orders of each
+-- scheme head have released, and whether the account and its holding account are active.
+create or replace function getuserulb_projectpayment(v_userid text, v_selectedulbid text, v_selectedchildid text,
+    v_cursor inout refcursor) language plpgsql as $$
+declare
+    v_ulb int := coalesce(nullif(lms35_int(v_selectedulbid), 0), lms55_userulb(lms35_int(v_userid)));
+    v_child int := coalesce(lms35_int(v_selectedchildid), 0);
+begin
+    open v_cursor for
+        with heads as (
+            select w.schemeid, row_number() over (order by w.schemeid) as n, sum(w.releasedamount) as used
+              from workordermaster w where w.ulbid = v_ulb and w.isdelete = 0 and w.parentid is null group by w.schemeid)
+        select a.accountid as "AccountId", m.ulbname as "Ulbname", coalesce(a.currentbalance, 0) as "CurrentBalance",
+               coalesce((select sum(f.amount) from ulbfundallocation f where f.ulbid = m.id), 0) as "TotalAllocatedBalance",
+               lms35_unutilized(m.id) as "SanctionedAllocatedBalance",
+               coalesce((select used from heads where n = 3), 0) as "schemeCUtilization",
+               coalesce((select used from heads where n = 2), 0) as "schemeBUtilization",
+               coalesce((select used from heads where n = 1), 0) as "schemeAUtilization",
+               coalesce(a.accountstatus, 0) as "AccountStatus",
+               coalesce((select h.accountstatus from accountmaster h where a.holdingaccount is not null
+                          and h.accountnumber = a.holdingaccount order by h.accountid limit 1), a.accountstatus, 0) as "HoldingAccountStatus"
+          from ulbmaster m
+          left join lateral (select x.* from accountmaster x where x.ulbid = m.id
+                              and (v_child = 0 or x.ulbchildid = v_child)
+                              order by (x.ulbchildid is not null) , x.accountid limit 1) a on true
+         where m.id = v_ulb;
+end $$;
+
+-- The accounts of the user's ULB; the message tells when none is mapped.
+create or replace function checkaccountismapped(p_userid int, v_cursor inout refcursor, v_message out text)
+language plpgsql as $$
+declare
+    v_ulb int := lms55_userulb(p_userid);
+begin
+    open v_cursor for
+        select a.accountid as "AccountId", a.accountnumber as "AccountNumber", a.accountstatus as "AccountStatus"
+        from accountmaster a where v_ulb is not null and a.ulbid = v_ulb order by a.accountid;
+    v_message := case when v_ulb is null then 'No ULB is mapped to the user'
+                      when not exists (select 1 from accountmaster a where a.ulbid = v_ulb and a.accountstatus = 1)
+                      then 'No active account is mapped to the ULB'
+                      else 'Account is mapped' end;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- The approval OTP by SMS (paymentotp): OTP and mobile number stored encrypted (clsEncr).
+-- isimport: the OTP approves a payment file (the pages' OTPVerify / FromAuth), else a payment.
+-- ---------------------------------------------------------------------------------------------
+create table if not exists paymentotp (
+    id            serial primary key,
+    userid        int not null,
+    mobile_no     text,                 -- encrypted, with the country code 91
+    otp           text,                 -- encrypted
+    paymentid     varchar(100),
+    isimport      varchar(10),
+    message       varchar(500),
+    creation_date timestamp not null default localtimestamp
+);
+create index if not exists paymentotp_user_idx on paymentotp (userid, paymentid);
+
+create or replace function lms_pay_otpmessage(p_otp text) returns text language sql immutable as $$
+    select 'Your OTP for payment approval is ' || p_otp || '. It is valid for 2 minutes. Do not share it with anyone.'
+$$;
+
+create or replace function generatepaymentotp(p_userid text, p_mobilenumber text, p_msg text, p_otp text, p_paymentid text,
+    v_verifyimportotp text, v_encryptotpnumber text, v_encryptmobilenumber text, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_text text := coalesce(p_msg, lms_pay_otpmessage(p_otp));
+begin
+    insert into paymentotp (userid, mobile_no, otp, paymentid, isimport, message)
+    values (lms35_int(p_userid), v_encryptmobilenumber, v_encryptotpnumber, p_paymentid, v_verifyimportotp, v_text);
+    open v_cursor for select p_mobilenumber as "MOBILE_NO", v_text as "MESSAGE";
+end $$;
+
+-- Whether the signed-in approver is the user with this e-mail and mobile number, and whether an
+-- OTP for this file was sent to him in the last two minutes.
+create or replace function validateemailandmobileforpaymentapproval(v_email text, v_mobilenumber text, v_fromauth int,
+    v_fileid text, v_cursor inout refcursor) language plpgsql as $$
+declare
+    v_user int := (select u.userid from usermaster u where u.email = lms_encrypt(btrim(v_email))
+                     and u.mobilenumber = lms_encrypt(btrim(v_mobilenumber)) and u.isdelete = 0 order by u.userid limit 1);
+begin
+    open v_cursor for
+        select (v_user is not null) as "UserExist", coalesce(v_user, 0) as "UserId",
+               case when exists (select 1 from paymentotp o where o.userid = v_user and o.paymentid = v_fileid
+                                  and o.creation_date > localtimestamp - interval '2 minutes') then 1 else 0 end as "alreadysend";
+end $$;
+
+create or replace function addpaymentotp(p_userid text, p_mobilenumber text, p_msg text, p_otp text, p_fileid text,
+    v_cursor inout refcursor) language plpgsql as $$
+declare
+    v_id int;
+begin
+    insert into paymentotp (userid, mobile_no, otp, paymentid, isimport, message)
+    values (lms35_int(p_userid), lms_encrypt(p_mobilenumber), lms_encrypt(p_otp), p_fileid, '1',
+            coalesce(p_msg, lms_pay_otpmessage(p_otp)))
+    returning id into v_id;
+    open v_cursor for select v_id as "Id";
+end $$;
+
+-- The last OTP sent to the user at this (encrypted) number for the payment or file; then
+-- whether the payment asks for mobile authentication.
+create or replace function verifypaymentotp(v_userid int, v_mobilenumber text, v_paymentid text, v_verifyimportotp text,
+    v_cursor inout refcursor, v_cursor1 inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for
+        select o.otp as "OTP", o.userid as "USERID", o.mobile_no as "MOBILE_NO", o.creation_date as "CREATION_DATE",
+               o.creation_date as "OTP_CREATION_DATE"
+        from paymentotp o
+        where o.userid = v_userid and o.mobile_no = v_mobilenumber and o.paymentid = v_paymentid
+        order by o.id desc limit 1;
+    open v_cursor1 for
+        select p.mobileauthentication as "MobileAuthentication" from paymentstracking p
+        where p.paymentstrackingid = lms35_int(v_paymentid) and coalesce(v_verifyimportotp, '') not in ('1', 'true', 'True');
+end $$;
+
+-- Whether the customer of the payment approves with an OTP or a DSC.
+create or replace function getauthtypeofcustomeruglms(p_paymentstrackingid int, p_type text, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select coalesce(c.isotpenabled, 0) as "ISOTPENABLED", coalesce(c.isdscenabled, 0) as "ISDSCENABLED"
+        from (select 1) d
+        left join paymentstracking p on p.paymentstrackingid = p_paymentstrackingid
+        left join customermaster c on c.custpkid = p.customerid;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Holidays and business hours (ValidateHolidayOrclBAL), fund allocation
+-- ---------------------------------------------------------------------------------------------
+-- A bank holiday from datefrom to dateto, for every branch (branchid null) or one; isholidayworking
+-- 1 declares the days (a 2nd/4th Saturday, say) working days.
+create table if not exists holidaymaster (
+    holidayid         serial primary key,
+    countryid         int,
+    stateid           int,
+    cityid            int,
+    correspondentbank varchar(200),
+    bankname          varchar(200),
+    branchid          int,
+    branchname        varchar(200),
+    branchcode        varchar(50),
+    leave             varchar(50),
+    holidaytype       varchar(50),
+    holiday           varchar(200),
+    datefrom          date not null,
+    dateto            date not null,
+    nodays            int not null default 1,
+    isholidayworking  int not null default 0,
+    status            int not null default 1,
+    requesttype       int not null default 1,
+    reviewstatus      int not null default 2,
+    isdelete          int not null default 0,
+    createdby         text,
+    createddate       timestamp not null default localtimestamp,
+    updatedby         text,
+    updateddate       timestamp
+);
+create index if not exists holidaymaster_date_idx on holidaymaster (datefrom, dateto);
+
+-- Errormsg: why no transaction may be made now (a holiday of the customer's branch, or outside the
+-- business hours in force), '' when it may; IsHolidayWorking: today is declared a working day.
+create or replace function validateholidayandworktime(p_customerid int, p_cursor inout refcursor) language plpgsql as $$
+declare
+    v_branch int := (select b.branchid from customermaster c join branchmaster b on b.branchname = c.branchname
+                      where c.custpkid = p_customerid order by b.branchid limit 1);
+    v_today date := current_date;
+    h record;
+    t record;
+begin
+    select x.holiday, x.isholidayworking into h from holidaymaster x
+     where v_today between x.datefrom and x.dateto and x.isdelete = 0 and x.status = 1 and x.reviewstatus in (2, 5)
+       and (x.branchid is null or x.branchid = v_branch)
+     order by x.isholidayworking desc, x.holidayid limit 1;
+    select b.bod, b.eod into t from bodeodconfigmaster b where b.status = 1 order by b.bodeodid desc limit 1;
+    open p_cursor for
+        select case when h.holiday is not null and h.isholidayworking = 0
+                    then 'Transactions are not permitted on a bank holiday (' || h.holiday || ').'
+                    when t.bod is not null and (localtime < t.bod::time or localtime > t.eod::time)
+                    then 'Transations are permitted only during business hours on working days.'
+                    else '' end as "Errormsg",
+               coalesce(h.isholidayworking, 0) = 1 as "IsHolidayWorking";
+end $$;
+
+-- FLAG 1 with a message when no funds have been allocated to a ULB in the current financial
+-- year (from 1 April), else 0 and ''.
+create or replace function validatefundallocation(p_cursor inout refcursor) language plpgsql as $$
+declare
+    v_start date := make_date(extract(year from current_date - interval '3 months')::int, 4, 1);
+begin
+    open p_cursor for
+        select case when x then 0 else 1 end as "FLAG",
+               case when x then '' else 'Funds are not yet allocated for the financial year ' ||
+                    extract(year from v_start) || '-' || right((extract(year from v_start) + 1)::text, 2) end as "MESSAGE"
+        from (select exists (select 1 from ulbfundallocation f where f.allocateddate >= v_start) as x) d;
+end $$;

@@ -122,5 +122,124 @@ namespace LMSBankApi.Tests
             Assert.Empty(Decide(acc, id, "A"));  // nothing is waiting any more
             Assert.Equal("Valid", (string)Api.Get(Pay + "CheckDuplicateInvoiceAndPayee?InvoiceNumber=" + E(invoice) + "&PayeeId=" + E("7")));
         }
+    
+        [Fact]
+        public void PayeesOfAType_AreListedAndFoundByAccountNumber_OnceApproved()
+        {
+            string name = "Pay Payee " + Run, account = "7" + Run.PadLeft(10, '0') + "1";
+            var saved = Api.Post("/api/PayeeMasterApi/AddEditPayee", new
+            {
+                PayeeId = 0, PayeeTitle = "Mr", PayeeName = name, PayeeType = "Vendor", MobileNumber = "9876543210", EmailId = "payee@example.org",
+                Address = "Main Road 1", BankName = "ABCD Bank", AccountNumber = account, IFSCCode = "ABCD0001001", AadharNumber = "123412341234",
+                PAN = "ABCDE1234F", TAN = "", GSTIN = "", PayeeStatus = "1", ReviewStatus = 1, userId = Api.Field("1"), JobCardNumber = "JC" + Run,
+                WardId = "3", Status = 0, OtherPayeeType = "Vendor", FatherName = "Father", AccountType = "Single"
+            });
+            int id = (int)saved["PayeeId"];
+            Func<JToken> listed = () => Api.Get(Pay + "GetPayeeList?PayeeType=" + E("Vendor") + "&userid=" + E("1"));
+            Assert.DoesNotContain(listed(), p => (string)p["PayeeName"] == name);  // waiting for the checker
+            Api.Get("/api/PayeeMasterApi/BulkAuthorize?UserId=" + E("1") + "&payeeId=" + E(id.ToString()) + "&ReviewStatus=" + E("1") + "&Status=" + E("2"));
+
+            var row = listed().Single(p => (string)p["PayeeName"] == name);
+            Assert.Equal(account, (string)row["AccountNumber"]);
+            Assert.Equal(id.ToString(), Enc.DecryptStringAES((string)row["PayeeId"]));
+            Assert.DoesNotContain(Api.Get(Pay + "GetPayeeList?PayeeType=" + E("Contractor") + "&userid=" + E("1")), p => (string)p["PayeeName"] == name);
+            Assert.Contains(Api.Get(Pay + "GetProjectPayeeList?PayeeType=" + E("Vendor") + "&userid=" + E("1") + "&ulbid=0&childId=0"),
+                            p => (string)p["PayeeName"] == name);
+
+            var found = Api.Get(Pay + "GetPayeeDetailsByAccountNumber?accountNumber=" + account + "&userid=1&payeeType=Vendor&paymentType=PROJECT").Single();
+            Assert.Equal(name, (string)found["PayeeName"]);
+            Assert.Equal("JC" + Run, (string)found["JOBCARDNUMBER"]);
+            Assert.Empty(Api.Get(Pay + "GetPayeeDetailsByAccountNumber?accountNumber=1" + account + "&userid=1&payeeType=Vendor&paymentType=PROJECT"));
+        }
+
+        [Fact]
+        public void WorkOrdersSubSchemesAndTheUlb_OfAProjectPayment()
+        {
+            int ulb = UlbTests.ApprovedUlb("Pay Ulb " + Run);
+            string head = "Pay Head " + Run;
+            Api.Post("/api/SchemeHeadApi/InsertUpdateSchemeHead", new
+            {
+                SchemeHeadId = 0, SchemeName = head, SchemeCode = "PH" + Run, SchemeLimit = 500000, OfficeOrderNo = 7, Remarks = "", Status = "2",
+                Reviewstatus = 1, Isdelete = 0, CreatedBy = Api.Field("1"), HeadLimitConfigarr = new[] { new { SchemeSubHead = "Drains", Status = "N" } }
+            });
+            string headId = UserDb.Scalar("select schemeheadid from schemeheadmaster where schemename = :p0", head).ToString();
+            var sub = Api.Post(Pay + "GetSubSchemeList?sid=" + E(headId), new { }).Single();
+            Assert.Equal("Drains", (string)sub["subSchemeName"]);
+            string subId = Enc.DecryptStringAES((string)sub["subSchemeId"]);
+
+            string number = "PWO-" + Run;
+            var saved = Api.Post("/api/WorkOrderApi/SaveWorkOrderDetails", new
+            {
+                WorkOrderId = "0", WorkOrderNumber = number, Amount = "30000", SchemeId = headId, SubSchemeId = subId, ULB = ulb.ToString(),
+                ReviewStatus = 1, WorkOrderStatus = "1", WorkOrderCreateBy = "Engineer", WorkOrderApplicableBy = "Contractor", IsSHGApplicable = 0,
+                WardId = "", WorkType = "Road", WOMenDays = "20", StartDate = "2026-01-01", EndDate = "2026-06-30", LoggedInUser = 1,
+                CreatedBy = "1", UpdatedBy = "1", Remark = "", Reason = ""
+            });
+            string wo = ((int)saved["CurrentWorkOrderId"]).ToString();
+            string list = Pay + "GetWorkOrderList?SchemeId=" + E(headId) + "&SubSchemeId=" + E(subId) + "&userId=" + E("1") + "&ulbid=" + ulb + "&childId=0&WorkOrderType=";
+            var order = Api.Get(list + E("Road")).Single();
+            Assert.Equal(number, (string)order["WorkOrderNumber"]);
+            Assert.Equal(wo, Enc.DecryptStringAES((string)order["WorkOrderId"]));
+            Assert.Empty(Api.Get(list + E("SHG")));
+            var details = Api.Get(Pay + "GetWorkOrderDetails?workOrderId=" + E(wo));
+            Assert.Equal("Road", (string)details["WorkType"]);
+            Assert.Equal("20", (string)details["WOMenDays"]);
+
+            Assert.Contains(Api.Get(Pay + "GetUserULBDetails?userId=" + E("1")), u => (int)u["Id"] == ulb);
+            Assert.Equal("Pay Ulb " + Run, (string)Api.Get(Pay + "GetUserULB?userId=" + E("1") + "&ulbid=" + ulb + "&childId=0")["ULBName"]);
+            Assert.Equal("No ULB is mapped to the user", (string)Api.Get(Pay + "CheckAccountismapped?userid=" + E("1"))["data"]);
+        }
+
+        [Fact]
+        public void ApprovalOtp_IsSentToTheApproverAndVerified()
+        {
+            var admin = UserDb.Row("select email, mobilenumber from usermaster where userid = 1");
+            string email = Enc.Decrypt((string)admin["email"]), mobile = Enc.Decrypt((string)admin["mobilenumber"]);
+            string file = "F" + Run;
+            string ask = Pay + "GetValidateEmailAndMobileNumber?username=" + E(email) + "&paymentid=" + E(file) + "&mobileNumber=";
+            Assert.False((bool)Api.Get(ask + E("9000000001".Equals(mobile) ? "9000000002" : "9000000001"))["userExist"]);
+            var sent = Api.Get(ask + E(mobile));
+            Assert.True((bool)sent["userExist"]);
+            Assert.Equal(1, (int)sent["userId"]);
+            Assert.Equal(1, (int)Api.Get(ask + E(mobile))["alreadysend"]);
+            string otp = Enc.Decrypt((string)UserDb.Scalar("select otp from paymentotp where paymentid = :p0 order by id desc limit 1", file));
+
+            string verify = Pay + "VerifyPaymentApprovalOtp?UserId=" + E("1") + "&mobileNumber=" + E(mobile) + "&paymentFileId=" + E(file) + "&OTPVerify=1&otpNumber=";
+            Assert.Null((string)Api.Get(verify + E(otp))["ErrorMsg"]);
+            Assert.Equal("Invalid OTP", (string)Api.Get(verify + E(otp == "111111" ? "222222" : "111111"))["ErrorMsg"]);
+
+            // the single payment's OTP (outside business hours the code answers -1 and sends none)
+            string payment = "9" + Run;
+            int answer = (int)Api.Get(Pay + "GetAuthorizationOTP?username=" + E(email) + "&mobileNumber=" + E(mobile) + "&paymentid=" + E(payment) +
+                                      "&userId=" + E("1") + "&OTPVerify=0");
+            Assert.Equal(answer == 1 ? 1L : 0L, Convert.ToInt64(UserDb.Scalar("select count(*) from paymentotp where paymentid = :p0", payment)));
+            Assert.False((bool)Api.Get(Pay + "getAuthTypeOfCustomerUGLMS?PaymentsTrackingId=" + E("2000000000") + "&Type=Payment")["EnableOTP"]);
+        }
+
+        [Fact]
+        public void HolidayAndFundAllocationChecks_AnswerFromTheDatabase()
+        {
+            int holiday = Convert.ToInt32(UserDb.Scalar("insert into holidaymaster (holiday, holidaytype, datefrom, dateto) " +
+                                                        "values (:p0, 'Bank', current_date, current_date) returning holidayid", "Pay Day " + Run));
+            try
+            {
+                // on a Sunday or a 2nd/4th Saturday the code answers the weekend's message itself
+                string answer = (string)Api.Get(Pay + "CheckIsHoliday?custid=0");
+                if (LMSBankApi.OracleServices.ValidateHolidayOrclBAL.IsWeekend(DateTime.Now.Date))
+                    Assert.StartsWith("Transations are permitted only during business hours", answer);
+                else
+                    Assert.Contains("Pay Day " + Run, answer);
+            }
+            finally
+            {
+                UserDb.Scalar("delete from holidaymaster where holidayid = :p0", holiday);
+            }
+            Assert.DoesNotContain("holiday", (string)Api.Get(Pay + "CheckIsHoliday?custid=0"));
+            bool allocated = (bool)UserDb.Scalar("select exists (select 1 from ulbfundallocation where allocateddate >= " +
+                                                 "make_date(extract(year from current_date - interval '3 months')::int, 4, 1))");
+            var check = Api.Get(Pay + "ValidateFundAllocation");
+            Assert.Equal(allocated ? 0 : 1, (int)check["flag"]);
+            Assert.Equal(allocated, (string)check["message"] == "");
+        }
     }
 }
