@@ -550,8 +550,9 @@ begin
             open v_cursor for select 0 as "CurrID", 'No such charge configuration.' as "Message";
             return;
         end if;
-        update accsweepcharges set sweepchargeid = v_id where sweepchargeid = 0 and customerid = v_customerid;
     end if;
+    -- the account-wise rows of a new configuration were written before it had an id
+    update accsweepcharges set sweepchargeid = v_id where sweepchargeid = 0 and customerid = v_customerid;
     if coalesce(v_xmlflatrange, '') <> '' then
         delete from sweepchargeflatrange where sweepchargeid = v_id;
         foreach r in array xpath('/FlatRange/Rows', v_xmlflatrange::xml) loop

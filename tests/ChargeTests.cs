@@ -142,6 +142,11 @@ namespace LMSBankApi.Tests
             Api.Post(B + "SendForReverse", Filter(c.Item2, "1"));
             Api.Post(B + "ReversalApproveReject", Filter(c.Item2, "2", "R"));
             Assert.Equal("Rejected", (string)Api.Post(B + "GetSweepChargesList", Filter(c.Item2, "1"))["SweepCharges"][0]["WaiveStatus"]);
+            // the GST is given back through the gateway once another user approves
+            Api.Post(B + "SendForReverseGst", Filter(c.Item2, "1"));
+            Api.Post(B + "ReversalApproveRejectGst", Filter(c.Item2, "2", "A"));
+            Assert.Equal("Approved", (string)Api.Post(B + "GetSweepChargesList", Filter(c.Item2, "1"))["SweepCharges"][0]["WaiveStatusGst"]);
+            Assert.Equal("P", (string)UserDb.Scalar("select reversalcreditstatusgst from chargetransactions where chargeid = :0", (int)row["ChargeID"]));
 
             Assert.Contains(Api.Get(B + "GetCustomerListForSweepCharges?UserId=" + Q("1")), x => (string)x["CustomerName"] == c.Item2);
             var graph = Api.Get(B + "GetSweepTransGraphData?customerId=" + c.Item1 + "&type=3");
