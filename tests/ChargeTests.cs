@@ -158,11 +158,43 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
-        public void PaymentChargesListAnswersFromTheDatabase()
+        public void PaymentChargeIsChargedAndItsReversalApprovedThroughTheGateway()
         {
-            var list = Api.Post("/api/PaymentChargesApi/GetPaymentChargesList", Filter("no such customer " + Run, "1", module: "Payments"));
-            Assert.Equal(0, (int)list["TotalNoOfRecords"]);
-            Assert.True((bool)Api.Post("/api/PaymentChargesApi/SendForCharge", Filter("no such customer " + Run, "1")));
+            var c = Customer("payment");
+            Api.Post(Master + "fnSaveSweepCharges", new
+            {
+                SweepCharges = new { SweepChargeId = 0, CustomerId = c.Item1, ChargesMethod = "1", Rate = "15", UserId = Api.Field("1"),
+                                     FrequencyId = 3, TypeId = 11, RangeType = "1", Status = "1", ReviewStatus = 2,
+                                     ChargeAccountNumber = "100000000001", IsMennualChargeAllowed = 1 },
+                sweepChargeLsts = new object[0], isPayments = 1, isInterest = 0, AccSweepChargesDetails = new object[0]
+            });
+            // a payment that db/60_payments.sql has posted successfully
+            UserDb.Scalar("insert into paymentstracking (debitaccountid, customerid, amount, postingstatus, addhoqcrditacname) " +
+                          "values (:0, :1, 800, 'Successful', :2) returning paymentstrackingid",
+                          Account(c.Item1, "100000000002"), c.Item1, Enc.Encrypt("Payee " + Run));
+            const string B = "/api/PaymentChargesApi/";
+            var row = Api.Post(B + "GetPaymentChargesList", Filter(c.Item2, "1"))["PaymentCharges"].Single();
+            Assert.Equal("Uncharged", (string)row["chargeStatus"]);
+            Assert.Equal(15.0, (double)row["charges"]);
+            Assert.Equal("Payee " + Run, (string)row["ToAccountName"]);
+
+            Assert.True((bool)Api.Post(B + "SendForCharge", Filter(c.Item2, "1")));
+            // the checker changes the charge by hand, with a comment
+            var approve = JObject.FromObject(Filter(c.Item2, "2", "A"));
+            approve["lstMennualChargesData"] = JArray.FromObject(new[] { new { chargeId = (int)row["ChargeID"], charge = 10.0, comment = "agreed" } });
+            Api.Post(B + "ChargeApproveReject", approve);
+            row = Api.Post(B + "GetPaymentChargesList", Filter(c.Item2, "1"))["PaymentCharges"].Single();
+            Assert.Equal("Charged", (string)row["chargeStatus"]);
+            Assert.Equal(10.0, (double)row["charges"]);
+            Assert.Equal("agreed", ((string)row["menualchargeComment"]).Trim());
+
+            Api.Post(B + "SendForReverse", Filter(c.Item2, "1"));
+            Api.Post(B + "ReversalApproveReject", Filter(c.Item2, "2", "A"));
+            Api.Post(B + "SendForReverseGst", Filter(c.Item2, "1"));
+            Api.Post(B + "ReversalApproveRejectGst", Filter(c.Item2, "2", "R"));
+            row = Api.Post(B + "GetPaymentChargesList", Filter(c.Item2, "1"))["PaymentCharges"].Single();
+            Assert.Equal("Approved", (string)row["WaiveStatus"]);
+            Assert.Equal("Rejected", (string)row["WaiveStatusGst"]);
         }
 
         [Fact]
