@@ -370,6 +370,28 @@ namespace LMSBankApi.Tests
             Assert.Equal(name, (string)Edited(Payee, Convert.ToInt32(payee["payeeid"]))["PayeeName"]);
         }
 
+        [Theory]
+        [InlineData(Payee)]
+        [InlineData(Aoe)]
+        public void FileUpload_AnAccountTheBankDoesNotKnowRefusesTheFile(string api)
+        {
+            string account = "55" + Run.Substring(Run.Length - 10);
+            string[] header = { "Payee Title", "Payee Name", "Expense Payee Type", "Email Id", "Mobile Number", "Address", "Bank Name",
+                                "Bank Account Number", "IFSC Code", "Aadhar Number", "Job Card Number" };
+            string stored = PostFile(api, "unknown_" + Run + ".xlsx", Xlsx(header,
+                new[] { "Mr", Name(), "IEC", "", "", "", "Zaltavia Bank", account, "ZALTAVIA001", "123412341234", "JC1" }));
+            var answer = api == Payee
+                ? Api.Get(api + "GetAndInsertImportFilePayeeData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&pageNo=1&payeeType=Vendor")
+                : Api.Get(api + "GetAndInsertImportFileData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&pageNo=1");
+            int import = (int)(answer["ImoprtId"] ?? answer["importid"]);
+            var grid = (answer["paymentGridData"] ?? answer["DataTable"]).First(r => (int)r["IMPORTID"] == import);
+            Assert.Equal("Failed", (string)grid["STATUS"]);
+            Assert.Equal(1, (int)grid["FAILEDRECORDS"]);
+            Assert.Equal(0, (int)grid["SUCCESSRECORDS"]);
+            Assert.Contains("1: Invalid Account Number - " + account, File.ReadAllText(Path.Combine(Root, (string)grid["FAILUREDETAIL"])));
+            Assert.Null(UserDb.Scalar("select payeeid from " + Table(api) + " where " + (api == Payee ? "importid" : "fileid") + " = :0", import));
+        }
+
         [Fact]
         public void AoeFileUpload_ValidRowsWaitForTheFilesApproval()
         {
