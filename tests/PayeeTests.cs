@@ -266,10 +266,18 @@ namespace LMSBankApi.Tests
             // nothing to import: the procedure answers 0 records
             Assert.Contains("Records 0/0 imported", Text(Api.Post(api + job + "?headerColumns=" + header + "&UserId=" + Enc(1), new object[0])));
 
+            // from the service, the errors of an import go to its error file and its record
+            string stored = PostFile(Payee, "service_" + Run + ".xlsx", new byte[] { 1 });
+            int import = (int)Api.Get(Payee + "GetAndInsertImportFileData?userId=" + Enc(1) + "&fileName=" + Enc(stored))
+                .First(i => (string)i["FileName"] == stored)["ImportId"];
             string fromService = api + (api == Payee ? "UploadPayeeFromService" : "UploadAOEandIECPayeeFromService");
             string service = Text(Api.Post(fromService + "?headerColumns=" + Uri.EscapeDataString("PayeeName,PayeeAccountNumber,PayeeAccountType,MobileOrIFSC")
-                                              + "&UserId=1&FileName=payees.xlsx&importId=0", rows));
+                                              + "&UserId=1&FileName=payees.xlsx&importId=" + import, rows));
             Assert.Contains("Payee Name is required", service);
+            var record = UserDb.Row("select status, failuredetail, totalcount from importdetails where importid = :0", import);
+            Assert.Equal("Processed with errors", (string)record["status"]);
+            Assert.Equal(1, Convert.ToInt32(record["totalcount"]));
+            Assert.Contains("Payee Name is required", File.ReadAllText(Path.Combine(Root, (string)record["failuredetail"])));
         }
 
         static byte[] Xlsx(params string[][] rows)
