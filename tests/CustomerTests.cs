@@ -264,7 +264,7 @@ namespace LMSBankApi.Tests
                 partyName = cert.GetNameInfo(X509NameType.SimpleName, false), certificateNumber = cert.SerialNumber,
                 certificateIssuer = cert.GetNameInfo(X509NameType.SimpleName, true), certificateThumbPrint = cert.Thumbprint,
                 aadharNumber = "123412341234", panNumber = "ABCDE1234F", designation = "Officer", department = "Finance",
-                postalCode = "411001", townName = "Pune", districtCensusCode = "490", stateCensusCode = "27",
+                postalCode = "411001", townName = "Pune", districtCensusCode = "519", stateCensusCode = "27",
                 mobileNumber = "9876543210", emailAddress = "signer@example.org", minAmtDbtTran = 0, maxAmtDbtTran = 500000 } });
         }
 
