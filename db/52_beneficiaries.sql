@@ -611,7 +611,8 @@ begin
     return next c;
 end $$;
 
--- A row with modulePrimaryKey: that record's status. A row without: the configured stages of the
+-- A row with modulePrimaryKey: that record's status, with its stage's button names and customer
+-- (the account workflow reads them). A row without: the configured stages of the
 -- module for the customer when the user holds a role of the first (maker's) one, none when the user
 -- may not start a record.
 create or replace function getworkflowstatus(p_xmldata text) returns setof refcursor
@@ -621,12 +622,19 @@ declare
 begin
     open c for
         select r.modulename as "moduleName", r.moduleprimarykey as "modulePrimaryKey",
-               w.workflowstagename::text as "workFlowStageName", w.stagenumber as "workFlowStageNumber"
+               w.workflowstagename::text as "workFlowStageName", w.stagenumber as "workFlowStageNumber",
+               g.approvebuttonname::text as "APPROVEBUTTONNAME", g.rejectbuttonname::text as "REJECTBUTTONNAME",
+               coalesce(w.customerid, r.customerid, 0) as "customerid"
         from lms_wf_rows(p_xmldata) r
         join workflowrecordstatus w on w.modulename = r.modulename and w.moduleprimarykey = r.moduleprimarykey
+        left join lateral (select f.workflowconfigid from lms_wf_stages(r.modulename, coalesce(w.customerid, r.customerid)) f
+                           where f.stagenumber = w.stagenumber limit 1) s on true
+        left join workflowconfig g on g.workflowconfigid = s.workflowconfigid
         union all
-        select r.modulename, null, s.stagename, s.stagenumber
+        select r.modulename, null, s.stagename, s.stagenumber, g.approvebuttonname::text, g.rejectbuttonname::text,
+               coalesce(r.customerid, 0)
         from lms_wf_rows(p_xmldata) r cross join lateral lms_wf_stages(r.modulename, r.customerid) s
+        left join workflowconfig g on g.workflowconfigid = s.workflowconfigid
         where r.moduleprimarykey is null
           and lms_wf_userinstage((select f.workflowconfigid from lms_wf_stages(r.modulename, r.customerid) f
                                   order by f.stagenumber limit 1), r.userid) = 1;
