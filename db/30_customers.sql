@@ -913,7 +913,8 @@ create or replace function getstatecodelist(v_cursor inout refcursor)
 language plpgsql as $$
 begin
     open v_cursor for
-        select statelgdcodeid as "statelgdcodeid", statename as "statename", statelgdcode as "statelgdcode"
+        select statelgdcodeid as "statelgdcodeid", statename as "statename", statelgdcode as "statelgdcode",
+               statelgdcode as "STATEID"
         from lgdstatecode order by statename;
 end $$;
 

@@ -66,7 +66,8 @@ end $$;
 create or replace function getblockcodelist(v_cursor inout refcursor) language plpgsql as $$
 begin
     open v_cursor for
-        select blocklgdcodeid as "blocklgdcodeid", blockname as "blockname", blocklgdcode as "blocklgdcode"
+        select blocklgdcodeid as "blocklgdcodeid", blockname as "blockname", blocklgdcode as "blocklgdcode",
+               blocklgdcodeid as "id"
         from blocklgd order by blockname;
 end $$;
 

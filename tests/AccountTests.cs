@@ -248,6 +248,8 @@ namespace LMSBankApi.Tests
         {
             Assert.Contains(Api.Get(Base + "GetAcccountType"), t => (string)t["AccountTypeName"] == "Saving A/c");
             Assert.Contains(Api.Get(Base + "GetTypeMaster"), t => (string)t["Type"] == "SweepMethod" && (string)t["value"] == "Zero Balance");
+            Assert.Contains(Api.Get(Base + "GetStateCodeList"), s => (string)s["statename"] == "Maharashtra" && (int)s["statelgdcode"] == 27);
+            Assert.NotEmpty(Api.Get(Base + "GetBlockCodeList"));
             Assert.Contains(Api.Get(Base + "GetDistrictCodeList?statelgdcode=27"), d => (string)d["districtname"] == "Pune");
             Assert.NotEmpty(Api.Get(Base + "GetTownCodeList"));
             Assert.NotEmpty(Api.Get(Base + "GetVillageCodeList"));
