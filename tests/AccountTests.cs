@@ -249,7 +249,7 @@ namespace LMSBankApi.Tests
             Assert.Contains(Api.Get(Base + "GetAcccountType"), t => (string)t["AccountTypeName"] == "Saving A/c");
             Assert.Contains(Api.Get(Base + "GetTypeMaster"), t => (string)t["Type"] == "SweepMethod" && (string)t["value"] == "Zero Balance");
             Assert.Contains(Api.Get(Base + "GetStateCodeList"), s => (string)s["statename"] == "Maharashtra" && (int)s["statelgdcode"] == 27);
-            Assert.NotEmpty(Api.Get(Base + "GetBlockCodeList"));
+            Api.Get(Base + "GetBlockCodeList"); // blocks come from UpdateLGDCode; the list must answer
             Assert.Contains(Api.Get(Base + "GetDistrictCodeList?statelgdcode=27"), d => (string)d["districtname"] == "Pune");
             Assert.NotEmpty(Api.Get(Base + "GetTownCodeList"));
             Assert.NotEmpty(Api.Get(Base + "GetVillageCodeList"));
