@@ -846,3 +846,227 @@ begin
                     extract(year from v_start) || '-' || right((extract(year from v_start) + 1)::text, 2) end as "MESSAGE"
         from (select exists (select 1 from ulbfundallocation f where f.allocateddate >= v_start) as x) d;
 end $$;
+
+-- =============================================================================================
+-- Payment files (GetAndInsertImportFileData, GetTemplateFilePaymentData, RejectPaymentRecordSingle,
+-- ApproveRejectFile): an upload of master 'Upload Payments' in importdetails (db/30_customers.sql),
+-- its spreadsheet rows in tblvalidatepayments (ClsOracleDataBase.bulkInsertForUploadUsingArrBinding,
+-- column names without spaces), validated into paymentstracking rows of the import, approved through
+-- the workflow of module 'Upload Payments' keyed by the import id, then queued by executeBulkFile.
+-- =============================================================================================
+alter table if exists importdetails add column if not exists accountid int;
+alter table if exists importdetails add column if not exists subschemeid int;
+alter table if exists importdetails add column if not exists schemelimit numeric(20, 2);
+alter table if exists importdetails add column if not exists workorderid int;
+alter table if exists importdetails add column if not exists ulbid int;
+alter table if exists importdetails add column if not exists childid int;
+alter table if exists importdetails add column if not exists workorderlimit numeric(20, 2);
+alter table if exists importdetails add column if not exists shgreserve numeric(20, 2);
+alter table if exists importdetails add column if not exists isshgapplicable varchar(10);
+alter table if exists importdetails add column if not exists currentbalance numeric(20, 2);
+alter table if exists importdetails add column if not exists mobileauthentication int not null default 0;
+alter table if exists importdetails add column if not exists rejectionremark varchar(500);
+alter table paymentstracking add column if not exists importid int;
+create index if not exists paymentstracking_import_idx on paymentstracking (importid);
+
+create table if not exists tblvalidatepayments (
+    id                 serial primary key,
+    fileid             int not null,
+    payeename          varchar(300),
+    payeeaccountnumber text,              -- encrypted (the controller encrypts the column)
+    ifsccode           varchar(50),
+    amount             varchar(50),
+    invoicenumber      varchar(100),
+    comments           varchar(500),
+    tds                varchar(50),
+    status             int not null default 0,
+    errormessage       text,
+    inserteddate       timestamp not null default localtimestamp
+);
+create index if not exists tblvalidatepayments_file_idx on tblvalidatepayments (fileid);
+
+create or replace function lms_pay_num(p text) returns numeric language sql immutable as $$
+    select case when trim(p) ~ '^[0-9]+(\.[0-9]+)?$' then trim(p)::numeric end
+$$;
+
+-- Checks the rows of an upload; all good: one payment each (waiting in the workflow of the file),
+-- and the file starts its workflow. Answers the failed rows (srno, errormessage).
+create or replace function validateuploadpayments(p_userid int, p_importid int, p_errorfilename text, p_ulbid int,
+                                                  p_childulbid int) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+    v_imp record;
+    v_total int;
+    v_failed int;
+    v_sum numeric;
+begin
+    select * into v_imp from importdetails where importid = p_importid;
+    update tblvalidatepayments t
+       set errormessage = nullif(concat_ws(', ',
+               case when coalesce(trim(t.payeename), '') = '' then 'Payee Name is required' end,
+               case when coalesce(t.payeeaccountnumber, '') = '' then 'Payee Account Number is required'
+                    when not exists (select 1 from payeemaster p where p.isdelete = 0 and p.accountnumber = t.payeeaccountnumber)
+                    then 'Payee Account Number is not a payee' end,
+               case when coalesce(lms_pay_num(t.amount), 0) <= 0 then 'Amount must be a number greater than zero' end,
+               case when coalesce(trim(t.invoicenumber), '') <> '' and exists (
+                        select 1 from paymentstracking p join payeemaster pm on pm.payeeid = p.payeeid
+                        where p.invoiceid = trim(t.invoicenumber) and pm.accountnumber = t.payeeaccountnumber
+                          and p.status <> 'Rejected') then 'Invoice is already paid to this payee' end), '')
+     where t.fileid = p_importid;
+    select count(*), count(*) filter (where errormessage is not null), coalesce(sum(lms_pay_num(amount)), 0)
+      into v_total, v_failed, v_sum from tblvalidatepayments where fileid = p_importid;
+    if v_failed = 0 and v_imp.schemelimit is not null and v_sum > v_imp.schemelimit then
+        update tblvalidatepayments set errormessage = 'Total amount exceeds the scheme limit' where fileid = p_importid;
+        v_failed := v_total;
+    elsif v_failed = 0 and v_imp.currentbalance is not null and v_sum > v_imp.currentbalance then
+        update tblvalidatepayments set errormessage = 'Total amount exceeds the current balance' where fileid = p_importid;
+        v_failed := v_total;
+    end if;
+    update tblvalidatepayments set status = case when errormessage is null then 1 else 2 end where fileid = p_importid;
+    if v_failed = 0 and v_total > 0 then
+        insert into paymentstracking (debitaccountid, creditaccountid, creditaccountnumber, amount, comments, structureid, userid,
+            customerid, addhoqcrditacifsc, addhoqcrditacname, schemeid, subschemeid, workorderid, payeetype, payeeid, invoiceid,
+            tds, mobileauthentication, ulbid, childid, status, importid)
+        select v_imp.accountid, null, t.payeeaccountnumber, lms_pay_num(t.amount), t.comments, 1, p_userid,
+               coalesce(v_imp.customerid, lms_payee_usercustomer(p_userid)), coalesce(nullif(upper(trim(t.ifsccode)), ''), pm.ifsccode),
+               lms_encrypt(trim(t.payeename)), v_imp.schemeid, v_imp.subschemeid, v_imp.workorderid,
+               lms_pay_num(v_imp.payeetype)::int, pm.payeeid, nullif(trim(t.invoicenumber), ''), coalesce(lms_pay_num(t.tds), 0),
+               v_imp.mobileauthentication, coalesce(nullif(p_ulbid, 0), v_imp.ulbid), coalesce(nullif(p_childulbid, 0), v_imp.childid),
+               'Pending Approval', p_importid
+        from tblvalidatepayments t
+        left join lateral (select p.payeeid, p.ifsccode from payeemaster p
+                           where p.isdelete = 0 and p.accountnumber = t.payeeaccountnumber order by p.payeeid limit 1) pm on true
+        where t.fileid = p_importid order by t.id;
+        perform lms_wf_act('Upload Payments', p_importid, coalesce(v_imp.customerid, lms_payee_usercustomer(p_userid))::int,
+                           p_userid, 'I');
+    end if;
+    update importdetails
+       set totalcount = v_total,
+           failuredetail = case when v_failed > 0 then p_errorfilename else failuredetail end,
+           status = case when v_failed > 0 or v_total = 0 then 'Failed' else 'Pending Approval' end,
+           updatedby = p_userid, updateddate = localtimestamp
+     where importid = p_importid;
+    open c for
+        select n as srno, errormessage
+        from (select row_number() over (order by id) as n, errormessage from tblvalidatepayments where fileid = p_importid) x
+        where errormessage is not null order by n;
+    return next c;
+end $$;
+
+-- The payment files the user's customer uploaded (one file with p_importid), a page of them.
+create or replace function udpgetimportfiledatapayments(p_userid int, p_pageno int, p_pagesize int, p_mobileauthentication int,
+    p_ulbid int, p_childid int, p_importid int default 0, p_totalnoofrecords out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_cust int := lms_payee_usercustomer(p_userid);
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+begin
+    create temporary table if not exists lms_pay_files (id int) on commit drop;
+    delete from lms_pay_files;
+    insert into lms_pay_files
+    select i.importid from importdetails i
+    where i.mastername = 'Upload Payments'
+      and (coalesce(p_importid, 0) = 0 or i.importid = p_importid)
+      and (coalesce(p_importid, 0) <> 0 or i.importedby = p_userid or coalesce(i.customerid, lms_payee_usercustomer(i.importedby)) = v_cust)
+      and (coalesce(p_ulbid, 0) = 0 or coalesce(i.ulbid, 0) in (0, p_ulbid))
+      and (coalesce(p_childid, 0) = 0 or coalesce(i.childid, 0) in (0, p_childid));
+    select count(*) into p_totalnoofrecords from lms_pay_files;
+    open p_cursor for
+        select i.importid as "ImportId", i.filename as "FileName", i.originalfilename as "OriginalFileName",
+               to_char(i.importeddate, 'DD-MM-YYYY HH12:MI AM') as "ImportedDate", i.importedby as "userId",
+               coalesce(lms_username(i.importedby), '') as username, coalesce(i.totalcount, 0) as "TotalCount",
+               (select coalesce(sum(p.amount), 0) from paymentstracking p where p.importid = i.importid) as "TotalAmount",
+               i.failuredetail as "FailureDetail", i.status as "Status", coalesce(i.customerid, 0)::text as customerid,
+               lms_wf_path('Upload Payments', i.importid, coalesce(i.customerid, lms_payee_usercustomer(i.importedby)), p_userid)
+                   as actionuserids,
+               0 as "workflowStageNumber", 0 as "canApproveRecord", i.mobileauthentication as "MobileAuthentication",
+               coalesce(i.rejectionremark, '') as "RejectionRemark"
+        from importdetails i where i.importid in (select id from lms_pay_files)
+        order by i.importid desc
+        offset case when coalesce(p_importid, 0) <> 0 then 0 else (greatest(coalesce(p_pageno, 1), 1) - 1) * v_size end
+        limit v_size;
+end $$;
+
+-- The payments of one file, a page of them.
+create or replace function gettemplatefilepaymentdata(p_userid int, p_pageno int, p_pagesize int, p_fileid int,
+                                                      p_totalnoofrecords out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+begin
+    select count(*) into p_totalnoofrecords from paymentstracking where importid = p_fileid;
+    open p_cursor for
+        select p.paymentstrackingid as "PaymentsTrackingId", p.paymentstrackingid as pid, p.addhoqcrditacname as "CREDITACHNAME",
+               p.addhoqcrditacifsc as "CreditIFSC", p.amount as "Amount", coalesce(p.comments, '') as "Comments",
+               coalesce(p.invoiceid, '') as "InvoiceId", p.tds as "TDS", p.status as "Status", p.isexecuted as "IsExecuted",
+               coalesce(p.refnumber, '') as "RefNumber", p.importid as "ImportId"
+        from paymentstracking p where p.importid = p_fileid
+        order by p.paymentstrackingid
+        offset (greatest(coalesce(p_pageno, 1), 1) - 1) * v_size limit v_size;
+end $$;
+
+-- Takes one payment out of its file before the file is approved.
+create or replace function rejectpaymentrecordsingle(p_pid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    update paymentstracking set status = 'Rejected', approvedrejected = 2, updateddate = localtimestamp
+     where paymentstrackingid = p_pid and isexecuted = 0;
+    open c for select paymentstrackingid as pid, status from paymentstracking where paymentstrackingid = p_pid;
+    return next c;
+end $$;
+
+-- The file's stage after a step of its workflow; its payments follow once the last stage is passed.
+create or replace function updateimportdetails(p_status text, p_importid int, p_approvereject text, p_mobileauthentication int,
+    p_rejectionremark text, p_userid int, p_approvedstagecompleted int) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    update importdetails
+       set status = p_status, mobileauthentication = coalesce(p_mobileauthentication, mobileauthentication),
+           rejectionremark = case when upper(p_approvereject) = 'R' then nullif(p_rejectionremark, '') else rejectionremark end,
+           updatedby = p_userid, updateddate = localtimestamp
+     where importid = p_importid;
+    if upper(p_approvereject) = 'R' then
+        update paymentstracking set status = 'Rejected', approvedrejected = 2, rejectionremark = nullif(p_rejectionremark, ''),
+               updatedby = p_userid, updateddate = localtimestamp
+         where importid = p_importid and status <> 'Rejected' and isexecuted = 0;
+    elsif p_approvedstagecompleted = 1 then
+        update paymentstracking set status = 'Approved', approvedrejected = 1, updatedby = p_userid, updateddate = localtimestamp
+         where importid = p_importid and status <> 'Rejected' and isexecuted = 0;
+    else
+        update paymentstracking set status = p_status, updatedby = p_userid, updateddate = localtimestamp
+         where importid = p_importid and status <> 'Rejected' and isexecuted = 0;
+    end if;
+    open c for select importid as "ImportId", status as "Status" from importdetails where importid = p_importid;
+    return next c;
+end $$;
+
+-- Puts the approved payments of an approved file on the transaction queue (module 'payments').
+create or replace function executebulkfile(p_importid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    create temporary table if not exists lms_pay_bulk (id int) on commit drop;
+    delete from lms_pay_bulk;
+    insert into lms_pay_bulk select paymentstrackingid from paymentstracking
+     where importid = p_importid and status = 'Approved' and isexecuted = 0;
+    insert into transactionqueue (debitacctno, creditacctno, refno, txnamount, transparticular, tranremarks, remarks, debitifsc,
+                                  creditifsc, debitaccname, creditaccname, transactionmode, batchid, status, solid, modulename)
+    select d.accountnumber, p.creditaccountnumber, null, p.amount - p.tds,
+           p.paymentstrackingid::text, coalesce(p.comments, ''), 'Payment file ' || p_importid, coalesce(db.ifsccode, ''),
+           coalesce(p.addhoqcrditacifsc, ''), d.accountname, p.addhoqcrditacname,
+           case when coalesce(p.addhoqcrditacifsc, '') = '' or p.addhoqcrditacifsc = db.ifsccode then 'FT' else 'NEFT' end,
+           p_importid::text, 'I', coalesce(db.solid, ''), 'payments'
+    from paymentstracking p
+    left join accountmaster d on d.accountid = p.debitaccountid
+    left join branchmaster db on db.branchid = d.branchid
+    where p.paymentstrackingid in (select id from lms_pay_bulk);
+    update paymentstracking set isexecuted = 1, updateddate = localtimestamp where paymentstrackingid in (select id from lms_pay_bulk);
+    update importdetails set status = 'Executed', updateddate = localtimestamp
+     where importid = p_importid and exists (select 1 from lms_pay_bulk);
+    open c for select count(*)::int as "Queued" from lms_pay_bulk;
+    return next c;
+end $$;

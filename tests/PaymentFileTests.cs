@@ -1,0 +1,165 @@
+using System;
+using System.Data;
+using System.Linq;
+using LMSBankApi.DAL;
+using LMSBankApi.OracleServices;
+using LMSBankApi.Services;
+using Newtonsoft.Json.Linq;
+using Oracle.ManagedDataAccess.Client;
+using Xunit;
+
+namespace LMSBankApi.Tests
+{
+    /// <summary>
+    /// api/PaymentsApi payment files: the rows of an upload checked into payments of the file (the
+    /// upload step validateUploadPayments), the file listed and viewed, one payment taken out, the file
+    /// approved through the workflow of module "Upload Payments" and its payments put on the queue.
+    /// </summary>
+    public class PaymentFileTests
+    {
+        const string Pay = "/api/PaymentsApi/";
+        static readonly clsEncr Enc = new clsEncr();
+        static readonly string Run = DateTime.Now.Ticks.ToString().Substring(8);
+        static int serial;
+        static string E(string plain) { return Uri.EscapeDataString(Api.Field(plain)); }
+
+        /// <summary>
+        /// Upload Payments (module 24): a maker's stage that the administrator does not hold (so his
+        /// GetAndInsertImportFileData lists the files and uploads none) and a checker's stage for him.
+        /// </summary>
+        static void Workflow()
+        {
+            string maker = "File Maker " + Run;
+            if (UserDb.Scalar("select 1 from rolemaster where rolename = :p0", maker) == null)
+                Api.Post("/api/RoleMasterApi/CreateRole", new { roleID = "0", roleName = maker, isActive = "1", userId = 1 });
+            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "File Maker", "File Checker" }.Select((name, i) => new
+            {
+                workFlowModuleId = 24, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
+                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
+                workflowParamaters = new[] { i == 0 ? maker : "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 0
+            }).ToArray()));
+        }
+
+        /// <summary>An approved payee (PayeeMasterApi's own save and approval); answers its account number.</summary>
+        static string Payee(string name)
+        {
+            string account = "8" + Run.PadLeft(10, '0') + ++serial;
+            var saved = Api.Post("/api/PayeeMasterApi/AddEditPayee", new
+            {
+                PayeeId = 0, PayeeTitle = "Mr", PayeeName = name, PayeeType = "Vendor", MobileNumber = "9876543210", EmailId = "payee@example.org",
+                Address = "Main Road 1", BankName = "ABCD Bank", AccountNumber = account, IFSCCode = "ABCD0001001", AadharNumber = "123412341234",
+                PAN = "ABCDE1234F", TAN = "", GSTIN = "", PayeeStatus = "1", ReviewStatus = 1, userId = Api.Field("1"), JobCardNumber = "JC" + Run + serial,
+                WardId = "3", Status = 0, OtherPayeeType = "Vendor", FatherName = "Father", AccountType = "Single"
+            });
+            Api.Get("/api/PayeeMasterApi/BulkAuthorize?UserId=" + E("1") + "&payeeId=" + E(((int)saved["PayeeId"]).ToString()) + "&ReviewStatus=" + E("1") + "&Status=" + E("2"));
+            return account;
+        }
+
+        /// <summary>
+        /// A payment file as GetAndInsertImportFileData leaves it before its check: the import (paid from
+        /// a debit account of the gateway's pool) and its spreadsheet rows, the account column encrypted.
+        /// </summary>
+        static int File(params string[][] rows)
+        {
+            int customer = VendorData.ActiveCustomer().Item1;
+            int debit = Convert.ToInt32(UserDb.Scalar(
+                "insert into accountmaster (accountname, accountnumber, accounttype, customerid, branchid, bankname, accountstatus, reviewstatus) " +
+                "values (:p0, :p1, 'Current', :p2, 2, 'LMS Bank', 1, 1) returning accountid", Enc.Encrypt("Scheme Pool Account"), Enc.Encrypt("100000000003"), customer));
+            string file = "Payments_" + Run + ++serial + ".xlsx";
+            int id = Convert.ToInt32(UserDb.Scalar("insert into importdetails (filename, originalfilename, mastername, importedby, accountid, currentbalance) " +
+                                                   "values (:p0, :p1, 'Upload Payments', 1, :p2, 100000) returning importid", file, file, debit));
+            foreach (var r in rows)
+                UserDb.Scalar("insert into tblvalidatepayments (fileid, payeename, payeeaccountnumber, ifsccode, amount, invoicenumber, comments, status) " +
+                              "values (:p0, :p1, :p2, 'ABCD0001001', :p3, :p4, 'File payment', 0) returning id", id, r[0], Enc.Encrypt(r[1]), r[2], r[3]);
+            return id;
+        }
+
+        /// <summary>The upload step (ImportOracBAL.CallUploadSp "Payments"): answers the failed rows.</summary>
+        static DataTable Check(int importId)
+        {
+            using (var conn = new OracleConnection(ClsOracleDataBase.getConnectionString()))
+            {
+                conn.Open();
+                var tran = conn.BeginTransaction();
+                DataTable failed = new ImportOracBAL().CallUploadSp("Payments", "1", importId.ToString(), "error_" + importId + ".txt", conn, tran, 0, 0);
+                tran.Commit();
+                return failed;
+            }
+        }
+
+        static JToken Files(int importId)
+        {
+            string url = Pay + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E("Payments_" + Run + ".xlsx") + "&pageNo=1&accountId=" + E("0") + "&schemeId=" + E("0") +
+                         "&subSchemeId=" + E("0") + "&payeeType=" + E("0") + "&schemeLimit=" + E("0") + "&workOrderId=" + E("0") + "&ulbid=0&childId=0" +
+                         "&workOrderLimit=" + E("0") + "&SHGReserve=" + E("0") + "&isSHGapplicable=" + E("0") + "&currentBalance=" + E("0");
+            return Api.Post(url, new { })["tuple1"].SingleOrDefault(f => (int)f["ImportId"] == importId);
+        }
+
+        static JToken Payments(int importId)
+        {
+            return Api.Post(Pay + "GetTemplateFilePaymentData?userId=" + E("1") + "&importid=" + importId + "&pageNo=1", new { });
+        }
+
+        static void Decide(int importId, string approveReject)
+        {
+            Api.Post(Pay + "ApproveRejectFile?userId=" + E("1") + "&iid=" + importId + "&approveReject=" + approveReject +
+                     "&ulbId=0&childId=0&RejectionRemarks=Not%20due", new { });
+        }
+
+        static object Queued(int pid)
+        {
+            return UserDb.Scalar("select txnamount from transactionqueue where modulename = 'payments' and transparticular = :p0", pid.ToString());
+        }
+
+        [Fact]
+        public void PaymentFile_IsCheckedListedApprovedAndItsPaymentsQueued_ButOneTakenOut()
+        {
+            Workflow();
+            string first = "File Payee A " + Run, second = "File Payee B " + Run;
+            int importId = File(new[] { first, Payee(first), "120.50", "FI" + Run }, new[] { second, Payee(second), "80", "" });
+            Assert.Equal(0, Check(importId).Rows.Count);
+
+            var listed = Files(importId);
+            Assert.Equal("Pending Approval", (string)listed["Status"]);
+            Assert.Equal(200.50m, (decimal)listed["TotalAmount"]);
+            Assert.Equal(1, (int)listed["canApproveRecord"]);  // the administrator holds the checker's stage
+
+            var viewed = Payments(importId);
+            Assert.Equal(2, (int)viewed["totalRecords"]);
+            Assert.Equal(new[] { first, second }, viewed["Tuple1"].Select(p => (string)p["CREDITACHNAME"]));
+            int kept = (int)viewed["Tuple1"][0]["PaymentsTrackingId"], out_ = (int)viewed["Tuple1"][1]["PaymentsTrackingId"];
+
+            Api.Post(Pay + "RejectPaymentRecordSingle?pid=" + out_, new { });
+            Assert.Equal("Rejected", (string)Payments(importId)["Tuple1"][1]["Status"]);
+
+            Decide(importId, "A");  // the checker's stage is the last one
+            Assert.Equal("Approved", (string)UserDb.Scalar("select status from paymentstracking where paymentstrackingid = :p0", kept));
+            Assert.Equal(120.50m, Convert.ToDecimal(Queued(kept)));
+            Assert.Null(Queued(out_));
+            Assert.Equal("Executed", (string)Files(importId)["Status"]);
+        }
+
+        [Fact]
+        public void PaymentFile_WithBadRowsMakesNoPayments_AndARejectedFileIsNotQueued()
+        {
+            Workflow();
+            string name = "File Payee C " + Run, account = Payee(name);
+            int bad = File(new[] { name, account, "0", "" }, new[] { "", "9" + Run + "99", "15", "" });
+            var failed = Check(bad);
+            Assert.Equal(new[] { "1", "2" }, failed.Rows.Cast<DataRow>().Select(r => r["srno"].ToString()));
+            Assert.Contains("Amount must be", failed.Rows[0]["errormessage"].ToString());
+            Assert.Contains("Payee Name is required", failed.Rows[1]["errormessage"].ToString());
+            Assert.Contains("is not a payee", failed.Rows[1]["errormessage"].ToString());
+            Assert.Equal("Failed", (string)Files(bad)["Status"]);
+            Assert.Equal(0, (int)Payments(bad)["totalRecords"]);
+
+            int rejected = File(new[] { name, account, "30", "" });
+            Assert.Equal(0, Check(rejected).Rows.Count);
+            int pid = (int)Payments(rejected)["Tuple1"][0]["PaymentsTrackingId"];
+            Decide(rejected, "R");
+            Assert.Equal("Rejected", (string)Payments(rejected)["Tuple1"][0]["Status"]);
+            Assert.Null(Queued(pid));
+            Assert.Equal("Not due", (string)UserDb.Scalar("select rejectionremark from importdetails where importid = :p0", rejected));
+        }
+    }
+}
