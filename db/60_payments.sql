@@ -1070,3 +1070,43 @@ begin
     open c for select count(*)::int as "Queued" from lms_pay_bulk;
     return next c;
 end $$;
+
+-- GetXmlPath (UploadPaymentsFromService): the accounts the user's payments may use, in the stored
+-- (encrypted) form that GetXmlPath compares with.
+create or replace function getaccountnumberspayments(p_userid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for select "AccountId" as accountid, "AccountNumber" as accountnumber, "ACHName" as achname, "IFSC" as ifsc
+               from lms_pay_accounts(nullif(lms_payee_usercustomer(p_userid), 0));
+    return next c;
+end $$;
+
+-- UploadPaymentsFromService: <UploadPayments><Rows><DebitAccountId/><CreditAccountId/><CreditAccountNumber/><Amount/>
+-- <StructureId/><Comments/><CustomerId/><CreditAccountIFSC/><CreditAccountHolderName/>...</Rows></UploadPayments>, one
+-- payment each (the credit account number and holder name stored encrypted); answers how many were made.
+create or replace function udpuploadpayments(v_uploadpaymentsxml text, v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    n int;
+begin
+    with x as (
+        select * from xmltable('/UploadPayments/Rows' passing xmlparse(document v_uploadpaymentsxml)
+            columns debitaccountid text path 'DebitAccountId', creditaccountid text path 'CreditAccountId',
+                    creditaccountnumber text path 'CreditAccountNumber', amount text path 'Amount', structureid text path 'StructureId',
+                    comments text path 'Comments', customerid text path 'CustomerId', ifsc text path 'CreditAccountIFSC',
+                    holdername text path 'CreditAccountHolderName', holdercode text path 'CreditAccountHolderCode',
+                    holderaddress text path 'CreditAccountHolderAddress', holderemail text path 'CreditAccountHolderEmailId')
+    ), ins as (
+        insert into paymentstracking (debitaccountid, creditaccountid, creditaccountnumber, amount, comments, structureid, userid,
+            customerid, addhoqcrditacifsc, addhoqcrditacname, addhoqcrditaccode, addhoqcrditacaddress, addhoqcrditacemailid, status)
+        select lms_payee_int(debitaccountid), lms_payee_int(creditaccountid), lms_encrypt(nullif(trim(creditaccountnumber), '')),
+               lms_pay_num(amount), comments, lms_payee_int(structureid), v_userid, lms_payee_int(customerid),
+               nullif(upper(trim(ifsc)), ''), lms_encrypt(nullif(trim(holdername), '')), nullif(holdercode, ''),
+               nullif(holderaddress, ''), nullif(holderemail, ''), ''
+        from x where coalesce(lms_pay_num(amount), 0) > 0
+        returning paymentstrackingid
+    )
+    select count(*) into n from ins;
+    open v_cursor for select n::text as "Message";
+end $$;

@@ -161,5 +161,31 @@ namespace LMSBankApi.Tests
             Assert.Null(Queued(pid));
             Assert.Equal("Not due", (string)UserDb.Scalar("select rejectionremark from importdetails where importid = :p0", rejected));
         }
+        [Fact]
+        public void PaymentsFromService_AreMadeWhenEveryRowIsValid_AndNotOnAnUnknownColumnOrAccount()
+        {
+            var customer = VendorData.ActiveCustomer();
+            string debit = "66" + Run + "1", credit = "67" + Run + "2";
+            UserDb.Scalar("insert into accountmaster (accountname, accountnumber, accounttype, customerid, branchid, bankname, accountstatus, reviewstatus) " +
+                          "values (:p0, :p1, 'Current', :p2, 2, 'LMS Bank', 1, 1) returning accountid", Enc.Encrypt("Service Pool"), Enc.Encrypt(debit), customer.Item1);
+            Func<string, string, string, object> send = (columns, debitNumber, comment) => Api.Post(Pay + "UploadPaymentsFromService?headerColumns=" +
+                Uri.EscapeDataString(columns) + "&UserId=1&FileName=payments.xlsx&importId=0", new[] { new
+                {
+                    StructureTypeName = "NEFT", CustomerName = customer.Item2, DebitAccountNumber = debitNumber, CreditAccountNumber = credit,
+                    Amount = "55.25", Comments = comment, CreditAccountIFSC = "ABCD0001001", CreditAccountHolderName = "Service Payee",
+                    CreditAccountHolderCode = "SP1", CreditAccountHolderAddress = "Camp, Pune", CreditAccountHolderEmailId = "sp@example.org"
+                } });
+            Func<string, object> made = comment => UserDb.Scalar("select amount from paymentstracking where comments = :p0 and customerid = :p1 " +
+                "and creditaccountnumber = :p2 and addhoqcrditacname = :p3", comment, customer.Item1, Enc.Encrypt(credit), Enc.Encrypt("Service Payee"));
+            const string Columns = "StructureType,CustomerName,DebitAccountNumber,CreditAccountNumber,Amount,Comments,CreditAccountIFSC," +
+                                   "CreditAccountHolderName,CreditAccountHolderCode,CreditAccountHolderAddress,CreditAccountHolderEmailId";
+
+            send(Columns, debit, "Service " + Run);
+            Assert.Equal(55.25m, Convert.ToDecimal(made("Service " + Run)));
+            send(Columns + ",Bogus", debit, "Bogus column " + Run);
+            Assert.Null(made("Bogus column " + Run));
+            send(Columns, "1" + debit, "Unknown debit " + Run);
+            Assert.Null(made("Unknown debit " + Run));
+        }
     }
 }

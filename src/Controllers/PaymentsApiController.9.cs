@@ -92,8 +92,8 @@ namespace LMSBankApi.Controllers
                     }
                     if (!string.IsNullOrEmpty(item.DebitAccountNumber) && !string.IsNullOrEmpty(item.CreditAccountNumber))
                     {
-                        debitAccountDetail = accountList.Select("ACCOUNTNUMBER = '" + item.DebitAccountNumber + "'");
-                        creditAccountDetail = accountList.Select("ACCOUNTNUMBER = '" + item.CreditAccountNumber + "'");
+                        debitAccountDetail = accountList.Select("ACCOUNTNUMBER = '" + security.Encrypt(item.DebitAccountNumber) + "'");
+                        creditAccountDetail = accountList.Select("ACCOUNTNUMBER = '" + security.Encrypt(item.CreditAccountNumber) + "'");
                         if (debitAccountDetail.Length == 0)
                         {
                             returnResult.Append(rCount.ToString() + " Invalid Debit Account Number. \r\n");
@@ -120,7 +120,7 @@ namespace LMSBankApi.Controllers
                                 item.CreditAccountId = creditAccountDetail[0]["accountid"].ToString();
                             }
                         }
-                        item.CustomerId = Convert.ToInt32(CustomerMasterList.Where(i => i.CustomerName == item.CustomerName).Select(i => i.CustPkId).FirstOrDefault());
+                        item.CustomerId = Convert.ToInt32(security.DecryptStringAES(CustomerMasterList.Where(i => i.CustomerName == item.CustomerName).Select(i => i.CustPkId).FirstOrDefault()));
                         sXml.Append("<Rows>" + " <DebitAccountId>" + item.DebitAccountId + "</DebitAccountId><CreditAccountId>" + item.CreditAccountId + "</CreditAccountId>" + "<CreditAccountNumber>" + item.CreditAccountNumber + "</CreditAccountNumber>" + "<Amount>" + item.Amount + "</Amount>" + "<StructureId>" + item.StructureId + "</StructureId>" + "<Comments>" + item.Comments + "</Comments><CustomerId>" + item.CustomerId.ToString() + "</CustomerId>"
                             + "<CreditAccountIFSC>" + item.CreditAccountIFSC + "</CreditAccountIFSC>" + "<CreditAccountHolderName>" + item.CreditAccountHolderName + "</CreditAccountHolderName>" + "<CreditAccountHolderCode>" + item.CreditAccountHolderCode + "</CreditAccountHolderCode>" + "<CreditAccountHolderAddress>" + item.CreditAccountHolderAddress + "</CreditAccountHolderAddress>" + "<CreditAccountHolderEmailId>" + item.CreditAccountHolderEmailId + "</CreditAccountHolderEmailId>" + "</Rows>");
                         rowCount++;
