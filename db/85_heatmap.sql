@@ -673,40 +673,54 @@ begin
          where wardname <> '' group by ulbname, wardname order by 1, 2;
 end $$;
 
--- Work-order payments: the transfers whose remarks name the work order.
+-- The payments (paymentstracking) of the ULBs the user sees, with their payee, scheme, work order and ward.
+create or replace function lms_hm_payments(p_userid bigint)
+returns table (paymentstrackingid int, createddate timestamp, amount numeric, posted text, payeename text, payeetype text,
+               workorderid int, schemename text, ulbname text, wardnumber text)
+language sql stable as $$
+    select p.paymentstrackingid, p.createddate, p.amount, lms_hm_class(p.postingstatus), lms_acl_plain(pm.payeename),
+           upper(coalesce(pm.payeetype, '')), p.workorderid, coalesce(s.schemename, '')::text, coalesce(u.ulbname, '')::text,
+           coalesce(wd.wardnumber, wo.wardnumber, '')::text
+      from paymentstracking p
+      left join payeemaster pm on pm.payeeid = p.payeeid
+      left join schemeheadmaster s on s.schemeheadid = p.schemeid
+      left join ulbmaster u on u.id = p.ulbid
+      left join workordermaster w on w.workorderid = p.workorderid
+      left join wardmaster wo on wo.wardid = w.wardid
+      left join wardmaster wd on wd.wardid = lms_toint(pm.wardid)
+     where coalesce((select um.ulbid from usermaster um where um.userid = p_userid), 0) = 0
+        or p.ulbid = (select um.ulbid from usermaster um where um.userid = p_userid)
+$$;
+
+-- The payments made against the work orders, with the bank's outcome left aside.
 create or replace function gettransactionstatus(v_userid bigint, v_financialyear text, v_projectname text, v_ulbname text,
                                                 v_cursor inout refcursor) language plpgsql as $$
 begin
     open v_cursor for
-        select q.createddate as "CREATEDDATE", w.workordernumber as "WORKORDERNUMBER", w.schemename as "SCHEMENAME",
-               w.ulbname as "ULBName", q.txnamount as "AMOUNT", w.wardnumber as "WARDNUMBER"
+        select p.createddate as "CREATEDDATE", w.workordernumber as "WORKORDERNUMBER", w.schemename as "SCHEMENAME",
+               w.ulbname as "ULBName", p.amount as "AMOUNT", w.wardnumber as "WARDNUMBER"
           from lms_hm_workorders(v_userid, v_financialyear, v_projectname, v_ulbname) w
-          join transactionqueue q on q.tranremarks = w.workordernumber or q.remarks = w.workordernumber
-         order by q.createddate desc;
+          join paymentstracking p on p.workorderid = w.workorderid
+         order by p.createddate desc, p.paymentstrackingid desc;
 end $$;
 
+-- What the bank has paid out to the vendors / the beneficiaries (payees of that type).
 create or replace function getvendorwiseutilization(v_userid bigint, v_cursor inout refcursor) language plpgsql as $$
 begin
     open v_cursor for
-        select q.creditaccname as "PAYEENAME", to_char(q.createddate, 'DD-MM-YYYY') as "DATE1", q.txnamount as "AMOUNT",
-               w.schemename as "SCHEMENAME", w.ulbname as "ULBName", w.wardnumber as "WARDNUMBER"
-          from transactionqueue q
-          join vendoraccounts v on v.bban = q.creditacctno
-          left join lms_hm_workorders(v_userid, null, null, null) w on w.workordernumber in (q.tranremarks, q.remarks)
-         where lms_hm_class(q.status) = 'S'
-         order by q.createddate desc;
+        select payeename as "PAYEENAME", to_char(createddate, 'DD-MM-YYYY') as "DATE1", amount as "AMOUNT",
+               schemename as "SCHEMENAME", ulbname as "ULBName", wardnumber as "WARDNUMBER"
+          from lms_hm_payments(v_userid) where payeetype = 'VENDOR' and posted = 'S'
+         order by createddate desc, paymentstrackingid desc;
 end $$;
 
 create or replace function getbeneficiarywiseutilization(v_userid bigint, v_cursor inout refcursor) language plpgsql as $$
 begin
     open v_cursor for
-        select q.creditaccname as "PAYEENAME", to_char(q.createddate, 'DD-MM-YYYY') as "DATE1", q.txnamount as "AMOUNT",
-               w.schemename as "SCHEMENAME", w.ulbname as "ULBName", w.wardnumber as "WARDNUMBER"
-          from transactionqueue q
-          join beneficiary b on b.bban = q.creditacctno and b.isdelete = 0
-          left join lms_hm_workorders(v_userid, null, null, null) w on w.workordernumber in (q.tranremarks, q.remarks)
-         where lms_hm_class(q.status) = 'S'
-         order by q.createddate desc;
+        select payeename as "PAYEENAME", to_char(createddate, 'DD-MM-YYYY') as "DATE1", amount as "AMOUNT",
+               schemename as "SCHEMENAME", ulbname as "ULBName", wardnumber as "WARDNUMBER"
+          from lms_hm_payments(v_userid) where payeetype = 'BENEFICIARY' and posted = 'S'
+         order by createddate desc, paymentstrackingid desc;
 end $$;
 
 create or replace function getdashboardulbs(v_userid bigint, v_cursor inout refcursor) language plpgsql as $$

@@ -61,9 +61,12 @@ namespace LMSBankApi.Tests
             Ward = "W" + Seq;
             int ward = Convert.ToInt32(UserDb.Scalar("insert into wardmaster (wardnumber, wardname, ulbid, status) values (:0, :1, :2, 1) returning wardid", Ward, "Ward " + Seq, Ulb));
             WorkOrder = "WO" + Seq;
-            UserDb.Row("insert into workordermaster (workordernumber, amount, releasedamount, schemeid, subschemeid, ulb, ulbid, wardid, status) values (:0, 800, 600, :1, :2, :3, :4, :5, 1)",
-                WorkOrder, Head, Component, UlbName, Ulb, ward);
-            UserDb.Row("insert into transactionqueue (debitacctno, creditacctno, refno, txnamount, tranremarks, status) values ('1', '2', :0, 600, :1, 'S')", "HW" + Seq, WorkOrder);
+            int wo = Convert.ToInt32(UserDb.Scalar("insert into workordermaster (workordernumber, amount, releasedamount, schemeid, subschemeid, ulb, ulbid, wardid, status) "
+                + "values (:0, 800, 600, :1, :2, :3, :4, :5, 1) returning workorderid", WorkOrder, Head, Component, UlbName, Ulb, ward));
+
+            // Paid on the work order: 600 to a vendor (paid out) and 90 to him (failed at the bank); 150 to a beneficiary.
+            int vendor = Payee("HmVendor " + Seq, "Vendor", ward), beneficiary = Payee("HmBeneficiary " + Seq, "Beneficiary", ward);
+            Payment(vendor, wo, 600, "Successful"); Payment(vendor, wo, 90, "Failed"); Payment(beneficiary, null, 150, "Successful");
         }
 
         int NewAccount(string number, string name, int balance)
@@ -79,6 +82,20 @@ namespace LMSBankApi.Tests
             Api.Get("/api/AccountMasterApi/BulkAuthorize?UserId=" + Q("1") + "&accountId=" + Q(account) + "&ReviewStatus=" + Q("1") + "&Status=" + Q("1"));
             UserDb.Row("update accountmaster set customerid = :0, districtname = :1, ulbid = :2, currentbalance = :3 where accountid = :4", Customer, District, Ulb, balance, id);
             return id;
+        }
+
+        int Payee(string name, string type, int ward)
+        {
+            return Convert.ToInt32(UserDb.Scalar("insert into payeemaster (payeetitle, payeename, payeetype, mobilenumber, address, emailid, bankname, accountnumber, ifsccode, accounttype, wardid, status, customerid, createdby) "
+                + "values ('Mr', :0, :1, :2, :3, :4, 'LMS Bank', :5, 'LMSB0000001', 'Single', :6, 1, :7, 1) returning payeeid",
+                Enc.Encrypt(name), type, Enc.Encrypt("9876543210"), Enc.Encrypt("Pune"), Enc.Encrypt("payee@example.com"), Enc.Encrypt("5" + Seq), ward.ToString(), Customer));
+        }
+
+        void Payment(int payee, int? workorder, decimal amount, string posted)
+        {
+            UserDb.Row("insert into paymentstracking (debitaccountid, creditaccountnumber, amount, userid, customerid, schemeid, subschemeid, workorderid, payeeid, ulbid, status, postingstatus) "
+                + "values (:0, :1, :2, 1, :3, :4, :5, :6, :7, :8, 'Approved', :9)",
+                Parent, Enc.Encrypt("5" + Seq), amount, Customer, Head, Component, (object)workorder ?? DBNull.Value, payee, Ulb, posted);
         }
 
         void Transfer(string from, decimal amount, string status)
@@ -259,13 +276,16 @@ namespace LMSBankApi.Tests
             var wo = Api.Get(H + "GetWorkOrderUtilization?" + q).Single();
             Assert.Equal(new[] { f.WorkOrder, "600.00", "800.00" }, new[] { (string)wo["WorkOrderNumber"], (string)wo["UtilizedLimit"], (string)wo["AllocatedLimit"] });
             Assert.Equal("Ward " + f.Seq, (string)Api.Get(H + "GetULBWardWiseUtilization?" + q).Single()["WardName"]);
-            var paid = Api.Get(H + "GetTransactionStatus?" + q).Single();
-            Assert.Equal(new[] { f.WorkOrder, f.Ward, "600.00" }, new[] { (string)paid["WorkOrder"], (string)paid["WardNumber"], (string)paid["Amount"] });
+            var paid = Api.Get(H + "GetTransactionStatus?" + q);
+            Assert.Equal(new[] { "90.00", "600.00" }, paid.Select(r => (string)r["Amount"]).OrderBy(a => a.Length).ToArray());
+            Assert.All(paid, r => Assert.Equal(new[] { f.WorkOrder, f.Ward, f.HeadName }, new[] { (string)r["WorkOrder"], (string)r["WardNumber"], (string)r["SchemeName"] }));
             Assert.Equal(2, Api.Get(H + "GetULBS?" + user).Count(r => (string)r["UlbName"] == f.UlbName));
             var address = Api.Get(H + "GetULBAddress?" + user + "&ULBIds=" + f.Ulb).Single();
             Assert.Equal(new[] { f.UlbName, "73.85", "18.52" }, new[] { (string)address["UlbName"], (string)address["Longitude"], (string)address["Latitude"] });
-            Assert.NotNull(Api.Get(H + "GetVendorWiseUtilization?" + user + "&" + cust) as JArray);
-            Assert.NotNull(Api.Get(H + "GetBeneficiaryWiseUtilization?" + user + "&" + cust) as JArray);
+            // only what the bank paid out counts
+            var vendor = Api.Get(H + "GetVendorWiseUtilization?" + user + "&" + cust).Single(r => (string)r["PayeeName"] == "HmVendor " + f.Seq);
+            Assert.Equal(new[] { "600.00", f.UlbName, f.Ward }, new[] { (string)vendor["Amount"], (string)vendor["ULBName"], (string)vendor["WardNumber"] });
+            Assert.Equal("150.00", (string)Api.Get(H + "GetBeneficiaryWiseUtilization?" + user + "&" + cust).Single(r => (string)r["PayeeName"] == "HmBeneficiary " + f.Seq)["Amount"]);
         }
 
         [Fact]
