@@ -15,7 +15,7 @@ namespace LMSBankApi.Tests
     {
         static readonly clsEncr Enc = new clsEncr();
         public readonly long Seq = DateTime.Now.Ticks % 100000000000L;
-        public readonly int Customer, Parent, Child, Ulb, Head, Component, Scheme, Link;
+        public readonly int Customer, Bare, Parent, Child, Ulb, Head, Component, Scheme, Link;
         public readonly string ParentNo, ChildNo, District, UlbName, HeadName, WorkOrder, Ward;
 
         public HeatmapFixture()
@@ -30,6 +30,10 @@ namespace LMSBankApi.Tests
             ChildNo = "9" + Seq.ToString("D11");
             Parent = NewAccount(ParentNo, "HmParent " + Seq, 5000);
             Child = NewAccount(ChildNo, "HmChild " + Seq, 2500);
+            // a second customer whose one account has no limit
+            Bare = int.Parse(Enc.DecryptStringAES((string)CustomerTests.NewCustomer()["CustPkId"]));
+            int bare = NewAccount("6" + Seq.ToString("D11"), "HmBare " + Seq, 4000);
+            UserDb.Row("update accountmaster set customerid = :0, ulbid = null, districtname = null where accountid = :1", Bare, bare);
 
             // The parent's yearly limit of 10000, with a head component of 4000 of which 1500 are used.
             HeadName = "HmHead " + Seq;
@@ -200,6 +204,9 @@ namespace LMSBankApi.Tests
             // the customer's whole limit (10000, on the parent alone) against the use of both accounts
             var all = Api.Get(H + "GetUtilizationstatus?" + both);
             Assert.Equal(new double[] { 2250, 7750 }, new[] { (double)all["utilized"], (double)all["balance"] });
+            // no limit at all: the balance is the one the bank holds for the account
+            var bare = Api.Get(H + "GetUtilizationstatus?" + user + "&customerid=" + Q(f.Bare.ToString()));
+            Assert.Equal(new double[] { 0, 4000 }, new[] { (double)bare["utilized"], (double)bare["balance"] });
             Assert.Empty(Api.Get(H + "GetAssociatedAcnoforDashboard?" + user + "&customerid=" + f.Customer));
         }
 
