@@ -385,7 +385,7 @@ namespace LMSBankApi.OracleServices
             return objbranch;
         }
         /// <summary>
-        /// Decrypts its three arguments and runs the DeleteBranch procedure. The procedure's first
+        /// Decrypts its three arguments and runs the DeleteBudget procedure. The procedure's first
         /// message is returned. All three values must decrypt to integers.
         /// </summary>
         public string DeletebudgetDataById(string BranchId, string LoggedinUserId, string ReviewStatus)
