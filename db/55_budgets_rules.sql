@@ -183,6 +183,20 @@ create table if not exists workordermaster (
 );
 create index if not exists workordermaster_parent_idx on workordermaster (parentid);
 
+-- What each save and delete of a work order changed (read by the reports' work order audit):
+-- action 3 add, 1 edit, 2 delete.
+create table if not exists workorderaudithistory (
+    id          serial primary key,
+    workorderid int not null references workordermaster (workorderid),
+    fieldname   varchar(100) not null,
+    oldvalue    text,
+    newvalue    text,
+    action      int not null,
+    modifiedby  int,
+    createddate timestamp not null default localtimestamp
+);
+create index if not exists workorderaudithistory_wo_idx on workorderaudithistory (workorderid);
+
 -- ---------------------------------------------------------------------------------------------
 -- Helpers
 -- ---------------------------------------------------------------------------------------------
@@ -632,6 +646,27 @@ language sql stable as $$
      where parentid = p_workorderid and isdelete = 0 and workorderid <> coalesce(p_except, 0)
 $$;
 
+-- Keeps what a save changed: the fields whose values differ between the two rows.
+create or replace function lms55_woaudit(p_old workordermaster, p_new workordermaster, p_action int, p_by int) returns void
+language sql as $$
+    insert into workorderaudithistory (workorderid, fieldname, oldvalue, newvalue, action, modifiedby)
+    select p_new.workorderid, f.name, f.o, f.n, p_action, p_by
+      from (values ('WorkOrderNumber', p_old.workordernumber::text, p_new.workordernumber::text),
+                   ('Amount', p_old.amount::text, p_new.amount::text),
+                   ('SchemeId', p_old.schemeid::text, p_new.schemeid::text),
+                   ('SubSchemeId', p_old.subschemeid::text, p_new.subschemeid::text),
+                   ('ULB', p_old.ulb::text, p_new.ulb::text),
+                   ('WardId', p_old.wardid::text, p_new.wardid::text),
+                   ('WorkType', p_old.worktype::text, p_new.worktype::text),
+                   ('WOMenDays', p_old.womendays::text, p_new.womendays::text),
+                   ('StartDate', p_old.startdate::text, p_new.startdate::text),
+                   ('EndDate', p_old.enddate::text, p_new.enddate::text),
+                   ('WorkOrderStatus', p_old.workorderstatus::text, p_new.workorderstatus::text),
+                   ('Remark', p_old.remark::text, p_new.remark::text),
+                   ('IsDelete', p_old.isdelete::text, p_new.isdelete::text)) f(name, o, n)
+     where f.o is distinct from f.n
+$$;
+
 -- Saves a work order (id 0: a new one; a parent id: a new sub work order of it).
 create or replace function udpinsertupdateworkordermaster(p_workorderid int, p_workordernumber text, p_amount text,
     p_schemeid text, p_subschemeid text, p_ulb text, p_reviewstatus int, p_workorderstatus text,
@@ -648,6 +683,8 @@ declare
     v_id int := 0;
     v_err int := 1;
     v_msg text;
+    v_old workordermaster;
+    v_new workordermaster;
 begin
     v_ulb := coalesce(lms35_int(p_ulb), (select id from ulbmaster where lower(ulbname) = lower(btrim(p_ulb)) and isdelete = 0 limit 1),
                       lms55_userulb(v_user));
@@ -680,6 +717,8 @@ begin
             coalesce(p_closeworkorder, 0), p_remark, p_reason, nullif(p_parentid, 0), 2, coalesce(p_reviewstatus, 1), v_user
         from (select 1) d left join usermaster u on u.userid = v_user
         returning workorderid into v_id;
+        select * into v_new from workordermaster where workorderid = v_id;
+        perform lms55_woaudit(null::workordermaster, v_new, 3, v_user);
         v_err := 0;
         v_msg := case when v_parent.workorderid is null then 'Work order saved successfully' else 'Sub work order saved successfully' end;
     elsif not exists (select 1 from workordermaster where workorderid = p_workorderid and isdelete = 0) then
@@ -687,6 +726,7 @@ begin
     elsif lms55_subtotal(p_workorderid) > v_amt then
         v_msg := 'Amount is less than the sub work orders take';
     else
+        select * into v_old from workordermaster where workorderid = p_workorderid;
         update workordermaster set workordernumber = btrim(p_workordernumber), amount = v_amt,
                schemeid = coalesce(lms35_int(p_schemeid), schemeid), subschemeid = coalesce(lms35_int(p_subschemeid), subschemeid),
                ulb = coalesce((select ulbname from ulbmaster where id = v_ulb), p_ulb, ulb), ulbid = coalesce(v_ulb, ulbid),
@@ -700,6 +740,8 @@ begin
                closeworkorder = coalesce(p_closeworkorder, 0), remark = p_remark, reason = p_reason,
                reviewstatus = coalesce(p_reviewstatus, 4), updatedby = v_user, updateddate = localtimestamp
          where workorderid = p_workorderid;
+        select * into v_new from workordermaster where workorderid = p_workorderid;
+        perform lms55_woaudit(v_old, v_new, 1, v_user);
         v_id := p_workorderid;
         v_err := 0;
         v_msg := 'Work order updated successfully';
@@ -855,6 +897,8 @@ begin
     elsif (select releasedamount from workordermaster where workorderid = v_workorderid) > 0 then
         v_msg := 'Work order has released payments and cannot be deleted';
     else
+        insert into workorderaudithistory (workorderid, fieldname, oldvalue, newvalue, action, modifiedby)
+        values (v_workorderid, 'IsDelete', '0', '1', 2, v_loggedinuserid);
         update workordermaster set isdelete = 1, status = 0, reviewstatus = coalesce(v_reviewstatus, 8),
                updatedby = v_loggedinuserid, updateddate = localtimestamp
          where workorderid = v_workorderid;

@@ -79,6 +79,9 @@ namespace LMSBankApi.Tests
             string del = "/api/WorkOrderApi/DeleteWorkOrderDataById?WorkorderId=" + Enc(id.ToString()) + "&LoggedinUserId=" + Enc("1") + "&ReviewStatus=" + Enc("8");
             Assert.Equal("Work order deleted successfully", (string)Api.Get(del));
             Assert.Empty(List(number));
+            // each step is kept for the audit report: 3 add, 1 edit, 2 delete
+            Assert.Equal("50000.00 60000.00", (string)UserDb.Scalar("select oldvalue || ' ' || newvalue from workorderaudithistory where workorderid = :p0 and action = 1 and fieldname = 'Amount'", id));
+            Assert.Equal(1, Convert.ToInt32(UserDb.Scalar("select count(*) from workorderaudithistory where workorderid = :p0 and action = 2", id)));
         }
 
         [Fact]
