@@ -43,11 +43,13 @@ namespace LMSBankApi.Tests
 
             // the scheme head and its component (db/45_schemes.sql) the work order is paid from
             string head = "WO Head " + Run;
-            Api.Post("/api/SchemeHeadApi/InsertUpdateSchemeHead", new
+            Func<int, int, string, JToken> saveHead = (headNo, review, status) => Api.Post("/api/SchemeHeadApi/InsertUpdateSchemeHead", new
             {
-                SchemeHeadId = 0, SchemeName = head, SchemeCode = "WOH" + Run, SchemeLimit = 500000, OfficeOrderNo = 7, Remarks = "", Status = "2",
-                Reviewstatus = 1, Isdelete = 0, CreatedBy = Api.Field("1"), HeadLimitConfigarr = new[] { new { SchemeSubHead = "Civil Works", Status = "N" } }
+                SchemeHeadId = headNo, SchemeName = head, SchemeCode = "WOH" + Run, SchemeLimit = 500000, OfficeOrderNo = 7, Remarks = "", Status = status,
+                Reviewstatus = review, Isdelete = 0, CreatedBy = Api.Field("1"), HeadLimitConfigarr = new[] { new { SchemeSubHead = "Civil Works", Status = "N" } }
             });
+            saveHead(0, 1, "2");
+            saveHead(Convert.ToInt32(UserDb.Scalar("select schemeheadid from schemeheadmaster where schemename = :p0", head)), 2, "1");  // the checker approves it
             string headId = (string)Api.Get("/api/WorkOrderApi/GetSchemeNameList?custId=1").Single(h => (string)h["Schemename"] == head)["SchemeHeadId"];
             var component = Api.Get("/api/WorkOrderApi/GetSubSchemeList?SchemeId=" + headId).Single();
             Assert.Equal("Civil Works", (string)component["SubSchemename"]);
