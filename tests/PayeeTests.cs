@@ -266,10 +266,18 @@ namespace LMSBankApi.Tests
             // nothing to import: the procedure answers 0 records
             Assert.Contains("Records 0/0 imported", Text(Api.Post(api + job + "?headerColumns=" + header + "&UserId=" + Enc(1), new object[0])));
 
+            // from the service, the errors of an import go to its error file and its record
+            string stored = PostFile(Payee, "service_" + Run + ".xlsx", new byte[] { 1 });
+            int import = (int)Api.Get(Payee + "GetAndInsertImportFileData?userId=" + Enc(1) + "&fileName=" + Enc(stored))
+                .First(i => (string)i["FileName"] == stored)["ImportId"];
             string fromService = api + (api == Payee ? "UploadPayeeFromService" : "UploadAOEandIECPayeeFromService");
             string service = Text(Api.Post(fromService + "?headerColumns=" + Uri.EscapeDataString("PayeeName,PayeeAccountNumber,PayeeAccountType,MobileOrIFSC")
-                                              + "&UserId=1&FileName=payees.xlsx&importId=0", rows));
+                                              + "&UserId=1&FileName=payees.xlsx&importId=" + import, rows));
             Assert.Contains("Payee Name is required", service);
+            var record = UserDb.Row("select status, failuredetail, totalcount from importdetails where importid = :0", import);
+            Assert.Equal("Processed with errors", (string)record["status"]);
+            Assert.Equal(1, Convert.ToInt32(record["totalcount"]));
+            Assert.Contains("Payee Name is required", File.ReadAllText(Path.Combine(Root, (string)record["failuredetail"])));
         }
 
         static byte[] Xlsx(params string[][] rows)
@@ -368,6 +376,28 @@ namespace LMSBankApi.Tests
             Assert.Equal(payeeType == "SHG" ? "" : "JC77", payee["jobcardnumber"].ToString());
             Assert.Equal(payeeType == "SHG" ? 1 : 0, Convert.ToInt32(payee["isshg"]));
             Assert.Equal(name, (string)Edited(Payee, Convert.ToInt32(payee["payeeid"]))["PayeeName"]);
+        }
+
+        [Theory]
+        [InlineData(Payee)]
+        [InlineData(Aoe)]
+        public void FileUpload_AnAccountTheBankDoesNotKnowRefusesTheFile(string api)
+        {
+            string account = "55" + Run.Substring(Run.Length - 10);
+            string[] header = { "Payee Title", "Payee Name", "Expense Payee Type", "Email Id", "Mobile Number", "Address", "Bank Name",
+                                "Bank Account Number", "IFSC Code", "Aadhar Number", "Job Card Number" };
+            string stored = PostFile(api, "unknown_" + Run + ".xlsx", Xlsx(header,
+                new[] { "Mr", Name(), "IEC", "", "", "", "Zaltavia Bank", account, "ZALTAVIA001", "123412341234", "JC1" }));
+            var answer = api == Payee
+                ? Api.Get(api + "GetAndInsertImportFilePayeeData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&pageNo=1&payeeType=Vendor")
+                : Api.Get(api + "GetAndInsertImportFileData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&pageNo=1");
+            int import = (int)(answer["ImoprtId"] ?? answer["importid"]);
+            var grid = (answer["paymentGridData"] ?? answer["DataTable"]).First(r => (int)r["IMPORTID"] == import);
+            Assert.Equal("Failed", (string)grid["STATUS"]);
+            Assert.Equal(1, (int)grid["FAILEDRECORDS"]);
+            Assert.Equal(0, (int)grid["SUCCESSRECORDS"]);
+            Assert.Contains("1: Invalid Account Number - " + account, File.ReadAllText(Path.Combine(Root, (string)grid["FAILUREDETAIL"])));
+            Assert.Null(UserDb.Scalar("select payeeid from " + Table(api) + " where " + (api == Payee ? "importid" : "fileid") + " = :0", import));
         }
 
         [Fact]
