@@ -788,3 +788,27 @@ begin
           and lms_misccustomervisible(v_userid, c.custpkid)
         order by c.customername, a.accountid;
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- The scheme and bill pick lists of the village reports (MiscellaneousOrclBAL)
+-- ---------------------------------------------------------------------------------------------
+-- The schemes of the user's customer (every scheme for a bank user); the payments' getschemelist
+-- takes only the cursor, this one the user too.
+create or replace function getschemelist(v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select s.smschemeid as "SMSCHEMEID", s.smschemename as "SMSCHEMENAME", s.smcustomerid as "CUSTOMERID"
+        from schememaster s
+        where s.isdelete = 0 and (lms_usercustomer(v_userid) = 0 or s.smcustomerid = lms_usercustomer(v_userid))
+        order by s.smschemename;
+end $$;
+
+-- The schemes' active bills (db/45_schemes.sql).
+create or replace function getbilllist(v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select b.billid as "BILLID", b.billname as "BILLNAME", b.schemeid as "SCHEMEID"
+        from schemebill b where b.status = 1 order by b.billname;
+end $$;

@@ -137,8 +137,12 @@ namespace LMSBankApi.Tests
             var listed = Api.Post(Sm + "GetBillToScheme", new { schemeId = id, userid = F("1") }).Single();
             Assert.Equal(bill, (string)listed["billNumber"]);
             Assert.Equal(1, (int)listed["updatedBy"]);
+            // the village reports' pick lists offer the scheme and its active bill
+            Assert.Contains(Api.Get("/api/MiscellaneousApi/GetSchemeList?userId=" + Q("1")), s => Plain(s["SchemeId"]) == id.ToString());
+            Assert.Contains(Api.Get("/api/MiscellaneousApi/GetBillList"), b => (string)b["BillName"] == bill);
             Api.Post(Sm + "AddBillToScheme", new { billId = (int)listed["billId"], billNumber = bill, schemeId = id, status = 0, userid = F("1") });
             Assert.Equal(0, (int)Api.Post(Sm + "GetBillToScheme", new { schemeId = id, userid = F("1") }).Single()["status"]);
+            Assert.DoesNotContain(Api.Get("/api/MiscellaneousApi/GetBillList"), b => (string)b["BillName"] == bill);
         }
 
         // ---- a scheme's account tree ------------------------------------------------------------
