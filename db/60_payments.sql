@@ -867,6 +867,27 @@ alter table if exists importdetails add column if not exists currentbalance nume
 alter table if exists importdetails add column if not exists mobileauthentication int not null default 0;
 alter table if exists importdetails add column if not exists rejectionremark varchar(500);
 alter table paymentstracking add column if not exists importid int;
+
+-- The payment file's import (InsertImportDataPayments of GetAndInsertImportFileData): the
+-- customers' udpinsertimportdetails of nine arguments records other uploads; this one takes the
+-- payment file's account, scheme, payee type, limits, work order, ULB and balance too.
+create or replace function udpinsertimportdetails(v_filename text, v_importedby int, v_originalfilename text, v_mastername text,
+    v_accountid text, v_schemeid text, v_subschemeid text, v_payeetype text, v_schemelimit text, v_workorderid text,
+    v_ulbids text, v_childids text, v_workorderlimit text, v_shgreserve text, v_isshgapplicable text, v_currentbalance text,
+    v_importid inout refcursor)
+language plpgsql as $$
+declare
+    v_id int;
+begin
+    insert into importdetails (filename, originalfilename, mastername, importedby, accountid, schemeid, subschemeid, payeetype,
+                               schemelimit, workorderid, ulbid, childid, workorderlimit, shgreserve, isshgapplicable, currentbalance)
+    values (v_filename, v_originalfilename, v_mastername, v_importedby, lms_payee_int(v_accountid), lms_payee_int(v_schemeid),
+            lms_payee_int(v_subschemeid), v_payeetype, lms_pay_num(v_schemelimit), lms_payee_int(v_workorderid),
+            lms_payee_int(v_ulbids), lms_payee_int(v_childids), lms_pay_num(v_workorderlimit), lms_pay_num(v_shgreserve),
+            v_isshgapplicable, lms_pay_num(v_currentbalance))
+    returning importid into v_id;
+    open v_importid for select v_id as "currentId";
+end $$;
 create index if not exists paymentstracking_import_idx on paymentstracking (importid);
 
 create table if not exists tblvalidatepayments (
