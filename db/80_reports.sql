@@ -1,0 +1,160 @@
+-- =============================================================================================
+-- Reports (1): api/ReportsApi, the work of ReportsOrclBAL.cs to ReportsOrclBAL.5.cs.
+-- The reports read the other areas' tables: paymentstracking (db/60_payments.sql) with its queue
+-- rows (transactionqueue: modulename 'payments', transparticular = the payment's id),
+-- accountmaster, ulbmaster/ulbchild, usermaster, useraudithistory.
+-- =============================================================================================
+
+-- A report's date filter as the screens send it: 'yyyy-MM-dd...' or 'dd-MM-yyyy'; '' / 'null' is none.
+create or replace function lms_rpt_date(p text) returns date language plpgsql immutable as $$
+begin
+    if p is null or btrim(p) in ('', 'null', 'undefined') then return null; end if;
+    if p ~ '^\d{4}-' then return to_date(substr(p, 1, 10), 'YYYY-MM-DD'); end if;
+    return to_date(substr(p, 1, 10), 'DD-MM-YYYY');
+end $$;
+
+-- The project payments as the payment reports read them, filtered; newest first unless sortOrder is 'asc'.
+create or replace function lms_rpt_payments(v_userid int, v_ulb int, v_childulb int, v_debit text, v_credit text,
+    v_from text, v_to text, v_status text, v_sortorder text, v_refno text)
+returns table (id int, debitaccountnumber text, creditaccountnumber text, debitaccountname text, creditaccountname text,
+    amount numeric, comments text, refno text, status text, transactionstatus text, executiondate timestamp,
+    debitdate timestamp, ulb text, childulbname text, executedby text, sturcturetypename text, tds numeric,
+    rejectedremark text, utrnum text, reporttype text, newutrno text, reversalremark text, rn bigint, totalcount bigint)
+language sql stable as $$
+    select p.paymentstrackingid, da.accountnumber, coalesce(ca.accountnumber, p.creditaccountnumber),
+           da.accountname, coalesce(ca.accountname, p.addhoqcrditacname), p.amount, p.comments::text,
+           coalesce(p.refnumber, q.refno)::text, p.status::text, coalesce(q.transactionstatus, p.postingstatus)::text,
+           p.createddate, q.updateddate, u.ulbname::text, c.name::text, um.firstname, 'Payment'::text, p.tds,
+           p.rejectionremark::text, coalesce(q.utrno, q.tranrefno)::text, 'PROJECT'::text, null::text, null::text,
+           row_number() over (order by case when lower(coalesce(v_sortorder, '')) = 'asc' then p.paymentstrackingid else -p.paymentstrackingid end),
+           count(*) over ()
+    from paymentstracking p
+    left join accountmaster da on da.accountid = p.debitaccountid
+    left join accountmaster ca on ca.accountid = p.creditaccountid
+    left join ulbmaster u on u.id = p.ulbid
+    left join ulbchild c on c.id = p.childid
+    left join usermaster um on um.userid = p.userid
+    left join lateral (select * from transactionqueue t where t.modulename = 'payments' and t.transparticular = p.paymentstrackingid::text
+                       order by t.transactionqueueid desc limit 1) q on true
+    where (coalesce(v_userid, 0) = 0 or p.userid = v_userid
+           or p.customerid in (select m.customerid from usercustomermapping m where m.userid = v_userid)
+           or not exists (select 1 from usercustomermapping m where m.userid = v_userid))
+      and (coalesce(v_ulb, 0) = 0 or p.ulbid = v_ulb)
+      and (coalesce(v_childulb, 0) = 0 or p.childid = v_childulb)
+      and (coalesce(v_debit, '') = '' or da.accountnumber = v_debit)
+      and (coalesce(v_credit, '') = '' or coalesce(ca.accountnumber, p.creditaccountnumber) = v_credit)
+      and (lms_rpt_date(v_from) is null or p.createddate::date >= lms_rpt_date(v_from))
+      and (lms_rpt_date(v_to) is null or p.createddate::date <= lms_rpt_date(v_to))
+      and (coalesce(v_status, '') in ('', 'null', 'All', 'ALL') or p.status ilike v_status or p.postingstatus ilike v_status
+           or q.transactionstatus ilike v_status)
+      and (coalesce(v_refno, '') in ('', 'null') or p.refnumber = v_refno or q.refno = v_refno or q.utrno = v_refno)
+$$;
+
+-- GetAllPaymentsReports: the payments of a report type (null, '' or PROJECT: the project payments), one page.
+create or replace function adjustmentspaymentsreports(v_userid int, v_ulb int, v_debitaccountnumber text,
+    v_creditaccountnumber text, v_fromdate text, v_todate text, v_status text, v_sortorder text, v_pageno int,
+    v_pagesize int, v_isadjustment int, v_reporttype text, v_referencenumber text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select r.* from lms_rpt_payments(v_userid, v_ulb, 0, v_debitaccountnumber, v_creditaccountnumber, v_fromdate,
+                                          v_todate, v_status, v_sortorder, v_referencenumber) r
+        where coalesce(upper(v_reporttype), '') in ('', 'NULL', 'ALL', 'PROJECT')
+          and r.rn > (greatest(coalesce(v_pageno, 1), 1) - 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+          and r.rn <= greatest(coalesce(v_pageno, 1), 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+        order by r.rn;
+end $$;
+
+-- GetProjectPaymentReportData sends the same without a reference number.
+create or replace function adjustmentspaymentsreports(v_userid int, v_ulb int, v_debitaccountnumber text,
+    v_creditaccountnumber text, v_fromdate text, v_todate text, v_status text, v_sortorder text, v_pageno int,
+    v_pagesize int, v_isadjustment int, v_reporttype text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    v_cursor := adjustmentspaymentsreports(v_userid, v_ulb, v_debitaccountnumber, v_creditaccountnumber, v_fromdate,
+        v_todate, v_status, v_sortorder, v_pageno, v_pagesize, v_isadjustment, v_reporttype, null::text, v_cursor);
+end $$;
+
+-- GetAllProjectPaymentsReports: the project payments of a ULB and child ULB, one page.
+create or replace function paymentsreportslist(v_userid int, v_ulb int, v_childulb int, v_debitaccountnumber text,
+    v_creditaccountnumber text, v_fromdate text, v_todate text, v_status text, v_sortorder text, v_pageno int,
+    v_pagesize int, v_isadjustment int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select r.* from lms_rpt_payments(v_userid, v_ulb, v_childulb, v_debitaccountnumber, v_creditaccountnumber,
+                                          v_fromdate, v_todate, v_status, v_sortorder, null) r
+        where r.rn > (greatest(coalesce(v_pageno, 1), 1) - 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+          and r.rn <= greatest(coalesce(v_pageno, 1), 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+        order by r.rn;
+end $$;
+
+-- GetUserAuditHistory: the field changes of one user (0: all), by day and action, one page.
+create or replace function udpgetuseraudithistory(v_userid int, v_userloginid int, v_pageno int, v_pagesize int,
+    v_createddate date, v_action int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select * from (
+            select coalesce(u.firstname, '') as firstname, coalesce(u.lastname, '') as lastname, h.fieldname, h.oldvalue,
+                   h.newvalue, h.action, h.createddate, coalesce(m.firstname, '') as modifiedby,
+                   row_number() over (order by h.createddate desc, h.userauditid desc) as rn, count(*) over () as totalcount
+            from useraudithistory h
+            left join usermaster u on u.userid = h.userid
+            left join usermaster m on m.userid = h.createdby
+            where (coalesce(v_userid, 0) = 0 or h.userid = v_userid)
+              and (v_createddate is null or h.createddate::date = v_createddate)
+              and (v_action is null or h.action = v_action)) r
+        where r.rn > (greatest(coalesce(v_pageno, 1), 1) - 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+          and r.rn <= greatest(coalesce(v_pageno, 1), 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+        order by r.rn;
+end $$;
+
+-- GetTransactionStatus: the bank's status of a payment's (or its TDS's) latest queue row, the
+-- payment's own status and the bank's answer (its error, if any).
+create or replace function gettransactionstatusbypaymenttrackingid(p_paymenttrackingid int, p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select coalesce(q.transactionstatus, '') as transactionstatus, coalesce(p.status, '') as status,
+               coalesce(q.apiresponse, '') as errordescription
+        from transactionqueue q
+        left join paymentstracking p on p.paymentstrackingid = p_paymenttrackingid
+        where lower(q.modulename) in ('payments', 'payments tds')
+          and q.transparticular = p_paymenttrackingid::text || case when p_istds = 1 then 'tds' else '' end
+        order by q.transactionqueueid desc limit 1;
+end $$;
+
+-- GetTransactionReportTransactionStatus (Project Payment): the bank's status of one queue row.
+create or replace function gettransactionstatusbytranid(p_transactionqueueid int, p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select coalesce(q.transactionstatus, '') as transactionstatus, q.status
+        from transactionqueue q where q.transactionqueueid = p_transactionqueueid;
+end $$;
+
+-- GetTransactionStatusSweep: the bank's status of a sweep's latest queue row.
+create or replace function gettransactionstatusbysweepid(p_sweepid int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select coalesce(q.transactionstatus, '') as transactionstatus, q.status
+        from transactionqueue q
+        where lower(q.modulename) like '%sweep%' and q.transparticular = p_sweepid::text
+        order by q.transactionqueueid desc limit 1;
+end $$;
+
+-- GetULBIDsWithTechnicalError: the names of the ULBs with a payment whose posting ended in a technical error.
+create or replace function get_ulbids_with_technical_error(v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select string_agg(distinct u.ulbname, ', ') as ulb_names
+        from paymentstracking p
+        join ulbmaster u on u.id = p.ulbid
+        join transactionqueue q on lower(q.modulename) in ('payments', 'payments tds')
+                               and q.transparticular in (p.paymentstrackingid::text, p.paymentstrackingid::text || 'tds')
+        where q.status = 'E'
+        having count(*) > 0;
+end $$;

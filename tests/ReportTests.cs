@@ -1,0 +1,96 @@
+using System;
+using System.Linq;
+using LMSBankApi.DAL;
+using LMSBankApi.Services;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace LMSBankApi.Tests
+{
+    /// <summary>api/ReportsApi (ReportsOrclBAL.cs to .5): the payment reports and audit histories.</summary>
+    public class ReportTests
+    {
+        const string Rep = "/api/ReportsApi/";
+        static readonly clsEncr Enc = new clsEncr();
+        static readonly string Run = DateTime.Now.Ticks.ToString().Substring(6);
+        static string E(string plain) { return Uri.EscapeDataString(Api.Field(plain)); }
+
+        /// <summary>A posted payment between two new accounts, with its queue row; answers its id.</summary>
+        static int PostedPayment(string debit, string credit, string utr)
+        {
+            Func<string, string, int> account = (number, name) => Convert.ToInt32(UserDb.Scalar(
+                "insert into accountmaster (accountname, accountnumber, accounttype, branchid, bankname, accountstatus, reviewstatus) " +
+                "values (:p0, :p1, 'Current', 2, 'LMS Bank', 1, 1) returning accountid", Enc.Encrypt(name), Enc.Encrypt(number)));
+            int id = Convert.ToInt32(UserDb.Scalar(
+                "insert into paymentstracking (debitaccountid, creditaccountid, creditaccountnumber, amount, comments, userid, status, " +
+                "isexecuted, refnumber, postingstatus) values (:p0, :p1, :p2, 75.50, :p3, 1, 'Success', 1, :p4, 'S') returning paymentstrackingid",
+                account(debit, "Report Pool " + Run), account(credit, "Report Vendor " + Run), Enc.Encrypt(credit), "Report " + Run, "REF" + Run));
+            UserDb.Scalar("insert into transactionqueue (debitacctno, creditacctno, refno, txnamount, transparticular, modulename, status, " +
+                          "transactionstatus, utrno) values (:p0, :p1, :p2, 75.50, :p3, 'payments', 'S', 'Success', :p4) returning transactionqueueid",
+                          debit, credit, "REF" + Run, id.ToString(), utr);
+            return id;
+        }
+
+        [Fact]
+        public void PaymentReports_ListAPostedPaymentByAccountAndReference()
+        {
+            string debit = "71" + Run, credit = "72" + Run, utr = "UTR" + Run;
+            int id = PostedPayment(debit, credit, utr);
+
+            var all = Api.Get(Rep + "GetAllPaymentsReports?userId=" + E("1") + "&ulb=0&debitAccountNumber=" + debit + "&creditAccountNumber=" +
+                              "&fromDate=&toDate=&status=&sortOrder=desc&PageNo=1&PageSize=10&isAdjustMent=0&paymentType=&referenceNumber=REF" + Run);
+            var row = all.Single();
+            Assert.Equal(id, (int)row["PaymentId"]);
+            Assert.Equal(credit, (string)row["CreditAccountNumber"]);
+            Assert.Equal("Report Pool " + Run, (string)row["DebitAccountName"]);
+            Assert.Equal(utr, (string)row["UtrNo"]);
+            Assert.Equal("Success", (string)row["TransactionStatus"]);
+            Assert.Equal(1, (int)row["TotalCount"]);
+
+            var project = Api.Get(Rep + "GetAllProjectPaymentsReports?userId=" + E("1") + "&ulb=0&childULB=0&debitAccountNumber=&creditAccountNumber=" + credit +
+                                  "&fromDate=" + DateTime.Today.ToString("yyyy-MM-dd") + "&toDate=" + DateTime.Today.ToString("yyyy-MM-dd") +
+                                  "&status=Success&sortOrder=desc&PageNo=1&PageSize=10&isAdjustMent=0");
+            Assert.Equal(id, (int)project.Single()["PaymentId"]);
+
+            // Another report type or a status it does not have finds nothing.
+            Assert.Empty(Api.Get(Rep + "GetAllPaymentsReports?userId=" + E("1") + "&ulb=0&debitAccountNumber=" + debit + "&creditAccountNumber=" +
+                                 "&fromDate=&toDate=&status=&sortOrder=desc&PageNo=1&PageSize=10&isAdjustMent=0&paymentType=ADMIN&referenceNumber="));
+            Assert.Empty(Api.Get(Rep + "GetAllProjectPaymentsReports?userId=" + E("1") + "&ulb=0&childULB=0&debitAccountNumber=&creditAccountNumber=" + credit +
+                                 "&fromDate=&toDate=&status=Failed&sortOrder=desc&PageNo=1&PageSize=10&isAdjustMent=0"));
+        }
+
+        [Fact]
+        public void TransactionStatus_OfAPaymentAndOfItsQueueRow_AndTheUlbsWithATechnicalError()
+        {
+            string debit = "73" + Run, credit = "74" + Run;
+            int id = PostedPayment(debit, credit, "UTR" + Run);
+            Assert.Equal("Success", (string)Api.Get(Rep + "GetTransactionStatus?Id=" + E(id.ToString()) + "&istds=0"));
+            Assert.Equal("", (string)Api.Get(Rep + "GetTransactionStatus?Id=" + E(id.ToString()) + "&istds=1"));
+
+            // A failed posting: the bank's reason follows its status.
+            long q = Convert.ToInt64(UserDb.Scalar("select transactionqueueid from transactionqueue where modulename = 'payments' and transparticular = :p0", id.ToString()));
+            UserDb.Scalar("update transactionqueue set status = 'E', transactionstatus = 'FAILED', apiresponse = :p0 where transactionqueueid = :p1 returning 1",
+                          "{\"Data\":{\"TxnDet\":{\"NeftHistoryDetailList\":[{\"Reason\":\"Account closed\"}]}}}", q);
+            UserDb.Scalar("update paymentstracking set status = 'Failed', ulbid = (select min(id) from ulbmaster) where paymentstrackingid = :p0 returning 1", id);
+            Assert.Equal("FAILED  - Account closed", (string)Api.Get(Rep + "GetTransactionStatus?Id=" + E(id.ToString()) + "&istds=0"));
+            Assert.Equal("FAILED", (string)Api.Get(Rep + "GetTransactionReportTransactionStatus?Id=" + E(q.ToString()) + "&istds=0&module=" + Uri.EscapeDataString("Project Payment")));
+            var ulb = UserDb.Scalar("select ulbname from ulbmaster order by id limit 1");
+            if (ulb != null) Assert.Contains((string)ulb, (string)Api.Get(Rep + "GetULBIDsWithTechnicalError"));
+        }
+
+        [Fact]
+        public void UserAuditHistory_ListsAChangeOfAUserByDayAndAction()
+        {
+            string field = "ReportField" + Run;
+            UserDb.Scalar("insert into useraudithistory (userid, fieldname, oldvalue, newvalue, action, createdby) values (1, :p0, :p1, :p2, 4, 1) returning 1",
+                          field, Enc.Encrypt("before"), Enc.Encrypt("after"));
+            string q = Rep + "GetUserAuditHistory?UserId=" + E("1") + "&loginUserId=" + E("1") + "&createdDate=" + DateTime.Today.ToString("yyyy-MM-dd") +
+                       "&pageNo=1&pageSize=1000&actionName=";
+            var row = Api.Get(q + "Upload").Single(r => (string)r["fieldValue"] == field);
+            Assert.Equal("before", (string)row["oldValue"]);
+            Assert.Equal("after", (string)row["newValue"]);
+            Assert.Equal("Upload", (string)row["action"]);
+            Assert.DoesNotContain(Api.Get(q + "Delete"), r => (string)r["fieldValue"] == field);
+        }
+    }
+}
