@@ -134,15 +134,14 @@ begin
         from transactionqueue q where q.transactionqueueid = p_transactionqueueid;
 end $$;
 
--- GetTransactionStatusSweep: the bank's status of a sweep's latest queue row.
+-- GetTransactionStatusSweep: the bank's status of a sweep's queue row (the sweep's id is its queue row's, as in db/60_payments.sql).
 create or replace function gettransactionstatusbysweepid(p_sweepid int, p_cursor inout refcursor)
 language plpgsql as $$
 begin
     open p_cursor for
         select coalesce(q.transactionstatus, '') as transactionstatus, q.status
         from transactionqueue q
-        where lower(q.modulename) like '%sweep%' and q.transparticular = p_sweepid::text
-        order by q.transactionqueueid desc limit 1;
+        where lower(q.modulename) in ('sweep', 'sweep tds', 'schemesweep') and q.transactionqueueid = p_sweepid;
 end $$;
 
 -- GetULBIDsWithTechnicalError: the names of the ULBs with a payment whose posting ended in a technical error.
@@ -157,4 +156,70 @@ begin
                                and q.transparticular in (p.paymentstrackingid::text, p.paymentstrackingid::text || 'tds')
         where q.status = 'E'
         having count(*) > 0;
+end $$;
+
+-- The module of a queue row as the transaction report names it (and its status check, retry and mark jobs switch on).
+create or replace function lms_rpt_module(p_modulename text) returns text language sql immutable as $$
+    select case when lower(p_modulename) in ('payments', 'payments tds') then 'Project Payment'
+                when lower(p_modulename) in ('aeoniec', 'aeoniec tds', 'aeo and iec payments') then 'AANDOE And IEC'
+                when lower(p_modulename) in ('adminexpense', 'adminexpense tds', 'admin expense payments') then 'Montoring And Supervision Expense'
+                when lower(p_modulename) in ('adjustment', 'adjustment payments') then 'Adjustment Payment'
+                when lower(p_modulename) in ('sweep', 'sweep tds', 'schemesweep') then 'Sweep'
+                else coalesce(p_modulename, '') end
+$$;
+
+-- A queue row's status as a word: I initiated, P posted (waiting), S success, F failed, E error.
+create or replace function lms_rpt_qstatus(p_status text) returns text language sql immutable as $$
+    select case p_status when 'I' then 'Initiated' when 'P' then 'Pending' when 'S' then 'Success'
+                         when 'F' then 'Failed' when 'E' then 'Failed' else coalesce(p_status, '') end
+$$;
+
+-- GetAllPaymentTransactionReports: the transfers sent to the bank (the queue rows), filtered, one page.
+-- The account filters come encrypted; the queue holds the numbers as the posting sends them.
+create or replace function transactionreportslist(v_userid int, v_debitaccountnumber text, v_creditaccountnumber text,
+    v_fromdate text, v_todate text, v_status text, v_sortorder text, v_pageno int, v_pagesize int, v_refno text,
+    v_tranmode text, v_module text, v_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select * from (
+            select q.transactionqueueid as id, q.debitacctno as debitaccountnumber, q.creditacctno as creditaccountnumber,
+                   coalesce(q.debitaccname, '') as debitaccountname, coalesce(q.creditaccname, '') as creditaccountname,
+                   q.txnamount as amount, coalesce(q.tranremarks, '') as comments, q.refno, lms_rpt_qstatus(q.status) as status,
+                   q.createddate as executiondate, ''::text as structuretypename, lms_rpt_module(q.modulename) as module,
+                   case when lower(q.modulename) like '% tds' or q.istds in ('1', 'Y', 'y', 'true') then 1 else 0 end as istds,
+                   coalesce(q.transactionstatus, '') as transactionstatus, coalesce(q.utrno, q.tranrefno) as utrnum,
+                   q.updateddate as debitdate,
+                   row_number() over (order by case when lower(coalesce(v_sortorder, '')) = 'asc' then q.transactionqueueid
+                                                    else -q.transactionqueueid end) as rn,
+                   count(*) over () as totalcount
+            from transactionqueue q
+            where (coalesce(v_debitaccountnumber, '') = '' or v_debitaccountnumber in (q.debitacctno, lms_encrypt(q.debitacctno)))
+              and (coalesce(v_creditaccountnumber, '') = '' or v_creditaccountnumber in (q.creditacctno, lms_encrypt(q.creditacctno)))
+              and (lms_rpt_date(v_fromdate) is null or q.createddate::date >= lms_rpt_date(v_fromdate))
+              and (lms_rpt_date(v_todate) is null or q.createddate::date <= lms_rpt_date(v_todate))
+              and (coalesce(v_status, '') in ('', 'null', 'All', 'ALL') or q.status = v_status
+                   or lms_rpt_qstatus(q.status) ilike v_status or q.transactionstatus ilike v_status)
+              and (coalesce(v_refno, '') in ('', 'null') or v_refno in (q.refno, q.utrno, q.tranrefno))
+              and (coalesce(v_tranmode, '') in ('', 'null', 'All', 'ALL') or q.transactionmode ilike v_tranmode)
+              and (coalesce(v_module, '') in ('', 'null', 'All', 'ALL') or lms_rpt_module(q.modulename) = v_module)
+              and (coalesce(v_istds, 0) = 0 or lower(q.modulename) like '% tds' or q.istds in ('1', 'Y', 'y', 'true'))) r
+        where r.rn > (greatest(coalesce(v_pageno, 1), 1) - 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+          and r.rn <= greatest(coalesce(v_pageno, 1), 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+        order by r.rn;
+end $$;
+
+-- GetPaymentTdsDetailsById: a payment's deductions (TDS, IT, GST, security deposit).
+create or replace function getpaymentstdsbyid(v_paymenttrackingid int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select p.paymentstrackingid as id, da.accountnumber as debitaccountnumber,
+               coalesce(ca.accountnumber, p.creditaccountnumber) as creditaccountnumber, da.accountname as debitaccountname,
+               coalesce(ca.accountname, p.addhoqcrditacname) as creditaccountname, p.amount, p.comments, p.refnumber as refno,
+               p.status, p.tds, p.it, p.cgst, p.sgst, p.igst, p.secdep, 'Payment'::text as sturcturetypename
+        from paymentstracking p
+        left join accountmaster da on da.accountid = p.debitaccountid
+        left join accountmaster ca on ca.accountid = p.creditaccountid
+        where p.paymentstrackingid = v_paymenttrackingid;
 end $$;

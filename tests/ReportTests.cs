@@ -92,5 +92,25 @@ namespace LMSBankApi.Tests
             Assert.Equal("Upload", (string)row["action"]);
             Assert.DoesNotContain(Api.Get(q + "Delete"), r => (string)r["fieldValue"] == field);
         }
+
+        [Fact]
+        public void TransactionReport_ListsTheQueueRowByModuleAndAccount_AndThePaymentsDeductions()
+        {
+            string debit = "75" + Run, credit = "76" + Run;
+            int id = PostedPayment(debit, credit, "UTR" + Run);
+            UserDb.Scalar("update paymentstracking set tds = 2.5, cgst = 1.25 where paymentstrackingid = :p0 returning 1", id);
+            string q = Rep + "GetAllPaymentTransactionReports?userId=" + E("1") + "&debitAccountNumber=" + debit + "-Pool&creditAccountNumber=" +
+                       "&fromDate=&toDate=&status=Success&sortOrder=desc&PageNo=1&PageSize=10&refNo=REF" + Run + "&isTds=0&transMode=&module=";
+            var row = Api.Get(q + Uri.EscapeDataString("Project Payment")).Single();
+            Assert.Equal(credit, (string)row["CreditAccountNumber"]);
+            Assert.Equal("Project Payment", (string)row["Module"]);
+            Assert.Equal("UTR" + Run, (string)row["UtrNo"]);
+            Assert.Equal(75.5, (double)row["Amount"]);
+            Assert.Empty(Api.Get(q + Uri.EscapeDataString("AANDOE And IEC")));
+
+            var tds = Api.Get(Rep + "GetPaymentTdsDetailsById?Id=" + E(id.ToString())).Single();
+            Assert.Equal(1.25, (double)tds["CGST"]);
+            Assert.Equal("Report Vendor " + Run, (string)tds["CreditAccountName"]);
+        }
     }
 }
