@@ -5,6 +5,24 @@
 -- accountmaster, ulbmaster/ulbchild, usermaster, useraudithistory.
 -- =============================================================================================
 
+-- A requested change of a payment's status (ChangePaymentStatus), waiting for a checker
+-- (ApproveRejectPaymentStatusChange). paymenttype: 1 PROJECT, 2 AEOIEC, 3 ADMIN.
+-- state: 0 waiting, 1 approved, 2 rejected.
+create table if not exists paymentstatuschange (
+    id          serial primary key,
+    paymentid   int not null,
+    paymenttype int not null,
+    utrno       varchar(100),
+    status      varchar(50),
+    remark      varchar(500),
+    state       int not null default 0,
+    requestedby int,
+    requesteddate timestamp not null default localtimestamp,
+    decidedby   int,
+    decideddate timestamp
+);
+create index if not exists paymentstatuschange_payment_idx on paymentstatuschange (paymentid, paymenttype);
+
 -- A report's date filter as the screens send it: 'yyyy-MM-dd...' or 'dd-MM-yyyy'; '' / 'null' is none.
 create or replace function lms_rpt_date(p text) returns date language plpgsql immutable as $$
 begin
@@ -25,7 +43,7 @@ language sql stable as $$
            da.accountname, coalesce(ca.accountname, p.addhoqcrditacname), p.amount, p.comments::text,
            coalesce(p.refnumber, q.refno)::text, p.status::text, coalesce(q.transactionstatus, p.postingstatus)::text,
            p.createddate, q.updateddate, u.ulbname::text, c.name::text, um.firstname, 'Payment'::text, p.tds,
-           p.rejectionremark::text, coalesce(q.utrno, q.tranrefno)::text, 'PROJECT'::text, null::text, null::text,
+           p.rejectionremark::text, coalesce(q.utrno, q.tranrefno)::text, 'PROJECT'::text, sc.utrno::text, sc.remark::text,
            row_number() over (order by case when lower(coalesce(v_sortorder, '')) = 'asc' then p.paymentstrackingid else -p.paymentstrackingid end),
            count(*) over ()
     from paymentstracking p
@@ -36,6 +54,8 @@ language sql stable as $$
     left join usermaster um on um.userid = p.userid
     left join lateral (select * from transactionqueue t where t.modulename = 'payments' and t.transparticular = p.paymentstrackingid::text
                        order by t.transactionqueueid desc limit 1) q on true
+    left join lateral (select * from paymentstatuschange c where c.paymentid = p.paymentstrackingid and c.paymenttype = 1 and c.state = 1
+                       order by c.id desc limit 1) sc on true
     where (coalesce(v_userid, 0) = 0 or p.userid = v_userid
            or p.customerid in (select m.customerid from usercustomermapping m where m.userid = v_userid)
            or not exists (select 1 from usercustomermapping m where m.userid = v_userid))
@@ -222,4 +242,108 @@ begin
         left join accountmaster da on da.accountid = p.debitaccountid
         left join accountmaster ca on ca.accountid = p.creditaccountid
         where p.paymentstrackingid = v_paymenttrackingid;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Marking a project payment's transfer failed or successful by hand (MarkedAsFail / MarkedAsSuccess,
+-- report type PROJECT), and the checked change of a payment's status with the bank's UTR.
+-- ---------------------------------------------------------------------------------------------
+-- Sets the payment's (or its TDS's) open queue rows to p_code (F or S) with a new reference, and the
+-- payment's posting status with them; answers the rows changed.
+create or replace function lms_rpt_mark(p_paymenttrackingid int, p_newrefno text, p_userid int, p_istds int, p_code text,
+    p_from text[]) returns bigint[] language plpgsql as $$
+declare
+    v_ids bigint[];
+begin
+    with u as (
+        update transactionqueue q
+           set status = p_code, poststatus = case p_code when 'S' then 'Successful' else 'Failed' end,
+               transactionstatus = case p_code when 'S' then 'SUCCESS' else 'FAILED' end,
+               refno = coalesce(nullif(p_newrefno, ''), q.refno),
+               utrno = case when p_code = 'S' then coalesce(nullif(p_newrefno, ''), q.utrno) else q.utrno end,
+               updateddate = localtimestamp
+         where lower(q.modulename) in ('payments', 'payments tds')
+           and q.transparticular = p_paymenttrackingid::text || case when p_istds = 1 then 'tds' else '' end
+           and q.status = any (p_from)
+        returning q.transactionqueueid)
+    select array_agg(transactionqueueid) into v_ids from u;
+    if v_ids is not null and coalesce(p_istds, 0) = 0 then
+        update paymentstracking
+           set postingstatus = case p_code when 'S' then 'Successful' else 'Failed' end,
+               refnumber = coalesce(nullif(p_newrefno, ''), refnumber), updatedby = p_userid, updateddate = localtimestamp
+         where paymentstrackingid = p_paymenttrackingid;
+    end if;
+    return v_ids;
+end $$;
+
+create or replace function updatepaymentsstatusmarkedasfail(p_paymenttrackingid int, p_newrefno text, p_userid int,
+    p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_ids bigint[] := lms_rpt_mark(p_paymenttrackingid, p_newrefno, p_userid, p_istds, 'F', array['I', 'P', 'E']);
+begin
+    open p_cursor for select q.transactionqueueid, q.status, q.refno from transactionqueue q where q.transactionqueueid = any (v_ids);
+end $$;
+
+create or replace function updatepaymentsstatusmarkedassuccess(p_paymenttrackingid int, p_newrefno text, p_userid int,
+    p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_ids bigint[] := lms_rpt_mark(p_paymenttrackingid, p_newrefno, p_userid, p_istds, 'S', array['I', 'P', 'E', 'F']);
+begin
+    open p_cursor for select q.transactionqueueid, q.status, q.refno from transactionqueue q where q.transactionqueueid = any (v_ids);
+end $$;
+
+
+create or replace function lms_rpt_paytype(p text) returns int language sql immutable as $$
+    select case upper(coalesce(p, '')) when 'PROJECT' then 1 when 'AEOIEC' then 2 when 'ADMIN' then 3
+                else case when p ~ '^\d+$' then p::int else 0 end end
+$$;
+
+-- CheckUtrExists: a UTR the bank gave already, or one a waiting or approved change carries.
+create or replace function check_utr_exists(p_utrno text, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select q.transactionqueueid as id from transactionqueue q where p_utrno in (q.utrno, q.tranrefno)
+        union all
+        select c.id from paymentstatuschange c where c.utrno = p_utrno and c.state in (0, 1);
+end $$;
+
+-- ChangePaymentStatus: records the change; Result 1, or 0 when the payment is unknown or a change
+-- of it waits already.
+create or replace function changepaymentstatusbypaymenttype(p_paymentid int, p_utrno text, p_userid int, p_paymenttype text,
+    p_status text, p_remark text, p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_type int := lms_rpt_paytype(p_paymenttype);
+    v_result int := 0;
+begin
+    if (v_type <> 1 or exists (select 1 from paymentstracking where paymentstrackingid = p_paymentid))
+       and not exists (select 1 from paymentstatuschange where paymentid = p_paymentid and paymenttype = v_type and state = 0) then
+        insert into paymentstatuschange (paymentid, paymenttype, utrno, status, remark, requestedby)
+        values (p_paymentid, v_type, p_utrno, p_status, p_remark, p_userid);
+        v_result := 1;
+    end if;
+    open p_cursor for select v_result as "Result";
+end $$;
+
+-- ApproveRejectPaymentStatusChange: decides the waiting change; an approved change of a project
+-- payment becomes its posting status. Result 1, or 0 when no change waits.
+create or replace function approverejectpaymentstatuschange(p_paymentid int, p_userid int, p_paymenttype text,
+    p_approvereject text, p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    c paymentstatuschange;
+    v_approve boolean := upper(coalesce(p_approvereject, '')) in ('A', '1', 'APPROVE', 'APPROVED', 'TRUE');
+begin
+    update paymentstatuschange
+       set state = case when v_approve then 1 else 2 end, decidedby = p_userid, decideddate = localtimestamp
+     where paymentid = p_paymentid and paymenttype = lms_rpt_paytype(p_paymenttype) and state = 0
+    returning * into c;
+    if c.id is not null and v_approve and c.paymenttype = 1 then
+        update paymentstracking set postingstatus = c.status, updatedby = p_userid, updateddate = localtimestamp
+         where paymentstrackingid = c.paymentid;
+    end if;
+    open p_cursor for select case when c.id is null then 0 else 1 end as "Result";
 end $$;

@@ -112,5 +112,52 @@ namespace LMSBankApi.Tests
             Assert.Equal(1.25, (double)tds["CGST"]);
             Assert.Equal("Report Vendor " + Run, (string)tds["CreditAccountName"]);
         }
+
+        static string Mark(string action, int id, string newRef)
+        {
+            return (string)Api.Get(Rep + action + "?paymentId=" + E(id.ToString()) + "&newRefNo=" + newRef + "&userId=" + E("1") + "&istds=0&reportType=PROJECT");
+        }
+
+        [Fact]
+        public void MarkedAsFailThenSuccess_SetTheTransferAndThePayment_AndAFinishedTransferIsNotMarkedAgain()
+        {
+            int id = PostedPayment("77" + Run, "78" + Run, "");
+            UserDb.Scalar("update transactionqueue set status = 'P', transactionstatus = 'PENDING' where modulename = 'payments' and transparticular = :p0 returning 1", id.ToString());
+
+            Assert.Equal("Failed", Mark("MarkedAsFail", id, "NEWF" + Run));
+            var q = UserDb.Row("select q.status, q.refno, p.postingstatus from transactionqueue q join paymentstracking p on q.transparticular = p.paymentstrackingid::text " +
+                               "where q.modulename = 'payments' and p.paymentstrackingid = :p0", id);
+            Assert.Equal("F", (string)q["status"]);
+            Assert.Equal("NEWF" + Run, (string)q["refno"]);
+            Assert.Equal("Failed", (string)q["postingstatus"]);
+            Assert.Equal("", Mark("MarkedAsFail", id, "NEWF2" + Run));
+
+            Assert.Equal("Successful", Mark("MarkedAsSuccess", id, "UTRS" + Run));
+            Assert.Equal("Successful", (string)UserDb.Scalar("select postingstatus from paymentstracking where paymentstrackingid = :p0", id));
+            Assert.True((bool)Api.Get(Rep + "CheckUtrExists?utrNo=UTRS" + Run));
+            Assert.Equal("", Mark("MarkedAsSuccess", id, "UTRS2" + Run));
+        }
+
+        [Fact]
+        public void PaymentStatusChange_IsRequestedThenApprovedAndShownInTheReport_AndAnIncompleteRequestIsRefused()
+        {
+            int id = PostedPayment("79" + Run, "80" + Run, "UTR" + Run);
+            string utr = "UTRC" + Run;
+            Assert.False((bool)Api.Get(Rep + "CheckUtrExists?utrNo=" + utr));
+            var change = new { PaymentId = id, UserId = 1, PaymentType = "PROJECT", UtrNo = utr, Status = "Reversed", Remark = "Returned by the bank" };
+            Assert.Equal(400, (int)Api.Post(Rep + "ChangePaymentStatus", new { PaymentId = id, UserId = 1, PaymentType = "PROJECT", Status = "Reversed" })["status"]);
+            Assert.Equal(200, (int)Api.Post(Rep + "ChangePaymentStatus", change)["status"]);
+            Assert.Equal(500, (int)Api.Post(Rep + "ChangePaymentStatus", change)["status"]);
+            Assert.True((bool)Api.Get(Rep + "CheckUtrExists?utrNo=" + utr));
+
+            var decide = new { PaymentId = id, UserId = 1, PaymentType = "PROJECT", ApproveReject = "Approve" };
+            Assert.Equal(200, (int)Api.Post(Rep + "ApproveRejectPaymentStatusChange", decide)["status"]);
+            Assert.Equal(500, (int)Api.Post(Rep + "ApproveRejectPaymentStatusChange", decide)["status"]);
+            var row = Api.Get(Rep + "GetAllPaymentsReports?userId=" + E("1") + "&ulb=0&debitAccountNumber=79" + Run + "&creditAccountNumber=" +
+                              "&fromDate=&toDate=&status=&sortOrder=desc&PageNo=1&PageSize=10&isAdjustMent=0&paymentType=PROJECT&referenceNumber=").Single();
+            Assert.Equal(utr, (string)row["NewUTRNo"]);
+            Assert.Equal("Returned by the bank", (string)row["ReversalRemark"]);
+            Assert.Equal("Reversed", (string)UserDb.Scalar("select postingstatus from paymentstracking where paymentstrackingid = :p0", id));
+        }
     }
 }
