@@ -347,3 +347,97 @@ begin
     end if;
     open p_cursor for select case when c.id is null then 0 else 1 end as "Result";
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Sweep reports (sweeptracking of db/42_account_links.sql)
+-- ---------------------------------------------------------------------------------------------
+-- The plain text of a value stored with clsEncr (lms_encrypt's inverse); a value that is not
+-- encrypted comes back as it is.
+create or replace function lms_rpt_decrypt(p text) returns text language plpgsql stable as $$
+declare
+    b bytea;
+    r text := '';
+begin
+    if p is null or p = '' then return p; end if;
+    begin
+        select decrypt_iv(decode(p, 'base64'), substring(keyiv from 1 for 32), substring(keyiv from 33 for 16), 'aes-cbc/pad:pkcs')
+          into b from lms_storedvaluekey where id = 1;
+    exception when others then
+        return p;
+    end;
+    for i in 0 .. length(b) / 2 - 1 loop
+        r := r || chr(get_byte(b, 2 * i) + 256 * get_byte(b, 2 * i + 1));
+    end loop;
+    return r;
+end $$;
+
+-- A sweep transfer's status as a word: P checked (done), F failed, Q queued.
+create or replace function lms_rpt_sweepstatus(p text) returns text language sql immutable as $$
+    select case p when 'P' then 'Success' when 'F' then 'Failed' when 'Q' then 'Queued' else coalesce(p, '') end
+$$;
+
+-- GetAllSweepReports: the sweep transfers, filtered by the (encrypted) accounts, dates and status, one page.
+create or replace function sweepreportslist(v_userid int, v_debitaccountnumber text, v_creditaccountnumber text,
+    v_fromdate text, v_todate text, v_status text, v_sortorder text, v_pageno int, v_pagesize int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select * from (
+            select t.transactionid as id, coalesce(fa.accountnumber, '') as debitaccountnumber,
+                   coalesce(ta.accountnumber, '') as creditaccountnumber, coalesce(fa.accountname, '') as debitaccountname,
+                   coalesce(ta.accountname, '') as creditaccountname, coalesce(t.balancetransfer, 0) as amount,
+                   coalesce(t.errormessage, '') as comments, coalesce(t.refno, '') as refno,
+                   lms_rpt_sweepstatus(t.transactionstatus) as status, t.createddate as executiondate,
+                   coalesce(t.sweepmessage, 0) as step, coalesce(s.structurename, t.structuretype, '') as sturcturetypename,
+                   row_number() over (order by case when lower(coalesce(v_sortorder, '')) = 'asc' then t.transactionid
+                                                    else -t.transactionid end) as rn,
+                   count(*) over () as totalcount
+            from sweeptracking t
+            left join accountmaster fa on fa.accountid = t.fromaccountid
+            left join accountmaster ta on ta.accountid = t.toaccountid
+            left join accountlinkstructure s on s.structureid::text = t.structuretype
+            where (coalesce(v_debitaccountnumber, '') = '' or fa.accountnumber = v_debitaccountnumber)
+              and (coalesce(v_creditaccountnumber, '') = '' or ta.accountnumber = v_creditaccountnumber)
+              and (lms_rpt_date(v_fromdate) is null or t.createddate::date >= lms_rpt_date(v_fromdate))
+              and (lms_rpt_date(v_todate) is null or t.createddate::date <= lms_rpt_date(v_todate))
+              and (coalesce(v_status, '') in ('', 'null', 'All', 'ALL') or t.transactionstatus = v_status
+                   or lms_rpt_sweepstatus(t.transactionstatus) ilike v_status)) r
+        where r.rn > (greatest(coalesce(v_pageno, 1), 1) - 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+          and r.rn <= greatest(coalesce(v_pageno, 1), 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+        order by r.rn;
+end $$;
+
+-- GetAllSweepSummaryReports: the sweep transfers with their customer, newest first, one page. The
+-- code binds no cursor, so the function hands its rows back as its own (implicit) result; the code
+-- shows the names and numbers as they come, so they come in plain text.
+create or replace function sweepsummaryreportslist(v_userid int, v_pageno int, v_pagesize int) returns refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select * from (
+            select coalesce(cm.customername, '') as customername, coalesce(lms_rpt_decrypt(fa.accountname), '') as fromaccountname,
+                   coalesce(lms_rpt_decrypt(fa.accountnumber), '') as fromaccountnumber,
+                   coalesce(lms_rpt_decrypt(ta.accountname), '') as toaccountname,
+                   coalesce(lms_rpt_decrypt(ta.accountnumber), '') as toaccountnumber,
+                   coalesce(t.balancetransfer, 0) as balancetransfer,
+                   case when t.isreversesweep = 1 then 'Reverse' else 'Forward' end as intresttype,
+                   0::numeric as intrestamount, 0::numeric as sweepcharge, coalesce(t.sweepmessage::text, '') as sweepmessage,
+                   lms_rpt_sweepstatus(t.transactionstatus) as sweepstatus, t.createddate, t.createddate as datefilter,
+                   coalesce(t.refno, '') as utrno, coalesce(s.structurename, t.structuretype, '') as structuretype,
+                   row_number() over (order by t.transactionid desc) as rn, count(*) over () as totalcount
+            from sweeptracking t
+            left join accountlinkmaster l on l.aclinkid = t.aclinkid
+            left join customermaster cm on cm.custpkid = l.customerid
+            left join accountmaster fa on fa.accountid = t.fromaccountid
+            left join accountmaster ta on ta.accountid = t.toaccountid
+            left join accountlinkstructure s on s.structureid::text = t.structuretype
+            where coalesce(v_userid, 0) = 0
+               or not exists (select 1 from usercustomermapping m where m.userid = v_userid)
+               or l.customerid in (select m.customerid from usercustomermapping m where m.userid = v_userid)) r
+        where r.rn > (greatest(coalesce(v_pageno, 1), 1) - 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+          and r.rn <= greatest(coalesce(v_pageno, 1), 1) * coalesce(nullif(v_pagesize, 0), 1000000)
+        order by r.rn;
+    return c;
+end $$;

@@ -159,5 +159,31 @@ namespace LMSBankApi.Tests
             Assert.Equal("Returned by the bank", (string)row["ReversalRemark"]);
             Assert.Equal("Reversed", (string)UserDb.Scalar("select postingstatus from paymentstracking where paymentstrackingid = :p0", id));
         }
+
+        [Fact]
+        public void SweepReports_ListATransferByAccount_AndTheSummaryShowsItInPlainText()
+        {
+            Func<string, string, int> account = (number, name) => Convert.ToInt32(UserDb.Scalar(
+                "insert into accountmaster (accountname, accountnumber, accounttype, branchid, bankname, accountstatus, reviewstatus) " +
+                "values (:p0, :p1, 'Current', 2, 'LMS Bank', 1, 1) returning accountid", Enc.Encrypt(name), Enc.Encrypt(number)));
+            string from = "81" + Run, to = "82" + Run;
+            int id = Convert.ToInt32(UserDb.Scalar(
+                "insert into sweeptracking (sweepid, aclinkid, fromaccountid, toaccountid, transactionstatus, refno, balancetransfer) " +
+                "values (0, 0, :p0, :p1, 'P', :p2, 1200.75) returning transactionid", account(from, "Sweep From " + Run), account(to, "Sweep To " + Run), "SW" + Run));
+
+            string q = Rep + "GetAllSweepReports?userId=" + E("1") + "&debitAccountNumber=" + from + "&creditAccountNumber=&fromDate=&toDate=&sortOrder=desc&PageNo=1&PageSize=10&status=";
+            var row = Api.Get(q + "Success").Single();
+            Assert.Equal(id, (int)row["SweepId"]);
+            Assert.Equal(to, (string)row["CreditAccountNumber"]);
+            Assert.Equal("Sweep From " + Run, (string)row["DebitAccountName"]);
+            Assert.Equal(1200.75, (double)row["Amount"]);
+            Assert.Empty(Api.Get(q + "Failed"));
+
+            var summary = Api.Get(Rep + "GetAllSweepSummaryReports?UserId=" + E("1") + "&pageNo=1&pageSize=100");
+            var line = summary.First(r => (string)r["UTRNo"] == "SW" + Run);
+            Assert.Equal(from, (string)line["FromAccountNumber"]);
+            Assert.Equal("Sweep To " + Run, (string)line["ToAccountName"]);
+            Assert.Equal("Success", (string)line["SweepStatus"]);
+        }
     }
 }
