@@ -441,3 +441,46 @@ begin
         order by r.rn;
     return c;
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Sweep report exports: SaveExportDetails queues a request with the report's filters for the
+-- export service, which writes the file and its name; GetExportSweepReportUser lists a user's requests.
+-- ---------------------------------------------------------------------------------------------
+create table if not exists exportsweepqueue (
+    id                  serial primary key,
+    debitaccountnumber  text,            -- encrypted
+    creditaccountnumber text,            -- encrypted
+    fromdate            varchar(30),
+    todate              varchar(30),
+    status              varchar(50),
+    createdby           int,
+    filename            varchar(500),
+    servicestatus       varchar(50),
+    totalcount          varchar(20),
+    createddate         timestamp not null default localtimestamp,
+    updateddate         timestamp
+);
+
+create or replace function saveexportsweepdetails(v_debitaccountnumber text, v_creditaccountnumber text, v_fromdate text,
+    v_todate text, v_status text, v_createdby text, v_filename text, v_servicestatus text, v_totalcount text,
+    p_cursor inout refcursor default null)
+language plpgsql as $$
+declare
+    v_id int;
+begin
+    insert into exportsweepqueue (debitaccountnumber, creditaccountnumber, fromdate, todate, status, createdby, filename,
+                                  servicestatus, totalcount)
+    values (nullif(v_debitaccountnumber, ''), nullif(v_creditaccountnumber, ''), v_fromdate, v_todate, v_status,
+            lms_toint(v_createdby), coalesce(v_filename, ''), coalesce(nullif(v_servicestatus, ''), 'Pending'), v_totalcount)
+    returning id into v_id;
+    open p_cursor for select v_id as id;
+end $$;
+
+create or replace function getexportsweepreportuser(v_userid text, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select e.createddate, coalesce(e.filename, '') as filename, e.servicestatus
+        from exportsweepqueue e where e.createdby = lms_toint(v_userid)
+        order by e.id desc;
+end $$;

@@ -185,5 +185,17 @@ namespace LMSBankApi.Tests
             Assert.Equal("Sweep To " + Run, (string)line["ToAccountName"]);
             Assert.Equal("Success", (string)line["SweepStatus"]);
         }
+
+        [Fact]
+        public void SweepExport_IsQueuedAndListedForItsUser()
+        {
+            string list = Rep + "GetExportSweepReportUser?UserId=" + E("1");
+            int before = Api.Get(list).Count();
+            Assert.Equal("Please come after sometime.", (string)Api.Get(Rep + "SaveExportDetails?debitAccountNumber=81" + Run + "&creditAccountNumber=&fromDate=&toDate=" +
+                         "&status=&createdDate=&createdBy=" + E("1") + "&Filename=&ServiceStatus=&TotalCount=1"));
+            var after = Api.Get(list);
+            Assert.Equal(before + 1, after.Count());
+            Assert.StartsWith(DateTime.Now.ToString("dd-MM-yyyy"), (string)after.First()["CreatedDate"]);
+        }
     }
 }
