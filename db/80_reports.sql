@@ -484,3 +484,30 @@ begin
         from exportsweepqueue e where e.createdby = lms_toint(v_userid)
         order by e.id desc;
 end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Retry of one transfer of the transaction report (GetTransactionReportRetryPosting, Project
+-- Payment) and the sweep retry's check.
+-- ---------------------------------------------------------------------------------------------
+-- A failed transfer goes to the bank again under a new reference (lms_pay_ref of db/60_payments.sql
+-- gives one when the queue is read), never under the one the bank has refused.
+create or replace function project_payment_retry(p_transactionid int) returns refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    update transactionqueue set refno = null, tranrefno = null, updateddate = localtimestamp
+     where transactionqueueid = p_transactionid and status in ('F', 'E') and lower(modulename) in ('payments', 'payments tds');
+    open c for select transactionqueueid, status from transactionqueue where transactionqueueid = p_transactionid;
+    return c;
+end $$;
+
+-- isUlbTransactionPending: 'Found' when another transfer from the same account waits at the bank
+-- or ended in a posting error, else 'Not Found'.
+create or replace function isulbtransactionpending(v_acc text, v_id int, v_result inout refcursor)
+language plpgsql as $$
+begin
+    open v_result for
+        select case when exists (select 1 from transactionqueue q where q.debitacctno in (v_acc, lms_encrypt(v_acc)) and q.transactionqueueid <> v_id
+                                   and q.status in ('P', 'E')) then 'Found' else 'Not Found' end as msg;
+end $$;

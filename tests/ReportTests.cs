@@ -15,7 +15,7 @@ namespace LMSBankApi.Tests
         static readonly string Run = DateTime.Now.Ticks.ToString().Substring(6);
         static string E(string plain) { return Uri.EscapeDataString(Api.Field(plain)); }
 
-        /// <summary>A posted payment between two new accounts, with its queue row; answers its id.</summary>
+        /// <summary>A posted payment between two new accounts, with its queue row (numbers encrypted, as the payments queue them); answers its id.</summary>
         static int PostedPayment(string debit, string credit, string utr)
         {
             Func<string, string, int> account = (number, name) => Convert.ToInt32(UserDb.Scalar(
@@ -27,7 +27,7 @@ namespace LMSBankApi.Tests
                 account(debit, "Report Pool " + Run), account(credit, "Report Vendor " + Run), Enc.Encrypt(credit), "Report " + Run, "REF" + Run));
             UserDb.Scalar("insert into transactionqueue (debitacctno, creditacctno, refno, txnamount, transparticular, modulename, status, " +
                           "transactionstatus, utrno) values (:p0, :p1, :p2, 75.50, :p3, 'payments', 'S', 'Success', :p4) returning transactionqueueid",
-                          debit, credit, "REF" + Run, id.ToString(), utr);
+                          Enc.Encrypt(debit), Enc.Encrypt(credit), "REF" + Run, id.ToString(), utr);
             return id;
         }
 
@@ -196,6 +196,19 @@ namespace LMSBankApi.Tests
             var after = Api.Get(list);
             Assert.Equal(before + 1, after.Count());
             Assert.StartsWith(DateTime.Now.ToString("dd-MM-yyyy"), (string)after.First()["CreatedDate"]);
+        }
+
+        [Fact]
+        public void TransactionReportRetry_SendsAFailedTransferAgainUnderANewReference()
+        {
+            int id = PostedPayment("83" + Run, "84" + Run, "");
+            long q = Convert.ToInt64(UserDb.Scalar("update transactionqueue set status = 'F', refno = :p0, transactionstatus = 'FAILED' " +
+                                                   "where modulename = 'payments' and transparticular = :p1 returning transactionqueueid", "OLD" + Run, id.ToString()));
+            string result = (string)Api.Get(Rep + "GetTransactionReportRetryPosting?Id=" + E(q.ToString()) + "&istds=0&module=" + Uri.EscapeDataString("Project Payment"));
+            Assert.False(string.IsNullOrEmpty(result));
+            var row = UserDb.Row("select refno, poststep from transactionqueue where transactionqueueid = :p0", q);
+            Assert.NotEqual("OLD" + Run, (string)row["refno"]);
+            Assert.Equal(1, Convert.ToInt32(row["poststep"]));
         }
     }
 }
