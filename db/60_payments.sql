@@ -347,14 +347,14 @@ end $$;
 create or replace function getaeoniectransactionqueuebypaymentid(p_aeoandiecpaymentid int, p_istds int, p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aeo and iec payments'],
+    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aoe and iec payments', 'aoe and iec payments tds'],
         p_aeoandiecpaymentid::text || case when p_istds = 1 then 'tds' else '' end, null, array['I', 'F', 'E']);
 end $$;
 
 create or replace function getaeoniectransactionqueuebytransid(p_transactionqueueid int, p_istds int, p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aeo and iec payments'], null,
+    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aoe and iec payments', 'aoe and iec payments tds'], null,
         p_transactionqueueid, array['I', 'F', 'E']);
 end $$;
 
@@ -362,7 +362,7 @@ create or replace function getaeoniectransactionqueuestatuscheckbyaeoniecpayment
                                                                                    p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aeo and iec payments'],
+    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aoe and iec payments', 'aoe and iec payments tds'],
         p_aeoandiecpaymentid::text || case when p_istds = 1 then 'tds' else '' end, null, array['P', 'S']);
 end $$;
 
@@ -370,7 +370,7 @@ create or replace function getaeoniectransactionqueuestatuscheckbyaeoniectransid
                                                                                  p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aeo and iec payments'], null,
+    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aoe and iec payments', 'aoe and iec payments tds'], null,
         p_transactionqueueid, array['P', 'S']);
 end $$;
 
@@ -378,14 +378,14 @@ create or replace function getadminexpensetransactionqueuebypaymnetid(p_adminexp
                                                                       p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments'],
+    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments', 'monitoring and supervision payments'],
         p_adminexpensepaymenttrackingid::text || case when p_istds = 1 then 'tds' else '' end, null, array['I', 'F', 'E']);
 end $$;
 
 create or replace function getadminexpensetransactionqueuebytransid(p_transactionqueueid int, p_istds int, p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments'], null,
+    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments', 'monitoring and supervision payments'], null,
         p_transactionqueueid, array['I', 'F', 'E']);
 end $$;
 
@@ -393,7 +393,7 @@ create or replace function getadminexptransactionqueuestatuscheckbypaymnetid(p_a
                                                                              p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments'],
+    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments', 'monitoring and supervision payments'],
         p_adminexpensepaymenttrackingid::text || case when p_istds = 1 then 'tds' else '' end, null, array['P', 'S']);
 end $$;
 
@@ -401,7 +401,7 @@ create or replace function getadminexptransactionqueuestatuscheckbytransid(p_tra
                                                                            p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments'], null,
+    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments', 'monitoring and supervision payments'], null,
         p_transactionqueueid, array['P', 'S']);
 end $$;
 

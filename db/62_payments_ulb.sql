@@ -1,0 +1,389 @@
+-- =============================================================================================
+-- ULB payments (api/PaymentULBApi: A & OE and IEC payments of a ULB to its AOE/IEC payees),
+-- admin-expense and adjustment payments, the payment cashbook and PPA verification.
+-- Tables: aeoandiecpaymentstracking (the A & OE / IEC payments; status is the workflow stage of
+-- module 'AOE and IEC Payments', then the posting's outcome), aeoniecpaymentlimitledger
+-- (adjustLimitANOENICEPayments: what the payments hold of the ULB's A & OE / IEC limits).
+-- The queue is transactionqueue (db/42_account_links.sql), module 'AOE and IEC Payments'.
+-- =============================================================================================
+
+create table if not exists aeoandiecpaymentstracking (
+    aeoandiecpaymentid   serial primary key,
+    ulbaccountid         int,
+    configtype           int not null default 0,     -- 1: A & OE, 2: IEC
+    configid             int not null default 0,     -- the AOE/IEC payee (aeoandiecpayeemaster)
+    amount               numeric(20, 2) not null default 0,
+    remark               varchar(500),
+    userid               int,
+    tds                  numeric(20, 2) not null default 0,
+    it                   numeric(20, 2) not null default 0,
+    igst                 numeric(20, 2) not null default 0,
+    cgst                 numeric(20, 2) not null default 0,
+    sgst                 numeric(20, 2) not null default 0,
+    secdep               numeric(20, 2) not null default 0,
+    mobileauthentication int not null default 0,
+    ulbid                int,
+    childulbid           int,
+    status               varchar(200) not null default '',
+    isexecuted           int not null default 0,
+    approvedrejected     int not null default 0,
+    rejectionremark      varchar(500),
+    createddate          timestamp not null default localtimestamp,
+    updatedby            int,
+    updateddate          timestamp
+);
+
+create table if not exists aeoniecpaymentlimitledger (
+    id          serial primary key,
+    userid      int,
+    paymentid   bigint,
+    debitcredit varchar(10),
+    amount      numeric(20, 2),
+    configtype  int,
+    ulbid       int,
+    createddate timestamp not null default localtimestamp
+);
+
+-- The queue rows of these payments carry the payee's mobile number encrypted (clsEncr).
+alter table transactionqueue alter column creditaccmobile type text;
+
+create or replace function lms_ulbpay_configname(p_configtype int) returns text language sql immutable as $$
+    select case p_configtype when 1 then 'A & OE' when 2 then 'IEC' else '' end
+$$;
+
+-- The ULB's A & OE (1) or IEC (2) limit less what its payments hold.
+create or replace function lms_ulbpay_balance(p_ulbid int, p_configtype int) returns numeric language sql stable as $$
+    select coalesce((select sum(case when p_configtype = 1 then l.ulbaandoelimit else l.ulbieclimit end)
+                       from ulblimitdetail l where l.ulbid = p_ulbid and l.status = 1 and l.isdelete = 0), 0)
+         - coalesce((select sum(case when g.debitcredit = 'Debit' then g.amount else -g.amount end)
+                       from aeoniecpaymentlimitledger g where g.ulbid = p_ulbid and g.configtype = p_configtype), 0)
+$$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Payees of a payment
+-- ---------------------------------------------------------------------------------------------
+create or replace function getpayeelist(p_cursor inout refcursor) language plpgsql as $$
+begin
+    open p_cursor for
+        select p.payeeid as "payeeid", p.payeename as "payeename" from aeoandiecpayeemaster p
+        where p.isdelete = 0 and p.payeestatus = 1 order by p.payeeid;
+end $$;
+
+-- The AOE/IEC payees of the kind (payeetype 'A & OE' or 'IEC') and the ULB's balance of that kind.
+create or replace function getaeoiecpayeemaster(v_userid int, v_configtype text, v_selectedulbid int,
+                                                v_cursor inout refcursor, v_cursor1 inout refcursor)
+language plpgsql as $$
+declare
+    v_ulb int := coalesce(nullif(v_selectedulbid, 0), lms55_userulb(v_userid));
+begin
+    open v_cursor for
+        select p.payeeid as "PAYEEID", p.payeename as "PAYEENAME", coalesce(p.jobcardnumber, '') as "JOBCARDNUMBER",
+               coalesce(p.otherpayeetype, '') as "otherpayeetype"
+        from aeoandiecpayeemaster p
+        where p.isdelete = 0 and p.payeestatus = 1 and upper(coalesce(p.payeetype, '')) = upper(v_configtype)
+        order by p.payeeid;
+    open v_cursor1 for
+        select lms_ulbpay_balance(v_ulb, case when v_configtype = 'A & OE' then 1 else 2 end) as "BalanceLimit";
+end $$;
+
+create or replace function getpayeeaccountlimit(v_userid int, v_configtype text, v_selectedulbid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_ulb int := coalesce(nullif(v_selectedulbid, 0), lms55_userulb(v_userid));
+begin
+    open v_cursor for
+        select lms_ulbpay_balance(v_ulb, case when v_configtype = 'A & OE' then 1 else 2 end) as "BalanceLimit";
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- The payments list, add, approval and execution (ADDAeoandIecPAYMENTSTRACKING)
+-- ---------------------------------------------------------------------------------------------
+create or replace function lms_ulbpay_rows(p_userid int)
+returns table ("AeoandIecPaymentId" int, "ULBAccountId" int, "ConfigType" int, "ConfigId" int, "Payeename" text,
+               "Remark" text, "Amount" numeric, "Status" text, "DEBITACCOUNTNUMBER" text, "DEBITACHNAME" text,
+               "DEBITIFSC" text, "CREDITACCOUNTNUMBER" text, "CREDITIFSC" text, "CreatedDate" text, "CREDITACHNAME" text,
+               "CREDITACHMOBILE" text, "STRUCTURETYPENAME" text, "MobileAuthentication" int, "TDS" numeric,
+               "CGST" numeric, "SGST" numeric, "IGST" numeric, "SECDEP" numeric, "IT" numeric, "JOBCARDNUMBER" text,
+               "userId" int, actionuserids text, isexecuted int, ulbid int)
+language sql stable as $$
+    select t.aeoandiecpaymentid, t.ulbaccountid, t.configtype, t.configid, coalesce(p.payeename, ''),
+           coalesce(t.remark, ''), t.amount, t.status, coalesce(a.accountnumber, ''), coalesce(a.accountname, ''),
+           coalesce(b.ifsccode, ''), coalesce(p.accountnumber, ''), coalesce(p.ifsccode, ''),
+           to_char(t.createddate, 'DD-MM-YYYY HH24:MI:SS'), coalesce(p.payeename, ''), coalesce(p.mobilenumber, ''),
+           lms_ulbpay_configname(t.configtype), t.mobileauthentication, t.tds, t.cgst, t.sgst, t.igst, t.secdep, t.it,
+           coalesce(p.jobcardnumber, ''), t.userid, lms_wf_path('AOE and IEC Payments', t.aeoandiecpaymentid, 3707, p_userid),
+           t.isexecuted, t.ulbid
+    from aeoandiecpaymentstracking t
+    left join aeoandiecpayeemaster p on p.payeeid = t.configid
+    left join accountmaster a on a.accountid = t.ulbaccountid
+    left join branchmaster b on b.branchid = a.branchid
+$$;
+
+create or replace function addaeoandiecpaymentstracking(
+    p_paymentulbid int, p_ulbaccountid int, p_configtype int, p_configid int, p_amount numeric, p_remark text,
+    p_userid int, p_action text, p_ids text, p_canusercreate int, p_filterconfigtype text, p_filteramount text,
+    p_filterremark text, p_filterstatus text, p_pageno int, p_pagesize int, p_sortvalue text, p_tds numeric,
+    p_it numeric, p_igst numeric, p_cgst numeric, p_sgst numeric, p_secdep numeric, p_mobileauthentication int,
+    p_selectedulbid int, p_selectedchildulbid int,
+    p_totalnoofrecords out int, p_lastinsertedidentity out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_err text := '';
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+    v_page int := greatest(coalesce(p_pageno, 1), 1);
+    v_ulb int := coalesce(nullif(p_selectedulbid, 0), lms55_userulb(p_userid));
+begin
+    p_lastinsertedidentity := 0;
+    if p_action = 'add' then
+        if coalesce(p_canusercreate, 0) <> 1 then
+            v_err := 'You are not authorised to create a payment.';
+        elsif coalesce(p_amount, 0) <= 0 then
+            v_err := 'Amount must be greater than zero.';
+        elsif coalesce(p_configtype, 0) not in (1, 2) then
+            v_err := 'Select A & OE or IEC.';
+        elsif not exists (select 1 from aeoandiecpayeemaster p where p.payeeid = p_configid and p.isdelete = 0) then
+            v_err := 'Invalid payee.';
+        elsif not exists (select 1 from accountmaster a where a.accountid = p_ulbaccountid) then
+            v_err := 'Invalid debit account.';
+        elsif coalesce(p_amount, 0) + coalesce(p_tds, 0) > lms_ulbpay_balance(v_ulb, p_configtype) then
+            v_err := 'Amount exceeds the ' || lms_ulbpay_configname(p_configtype) || ' balance limit.';
+        else
+            insert into aeoandiecpaymentstracking (ulbaccountid, configtype, configid, amount, remark, userid, tds, it, igst,
+                cgst, sgst, secdep, mobileauthentication, ulbid, childulbid)
+            values (p_ulbaccountid, p_configtype, p_configid, p_amount, p_remark, p_userid, coalesce(p_tds, 0),
+                coalesce(p_it, 0), coalesce(p_igst, 0), coalesce(p_cgst, 0), coalesce(p_sgst, 0), coalesce(p_secdep, 0),
+                coalesce(p_mobileauthentication, 0), v_ulb, p_selectedchildulbid)
+            returning aeoandiecpaymentid into p_lastinsertedidentity;
+        end if;
+    end if;
+
+    create temporary table if not exists lms_ulbpay_sel (id int) on commit drop;
+    delete from lms_ulbpay_sel;
+    if p_action in ('ApproveReject', 'Execute') then
+        insert into lms_ulbpay_sel select t.aeoandiecpaymentid from aeoandiecpaymentstracking t
+        where t.aeoandiecpaymentid in (select lms_pay_ids(p_ids))
+          and (p_action = 'ApproveReject' or (t.isexecuted = 0 and t.status = 'Approved'));
+        if p_action = 'Execute' then
+            update aeoandiecpaymentstracking t set isexecuted = 1, updatedby = p_userid, updateddate = localtimestamp
+            where t.aeoandiecpaymentid in (select id from lms_ulbpay_sel);
+        end if;
+    else
+        insert into lms_ulbpay_sel select t.aeoandiecpaymentid from aeoandiecpaymentstracking t
+        where (v_ulb is null or t.ulbid = v_ulb)
+          and (coalesce(p_selectedchildulbid, 0) = 0 or t.childulbid = p_selectedchildulbid)
+          and (coalesce(p_paymentulbid, 0) = 0 or t.aeoandiecpaymentid = p_paymentulbid)
+          and (coalesce(p_filterconfigtype, '') = '' or lms_ulbpay_configname(t.configtype) ilike '%' || p_filterconfigtype || '%')
+          and (coalesce(p_filterstatus, '') = '' or t.status ilike '%' || p_filterstatus || '%')
+          and (coalesce(p_filterremark, '') = '' or t.remark ilike '%' || p_filterremark || '%')
+          and (coalesce(p_filteramount, '') = '' or t.amount::text like p_filteramount || '%');
+    end if;
+    select count(*) into p_totalnoofrecords from lms_ulbpay_sel;
+    open p_cursor for
+        select r.*, v_err as "ErrorMsg" from lms_ulbpay_rows(p_userid) r
+        where r."AeoandIecPaymentId" in (select id from lms_ulbpay_sel)
+        order by r."AeoandIecPaymentId" desc
+        offset case when p_action in ('ApproveReject', 'Execute') then 0 else (v_page - 1) * v_size end
+        limit case when p_action in ('ApproveReject', 'Execute') then null else v_size end;
+end $$;
+
+-- <rows><xmldata><AeoandIecPaymentId/>..<Status/><isExecuted/>..<approvedRejected/><RejectionRemark/><UpdatedBy/></xmldata></rows>
+create or replace function updateaeoandiecpaymentstracking(p_xmldata text) returns void language plpgsql as $$
+begin
+    update aeoandiecpaymentstracking p
+       set status = coalesce(x.status, ''), approvedrejected = coalesce(x.approvedrejected, 0),
+           rejectionremark = coalesce(nullif(x.rejectionremark, ''), p.rejectionremark),
+           updatedby = lms_int(x.updatedby), updateddate = localtimestamp
+    from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata)
+                  columns id int path 'AeoandIecPaymentId', status text path 'Status',
+                          approvedrejected int path 'approvedRejected', rejectionremark text path 'RejectionRemark',
+                          updatedby text path 'UpdatedBy') x
+    where p.aeoandiecpaymentid = x.id;
+end $$;
+
+create or replace function adjustlimitanoenicepayments(p_userid int, p_pid int, p_debitcredit text, p_amount numeric,
+                                                       p_configtype int)
+returns void language plpgsql as $$
+begin
+    insert into aeoniecpaymentlimitledger (userid, paymentid, debitcredit, amount, configtype, ulbid)
+    values (p_userid, p_pid, p_debitcredit, p_amount, p_configtype,
+            coalesce((select t.ulbid from aeoandiecpaymentstracking t where t.aeoandiecpaymentid = p_pid), lms55_userulb(p_userid)));
+end $$;
+
+create or replace function addtoaeoniectransactionqueue(p_xmldata text) returns void language plpgsql as $$
+begin
+    perform addtotransactionqueue(p_xmldata);
+end $$;
+
+-- =============================================================================================
+-- Admin-expense payments (api/AdminExpensePaymentApi): payments from an SNA account to an approved
+-- payee (payeemaster, db/50_payees.sql), approved through the workflow of module
+-- 'Monitoring and Supervision Payments'. adminexpenselimitledger: what the payments hold of the
+-- admin-expense limit (the admin configuration's percentage of the approved sanctions).
+-- =============================================================================================
+create table if not exists adminexpensepaymentstracking (
+    adminexpensepaymentid serial primary key,
+    snaaccountid          int,
+    payeeid               int,
+    amount                numeric(20, 2) not null default 0,
+    remark                varchar(500),
+    userid                int,
+    tds                   numeric(20, 2) not null default 0,
+    it                    numeric(20, 2) not null default 0,
+    igst                  numeric(20, 2) not null default 0,
+    cgst                  numeric(20, 2) not null default 0,
+    sgst                  numeric(20, 2) not null default 0,
+    secdep                numeric(20, 2) not null default 0,
+    mobileauthentication  int not null default 0,
+    status                varchar(200) not null default '',
+    isexecuted            int not null default 0,
+    approvedrejected      int not null default 0,
+    rejectionremark       varchar(500),
+    createddate           timestamp not null default localtimestamp,
+    updatedby             int,
+    updateddate           timestamp
+);
+
+create table if not exists adminexpenselimitledger (
+    id           serial primary key,
+    userid       int,
+    paymentid    bigint,
+    debitcredit  varchar(10),
+    amount       numeric(20, 2),
+    snaaccountid int,
+    createddate  timestamp not null default localtimestamp
+);
+
+create or replace function lms_ulbpay_adminbalance() returns numeric language sql stable as $$
+    select round(coalesce((select sum(s.sanctionamt) from budgetsanction s where s.status = 1), 0)
+                 * (select adminexpense from lms55_adminconfig()) / 100, 2)
+         - coalesce((select sum(case when g.debitcredit = 'Debit' then g.amount else -g.amount end)
+                       from adminexpenselimitledger g), 0)
+$$;
+
+-- The SNA accounts (accountmaster.sna '1') of the user's customer (every one for a bank user).
+create or replace function getsnauser(p_userid text, v_cursor inout refcursor, v_cursor1 inout refcursor)
+language plpgsql as $$
+declare
+    v_cust int := coalesce(lms45_usercustomer(coalesce(lms35_int(p_userid), 0)), 0);
+begin
+    open v_cursor for
+        select a.accountid as "AccountId", a.accountname as "AccountName", a.accountnumber as "Accountnumber",
+               coalesce(a.accountstatus, 0) as "ACCOUNTSTATUS"
+        from accountmaster a
+        where a.sna = '1' and (v_cust = 0 or a.customerid = v_cust) order by a.accountid;
+    open v_cursor1 for select lms_ulbpay_adminbalance() as "BalanceLimit";
+end $$;
+
+create or replace function getadminexpensepayee(p_cursor inout refcursor) language plpgsql as $$
+begin
+    open p_cursor for
+        select p.payeeid as "PayeeId", p.payeename as "PayeeName", coalesce(p.payeetype, '') as "PayeeType",
+               coalesce(p.jobcardnumber, '') as "JobCardNumber"
+        from payeemaster p where p.isdelete = 0 and p.payeestatus = 1 order by p.payeeid;
+end $$;
+
+create or replace function lms_ulbpay_adminrows(p_userid int)
+returns table ("AdminExpensePaymentId" int, "SNAAccount" int, "Remark" text, "PayeeId" int, "Amount" numeric,
+               "isExecuted" int, "userId" int, "PayeeName" text, "DEBITACCOUNTNUMBER" text, "DEBITACHNAME" text,
+               "DEBITIFSC" text, "CREDITACCOUNTNUMBER" text, "CREDITIFSC" text, "CREDITACHNAME" text,
+               "CREDITACHMOBILE" text, "STRUCTURETYPENAME" text, "CREATEDDATE" text, "MobileAuthentication" int,
+               actionuserids text, status text, "TDS" numeric, "IT" numeric, "CGST" numeric, "SGST" numeric,
+               "IGST" numeric, "SECDEP" numeric, "JobCardNumber" text)
+language sql stable as $$
+    select t.adminexpensepaymentid, t.snaaccountid, coalesce(t.remark, ''), t.payeeid, t.amount, t.isexecuted, t.userid,
+           p.payeename, coalesce(a.accountnumber, ''), coalesce(a.accountname, ''), coalesce(b.ifsccode, ''),
+           coalesce(p.accountnumber, ''), coalesce(p.ifsccode, ''), coalesce(p.payeename, ''),
+           coalesce(p.mobilenumber, ''), 'Admin Expense'::text, to_char(t.createddate, 'DD-MM-YYYY HH24:MI:SS'),
+           t.mobileauthentication, lms_wf_path('Monitoring and Supervision Payments', t.adminexpensepaymentid, 0, p_userid),
+           t.status, t.tds, t.it, t.cgst, t.sgst, t.igst, t.secdep, coalesce(p.jobcardnumber, '')
+    from adminexpensepaymentstracking t
+    left join payeemaster p on p.payeeid = t.payeeid
+    left join accountmaster a on a.accountid = t.snaaccountid
+    left join branchmaster b on b.branchid = a.branchid
+$$;
+
+create or replace function addadminexpensepaymentstracking(
+    p_snaaccountid int, p_payeeid int, p_amount numeric, p_userid int, p_remark text, p_action text, p_ids text,
+    p_adminexpensepaymentid int, p_canusercreate int, p_lastinsertedidentity out int, p_sortvalue text,
+    p_filteramount text, p_filterpayee text, p_filterremark text, p_filterstatus text, p_pageno int, p_pagesize int,
+    p_tds numeric, p_it numeric, p_igst numeric, p_cgst numeric, p_sgst numeric, p_secdep numeric,
+    p_mobileauthentication int, p_totalnoofrecords out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_err text := '';
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+    v_page int := greatest(coalesce(p_pageno, 1), 1);
+begin
+    p_lastinsertedidentity := 0;
+    if p_action = 'add' then
+        if coalesce(p_canusercreate, 0) <> 1 then
+            v_err := 'You are not authorised to create a payment.';
+        elsif coalesce(p_amount, 0) <= 0 then
+            v_err := 'Amount must be greater than zero.';
+        elsif not exists (select 1 from payeemaster p where p.payeeid = p_payeeid and p.isdelete = 0) then
+            v_err := 'Invalid payee.';
+        elsif not exists (select 1 from accountmaster a where a.accountid = p_snaaccountid) then
+            v_err := 'Invalid SNA account.';
+        else
+            insert into adminexpensepaymentstracking (snaaccountid, payeeid, amount, remark, userid, tds, it, igst, cgst, sgst,
+                secdep, mobileauthentication)
+            values (p_snaaccountid, p_payeeid, p_amount, p_remark, p_userid, coalesce(p_tds, 0), coalesce(p_it, 0),
+                coalesce(p_igst, 0), coalesce(p_cgst, 0), coalesce(p_sgst, 0), coalesce(p_secdep, 0),
+                coalesce(p_mobileauthentication, 0))
+            returning adminexpensepaymentid into p_lastinsertedidentity;
+        end if;
+    end if;
+
+    create temporary table if not exists lms_ulbpay_adminsel (id int) on commit drop;
+    delete from lms_ulbpay_adminsel;
+    if p_action in ('ApproveReject', 'Execute') then
+        insert into lms_ulbpay_adminsel select t.adminexpensepaymentid from adminexpensepaymentstracking t
+        where t.adminexpensepaymentid in (select lms_pay_ids(p_ids))
+          and (p_action = 'ApproveReject' or (t.isexecuted = 0 and t.status = 'Approved'));
+        if p_action = 'Execute' then
+            update adminexpensepaymentstracking t set isexecuted = 1, updatedby = p_userid, updateddate = localtimestamp
+            where t.adminexpensepaymentid in (select id from lms_ulbpay_adminsel);
+        end if;
+    else
+        insert into lms_ulbpay_adminsel select t.adminexpensepaymentid from adminexpensepaymentstracking t
+        left join payeemaster p on p.payeeid = t.payeeid
+        where (coalesce(p_snaaccountid, 0) = 0 or t.snaaccountid = p_snaaccountid)
+          and (coalesce(p_adminexpensepaymentid, 0) = 0 or t.adminexpensepaymentid = p_adminexpensepaymentid)
+          and (coalesce(p_filterstatus, '') = '' or t.status ilike '%' || p_filterstatus || '%')
+          and (coalesce(p_filterremark, '') = '' or t.remark ilike '%' || p_filterremark || '%')
+          and (coalesce(p_filteramount, '') = '' or t.amount::text like p_filteramount || '%');
+    end if;
+    select count(*) into p_totalnoofrecords from lms_ulbpay_adminsel;
+    open p_cursor for
+        select r.*, v_err as "ErrorMsg" from lms_ulbpay_adminrows(p_userid) r
+        where r."AdminExpensePaymentId" in (select id from lms_ulbpay_adminsel)
+        order by r."AdminExpensePaymentId" desc
+        offset case when p_action in ('ApproveReject', 'Execute') then 0 else (v_page - 1) * v_size end
+        limit case when p_action in ('ApproveReject', 'Execute') then null else v_size end;
+end $$;
+
+create or replace function updateadminexpensepaymentstracking(p_xmldata text) returns void language plpgsql as $$
+begin
+    update adminexpensepaymentstracking p
+       set status = coalesce(x.status, ''), approvedrejected = coalesce(x.approvedrejected, 0),
+           rejectionremark = coalesce(nullif(x.rejectionremark, ''), p.rejectionremark),
+           updatedby = lms_int(x.updatedby), updateddate = localtimestamp
+    from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata)
+                  columns id int path 'AdminExpensePaymentId', status text path 'Status',
+                          approvedrejected int path 'approvedRejected', rejectionremark text path 'RejectionRemark',
+                          updatedby text path 'UpdatedBy') x
+    where p.adminexpensepaymentid = x.id;
+end $$;
+
+create or replace function adjustlimitadminexpensespayments(p_userid int, p_pid int, p_debitcredit text, p_amount numeric,
+                                                            p_ulbaccountid int)
+returns void language plpgsql as $$
+begin
+    insert into adminexpenselimitledger (userid, paymentid, debitcredit, amount, snaaccountid)
+    values (p_userid, p_pid, p_debitcredit, p_amount, p_ulbaccountid);
+end $$;
+
+create or replace function addtoadminexpensetransactionqueue(p_xmldata text) returns void language plpgsql as $$
+begin
+    perform addtotransactionqueue(p_xmldata);
+end $$;

@@ -1,0 +1,133 @@
+using System;
+using System.Linq;
+using LMSBankApi.DAL;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace LMSBankApi.Tests
+{
+    /// <summary>
+    /// api/PaymentULBApi: an A &amp; OE / IEC payment of a ULB to an AOE/IEC payee, held against the
+    /// ULB's limit, approved through the workflow of module 'AOE and IEC Payments' and queued.
+    /// </summary>
+    public class PaymentUlbTests
+    {
+        const string Ulb = "/api/PaymentULBApi/";
+        static readonly clsEncr Enc = new clsEncr();
+        static readonly string Run = DateTime.Now.Ticks.ToString().Substring(6);
+        static int serial;
+        static string E(string plain) { return Uri.EscapeDataString(Api.Field(plain)); }
+
+        /// <summary>A ULB with an A &amp; OE limit of 100 and an IEC limit of 50, and its account.</summary>
+        static Tuple<int, int> UlbAndAccount()
+        {
+            int ulb = Convert.ToInt32(UserDb.Scalar("insert into ulbmaster (ulbid, ulbname, status) values (:p0, :p1, 1) returning id",
+                                                    "U" + Run + ++serial, "Pay ULB " + Run + " " + serial));
+            UserDb.Scalar("insert into ulblimitdetail (ulbid, financialyear, allocatedlimit, ulbaandoelimit, ulbieclimit, status) " +
+                          "values (:p0, '2026-2027', 150, 100, 50, 1) returning id", ulb);
+            int account = Convert.ToInt32(UserDb.Scalar(
+                "insert into accountmaster (accountname, accountnumber, accounttype, ulbid, branchid, bankname, accountstatus, reviewstatus) " +
+                "values (:p0, :p1, 'Current', :p2, 2, 'LMS Bank', 1, 1) returning accountid",
+                Enc.Encrypt("ULB Account " + Run), Enc.Encrypt("5" + Run + serial), ulb));
+            return Tuple.Create(ulb, account);
+        }
+
+        static int Payee(string type)
+        {
+            var answer = Api.Post("/api/AOEandIECPayeeApi/AddEditAEOandIECPayee?MMID=", new
+            {
+                PayeeId = 0, PayeeTitle = "Mr", PayeeName = "Ulb Payee " + Run + " " + ++serial, PayeeType = type, MobileNumber = "9876543210",
+                EmailId = "payee@example.org", Address = "Main Road 1", BankName = "ABCD Bank", AccountNumber = "8" + Run + serial,
+                IFSCCode = "ABCD0001001", AadharNumber = "123412341234", PAN = "ABCDE1234F", TAN = "", GSTIN = "", PayeeStatus = "1",
+                ReviewStatus = 1, userId = Api.Field("1"), JobCardNumber = "JC" + Run, WardId = "3", Status = 0, OtherPayeeType = "Vendor",
+                FatherName = "Father", AccountType = "Single"
+            });
+            return (int)answer["PayeeId"];
+        }
+
+        /// <summary>AOE and IEC Payments: a maker's stage and a checker's stage, both for the administrator (customer 3707, as the code asks).</summary>
+        static void Workflow()
+        {
+            UserDb.Scalar("insert into customermaster (custpkid, customername, status, reviewstatus, isdelete) " +
+                          "values (3707, 'Urban Development Department', 1, 2, 0) on conflict do nothing returning custpkid");
+            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "ULB Checker" }.Select((name, i) => new
+            {
+                workFlowModuleId = 25, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
+                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
+                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 3707
+            }).ToArray()));
+        }
+
+        static object Body(Tuple<int, int> ulb, string action, double amount, int configType = 1, int payee = 0)
+        {
+            return new
+            {
+                UserId = Api.Field("1"), Action = action, ULBAccountId = ulb.Item2.ToString(), PayeeConfigType = configType.ToString(),
+                PayeeConfigId = payee.ToString(), Amount = amount, Remark = "Ulb payment " + Run, ulbId = ulb.Item1, ulbChildId = 0,
+                PageNo = 1, PageSize = 50, RejectionRemarks = "Not due"
+            };
+        }
+
+        static JToken Decide(Tuple<int, int> ulb, int id, string approveReject)
+        {
+            return Api.Post(Ulb + "ApproveReject?userId=" + E("1") + "&selectedIds=" + id + "&approveReject=" + approveReject, Body(ulb, "ApproveReject", 0));
+        }
+
+        static double Limit(Tuple<int, int> ulb, string configType)
+        {
+            return (double)Api.Get(Ulb + "GetPayeeAmountLimit?UserId=" + E("1") + "&ConfigType=" + E(configType) + "&ulbid=" + ulb.Item1)["BalanceLimit"];
+        }
+
+        [Fact]
+        public void UlbPayment_IsMadeWithinTheLimitApprovedAndQueued()
+        {
+            Workflow();
+            var ulb = UlbAndAccount();
+            int payee = Payee("A & OE");
+            var config = Api.Get(Ulb + "GetPayeeConfig?UserId=" + E("1") + "&ConfigType=" + E("1") + "&ulbid=" + ulb.Item1);
+            Assert.Contains(config, p => Enc.DecryptStringAES((string)p["PayeeId"]) == payee.ToString());
+            Assert.Equal("100.00", (string)config.First()["PayeeAmountLimit"]);
+            Assert.Contains(Api.Post(Ulb + "GetPayeeList", new { }), p => (int)p["Id"] == payee);
+
+            var added = Api.Post(Ulb + "getULBPayments", Body(ulb, "add", 30, 1, payee));
+            Assert.Equal("", (string)added["ErrorMsg"]);
+            var row = added["payments"].Single();
+            int id = (int)row["PaymentULBId"];
+            Assert.Equal("ULB Checker", (string)row["Status"]);
+            Assert.Equal(70, Limit(ulb, "1"));
+            Assert.Equal(50, Limit(ulb, "2"));
+
+            var listed = Api.Post(Ulb + "getULBPayments", Body(ulb, "get", 0));
+            Assert.Equal(1, (int)listed["TotalNoOfRecords"]);
+            Assert.Equal(1, (int)listed["payments"].Single()["CanApproveRecord"]);
+
+            var approved = Decide(ulb, id, "A");
+            Assert.Equal("Approved", (string)approved.Single()["Status"]);
+            var queued = UserDb.Row("select status, txnamount, transactionmode from transactionqueue where modulename = 'AOE and IEC Payments' and transparticular = :p0", id.ToString());
+            Assert.Equal("I", (string)queued["status"]);
+            Assert.Equal(30m, (decimal)queued["txnamount"]);
+            Assert.Equal("NEFT", (string)queued["transactionmode"]);
+            Api.Post(Ulb + "Execute?userId=" + E("1") + "&selectedIds=" + id, Body(ulb, "Execute", 0));
+            Assert.Equal(1L, Convert.ToInt64(UserDb.Scalar("select count(*) from transactionqueue where modulename = 'AOE and IEC Payments' and transparticular = :p0", id.ToString())));
+        }
+
+        [Fact]
+        public void UlbPayment_OverTheLimitIsRefused_AndARejectedOneGivesItsLimitBack()
+        {
+            Workflow();
+            var ulb = UlbAndAccount();
+            int payee = Payee("IEC");
+            var added = Api.Post(Ulb + "getULBPayments", Body(ulb, "add", 40, 2, payee));
+            int id = (int)added["payments"].Single()["PaymentULBId"];
+            Assert.Equal(10, Limit(ulb, "2"));
+            Assert.Contains("balance limit", (string)Api.Post(Ulb + "getULBPayments", Body(ulb, "add", 20, 2, payee))["ErrorMsg"]);
+            Assert.Contains("Invalid payee", (string)Api.Post(Ulb + "getULBPayments", Body(ulb, "add", 5, 2, 0))["ErrorMsg"]);
+            Assert.Single(Api.Post(Ulb + "getULBPayments", Body(ulb, "get", 0))["payments"]);
+            var rejected = Decide(ulb, id, "R");
+            Assert.Equal("Rejected", (string)rejected.Single()["Status"]);
+            Assert.Equal(50, Limit(ulb, "2"));
+            Assert.Null(UserDb.Scalar("select 1 from transactionqueue where modulename = 'AOE and IEC Payments' and transparticular = :p0", id.ToString()));
+            Assert.Empty(Decide(ulb, id, "A"));
+        }
+    }
+}
