@@ -129,5 +129,54 @@ namespace LMSBankApi.Tests
             Assert.Null(UserDb.Scalar("select 1 from transactionqueue where modulename = 'AOE and IEC Payments' and transparticular = :p0", id.ToString()));
             Assert.Empty(Decide(ulb, id, "A"));
         }
+            const string Admin = "/api/AdminExpensePaymentApi/";
+
+        [Fact]
+        public void AdminExpensePayment_IsMadeApprovedAndQueued_AndARejectedOneGivesItsLimitBack()
+        {
+            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "Admin Checker" }.Select((name, i) => new
+            {
+                workFlowModuleId = 27, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
+                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
+                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 0
+            }).ToArray()));
+            int sna = Convert.ToInt32(UserDb.Scalar(
+                "insert into accountmaster (accountname, accountnumber, accounttype, branchid, bankname, accountstatus, reviewstatus, sna) " +
+                "values (:p0, :p1, 'Current', 2, 'LMS Bank', 1, 1, '1') returning accountid", Enc.Encrypt("SNA Account " + Run), Enc.Encrypt("6" + Run)));
+            var saved = Api.Post("/api/PayeeMasterApi/AddEditPayee", new
+            {
+                PayeeId = 0, PayeeTitle = "Mr", PayeeName = "Admin Payee " + Run, PayeeType = "Vendor", MobileNumber = "9876543210", EmailId = "payee@example.org",
+                Address = "Main Road 1", BankName = "LMS Bank", AccountNumber = "4" + Run, IFSCCode = "LMSB0000002", AadharNumber = "123412341234",
+                PAN = "ABCDE1234F", TAN = "", GSTIN = "", PayeeStatus = "1", ReviewStatus = 1, userId = Api.Field("1"), JobCardNumber = "JC" + Run,
+                WardId = "3", Status = 0, OtherPayeeType = "Vendor", FatherName = "Father", AccountType = "Single"
+            });
+            int payee = (int)saved["PayeeId"];
+            Assert.Contains(Api.Post(Admin + "GetPayeeList", new { }), p => (int)p["Id"] == payee);
+            Func<double> limit = () => (double)Api.Get(Admin + "GetSNAAccount?userId=" + E("1")).Single(a => Enc.DecryptStringAES((string)a["AccountId"]) == sna.ToString())["AdminAmountLimit"];
+            double before = limit();
+            Func<string, double, object> body = (action, amount) => new
+            {
+                UserId = Api.Field("1"), Action = action, SNAAccountId = sna.ToString(), PayeeId = payee, Amount = amount, Remark = "Admin " + Run,
+                PageNo = 1, PageSize = 50, RejectionRemarks = "Not due"
+            };
+            Func<int, string, JToken> decide = (id, ar) => Api.Post(Admin + "ApproveReject?userId=" + E("1") + "&selectedIds=" + id + "&approveReject=" + ar, body("ApproveReject", 0));
+
+            var first = Api.Post(Admin + "GetAdminExpensePayments", body("add", 25));
+            Assert.Equal("", (string)first["ErrorMsg"]);
+            int paid = (int)first["payments"].Single()["AdminExpensePaymentId"];
+            Assert.Equal("Admin Checker", (string)first["payments"].Single()["Status"]);
+            Assert.Equal(before - 25, limit());
+            Assert.Equal("Approved", (string)decide(paid, "A").Single()["Status"]);
+            var queued = UserDb.Row("select status, txnamount, transactionmode from transactionqueue where modulename = 'Monitoring and Supervision Payments' and transparticular = :p0", paid.ToString());
+            Assert.Equal(25m, (decimal)queued["txnamount"]);
+            Assert.Equal("Fund Trans", (string)queued["transactionmode"]);
+
+            var second = Api.Post(Admin + "GetAdminExpensePayments", body("add", 15));
+            int refused = (int)second["payments"].Max(p => (int)p["AdminExpensePaymentId"]);
+            Assert.Equal(2, (int)Api.Post(Admin + "GetAdminExpensePayments", body("get", 0))["TotalNoOfRecords"]);
+            Assert.Equal("Rejected", (string)decide(refused, "R").Single()["Status"]);
+            Assert.Equal(before - 25, limit());
+            Assert.Null(UserDb.Scalar("select 1 from transactionqueue where modulename = 'Monitoring and Supervision Payments' and transparticular = :p0", refused.ToString()));
+        }
     }
 }
