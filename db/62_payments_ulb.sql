@@ -387,3 +387,114 @@ create or replace function addtoadminexpensetransactionqueue(p_xmldata text) ret
 begin
     perform addtotransactionqueue(p_xmldata);
 end $$;
+
+-- =============================================================================================
+-- The payment cashbook (api/PaymentCashbookApi): the Dr/Cr entries of an account (cashbooktracking),
+-- added one by one (GetCashbook, Action 'add') or uploaded from a file (UDPUploadCashbook).
+-- =============================================================================================
+create table if not exists cashbooktracking (
+    cashbooktrackingid          serial primary key,
+    drcr                        varchar(10),
+    debitaccountid              int,
+    creditaccountid             int,
+    creditaccountnumber         text,
+    amount                      numeric(20, 2) not null default 0,
+    comments                    varchar(500),
+    structureid                 int,
+    userid                      int,
+    batchid                     bigint not null default 0,
+    customerid                  bigint,
+    addhoqcrditacifsc           varchar(20),
+    addhoqcrditacname           text,
+    addhoqcrditaccode           varchar(50),
+    addhoqcrditacaddress        varchar(500),
+    addhoqcrditacemailid        varchar(200),
+    debitisnotionalpoolaccount  varchar(5),
+    debitmappedaccountid        varchar(20),
+    creditisnotionalpoolaccount varchar(5),
+    creditmappedaccountid       varchar(20),
+    isexecuted                  int not null default 0,
+    status                      varchar(200) not null default '',
+    transactionid               varchar(100),
+    revieweddate                timestamp not null default localtimestamp,
+    createddate                 timestamp not null default localtimestamp
+);
+
+create or replace function addcashbooktracking(
+    p_drcr text, p_debitaccountid int, p_creditaccountid int, p_creditaccountnumber text, p_amount numeric,
+    p_comments text, p_structureid int, p_userid int, p_batchid int, p_action text, p_cashbooktrackingid int,
+    p_customerid bigint, p_pageno int, p_pagesize int, p_sortvalue text, p_filtercustomer text,
+    p_filterdebitaccountnumber text, p_filtercustomeraccountnumber text, p_filtercreditaccountnumber text,
+    p_filteramount text, p_filtertype text, p_filtercomments text, p_filterstatus text, p_filterrefno text,
+    p_ids text, p_addhoqcrditacifsc text, p_addhoqcrditacname text, p_addhoqcrditaccode text,
+    p_addhoqcrditacaddress text, p_addhoqcrditacemailid text, p_debitisnotionalpoolaccount text,
+    p_debitmappedaccountid text, p_creditisnotionalpoolaccount text, p_creditmappedaccountid text, p_pageno2 int,
+    p_totalnoofrecords out int, p_lastinsertedidentity out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+    v_page int := greatest(coalesce(p_pageno, 1), 1);
+begin
+    p_lastinsertedidentity := 0;
+    if p_action = 'add' and coalesce(p_amount, 0) > 0
+       and exists (select 1 from accountmaster a where a.accountid = p_debitaccountid) then
+        insert into cashbooktracking (drcr, debitaccountid, creditaccountid, creditaccountnumber, amount, comments, structureid,
+            userid, batchid, customerid, addhoqcrditacifsc, addhoqcrditacname, addhoqcrditaccode, addhoqcrditacaddress,
+            addhoqcrditacemailid, debitisnotionalpoolaccount, debitmappedaccountid, creditisnotionalpoolaccount,
+            creditmappedaccountid)
+        values (p_drcr, p_debitaccountid, nullif(p_creditaccountid, 0), p_creditaccountnumber, p_amount, p_comments,
+            p_structureid, p_userid, coalesce(p_batchid, 0),
+            coalesce(nullif(p_customerid, 0), (select a.customerid from accountmaster a where a.accountid = p_debitaccountid)),
+            p_addhoqcrditacifsc, p_addhoqcrditacname, p_addhoqcrditaccode, p_addhoqcrditacaddress, p_addhoqcrditacemailid,
+            p_debitisnotionalpoolaccount, p_debitmappedaccountid, p_creditisnotionalpoolaccount, p_creditmappedaccountid)
+        returning cashbooktrackingid into p_lastinsertedidentity;
+    end if;
+    create temporary table if not exists lms_ulbpay_cashsel (id int) on commit drop;
+    delete from lms_ulbpay_cashsel;
+    insert into lms_ulbpay_cashsel
+    select t.cashbooktrackingid from cashbooktracking t
+    left join customermaster c on c.custpkid = t.customerid
+    where (coalesce(p_customerid, 0) = 0 or t.customerid = p_customerid)
+      and (coalesce(p_debitaccountid, 0) = 0 or p_action = 'add' or t.debitaccountid = p_debitaccountid)
+      and (coalesce(p_cashbooktrackingid, 0) = 0 or t.cashbooktrackingid = p_cashbooktrackingid)
+      and (coalesce(p_ids, '') in ('', '-1') or t.cashbooktrackingid in (select lms_pay_ids(p_ids)))
+      and (coalesce(p_filtercustomer, '') = '' or c.customername ilike '%' || p_filtercustomer || '%')
+      and (coalesce(p_filtertype, '') = '' or t.drcr ilike p_filtertype || '%')
+      and (coalesce(p_filtercomments, '') = '' or t.comments ilike '%' || p_filtercomments || '%')
+      and (coalesce(p_filterstatus, '') = '' or t.status ilike '%' || p_filterstatus || '%')
+      and (coalesce(p_filteramount, '') = '' or t.amount::text like p_filteramount || '%');
+    select count(*) into p_totalnoofrecords from lms_ulbpay_cashsel;
+    open p_cursor for
+        select t.cashbooktrackingid as "CashbookTrackingId", t.debitaccountid as "DebitAccountId",
+               t.creditaccountid as "CreditAccountId", coalesce(d.accountname, '') as "DebitACHName",
+               coalesce(d.accountnumber, '') as "DebitAccountNumber",
+               coalesce(cr.accountname, t.addhoqcrditacname, '') as "CreditACHName",
+               coalesce(cr.accountnumber, t.creditaccountnumber, '') as "CreditAccountNumber",
+               coalesce(t.comments, '') as "Comments", t.amount as "Amount", t.isexecuted as "isExecuted",
+               t.userid as "userId", coalesce(b.ifsccode, '') as "DebitIFSC", coalesce(d.bankname, b.bankname, '') as "DebitBankName",
+               coalesce(t.customerid, 0) as "CustomerId", coalesce(c.customername, '') as "CustomerName",
+               coalesce(d.currentbalance, 0) as "DebitAccountBalance", coalesce(t.drcr, '') as "DRCR",
+               t.revieweddate as "REVIEWEDDATE"
+        from cashbooktracking t
+        left join accountmaster d on d.accountid = t.debitaccountid
+        left join branchmaster b on b.branchid = d.branchid
+        left join accountmaster cr on cr.accountid = t.creditaccountid
+        left join customermaster c on c.custpkid = t.customerid
+        where t.cashbooktrackingid in (select id from lms_ulbpay_cashsel)
+        order by t.cashbooktrackingid desc
+        offset (v_page - 1) * v_size limit v_size;
+end $$;
+
+-- The active accounts a user may keep a cashbook for (his customer's; a bank user's: all).
+create or replace function getaccountnumbersnotinalpooling(p_userid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select a."AccountId", a."AccountNumber", a."BankName", a."IFSC", a."ACHName", a."ACHMobile", a."CustomerName",
+               a."IsNotionalPoolAccount", a."MappedAccountId", coalesce(m.pfmsaccounttype, '') as "pfmsaccounttype",
+               a.accounttype as "ACCOUNTTYPE"
+        from lms_pay_accounts(coalesce(lms45_usercustomer(p_userid), 0)) a
+        join accountmaster m on m.accountid = a."AccountId";
+    return next c;
+end $$;

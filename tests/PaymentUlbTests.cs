@@ -178,5 +178,22 @@ namespace LMSBankApi.Tests
             Assert.Equal(before - 25, limit());
             Assert.Null(UserDb.Scalar("select 1 from transactionqueue where modulename = 'Monitoring and Supervision Payments' and transparticular = :p0", refused.ToString()));
         }
+            [Fact]
+        public void CashbookEntry_IsAddedAndListedForItsAccount()
+        {
+            var ulb = UlbAndAccount();
+            Assert.Contains(Api.Post("/api/PaymentCashbookApi/GetAcccounts?uid=" + E("1"), new { }), a => Enc.DecryptStringAES((string)a["AcId"]) == ulb.Item2.ToString());
+            Func<string, double, JToken> call = (action, amount) => Api.Post("/api/PaymentCashbookApi/GetCashbook", new
+            {
+                userId = Api.Field("1"), Action = action, DRCR = "Dr", DebitAccountId = ulb.Item2, Amount = amount, Comments = "Cash " + Run, PageNo = 1, PageSize = 10
+            });
+            call("add", 12.5);
+            var listed = call("get", 0);
+            Assert.Equal(1, (int)listed["TotalNoOfRecords"]);
+            var row = listed["cashbooks"].Single();
+            Assert.Equal(12.5, (double)row["Amount"]);
+            Assert.Equal("Dr", (string)row["DRCR"]);
+            Assert.Equal("Cash " + Run, (string)row["Comments"]);
+        }
     }
 }
