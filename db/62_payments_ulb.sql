@@ -498,3 +498,99 @@ begin
         join accountmaster m on m.accountid = a."AccountId";
     return next c;
 end $$;
+
+-- =============================================================================================
+-- PPA verification (api/PPAVerification): the batches of PPA transactions received for
+-- verification (ppatransactions, filled by the bank's feed: no job of the API makes them), their
+-- approval status (P received, BM submitted by the maker, then the checker's status), and the
+-- office orders uploaded for a batch (ppaofficeorder; the latest one counts).
+-- =============================================================================================
+create table if not exists ppatransactions (
+    id                  serial primary key,
+    batchnumber         varchar(100) not null,
+    debitamount         numeric(20, 2) not null default 0,
+    cpsmscredittran     varchar(100),
+    creditaccountnumber varchar(100),
+    creditaccountname   varchar(200),
+    creditifsc          varchar(20),
+    pmtmtd              varchar(20),
+    debitstatus         varchar(50),
+    makerid             varchar(50),
+    approvalstatus      varchar(20) not null default 'P',
+    approvedby          int,
+    approveddate        timestamp,
+    createdate          timestamp not null default localtimestamp
+);
+create index if not exists ppatransactions_batch_idx on ppatransactions (batchnumber);
+
+create table if not exists ppaofficeorder (
+    id                 serial primary key,
+    batchid            varchar(100),
+    lettername         varchar(500),
+    originallettername varchar(500),
+    filepath           varchar(1000),
+    uploadedby         int,
+    islatest           int not null default 1,
+    createdby          int,
+    createddate        timestamp not null default localtimestamp
+);
+
+-- The batches still waiting for a decision.
+create or replace function getdistinctbatchnumber(v_userid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select distinct t.batchnumber as "batchnumber" from ppatransactions t
+        where t.approvalstatus in ('P', 'BM') order by t.batchnumber;
+    return next c;
+end $$;
+
+create or replace function getppatransactionsforverification(v_batchid text, v_userid int) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select t.id as "ID", t.batchnumber, t.debitamount, coalesce(t.cpsmscredittran, '') as cpsmscredittran,
+               coalesce(t.creditaccountnumber, '') as creditaccountnumber, coalesce(t.creditaccountname, '') as creditaccountname,
+               coalesce(t.creditifsc, '') as creditifsc, coalesce(t.pmtmtd, '') as pmtmtd,
+               to_char(t.createdate, 'DD-MM-YYYY HH24:MI:SS') as createdate,
+               coalesce(t.debitstatus, t.approvalstatus) as debitstatus, coalesce(t.makerid, '') as makerid
+        from ppatransactions t
+        where t.batchnumber = v_batchid and t.approvalstatus in ('P', 'BM')
+        order by t.id;
+    return next c;
+end $$;
+
+-- <PPAVerification><Rows><ppaId/><approvalStatus/></Rows>...</PPAVerification>
+create or replace function approveppaverificationstatus(p_ids text, p_userid int) returns void language plpgsql as $$
+begin
+    update ppatransactions t
+       set approvalstatus = x.status, approvedby = p_userid, approveddate = localtimestamp
+    from xmltable('/PPAVerification/Rows' passing xmlparse(document p_ids)
+                  columns id int path 'ppaId', status text path 'approvalStatus') x
+    where t.id = x.id and coalesce(x.status, '') <> '';
+end $$;
+
+create or replace function saveofficeorderdetails(v_lettername text, v_origlettername text, v_uid int, v_batchid text,
+                                                  v_filepath text, v_createdby int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_id int;
+begin
+    update ppaofficeorder set islatest = 0 where batchid = v_batchid;
+    insert into ppaofficeorder (batchid, lettername, originallettername, filepath, uploadedby, createdby)
+    values (v_batchid, v_lettername, v_origlettername, v_filepath, v_uid, v_createdby) returning id into v_id;
+    open v_cursor for
+        select o.originallettername as "ORIGINALLETTERNAME", o.filepath as "FILEPATH", o.islatest as "ISLATEST",
+               'Office order uploaded successfully' as "msg"
+        from ppaofficeorder o where o.id = v_id;
+end $$;
+
+create or replace function getppaofficeorderfilebybatchid(v_batchid text, v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for
+        select o.originallettername as "ORIGINALLETTERNAME", o.filepath as "FILEPATH", o.islatest as "ISLATEST"
+        from ppaofficeorder o where o.batchid = v_batchid order by o.islatest desc, o.id desc;
+end $$;

@@ -195,5 +195,34 @@ namespace LMSBankApi.Tests
             Assert.Equal("Dr", (string)row["DRCR"]);
             Assert.Equal("Cash " + Run, (string)row["Comments"]);
         }
+            [Fact]
+        public void PpaBatch_IsSubmittedApprovedAndRejected_AndItsOfficeOrderKept()
+        {
+            const string Ppa = "/api/PPAVerification/";
+            string batch = "PPA" + Run;
+            Func<string, int> row = credit => Convert.ToInt32(UserDb.Scalar(
+                "insert into ppatransactions (batchnumber, debitamount, cpsmscredittran, creditaccountnumber, creditaccountname, creditifsc, pmtmtd, makerid) " +
+                "values (:p0, 10, :p1, '123456789', 'Vendor', 'ABCD0001001', 'NEFT', 'M1') returning id", batch, credit));
+            int first = row("C1" + Run), second = row("C2" + Run);
+            Assert.Contains(Api.Get(Ppa + "GetBatchNumber?UserId=" + E("1")), b => (string)b["batchId"] == batch);
+            var rows = Api.Get(Ppa + "GetTransactionDataViaBatchId?BatchId=" + E(batch) + "&UserId=" + E("1"));
+            Assert.Equal(new[] { first, second }, rows.Select(r => (int)r["id"]).ToArray());
+
+            Assert.Equal("Action Executed Successfully", (string)Api.Post(Ppa + "SubmitForApproval", new[] { new { id = first, UserId = Api.Field("1") }, new { id = second, UserId = Api.Field("1") } }));
+            Assert.Equal("BM", (string)UserDb.Scalar("select approvalstatus from ppatransactions where id = :p0", first));
+            Api.Post(Ppa + "ApproveBatchTransaction", new { Status = "A", UserId = Api.Field("1"), LstBatchTransactionModel = new[] { new { id = first } } });
+            Assert.Equal(new[] { second }, Api.Get(Ppa + "GetTransactionDataViaBatchId?BatchId=" + E(batch) + "&UserId=" + E("1")).Select(r => (int)r["id"]).ToArray());
+            Assert.Equal("Batch Rejected Successfully", (string)Api.Post(Ppa + "RejectBatchTransaction", new { Status = "R", UserId = Api.Field("1"), LstBatchTransactionModel = new[] { new { id = second } } }));
+            Assert.DoesNotContain(Api.Get(Ppa + "GetBatchNumber?UserId=" + E("1")), b => (string)b["batchId"] == batch);
+
+            var form = new System.Net.Http.MultipartFormDataContent();
+            form.Add(new System.Net.Http.StringContent(batch), "BatchId");
+            form.Add(new System.Net.Http.StringContent("1"), "LoginUserId");
+            form.Add(new System.Net.Http.ByteArrayContent(new byte[] { 1, 2, 3 }), "file", "order.pdf");
+            var saved = JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, Ppa + "PostPPAOfficeOrderFile", null, form).Content.ReadAsStringAsync().Result);
+            Assert.Equal("order.pdf", (string)saved.Single()["FileName"]);
+            var kept = Api.Get(Ppa + "GetPPAOfficeOrderFileByBatchID?BatchId=" + batch).Single();
+            Assert.Equal("order.pdf", (string)kept["FileName"]);
+        }
     }
 }

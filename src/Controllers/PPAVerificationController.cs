@@ -186,7 +186,7 @@ namespace LMSBankApi.Controllers
                         actualFileName = postedFile.FileName;
                         string extension = Path.GetExtension(postedFile.FileName);
                         createdFileName = fileNameWithoutExtension + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + extension;
-                        serverFilePath = HttpContext.Current.Server.MapPath("~/PPAOfficeOrder/" + createdFileName);
+                        serverFilePath = Path.Combine(filepath, createdFileName);
                         postedFile.SaveAs(serverFilePath);
                         docfiles.Add(serverFilePath);
                     }
