@@ -594,3 +594,49 @@ begin
         select o.originallettername as "ORIGINALLETTERNAME", o.filepath as "FILEPATH", o.islatest as "ISLATEST"
         from ppaofficeorder o where o.batchid = v_batchid order by o.islatest desc, o.id desc;
 end $$;
+
+-- =============================================================================================
+-- The approval OTP of an A & OE / IEC or an admin-expense payment: the payments' OTP table
+-- (paymentotp, db/60_payments.sql); the second cursor tells whether the payment asks for it.
+-- =============================================================================================
+create or replace function generateaoeniecpaymentotp(p_userid text, p_mobilenumber text, p_msg text, p_otp text,
+    p_paymentid text, v_verifyimportotp text, v_encryptotpnumber text, v_encryptmobilenumber text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    select g.v_cursor into v_cursor from generatepaymentotp(p_userid, p_mobilenumber, p_msg, p_otp, p_paymentid,
+        v_verifyimportotp, v_encryptotpnumber, v_encryptmobilenumber, v_cursor) g;
+end $$;
+
+create or replace function generateadminexpensepaymentotp(p_userid text, p_mobilenumber text, p_msg text, p_otp text,
+    p_paymentid text, v_verifyimportotp text, v_encryptotpnumber text, v_encryptmobilenumber text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    select g.v_cursor into v_cursor from generatepaymentotp(p_userid, p_mobilenumber, p_msg, p_otp, p_paymentid,
+        v_verifyimportotp, v_encryptotpnumber, v_encryptmobilenumber, v_cursor) g;
+end $$;
+
+create or replace function lms_ulbpay_lastotp(p_userid int, p_mobilenumber text, p_paymentid text)
+returns table ("OTP" text, "USERID" int, "MOBILE_NO" text, "CREATION_DATE" timestamp, "OTP_CREATION_DATE" timestamp)
+language sql stable as $$
+    select o.otp, o.userid, o.mobile_no, o.creation_date, o.creation_date from paymentotp o
+    where o.userid = p_userid and o.mobile_no = p_mobilenumber and o.paymentid = p_paymentid
+    order by o.id desc limit 1
+$$;
+
+create or replace function verifyaoeniecpaymentotp(v_userid int, v_mobilenumber text, v_paymentid text, v_verifyimportotp text,
+    v_cursor inout refcursor, v_cursor1 inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for select * from lms_ulbpay_lastotp(v_userid, v_mobilenumber, v_paymentid);
+    open v_cursor1 for
+        select p.mobileauthentication as "MobileAuthentication" from aeoandiecpaymentstracking p
+        where p.aeoandiecpaymentid::text = btrim(v_paymentid) and coalesce(v_verifyimportotp, '') not in ('1', 'true', 'True');
+end $$;
+
+create or replace function verifyadminexppaymentotp(v_userid int, v_mobilenumber text, v_paymentid text, v_verifyimportotp text,
+    v_cursor inout refcursor, v_cursor1 inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for select * from lms_ulbpay_lastotp(v_userid, v_mobilenumber, v_paymentid);
+    open v_cursor1 for
+        select p.mobileauthentication as "MobileAuthentication" from adminexpensepaymentstracking p
+        where p.adminexpensepaymentid::text = btrim(v_paymentid) and coalesce(v_verifyimportotp, '') not in ('1', 'true', 'True');
+end $$;

@@ -224,5 +224,22 @@ namespace LMSBankApi.Tests
             var kept = Api.Get(Ppa + "GetPPAOfficeOrderFileByBatchID?BatchId=" + batch).Single();
             Assert.Equal("order.pdf", (string)kept["FileName"]);
         }
+            [Theory]
+        [InlineData(Ulb)]
+        [InlineData(Admin)]
+        public void ApprovalOtp_IsSentAndVerified(string api)
+        {
+            var admin = UserDb.Row("select email, mobilenumber from usermaster where userid = 1");
+            string email = Enc.Decrypt((string)admin["email"]), mobile = Enc.Decrypt((string)admin["mobilenumber"]);
+            string payment = "8" + Run + api.Length;
+            int answer = (int)Api.Get(api + "GetAuthorizationOTP?username=" + E(email) + "&mobileNumber=" + E(mobile) + "&paymentid=" + E(payment) +
+                                      "&userId=" + E("1") + "&OTPVerify=0");
+            if (answer == -1) return;  // outside business hours the code sends none
+            Assert.Equal(1, answer);
+            string otp = Enc.Decrypt((string)UserDb.Scalar("select otp from paymentotp where paymentid = :p0 order by id desc limit 1", payment));
+            string verify = api + "VerifyPaymentApprovalOtp?UserId=" + E("1") + "&mobileNumber=" + E(mobile) + "&paymentFileId=" + E(payment) + "&OTPVerify=0&otpNumber=";
+            Assert.Null((string)Api.Get(verify + E(otp))["ErrorMsg"]);
+            Assert.Equal("Invalid OTP", (string)Api.Get(verify + E(otp == "111111" ? "222222" : "111111"))["ErrorMsg"]);
+        }
     }
 }
