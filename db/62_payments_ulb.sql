@@ -640,3 +640,12 @@ begin
         select p.mobileauthentication as "MobileAuthentication" from adminexpensepaymentstracking p
         where p.adminexpensepaymentid::text = btrim(v_paymentid) and coalesce(v_verifyimportotp, '') not in ('1', 'true', 'True');
 end $$;
+
+-- Whether an active budget of the current financial year is there to pay from.
+create or replace function checkbudgetmasterdata(v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for
+        select case when exists (select 1 from budgetmaster b join financialyearmaster f on f.name = b.financialyear
+                                  where f.iscurrentfy = 1 and b.status = 1 and b.isdelete = 0)
+                    then 'Budget is available' else 'Budget is not configured for the current financial year' end as "message";
+end $$;

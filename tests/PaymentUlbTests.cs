@@ -241,5 +241,13 @@ namespace LMSBankApi.Tests
             Assert.Null((string)Api.Get(verify + E(otp))["ErrorMsg"]);
             Assert.Equal("Invalid OTP", (string)Api.Get(verify + E(otp == "111111" ? "222222" : "111111"))["ErrorMsg"]);
         }
+            [Fact]
+        public void CheckBudgetMasterData_TellsWhetherTheCurrentYearHasAnActiveBudget()
+        {
+            bool active = UserDb.Scalar("select 1 from budgetmaster b join financialyearmaster f on f.name = b.financialyear " +
+                                        "where f.iscurrentfy = 1 and b.status = 1 and b.isdelete = 0 limit 1") != null;
+            Assert.Equal(active ? "Budget is available" : "Budget is not configured for the current financial year",
+                         (string)Api.Get(Ulb + "checkBudgetMasterData"));
+        }
     }
 }
