@@ -23,8 +23,8 @@ namespace LMSBankApi.Tests
         {
             int ulb = Convert.ToInt32(UserDb.Scalar("insert into ulbmaster (ulbid, ulbname, status) values (:p0, :p1, 1) returning id",
                                                     "U" + Run + ++serial, "Pay ULB " + Run + " " + serial));
-            UserDb.Scalar("insert into ulblimitdetail (ulbid, financialyear, allocatedlimit, ulbaandoelimit, ulbieclimit, status) " +
-                          "values (:p0, '2026-2027', 150, 100, 50, 1) returning id", ulb);
+            UserDb.Scalar("insert into ulblimitdetail (sanctionid, ulbid, financialyear, sanctionamount, allocatedlimit, balancelimit, ulbaandoelimit, ulbieclimit, status, reviewstatus, createdby) " +
+                          "values (1, :p0, '2026-2027', 150, 150, 150, 100, 50, 1, 1, 1) returning id", ulb);
             int account = Convert.ToInt32(UserDb.Scalar(
                 "insert into accountmaster (accountname, accountnumber, accounttype, ulbid, branchid, bankname, accountstatus, reviewstatus) " +
                 "values (:p0, :p1, 'Current', :p2, 2, 'LMS Bank', 1, 1) returning accountid",
