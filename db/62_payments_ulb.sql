@@ -1,0 +1,651 @@
+-- =============================================================================================
+-- ULB payments (api/PaymentULBApi: A & OE and IEC payments of a ULB to its AOE/IEC payees),
+-- admin-expense and adjustment payments, the payment cashbook and PPA verification.
+-- Tables: aeoandiecpaymentstracking (the A & OE / IEC payments; status is the workflow stage of
+-- module 'AOE and IEC Payments', then the posting's outcome), aeoniecpaymentlimitledger
+-- (adjustLimitANOENICEPayments: what the payments hold of the ULB's A & OE / IEC limits).
+-- The queue is transactionqueue (db/42_account_links.sql), module 'AOE and IEC Payments'.
+-- =============================================================================================
+
+create table if not exists aeoandiecpaymentstracking (
+    aeoandiecpaymentid   serial primary key,
+    ulbaccountid         int,
+    configtype           int not null default 0,     -- 1: A & OE, 2: IEC
+    configid             int not null default 0,     -- the AOE/IEC payee (aeoandiecpayeemaster)
+    amount               numeric(20, 2) not null default 0,
+    remark               varchar(500),
+    userid               int,
+    tds                  numeric(20, 2) not null default 0,
+    it                   numeric(20, 2) not null default 0,
+    igst                 numeric(20, 2) not null default 0,
+    cgst                 numeric(20, 2) not null default 0,
+    sgst                 numeric(20, 2) not null default 0,
+    secdep               numeric(20, 2) not null default 0,
+    mobileauthentication int not null default 0,
+    ulbid                int,
+    childulbid           int,
+    status               varchar(200) not null default '',
+    isexecuted           int not null default 0,
+    approvedrejected     int not null default 0,
+    rejectionremark      varchar(500),
+    createddate          timestamp not null default localtimestamp,
+    updatedby            int,
+    updateddate          timestamp
+);
+
+create table if not exists aeoniecpaymentlimitledger (
+    id          serial primary key,
+    userid      int,
+    paymentid   bigint,
+    debitcredit varchar(10),
+    amount      numeric(20, 2),
+    configtype  int,
+    ulbid       int,
+    createddate timestamp not null default localtimestamp
+);
+
+-- The queue rows of these payments carry the payee's mobile number encrypted (clsEncr).
+alter table transactionqueue alter column creditaccmobile type text;
+
+create or replace function lms_ulbpay_configname(p_configtype int) returns text language sql immutable as $$
+    select case p_configtype when 1 then 'A & OE' when 2 then 'IEC' else '' end
+$$;
+
+-- The ULB's A & OE (1) or IEC (2) limit less what its payments hold.
+create or replace function lms_ulbpay_balance(p_ulbid int, p_configtype int) returns numeric language sql stable as $$
+    select coalesce((select sum(case when p_configtype = 1 then l.ulbaandoelimit else l.ulbieclimit end)
+                       from ulblimitdetail l where l.ulbid = p_ulbid and l.status = 1 and l.isdelete = 0), 0)
+         - coalesce((select sum(case when g.debitcredit = 'Debit' then g.amount else -g.amount end)
+                       from aeoniecpaymentlimitledger g where g.ulbid = p_ulbid and g.configtype = p_configtype), 0)
+$$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Payees of a payment
+-- ---------------------------------------------------------------------------------------------
+create or replace function getpayeelist(p_cursor inout refcursor) language plpgsql as $$
+begin
+    open p_cursor for
+        select p.payeeid as "payeeid", p.payeename as "payeename" from aeoandiecpayeemaster p
+        where p.isdelete = 0 and p.payeestatus = 1 order by p.payeeid;
+end $$;
+
+-- The AOE/IEC payees of the kind (payeetype 'A & OE' or 'IEC') and the ULB's balance of that kind.
+create or replace function getaeoiecpayeemaster(v_userid int, v_configtype text, v_selectedulbid int,
+                                                v_cursor inout refcursor, v_cursor1 inout refcursor)
+language plpgsql as $$
+declare
+    v_ulb int := coalesce(nullif(v_selectedulbid, 0), lms55_userulb(v_userid));
+begin
+    open v_cursor for
+        select p.payeeid as "PAYEEID", p.payeename as "PAYEENAME", coalesce(p.jobcardnumber, '') as "JOBCARDNUMBER",
+               coalesce(p.otherpayeetype, '') as "otherpayeetype"
+        from aeoandiecpayeemaster p
+        where p.isdelete = 0 and p.payeestatus = 1 and upper(coalesce(p.payeetype, '')) = upper(v_configtype)
+        order by p.payeeid;
+    open v_cursor1 for
+        select lms_ulbpay_balance(v_ulb, case when v_configtype = 'A & OE' then 1 else 2 end) as "BalanceLimit";
+end $$;
+
+create or replace function getpayeeaccountlimit(v_userid int, v_configtype text, v_selectedulbid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_ulb int := coalesce(nullif(v_selectedulbid, 0), lms55_userulb(v_userid));
+begin
+    open v_cursor for
+        select lms_ulbpay_balance(v_ulb, case when v_configtype = 'A & OE' then 1 else 2 end) as "BalanceLimit";
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- The payments list, add, approval and execution (ADDAeoandIecPAYMENTSTRACKING)
+-- ---------------------------------------------------------------------------------------------
+create or replace function lms_ulbpay_rows(p_userid int)
+returns table ("AeoandIecPaymentId" int, "ULBAccountId" int, "ConfigType" int, "ConfigId" int, "Payeename" text,
+               "Remark" text, "Amount" numeric, "Status" text, "DEBITACCOUNTNUMBER" text, "DEBITACHNAME" text,
+               "DEBITIFSC" text, "CREDITACCOUNTNUMBER" text, "CREDITIFSC" text, "CreatedDate" text, "CREDITACHNAME" text,
+               "CREDITACHMOBILE" text, "STRUCTURETYPENAME" text, "MobileAuthentication" int, "TDS" numeric,
+               "CGST" numeric, "SGST" numeric, "IGST" numeric, "SECDEP" numeric, "IT" numeric, "JOBCARDNUMBER" text,
+               "userId" int, actionuserids text, isexecuted int, ulbid int)
+language sql stable as $$
+    select t.aeoandiecpaymentid, t.ulbaccountid, t.configtype, t.configid, coalesce(p.payeename, ''),
+           coalesce(t.remark, ''), t.amount, t.status, coalesce(a.accountnumber, ''), coalesce(a.accountname, ''),
+           coalesce(b.ifsccode, ''), coalesce(p.accountnumber, ''), coalesce(p.ifsccode, ''),
+           to_char(t.createddate, 'DD-MM-YYYY HH24:MI:SS'), coalesce(p.payeename, ''), coalesce(p.mobilenumber, ''),
+           lms_ulbpay_configname(t.configtype), t.mobileauthentication, t.tds, t.cgst, t.sgst, t.igst, t.secdep, t.it,
+           coalesce(p.jobcardnumber, ''), t.userid, lms_wf_path('AOE and IEC Payments', t.aeoandiecpaymentid, 3707, p_userid),
+           t.isexecuted, t.ulbid
+    from aeoandiecpaymentstracking t
+    left join aeoandiecpayeemaster p on p.payeeid = t.configid
+    left join accountmaster a on a.accountid = t.ulbaccountid
+    left join branchmaster b on b.branchid = a.branchid
+$$;
+
+create or replace function addaeoandiecpaymentstracking(
+    p_paymentulbid int, p_ulbaccountid int, p_configtype int, p_configid int, p_amount numeric, p_remark text,
+    p_userid int, p_action text, p_ids text, p_canusercreate int, p_filterconfigtype text, p_filteramount text,
+    p_filterremark text, p_filterstatus text, p_pageno int, p_pagesize int, p_sortvalue text, p_tds numeric,
+    p_it numeric, p_igst numeric, p_cgst numeric, p_sgst numeric, p_secdep numeric, p_mobileauthentication int,
+    p_selectedulbid int, p_selectedchildulbid int,
+    p_totalnoofrecords out int, p_lastinsertedidentity out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_err text := '';
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+    v_page int := greatest(coalesce(p_pageno, 1), 1);
+    v_ulb int := coalesce(nullif(p_selectedulbid, 0), lms55_userulb(p_userid));
+begin
+    p_lastinsertedidentity := 0;
+    if p_action = 'add' then
+        if coalesce(p_canusercreate, 0) <> 1 then
+            v_err := 'You are not authorised to create a payment.';
+        elsif coalesce(p_amount, 0) <= 0 then
+            v_err := 'Amount must be greater than zero.';
+        elsif coalesce(p_configtype, 0) not in (1, 2) then
+            v_err := 'Select A & OE or IEC.';
+        elsif not exists (select 1 from aeoandiecpayeemaster p where p.payeeid = p_configid and p.isdelete = 0) then
+            v_err := 'Invalid payee.';
+        elsif not exists (select 1 from accountmaster a where a.accountid = p_ulbaccountid) then
+            v_err := 'Invalid debit account.';
+        elsif coalesce(p_amount, 0) + coalesce(p_tds, 0) > lms_ulbpay_balance(v_ulb, p_configtype) then
+            v_err := 'Amount exceeds the ' || lms_ulbpay_configname(p_configtype) || ' balance limit.';
+        else
+            insert into aeoandiecpaymentstracking (ulbaccountid, configtype, configid, amount, remark, userid, tds, it, igst,
+                cgst, sgst, secdep, mobileauthentication, ulbid, childulbid)
+            values (p_ulbaccountid, p_configtype, p_configid, p_amount, p_remark, p_userid, coalesce(p_tds, 0),
+                coalesce(p_it, 0), coalesce(p_igst, 0), coalesce(p_cgst, 0), coalesce(p_sgst, 0), coalesce(p_secdep, 0),
+                coalesce(p_mobileauthentication, 0), v_ulb, p_selectedchildulbid)
+            returning aeoandiecpaymentid into p_lastinsertedidentity;
+        end if;
+    end if;
+
+    create temporary table if not exists lms_ulbpay_sel (id int) on commit drop;
+    delete from lms_ulbpay_sel;
+    if p_action in ('ApproveReject', 'Execute') then
+        insert into lms_ulbpay_sel select t.aeoandiecpaymentid from aeoandiecpaymentstracking t
+        where t.aeoandiecpaymentid in (select lms_pay_ids(p_ids))
+          and (p_action = 'ApproveReject' or (t.isexecuted = 0 and t.status = 'Approved'));
+        if p_action = 'Execute' then
+            update aeoandiecpaymentstracking t set isexecuted = 1, updatedby = p_userid, updateddate = localtimestamp
+            where t.aeoandiecpaymentid in (select id from lms_ulbpay_sel);
+        end if;
+    else
+        insert into lms_ulbpay_sel select t.aeoandiecpaymentid from aeoandiecpaymentstracking t
+        where (v_ulb is null or t.ulbid = v_ulb)
+          and (coalesce(p_selectedchildulbid, 0) = 0 or t.childulbid = p_selectedchildulbid)
+          and (coalesce(p_paymentulbid, 0) = 0 or t.aeoandiecpaymentid = p_paymentulbid)
+          and (coalesce(p_filterconfigtype, '') = '' or lms_ulbpay_configname(t.configtype) ilike '%' || p_filterconfigtype || '%')
+          and (coalesce(p_filterstatus, '') = '' or t.status ilike '%' || p_filterstatus || '%')
+          and (coalesce(p_filterremark, '') = '' or t.remark ilike '%' || p_filterremark || '%')
+          and (coalesce(p_filteramount, '') = '' or t.amount::text like p_filteramount || '%');
+    end if;
+    select count(*) into p_totalnoofrecords from lms_ulbpay_sel;
+    open p_cursor for
+        select r.*, v_err as "ErrorMsg" from lms_ulbpay_rows(p_userid) r
+        where r."AeoandIecPaymentId" in (select id from lms_ulbpay_sel)
+        order by r."AeoandIecPaymentId" desc
+        offset case when p_action in ('ApproveReject', 'Execute') then 0 else (v_page - 1) * v_size end
+        limit case when p_action in ('ApproveReject', 'Execute') then null else v_size end;
+end $$;
+
+-- <rows><xmldata><AeoandIecPaymentId/>..<Status/><isExecuted/>..<approvedRejected/><RejectionRemark/><UpdatedBy/></xmldata></rows>
+create or replace function updateaeoandiecpaymentstracking(p_xmldata text) returns void language plpgsql as $$
+begin
+    update aeoandiecpaymentstracking p
+       set status = coalesce(x.status, ''), approvedrejected = coalesce(x.approvedrejected, 0),
+           rejectionremark = coalesce(nullif(x.rejectionremark, ''), p.rejectionremark),
+           updatedby = lms_int(x.updatedby), updateddate = localtimestamp
+    from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata)
+                  columns id int path 'AeoandIecPaymentId', status text path 'Status',
+                          approvedrejected int path 'approvedRejected', rejectionremark text path 'RejectionRemark',
+                          updatedby text path 'UpdatedBy') x
+    where p.aeoandiecpaymentid = x.id;
+end $$;
+
+create or replace function adjustlimitanoenicepayments(p_userid int, p_pid int, p_debitcredit text, p_amount numeric,
+                                                       p_configtype int)
+returns void language plpgsql as $$
+begin
+    insert into aeoniecpaymentlimitledger (userid, paymentid, debitcredit, amount, configtype, ulbid)
+    values (p_userid, p_pid, p_debitcredit, p_amount, p_configtype,
+            coalesce((select t.ulbid from aeoandiecpaymentstracking t where t.aeoandiecpaymentid = p_pid), lms55_userulb(p_userid)));
+end $$;
+
+create or replace function addtoaeoniectransactionqueue(p_xmldata text) returns void language plpgsql as $$
+begin
+    perform addtotransactionqueue(p_xmldata);
+end $$;
+
+-- =============================================================================================
+-- Admin-expense payments (api/AdminExpensePaymentApi): payments from an SNA account to an approved
+-- payee (payeemaster, db/50_payees.sql), approved through the workflow of module
+-- 'Monitoring and Supervision Payments'. adminexpenselimitledger: what the payments hold of the
+-- admin-expense limit (the admin configuration's percentage of the approved sanctions).
+-- =============================================================================================
+create table if not exists adminexpensepaymentstracking (
+    adminexpensepaymentid serial primary key,
+    snaaccountid          int,
+    payeeid               int,
+    amount                numeric(20, 2) not null default 0,
+    remark                varchar(500),
+    userid                int,
+    tds                   numeric(20, 2) not null default 0,
+    it                    numeric(20, 2) not null default 0,
+    igst                  numeric(20, 2) not null default 0,
+    cgst                  numeric(20, 2) not null default 0,
+    sgst                  numeric(20, 2) not null default 0,
+    secdep                numeric(20, 2) not null default 0,
+    mobileauthentication  int not null default 0,
+    status                varchar(200) not null default '',
+    isexecuted            int not null default 0,
+    approvedrejected      int not null default 0,
+    rejectionremark       varchar(500),
+    createddate           timestamp not null default localtimestamp,
+    updatedby             int,
+    updateddate           timestamp
+);
+
+create table if not exists adminexpenselimitledger (
+    id           serial primary key,
+    userid       int,
+    paymentid    bigint,
+    debitcredit  varchar(10),
+    amount       numeric(20, 2),
+    snaaccountid int,
+    createddate  timestamp not null default localtimestamp
+);
+
+create or replace function lms_ulbpay_adminbalance() returns numeric language sql stable as $$
+    select round(coalesce((select sum(s.sanctionamt) from budgetsanction s where s.status = 1), 0)
+                 * (select adminexpense from lms55_adminconfig()) / 100, 2)
+         - coalesce((select sum(case when g.debitcredit = 'Debit' then g.amount else -g.amount end)
+                       from adminexpenselimitledger g), 0)
+$$;
+
+-- The SNA accounts (accountmaster.sna '1') of the user's customer (every one for a bank user).
+create or replace function getsnauser(p_userid text, v_cursor inout refcursor, v_cursor1 inout refcursor)
+language plpgsql as $$
+declare
+    v_cust int := coalesce(lms45_usercustomer(coalesce(lms35_int(p_userid), 0)), 0);
+begin
+    open v_cursor for
+        select a.accountid as "AccountId", a.accountname as "AccountName", a.accountnumber as "Accountnumber",
+               coalesce(a.accountstatus, 0) as "ACCOUNTSTATUS"
+        from accountmaster a
+        where a.sna = '1' and (v_cust = 0 or a.customerid = v_cust) order by a.accountid;
+    open v_cursor1 for select lms_ulbpay_adminbalance() as "BalanceLimit";
+end $$;
+
+create or replace function getadminexpensepayee(p_cursor inout refcursor) language plpgsql as $$
+begin
+    open p_cursor for
+        select p.payeeid as "PayeeId", p.payeename as "PayeeName", coalesce(p.payeetype, '') as "PayeeType",
+               coalesce(p.jobcardnumber, '') as "JobCardNumber"
+        from payeemaster p where p.isdelete = 0 and p.payeestatus = 1 order by p.payeeid;
+end $$;
+
+create or replace function lms_ulbpay_adminrows(p_userid int)
+returns table ("AdminExpensePaymentId" int, "SNAAccount" int, "Remark" text, "PayeeId" int, "Amount" numeric,
+               "isExecuted" int, "userId" int, "PayeeName" text, "DEBITACCOUNTNUMBER" text, "DEBITACHNAME" text,
+               "DEBITIFSC" text, "CREDITACCOUNTNUMBER" text, "CREDITIFSC" text, "CREDITACHNAME" text,
+               "CREDITACHMOBILE" text, "STRUCTURETYPENAME" text, "CREATEDDATE" text, "MobileAuthentication" int,
+               actionuserids text, status text, "TDS" numeric, "IT" numeric, "CGST" numeric, "SGST" numeric,
+               "IGST" numeric, "SECDEP" numeric, "JobCardNumber" text)
+language sql stable as $$
+    select t.adminexpensepaymentid, t.snaaccountid, coalesce(t.remark, ''), t.payeeid, t.amount, t.isexecuted, t.userid,
+           p.payeename, coalesce(a.accountnumber, ''), coalesce(a.accountname, ''), coalesce(b.ifsccode, ''),
+           coalesce(p.accountnumber, ''), coalesce(p.ifsccode, ''), coalesce(p.payeename, ''),
+           coalesce(p.mobilenumber, ''), 'Admin Expense'::text, to_char(t.createddate, 'DD-MM-YYYY HH24:MI:SS'),
+           t.mobileauthentication, lms_wf_path('Monitoring and Supervision Payments', t.adminexpensepaymentid, 0, p_userid),
+           t.status, t.tds, t.it, t.cgst, t.sgst, t.igst, t.secdep, coalesce(p.jobcardnumber, '')
+    from adminexpensepaymentstracking t
+    left join payeemaster p on p.payeeid = t.payeeid
+    left join accountmaster a on a.accountid = t.snaaccountid
+    left join branchmaster b on b.branchid = a.branchid
+$$;
+
+create or replace function addadminexpensepaymentstracking(
+    p_snaaccountid int, p_payeeid int, p_amount numeric, p_userid int, p_remark text, p_action text, p_ids text,
+    p_adminexpensepaymentid int, p_canusercreate int, p_lastinsertedidentity out int, p_sortvalue text,
+    p_filteramount text, p_filterpayee text, p_filterremark text, p_filterstatus text, p_pageno int, p_pagesize int,
+    p_tds numeric, p_it numeric, p_igst numeric, p_cgst numeric, p_sgst numeric, p_secdep numeric,
+    p_mobileauthentication int, p_totalnoofrecords out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_err text := '';
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+    v_page int := greatest(coalesce(p_pageno, 1), 1);
+begin
+    p_lastinsertedidentity := 0;
+    if p_action = 'add' then
+        if coalesce(p_canusercreate, 0) <> 1 then
+            v_err := 'You are not authorised to create a payment.';
+        elsif coalesce(p_amount, 0) <= 0 then
+            v_err := 'Amount must be greater than zero.';
+        elsif not exists (select 1 from payeemaster p where p.payeeid = p_payeeid and p.isdelete = 0) then
+            v_err := 'Invalid payee.';
+        elsif not exists (select 1 from accountmaster a where a.accountid = p_snaaccountid) then
+            v_err := 'Invalid SNA account.';
+        else
+            insert into adminexpensepaymentstracking (snaaccountid, payeeid, amount, remark, userid, tds, it, igst, cgst, sgst,
+                secdep, mobileauthentication)
+            values (p_snaaccountid, p_payeeid, p_amount, p_remark, p_userid, coalesce(p_tds, 0), coalesce(p_it, 0),
+                coalesce(p_igst, 0), coalesce(p_cgst, 0), coalesce(p_sgst, 0), coalesce(p_secdep, 0),
+                coalesce(p_mobileauthentication, 0))
+            returning adminexpensepaymentid into p_lastinsertedidentity;
+        end if;
+    end if;
+
+    create temporary table if not exists lms_ulbpay_adminsel (id int) on commit drop;
+    delete from lms_ulbpay_adminsel;
+    if p_action in ('ApproveReject', 'Execute') then
+        insert into lms_ulbpay_adminsel select t.adminexpensepaymentid from adminexpensepaymentstracking t
+        where t.adminexpensepaymentid in (select lms_pay_ids(p_ids))
+          and (p_action = 'ApproveReject' or (t.isexecuted = 0 and t.status = 'Approved'));
+        if p_action = 'Execute' then
+            update adminexpensepaymentstracking t set isexecuted = 1, updatedby = p_userid, updateddate = localtimestamp
+            where t.adminexpensepaymentid in (select id from lms_ulbpay_adminsel);
+        end if;
+    else
+        insert into lms_ulbpay_adminsel select t.adminexpensepaymentid from adminexpensepaymentstracking t
+        left join payeemaster p on p.payeeid = t.payeeid
+        where (coalesce(p_snaaccountid, 0) = 0 or t.snaaccountid = p_snaaccountid)
+          and (coalesce(p_adminexpensepaymentid, 0) = 0 or t.adminexpensepaymentid = p_adminexpensepaymentid)
+          and (coalesce(p_filterstatus, '') = '' or t.status ilike '%' || p_filterstatus || '%')
+          and (coalesce(p_filterremark, '') = '' or t.remark ilike '%' || p_filterremark || '%')
+          and (coalesce(p_filteramount, '') = '' or t.amount::text like p_filteramount || '%');
+    end if;
+    select count(*) into p_totalnoofrecords from lms_ulbpay_adminsel;
+    open p_cursor for
+        select r.*, v_err as "ErrorMsg" from lms_ulbpay_adminrows(p_userid) r
+        where r."AdminExpensePaymentId" in (select id from lms_ulbpay_adminsel)
+        order by r."AdminExpensePaymentId" desc
+        offset case when p_action in ('ApproveReject', 'Execute') then 0 else (v_page - 1) * v_size end
+        limit case when p_action in ('ApproveReject', 'Execute') then null else v_size end;
+end $$;
+
+create or replace function updateadminexpensepaymentstracking(p_xmldata text) returns void language plpgsql as $$
+begin
+    update adminexpensepaymentstracking p
+       set status = coalesce(x.status, ''), approvedrejected = coalesce(x.approvedrejected, 0),
+           rejectionremark = coalesce(nullif(x.rejectionremark, ''), p.rejectionremark),
+           updatedby = lms_int(x.updatedby), updateddate = localtimestamp
+    from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata)
+                  columns id int path 'AdminExpensePaymentId', status text path 'Status',
+                          approvedrejected int path 'approvedRejected', rejectionremark text path 'RejectionRemark',
+                          updatedby text path 'UpdatedBy') x
+    where p.adminexpensepaymentid = x.id;
+end $$;
+
+create or replace function adjustlimitadminexpensespayments(p_userid int, p_pid int, p_debitcredit text, p_amount numeric,
+                                                            p_ulbaccountid int)
+returns void language plpgsql as $$
+begin
+    insert into adminexpenselimitledger (userid, paymentid, debitcredit, amount, snaaccountid)
+    values (p_userid, p_pid, p_debitcredit, p_amount, p_ulbaccountid);
+end $$;
+
+create or replace function addtoadminexpensetransactionqueue(p_xmldata text) returns void language plpgsql as $$
+begin
+    perform addtotransactionqueue(p_xmldata);
+end $$;
+
+-- =============================================================================================
+-- The payment cashbook (api/PaymentCashbookApi): the Dr/Cr entries of an account (cashbooktracking),
+-- added one by one (GetCashbook, Action 'add') or uploaded from a file (UDPUploadCashbook).
+-- =============================================================================================
+create table if not exists cashbooktracking (
+    cashbooktrackingid          serial primary key,
+    drcr                        varchar(10),
+    debitaccountid              int,
+    creditaccountid             int,
+    creditaccountnumber         text,
+    amount                      numeric(20, 2) not null default 0,
+    comments                    varchar(500),
+    structureid                 int,
+    userid                      int,
+    batchid                     bigint not null default 0,
+    customerid                  bigint,
+    addhoqcrditacifsc           varchar(20),
+    addhoqcrditacname           text,
+    addhoqcrditaccode           varchar(50),
+    addhoqcrditacaddress        varchar(500),
+    addhoqcrditacemailid        varchar(200),
+    debitisnotionalpoolaccount  varchar(5),
+    debitmappedaccountid        varchar(20),
+    creditisnotionalpoolaccount varchar(5),
+    creditmappedaccountid       varchar(20),
+    isexecuted                  int not null default 0,
+    status                      varchar(200) not null default '',
+    transactionid               varchar(100),
+    revieweddate                timestamp not null default localtimestamp,
+    createddate                 timestamp not null default localtimestamp
+);
+
+create or replace function addcashbooktracking(
+    p_drcr text, p_debitaccountid int, p_creditaccountid int, p_creditaccountnumber text, p_amount numeric,
+    p_comments text, p_structureid int, p_userid int, p_batchid int, p_action text, p_cashbooktrackingid int,
+    p_customerid bigint, p_pageno int, p_pagesize int, p_sortvalue text, p_filtercustomer text,
+    p_filterdebitaccountnumber text, p_filtercustomeraccountnumber text, p_filtercreditaccountnumber text,
+    p_filteramount text, p_filtertype text, p_filtercomments text, p_filterstatus text, p_filterrefno text,
+    p_ids text, p_addhoqcrditacifsc text, p_addhoqcrditacname text, p_addhoqcrditaccode text,
+    p_addhoqcrditacaddress text, p_addhoqcrditacemailid text, p_debitisnotionalpoolaccount text,
+    p_debitmappedaccountid text, p_creditisnotionalpoolaccount text, p_creditmappedaccountid text, p_pageno2 int,
+    p_totalnoofrecords out int, p_lastinsertedidentity out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+    v_page int := greatest(coalesce(p_pageno, 1), 1);
+begin
+    p_lastinsertedidentity := 0;
+    if p_action = 'add' and coalesce(p_amount, 0) > 0
+       and exists (select 1 from accountmaster a where a.accountid = p_debitaccountid) then
+        insert into cashbooktracking (drcr, debitaccountid, creditaccountid, creditaccountnumber, amount, comments, structureid,
+            userid, batchid, customerid, addhoqcrditacifsc, addhoqcrditacname, addhoqcrditaccode, addhoqcrditacaddress,
+            addhoqcrditacemailid, debitisnotionalpoolaccount, debitmappedaccountid, creditisnotionalpoolaccount,
+            creditmappedaccountid)
+        values (p_drcr, p_debitaccountid, nullif(p_creditaccountid, 0), p_creditaccountnumber, p_amount, p_comments,
+            p_structureid, p_userid, coalesce(p_batchid, 0),
+            coalesce(nullif(p_customerid, 0), (select a.customerid from accountmaster a where a.accountid = p_debitaccountid)),
+            p_addhoqcrditacifsc, p_addhoqcrditacname, p_addhoqcrditaccode, p_addhoqcrditacaddress, p_addhoqcrditacemailid,
+            p_debitisnotionalpoolaccount, p_debitmappedaccountid, p_creditisnotionalpoolaccount, p_creditmappedaccountid)
+        returning cashbooktrackingid into p_lastinsertedidentity;
+    end if;
+    create temporary table if not exists lms_ulbpay_cashsel (id int) on commit drop;
+    delete from lms_ulbpay_cashsel;
+    insert into lms_ulbpay_cashsel
+    select t.cashbooktrackingid from cashbooktracking t
+    left join customermaster c on c.custpkid = t.customerid
+    where (coalesce(p_customerid, 0) = 0 or t.customerid = p_customerid)
+      and (coalesce(p_debitaccountid, 0) = 0 or p_action = 'add' or t.debitaccountid = p_debitaccountid)
+      and (coalesce(p_cashbooktrackingid, 0) = 0 or t.cashbooktrackingid = p_cashbooktrackingid)
+      and (coalesce(p_ids, '') in ('', '-1') or t.cashbooktrackingid in (select lms_pay_ids(p_ids)))
+      and (coalesce(p_filtercustomer, '') = '' or c.customername ilike '%' || p_filtercustomer || '%')
+      and (coalesce(p_filtertype, '') = '' or t.drcr ilike p_filtertype || '%')
+      and (coalesce(p_filtercomments, '') = '' or t.comments ilike '%' || p_filtercomments || '%')
+      and (coalesce(p_filterstatus, '') = '' or t.status ilike '%' || p_filterstatus || '%')
+      and (coalesce(p_filteramount, '') = '' or t.amount::text like p_filteramount || '%');
+    select count(*) into p_totalnoofrecords from lms_ulbpay_cashsel;
+    open p_cursor for
+        select t.cashbooktrackingid as "CashbookTrackingId", t.debitaccountid as "DebitAccountId",
+               t.creditaccountid as "CreditAccountId", coalesce(d.accountname, '') as "DebitACHName",
+               coalesce(d.accountnumber, '') as "DebitAccountNumber",
+               coalesce(cr.accountname, t.addhoqcrditacname, '') as "CreditACHName",
+               coalesce(cr.accountnumber, t.creditaccountnumber, '') as "CreditAccountNumber",
+               coalesce(t.comments, '') as "Comments", t.amount as "Amount", t.isexecuted as "isExecuted",
+               t.userid as "userId", coalesce(b.ifsccode, '') as "DebitIFSC", coalesce(d.bankname, b.bankname, '') as "DebitBankName",
+               coalesce(t.customerid, 0) as "CustomerId", coalesce(c.customername, '') as "CustomerName",
+               coalesce(d.currentbalance, 0) as "DebitAccountBalance", coalesce(t.drcr, '') as "DRCR",
+               t.revieweddate as "REVIEWEDDATE"
+        from cashbooktracking t
+        left join accountmaster d on d.accountid = t.debitaccountid
+        left join branchmaster b on b.branchid = d.branchid
+        left join accountmaster cr on cr.accountid = t.creditaccountid
+        left join customermaster c on c.custpkid = t.customerid
+        where t.cashbooktrackingid in (select id from lms_ulbpay_cashsel)
+        order by t.cashbooktrackingid desc
+        offset (v_page - 1) * v_size limit v_size;
+end $$;
+
+-- The active accounts a user may keep a cashbook for (his customer's; a bank user's: all).
+create or replace function getaccountnumbersnotinalpooling(p_userid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select a."AccountId", a."AccountNumber", a."BankName", a."IFSC", a."ACHName", a."ACHMobile", a."CustomerName",
+               a."IsNotionalPoolAccount", a."MappedAccountId", coalesce(m.pfmsaccounttype, '') as "pfmsaccounttype",
+               a.accounttype as "ACCOUNTTYPE"
+        from lms_pay_accounts(coalesce(lms45_usercustomer(p_userid), 0)) a
+        join accountmaster m on m.accountid = a."AccountId";
+    return next c;
+end $$;
+
+-- =============================================================================================
+-- PPA verification (api/PPAVerification): the batches of PPA transactions received for
+-- verification (ppatransactions, filled by the bank's feed: no job of the API makes them), their
+-- approval status (P received, BM submitted by the maker, then the checker's status), and the
+-- office orders uploaded for a batch (ppaofficeorder; the latest one counts).
+-- =============================================================================================
+create table if not exists ppatransactions (
+    id                  serial primary key,
+    batchnumber         varchar(100) not null,
+    debitamount         numeric(20, 2) not null default 0,
+    cpsmscredittran     varchar(100),
+    creditaccountnumber varchar(100),
+    creditaccountname   varchar(200),
+    creditifsc          varchar(20),
+    pmtmtd              varchar(20),
+    debitstatus         varchar(50),
+    makerid             varchar(50),
+    approvalstatus      varchar(20) not null default 'P',
+    approvedby          int,
+    approveddate        timestamp,
+    createdate          timestamp not null default localtimestamp
+);
+create index if not exists ppatransactions_batch_idx on ppatransactions (batchnumber);
+
+create table if not exists ppaofficeorder (
+    id                 serial primary key,
+    batchid            varchar(100),
+    lettername         varchar(500),
+    originallettername varchar(500),
+    filepath           varchar(1000),
+    uploadedby         int,
+    islatest           int not null default 1,
+    createdby          int,
+    createddate        timestamp not null default localtimestamp
+);
+
+-- The batches still waiting for a decision.
+create or replace function getdistinctbatchnumber(v_userid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select distinct t.batchnumber as "batchnumber" from ppatransactions t
+        where t.approvalstatus in ('P', 'BM') order by t.batchnumber;
+    return next c;
+end $$;
+
+create or replace function getppatransactionsforverification(v_batchid text, v_userid int) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select t.id as "ID", t.batchnumber, t.debitamount, coalesce(t.cpsmscredittran, '') as cpsmscredittran,
+               coalesce(t.creditaccountnumber, '') as creditaccountnumber, coalesce(t.creditaccountname, '') as creditaccountname,
+               coalesce(t.creditifsc, '') as creditifsc, coalesce(t.pmtmtd, '') as pmtmtd,
+               to_char(t.createdate, 'DD-MM-YYYY HH24:MI:SS') as createdate,
+               coalesce(t.debitstatus, t.approvalstatus) as debitstatus, coalesce(t.makerid, '') as makerid
+        from ppatransactions t
+        where t.batchnumber = v_batchid and t.approvalstatus in ('P', 'BM')
+        order by t.id;
+    return next c;
+end $$;
+
+-- <PPAVerification><Rows><ppaId/><approvalStatus/></Rows>...</PPAVerification>
+create or replace function approveppaverificationstatus(p_ids text, p_userid int) returns void language plpgsql as $$
+begin
+    update ppatransactions t
+       set approvalstatus = x.status, approvedby = p_userid, approveddate = localtimestamp
+    from xmltable('/PPAVerification/Rows' passing xmlparse(document p_ids)
+                  columns id int path 'ppaId', status text path 'approvalStatus') x
+    where t.id = x.id and coalesce(x.status, '') <> '';
+end $$;
+
+create or replace function saveofficeorderdetails(v_lettername text, v_origlettername text, v_uid int, v_batchid text,
+                                                  v_filepath text, v_createdby int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_id int;
+begin
+    update ppaofficeorder set islatest = 0 where batchid = v_batchid;
+    insert into ppaofficeorder (batchid, lettername, originallettername, filepath, uploadedby, createdby)
+    values (v_batchid, v_lettername, v_origlettername, v_filepath, v_uid, v_createdby) returning id into v_id;
+    open v_cursor for
+        select o.originallettername as "ORIGINALLETTERNAME", o.filepath as "FILEPATH", o.islatest as "ISLATEST",
+               'Office order uploaded successfully' as "msg"
+        from ppaofficeorder o where o.id = v_id;
+end $$;
+
+create or replace function getppaofficeorderfilebybatchid(v_batchid text, v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for
+        select o.originallettername as "ORIGINALLETTERNAME", o.filepath as "FILEPATH", o.islatest as "ISLATEST"
+        from ppaofficeorder o where o.batchid = v_batchid order by o.islatest desc, o.id desc;
+end $$;
+
+-- =============================================================================================
+-- The approval OTP of an A & OE / IEC or an admin-expense payment: the payments' OTP table
+-- (paymentotp, db/60_payments.sql); the second cursor tells whether the payment asks for it.
+-- =============================================================================================
+create or replace function generateaoeniecpaymentotp(p_userid text, p_mobilenumber text, p_msg text, p_otp text,
+    p_paymentid text, v_verifyimportotp text, v_encryptotpnumber text, v_encryptmobilenumber text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    select g.v_cursor into v_cursor from generatepaymentotp(p_userid, p_mobilenumber, p_msg, p_otp, p_paymentid,
+        v_verifyimportotp, v_encryptotpnumber, v_encryptmobilenumber, v_cursor) g;
+end $$;
+
+create or replace function generateadminexpensepaymentotp(p_userid text, p_mobilenumber text, p_msg text, p_otp text,
+    p_paymentid text, v_verifyimportotp text, v_encryptotpnumber text, v_encryptmobilenumber text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    select g.v_cursor into v_cursor from generatepaymentotp(p_userid, p_mobilenumber, p_msg, p_otp, p_paymentid,
+        v_verifyimportotp, v_encryptotpnumber, v_encryptmobilenumber, v_cursor) g;
+end $$;
+
+create or replace function lms_ulbpay_lastotp(p_userid int, p_mobilenumber text, p_paymentid text)
+returns table ("OTP" text, "USERID" int, "MOBILE_NO" text, "CREATION_DATE" timestamp, "OTP_CREATION_DATE" timestamp)
+language sql stable as $$
+    select o.otp, o.userid, o.mobile_no, o.creation_date, o.creation_date from paymentotp o
+    where o.userid = p_userid and o.mobile_no = p_mobilenumber and o.paymentid = p_paymentid
+    order by o.id desc limit 1
+$$;
+
+create or replace function verifyaoeniecpaymentotp(v_userid int, v_mobilenumber text, v_paymentid text, v_verifyimportotp text,
+    v_cursor inout refcursor, v_cursor1 inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for select * from lms_ulbpay_lastotp(v_userid, v_mobilenumber, v_paymentid);
+    open v_cursor1 for
+        select p.mobileauthentication as "MobileAuthentication" from aeoandiecpaymentstracking p
+        where p.aeoandiecpaymentid::text = btrim(v_paymentid) and coalesce(v_verifyimportotp, '') not in ('1', 'true', 'True');
+end $$;
+
+create or replace function verifyadminexppaymentotp(v_userid int, v_mobilenumber text, v_paymentid text, v_verifyimportotp text,
+    v_cursor inout refcursor, v_cursor1 inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for select * from lms_ulbpay_lastotp(v_userid, v_mobilenumber, v_paymentid);
+    open v_cursor1 for
+        select p.mobileauthentication as "MobileAuthentication" from adminexpensepaymentstracking p
+        where p.adminexpensepaymentid::text = btrim(v_paymentid) and coalesce(v_verifyimportotp, '') not in ('1', 'true', 'True');
+end $$;
+
+-- Whether an active budget of the current financial year is there to pay from.
+create or replace function checkbudgetmasterdata(v_cursor inout refcursor) language plpgsql as $$
+begin
+    open v_cursor for
+        select case when exists (select 1 from budgetmaster b join financialyearmaster f on f.name = b.financialyear
+                                  where f.iscurrentfy = 1 and b.status = 1 and b.isdelete = 0)
+                    then 'Budget is available' else 'Budget is not configured for the current financial year' end as "message";
+end $$;
