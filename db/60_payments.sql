@@ -638,14 +638,18 @@ begin
         where m.id in (select lms35_userulbs(lms35_int(p_userid))) order by m.ulbname;
 end $$;
 
--- The user's ULB, its (first) account and balance.
+-- The user's ULB, its (first) account and balance, the ULB's allocated and unused limits, the account's
+-- status and number (PaymentULBApi reads all; PaymentsApi the first three).
 create or replace function getuserulb(p_userid text, v_cursor inout refcursor) language plpgsql as $$
 begin
     open v_cursor for
-        select a.accountid as "AccountId", m.ulbname as "Ulbname", coalesce(a.currentbalance, 0) as "CurrentBalance"
+        select a.accountid as "AccountId", m.ulbname as "Ulbname", coalesce(a.currentbalance, 0) as "CurrentBalance",
+               coalesce((select sum(f.amount) from ulbfundallocation f where f.ulbid = m.id), 0) as "TotalAllocatedBalance",
+               lms35_unutilized(m.id) as "SanctionedAllocatedBalance",
+               coalesce(a.accountstatus, 0) as "AccountStatus", a.accountnumber as "ACCOUNTNUMBER"
         from ulbmaster m
-        left join lateral (select x.accountid, x.currentbalance from accountmaster x where x.ulbid = m.id
-                            order by x.accountid limit 1) a on true
+        left join lateral (select x.accountid, x.currentbalance, x.accountstatus, x.accountnumber from accountmaster x
+                            where x.ulbid = m.id order by x.accountid limit 1) a on true
         where m.id = lms55_userulb(lms35_int(p_userid));
 end $$;
 
