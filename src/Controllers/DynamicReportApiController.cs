@@ -179,7 +179,7 @@ namespace LMSBankApi.Controllers
                         }
                     }
 
-                    TotalCount = Convert.ToInt32(ClsOracleDataBase.ExecuteScalar("select count(*) from (" + reportQueryAll + ")"));
+                    TotalCount = Convert.ToInt32(ClsOracleDataBase.ExecuteScalar("select count(*) from (" + reportQueryAll + ") c"));
                     reportsData.TotalNoOfRecords = TotalCount;
                     reportsData.ReportHeader = dt.Rows[0]["ReportHeader"].ToString();
                     reportsData.ReportDescription = dt.Rows[0]["reportDescription"].ToString();

@@ -333,11 +333,12 @@ namespace Oracle.ManagedDataAccess.Client
         static readonly Regex Placeholder = new Regex(@"'(?:[^']|'')*'|""[^""]*""|::|:(\w+)", RegexOptions.Compiled);
         static readonly Regex Sysdate = new Regex(@"\bsysdate\b", RegexOptions.IgnoreCase | RegexOptions.Compiled);
         static readonly Regex NextVal = new Regex(@"\b(\w+)\.nextval\b", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        static readonly Regex RowNum = new Regex(@"\browNum\b(?!\s*[<>=])", RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         int RunText(NpgsqlConnection pg, int round, List<DataTable> tables)
         {
             // Oracle's own dialect, as the Oracle server would read it: :name placeholders,
-            // SYSDATE and sequence.NEXTVAL. Everything else is passed on as written.
+            // SYSDATE, sequence.NEXTVAL and ROWNUM in a select list. Everything else is passed on as written.
             var cmd = new NpgsqlCommand { Connection = pg };
             int position = 0;
             string text = Placeholder.Replace(CommandText, m =>
@@ -352,6 +353,7 @@ namespace Oracle.ManagedDataAccess.Client
                 return "@" + name;
             });
             text = NextVal.Replace(Sysdate.Replace(text, "localtimestamp"), "nextval('$1')");
+            text = RowNum.Replace(text, "row_number() over ()");
             cmd.CommandText = text;
             using (var reader = cmd.ExecuteReader())
             {
