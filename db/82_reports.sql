@@ -191,3 +191,19 @@ begin
                                   where a.customerid = v_cust and a.dstcd = d.districtlgdcode::text)
      order by d.districtname;
 end $$;
+
+-- GetInterestReport: the debit interest of each month of a financial year (financialyearmaster
+-- name, e.g. '2026-2027'), waived-off interest left out; no year, no months.
+create or replace function get_interest(p_fin_year text, p_data inout refcursor)
+language plpgsql as $$
+begin
+    open p_data for
+        select to_char(m.month, 'Mon-YYYY') as label,
+               coalesce((select sum(i.interest) from debitinterest i
+                          where i.waiveoffstatus = 0 and date_trunc('month', i.trandate) = m.month), 0) as amount
+          from financialyearmaster y
+          cross join lateral generate_series(date_trunc('month', y.startdate::timestamp),
+                                             date_trunc('month', y.enddate::timestamp), interval '1 month') as m(month)
+         where y.name = p_fin_year
+         order by m.month;
+end $$;

@@ -121,5 +121,15 @@ namespace LMSBankApi.Tests
                     new[] { (string)row["PayeeName"], (string)row["fieldValue"], (string)row["oldValue"], (string)row["newValue"], (string)row["action"] });
             }
         }
+        [Fact]
+        public void InterestReport_SumsEachMonthsDebitInterestOfTheYear()
+        {
+            UserDb.Scalar("insert into debitinterest (transactionid, customerid, interest, trandate) values (:p0, 1, 12.5, timestamp '2026-05-10 10:00')", "RPT" + Run);
+            var year = Api.Get(Rep + "GetInterestReport?Financialyear=2026-2027");
+            Assert.Equal(12, year["Labels"].Count());
+            Assert.Equal("May-2026", (string)year["Labels"][1]);
+            Assert.True((decimal)year["Data"][1] >= 12.5m);
+            Assert.Empty(Api.Get(Rep + "GetInterestReport?Financialyear=1900-1901")["Labels"]);
+        }
     }
 }
