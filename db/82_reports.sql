@@ -207,3 +207,42 @@ begin
          where y.name = p_fin_year
          order by m.month;
 end $$;
+
+-- Project payment report exports: SaveProjectReportExportDetails queues a request with the
+-- report's filters (account numbers encrypted) for the export service, which writes the file and
+-- sets its name; GetTransactionExportProjectReportUser lists a user's requests, newest first.
+create table if not exists exportprojectqueue (
+    exportid            serial primary key,
+    ulbname             varchar(200),
+    childid             varchar(50),
+    debitaccountnumber  text,
+    creditaccountnumber text,
+    fromdate            varchar(30),
+    todate              varchar(30),
+    status              varchar(50),
+    createdby           int,
+    filename            varchar(500),
+    servicestatus       varchar(50),
+    totalcount          varchar(20),
+    createddate         timestamp not null default localtimestamp
+);
+
+create or replace function saveexportprojectdetails(v_ulbname text, v_childid text, v_debitaccountnumber text,
+    v_creditaccountnumber text, v_fromdate text, v_todate text, v_status text, v_createdby text, v_filename text,
+    v_servicestatus text, v_totalcount text)
+returns void language plpgsql as $$
+begin
+    insert into exportprojectqueue (ulbname, childid, debitaccountnumber, creditaccountnumber, fromdate, todate, status,
+                                    createdby, filename, servicestatus, totalcount)
+    values (v_ulbname, v_childid, v_debitaccountnumber, v_creditaccountnumber, v_fromdate, v_todate, v_status,
+            nullif(btrim(coalesce(v_createdby, '')), '')::int, nullif(v_filename, ''), coalesce(nullif(v_servicestatus, ''), 'Pending'), v_totalcount);
+end $$;
+
+create or replace function getexportprojectreportuser(v_userid text, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select e.createddate, coalesce(e.filename, '') as filename
+      from exportprojectqueue e
+     where e.createdby = nullif(btrim(coalesce(v_userid, '')), '')::int
+     order by e.createddate desc, e.exportid desc;
+end $$;

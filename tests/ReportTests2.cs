@@ -131,5 +131,15 @@ namespace LMSBankApi.Tests
             Assert.True((decimal)year["Data"][1] >= 12.5m);
             Assert.Empty(Api.Get(Rep + "GetInterestReport?Financialyear=1900-1901")["Labels"]);
         }
+        [Fact]
+        public void ProjectReportExport_QueuedAndListedForItsUser()
+        {
+            Func<int> mine = () => Api.Get(Rep + "GetTransactionExportProjectReportUser?UserId=" + E("1")).Count();
+            int before = mine();
+            Assert.Equal("Please come after sometime.", (string)Api.Get(Rep + "SaveProjectReportExportDetails?ulbName=Ulb" + Run + "&Childid=&debitAccountNumber=100000000003" +
+                "&creditAccountNumber=&fromDate=2026-04-01&toDate=2026-04-30&status=Success&createdDate=&createdBy=" + E("1") + "&totalCount=5"));
+            Assert.Equal(before + 1, mine());
+            Assert.Equal(Enc.Encrypt("100000000003"), (string)UserDb.Scalar("select debitaccountnumber from exportprojectqueue where ulbname = :p0", "Ulb" + Run));
+        }
     }
 }
