@@ -208,11 +208,13 @@ begin
          order by m.month;
 end $$;
 
--- Project payment report exports: SaveProjectReportExportDetails queues a request with the
--- report's filters (account numbers encrypted) for the export service, which writes the file and
--- sets its name; GetTransactionExportProjectReportUser lists a user's requests, newest first.
-create table if not exists exportprojectqueue (
+-- Report exports: each Save...ExportDetails queues a request with the report's filters (account
+-- numbers encrypted) for the export service, which writes the file and sets its name; each
+-- Get...ReportUser lists a user's requests of that report, newest first.
+-- reporttype: PROJECT, TRANSACTION (sweep transactions), ADJUSTMENT, AOEIEC, ADMIN.
+create table if not exists reportexportqueue (
     exportid            serial primary key,
+    reporttype          varchar(20) not null,
     ulbname             varchar(200),
     childid             varchar(50),
     debitaccountnumber  text,
@@ -220,6 +222,9 @@ create table if not exists exportprojectqueue (
     fromdate            varchar(30),
     todate              varchar(30),
     status              varchar(50),
+    transactionmode     varchar(50),
+    paymenttype         varchar(50),
+    referencenumber     varchar(100),
     createdby           int,
     filename            varchar(500),
     servicestatus       varchar(50),
@@ -227,22 +232,73 @@ create table if not exists exportprojectqueue (
     createddate         timestamp not null default localtimestamp
 );
 
-create or replace function saveexportprojectdetails(v_ulbname text, v_childid text, v_debitaccountnumber text,
-    v_creditaccountnumber text, v_fromdate text, v_todate text, v_status text, v_createdby text, v_filename text,
-    v_servicestatus text, v_totalcount text)
-returns void language plpgsql as $$
-begin
-    insert into exportprojectqueue (ulbname, childid, debitaccountnumber, creditaccountnumber, fromdate, todate, status,
-                                    createdby, filename, servicestatus, totalcount)
-    values (v_ulbname, v_childid, v_debitaccountnumber, v_creditaccountnumber, v_fromdate, v_todate, v_status,
-            nullif(btrim(coalesce(v_createdby, '')), '')::int, nullif(v_filename, ''), coalesce(nullif(v_servicestatus, ''), 'Pending'), v_totalcount);
-end $$;
+create or replace function lms_rpt_queueexport(p_type text, p_ulbname text, p_childid text, p_debit text, p_credit text,
+    p_from text, p_to text, p_status text, p_mode text, p_paymenttype text, p_refno text, p_createdby text,
+    p_filename text, p_servicestatus text, p_totalcount text) returns void
+language sql as $$
+    insert into reportexportqueue (reporttype, ulbname, childid, debitaccountnumber, creditaccountnumber, fromdate, todate,
+                                   status, transactionmode, paymenttype, referencenumber, createdby, filename, servicestatus, totalcount)
+    values (p_type, p_ulbname, p_childid, p_debit, p_credit, p_from, p_to, p_status, p_mode, p_paymenttype, p_refno,
+            nullif(btrim(coalesce(p_createdby, '')), '')::int, nullif(p_filename, ''),
+            coalesce(nullif(p_servicestatus, ''), 'Pending'), p_totalcount)
+$$;
 
-create or replace function getexportprojectreportuser(v_userid text, p_cursor inout refcursor)
+create or replace function lms_rpt_exportsof(p_type text, p_userid text, p_cursor inout refcursor)
 language plpgsql as $$
 begin
     open p_cursor for select e.createddate, coalesce(e.filename, '') as filename
-      from exportprojectqueue e
-     where e.createdby = nullif(btrim(coalesce(v_userid, '')), '')::int
+      from reportexportqueue e
+     where e.reporttype = p_type and e.createdby = nullif(btrim(coalesce(p_userid, '')), '')::int
      order by e.createddate desc, e.exportid desc;
 end $$;
+
+create or replace function saveexportprojectdetails(v_ulbname text, v_childid text, v_debitaccountnumber text,
+    v_creditaccountnumber text, v_fromdate text, v_todate text, v_status text, v_createdby text, v_filename text,
+    v_servicestatus text, v_totalcount text) returns void
+language sql as $$
+    select lms_rpt_queueexport('PROJECT', v_ulbname, v_childid, v_debitaccountnumber, v_creditaccountnumber, v_fromdate,
+        v_todate, v_status, null, null, null, v_createdby, v_filename, v_servicestatus, v_totalcount)
+$$;
+
+create or replace function savetransactionexportsweepdetails(v_debitaccountnumber text, v_creditaccountnumber text,
+    v_fromdate text, v_todate text, v_status text, v_transactionmode text, v_referencenumber text, v_createdby text,
+    v_filename text, v_servicestatus text, v_totalcount text) returns void
+language sql as $$
+    select lms_rpt_queueexport('TRANSACTION', null, null, v_debitaccountnumber, v_creditaccountnumber, v_fromdate,
+        v_todate, v_status, v_transactionmode, null, v_referencenumber, v_createdby, v_filename, v_servicestatus, v_totalcount)
+$$;
+
+create or replace function saveadjustmenttransactionexportdetails(v_debitaccountnumber text, v_creditaccountnumber text,
+    v_fromdate text, v_todate text, v_status text, v_paymenttype text, v_referencenumber text, v_createdby text,
+    v_filename text, v_servicestatus text, v_totalcount text) returns void
+language sql as $$
+    select lms_rpt_queueexport('ADJUSTMENT', null, null, v_debitaccountnumber, v_creditaccountnumber, v_fromdate,
+        v_todate, v_status, null, v_paymenttype, v_referencenumber, v_createdby, v_filename, v_servicestatus, v_totalcount)
+$$;
+
+create or replace function saveaoeandiecpaymentexportdetails(v_ulbname text, v_debitaccountnumber text,
+    v_creditaccountnumber text, v_fromdate text, v_todate text, v_status text, v_createdby text, v_filename text,
+    v_servicestatus text, v_totalcount text) returns void
+language sql as $$
+    select lms_rpt_queueexport('AOEIEC', v_ulbname, null, v_debitaccountnumber, v_creditaccountnumber, v_fromdate,
+        v_todate, v_status, null, null, null, v_createdby, v_filename, v_servicestatus, v_totalcount)
+$$;
+
+create or replace function saveexportadmindetails(v_debitaccountnumber text, v_creditaccountnumber text,
+    v_fromdate text, v_todate text, v_status text, v_createdby text, v_filename text, v_servicestatus text,
+    v_totalcount text) returns void
+language sql as $$
+    select lms_rpt_queueexport('ADMIN', null, null, v_debitaccountnumber, v_creditaccountnumber, v_fromdate,
+        v_todate, v_status, null, null, null, v_createdby, v_filename, v_servicestatus, v_totalcount)
+$$;
+
+create or replace function getexportprojectreportuser(v_userid text, p_cursor inout refcursor)
+language sql as $$ select lms_rpt_exportsof('PROJECT', v_userid, p_cursor) $$;
+create or replace function gettransactionexportreportuser(v_userid text, p_cursor inout refcursor)
+language sql as $$ select lms_rpt_exportsof('TRANSACTION', v_userid, p_cursor) $$;
+create or replace function getadjustmenttransactionexportreportuser(v_userid text, p_cursor inout refcursor)
+language sql as $$ select lms_rpt_exportsof('ADJUSTMENT', v_userid, p_cursor) $$;
+create or replace function getexportaoeiecpaymentreportuser(v_userid text, p_cursor inout refcursor)
+language sql as $$ select lms_rpt_exportsof('AOEIEC', v_userid, p_cursor) $$;
+create or replace function getexportadminreportuser(v_userid text, p_cursor inout refcursor)
+language sql as $$ select lms_rpt_exportsof('ADMIN', v_userid, p_cursor) $$;

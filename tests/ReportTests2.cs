@@ -132,14 +132,22 @@ namespace LMSBankApi.Tests
             Assert.Empty(Api.Get(Rep + "GetInterestReport?Financialyear=1900-1901")["Labels"]);
         }
         [Fact]
-        public void ProjectReportExport_QueuedAndListedForItsUser()
+        public void ReportExports_QueuedAndListedForTheirUserByReport()
         {
-            Func<int> mine = () => Api.Get(Rep + "GetTransactionExportProjectReportUser?UserId=" + E("1")).Count();
-            int before = mine();
-            Assert.Equal("Please come after sometime.", (string)Api.Get(Rep + "SaveProjectReportExportDetails?ulbName=Ulb" + Run + "&Childid=&debitAccountNumber=100000000003" +
-                "&creditAccountNumber=&fromDate=2026-04-01&toDate=2026-04-30&status=Success&createdDate=&createdBy=" + E("1") + "&totalCount=5"));
-            Assert.Equal(before + 1, mine());
-            Assert.Equal(Enc.Encrypt("100000000003"), (string)UserDb.Scalar("select debitaccountnumber from exportprojectqueue where ulbname = :p0", "Ulb" + Run));
+            string filters = "?ulbName=Ulb" + Run + "&Childid=&debitAccountNumber=100000000003&creditAccountNumber=&fromDate=2026-04-01&toDate=2026-04-30" +
+                "&status=Success&transactionMode=&referenceNumber=&PaymentType=&Filename=&ServiceStatus=&createdDate=&createdBy=" + E("1") + "&TotalCount=5";
+            // each report's save and list actions
+            var reports = new[] { "Project", "Transaction", "AdjustmentTransaction", "AOEANDIEC", "Admin" };
+            var lists = new[] { "GetTransactionExportProjectReportUser", "GetTransactionExportSweepReportUser", "GetAdjustmentTransactionExportReportUser",
+                "GetTransactionExportAOEANDIECReportUser", "GetTransactionExportAdminReportUser" };
+            Func<int[]> counts = () => lists.Select(l => Api.Get(Rep + l + "?UserId=" + E("1")).Count()).ToArray();
+            var before = counts();
+            for (int i = 0; i < reports.Length; i++)
+            {
+                Assert.Equal("Please come after sometime.", (string)Api.Get(Rep + "Save" + reports[i] + "ReportExportDetails" + filters));
+                Assert.Equal(before.Select((n, k) => n + (k <= i ? 1 : 0)), counts());
+            }
+            Assert.Equal(Enc.Encrypt("100000000003"), (string)UserDb.Scalar("select debitaccountnumber from reportexportqueue where ulbname = :p0 and reporttype = 'PROJECT'", "Ulb" + Run));
         }
     }
 }
