@@ -84,15 +84,9 @@ begin
      order by c.customername;
 end $$;
 
-create or replace function gettribalaccountnumberlistdashboard(v_userid int, v_customerid int, v_cursor inout refcursor)
-language plpgsql as $$
-begin
-    open v_cursor for select a.accountnumber, a.accountname
-      from accountmaster a
-     where (coalesce(v_customerid, 0) = 0 or a.customerid = v_customerid)
-       and lms_usercustomer(v_userid) in (0, a.customerid)
-     order by a.accountid;
-end $$;
+-- GetAccountNumbers (GETTRIBALACCOUNTNUMBERLISTDASHBOARD) is the dashboards' (db/85_heatmap.sql);
+-- an earlier version of this file made a second one, which goes.
+drop function if exists gettribalaccountnumberlistdashboard(int, int, refcursor);
 
 create or replace function getaccountnumbersfornssh(p_userid int, p_cursor inout refcursor)
 language plpgsql as $$

@@ -78,8 +78,8 @@ namespace LMSBankApi.Tests
             Assert.Equal("Active", (string)listed["Status"]);
 
             var accounts = Api.Get(Rep + "GetAccountNumbers?userId=" + E("1") + "&CustID=" + E(customer.Item1.ToString()));
-            Assert.Equal(number, Enc.Decrypt(Enc.DecryptStringAES((string)accounts.Single()["AccountNumber"])));
-            Assert.Equal(name, Enc.Decrypt((string)accounts.Single()["AccountName"]));
+            Assert.Equal(number, Enc.DecryptStringAES((string)accounts.Single()["AccountNumber"]));
+            Assert.Equal(name, (string)accounts.Single()["AccountName"]);
 
             var nssh = Api.Get(Rep + "GetAccountNumbersForNSSH?userId=" + E("1")).Single(a => Enc.DecryptStringAES((string)a["AccountId"]) == account.ToString());
             Assert.Equal(customer.Item1.ToString(), Enc.DecryptStringAES((string)nssh["CustomerId"]));
