@@ -190,6 +190,15 @@ namespace LMSBankApi.Tests
             Assert.Equal("No ULB is mapped to the user", (string)Api.Get(Pay + "CheckAccountismapped?userid=" + E("1"))["data"]);
         }
 
+        /// <summary>The business day that the approval OTPs check the time against is the BOD/EOD
+        /// configuration's, made through its jobs: 00:00 to 23:59.</summary>
+        public static void AllDayBusinessDay()
+        {
+            Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterEditDetails", new { EDITBODEODID = 0, BODEODID = 0, Status = 1, ReviewStatus = 4, CreatedBy = 1, UpdatedBy = 1, BOD = "00:00", EOD = "23:59" });
+            int editId = (int)Api.Get("/api/BODNEODConfigMasterApi/GetBODNEODConfigEditData")["EDITBODEODID"];
+            Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterDetails", new { EDITBODEODID = editId, BODEODID = 0, Status = 1, ReviewStatus = 5, CreatedBy = 1, UpdatedBy = 1, BOD = "00:00", EOD = "23:59" });
+        }
+
         [Fact]
         public void ApprovalOtp_IsSentToTheApproverAndVerified()
         {
@@ -208,11 +217,8 @@ namespace LMSBankApi.Tests
             Assert.Null((string)Api.Get(verify + E(otp))["ErrorMsg"]);
             Assert.Equal("Invalid OTP", (string)Api.Get(verify + E(otp == "111111" ? "222222" : "111111"))["ErrorMsg"]);
 
-            // the single payment's OTP (outside business hours the code answers -1 and sends none); the
-            // business day is the BOD/EOD configuration's, made through its jobs: 00:00 to 23:59
-            Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterEditDetails", new { EDITBODEODID = 0, BODEODID = 0, Status = 1, ReviewStatus = 4, CreatedBy = 1, UpdatedBy = 1, BOD = "00:00", EOD = "23:59" });
-            int editId = (int)Api.Get("/api/BODNEODConfigMasterApi/GetBODNEODConfigEditData")["EDITBODEODID"];
-            Api.Post("/api/BODNEODConfigMasterApi/SaveBODNEODConfigMasterDetails", new { EDITBODEODID = editId, BODEODID = 0, Status = 1, ReviewStatus = 5, CreatedBy = 1, UpdatedBy = 1, BOD = "00:00", EOD = "23:59" });
+            // the single payment's OTP (outside business hours the code answers -1 and sends none)
+            AllDayBusinessDay();
             string payment = "9" + Run;
             int answer = (int)Api.Get(Pay + "GetAuthorizationOTP?username=" + E(email) + "&mobileNumber=" + E(mobile) + "&paymentid=" + E(payment) +
                                       "&userId=" + E("1") + "&OTPVerify=0");

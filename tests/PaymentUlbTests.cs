@@ -232,6 +232,7 @@ namespace LMSBankApi.Tests
             var admin = UserDb.Row("select email, mobilenumber from usermaster where userid = 1");
             string email = Enc.Decrypt((string)admin["email"]), mobile = Enc.Decrypt((string)admin["mobilenumber"]);
             string payment = "8" + Run + api.Length;
+            PaymentTests.AllDayBusinessDay();
             int answer = (int)Api.Get(api + "GetAuthorizationOTP?username=" + E(email) + "&mobileNumber=" + E(mobile) + "&paymentid=" + E(payment) +
                                       "&userId=" + E("1") + "&OTPVerify=0");
             if (answer == -1) return;  // outside business hours the code sends none
