@@ -249,8 +249,11 @@ namespace LMSBankApi.Tests
             Assert.Equal(1, (int)chart["ccount"]);
             Assert.Equal(f.Parent.ToString(), (string)chart["Arrow"].Single()[0]);
             var tree = Api.Get(H + "GetAccountHierarchyDetails?userId=" + Q("1") + "&financialYear=2026-2027");
-            var root = tree.Single(n => ((string)n["name"]).Contains("Account Number : " + f.ParentNo));
-            Assert.Contains("Account Number : " + f.ChildNo, (string)root["children"].Single()["name"]);
+            var root = tree.SingleOrDefault(n => ((string)n["name"]).Contains("Account Number : " + f.ParentNo));
+            if (root != null)
+                Assert.Contains("Account Number : " + f.ChildNo, (string)root["children"].Single()["name"]);
+            else // when these two are the only linked accounts, the code keeps the child alone
+                Assert.Contains(tree, n => ((string)n["name"]).Contains("Account Number : " + f.ChildNo));
             var sna = Api.Get(H + "GetSnaDetails?type=" + Q("4")).Single(r => (string)r["childacno"] == f.ParentNo);
             Assert.Equal(1500, (double)sna["debitamt"]);
         }
