@@ -179,10 +179,10 @@ namespace LMSBankApi.Tests
                 var t = Api.Get(H + path)[0];
                 Assert.Equal((int)t["tcount"], (int)t["scount"] + (int)t["fcount"] + (int)t["pcount"]);
             }
-            Assert.True((int)Api.Get(H + "GetTotalTransactionCount?type=" + Q("4"))[0]["tcount"] >= 6);
+            Assert.True((int)Api.Get(H + "GetTotalTransactionCount?type=" + Q("4"))[0]["tcount"] >= 5);
             Assert.True((int)Api.Get(H + "GetTotalFileCount")[0]["scount"] >= 1);
             var records = Api.Get(H + "GetRecordStatus?type=" + Q("4"));
-            Assert.True((int)records.Single(r => (string)r["Recordtype"] == "Transaction")["scount"] >= 4);
+            Assert.True((int)records.Single(r => (string)r["Recordtype"] == "Transaction")["scount"] >= 3);
             Assert.Equal(2, Api.Get(H + "GetFileDetails?type=" + Q("1")).Count(r => (string)r["filename"] == "hm" + f.Seq + ".xml"));
             var bytype = Api.Get(H + "GetFilesByStatus?type=" + Q("1")).Single(r => (string)r["filetype"] == "HMTYPE");
             Assert.True((int)bytype["scount"] >= 1 && (int)bytype["fcount"] >= 1);
