@@ -95,6 +95,22 @@ create table if not exists accountmasteredited (
     updateddate timestamp not null default localtimestamp
 );
 
+-- Each changed field of an account's save (old and new value as stored, encrypted where the account
+-- is; action 3 add, 1 edit), read by the reports' account audit history.
+create table if not exists accountaudithistory (
+    id serial primary key, accountid int not null, fieldname varchar(100) not null, oldvalue text, newvalue text,
+    action int not null, createdby int, createddate timestamp not null default localtimestamp
+);
+create or replace function lms_accountaudit(p_id int, p_old accountmaster, p_new accountmaster, p_by int) returns void
+language sql as $$
+    insert into accountaudithistory (accountid, fieldname, oldvalue, newvalue, action, createdby)
+    select p_id, n.key, o.value #>> '{}', n.value #>> '{}', case when p_old.accountid is null then 3 else 1 end, p_by
+    from jsonb_each(to_jsonb(p_new)) n left join jsonb_each(to_jsonb(p_old)) o on o.key = n.key
+    where n.key not in ('accountid', 'reviewstatus', 'pendingstatus', 'currentbalance', 'createdby', 'createddate', 'updatedby',
+                        'updateddate', 'authorisedby', 'authoriseddate')
+      and n.value <> 'null'::jsonb and (o.value is null or o.value is distinct from n.value)
+$$;
+
 -- The sweep properties of an account in a link structure (saved by the account-link jobs,
 -- AddUpdateAccountProperties; read here by GetAccountProperties).
 create table if not exists accountproperties (
@@ -448,6 +464,7 @@ begin
         -- an approved account: the edit waits for authorisation, the account keeps its values
         delete from accountmasteredited where accountid = id;
         insert into accountmasteredited (accountid, data, updatedby) values (id, to_jsonb(nr), v_userid);
+        perform lms_accountaudit(id, cur, nr, v_userid);
         update accountmaster set reviewstatus = 4, updatedby = v_userid, updateddate = localtimestamp
          where accountid = id;
         open v_cursor for select 'Account updated successfully and sent for authorization' as "Message",
@@ -460,6 +477,7 @@ begin
          where accountid = id;
         msg := 'Account updated successfully and sent for authorization';
     end if;
+    perform lms_accountaudit(id, cur, nr, v_userid);
     open v_cursor for select msg as "Message", id as "CurrentAccountId", 1 as "reviewStatus";
 end $$;
 

@@ -178,11 +178,21 @@ begin
         having count(*) > 0;
 end $$;
 
+-- The queue modules of the ULB (A & OE / IEC) payments and of the admin-expense payments (db/62_payments_ulb.sql
+-- queues them as 'AOE and IEC Payments' / '... tds' and 'Monitoring and Supervision Payments').
+create or replace function lms_r24_aeomodules() returns text[] language sql immutable as $$
+    select array['aeoniec', 'aeoniec tds', 'aoe and iec payments', 'aoe and iec payments tds']
+$$;
+create or replace function lms_r24_adminmodules() returns text[] language sql immutable as $$
+    select array['adminexpense', 'adminexpense tds', 'admin expense payments', 'monitoring and supervision payments',
+                 'monitoring and supervision payments tds']
+$$;
+
 -- The module of a queue row as the transaction report names it (and its status check, retry and mark jobs switch on).
 create or replace function lms_rpt_module(p_modulename text) returns text language sql immutable as $$
     select case when lower(p_modulename) in ('payments', 'payments tds') then 'Project Payment'
-                when lower(p_modulename) in ('aeoniec', 'aeoniec tds', 'aeo and iec payments') then 'AANDOE And IEC'
-                when lower(p_modulename) in ('adminexpense', 'adminexpense tds', 'admin expense payments') then 'Montoring And Supervision Expense'
+                when lower(p_modulename) = any (lms_r24_aeomodules()) then 'AANDOE And IEC'
+                when lower(p_modulename) = any (lms_r24_adminmodules()) then 'Montoring And Supervision Expense'
                 when lower(p_modulename) in ('adjustment', 'adjustment payments') then 'Adjustment Payment'
                 when lower(p_modulename) in ('sweep', 'sweep tds', 'schemesweep') then 'Sweep'
                 else coalesce(p_modulename, '') end
@@ -510,4 +520,349 @@ begin
     open v_result for
         select case when exists (select 1 from transactionqueue q where q.debitacctno in (v_acc, lms_encrypt(v_acc)) and q.transactionqueueid <> v_id
                                    and q.status in ('P', 'E')) then 'Found' else 'Not Found' end as msg;
+end $$;
+
+-- =============================================================================================
+-- Reports (1), part h24: the ULB (A & OE / IEC) and admin-expense payment reports (payments of
+-- db/62_payments_ulb.sql with their queue rows: transparticular the payment's id, '<id>tds' its
+-- TDS), their deductions, transaction status, retry and mark failed/success; the adjustment
+-- transaction report; the account audit history (accountaudithistory of db/40_accounts.sql).
+-- =============================================================================================
+-- What the bank made of a payment, as marked from the reports (the workflow keeps status).
+alter table aeoandiecpaymentstracking add column if not exists postingstatus varchar(50);
+alter table adminexpensepaymentstracking add column if not exists postingstatus varchar(50);
+
+-- The latest queue row of a payment (p_istds 1: of its TDS) among the given modules.
+create or replace function lms_r24_lastq(p_modules text[], p_paymentid int, p_istds int) returns transactionqueue
+language sql stable as $$
+    select q.* from transactionqueue q
+    where lower(q.modulename) = any (p_modules)
+      and q.transparticular = p_paymentid::text || case when p_istds = 1 then 'tds' else '' end
+    order by q.transactionqueueid desc limit 1
+$$;
+
+-- The rows of one page: rn counts from 1.
+create or replace function lms_r24_onpage(p_rn bigint, p_pageno int, p_pagesize int) returns boolean
+language sql immutable as $$
+    select p_rn > (greatest(coalesce(p_pageno, 1), 1) - 1) * coalesce(nullif(p_pagesize, 0), 1000000)
+       and p_rn <= greatest(coalesce(p_pageno, 1), 1) * coalesce(nullif(p_pagesize, 0), 1000000)
+$$;
+
+-- GetAllAeoAndIecPaymentsReports: the A & OE / IEC payments of the user's ULB (a user without one:
+-- every ULB) and of the chosen ULB, filtered by the (encrypted) accounts, dates and status, one page.
+-- ExecutedBy is "<first name> <last name>" as stored (encrypted), the code splits it at the space.
+create or replace function aeoandiecpaymentsreportslist(v_userid int, v_ulb int, v_debitaccountnumber text,
+    v_creditaccountnumber text, v_fromdate text, v_todate text, v_status text, v_sortorder text, v_pageno int,
+    v_pagesize int, v_isadjustment int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_userulb int := lms55_userulb(v_userid);
+begin
+    open v_cursor for
+        select * from (
+            select t.aeoandiecpaymentid as id, coalesce(a.accountnumber, '') as debitaccountnumber,
+                   coalesce(p.accountnumber, '') as creditaccountnumber, coalesce(a.accountname, '') as debitaccountname,
+                   coalesce(p.payeename, '') as creditaccountname, coalesce(p.payeetype, '') as payeetype, t.amount,
+                   coalesce(t.remark, '') as comments, t.tds, coalesce(q.refno, '') as refno, t.status,
+                   coalesce(t.postingstatus, q.transactionstatus, '') as transactionstatus, t.createddate as executiondate,
+                   q.updateddate as debitdate, coalesce(u.ulbname, '') as ulb,
+                   coalesce(um.firstname, '') || ' ' || coalesce(um.lastname, '') as executedby,
+                   lms_ulbpay_configname(t.configtype) as sturcturetypename, coalesce(t.rejectionremark, '') as rejectedremark,
+                   coalesce(q.utrno, q.tranrefno, '') as utrnum, coalesce(c.name, '') as childulbname,
+                   row_number() over (order by case when lower(coalesce(v_sortorder, '')) = 'asc' then t.aeoandiecpaymentid
+                                                    else -t.aeoandiecpaymentid end) as rn,
+                   count(*) over () as totalcount
+            from aeoandiecpaymentstracking t
+            left join accountmaster a on a.accountid = t.ulbaccountid
+            left join aeoandiecpayeemaster p on p.payeeid = t.configid
+            left join ulbmaster u on u.id = t.ulbid
+            left join ulbchild c on c.id = t.childulbid
+            left join usermaster um on um.userid = coalesce(t.updatedby, t.userid)
+            left join lateral lms_r24_lastq(lms_r24_aeomodules(), t.aeoandiecpaymentid, 0) q on true
+            where (v_userulb is null or t.ulbid = v_userulb)
+              and (coalesce(v_ulb, 0) = 0 or t.ulbid = v_ulb)
+              and (coalesce(v_debitaccountnumber, '') = '' or a.accountnumber = v_debitaccountnumber)
+              and (coalesce(v_creditaccountnumber, '') = '' or p.accountnumber = v_creditaccountnumber)
+              and (lms_rpt_date(v_fromdate) is null or t.createddate::date >= lms_rpt_date(v_fromdate))
+              and (lms_rpt_date(v_todate) is null or t.createddate::date <= lms_rpt_date(v_todate))
+              and (coalesce(v_status, '') in ('', 'null', 'All', 'ALL') or t.status ilike v_status or t.postingstatus ilike v_status
+                   or q.transactionstatus ilike v_status or lms_rpt_qstatus(q.status) ilike v_status)) r
+        where lms_r24_onpage(r.rn, v_pageno, v_pagesize)
+        order by r.rn;
+end $$;
+
+-- GetAllAdminPaymentsReports: the admin-expense payments (from an SNA account; no ULB), filtered as above, one page.
+create or replace function adminpaymentsreportslist(v_userid int, v_ulb int, v_debitaccountnumber text,
+    v_creditaccountnumber text, v_fromdate text, v_todate text, v_status text, v_sortorder text, v_pageno int,
+    v_pagesize int, v_isadjustment int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select * from (
+            select t.adminexpensepaymentid as id, coalesce(a.accountnumber, '') as debitaccountnumber,
+                   coalesce(p.accountnumber, '') as creditaccountnumber, coalesce(a.accountname, '') as debitaccountname,
+                   coalesce(p.payeename, '') as creditaccountname, t.amount, coalesce(t.remark, '') as comments, t.tds,
+                   coalesce(q.refno, '') as refno, t.status, coalesce(t.postingstatus, q.transactionstatus, '') as transactionstatus,
+                   t.createddate as executiondate, q.updateddate as debitdate,
+                   coalesce(um.firstname, '') || ' ' || coalesce(um.lastname, '') as executedby,
+                   'Admin Expense'::text as sturcturetypename, coalesce(t.rejectionremark, '') as rejectedremark,
+                   coalesce(q.utrno, q.tranrefno, '') as utrnum,
+                   row_number() over (order by case when lower(coalesce(v_sortorder, '')) = 'asc' then t.adminexpensepaymentid
+                                                    else -t.adminexpensepaymentid end) as rn,
+                   count(*) over () as totalcount
+            from adminexpensepaymentstracking t
+            left join accountmaster a on a.accountid = t.snaaccountid
+            left join payeemaster p on p.payeeid = t.payeeid
+            left join usermaster um on um.userid = coalesce(t.updatedby, t.userid)
+            left join lateral lms_r24_lastq(lms_r24_adminmodules(), t.adminexpensepaymentid, 0) q on true
+            where (coalesce(v_debitaccountnumber, '') = '' or a.accountnumber = v_debitaccountnumber)
+              and (coalesce(v_creditaccountnumber, '') = '' or p.accountnumber = v_creditaccountnumber)
+              and (lms_rpt_date(v_fromdate) is null or t.createddate::date >= lms_rpt_date(v_fromdate))
+              and (lms_rpt_date(v_todate) is null or t.createddate::date <= lms_rpt_date(v_todate))
+              and (coalesce(v_status, '') in ('', 'null', 'All', 'ALL') or t.status ilike v_status or t.postingstatus ilike v_status
+                   or q.transactionstatus ilike v_status or lms_rpt_qstatus(q.status) ilike v_status)) r
+        where lms_r24_onpage(r.rn, v_pageno, v_pagesize)
+        order by r.rn;
+end $$;
+
+-- A payment's deductions (TDS, IT, GST, security deposit) by its type: 1 (or PROJECT) a project
+-- payment, 2 (AEOIEC) an A & OE / IEC payment, 3 (ADMIN) an admin-expense payment.
+create or replace function lms_r24_taxes(p_type int, p_id int)
+returns table (id int, debitaccountnumber text, creditaccountnumber text, debitaccountname text, creditaccountname text,
+               amount numeric, comments text, refno text, status text, tds numeric, it numeric, cgst numeric, sgst numeric,
+               igst numeric, secdep numeric, sturcturetypename text)
+language sql stable as $$
+    select p.paymentstrackingid, da.accountnumber, coalesce(ca.accountnumber, p.creditaccountnumber), da.accountname,
+           coalesce(ca.accountname, p.addhoqcrditacname), p.amount, p.comments::text, p.refnumber::text, p.status::text,
+           p.tds, p.it, p.cgst, p.sgst, p.igst, p.secdep, 'Payment'::text
+    from paymentstracking p
+    left join accountmaster da on da.accountid = p.debitaccountid
+    left join accountmaster ca on ca.accountid = p.creditaccountid
+    where p_type = 1 and p.paymentstrackingid = p_id
+    union all
+    select t.aeoandiecpaymentid, a.accountnumber, p.accountnumber, a.accountname, p.payeename, t.amount, t.remark::text,
+           (lms_r24_lastq(lms_r24_aeomodules(), t.aeoandiecpaymentid, 0)).refno::text, t.status::text,
+           t.tds, t.it, t.cgst, t.sgst, t.igst, t.secdep, lms_ulbpay_configname(t.configtype)
+    from aeoandiecpaymentstracking t
+    left join accountmaster a on a.accountid = t.ulbaccountid
+    left join aeoandiecpayeemaster p on p.payeeid = t.configid
+    where p_type = 2 and t.aeoandiecpaymentid = p_id
+    union all
+    select t.adminexpensepaymentid, a.accountnumber, p.accountnumber, a.accountname, p.payeename, t.amount, t.remark::text,
+           (lms_r24_lastq(lms_r24_adminmodules(), t.adminexpensepaymentid, 0)).refno::text, t.status::text,
+           t.tds, t.it, t.cgst, t.sgst, t.igst, t.secdep, 'Admin Expense'::text
+    from adminexpensepaymentstracking t
+    left join accountmaster a on a.accountid = t.snaaccountid
+    left join payeemaster p on p.payeeid = t.payeeid
+    where p_type = 3 and t.adminexpensepaymentid = p_id
+$$;
+
+-- GetAllAeoAndIecTdsDetailsById, GetAdmExpTdsDetailsById, GetPaymentTaxDetailsbyPaymentIdAndType.
+create or replace function getaoeniectdsbyid(v_aeoandiecpaymentid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for select * from lms_r24_taxes(2, v_aeoandiecpaymentid);
+end $$;
+
+create or replace function getadmexpstdsbyid(v_adminexpensepaymentid int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for select * from lms_r24_taxes(3, v_adminexpensepaymentid);
+end $$;
+
+create or replace function getpaymentstaxdetailsbyidandtype(v_paymentid int, v_paymenttype text, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for select * from lms_r24_taxes(lms_rpt_paytype(v_paymenttype), v_paymentid);
+end $$;
+
+-- The bank's status of a payment's latest queue row (p_istds 1: its TDS), or of one queue row of the module.
+create or replace function getaeoandiectransactionstatusbypaymenttrackingid(p_paymenttrackingid int, p_istds int,
+    p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select coalesce(q.transactionstatus, '') as transactionstatus, q.status
+        from lms_r24_lastq(lms_r24_aeomodules(), p_paymenttrackingid, p_istds) q where q.transactionqueueid is not null;
+end $$;
+
+create or replace function getadminexpensetransactionstatusbypaymenttrackingid(p_paymenttrackingid int, p_istds int,
+    p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select coalesce(q.transactionstatus, '') as transactionstatus, q.status
+        from lms_r24_lastq(lms_r24_adminmodules(), p_paymenttrackingid, p_istds) q where q.transactionqueueid is not null;
+end $$;
+
+create or replace function getaeoandiectransactionstatusbypaymenttransid(p_transactionqueueid int, p_istds int,
+    p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select coalesce(q.transactionstatus, '') as transactionstatus, q.status from transactionqueue q
+        where q.transactionqueueid = p_transactionqueueid and lower(q.modulename) = any (lms_r24_aeomodules());
+end $$;
+
+create or replace function getadminexpensetransactionstatusbytransid(p_transactionqueueid int, p_istds int,
+    p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select coalesce(q.transactionstatus, '') as transactionstatus, q.status from transactionqueue q
+        where q.transactionqueueid = p_transactionqueueid and lower(q.modulename) = any (lms_r24_adminmodules());
+end $$;
+
+-- Retry: a failed transfer goes to the bank again under a new reference (lms_pay_ref of
+-- db/60_payments.sql gives one when the queue is read). ADMIN_PAYMENT_RETRY takes the admin-expense
+-- payment (AdminExpenseRetryPosting), AOEIEC_PAYMENT_RETRY one queue row of an A & OE / IEC or
+-- admin-expense payment (the transaction report's retry of such a row).
+create or replace function lms_r24_renew(p_ids bigint[]) returns refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    update transactionqueue set refno = null, tranrefno = null, updateddate = localtimestamp
+     where transactionqueueid = any (p_ids) and status in ('F', 'E');
+    open c for select transactionqueueid, status from transactionqueue where transactionqueueid = any (p_ids);
+    return c;
+end $$;
+
+create or replace function admin_payment_retry(p_transactionid int) returns refcursor language plpgsql as $$
+begin
+    return lms_r24_renew(array(select q.transactionqueueid from transactionqueue q
+                               where lower(q.modulename) = any (lms_r24_adminmodules())
+                                 and q.transparticular in (p_transactionid::text, p_transactionid::text || 'tds')));
+end $$;
+
+create or replace function aoeiec_payment_retry(p_transactionid int) returns refcursor language plpgsql as $$
+begin
+    return lms_r24_renew(array(select q.transactionqueueid from transactionqueue q
+                               where q.transactionqueueid = p_transactionid
+                                 and lower(q.modulename) = any (lms_r24_aeomodules() || lms_r24_adminmodules())));
+end $$;
+
+-- Marks a payment's (or its TDS's) queue rows in one of p_from as p_code (F or S) with the new
+-- reference, and the payment's posting status with them (lms_rpt_mark does this for project payments).
+create or replace function lms_r24_markq(p_modules text[], p_paymentid int, p_newrefno text, p_istds int, p_code text,
+    p_from text[]) returns bigint[] language plpgsql as $$
+declare
+    v_ids bigint[];
+begin
+    with u as (
+        update transactionqueue q
+           set status = p_code, poststatus = case p_code when 'S' then 'Successful' else 'Failed' end,
+               transactionstatus = case p_code when 'S' then 'SUCCESS' else 'FAILED' end,
+               refno = coalesce(nullif(p_newrefno, ''), q.refno),
+               utrno = case when p_code = 'S' then coalesce(nullif(p_newrefno, ''), q.utrno) else q.utrno end,
+               updateddate = localtimestamp
+         where lower(q.modulename) = any (p_modules)
+           and q.transparticular = p_paymentid::text || case when p_istds = 1 then 'tds' else '' end
+           and q.status = any (p_from)
+        returning q.transactionqueueid)
+    select array_agg(transactionqueueid) into v_ids from u;
+    return v_ids;
+end $$;
+
+create or replace function lms_r24_markpayment(p_admin boolean, p_paymentid int, p_newrefno text, p_userid int, p_istds int,
+    p_code text) returns refcursor language plpgsql as $$
+declare
+    c refcursor;
+    v_ids bigint[] := lms_r24_markq(case when p_admin then lms_r24_adminmodules() else lms_r24_aeomodules() end, p_paymentid,
+                                    p_newrefno, p_istds, p_code,
+                                    case p_code when 'S' then array['I', 'P', 'E', 'F'] else array['I', 'P', 'E'] end);
+    v_posting text := case p_code when 'S' then 'Successful' else 'Failed' end;
+begin
+    if v_ids is not null and coalesce(p_istds, 0) = 0 then
+        if p_admin then
+            update adminexpensepaymentstracking set postingstatus = v_posting, updatedby = p_userid, updateddate = localtimestamp
+             where adminexpensepaymentid = p_paymentid;
+        else
+            update aeoandiecpaymentstracking set postingstatus = v_posting, updatedby = p_userid, updateddate = localtimestamp
+             where aeoandiecpaymentid = p_paymentid;
+        end if;
+    end if;
+    open c for select q.transactionqueueid, q.status, q.refno from transactionqueue q where q.transactionqueueid = any (v_ids);
+    return c;
+end $$;
+
+create or replace function updatepaymentsstatusaeoniecmarkedasfail(p_aeoandiecpaymentid int, p_newrefno text, p_userid int,
+    p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    p_cursor := lms_r24_markpayment(false, p_aeoandiecpaymentid, p_newrefno, p_userid, p_istds, 'F');
+end $$;
+
+create or replace function updatepaymentsstatusaeoniecmarkedassuccess(p_aeoandiecpaymentid int, p_newrefno text, p_userid int,
+    p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    p_cursor := lms_r24_markpayment(false, p_aeoandiecpaymentid, p_newrefno, p_userid, p_istds, 'S');
+end $$;
+
+create or replace function updatepaymentsstatusadminexpensemarkedasfail(p_adminexpensepaymenttrackingid int, p_newrefno text,
+    p_userid int, p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    p_cursor := lms_r24_markpayment(true, p_adminexpensepaymenttrackingid, p_newrefno, p_userid, p_istds, 'F');
+end $$;
+
+create or replace function updatepaymentsstatusadminexpensemarkedassuccess(p_adminexpensepaymenttrackingid int, p_newrefno text,
+    p_userid int, p_istds int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    p_cursor := lms_r24_markpayment(true, p_adminexpensepaymenttrackingid, p_newrefno, p_userid, p_istds, 'S');
+end $$;
+
+-- GetAllAdjustmentPaymentTransactionReports: the transfers that an adjustment file (api/AdjustmentPaymentApi,
+-- paymentadjustment: oldutr, newutr, status, remark, paymenttype 1/2/3 of db/62_payments_ulb.sql) names by
+-- their UTR, with the new UTR and the adjustment's status and remark; filtered by the (encrypted)
+-- accounts, dates, status, module, reference and payment type, one page.
+create or replace function adjustmenttransactionreportslist(v_userid int, v_debitaccountnumber text, v_creditaccountnumber text,
+    v_fromdate text, v_todate text, v_status text, v_sortorder text, v_pageno int, v_pagesize int, v_reporttype text,
+    v_referencenumber text, v_paymenttype text, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select * from (
+            select q.transactionqueueid, q.debitacctno, q.creditacctno, q.debitaccname, q.creditaccname, q.txnamount, q.refno,
+                   a.newutr as newutrnumber, coalesce(q.utrno, q.tranrefno, '') as utrnum,
+                   coalesce(a.updateddate, a.createddate) as laststatusdate, lms_rpt_qstatus(q.status) as status,
+                   coalesce(a.status, '') as paymentstatus, coalesce(a.remark, '') as reversalremark,
+                   case lms_rpt_paytype(a.paymenttype::text) when 1 then 'PROJECT' when 2 then 'AEOIEC' when 3 then 'ADMIN'
+                        else coalesce(a.paymenttype::text, '') end as paymenttype,
+                   row_number() over (order by case when lower(coalesce(v_sortorder, '')) = 'asc' then a.id else -a.id end) as rn,
+                   count(*) over () as totalcount
+            from paymentadjustment a
+            join transactionqueue q on a.oldutr in (q.utrno, q.tranrefno)
+            where (coalesce(v_debitaccountnumber, '') = '' or v_debitaccountnumber in (q.debitacctno, lms_encrypt(q.debitacctno)))
+              and (coalesce(v_creditaccountnumber, '') = '' or v_creditaccountnumber in (q.creditacctno, lms_encrypt(q.creditacctno)))
+              and (lms_rpt_date(v_fromdate) is null or a.createddate::date >= lms_rpt_date(v_fromdate))
+              and (lms_rpt_date(v_todate) is null or a.createddate::date <= lms_rpt_date(v_todate))
+              and (coalesce(v_status, '') in ('', 'null', 'All', 'ALL') or a.status ilike v_status or lms_rpt_qstatus(q.status) ilike v_status)
+              and (coalesce(v_reporttype, '') in ('', 'null', 'All', 'ALL') or lms_rpt_module(q.modulename) = v_reporttype)
+              and (coalesce(v_referencenumber, '') in ('', 'null') or v_referencenumber in (q.refno, q.utrno, q.tranrefno, a.newutr))
+              and (coalesce(v_paymenttype, '') in ('', 'null', 'All', 'ALL')
+                   or lms_rpt_paytype(v_paymenttype) = lms_rpt_paytype(a.paymenttype::text))) r
+        where lms_r24_onpage(r.rn, v_pageno, v_pagesize)
+        order by r.rn;
+end $$;
+
+-- fnGetAccountAuditHistory: the field changes of one account (0: all), by day and action, one page.
+create or replace function udpgetaccountaudithistory(v_accountid int, v_userloginid int, v_pageno int, v_pagesize int,
+    v_createddate date, v_action int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select * from (
+            select coalesce(a.accountname, '') as accountname, h.fieldname, h.oldvalue, h.newvalue, h.action, h.createddate,
+                   coalesce(m.firstname, '') as modifiedby,
+                   row_number() over (order by h.createddate desc, h.id desc) as rn, count(*) over () as totalcount
+            from accountaudithistory h
+            left join accountmaster a on a.accountid = h.accountid
+            left join usermaster m on m.userid = h.createdby
+            where (coalesce(v_accountid, 0) = 0 or h.accountid = v_accountid)
+              and (v_createddate is null or h.createddate::date = v_createddate)
+              and (v_action is null or h.action = v_action)) r
+        where lms_r24_onpage(r.rn, v_pageno, v_pagesize)
+        order by r.rn;
 end $$;

@@ -210,5 +210,215 @@ namespace LMSBankApi.Tests
             Assert.NotEqual("OLD" + Run, (string)row["refno"]);
             Assert.Equal(1, Convert.ToInt32(row["poststep"]));
         }
+
+        // ---- The ULB (A & OE / IEC) and admin-expense payments: their reports, status, retry and marks ----
+        static void Stages(int module, int customer, string checker)
+        {
+            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", checker }.Select((name, i) => new
+            {
+                workFlowModuleId = module, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
+                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
+                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = customer
+            }).ToArray()));
+        }
+
+        /// <summary>An A &amp; OE payment (CGST 1.5) of a new ULB from an account numbered debit to a new AOE/IEC payee of another bank, approved and so queued; answers the ULB and the payment.</summary>
+        static Tuple<int, int> UlbPayment(string debit)
+        {
+            UserDb.Scalar("insert into customermaster (custpkid, customername, status, reviewstatus, isdelete) " +
+                          "values (3707, 'Urban Development Department', 1, 2, 0) on conflict do nothing returning custpkid");
+            Stages(25, 3707, "ULB Checker");
+            int ulb = Convert.ToInt32(UserDb.Scalar("insert into ulbmaster (ulbid, ulbname, status) values (:p0, :p1, 1) returning id", "R" + Run + debit.Length, "Report ULB " + Run + " " + debit.Length));
+            UserDb.Scalar("insert into ulblimitdetail (sanctionid, ulbid, financialyear, sanctionamount, allocatedlimit, balancelimit, ulbaandoelimit, ulbieclimit, status, reviewstatus, createdby) " +
+                          "values (1, :p0, '2026-2027', 150, 150, 150, 100, 50, 1, 1, 1) returning id", ulb);
+            int account = Convert.ToInt32(UserDb.Scalar(
+                "insert into accountmaster (accountname, accountnumber, accounttype, ulbid, branchid, bankname, accountstatus, reviewstatus) " +
+                "values (:p0, :p1, 'Current', :p2, 1, 'LMS Bank', 1, 1) returning accountid", Enc.Encrypt("Report ULB Account " + Run), Enc.Encrypt(debit), ulb));
+            int payee = (int)Api.Post("/api/AOEandIECPayeeApi/AddEditAEOandIECPayee?MMID=", new
+            {
+                PayeeId = 0, PayeeTitle = "Mr", PayeeName = "Report Payee " + Run, PayeeType = "A & OE", MobileNumber = "9876543210",
+                EmailId = "payee@example.org", Address = "Main Road 1", BankName = "ABCD Bank", AccountNumber = "85" + Run + debit.Length % 10, IFSCCode = "ABCD0001001",
+                AadharNumber = "123412341234", PAN = "ABCDE1234F", TAN = "", GSTIN = "", PayeeStatus = "1", ReviewStatus = 1, userId = Api.Field("1"),
+                JobCardNumber = "JC" + Run, WardId = "3", Status = 0, OtherPayeeType = "Vendor", FatherName = "Father", AccountType = "Single"
+            })["PayeeId"];
+            Func<string, object> body = action => new
+            {
+                UserId = Api.Field("1"), Action = action, ULBAccountId = account.ToString(), PayeeConfigType = "1", PayeeConfigId = payee.ToString(),
+                Amount = 30, CGST = 1.5, Remark = "Report ULB payment " + Run, ulbId = ulb, ulbChildId = 0, PageNo = 1, PageSize = 50
+            };
+            int id = (int)Api.Post("/api/PaymentULBApi/getULBPayments", body("add"))["payments"].Single()["PaymentULBId"];
+            Assert.Equal("Approved", (string)Api.Post("/api/PaymentULBApi/ApproveReject?userId=" + E("1") + "&selectedIds=" + id + "&approveReject=A", body("ApproveReject")).Single()["Status"]);
+            return Tuple.Create(ulb, id);
+        }
+
+        static System.Data.DataRow Queue(string module, int id)
+        {
+            return UserDb.Row("select transactionqueueid, status, refno, transactionstatus from transactionqueue where modulename = :p0 and transparticular = :p1", module, id.ToString());
+        }
+
+        [Fact]
+        public void UlbPaymentReport_ListsTheApprovedPayment_AndItsRetryPostsItToTheBank()
+        {
+            var made = UlbPayment("100000000001");
+            int id = made.Item2;
+            string list = Rep + "GetAllAeoAndIecPaymentsReports?userId=" + E("1") + "&ulb=" + made.Item1 + "&debitAccountNumber=&creditAccountNumber=85" + Run + "2" +
+                          "&fromDate=&toDate=&sortOrder=desc&PageNo=1&PageSize=10&isAdjustMent=0&status=";
+            var row = Api.Get(list).Single();
+            Assert.Equal(id, (int)row["PaymentId"]);
+            Assert.Equal("100000000001", (string)row["DebitAccountNumber"]);
+            Assert.Equal("Report Payee " + Run, (string)row["CreditAccountName"]);
+            Assert.Equal("Report ULB " + Run + " 12", (string)row["UlbName"]);
+            Assert.Equal("Approved", (string)row["Status"]);
+            Assert.Equal(30, (double)row["Amount"]);
+            Assert.Empty(Api.Get(list + "Rejected"));
+            Assert.Equal(1.5, (double)Api.Get(Rep + "GetAllAeoAndIecTdsDetailsById?Id=" + E(id.ToString())).Single()["CGST"]);
+            Assert.Equal(1.5, (double)Api.Get(Rep + "GetPaymentTaxDetailsbyPaymentIdAndType?paymentId=" + id + "&type=AEOIEC").Single()["CGST"]);
+
+            // Nothing posted yet: no status to check; the retry sends the NEFT, which waits at the bank
+            // (and is not sent twice) until the status check finds it done.
+            Assert.Equal("", (string)Api.Get(Rep + "AeoAndIecCheckStatusPosting?Id=" + E(id.ToString()) + "&istds=0"));
+            Assert.Equal("Pending", (string)Api.Get(Rep + "AeoAndIecRetryPosting?Id=" + E(id.ToString()) + "&istds=0"));
+            Assert.Equal("P", (string)Queue("AOE and IEC Payments", id)["status"]);
+            Assert.Equal("", (string)Api.Get(Rep + "AeoAndIecRetryPosting?Id=" + E(id.ToString()) + "&istds=0"));
+            Assert.Equal("Successful", (string)Api.Get(Rep + "AeoAndIecCheckStatusPosting?Id=" + E(id.ToString()) + "&istds=0"));
+            var q = Queue("AOE and IEC Payments", id);
+            Assert.Equal("S", (string)q["status"]);
+            string bank = (string)Queue("AOE and IEC Payments", id)["transactionstatus"];
+            Assert.False(string.IsNullOrEmpty(bank));
+            Assert.Equal(bank, (string)Api.Get(Rep + "GetAeoAndIecTransactionStatus?Id=" + E(id.ToString()) + "&istds=0"));
+            string tq = q["transactionqueueid"].ToString();
+            Assert.Equal(bank, (string)Api.Get(Rep + "GetTransactionReportTransactionStatus?Id=" + E(tq) + "&istds=0&module=" + Uri.EscapeDataString("AANDOE And IEC")));
+            Assert.Equal("Successful", (string)Api.Get(Rep + "GetTransactionReportCheckStatusPosting?Id=" + E(tq) + "&istds=0&module=" + Uri.EscapeDataString("AANDOE And IEC")));
+            Assert.Equal((string)q["refno"], (string)Api.Get(list + "Success").Single()["RefNo"]);
+
+            // A transfer the bank has made is not marked failed.
+            Assert.Equal("", (string)Api.Get(Rep + "AeoAndIecMarkedAsFail?paymentId=" + E(id.ToString()) + "&newRefNo=X" + Run + "&userId=" + E("1") + "&istds=0"));
+            Assert.Equal("S", (string)Queue("AOE and IEC Payments", id)["status"]);
+        }
+
+        [Fact]
+        public void AdminPaymentRefusedByTheBank_IsRetriedUnderANewReference_ThenMarkedFailedOrSuccessful()
+        {
+            Stages(27, 0, "Admin Checker");
+            string sna = "86" + Run;
+            int account = Convert.ToInt32(UserDb.Scalar(
+                "insert into accountmaster (accountname, accountnumber, accounttype, branchid, bankname, accountstatus, reviewstatus, sna) " +
+                "values (:p0, :p1, 'Current', 2, 'LMS Bank', 1, 1, '1') returning accountid", Enc.Encrypt("Report SNA " + Run), Enc.Encrypt(sna)));
+            int payee = (int)Api.Post("/api/PayeeMasterApi/AddEditPayee", new
+            {
+                PayeeId = 0, PayeeTitle = "Mr", PayeeName = "Report Admin Payee " + Run, PayeeType = "Vendor", MobileNumber = "9876543210", EmailId = "payee@example.org",
+                Address = "Main Road 1", BankName = "LMS Bank", AccountNumber = "87" + Run, IFSCCode = "LMSB0000002", AadharNumber = "123412341234",
+                PAN = "ABCDE1234F", TAN = "", GSTIN = "", PayeeStatus = "1", ReviewStatus = 1, userId = Api.Field("1"), JobCardNumber = "JC" + Run,
+                WardId = "3", Status = 0, OtherPayeeType = "Vendor", FatherName = "Father", AccountType = "Single"
+            })["PayeeId"];
+            Func<string, object> body = action => new
+            {
+                UserId = Api.Field("1"), Action = action, SNAAccountId = account.ToString(), PayeeId = payee, Amount = 20, IGST = 2.25,
+                Remark = "Report admin " + Run, PageNo = 1, PageSize = 50
+            };
+            int id = (int)Api.Post("/api/AdminExpensePaymentApi/GetAdminExpensePayments", body("add"))["payments"].Single()["AdminExpensePaymentId"];
+            Api.Post("/api/AdminExpensePaymentApi/ApproveReject?userId=" + E("1") + "&selectedIds=" + id + "&approveReject=A", body("ApproveReject"));
+
+            string list = Rep + "GetAllAdminPaymentsReports?userId=" + E("1") + "&ulb=0&debitAccountNumber=" + sna + "&creditAccountNumber=" +
+                          "&fromDate=&toDate=&status=&sortOrder=desc&PageNo=1&PageSize=10&isAdjustMent=0";
+            var row = Api.Get(list).Single();
+            Assert.Equal(id, (int)row["PaymentId"]);
+            Assert.Equal("Report Admin Payee " + Run, (string)row["CreditAccountName"]);
+            Assert.Equal("Approved", (string)row["Status"]);
+            Assert.Equal(2.25, (double)Api.Get(Rep + "GetAdmExpTdsDetailsById?Id=" + E(id.ToString())).Single()["IGST"]);
+
+            // The bank knows no such debit account: the transfer fails, and each retry sends it under a new reference.
+            Assert.Equal("Failed", (string)Api.Get(Rep + "AdminExpenseRetryPosting?Id=" + E(id.ToString()) + "&istds=0"));
+            var q = Queue("Monitoring and Supervision Payments", id);
+            string first = (string)q["refno"], tq = q["transactionqueueid"].ToString();
+            Assert.Equal("F", (string)q["status"]);
+            System.Threading.Thread.Sleep(1100);  // the queue's references are made to the second
+            Assert.Equal("Failed", (string)Api.Get(Rep + "AdminExpenseRetryPosting?Id=" + E(id.ToString()) + "&istds=0"));
+            string second = (string)Queue("Monitoring and Supervision Payments", id)["refno"];
+            Assert.NotEqual(first, second);
+            System.Threading.Thread.Sleep(1100);
+            Assert.Equal("Failed", (string)Api.Get(Rep + "GetTransactionReportRetryPosting?Id=" + E(tq) + "&istds=0&module=" + Uri.EscapeDataString("Montoring And Supervision Expense")));
+            Assert.NotEqual(second, (string)Queue("Monitoring and Supervision Payments", id)["refno"]);
+            Assert.Equal("", (string)Api.Get(Rep + "AdminExpenseCheckStatusPosting?Id=" + E(id.ToString()) + "&istds=0"));
+            string reason = (string)Api.Get(Rep + "GetAdminExpenseTransactionStatus?Id=" + E(id.ToString()) + "&istds=0");
+            Assert.StartsWith("Debit account " + sna + " does not exist", reason);
+            Assert.Equal(reason, (string)Api.Get(Rep + "GetTransactionReportTransactionStatus?Id=" + E(tq) + "&istds=0&module=" + Uri.EscapeDataString("Montoring And Supervision Expense")));
+
+            // A failed transfer is not marked failed again; paid outside, it is marked successful with the bank's UTR, once.
+            Func<string, string, string> mark = (action, reference) => (string)Api.Get(Rep + action + "?paymentId=" + E(id.ToString()) + "&newRefNo=" + reference +
+                                                                                         "&userId=" + E("1") + "&istds=0&reportType=ADMIN");
+            Assert.Equal("", mark("AdminExpenseMarkedAsFail", "F" + Run));
+            Assert.Equal("Successful", mark("AdminExpenseMarkedAsSuccess", "UTRA" + Run));
+            Assert.Equal("", mark("MarkedAsSuccess", "UTRB" + Run));
+            Assert.Equal("", mark("MarkedAsFail", "F" + Run));
+            Assert.Equal("S", (string)Queue("Monitoring and Supervision Payments", id)["status"]);
+            row = Api.Get(list.Replace("&status=", "&status=Successful")).Single();
+            Assert.Equal("UTRA" + Run, (string)row["UtrNo"]);
+            Assert.Equal("UTRA" + Run, (string)row["RefNo"]);
+        }
+
+        [Fact]
+        public void UlbPaymentMarks_APendingTransferFailedThenSuccessful()
+        {
+            int id = UlbPayment("88" + Run).Item2;
+            UserDb.Scalar("update transactionqueue set status = 'P', refno = :p0 where modulename = 'AOE and IEC Payments' and transparticular = :p1 returning 1", "PEND" + Run, id.ToString());
+            Func<string, string, string> mark = (action, reference) => (string)Api.Get(Rep + action + "?paymentId=" + E(id.ToString()) + "&newRefNo=" + reference +
+                                                                                         "&userId=" + E("1") + "&istds=0&reportType=AEOIEC");
+            Assert.Equal("Failed", mark("MarkedAsFail", "NEWF" + Run));
+            Assert.Equal("F", (string)Queue("AOE and IEC Payments", id)["status"]);
+            Assert.Equal("Failed", (string)UserDb.Scalar("select postingstatus from aeoandiecpaymentstracking where aeoandiecpaymentid = :p0", id));
+            Assert.Equal("", mark("AeoAndIecMarkedAsFail", "NEWF2" + Run));
+            Assert.Equal("Successful", mark("AeoAndIecMarkedAsSuccess", "UTRU" + Run));
+            Assert.Equal("UTRU" + Run, (string)Queue("AOE and IEC Payments", id)["refno"]);
+            Assert.Equal("Successful", (string)UserDb.Scalar("select postingstatus from aeoandiecpaymentstracking where aeoandiecpaymentid = :p0", id));
+        }
+
+        [Fact]
+        public void AccountAuditHistory_ListsTheAccountsAddAndItsEditedFields()
+        {
+            const string Acc = "/api/AccountMasterApi/";
+            string number = "9" + Run + "7", name = "Audit Fund " + Run;
+            Func<string, string, JToken> save = (id, accountName) => Api.Post(Acc + "AddEditAccount", new
+            {
+                AccountId = id, AccountName = accountName, AccountNumber = number, AccountType = "SavingAccount", BranchName = "1", AccountStatus = "1",
+                ContactPerson = "Ravi Kumar", MobileNumber = "9876543210", EmailId = "ravi@example.com", MIVIVOAccountType = "SNA", CurrencyCode = "INR", userId = Api.Field("1")
+            });
+            string account = (string)save("0", name)["AccountId"];
+            Api.Get(Acc + "BulkAuthorize?UserId=" + E("1") + "&accountId=" + E(account) + "&ReviewStatus=" + E("1") + "&Status=" + E("1"));
+            save(account, name + " B");
+
+            Func<string, JToken> audit = action => Api.Get(Rep + "fnGetAccountAuditHistory?AccountId=" + E(account) + "&loginUserId=" + E("1") +
+                                                          "&createdDate=" + DateTime.Today.ToString("yyyy-MM-dd") + "&pageNo=1&pageSize=100&actionName=" + action);
+            var added = audit("Add");
+            Assert.Contains(added, r => (string)r["fieldValue"] == "accountnumber" && (string)r["newValue"] == number);
+            Assert.All(added, r => Assert.Equal(name, (string)r["AccountName"]));
+            var edit = audit("Edit").Single();
+            Assert.Equal("accountname", (string)edit["fieldValue"]);
+            Assert.Equal(name, (string)edit["oldValue"]);
+            Assert.Equal(name + " B", (string)edit["newValue"]);
+            Assert.Equal(added.Count() + 1, audit("").Count());
+            Assert.Empty(audit("Delete"));
+        }
+
+        [Fact]
+        public void ReportDownloads_ServeTheExportServicesFileFromTheReportFolder_AndNothingElse()
+        {
+            string folder = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../App_Data/reports"));
+            System.IO.Directory.CreateDirectory(folder);
+            string name = "Report_" + Run + ".xlsx";
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(folder, name), new byte[] { 80, 75, 3, 4, 7 });
+            foreach (var route in new[] { "GetDownloadSweepReportFile", "GetDownloadTransactionReportFile", "GetDownloadAdjustmentTransactionReportFile",
+                                          "GetDownloadAOEANDIECReportFile", "GetDownloadAdminReportFile", "GetDownloadProjectReportFile" })
+            {
+                Func<string, System.Net.Http.HttpResponseMessage> get = file => Api.Send(System.Net.Http.HttpMethod.Get,
+                    Rep + route + "?UserId=" + E("1") + "&FileName=" + Uri.EscapeDataString(file), Api.AdminToken);
+                var answer = get(name);
+                Assert.Equal(System.Net.HttpStatusCode.OK, answer.StatusCode);
+                Assert.Equal(new byte[] { 80, 75, 3, 4, 7 }, answer.Content.ReadAsByteArrayAsync().Result);
+                Assert.Equal(name, answer.Content.Headers.ContentDisposition.FileName);
+                Assert.Equal(System.Net.HttpStatusCode.NotFound, get("Missing_" + name).StatusCode);
+                Assert.Equal(System.Net.HttpStatusCode.NotFound, get("../../Web.config").StatusCode);
+            }
+        }
     }
 }
