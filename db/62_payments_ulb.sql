@@ -649,3 +649,109 @@ begin
                                   where f.iscurrentfy = 1 and b.status = 1 and b.isdelete = 0)
                     then 'Budget is available' else 'Budget is not configured for the current financial year' end as "message";
 end $$;
+
+-- =============================================================================================
+-- cashbook upload and LGD codes
+-- The cashbook file (api/PaymentCashbookApi: PostFile, GetAndInsertImportFileData, then
+-- UploadHolidayFromService with the rows that the page read from the file): UDPUploadCashbook
+-- makes one executed cashbook entry of each row. The LGD loads of the Mivivo class
+-- (Models/PaymentULBModel.cs, through clsDatabase) store MIVIVO's state, district, block and
+-- panchayat codes in the LGD tables of the customers' and beneficiaries' areas, as UpdateLGDCode does.
+-- =============================================================================================
+alter table cashbooktracking add column if not exists parentaccounttype varchar(50);
+alter table cashbooktracking add column if not exists particular        varchar(500);
+alter table cashbooktracking add column if not exists paymentdate       date;
+alter table cashbooktracking add column if not exists paymentmode       varchar(50);
+
+-- The rows the caller checked (every field given, the date dd-MM-yyyy) become cashbook entries of
+-- their parent account, executed on the row's date, the head account as the credit side. A row is
+-- skipped when its parent account is not an active account of the user's customer (a bank user:
+-- any customer's), its amount is no number above 0, its type is neither debit nor credit, or its
+-- transaction ID is in that account's cashbook already. Answers the count of entries made as msg.
+create or replace function udpuploadcashbook(v_uploadcadhbook text, v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    r record;
+    v_n int := 0;
+    v_account int;
+    v_customer int;
+    v_drcr text;
+    v_amount numeric;
+begin
+    for r in
+        select btrim(x.parentacno) as parentacno, btrim(x.parentactype) as parentactype, btrim(x.headacno) as headacno,
+               btrim(x.particular) as particular, btrim(x.transactionid) as transactionid,
+               btrim(x.paymentdate) as paymentdate, btrim(x.paymentmode) as paymentmode,
+               upper(btrim(x.paymenttype)) as paymenttype, btrim(x.remarks) as remarks, btrim(x.amount) as amount
+        from xmltable('/UploadCashbook/Rows' passing xmlparse(document v_uploadcadhbook)
+                      columns parentacno text path 'PARENTACNO', parentactype text path 'PARENTACTYPE',
+                              headacno text path 'HEADACNO', particular text path 'PARTICULAR',
+                              transactionid text path 'TRANSACTIONID', paymentdate text path 'PAYMENTDATE',
+                              paymentmode text path 'PAYMENTMODE', paymenttype text path 'PAYMENTTYPE',
+                              remarks text path 'REMARKS', amount text path 'AMOUNT') x
+    loop
+        select a."AccountId", a.customerid into v_account, v_customer
+          from lms_pay_accounts(lms45_usercustomer(v_userid)) a
+         where a."AccountNumber" = lms_encrypt(r.parentacno)
+         limit 1;
+        v_drcr := case when r.paymenttype in ('DR', 'DEBIT') then 'Dr' when r.paymenttype in ('CR', 'CREDIT') then 'Cr' end;
+        v_amount := case when r.amount ~ '^[0-9]+(\.[0-9]+)?$' then r.amount::numeric end;
+        continue when v_account is null or v_drcr is null or coalesce(v_amount, 0) <= 0
+                   or exists (select 1 from cashbooktracking t
+                               where t.debitaccountid = v_account and t.transactionid = r.transactionid);
+        insert into cashbooktracking (drcr, debitaccountid, creditaccountid, creditaccountnumber, amount, comments,
+               userid, customerid, isexecuted, status, transactionid, revieweddate, parentaccounttype, particular,
+               paymentdate, paymentmode)
+        values (v_drcr, v_account,
+               (select h.accountid from accountmaster h where h.accountnumber = lms_encrypt(r.headacno) order by h.accountid limit 1),
+               lms_encrypt(r.headacno), v_amount, r.remarks, v_userid, v_customer, 1, 'Uploaded', r.transactionid,
+               to_date(r.paymentdate, 'DD-MM-YYYY'), r.parentactype, r.particular, to_date(r.paymentdate, 'DD-MM-YYYY'),
+               r.paymentmode);
+        v_n := v_n + 1;
+    end loop;
+    open v_cursor for select v_n as "msg";
+end $$;
+
+-- MIVIVO's LGD lists, one XML document each (<rows><StateLGD>...</rows> and so on), upserted by code
+-- through the functions of UpdateLGDCode (db/52_beneficiaries.sql). Each answers the count stored.
+create or replace function udpstatelgdcode(p_xmldata text, p_cursor inout refcursor) language plpgsql as $$
+declare
+    v_n int;
+begin
+    select count(updatestatelgd(x.code, x.name)) into v_n
+      from xmltable('/rows/StateLGD' passing xmlparse(document p_xmldata)
+                    columns name text path 'StateName', code text path 'StateLGDCode') x;
+    open p_cursor for select v_n as "Count";
+end $$;
+
+create or replace function udpdistrictlgdcode(p_xmldata text, p_cursor inout refcursor) language plpgsql as $$
+declare
+    v_n int;
+begin
+    select count(updatedistrictlgd(x.state, x.code, x.name)) into v_n
+      from xmltable('/rows/DistrictLGD' passing xmlparse(document p_xmldata)
+                    columns name text path 'DistrictName', code text path 'DistrictLGDcode', state text path 'StateLGDCode') x;
+    open p_cursor for select v_n as "Count";
+end $$;
+
+create or replace function udpblocklgdcode(p_xmldata text, p_cursor inout refcursor) language plpgsql as $$
+declare
+    v_n int;
+begin
+    select count(updateblocklgd(x.state, x.district, x.code, x.name)) into v_n
+      from xmltable('/rows/BlockLGD' passing xmlparse(document p_xmldata)
+                    columns name text path 'BlockName', code text path 'BlockLGDcode', state text path 'StateLGDCode',
+                            district text path 'DistrictLGDcode') x;
+    open p_cursor for select v_n as "Count";
+end $$;
+
+create or replace function udppanchayatlgdcode(p_xmldata text, p_cursor inout refcursor) language plpgsql as $$
+declare
+    v_n int;
+begin
+    select count(updatepanchayatlgd(x.state, x.district, x.block, x.code, x.name)) into v_n
+      from xmltable('/rows/PanchayatLGD' passing xmlparse(document p_xmldata)
+                    columns name text path 'PanchayatName', code text path 'PanchayatLGDCode', block text path 'BlockLGDcode',
+                            state text path 'StateLGDCode', district text path 'DistrictLGDcode') x;
+    open p_cursor for select v_n as "Count";
+end $$;
