@@ -154,14 +154,16 @@ begin
         from transactionqueue q where q.transactionqueueid = p_transactionqueueid;
 end $$;
 
--- GetTransactionStatusSweep: the bank's status of a sweep's queue row (the sweep's id is its queue row's, as in db/60_payments.sql).
+-- GetTransactionStatusSweep: the bank's status of a sweep transfer (the sweep report's id, sweeptracking's),
+-- from its latest queue row: the account-link sweeps queue it as transparticular 'CLMS<id>'.
 create or replace function gettransactionstatusbysweepid(p_sweepid int, p_cursor inout refcursor)
 language plpgsql as $$
 begin
     open p_cursor for
         select coalesce(q.transactionstatus, '') as transactionstatus, q.status
         from transactionqueue q
-        where lower(q.modulename) in ('sweep', 'sweep tds', 'schemesweep') and q.transactionqueueid = p_sweepid;
+        where lower(q.modulename) in ('account link sweep', 'account link reversesweep') and q.transparticular = 'CLMS' || p_sweepid
+        order by q.transactionqueueid desc limit 1;
 end $$;
 
 -- GetULBIDsWithTechnicalError: the names of the ULBs with a payment whose posting ended in a technical error.
@@ -513,13 +515,15 @@ begin
 end $$;
 
 -- isUlbTransactionPending: 'Found' when another transfer from the same account waits at the bank
--- or ended in a posting error, else 'Not Found'.
+-- or ended in a posting error, else 'Not Found'. v_id is the sweep's (RetryPostingSweep), whose own
+-- queue rows are 'CLMS<id>'.
 create or replace function isulbtransactionpending(v_acc text, v_id int, v_result inout refcursor)
 language plpgsql as $$
 begin
     open v_result for
         select case when exists (select 1 from transactionqueue q where q.debitacctno in (v_acc, lms_encrypt(v_acc)) and q.transactionqueueid <> v_id
-                                   and q.status in ('P', 'E')) then 'Found' else 'Not Found' end as msg;
+                                   and q.transparticular is distinct from 'CLMS' || v_id and q.status in ('P', 'E'))
+                    then 'Found' else 'Not Found' end as msg;
 end $$;
 
 -- =============================================================================================

@@ -178,6 +178,10 @@ namespace LMSBankApi.Tests
             Assert.Equal("Sweep From " + Run, (string)row["DebitAccountName"]);
             Assert.Equal(1200.75, (double)row["Amount"]);
             Assert.Empty(Api.Get(q + "Failed"));
+            Assert.Equal("", (string)Api.Get(Rep + "GetTransactionStatusSweep?Id=" + E(id.ToString())));
+            UserDb.Scalar("insert into transactionqueue (debitacctno, creditacctno, refno, txnamount, transparticular, modulename, status, transactionstatus) " +
+                          "values (:p0, :p1, :p2, 1200.75, :p3, 'Account Link Sweep', 'S', 'SUCCESSFUL') returning 1", from, to, "SW" + Run, "CLMS" + id);
+            Assert.Equal("SUCCESSFUL", (string)Api.Get(Rep + "GetTransactionStatusSweep?Id=" + E(id.ToString())));
 
             var summary = Api.Get(Rep + "GetAllSweepSummaryReports?UserId=" + E("1") + "&pageNo=1&pageSize=100");
             var line = summary.First(r => (string)r["UTRNo"] == "SW" + Run);

@@ -360,8 +360,8 @@ namespace PostingSchedular
         #endregion
 
         /// <summary>
-        /// Loads sweep rows for a status check by sweep id. No decryption is done and TransRef is
-        /// not read, unlike the other status-check loaders.
+        /// Loads sweep rows for a status check by sweep id. No decryption is done, unlike the other
+        /// status-check loaders; TransRef is read as they read it.
         /// </summary>
         public List<FundTransferRequest> getTransactionQueueStatusCheckSweep(int Id)
         {
@@ -401,6 +401,7 @@ namespace PostingSchedular
                 transactionqueueModel.batchId = model["batchId"].ToString();
                 transactionqueueModel.moduleName = "cb";
                 transactionqueueModel.refNumber = model["refNo"].ToString();
+                transactionqueueModel.TransRef = model["TRANSREF"]?.ToString() ?? "";
                 transactionQueue.Add(transactionqueueModel);
             }
 
