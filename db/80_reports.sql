@@ -817,10 +817,11 @@ begin
     p_cursor := lms_r24_markpayment(true, p_adminexpensepaymenttrackingid, p_newrefno, p_userid, p_istds, 'S');
 end $$;
 
--- GetAllAdjustmentPaymentTransactionReports: the transfers that an adjustment file (api/AdjustmentPaymentApi,
--- paymentadjustment: oldutr, newutr, status, remark, paymenttype 1/2/3 of db/62_payments_ulb.sql) names by
--- their UTR, with the new UTR and the adjustment's status and remark; filtered by the (encrypted)
--- accounts, dates, status, module, reference and payment type, one page.
+-- GetAllAdjustmentPaymentTransactionReports: the returned transfers that the adjustment files name
+-- (api/AdjustmentPaymentApi, db/62_payments_ulb.sql: paymentadjustment, a row a transfer with its old
+-- and new UTR, status and remark; paymentadjustmentfile; the return queued once approved as
+-- reversalqueueid), with the transfer's accounts and amount; filtered by the (encrypted) accounts,
+-- dates, status, module, reference and payment type (1/2/3 or PROJECT, AEOIEC, ADMIN), one page.
 create or replace function adjustmenttransactionreportslist(v_userid int, v_debitaccountnumber text, v_creditaccountnumber text,
     v_fromdate text, v_todate text, v_status text, v_sortorder text, v_pageno int, v_pagesize int, v_reporttype text,
     v_referencenumber text, v_paymenttype text, v_cursor inout refcursor)
@@ -829,24 +830,25 @@ begin
     open v_cursor for
         select * from (
             select q.transactionqueueid, q.debitacctno, q.creditacctno, q.debitaccname, q.creditaccname, q.txnamount, q.refno,
-                   a.newutr as newutrnumber, coalesce(q.utrno, q.tranrefno, '') as utrnum,
-                   coalesce(a.updateddate, a.createddate) as laststatusdate, lms_rpt_qstatus(q.status) as status,
-                   coalesce(a.status, '') as paymentstatus, coalesce(a.remark, '') as reversalremark,
-                   case lms_rpt_paytype(a.paymenttype::text) when 1 then 'PROJECT' when 2 then 'AEOIEC' when 3 then 'ADMIN'
-                        else coalesce(a.paymenttype::text, '') end as paymenttype,
+                   a.newutr as newutrnumber, coalesce(q.utrno, q.tranrefno, a.oldutr) as utrnum,
+                   coalesce(rq.createddate, f.updateddate, a.createddate) as laststatusdate, lms_rpt_qstatus(q.status) as status,
+                   a.status as paymentstatus, coalesce(a.remark, '') as reversalremark,
+                   case a.paymenttype when 1 then 'PROJECT' when 2 then 'AEOIEC' when 3 then 'ADMIN' else a.paymenttype::text end
+                       as paymenttype,
                    row_number() over (order by case when lower(coalesce(v_sortorder, '')) = 'asc' then a.id else -a.id end) as rn,
                    count(*) over () as totalcount
             from paymentadjustment a
-            join transactionqueue q on a.oldutr in (q.utrno, q.tranrefno)
+            join transactionqueue q on q.transactionqueueid = a.transactionqueueid
+            left join paymentadjustmentfile f on f.id = a.importid
+            left join transactionqueue rq on rq.transactionqueueid = a.reversalqueueid
             where (coalesce(v_debitaccountnumber, '') = '' or v_debitaccountnumber in (q.debitacctno, lms_encrypt(q.debitacctno)))
               and (coalesce(v_creditaccountnumber, '') = '' or v_creditaccountnumber in (q.creditacctno, lms_encrypt(q.creditacctno)))
               and (lms_rpt_date(v_fromdate) is null or a.createddate::date >= lms_rpt_date(v_fromdate))
               and (lms_rpt_date(v_todate) is null or a.createddate::date <= lms_rpt_date(v_todate))
               and (coalesce(v_status, '') in ('', 'null', 'All', 'ALL') or a.status ilike v_status or lms_rpt_qstatus(q.status) ilike v_status)
               and (coalesce(v_reporttype, '') in ('', 'null', 'All', 'ALL') or lms_rpt_module(q.modulename) = v_reporttype)
-              and (coalesce(v_referencenumber, '') in ('', 'null') or v_referencenumber in (q.refno, q.utrno, q.tranrefno, a.newutr))
-              and (coalesce(v_paymenttype, '') in ('', 'null', 'All', 'ALL')
-                   or lms_rpt_paytype(v_paymenttype) = lms_rpt_paytype(a.paymenttype::text))) r
+              and (coalesce(v_referencenumber, '') in ('', 'null') or v_referencenumber in (q.refno, q.utrno, q.tranrefno, a.oldutr, a.newutr))
+              and (coalesce(v_paymenttype, '') in ('', 'null', 'All', 'ALL') or lms_rpt_paytype(v_paymenttype) = a.paymenttype)) r
         where lms_r24_onpage(r.rn, v_pageno, v_pagesize)
         order by r.rn;
 end $$;
