@@ -296,3 +296,279 @@ create or replace function getexportaoeiecpaymentreportuser(v_userid text, p_cur
 language sql as $$ select lms_rpt_exportsof('AOEIEC', v_userid, p_cursor) $$;
 create or replace function getexportadminreportuser(v_userid text, p_cursor inout refcursor)
 language sql as $$ select lms_rpt_exportsof('ADMIN', v_userid, p_cursor) $$;
+
+-- =============================================================================================
+-- utilisation and budget reports: what was allotted or budgeted against what was paid, by ward,
+-- ULB account, ULB child, scheme head, sub-scheme (head component) and work order, and the
+-- budget of each ULB by financial year (ReportsOrclBAL.6, .7 and .10).
+-- Paid: a project payment (paymentstracking) that the bank posted successfully, and an A & OE /
+-- IEC payment (aeoandiecpaymentstracking) whose queue row (module 'AOE and IEC Payments') the
+-- bank posted successfully. A payment's financial year is that of its date (financialyearmaster,
+-- else April to March). Each list sees the ULBs of the user (lms35_userulbs), sorts by
+-- "column [asc|desc]" (lms35_orderby), pages by page number and size (size 0: all) and gives
+-- each row the count of all rows (totalcount).
+-- =============================================================================================
+create or replace function lms_ut_fy(p_date timestamp) returns text
+language sql stable as $$
+    select coalesce((select f.name::text from financialyearmaster f where p_date::date between f.startdate and f.enddate
+                      order by f.id limit 1),
+                    (extract(year from p_date)::int - case when extract(month from p_date) < 4 then 1 else 0 end)::text || '-' ||
+                    (extract(year from p_date)::int + case when extract(month from p_date) < 4 then 0 else 1 end)::text)
+$$;
+
+-- The year before a financial year named 'YYYY-YYYY'.
+create or replace function lms_ut_prevfy(p_fy text) returns text
+language sql immutable as $$
+    select case when btrim(p_fy) ~ '^\d{4}-\d{4}$'
+                then (left(btrim(p_fy), 4)::int - 1)::text || '-' || left(btrim(p_fy), 4) end
+$$;
+
+-- The account a ULB's limit belongs to when the limit names none: the ULB's own (no child) first.
+create or replace function lms_ut_mainaccount(p_ulbid int) returns int
+language sql stable as $$
+    select a.accountid from accountmaster a where a.ulbid = p_ulbid order by (a.ulbchildid is not null), a.accountid limit 1
+$$;
+
+create or replace function lms_ut_paid()
+returns table (kind text, paymentid int, amount numeric, paiddate timestamp, fy text, accountid int, ulbid int, childid int,
+               schemeid int, subschemeid int, workorderid int)
+language sql stable as $$
+    select 'PROJECT', p.paymentstrackingid, p.amount, p.createddate, lms_ut_fy(p.createddate), p.debitaccountid,
+           coalesce(p.ulbid, w.ulbid, a.ulbid), coalesce(nullif(p.childid, 0), w.ulbchildid, a.ulbchildid),
+           coalesce(p.schemeid, w.schemeid), coalesce(p.subschemeid, w.subschemeid), p.workorderid
+      from paymentstracking p
+      left join workordermaster w on w.workorderid = p.workorderid
+      left join accountmaster a on a.accountid = p.debitaccountid
+     where upper(btrim(coalesce(p.postingstatus, ''))) in ('S', 'SUCCESS', 'SUCCESSFUL')
+    union all
+    select 'AOEIEC', t.aeoandiecpaymentid, t.amount, t.createddate, lms_ut_fy(t.createddate), t.ulbaccountid,
+           coalesce(t.ulbid, a.ulbid), coalesce(nullif(t.childulbid, 0), a.ulbchildid), null, null, null
+      from aeoandiecpaymentstracking t
+      left join accountmaster a on a.accountid = t.ulbaccountid
+     where exists (select 1 from transactionqueue q where q.modulename = 'AOE and IEC Payments'
+                      and q.transparticular = t.aeoandiecpaymentid::text and q.status = 'S')
+$$;
+
+-- Runs one page of a report's rows (p_rows: a query over $1..$n) sorted as asked.
+create or replace function lms_ut_page(p_rows text, p_sort text, p_columns text[], p_default text, p_pageno int, p_pagesize int)
+returns text language sql immutable as $$
+    select format('select r.*, count(*) over () as totalcount from (%s) r order by %s limit %s offset %s',
+                  p_rows, lms35_orderby(p_sort, p_columns, p_default),
+                  case when coalesce(p_pagesize, 0) > 0 then p_pagesize::text else 'all' end,
+                  case when coalesce(p_pagesize, 0) > 0 then (greatest(coalesce(p_pageno, 1), 1) - 1) * p_pagesize else 0 end)
+$$;
+
+-- Wards: what the work orders of each ward were paid (UnUtilization is the code's own "0").
+create or replace function getwardutilizationreport(v_ulb int, v_childulbid int, v_wardname text, v_wardnumber text,
+    v_userid int, v_financialyear text, v_sortorder text, v_pageno int, v_pagesize int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for execute lms_ut_page(
+        'select w.wardid, coalesce(p.fy, nullif(btrim($6), ''''), '''') as financialyear, coalesce(p.paid, 0) as utilization,
+                w.wardname::text as wardname, w.wardnumber::text as wardnumber, m.ulbname::text as ulb, c.name::text as childname
+           from wardmaster w
+           join ulbmaster m on m.id = w.ulbid and m.isdelete = 0
+           left join ulbchild c on c.id = w.childulbid
+           left join (select o.wardid, x.fy, sum(x.amount) as paid from lms_ut_paid() x
+                        join workordermaster o on o.workorderid = x.workorderid
+                       where coalesce(btrim($6), '''') = '''' or x.fy = btrim($6) group by o.wardid, x.fy) p on p.wardid = w.wardid
+          where w.isdelete = 0 and w.ulbid in (select lms35_userulbs($5))
+            and (coalesce($1, 0) = 0 or w.ulbid = $1) and (coalesce($2, 0) = 0 or w.childulbid = $2)
+            and (coalesce(btrim($3), '''') = '''' or w.wardname ilike ''%'' || btrim($3) || ''%'')
+            and (coalesce(btrim($4), '''') = '''' or w.wardnumber ilike ''%'' || btrim($4) || ''%'')',
+        v_sortorder, array['financialyear', 'utilization', 'wardname', 'wardnumber', 'ulb', 'childname'],
+        'ulb, wardnumber, financialyear desc', v_pageno, v_pagesize)
+        using v_ulb, v_childulbid, v_wardname, v_wardnumber, v_userid, v_financialyear;
+end $$;
+
+-- ULB accounts: each account's approved ULB limits of a year (a limit naming no account is the
+-- ULB's main account's) against what was paid from it, in the year and between the dates.
+create or replace function getulbutilizationreport(v_ulb int, v_ulbchildid int, v_accountname text, v_userid int,
+    v_sortorder text, v_pageno int, v_pagesize int, v_fromdate text, v_todate text, v_financialyear text,
+    p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for execute lms_ut_page(
+        'with lim as (select coalesce(l.accountid, lms_ut_mainaccount(l.ulbid)) as accountid, l.financialyear::text as fy,
+                             sum(l.allocatedlimit) as amount
+                        from ulblimitdetail l where l.status = 1 and l.isdelete = 0 group by 1, 2),
+              paid as (select x.accountid, x.fy, sum(x.amount) as amount from lms_ut_paid() x
+                        where (lms_todate($7) is null or x.paiddate::date >= lms_todate($7))
+                          and (lms_todate($8) is null or x.paiddate::date <= lms_todate($8)) group by 1, 2),
+              k as (select accountid, fy from lim union select accountid, fy from paid)
+         select a.accountid, coalesce(k.fy, nullif(btrim($9), ''''), '''') as financialyear,
+                coalesce(pd.amount, 0) as utilization, a.accountname, coalesce(li.amount, 0) as allocatedlimit,
+                coalesce(li.amount, 0) - coalesce(pd.amount, 0) as unutilizedamount,
+                m.ulbname::text as ulb, c.name::text as childname
+           from accountmaster a
+           join ulbmaster m on m.id = a.ulbid and m.isdelete = 0
+           left join ulbchild c on c.id = a.ulbchildid
+           left join k on k.accountid = a.accountid and (coalesce(btrim($9), '''') = '''' or k.fy = btrim($9))
+           left join lim li on li.accountid = a.accountid and li.fy = k.fy
+           left join paid pd on pd.accountid = a.accountid and pd.fy = k.fy
+          where a.ulbid in (select lms35_userulbs($4))
+            and (coalesce($1, 0) = 0 or a.ulbid = $1) and (coalesce($2, 0) = 0 or a.ulbchildid = $2)
+            and (coalesce($3, '''') = '''' or a.accountname = $3)',
+        v_sortorder, array['financialyear', 'utilization', 'allocatedlimit', 'unutilizedamount', 'ulb', 'childname'],
+        'ulb, childname nulls first, accountid, financialyear desc', v_pageno, v_pagesize)
+        using v_ulb, v_ulbchildid, v_accountname, v_userid, v_sortorder, v_pageno, v_fromdate, v_todate, v_financialyear;
+end $$;
+
+-- ULB children (divisions, zones): each child's approved limit against what was paid for it.
+create or replace function getulbchildutilizationreport(v_ulb int, v_ulbchildid int, v_accountname text,
+    v_districtname text, v_userid int, v_sortorder text, v_pageno int, v_pagesize int, v_fromdate text, v_todate text,
+    v_financialyear text, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for execute lms_ut_page(
+        'with paid as (select x.childid, x.fy, sum(x.amount) as amount from lms_ut_paid() x
+                        where x.childid is not null
+                          and (coalesce(btrim($11), '''') = '''' or x.fy = btrim($11))
+                          and (lms_todate($9) is null or x.paiddate::date >= lms_todate($9))
+                          and (lms_todate($10) is null or x.paiddate::date <= lms_todate($10)) group by 1, 2)
+         select c.id as childid, coalesce(pd.fy, nullif(btrim($11), ''''), '''') as financialyear,
+                coalesce(pd.amount, 0) as utilization, ac.accountname, d.districtname::text as districtname,
+                coalesce(cl.childlimit, 0) as allocatedlimit, m.ulbname::text as ulb, c.name::text as childname
+           from ulbchild c
+           join ulbmaster m on m.id = c.ulbid and m.isdelete = 0
+           left join lgddistrictcode d on d.districtlgdcodeid = m.districtid
+           left join ulbchildlimit cl on cl.childid = c.id
+           left join lateral (select a.accountname from accountmaster a where a.ulbchildid = c.id order by a.accountid limit 1) ac on true
+           left join paid pd on pd.childid = c.id
+          where c.isdelete = 0 and c.ulbid in (select lms35_userulbs($5))
+            and (coalesce($1, 0) = 0 or c.ulbid = $1) and (coalesce($2, 0) = 0 or c.id = $2)
+            and (coalesce($3, '''') = '''' or exists (select 1 from accountmaster a where a.ulbchildid = c.id and a.accountname = $3))
+            and (coalesce(btrim($4), '''') = '''' or d.districtname ilike ''%'' || btrim($4) || ''%'')',
+        v_sortorder, array['financialyear', 'utilization', 'districtname', 'allocatedlimit', 'ulb', 'childname'],
+        'ulb, childname, financialyear desc', v_pageno, v_pagesize)
+        using v_ulb, v_ulbchildid, v_accountname, v_districtname, v_userid, v_sortorder, v_pageno, v_pagesize,
+              v_fromdate, v_todate, v_financialyear;
+end $$;
+
+-- The ULB and child a scheme report is of: the chosen ones, else the user's own, else none (all).
+create or replace function lms_ut_ulbname(p_ulbid int, p_userid int) returns text
+language sql stable as $$
+    select coalesce((select ulbname::text from ulbmaster where id = coalesce(nullif(p_ulbid, 0), lms55_userulb(p_userid))), '')
+$$;
+create or replace function lms_ut_childname(p_childid int, p_userid int) returns text
+language sql stable as $$
+    select coalesce((select name::text from ulbchild where id = coalesce(nullif(p_childid, 0), lms35_userchild(p_userid))), '')
+$$;
+
+-- Scheme heads: each head's limit against what its payments were paid in the chosen ULB and
+-- child (else every ULB of the user).
+create or replace function getschemeutilizationreport(v_schemename text, v_schemecode text, v_ulbid int, v_childulbid int,
+    v_userid int, v_financialyear text, v_sortorder text, v_pageno int, v_pagesize int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for execute lms_ut_page(
+        'with paid as (select x.schemeid, x.fy, sum(x.amount) as amount from lms_ut_paid() x
+                        where x.schemeid is not null and x.ulbid in (select lms35_userulbs($5))
+                          and (coalesce($3, 0) = 0 or x.ulbid = $3) and (coalesce($4, 0) = 0 or x.childid = $4)
+                          and (coalesce(btrim($6), '''') = '''' or x.fy = btrim($6)) group by 1, 2)
+         select h.schemeheadid, coalesce(pd.fy, nullif(btrim($6), ''''), '''') as financialyear,
+                coalesce(pd.amount, 0) as utilization, h.schemename::text as schemename, h.schemelimit,
+                h.schemecode::text as schemecode, lms_ut_ulbname($3, $5) as ulbname, lms_ut_childname($4, $5) as childname,
+                h.officeordername::text as officeordername, h.schemelimit - coalesce(pd.amount, 0) as balance
+           from schemeheadmaster h
+           left join paid pd on pd.schemeid = h.schemeheadid
+          where h.isdelete = 0
+            and (coalesce(btrim($1), '''') = '''' or h.schemename ilike ''%'' || btrim($1) || ''%'')
+            and (coalesce(btrim($2), '''') = '''' or h.schemecode ilike ''%'' || btrim($2) || ''%'')',
+        v_sortorder, array['financialyear', 'utilization', 'schemename', 'schemelimit', 'schemecode', 'balance'],
+        'schemename, financialyear desc', v_pageno, v_pagesize)
+        using v_schemename, v_schemecode, v_ulbid, v_childulbid, v_userid, v_financialyear;
+end $$;
+
+-- Sub-schemes (head components): what each was paid; balance is what is left of its head's
+-- limit after all the head's components in the same year.
+create or replace function getsubschemeutilizationreport(v_schemename text, v_subschemename text, v_schemecode text,
+    v_userid int, v_financialyear text, v_sortorder text, v_pageno int, v_pagesize int, v_ulbid int, v_childulbid int,
+    v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for execute lms_ut_page(
+        'with paid as (select x.subschemeid, x.fy, sum(x.amount) as amount from lms_ut_paid() x
+                        where x.subschemeid is not null and x.ulbid in (select lms35_userulbs($4))
+                          and (coalesce($9, 0) = 0 or x.ulbid = $9) and (coalesce($10, 0) = 0 or x.childid = $10)
+                          and (coalesce(btrim($5), '''') = '''' or x.fy = btrim($5)) group by 1, 2),
+              headpaid as (select c.schemeid, p.fy, sum(p.amount) as amount from paid p
+                             join limitheadcomponent c on c.limitheadcomponentid = p.subschemeid group by 1, 2)
+         select c.limitheadcomponentid, coalesce(pd.fy, nullif(btrim($5), ''''), '''') as financialyear,
+                lms_ut_ulbname($9, $4) as ulbname, lms_ut_childname($10, $4) as childname,
+                coalesce(pd.amount, 0) as utilization, h.schemename::text as schemename,
+                c.headcomponent::text as headcomponent, h.schemecode::text as schemecode,
+                h.schemelimit - coalesce(hp.amount, 0) as balance
+           from limitheadcomponent c
+           join schemeheadmaster h on h.schemeheadid = c.schemeid and h.isdelete = 0
+           left join paid pd on pd.subschemeid = c.limitheadcomponentid
+           left join headpaid hp on hp.schemeid = c.schemeid and hp.fy = coalesce(pd.fy, nullif(btrim($5), ''''))
+          where c.isdelete = 0
+            and (coalesce(btrim($1), '''') = '''' or h.schemename ilike ''%'' || btrim($1) || ''%'')
+            and (coalesce(btrim($2), '''') = '''' or c.headcomponent ilike ''%'' || btrim($2) || ''%'')
+            and (coalesce(btrim($3), '''') = '''' or h.schemecode ilike ''%'' || btrim($3) || ''%'')',
+        v_sortorder, array['financialyear', 'utilization', 'schemename', 'headcomponent', 'schemecode', 'balance'],
+        'schemename, headcomponent, financialyear desc', v_pageno, v_pagesize)
+        using v_schemename, v_subschemename, v_schemecode, v_userid, v_financialyear, v_sortorder, v_pageno, v_pagesize,
+              v_ulbid, v_childulbid;
+end $$;
+
+-- Work orders: the order's amount, what its sub work orders take of it, what was paid against it
+-- and the balance; the year is the one the order was made in. v_ULB is the ULB's id or name.
+create or replace function getworkorderpaymentreport(v_ulb text, v_childulbid int, v_projectname text,
+    v_workordernumber text, v_userid int, v_sortorder text, v_pageno int, v_pagesize int, v_financialyear text,
+    v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for execute lms_ut_page(
+        'select w.workorderid, w.workordernumber::text as workordernumber, pw.workordernumber::text as parentworkordernumber,
+                w.amount as woactualamount, lms55_subtotal(w.workorderid) as subwototal,
+                w.amount - lms55_subtotal(w.workorderid) as workorderamount, coalesce(pd.amount, 0) as totalspendamount,
+                w.amount - lms55_subtotal(w.workorderid) - coalesce(pd.amount, 0) as balanceamount,
+                h.schemename::text as projectname, wd.wardname::text as wardname, coalesce(m.ulbname, w.ulb)::text as ulb,
+                c.name::text as childname, w.workorderlettername::text as workorderlettername,
+                lms_ut_fy(w.createddate) as financialyear,
+                case when w.workorderstatus = 2 or w.closeworkorder = 1 then ''Closed'' else ''Open'' end as workorderstatus
+           from workordermaster w
+           join ulbmaster m on m.id = w.ulbid
+           left join workordermaster pw on pw.workorderid = w.parentid
+           left join schemeheadmaster h on h.schemeheadid = w.schemeid
+           left join wardmaster wd on wd.wardid = w.wardid
+           left join ulbchild c on c.id = w.ulbchildid
+           left join (select x.workorderid, sum(x.amount) as amount from lms_ut_paid() x
+                       where x.workorderid is not null group by 1) pd on pd.workorderid = w.workorderid
+          where w.isdelete = 0 and w.ulbid in (select lms35_userulbs($5))
+            and (coalesce(btrim($1), '''') in ('''', ''0'') or w.ulbid::text = btrim($1) or m.ulbname ilike btrim($1))
+            and (coalesce($2, 0) = 0 or w.ulbchildid = $2)
+            and (coalesce(btrim($3), '''') = '''' or h.schemename ilike ''%'' || btrim($3) || ''%'')
+            and (coalesce(btrim($4), '''') = '''' or w.workordernumber ilike ''%'' || btrim($4) || ''%'')
+            and (coalesce(btrim($6), '''') = '''' or lms_ut_fy(w.createddate) = btrim($6))',
+        v_sortorder, array['workordernumber', 'woactualamount', 'workorderamount', 'totalspendamount', 'balanceamount',
+                           'projectname', 'wardname', 'ulb', 'financialyear', 'workorderstatus'],
+        'workorderid desc', v_pageno, v_pagesize)
+        using v_ulb, v_childulbid, v_projectname, v_workordernumber, v_userid, v_financialyear;
+end $$;
+
+-- The budget of each ULB by financial year: its approved limits (sanctioned), the funds allocated
+-- of them in parts (project, A & OE, IEC; monitoring is the rest), the project funds not yet
+-- used, and the year before's unused A & OE, IEC and monitoring funds and what it used.
+create or replace function getbudgetreportfinancialyearwise(v_userid text, v_financialyear text, v_ulbname text,
+    p_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_user int := lms35_int(v_userid);
+begin
+    open p_cursor for
+        select r.financialyear, r.ulbname, r.sanction as sanctionedamount, r.allocated as allocatedamount,
+               r.allocatedproject as projectallocatedamount, r.projectoutstanding as projectoutstandingamt,
+               r.allocatedanoe as aeoallocatedamount, r.allocatediec as iecallocatedamount,
+               r.allocated - r.allocatedproject - r.allocatedanoe - r.allocatediec as msallocatedamt,
+               coalesce(py.anoeoutstanding, 0) as pyaoeunutilizedamount, coalesce(py.iecoutstanding, 0) as pyiecunutilizedamount,
+               coalesce(py.outstanding - py.anoeoutstanding - py.iecoutstanding - py.projectoutstanding, 0) as pymonitoringunutilizedamt,
+               coalesce(py.allocated - py.outstanding, 0) as previousyearutilzedamount,
+               count(*) over () as totalcount, coalesce(lms55_userulb(v_user), 0) as user_ulbid
+          from lms35_allocationrows(v_user, null, v_financialyear) r
+          left join lateral (select * from lms35_allocationrows(v_user, r.ulbid::text, lms_ut_prevfy(r.financialyear))) py on true
+         where coalesce(btrim(v_ulbname), '') = '' or r.ulbname ilike '%' || btrim(v_ulbname) || '%'
+         order by r.financialyear desc, r.ulbname;
+end $$;
