@@ -110,6 +110,37 @@ namespace LMSBankApi.Tests
             return id;
         }
 
+        /// <summary>An A &amp; OE payment of the ULB's account to a payee of its own, approved and posted to the bank.</summary>
+        static void AoePayment(World w, double amount)
+        {
+            const string Ulb = "/api/PaymentULBApi/";
+            UserDb.Scalar("insert into customermaster (custpkid, customername, status, reviewstatus, isdelete) " +
+                          "values (3707, 'Urban Development Department', 1, 2, 0) on conflict do nothing returning custpkid");
+            Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "ULB Checker" }.Select((name, i) => new
+            {
+                workFlowModuleId = 25, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
+                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
+                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 3707
+            }).ToArray());
+            int payee = (int)Api.Post("/api/AOEandIECPayeeApi/AddEditAEOandIECPayee?MMID=", new
+            {
+                PayeeId = 0, PayeeTitle = "Mr", PayeeName = "Ut Payee " + Run, PayeeType = "A & OE", MobileNumber = "9876543210",
+                EmailId = "payee@example.org", Address = "Main Road 1", BankName = "LMS Bank", AccountNumber = Vendor, IFSCCode = "LMSB0000002",
+                AadharNumber = "123412341234", PAN = "ABCDE1234F", TAN = "", GSTIN = "", PayeeStatus = "1", ReviewStatus = 1, userId = Api.Field("1"),
+                JobCardNumber = "JC" + Run, WardId = "3", Status = 0, OtherPayeeType = "Vendor", FatherName = "Father", AccountType = "Single"
+            })["PayeeId"];
+            Func<string, double, object> body = (action, amt) => new
+            {
+                UserId = Api.Field("1"), Action = action, ULBAccountId = w.Account.ToString(), PayeeConfigType = "1", PayeeConfigId = payee.ToString(),
+                Amount = amt, Remark = "Utilisation " + Run, ulbId = w.Ulb, ulbChildId = 0, PageNo = 1, PageSize = 50, RejectionRemarks = ""
+            };
+            var added = Api.Post(Ulb + "getULBPayments", body("add", amount));
+            Assert.Equal("", (string)added["ErrorMsg"]);
+            int id = (int)added["payments"].Max(p => (int)p["PaymentULBId"]);
+            Api.Post(Ulb + "ApproveReject?userId=" + U + "&selectedIds=" + id + "&approveReject=A", body("ApproveReject", 0));
+            Assert.Equal("Successful", new ReportsOrclBAL().AeoAndIecRetryPosting(Api.Field(id.ToString()), 0));
+        }
+
         static readonly Lazy<World> Paid = new Lazy<World>(() =>
         {
             var w = Make("P");
@@ -199,12 +230,13 @@ namespace LMSBankApi.Tests
                 ULBAANDOELimit = "900", ULBIECLimit = "450", ULBAccountId = w.Ulb, LimitMasterStatus = "1", ReviewStatus = 2, UserId = Api.Field("1"), CreatedBy = "1" });
             Assert.Equal(1, Int("select status from ulblimitdetail where id = :p0", limit));
             Payment(w, 40, child: w.Zone);
+            AoePayment(w, 15);  // of the ULB's account, for no child
 
             var row = Ulbs(w, w.AccountName).Single();
             Assert.Equal(w.AccountName, (string)row["AccountName"]);
             Assert.Equal(9000m, (decimal)row["AllocatedLimit"]);
-            Assert.Equal(40m, (decimal)row["Utilization"]);
-            Assert.Equal(8960m, (decimal)row["UnUtilization"]);
+            Assert.Equal(55m, (decimal)row["Utilization"]);
+            Assert.Equal(8945m, (decimal)row["UnUtilization"]);
             Assert.Equal(Fy, (string)row["FinancialYear"]);
 
             var children = Children(w);
