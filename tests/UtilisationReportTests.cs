@@ -110,8 +110,9 @@ namespace LMSBankApi.Tests
             return id;
         }
 
-        /// <summary>An A &amp; OE payment of the ULB's account to a payee of its own, approved and posted to the bank.</summary>
-        static void AoePayment(World w, double amount)
+        /// <summary>An A &amp; OE payment of the ULB's account to a payee at another bank, approved and sent by NEFT
+        /// (pending at the bank until its status is asked).</summary>
+        static int AoePayment(World w, double amount)
         {
             const string Ulb = "/api/PaymentULBApi/";
             UserDb.Scalar("insert into customermaster (custpkid, customername, status, reviewstatus, isdelete) " +
@@ -125,7 +126,7 @@ namespace LMSBankApi.Tests
             int payee = (int)Api.Post("/api/AOEandIECPayeeApi/AddEditAEOandIECPayee?MMID=", new
             {
                 PayeeId = 0, PayeeTitle = "Mr", PayeeName = "Ut Payee " + Run, PayeeType = "A & OE", MobileNumber = "9876543210",
-                EmailId = "payee@example.org", Address = "Main Road 1", BankName = "LMS Bank", AccountNumber = Vendor, IFSCCode = "LMSB0000002",
+                EmailId = "payee@example.org", Address = "Main Road 1", BankName = "ABCD Bank", AccountNumber = "8" + Run + "7", IFSCCode = "ABCD0001001",
                 AadharNumber = "123412341234", PAN = "ABCDE1234F", TAN = "", GSTIN = "", PayeeStatus = "1", ReviewStatus = 1, userId = Api.Field("1"),
                 JobCardNumber = "JC" + Run, WardId = "3", Status = 0, OtherPayeeType = "Vendor", FatherName = "Father", AccountType = "Single"
             })["PayeeId"];
@@ -138,7 +139,8 @@ namespace LMSBankApi.Tests
             Assert.Equal("", (string)added["ErrorMsg"]);
             int id = (int)added["payments"].Max(p => (int)p["PaymentULBId"]);
             Api.Post(Ulb + "ApproveReject?userId=" + U + "&selectedIds=" + id + "&approveReject=A", body("ApproveReject", 0));
-            Assert.Equal("Successful", new ReportsOrclBAL().AeoAndIecRetryPosting(Api.Field(id.ToString()), 0));
+            Assert.Equal("Pending", new ReportsOrclBAL().AeoAndIecRetryPosting(Api.Field(id.ToString()), 0));
+            return id;
         }
 
         static readonly Lazy<World> Paid = new Lazy<World>(() =>
@@ -230,7 +232,9 @@ namespace LMSBankApi.Tests
                 ULBAANDOELimit = "900", ULBIECLimit = "450", ULBAccountId = w.Ulb, LimitMasterStatus = "1", ReviewStatus = 2, UserId = Api.Field("1"), CreatedBy = "1" });
             Assert.Equal(1, Int("select status from ulblimitdetail where id = :p0", limit));
             Payment(w, 40, child: w.Zone);
-            AoePayment(w, 15);  // of the ULB's account, for no child
+            int aoe = AoePayment(w, 15);  // of the ULB's account, for no child
+            Assert.Equal(40m, (decimal)Ulbs(w, w.AccountName).Single()["Utilization"]);  // not paid while pending at the bank
+            Assert.Equal("Successful", new ReportsOrclBAL().AeoAndIecCheckStatusPosting(Api.Field(aoe.ToString()), 0));
 
             var row = Ulbs(w, w.AccountName).Single();
             Assert.Equal(w.AccountName, (string)row["AccountName"]);
