@@ -649,3 +649,212 @@ begin
                                   where f.iscurrentfy = 1 and b.status = 1 and b.isdelete = 0)
                     then 'Budget is available' else 'Budget is not configured for the current financial year' end as "message";
 end $$;
+
+-- adjustments (api/AdjustmentPaymentApi)
+-- =============================================================================================
+-- An adjustment file (PaymentAdjustmentOrclBAL) names returned transfers of one payment type
+-- (1 project payments, 2 A & OE / IEC payments, 3 admin-expense payments): per row the old UTR
+-- that the bank gave the transfer, the new UTR of its return, a remark, and the status the
+-- payment takes (the code sends Failed). The upload (paymentadjustmentfile) is Uploaded, then
+-- Processed, or Failed with its error file; its rows are kept in paymentadjustment. A checker
+-- approves (approvedrejected 1) or rejects (2) a processed file once. Approval records each
+-- return on transactionqueue as module 'adjustment' (from the payee's account back to the
+-- debit account, the new UTR, status S: the bank made the return) and gives the payment the
+-- row's status.
+-- =============================================================================================
+create table if not exists paymentadjustmentfile (
+    id               serial primary key,
+    filename         varchar(300) not null,
+    paymenttype      varchar(20),
+    status           varchar(50) not null default 'Uploaded',
+    rowcount         int not null default 0,
+    errorfile        varchar(500),
+    approvedrejected int not null default 0,
+    rejectionremark  varchar(500),
+    createdby        int,
+    createddate      timestamp not null default localtimestamp,
+    updatedby        int,
+    updateddate      timestamp not null default localtimestamp
+);
+
+create table if not exists paymentadjustment (
+    id                 serial primary key,
+    importid           int not null,
+    paymenttype        int not null,
+    oldutr             varchar(100) not null,
+    newutr             varchar(100) not null,
+    status             varchar(50) not null,
+    remark             varchar(500),
+    transactionqueueid bigint,             -- the returned transfer
+    reversalqueueid    bigint,             -- the return on the queue, once approved
+    createdby          int,
+    createddate        timestamp not null default localtimestamp
+);
+create index if not exists paymentadjustment_import_idx on paymentadjustment (importid);
+
+-- The queue modules of a payment type (1, 2, 3 or its name).
+create or replace function lms_adj_modules(p text) returns text[] language sql immutable as $$
+    select case upper(coalesce(trim(p), ''))
+                when '1' then array['payments'] when 'PROJECT' then array['payments']
+                when '2' then array['aeoniec', 'aeo and iec payments', 'aoe and iec payments']
+                when 'AEOIEC' then array['aeoniec', 'aeo and iec payments', 'aoe and iec payments']
+                when '3' then array['adminexpense', 'admin expense payments', 'monitoring and supervision payments']
+                when 'ADMIN' then array['adminexpense', 'admin expense payments', 'monitoring and supervision payments']
+                else array[]::text[] end
+$$;
+
+-- The successful transfer of a payment type that the bank gave this UTR.
+create or replace function lms_adj_transfer(p_modules text[], p_utr text) returns bigint language sql stable as $$
+    select q.transactionqueueid from transactionqueue q
+    where lower(q.modulename) = any (p_modules) and q.status = 'S' and p_utr in (q.utrno, q.tranrefno)
+    order by q.transactionqueueid desc limit 1
+$$;
+
+-- UTRs that an adjustment still waiting or approved carries.
+create or replace function lms_adj_live(p_old boolean) returns setof text language sql stable as $$
+    select case when p_old then a.oldutr else a.newutr end
+    from paymentadjustment a join paymentadjustmentfile f on f.id = a.importid
+    where f.status = 'Processed' and f.approvedrejected in (0, 1)
+$$;
+
+-- The file's row: inserted when p_id is 0, else its status, error file and row count updated.
+create or replace function sp_insert_import_adjustment(p_id int, p_filename text, p_status text, p_created_by text,
+    p_updated_by text, p_count_value int, p_mastername text, p_errorfile text, p_approvereject int, p_importid out int)
+language plpgsql as $$
+begin
+    if coalesce(btrim(p_filename), '') = '' then
+        p_importid := 0;
+    elsif coalesce(p_id, 0) = 0 then
+        insert into paymentadjustmentfile (filename, paymenttype, status, rowcount, errorfile, approvedrejected, createdby, updatedby)
+        values (p_filename, p_mastername, coalesce(p_status, 'Uploaded'), coalesce(p_count_value, 0), p_errorfile,
+                coalesce(p_approvereject, 0), lms_payee_int(p_created_by), lms_payee_int(p_updated_by))
+        returning id into p_importid;
+    else
+        update paymentadjustmentfile
+           set status = coalesce(p_status, status), paymenttype = coalesce(p_mastername, paymenttype),
+               rowcount = coalesce(p_count_value, rowcount), errorfile = coalesce(p_errorfile, errorfile),
+               updatedby = coalesce(lms_payee_int(p_updated_by), updatedby), updateddate = localtimestamp
+         where id = p_id
+        returning id into p_importid;
+    end if;
+end $$;
+
+-- VALIDATEUTRNUMBER: of the comma-separated UTRs, the new ones known already (a transfer's or an
+-- adjustment's), the old ones of no successful transfer of the payment type, and the old ones
+-- that an adjustment carries already.
+create or replace function validateutrnumber(p_utr text, p_oldutr text, p_paymenttype text, p_invalidoldutr inout refcursor)
+language plpgsql as $$
+begin
+    open p_invalidoldutr for
+        select (select string_agg(u, ',') from unnest(string_to_array(p_utr, ',')) u
+                where exists (select 1 from transactionqueue q where u in (q.utrno, q.tranrefno))
+                   or u in (select lms_adj_live(false))) as "NEWINVALIDUTR",
+               (select string_agg(u, ',') from unnest(string_to_array(p_oldutr, ',')) u
+                where lms_adj_transfer(lms_adj_modules(p_paymenttype), u) is null) as "OLDINVALIDUTR",
+               (select string_agg(u, ',') from unnest(string_to_array(p_oldutr, ',')) u
+                where u in (select lms_adj_live(true))) as "UTREXISTINPAYMENT";
+end $$;
+
+-- The rows of a checked file: <rows><xmldata><OldUtr/><NewUtr/><Status/><Remark/></xmldata></rows>.
+create or replace function insertbulkadjustment(p_xmldata text, p_paymenttype int, p_totalrows int, p_fileid int, p_userid int)
+returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    insert into paymentadjustment (importid, paymenttype, oldutr, newutr, status, remark, transactionqueueid, createdby)
+    select p_fileid, p_paymenttype, trim(x.oldutr), trim(x.newutr), coalesce(nullif(trim(x.status), ''), 'Failed'), x.remark,
+           lms_adj_transfer(lms_adj_modules(p_paymenttype::text), trim(x.oldutr)), p_userid
+    from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata)
+                  columns oldutr text path 'OldUtr', newutr text path 'NewUtr', status text path 'Status', remark text path 'Remark') x;
+    update paymentadjustmentfile
+       set status = 'Processed', rowcount = p_totalrows, paymenttype = coalesce(paymenttype, p_paymenttype::text),
+           updatedby = p_userid, updateddate = localtimestamp
+     where id = p_fileid;
+    open c for select count(*)::int as "Inserted" from paymentadjustment where importid = p_fileid;
+    return next c;
+end $$;
+
+-- The user's customer's adjustment files (a bank user's: all), newest first, one page.
+create or replace function getpaymentimportedfiledata(p_userid int, p_pageno int, p_pagesize int, p_result inout refcursor)
+language plpgsql as $$
+declare
+    v_cust int := lms_payee_usercustomer(p_userid);
+    v_size int := greatest(coalesce(nullif(p_pagesize, 0), 10), 1);
+begin
+    open p_result for
+        select f.id as "ID", f.filename as "FileName", f.status as "Status", coalesce(f.createdby, 0)::text as "CreatedBy",
+               f.createddate as "CreatedDate", coalesce(f.updatedby, 0)::text as "UPDATEDBY", f.updateddate as "UPDATEDDATE",
+               f.rowcount as "RowCount", coalesce(f.paymenttype, '') as "PaymentType", coalesce(f.errorfile, '') as "ERRORFILE",
+               count(*) over () as "TOTALRECORDS", f.approvedrejected as "APPROVEDREJECTED", coalesce(u.firstname, '') as firstname,
+               case when f.status <> 'Processed' then ''
+                    else case f.approvedrejected when 1 then 'Approved' when 2 then 'Rejected' else 'Pending Approval' end end
+                   as "APPROVALSTATUS",
+               case when f.status = 'Processed' and f.approvedrejected = 0 then '1' else '0' end as "CANAPPROVED"
+        from paymentadjustmentfile f
+        left join usermaster u on u.userid = f.createdby
+        where v_cust = 0 or lms_payee_usercustomer(f.createdby) = v_cust
+        order by f.id desc
+        offset (greatest(coalesce(p_pageno, 1), 1) - 1) * v_size limit v_size;
+end $$;
+
+create or replace function getadjustmentfiledatabyimportid(p_importid int, p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select a.importid as "IMPORTID", a.newutr as "NEWUTR", a.oldutr as "OLDUTR", a.status as "STATUS",
+               coalesce(a.remark, '') as remark
+        from paymentadjustment a where a.importid = p_importid order by a.id;
+end $$;
+
+-- The checker's answer to a processed file that waits: A approves (each return recorded on the
+-- queue, the payment given the row's status), R rejects with the remark.
+create or replace function approverejectpaymentadjustmentbyfileid(p_fileid int, p_userid int, p_approvereject text,
+                                                                  p_rejectionremark text)
+returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+    r record;
+    v_id bigint;
+    v_approve boolean := upper(coalesce(trim(p_approvereject), '')) in ('A', 'APPROVE', 'APPROVED', '1');
+    v_reject boolean := upper(coalesce(trim(p_approvereject), '')) in ('R', 'REJECT', 'REJECTED', '2');
+begin
+    if (v_approve or v_reject) and exists (select 1 from paymentadjustmentfile
+                                           where id = p_fileid and status = 'Processed' and approvedrejected = 0) then
+        update paymentadjustmentfile
+           set approvedrejected = case when v_approve then 1 else 2 end,
+               rejectionremark = case when v_reject then nullif(p_rejectionremark, '') end,
+               updatedby = p_userid, updateddate = localtimestamp
+         where id = p_fileid;
+        if v_reject then
+            update paymentadjustment set status = 'Rejected' where importid = p_fileid;
+        else
+            for r in select a.*, q.debitacctno, q.creditacctno, q.debitaccname, q.creditaccname, q.debitifsc, q.creditifsc,
+                            q.txnamount, q.transparticular, q.solid, q.creditsolid
+                     from paymentadjustment a join transactionqueue q on q.transactionqueueid = a.transactionqueueid
+                     where a.importid = p_fileid order by a.id loop
+                insert into transactionqueue (debitacctno, creditacctno, refno, txnamount, transparticular, tranremarks, remarks,
+                                              debitifsc, creditifsc, debitaccname, creditaccname, transactionmode, batchid, status,
+                                              solid, creditsolid, modulename, poststatus, transactionstatus, utrno, tranrefno)
+                values (r.creditacctno, r.debitacctno, r.newutr, r.txnamount, r.transparticular, 'adjustment', r.remark,
+                        r.creditifsc, r.debitifsc, r.creditaccname, r.debitaccname, 'Fund Trans', p_fileid::text, 'S',
+                        r.creditsolid, r.solid, 'adjustment', 'Successful', 'Success', r.newutr, r.newutr)
+                returning transactionqueueid into v_id;
+                update paymentadjustment set reversalqueueid = v_id where id = r.id;
+                if r.transparticular ~ '^\d+$' then
+                    if r.paymenttype = 1 then
+                        update paymentstracking set postingstatus = r.status, updatedby = p_userid, updateddate = localtimestamp
+                         where paymentstrackingid = r.transparticular::int;
+                    elsif r.paymenttype = 2 then
+                        update aeoandiecpaymentstracking set status = r.status, updatedby = p_userid, updateddate = localtimestamp
+                         where aeoandiecpaymentid = r.transparticular::int;
+                    elsif r.paymenttype = 3 then
+                        update adminexpensepaymentstracking set status = r.status, updatedby = p_userid, updateddate = localtimestamp
+                         where adminexpensepaymentid = r.transparticular::int;
+                    end if;
+                end if;
+            end loop;
+        end if;
+    end if;
+    open c for select id as "ID", approvedrejected as "APPROVEDREJECTED" from paymentadjustmentfile where id = p_fileid;
+    return next c;
+end $$;

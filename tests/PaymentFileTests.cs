@@ -1,6 +1,8 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Net.Http;
 using LMSBankApi.DAL;
 using LMSBankApi.OracleServices;
 using LMSBankApi.Services;
@@ -27,7 +29,7 @@ namespace LMSBankApi.Tests
         /// Upload Payments (module 24): a maker's stage that the administrator does not hold (so his
         /// GetAndInsertImportFileData lists the files and uploads none) and a checker's stage for him.
         /// </summary>
-        static void Workflow()
+        static void Workflow(bool adminUploads = false)
         {
             string maker = "File Maker " + Run;
             if (UserDb.Scalar("select 1 from rolemaster where rolename = :p0", maker) == null)
@@ -36,7 +38,7 @@ namespace LMSBankApi.Tests
             {
                 workFlowModuleId = 24, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
                 approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
-                workflowParamaters = new[] { i == 0 ? maker : "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 0
+                workflowParamaters = new[] { i == 0 && !adminUploads ? maker : "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 0
             }).ToArray()));
         }
 
@@ -61,10 +63,7 @@ namespace LMSBankApi.Tests
         /// </summary>
         static int File(params string[][] rows)
         {
-            int customer = VendorData.ActiveCustomer().Item1;
-            int debit = Convert.ToInt32(UserDb.Scalar(
-                "insert into accountmaster (accountname, accountnumber, accounttype, customerid, branchid, bankname, accountstatus, reviewstatus) " +
-                "values (:p0, :p1, 'Current', :p2, 2, 'LMS Bank', 1, 1) returning accountid", Enc.Encrypt("Scheme Pool Account"), Enc.Encrypt("100000000003"), customer));
+            int debit = Debit();
             string file = "Payments_" + Run + ++serial + ".xlsx";
             int id = Convert.ToInt32(UserDb.Scalar("insert into importdetails (filename, originalfilename, mastername, importedby, accountid, currentbalance) " +
                                                    "values (:p0, :p1, 'Upload Payments', 1, :p2, 100000) returning importid", file, file, debit));
@@ -72,6 +71,15 @@ namespace LMSBankApi.Tests
                 UserDb.Scalar("insert into tblvalidatepayments (fileid, payeename, payeeaccountnumber, ifsccode, amount, invoicenumber, comments, status) " +
                               "values (:p0, :p1, :p2, 'ABCD0001001', :p3, :p4, 'File payment', 0) returning id", id, r[0], Enc.Encrypt(r[1]), r[2], r[3]);
             return id;
+        }
+
+        /// <summary>A debit account of the gateway's pool for the active customer.</summary>
+        static int Debit()
+        {
+            return Convert.ToInt32(UserDb.Scalar(
+                "insert into accountmaster (accountname, accountnumber, accounttype, customerid, branchid, bankname, accountstatus, reviewstatus) " +
+                "values (:p0, :p1, 'Current', :p2, 2, 'LMS Bank', 1, 1) returning accountid", Enc.Encrypt("Scheme Pool Account"),
+                Enc.Encrypt("100000000003"), VendorData.ActiveCustomer().Item1));
         }
 
         /// <summary>The upload step (ImportOracBAL.CallUploadSp "Payments"): answers the failed rows.</summary>
@@ -186,6 +194,94 @@ namespace LMSBankApi.Tests
             Assert.Null(made("Bogus column " + Run));
             send(Columns, "1" + debit, "Unknown debit " + Run);
             Assert.Null(made("Unknown debit " + Run));
+        }
+
+        static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+        static readonly string[] Header = { "Payee Name", "Payee Account Number", "IFSC Code", "Amount", "Invoice Number", "Comments", "TDS" };
+
+        /// <summary>An .xlsx of one sheet (the header row, then the rows), as ExcelDataReader reads it.</summary>
+        internal static byte[] Xlsx(params string[][] rows)
+        {
+            var stream = new MemoryStream();
+            using (var doc = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Create(stream, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
+            {
+                var book = doc.AddWorkbookPart();
+                book.Workbook = new DocumentFormat.OpenXml.Spreadsheet.Workbook();
+                var sheetPart = book.AddNewPart<DocumentFormat.OpenXml.Packaging.WorksheetPart>();
+                var data = new DocumentFormat.OpenXml.Spreadsheet.SheetData();
+                foreach (var row in rows)
+                    data.AppendChild(new DocumentFormat.OpenXml.Spreadsheet.Row(row.Select(v => new DocumentFormat.OpenXml.Spreadsheet.Cell
+                    {
+                        DataType = DocumentFormat.OpenXml.Spreadsheet.CellValues.InlineString,
+                        InlineString = new DocumentFormat.OpenXml.Spreadsheet.InlineString(new DocumentFormat.OpenXml.Spreadsheet.Text(v))
+                    })));
+                sheetPart.Worksheet = new DocumentFormat.OpenXml.Spreadsheet.Worksheet(data);
+                book.Workbook.AppendChild(new DocumentFormat.OpenXml.Spreadsheet.Sheets(new DocumentFormat.OpenXml.Spreadsheet.Sheet
+                {
+                    Id = book.GetIdOfPart(sheetPart), SheetId = 1, Name = "Sheet1"
+                }));
+            }
+            return stream.ToArray();
+        }
+
+        /// <summary>PostFile, then GetAndInsertImportFileData of the stored file: answers the stored name and the answer.</summary>
+        static Tuple<string, JToken> Upload(byte[] content, string schemeLimit = "1000")
+        {
+            var form = new MultipartFormDataContent();
+            form.Add(new ByteArrayContent(content), "file", "Payments_" + Run + ++serial + ".xlsx");
+            string stored = JToken.Parse(Api.Send(HttpMethod.Post, Pay + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
+            string url = Pay + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored) + "&pageNo=1&accountId=" + E(Debit().ToString()) +
+                         "&schemeId=" + E("0") + "&subSchemeId=" + E("0") + "&payeeType=" + E("0") + "&schemeLimit=" + E(schemeLimit) + "&workOrderId=" + E("0") +
+                         "&ulbid=0&childId=0&workOrderLimit=" + E("0") + "&SHGReserve=" + E("0") + "&isSHGapplicable=" + E("0") + "&currentBalance=" + E("1000");
+            return Tuple.Create(stored, Api.Post(url, new { }));
+        }
+
+        /// <summary>The uploaded file's status in the upload's own list of files.</summary>
+        static string Status(Tuple<string, JToken> up)
+        {
+            return (string)up.Item2["tuple1"].Single(f => (int)f["ImportId"] == (int)up.Item2["importId"])["Status"];
+        }
+
+        [Fact]
+        public void PaymentFileUpload_ReadsTheSheetIntoPaymentsOfTheFile_AndArchivesIt()
+        {
+            Workflow(adminUploads: true);
+            string first = "Sheet Payee A " + Run, second = "Sheet Payee B " + Run;
+            var up = Upload(Xlsx(Header, new[] { first, Payee(first), "ABCD0001001", "75.25", "SI" + Run, "Sheet payment", "" },
+                                         new[] { second, Payee(second), "", "24.75", "", "", "" }));
+            int importId = (int)up.Item2["importId"];
+            Assert.True(importId > 0);
+            Assert.True((bool)up.Item2["errorImportRecords"]);  // the code's name for "no row failed"
+            Assert.Equal("Pending Approval", Status(up));
+
+            var viewed = Payments(importId);
+            Assert.Equal(new[] { first, second }, viewed["Tuple1"].Select(p => (string)p["CREDITACHNAME"]));
+            Assert.Equal(new[] { 75.25m, 24.75m }, viewed["Tuple1"].Select(p => (decimal)p["Amount"]));
+            Assert.Equal("SI" + Run, (string)viewed["Tuple1"][0]["InvoiceId"]);
+            Assert.True(System.IO.File.Exists(Path.Combine(Root, "App_Data/files/archived", up.Item1)));
+            Assert.False(System.IO.File.Exists(Path.Combine(Root, "ImportFiles", up.Item1)));
+        }
+
+        [Fact]
+        public void PaymentFileUpload_BadRowsGoToTheErrorFile_ATotalOverTheSchemeLimitFailsAll_AndANonSheetFails()
+        {
+            Workflow(adminUploads: true);
+            string name = "Sheet Payee C " + Run, account = Payee(name);
+            var bad = Upload(Xlsx(Header, new[] { name, account, "", "10", "", "", "" }, new[] { name, account, "", "0", "", "", "" }));
+            int badId = (int)bad.Item2["importId"];
+            Assert.False((bool)bad.Item2["errorImportRecords"]);
+            Assert.Equal("Failed", Status(bad));
+            Assert.Equal(0, (int)Payments(badId)["totalRecords"]);
+            Assert.StartsWith("2:Amount must be", System.IO.File.ReadAllText(Path.Combine(Root, "App_Data/files/error", bad.Item1 + "_" + badId + ".txt")));
+
+            var over = Upload(Xlsx(Header, new[] { name, account, "", "600", "", "", "" }, new[] { name, account, "", "500", "", "", "" }), "1000");
+            Assert.Equal("Failed", Status(over));
+            Assert.Contains("exceeds the scheme limit", UserDb.Scalar("select string_agg(errormessage, ',') from tblvalidatepayments where fileid = :p0",
+                                                                     (int)over.Item2["importId"]).ToString());
+
+            var broken = Upload(System.Text.Encoding.UTF8.GetBytes("not a sheet"));
+            Assert.Equal("Failed", Status(broken));
+            Assert.True(System.IO.File.Exists(Path.Combine(Root, "App_Data/files/error", broken.Item1)));
         }
     }
 }

@@ -76,7 +76,7 @@ namespace LMSBankApi.Controllers
                         }
                         try
                         {
-                            var stream = File.Open(ProcessingSourceFolder + "\\" + fileName, FileMode.Open, FileAccess.Read);
+                            var stream = File.Open(Path.Combine(ProcessingSourceFolder, fileName), FileMode.Open, FileAccess.Read);
                             var reader = ExcelReaderFactory.CreateReader(stream);
                             var conf = new ExcelDataSetConfiguration
                             {
@@ -117,7 +117,7 @@ namespace LMSBankApi.Controllers
                                     errorImportRecords = true;
                                 }
 
-                                File.Move(ProcessingSourceFolder + "\\" + fileName, ArchivedFolder + "\\" + fileName);
+                                File.Move(Path.Combine(ProcessingSourceFolder, fileName), Path.Combine(ArchivedFolder, fileName));
                                 if (result != null && result.Rows.Count != 0)
                                 {
                                     StringBuilder stringBuilder = new StringBuilder();
@@ -131,14 +131,14 @@ namespace LMSBankApi.Controllers
                             }
                             else
                             {
-                                File.Move(ProcessingSourceFolder + "\\" + fileName, ErrorFolder + "\\" + fileName);
+                                File.Move(Path.Combine(ProcessingSourceFolder, fileName), Path.Combine(ErrorFolder, fileName));
                                 iOrclMsg.UpdateImportData(fileName, Userid, ret.message, -1, importID, conn, tran);
                             }
 
                         }
                         catch (Exception r)
                         {
-                            File.Move(ProcessingSourceFolder + "\\" + fileName, ErrorFolder + "\\" + fileName);
+                            File.Move(Path.Combine(ProcessingSourceFolder, fileName), Path.Combine(ErrorFolder, fileName));
                             iOrclMsg.UpdateImportData(fileName, Userid, r.Message, -1, importID, conn, tran);
                         }
                     }
