@@ -279,6 +279,10 @@ namespace LMSBankApi.Tests
             Assert.Contains("exceeds the scheme limit", UserDb.Scalar("select string_agg(errormessage, ',') from tblvalidatepayments where fileid = :p0",
                                                                      (int)over.Item2["importId"]).ToString());
 
+            var unknown = Upload(Xlsx(new[] { "Payee Name", "Payee Account Number", "Amount", "Bogus" }, new[] { name, account, "10", "x" }));
+            Assert.Equal("Failed", Status(unknown));
+            Assert.True(System.IO.File.Exists(Path.Combine(Root, "App_Data/files/error", unknown.Item1)));
+
             var broken = Upload(System.Text.Encoding.UTF8.GetBytes("not a sheet"));
             Assert.Equal("Failed", Status(broken));
             Assert.True(System.IO.File.Exists(Path.Combine(Root, "App_Data/files/error", broken.Item1)));

@@ -220,6 +220,9 @@ namespace Oracle.ManagedDataAccess.Client
             var pg = Connection.Pg;
             bool ownTransaction = Connection.ActiveTransaction == null;
             var tx = ownTransaction ? pg.BeginTransaction() : null;
+            // Inside the caller's transaction a failed statement is undone alone, as Oracle does,
+            // and the transaction goes on (PostgreSQL would refuse every later statement).
+            if (!ownTransaction) new NpgsqlCommand("savepoint lms_statement", pg).ExecuteNonQuery();
             try
             {
                 var tables = new List<DataTable>();
@@ -233,11 +236,13 @@ namespace Oracle.ManagedDataAccess.Client
                         affected += RunText(pg, round, tables);
                 }
                 if (ownTransaction) tx.Commit();
+                else new NpgsqlCommand("release savepoint lms_statement", pg).ExecuteNonQuery();
                 return tables;
             }
             catch (PostgresException ex)
             {
                 if (ownTransaction && !tx.IsCompleted) tx.Rollback();
+                if (!ownTransaction) new NpgsqlCommand("rollback to savepoint lms_statement", pg).ExecuteNonQuery();
                 throw new OracleException(ex.MessageText, ex);
             }
             catch
