@@ -49,12 +49,14 @@ namespace LMSBankApi.Tests
         }
 
         /// <summary>PostFile, then GetAndInsertImportFileData of the stored file (payment type 1, project payments).</summary>
-        static JToken Upload(params string[][] rows)
+        static JToken Upload(params string[][] rows) { return Upload(1, rows); }
+
+        static JToken Upload(int paymentType, params string[][] rows)
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(PaymentFileTests.Xlsx(new[] { Header }.Concat(rows).ToArray())), "file", "adjust_" + Run + ".xlsx");
             string stored = JToken.Parse(Api.Send(HttpMethod.Post, Adj + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
-            return Api.Post(Adj + "GetAndInsertImportFileData?userId=1&fileName=" + Uri.EscapeDataString(stored) + "&pageNo=1&pageSize=50&paymentType=1", new { });
+            return Api.Post(Adj + "GetAndInsertImportFileData?userId=1&fileName=" + Uri.EscapeDataString(stored) + "&pageNo=1&pageSize=50&paymentType=" + paymentType, new { });
         }
 
         /// <summary>The newest file of the list (the one just uploaded).</summary>
@@ -138,7 +140,7 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
-        public void AdjustmentFile_OfAnUnknownOldUtrFails_WithItsErrorFile()
+        public void AdjustmentFile_OfAnUnknownOldUtrFails_WithItsErrorFile_AsDoesAPaymentOfAnotherType()
         {
             string unknown = Utr("NOPE");
             var answer = Upload(new[] { unknown, Utr("NEW"), "Returned" });
@@ -148,6 +150,9 @@ namespace LMSBankApi.Tests
             Assert.True((bool)file["ShowErrorFile"]);
             Assert.Equal("0", (string)file["CanApproveRecord"]);
             Assert.Contains("old utr numbers " + unknown + " does not exists.", ErrorText(file));
+
+            string project = PaidPayment(9).Item2;  // a project payment's UTR, named as an admin-expense payment's
+            Assert.Contains("old utr numbers " + project + " does not exists.", ErrorText(Newest(Upload(3, new[] { project, Utr("NEW"), "Returned" }))));
         }
 
         [Fact]
