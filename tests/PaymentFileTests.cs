@@ -287,5 +287,17 @@ namespace LMSBankApi.Tests
             Assert.Equal("Failed", Status(broken));
             Assert.True(System.IO.File.Exists(Path.Combine(Root, "App_Data/files/error", broken.Item1)));
         }
+
+        [Fact]
+        public void PaymentTemplateFileColumns_AreTheTemplateSheetsHeader()
+        {
+            string template = "paymenttemplate_" + Run + ".xlsx", path = Path.Combine(Root, "App_Data/templates", template);
+            System.IO.File.WriteAllBytes(path, Xlsx(Header));
+            try
+            {
+                Assert.Equal(Header, Api.Post(Pay + "GetTemplateFileColumns?tfn=" + template, new { }).Select(c => (string)c));
+            }
+            finally { System.IO.File.Delete(path); }
+        }
     }
 }
