@@ -52,6 +52,18 @@ create table if not exists limitconfigmaster (
 );
 create index if not exists limitconfigmaster_customer_idx on limitconfigmaster (customerid) where isdelete = 0;
 
+-- What each save and delete of a limit changed (read by the reports' limit audit): action 3 add, 1 edit, 2 delete.
+create table if not exists limitconfigaudithistory (
+    limitconfigauditid  serial primary key,
+    limitconfigmasterid int not null,
+    fieldname           varchar(100) not null,
+    oldvalue            text,
+    newvalue            text,
+    action              int not null,
+    modifiedby          int,
+    createddate         timestamp not null default localtimestamp
+);
+
 create table if not exists headwiselimitconfiguration (
     headwiselimitconfigurationid serial primary key,
     limitconfigmasterid          int not null references limitconfigmaster (limitconfigmasterid),
@@ -155,6 +167,7 @@ declare
     v_account text := lms57_accountnumber(p_accountnumber);
     v_year int;
     l limitconfigmaster%rowtype;
+    o limitconfigmaster%rowtype;
     msg text;
 begin
     begin
@@ -164,6 +177,7 @@ begin
     if v_id <> 0 then
         select * into l from limitconfigmaster where limitconfigmasterid = v_id and isdelete = 0;
         if not found then msg := 'Limit does not exist'; end if;
+        o := l;
     end if;
     if msg is null and (v_id = 0 or v_review = 4) then
         if coalesce(p_customerid, 0) = 0 or coalesce(btrim(p_accountnumber), '') = '' or v_year is null then
@@ -217,6 +231,12 @@ begin
          where limitconfigmasterid = v_id
         returning * into l;
     end if;
+    insert into limitconfigaudithistory (limitconfigmasterid, fieldname, oldvalue, newvalue, action, modifiedby)
+    select l.limitconfigmasterid, f.name, f.ov, f.nv, case when v_id = 0 then 3 else 1 end, p_loginuserid
+      from (values ('Limit', o.amount::text, l.amount::text), ('Control Sum', o.controlsum::text, l.controlsum::text),
+                   ('Total Limit', o.totallimit::text, l.totallimit::text), ('Frequency', o.tenuredesc::text, l.tenuredesc::text),
+                   ('Financial Year', o.financialyear::text, l.financialyear::text)) f(name, ov, nv)
+     where (v_id = 0 or v_review = 4) and f.ov is distinct from f.nv;
 
     open v_outcursor for
         select 0 as iserror, '' as errormessage, l.limitconfigmasterid as "currentId",
@@ -334,6 +354,9 @@ begin
     else
         update limitconfigmaster set isdelete = 1, reviewstatus = 8, updatedby = p_loginuserid, updateddate = localtimestamp
          where limitconfigmasterid = p_limitconfigmasterid and isdelete = 0;
+        insert into limitconfigaudithistory (limitconfigmasterid, fieldname, oldvalue, action, modifiedby)
+        select limitconfigmasterid, 'Limit', amount::text, 2, p_loginuserid from limitconfigmaster
+         where limitconfigmasterid = p_limitconfigmasterid and found;
         update headwiselimitconfiguration set isdelete = 1, updateddate = localtimestamp
          where limitconfigmasterid = p_limitconfigmasterid;
     end if;

@@ -296,3 +296,169 @@ create or replace function getexportaoeiecpaymentreportuser(v_userid text, p_cur
 language sql as $$ select lms_rpt_exportsof('AOEIEC', v_userid, p_cursor) $$;
 create or replace function getexportadminreportuser(v_userid text, p_cursor inout refcursor)
 language sql as $$ select lms_rpt_exportsof('ADMIN', v_userid, p_cursor) $$;
+
+-- =============================================================================================
+-- cashbook, transaction and payment reports, audit histories
+-- (ReportsOrclBAL.6.cs: GetAllCashbookReport, GetAllTransactionReport and the two exports,
+-- GetLimitAuditHistory; ReportsOrclBAL.8.cs: the work order and admin payee audit histories).
+-- A customer's user sees his own customer's rows only, a bank user every customer's
+-- (lms_usercustomer, db/30). Account numbers and names go out plain where the code shows them as read.
+-- =============================================================================================
+
+-- CashbookReportList: the cashbook entries (db/62) of an account by customer (id or name), account
+-- (name or number), Dr/Cr ('' or All: both) and execution date ('dd-MM-yy'), newest first.
+create or replace function cashbookreportlist(v_customer text, v_customername text, v_drcr text, v_fromdate text,
+    v_todate text, v_userid int, v_cursor inout refcursor)
+language plpgsql as $$
+declare
+    v_from date := case when v_fromdate ~ '^\d{2}-\d{2}-\d{2}$' then to_date(v_fromdate, 'DD-MM-YY') else lms_rpt_date(v_fromdate) end;
+    v_to   date := case when v_todate ~ '^\d{2}-\d{2}-\d{2}$' then to_date(v_todate, 'DD-MM-YY') else lms_rpt_date(v_todate) end;
+begin
+    open v_cursor for
+        select t.cashbooktrackingid, coalesce(c.customername, '') as customer, t.customerid, t.debitaccountid as customeraccountid,
+               coalesce(lms_rpt_decrypt(a.accountname), '') as customeraccountname,
+               coalesce(lms_rpt_decrypt(a.accountnumber), '') as customeraccountnumber, t.amount, coalesce(t.comments, '') as comments,
+               coalesce(t.revieweddate, t.createddate) as executiondate, coalesce(a.currentbalance, 0) as currentbalance,
+               coalesce(t.drcr, '') as drcr
+          from cashbooktracking t
+          left join accountmaster a on a.accountid = t.debitaccountid
+          left join customermaster c on c.custpkid = t.customerid
+         where (coalesce(v_customer, '') in ('', '0') or t.customerid::text = v_customer or c.customername ilike '%' || v_customer || '%')
+           and (coalesce(v_customername, '') = '' or lms_rpt_decrypt(a.accountname) ilike '%' || v_customername || '%'
+                or lms_rpt_decrypt(a.accountnumber) = v_customername)
+           and (coalesce(v_drcr, '') in ('', 'All', 'ALL') or upper(t.drcr) = upper(v_drcr))
+           and (v_from is null or coalesce(t.revieweddate, t.createddate)::date >= v_from)
+           and (v_to is null or coalesce(t.revieweddate, t.createddate)::date <= v_to)
+           and lms_usercustomer(v_userid) in (0, t.customerid)
+         order by coalesce(t.revieweddate, t.createddate) desc, t.cashbooktrackingid desc;
+end $$;
+
+-- The transfers sent to the bank (transactionqueue; the postings queue the debit account plain or as
+-- stored) from an account (plain number; '' all) of a customer (custpkid; '' or 0 all) between two
+-- dates ('dd-MM-yyyy'), newest first, numbered.
+create or replace function lms_rpttx_rows(p_fromdate text, p_todate text, p_accountnumber text, p_userid int, p_customerid text)
+returns table (rwnumber bigint, createddate timestamp, debitacctno text, debitaccname text, debitifsc text, txnamount numeric,
+               refno text, trantype text, status text, utrnum text)
+language sql stable as $$
+    select row_number() over (order by q.createddate desc, q.transactionqueueid desc), q.createddate, lms_rpt_decrypt(q.debitacctno),
+           coalesce(lms_rpt_decrypt(q.debitaccname), ''), coalesce(q.debitifsc, '')::text, q.txnamount, coalesce(q.refno, '')::text,
+           coalesce(q.transactionmode, '')::text, lms_rpt_qstatus(q.status), coalesce(q.utrno, q.tranrefno, '')::text
+      from transactionqueue q
+      left join lateral (select a.customerid from accountmaster a where a.accountnumber in (q.debitacctno, lms_encrypt(q.debitacctno))
+                          order by a.accountid limit 1) a on true
+     where (coalesce(p_accountnumber, '') = '' or lms_rpt_decrypt(q.debitacctno) = p_accountnumber)
+       and (lms_rpt_date(p_fromdate) is null or q.createddate::date >= lms_rpt_date(p_fromdate))
+       and (lms_rpt_date(p_todate) is null or q.createddate::date <= lms_rpt_date(p_todate))
+       and (coalesce(p_customerid, '') in ('', '0') or a.customerid::text = p_customerid)
+       and lms_usercustomer(p_userid) in (0, a.customerid)
+$$;
+
+-- GetTransactionReportsList: one page (page size 0: all) and the count of all that match.
+create or replace function gettransactionreportslist(v_fromdate text, v_todate text, v_accountnumber text, v_userid int,
+    v_customerid text, v_pageno int, v_pagesize int, v_cursor inout refcursor, v_cursor1 inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select * from lms_rpttx_rows(v_fromdate, v_todate, v_accountnumber, v_userid, v_customerid) r
+         where lms_rpt_onpage(r.rwnumber, v_pageno, v_pagesize) order by r.rwnumber;
+    open v_cursor1 for select count(*) as "COUNT" from lms_rpttx_rows(v_fromdate, v_todate, v_accountnumber, v_userid, v_customerid);
+end $$;
+
+-- GETTRANSACTIONREPORTSEXPORT: every row of the report (the caller adds no cursor parameter).
+create or replace function gettransactionreportsexport(v_fromdate text, v_todate text, v_accountnumber text, v_userid int,
+    v_customerid text, v_cursor out refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for select * from lms_rpttx_rows(v_fromdate, v_todate, v_accountnumber, v_userid, v_customerid) order by rwnumber;
+end $$;
+
+-- GETPayementREPORTSEXPORT: the payments (db/60) of a customer's account between two dates, by
+-- the maker's user name and status ('' / All: any); the caller adds no cursor parameter.
+create or replace function getpayementreportsexport(v_fromdate text, v_todate text, v_accountnumber text, v_userid int,
+    v_customerid text, v_username text, v_status text, v_cursor out refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for
+        select p.paymentstrackingid as paymentid, p.createddate, coalesce(lms_rpt_decrypt(da.accountnumber), '') as debitaccountnumber,
+               coalesce(lms_rpt_decrypt(da.accountname), '') as debitaccountname,
+               coalesce(lms_rpt_decrypt(coalesce(ca.accountnumber, p.creditaccountnumber)), '') as creditaccountnumber,
+               coalesce(lms_rpt_decrypt(coalesce(ca.accountname, p.addhoqcrditacname)), '') as creditaccountname,
+               p.amount, coalesce(p.comments, '') as comments, p.status, coalesce(p.refnumber, '') as refno,
+               coalesce(u.username, '') as username
+          from paymentstracking p
+          left join accountmaster da on da.accountid = p.debitaccountid
+          left join accountmaster ca on ca.accountid = p.creditaccountid
+          left join usermaster u on u.userid = p.userid
+         where (coalesce(v_accountnumber, '') = '' or lms_rpt_decrypt(da.accountnumber) = v_accountnumber)
+           and (coalesce(v_customerid, '') in ('', '0') or p.customerid::text = v_customerid)
+           and (coalesce(v_username, '') = '' or u.username ilike v_username)
+           and (coalesce(v_status, '') in ('', 'All', 'ALL') or p.status ilike v_status)
+           and (lms_rpt_date(v_fromdate) is null or p.createddate::date >= lms_rpt_date(v_fromdate))
+           and (lms_rpt_date(v_todate) is null or p.createddate::date <= lms_rpt_date(v_todate))
+           and lms_usercustomer(v_userid) in (0, p.customerid)
+         order by p.createddate desc, p.paymentstrackingid desc;
+end $$;
+
+-- UDPGETLIMITAUDITHISTORY: the changes of the limits (limitconfigaudithistory, db/57) of a customer
+-- (0: all) and account (plain number; 0: all), by action (code or name; '' or All: all) and day.
+create or replace function udpgetlimitaudithistory(p_customerid int, p_accountnumber bigint, p_action text, p_createddate date,
+    p_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open p_cursor for
+        select a.limitconfigmasterid, coalesce(c.customername, '') as customername,
+               coalesce(lms_rpt_decrypt(l.accountnumber), '') as accountnumber, coalesce(lms_rpt_decrypt(ac.accountname), '') as accountname,
+               a.fieldname, a.oldvalue, a.newvalue, a.action, a.createddate, coalesce(lms_rpt_decrypt(m.firstname), '') as modifiedby
+          from limitconfigaudithistory a
+          join limitconfigmaster l on l.limitconfigmasterid = a.limitconfigmasterid
+          left join customermaster c on c.custpkid = l.customerid
+          left join lateral (select x.accountname from accountmaster x where x.accountnumber = l.accountnumber order by x.accountid limit 1) ac on true
+          left join usermaster m on m.userid = a.modifiedby
+         where (coalesce(p_customerid, 0) = 0 or l.customerid = p_customerid)
+           and (coalesce(p_accountnumber, 0) = 0 or l.accountnumber = lms57_accountnumber(p_accountnumber::text))
+           and (coalesce(p_action, '') in ('', 'All', 'ALL') or a.action::text = p_action
+                or lower(p_action) = case a.action when 1 then 'edit' when 2 then 'delete' when 3 then 'add' when 4 then 'upload' end)
+           and (p_createddate is null or a.createddate::date = p_createddate)
+         order by a.createddate desc, a.limitconfigauditid desc;
+end $$;
+
+-- UDPGetWorkOrderAuditHistory: the changes of the work orders (workorderaudithistory, db/55) of the
+-- login user's ULB (none: all ULBs), as the other audit histories.
+create or replace function udpgetworkorderaudithistory(v_workorderid int, v_userloginid int, v_createddate date,
+    v_workordernumber text, v_action int, v_pageno int, v_pagesize int, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for select * from (
+        select w.workordernumber, a.fieldname, a.oldvalue, a.newvalue, a.action, a.createddate,
+               coalesce(m.firstname, '') as modifiedby,
+               row_number() over (order by a.createddate desc, a.id desc) as rn, count(*) over () as totalcount
+          from workorderaudithistory a
+          join workordermaster w on w.workorderid = a.workorderid
+          left join usermaster m on m.userid = a.modifiedby
+         where (coalesce(v_workorderid, 0) = 0 or a.workorderid = v_workorderid)
+           and (coalesce(lms55_userulb(v_userloginid), 0) = 0 or w.ulbid = lms55_userulb(v_userloginid))
+           and (v_createddate is null or a.createddate::date = v_createddate)
+           and (coalesce(v_workordernumber, '') = '' or w.workordernumber ilike '%' || v_workordernumber || '%')
+           and (v_action is null or a.action = v_action)) x
+     where lms_rpt_onpage(x.rn, v_pageno, v_pagesize) order by x.rn;
+end $$;
+
+-- UDPGetAdminPayeeAuditHistory (bound by name): the admin expense payments pay the payees of
+-- payeemaster (GETADMINEXPENSEPAYEE, db/62), so their changes are payeeaudithistory's (db/50).
+create or replace function udpgetadminpayeeaudithistory(v_adminpayeeid int, v_userloginid int, v_payename text, v_action int,
+    v_pageno int, v_pagesize int, v_createddate date, v_cursor inout refcursor)
+language plpgsql as $$
+begin
+    open v_cursor for select * from (
+        select p.payeename, a.fieldname, a.oldvalue, a.newvalue, a.action, a.createddate,
+               coalesce(m.firstname, '') as modifiedby,
+               row_number() over (order by a.createddate desc, a.payeeauditid desc) as rn, count(*) over () as totalcount
+          from payeeaudithistory a
+          join payeemaster p on p.payeeid = a.payeeid
+          left join usermaster m on m.userid = a.createdby
+         where (coalesce(v_adminpayeeid, 0) = 0 or a.payeeid = v_adminpayeeid)
+           and (v_createddate is null or a.createddate::date = v_createddate)
+           and (coalesce(v_payename, '') = '' or p.payeename = v_payename)
+           and (v_action is null or a.action = v_action)) x
+     where lms_rpt_onpage(x.rn, v_pageno, v_pagesize) order by x.rn;
+end $$;

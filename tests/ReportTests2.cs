@@ -149,5 +149,190 @@ namespace LMSBankApi.Tests
             }
             Assert.Equal(Enc.Encrypt("100000000003"), (string)UserDb.Scalar("select debitaccountnumber from reportexportqueue where ulbname = :p0 and reporttype = 'PROJECT'", "Ulb" + Run));
         }
+
+        // ---- cashbook, transaction and payment reports, audit histories ----
+
+        /// <summary>A new active customer (id, name) with one account of the given number and name.</summary>
+        static Tuple<int, string, int> CustomerAccount(string number, string name)
+        {
+            var customer = VendorData.ActiveCustomer();
+            int account = Convert.ToInt32(UserDb.Scalar(
+                "insert into accountmaster (accountname, accountnumber, accounttype, customerid, branchid, bankname, accountstatus, reviewstatus, currentbalance) " +
+                "values (:p0, :p1, 'Current', :p2, 2, 'LMS Bank', 1, 1, 900) returning accountid", Enc.Encrypt(name), Enc.Encrypt(number), customer.Item1));
+            return Tuple.Create(customer.Item1, customer.Item2, account);
+        }
+
+        static string Today { get { return DateTime.Now.ToString("yyyy-MM-dd"); } }
+
+        [Fact]
+        public void CashbookReport_ListsTheAccountsEntriesByCustomerTypeAndDay()
+        {
+            string number = "7713" + Run, name = "Cashbook Account " + Run;
+            var acc = CustomerAccount(number, name);
+            foreach (var entry in new[] { Tuple.Create("Dr", 12.5), Tuple.Create("Cr", 40.0) })
+                Api.Post("/api/PaymentCashbookApi/GetCashbook", new { userId = Api.Field("1"), Action = "add", DRCR = entry.Item1, DebitAccountId = acc.Item3,
+                    Amount = entry.Item2, Comments = "Cash " + Run, PageNo = 1, PageSize = 10 });
+            Func<string, string, string, JToken> report = (customer, drcr, from) => Api.Get(Rep + "GetAllCashbookReport?Customer=" + Uri.EscapeDataString(customer) +
+                "&CustAccountName=" + Uri.EscapeDataString(name) + "&DRCR=" + drcr + "&FromDate=" + from + "&ToDate=" + Today + "&userId=" + E("1"));
+
+            var rows = report(acc.Item1.ToString(), "", Today);
+            Assert.Equal(new[] { "Cr", "Dr" }, rows.Select(r => (string)r["DRCR"]).ToArray());
+            var dr = rows[1];
+            Assert.Equal(new[] { acc.Item2, acc.Item1.ToString(), acc.Item3.ToString(), name, number, "Cash " + Run },
+                new[] { (string)dr["Customer"], (string)dr["CustomerId"], (string)dr["CustomerAccountId"], (string)dr["CustomerAccountName"],
+                        (string)dr["CustomerAccountNumber"], (string)dr["Comments"] });
+            Assert.Equal(new[] { 12.5, 900 }, new[] { (double)dr["Amount"], (double)dr["CurrentBalance"] });
+            Assert.Equal(DateTime.Now.Date, ((DateTime)dr["ExecutionDate"]).Date);
+            // by the customer's name and Cr only; a day after the entries has none
+            Assert.Equal(40.0, (double)report(acc.Item2, "Cr", Today).Single()["Amount"]);
+            Assert.Empty(report(acc.Item1.ToString(), "", DateTime.Now.AddDays(1).ToString("yyyy-MM-dd")));
+        }
+
+        [Fact]
+        public void TransactionReport_PagesTheCustomersTransfersAndCountsThem()
+        {
+            string number = "7714" + Run;
+            var acc = CustomerAccount(number, "Transfer Account " + Run);
+            // the postings queue the debit account plain (fund transfers) or as stored (payments)
+            for (int i = 1; i <= 3; i++)
+                UserDb.Scalar("insert into transactionqueue (debitacctno, debitaccname, debitifsc, refno, txnamount, transactionmode, status, utrno) " +
+                              "values (:p0, 'Transfer Account', 'LMSB0000001', :p1, :p2, 'NEFT', :p3, nullif(:p4, '')) returning transactionqueueid",
+                              i == 3 ? Enc.Encrypt(number) : number, "TR" + Run + i, 10 * i, i == 1 ? "S" : "I", i == 1 ? "UTR" + Run : "");
+            Func<string, string, int, int, JToken> report = (customer, account, page, size) => Api.Post(Rep + "GetAllTransactionReport", new
+            {
+                FromDate = Today, ToDate = Today, AccountNumber = account, UserId = Api.Field("1"), CustomerId = customer, PageNo = page, PageSize = size
+            });
+
+            var first = report(Api.Field(acc.Item1.ToString()), null, 1, 2);
+            Assert.Equal(3, (int)first["TotalNoOfRecords"]);
+            var rows = first["TransactionReports"];
+            Assert.Equal(new[] { "TR" + Run + "3", "TR" + Run + "2" }, rows.Select(r => Enc.DecryptStringAES((string)r["REFNO"])).ToArray());
+            Assert.Equal(new[] { number, "Transfer Account", "NEFT", "Initiated" }, new[] { Enc.DecryptStringAES((string)rows[0]["DEBITACCTNO"]),
+                Enc.DecryptStringAES((string)rows[0]["DEBITACCNAME"]), Enc.DecryptStringAES((string)rows[0]["TRANSACTIONMODE"]), (string)rows[0]["STATUS"] });
+
+            var last = report(null, Api.Field(number), 2, 2);
+            Assert.Equal(3, (int)last["TotalNoOfRecords"]);
+            var row = last["TransactionReports"].Single();
+            Assert.Equal(new[] { "10.00", "Success", "UTR" + Run, DateTime.Now.ToString("dd-MM-yyyy") },
+                new[] { Enc.DecryptStringAES((string)row["TXNAMOUNT"]), (string)row["STATUS"], (string)row["UTRNO"], (string)row["CREATEDDATE"] });
+            // an account of no transfer: an empty page and a count of 0
+            var none = report(null, Api.Field("7714000"), 1, 10);
+            Assert.Equal(0, (int)none["TotalNoOfRecords"]);
+            Assert.Empty(none["TransactionReports"]);
+        }
+
+        [Fact]
+        public void TransactionAndPaymentExports_HoldEveryRowOfTheirFilters()
+        {
+            string number = "7717" + Run;
+            var acc = CustomerAccount(number, "Export Account " + Run);
+            UserDb.Scalar("insert into transactionqueue (debitacctno, refno, txnamount, status) values (:p0, :p1, 5, 'S') returning transactionqueueid", number, "EX" + Run);
+            foreach (var status in new[] { "Approved", "Rejected" })
+                UserDb.Scalar("insert into paymentstracking (debitaccountid, amount, comments, userid, customerid, status) values (:p0, 7, :p1, 1, :p2, :p3) returning paymentstrackingid",
+                              acc.Item3, "Export " + Run, acc.Item1, status);
+            var reports = new LMSBankApi.Services.ReportsOrclBAL();
+
+            var transfers = reports.ExportTransactionReportExcel(Today, Today, Api.Field(number), Api.Field("1"), Api.Field(acc.Item1.ToString()), 1, 10);
+            Assert.Equal("EX" + Run, (string)transfers.Rows.Cast<System.Data.DataRow>().Single()["refno"]);
+
+            var payments = reports.fnExportPaymentReportExcel(Api.Field("1"), Today, Today, Api.Field(number), null, Api.Field(acc.Item1.ToString()), null);
+            Assert.Equal(2, payments.Rows.Count);
+            Assert.Equal(number, (string)payments.Rows[0]["debitaccountnumber"]);
+            var approved = reports.fnExportPaymentReportExcel(Api.Field("1"), "null", "null", Api.Field(number), "admin", null, "Approved");
+            Assert.Equal("Export " + Run, (string)approved.Rows.Cast<System.Data.DataRow>().Single()["comments"]);
+        }
+
+        [Fact]
+        public void LimitAuditHistory_ListsWhatEachSaveAndDeleteOfALimitChanged()
+        {
+            const string Lm = "/api/LimitMasterApi/";
+            string number = "7715" + Run;
+            var acc = CustomerAccount(number, "Limit Account " + Run);
+            Func<int, int, int, object> limit = (id, amount, review) => new
+            {
+                LIMITCONFIGMASTERID = id, CustomerId = acc.Item1, TransferType = "NEFT", TransferTypeDesc = "NEFT", Tenure = 1, TenureDesc = "Yearly",
+                AccountNumber = number, Amount = amount, LoginUserId = 1, ReviewStatus = review, FinYr = 2026, OfficeOrderNo = "77", Remarks = "audit",
+                ControlSum = "0", TotalLimit = amount.ToString(), ChildAgencyLimit = "0"
+            };
+            int limitId = (int)Api.Post(Lm + "SubmitLimitConfig", new[] { limit(0, 1000, 1) })[0]["LIMITCONFIGMASTERID"];
+            Api.Post(Lm + "singleSubmitLimitConfig", limit(limitId, 1000, 2));
+            Api.Post(Lm + "singleSubmitLimitConfig", limit(limitId, 1500, 4));
+            Api.Post(Lm + "DeleteLimitConfig", new { LIMITCONFIGMASTERID = limitId, LoginUserId = 1, ReviewStatus = 8 });
+            Func<string, string, string, JToken> audit = (customer, account, action) => Api.Get(Rep + "GetLimitAuditHistory?custId=" + E(customer) +
+                "&accountNumber=" + E(account) + "&action=" + E(action) + "&createdDate=" + Today);
+
+            var all = audit(acc.Item1.ToString(), number, "All");
+            Assert.Equal(new[] { "Delete", "Edit", "Edit", "Add", "Add", "Add", "Add", "Add" }, all.Select(r => (string)r["action"]).ToArray());
+            var edit = audit("0", number, "Edit").Single(r => (string)r["fieldValue"] == "Limit");
+            Assert.Equal(new[] { limitId.ToString(), acc.Item2, number, "Limit Account " + Run, "1000", "1500", Today },
+                new[] { (string)edit["LimitConfigMasterId"], (string)edit["CustomerName"], (string)edit["AccountNumber"], (string)edit["AccountName"],
+                        (string)edit["oldValue"], (string)edit["newValue"], (string)edit["DateCreated"] });
+            Assert.False(string.IsNullOrEmpty((string)edit["modifiedUser"]));
+            // the action by its code; another account has none
+            Assert.Equal("1500", (string)audit(acc.Item1.ToString(), "0", "2").Single()["oldValue"]);
+            Assert.Empty(audit(acc.Item1.ToString(), "7716" + Run, "All"));
+        }
+
+        [Fact]
+        public void WorkOrderAuditHistory_ListsTheWorkOrdersChangesByActionAndPage()
+        {
+            int ulbId = UlbTests.ApprovedUlb("Ulb Audit " + Run);
+            string number = "WOA-" + Run;
+            Func<string, string, int, JToken> save = (id, amount, review) => Api.Post("/api/WorkOrderApi/SaveWorkOrderDetails", new
+            {
+                WorkOrderId = id, WorkOrderNumber = number, Amount = amount, SchemeId = "", SubSchemeId = "", ULB = ulbId.ToString(), ReviewStatus = review,
+                WorkOrderStatus = "1", WorkOrderCreateBy = "Engineer", WorkOrderApplicableBy = "Contractor", IsSHGApplicable = 0, WardId = "", WorkType = "Road",
+                WOMenDays = "20", StartDate = "2026-01-01", EndDate = "2026-06-30", LoggedInUser = 1, CreatedBy = "1", UpdatedBy = "1", Remark = "", Reason = ""
+            });
+            int workOrder = (int)save("0", "50000", 1)["CurrentWorkOrderId"];
+            var form = Api.Get("/api/WorkOrderApi/GetEditedWorkOrderId?WorkOrderId=" + E(workOrder.ToString()) + "&CreatedSubWO=false");
+            Assert.Equal("Work order updated successfully", (string)save((string)form["WorkOrderId"], "60000", 4)["msg"]);
+            Func<string, string, int, JToken> audit = (action, woNumber, size) => Api.Get(Rep + "fnGetWorkOrderAuditHistory?WorkOrderId=" + workOrder +
+                "&loginUserId=" + E("1") + "&createdDate=" + Today + "&pageNo=1&pageSize=" + size + "&workOrderNumber=" + woNumber + "&action=" + action);
+
+            var edit = audit("Edit", "", 10).Single();
+            Assert.Equal(new[] { number, "Amount", "50000.00", "60000.00", "Edit", Today, "1" },
+                new[] { (string)edit["WorkOrderNumber"], (string)edit["fieldValue"], (string)edit["oldValue"], (string)edit["newValue"],
+                        (string)edit["action"], (string)edit["DateCreated"], (string)edit["TotalCount"] });
+            Assert.False(string.IsNullOrEmpty((string)edit["modifiedUser"]));
+            var adds = audit("Add", number, 10);
+            Assert.True(adds.Count() > 1);
+            Assert.All(adds, r => Assert.Equal("Add", (string)r["action"]));
+            var page = audit("", "", 2);
+            Assert.Equal(2, page.Count());
+            Assert.Equal(adds.Count() + 1, (int)page[0]["TotalCount"]);
+            Assert.Empty(audit("", "WOA-none" + Run, 10));
+        }
+
+        [Fact]
+        public void AdminPayeeAuditHistory_ListsThePayeesChangesByAction()
+        {
+            const string Payee = "/api/PayeeMasterApi/";
+            string name = "Admin Payee " + new string(Run.Select(c => (char)('a' + c - '0')).ToArray());
+            var payee = new JObject
+            {
+                ["PayeeId"] = 0, ["PayeeTitle"] = "Mr", ["PayeeName"] = name, ["PayeeType"] = "Vendor", ["MobileNumber"] = "9876543210",
+                ["EmailId"] = "payee@example.org", ["Address"] = "Main Road 1", ["BankName"] = "ABCD Bank", ["AccountNumber"] = "96" + Run,
+                ["IFSCCode"] = "ABCD0001001", ["AadharNumber"] = "123412341234", ["PAN"] = "ABCDE1234F", ["TAN"] = "", ["GSTIN"] = "", ["PayeeStatus"] = "1",
+                ["ReviewStatus"] = 1, ["userId"] = Api.Field("1"), ["JobCardNumber"] = "JC1", ["WardId"] = "3", ["Status"] = 0, ["OtherPayeeType"] = "Vendor",
+                ["FatherName"] = "Father", ["AccountType"] = "Single"
+            };
+            int id = (int)Api.Post(Payee + "AddEditPayee", payee)["PayeeId"];
+            Api.Get(Payee + "BulkAuthorize?UserId=" + E("1") + "&payeeId=" + E(id.ToString()) + "&ReviewStatus=" + E("1") + "&Status=" + E("2"));
+            payee["PayeeId"] = id;
+            payee["BankName"] = "Other Bank";
+            Api.Post(Payee + "AddEditPayee", payee);
+            Api.Post(Payee + "BulkAuthorize1?userID=" + E("1") + "&Authorizestatus=2", new[] { new { PayeeId = id } });
+            Func<string, string, JToken> audit = (action, payeeName) => Api.Get(Rep + "fnGetAdminPayeeAuditHistory?AdminPayeeId=" + E(id.ToString()) +
+                "&loginUserId=" + E("1") + "&createdDate=" + Today + "&pageNo=1&pageSize=10&payeeName=" + Uri.EscapeDataString(payeeName) + "&actionName=" + action);
+
+            var edit = audit("Edit", name).Single(r => (string)r["fieldValue"] == "BankName");
+            Assert.Equal(new[] { name, "ABCD Bank", "Other Bank", "Edit", Today }, new[] { (string)edit["PayeeName"], (string)edit["oldValue"],
+                (string)edit["newValue"], (string)edit["action"], (string)edit["DateCreated"] });
+            Assert.False(string.IsNullOrEmpty((string)edit["modifiedUser"]));
+            Assert.Equal(audit("Edit", name).Count(), (int)edit["TotalCount"]);
+            Assert.True(audit("", "").Count() > audit("Edit", "").Count());
+            Assert.Empty(audit("Edit", name + "x"));
+        }
     }
 }
