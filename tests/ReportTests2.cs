@@ -334,5 +334,48 @@ namespace LMSBankApi.Tests
             Assert.True(audit("", "").Count() > audit("Edit", "").Count());
             Assert.Empty(audit("Edit", name + "x"));
         }
+
+        [Fact]
+        public void CashbookAndTransactionReports_ShowACustomersUserHisOwnCustomersRowsOnly()
+        {
+            string number = "7718" + Run, name = "Own Account " + Run;
+            var acc = CustomerAccount(number, name);
+            Api.Post("/api/PaymentCashbookApi/GetCashbook", new { userId = Api.Field("1"), Action = "add", DRCR = "Dr", DebitAccountId = acc.Item3, Amount = 5, Comments = "Own " + Run, PageNo = 1, PageSize = 10 });
+            UserDb.Scalar("insert into transactionqueue (debitacctno, refno, txnamount, status) values (:p0, :p1, 5, 'S') returning transactionqueueid", number, "OW" + Run);
+            Func<int, string, string> user = (customer, tag) => UserDb.Scalar("insert into usermaster (username, email, usertype, bankcorpuser) values (:p0, :p1, 2, :p2) returning userid",
+                "rpt" + tag + Run, "rpt" + tag + Run + "@lmsbank.local", customer).ToString();
+            string own = user(acc.Item1, "own"), other = user(VendorData.ActiveCustomer().Item1, "other");
+            Func<string, int> cashbook = u => Api.Get(Rep + "GetAllCashbookReport?Customer=&CustAccountName=" + Uri.EscapeDataString(name) + "&DRCR=&FromDate=" + Today +
+                "&ToDate=" + Today + "&userId=" + E(u)).Count();
+            Func<string, int> transfers = u => (int)Api.Post(Rep + "GetAllTransactionReport", new
+            {
+                FromDate = Today, ToDate = Today, AccountNumber = Api.Field(number), UserId = Api.Field(u), PageNo = 1, PageSize = 10
+            })["TotalNoOfRecords"];
+            // the bank's user and the customer's own user see them; another customer's user does not
+            Assert.Equal(new[] { 1, 1, 0 }, new[] { cashbook("1"), cashbook(own), cashbook(other) });
+            Assert.Equal(new[] { 1, 1, 0 }, new[] { transfers("1"), transfers(own), transfers(other) });
+        }
+
+        [Fact]
+        public void TransactionReportFile_IsDownloadedByItsName()
+        {
+            string folder = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../App_Data/reports"));
+            string file = "transactionreport_" + Run + ".csv";
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, file), "Debit Account,Amount");
+            try
+            {
+                Func<string, System.Net.Http.HttpResponseMessage> download = name =>
+                    Api.Send(System.Net.Http.HttpMethod.Get, Rep + "GetDownloadTransactionReportFile?UserId=" + E("1") + "&FileName=" + name, Api.AdminToken);
+                var response = download(file);
+                Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+                Assert.Equal("Debit Account,Amount", response.Content.ReadAsStringAsync().Result);
+                Assert.Equal(System.Net.HttpStatusCode.NotFound, download("none" + file).StatusCode);
+            }
+            finally
+            {
+                System.IO.File.Delete(System.IO.Path.Combine(folder, file));
+            }
+        }
     }
 }
