@@ -439,6 +439,9 @@ begin
                              (xpath('/Rows/Month/text()', r))[1]::text, (xpath('/Rows/Quarter/text()', r))[1]::text,
                              (xpath('/Rows/ControlSum/text()', r))[1]::text, (xpath('/Rows/TotalLimit/text()', r))[1]::text,
                              (xpath('/Rows/ChildAgencyLimit/text()', r))[1]::text, (xpath('/Rows/Remarks/text()', r))[1]::text] as f) x;
+        insert into limitconfigaudithistory (limitconfigmasterid, fieldname, newvalue, action, modifiedby)
+        select limitconfigmasterid, 'Limit', amount::text, 4, v_userid from limitconfigmaster
+         where limitconfigmasterid = currval(pg_get_serial_sequence('limitconfigmaster', 'limitconfigmasterid'));
         n := n + 1;
     end loop;
     open v_cursor for select n as msg;

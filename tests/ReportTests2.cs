@@ -271,6 +271,16 @@ namespace LMSBankApi.Tests
             // the action by its code; another account has none
             Assert.Equal("1500", (string)audit(acc.Item1.ToString(), "0", "2").Single()["oldValue"]);
             Assert.Empty(audit(acc.Item1.ToString(), "7716" + Run, "All"));
+
+            // an uploaded limit
+            var form = new System.Net.Http.MultipartFormDataContent();
+            form.Add(new System.Net.Http.ByteArrayContent(new byte[] { 80, 75, 3, 4 }), "file", "limits" + Run + ".xlsx");
+            string file = (string)JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, Lm + "PostFile", null, form).Content.ReadAsStringAsync().Result);
+            int import = (int)Api.Get(Lm + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(file)).First(i => (string)i["FileName"] == file)["ImportId"];
+            Assert.StartsWith("Green", Api.Post(Lm + "UploadLimitFromService?headerColumns=CustomerName,Frequency,FinancialYear,AccountNumber,ControlSum,TotalLimit," +
+                "ExpenditureLimit,AllocationForChildAgencyLimit,Remarks&UserId=1&FileName=limits.xlsx&importId=" + import, new[] { new { CustomerName = acc.Item2,
+                Frequency = "Yearly", FinancialYear = "2027", AccountNumber = number, ControlSum = "0", TotalLimit = "9000", Amount = 2500, ChildAgencyLimit = "0" } })["m_StringValue"].ToString());
+            Assert.Equal("2500", (string)audit(acc.Item1.ToString(), number, "Upload").Single()["newValue"]);
         }
 
         [Fact]
@@ -351,9 +361,17 @@ namespace LMSBankApi.Tests
             {
                 FromDate = Today, ToDate = Today, AccountNumber = Api.Field(number), UserId = Api.Field(u), PageNo = 1, PageSize = 10
             })["TotalNoOfRecords"];
-            // the bank's user and the customer's own user see them; another customer's user does not
-            Assert.Equal(new[] { 1, 1, 0 }, new[] { cashbook("1"), cashbook(own), cashbook(other) });
-            Assert.Equal(new[] { 1, 1, 0 }, new[] { transfers("1"), transfers(own), transfers(other) });
+            try
+            {
+                // the bank's user and the customer's own user see them; another customer's user does not
+                Assert.Equal(new[] { 1, 1, 0 }, new[] { cashbook("1"), cashbook(own), cashbook(other) });
+                Assert.Equal(new[] { 1, 1, 0 }, new[] { transfers("1"), transfers(own), transfers(other) });
+            }
+            finally
+            {
+                // the users' lists read every user as their own jobs save them: these bare rows go
+                UserDb.Scalar("delete from usermaster where userid in (:p0, :p1) returning userid", int.Parse(own), int.Parse(other));
+            }
         }
 
         [Fact]
