@@ -312,6 +312,21 @@ namespace LMSBankApi.Tests
             Assert.Equal(2, page.Count());
             Assert.Equal(adds.Count() + 1, (int)page[0]["TotalCount"]);
             Assert.Empty(audit("", "WOA-none" + Run, 10));
+
+            // a ULB's user sees his own ULB's work orders only
+            Func<int, int> ulbUser = ulb => Convert.ToInt32(UserDb.Scalar("insert into usermaster (username, email, usertype, ulbid) values (:p0, :p1, 2, :p2) returning userid",
+                "rptulb" + ulb + Run, "rptulb" + ulb + Run + "@lmsbank.local", ulb));
+            int own = ulbUser(ulbId), other = ulbUser(UlbTests.ApprovedUlb("Ulb Audit B " + Run));
+            try
+            {
+                Func<int, int> seen = u => Api.Get(Rep + "fnGetWorkOrderAuditHistory?WorkOrderId=" + workOrder + "&loginUserId=" + E(u.ToString()) +
+                    "&createdDate=&pageNo=1&pageSize=10&workOrderNumber=&action=Edit").Count();
+                Assert.Equal(new[] { 1, 0 }, new[] { seen(own), seen(other) });
+            }
+            finally
+            {
+                UserDb.Scalar("delete from usermaster where userid in (:p0, :p1) returning userid", own, other);
+            }
         }
 
         [Fact]
