@@ -649,3 +649,489 @@ begin
                                   where f.iscurrentfy = 1 and b.status = 1 and b.isdelete = 0)
                     then 'Budget is available' else 'Budget is not configured for the current financial year' end as "message";
 end $$;
+
+-- =============================================================================================
+-- file imports of ULB and admin-expense payments
+-- A payment file (PostFile, then GetAndInsertImportFileData) is an importdetails row (master
+-- 'Upload AOE And IEC Payments' or 'Upload Monitoring and Supervision Payments') whose sheet rows
+-- land in tblvalidateaeoandiecpaymentstracking / tblvalidateadminexpensepayment (columns: the
+-- template's headers without spaces; 'Net Amount' becomes amount, 'Expense Type' payeetype).
+-- validateUpload... checks every row; a file without bad rows becomes payments of the file
+-- (importid) that hold the ULB's A & OE / IEC limit or the admin-expense limit, and the file goes
+-- into the workflow of its module (customer 3707 for ULB files, as the code fixes; 0 for admin).
+-- On the file's last approval its payments go on transactionqueue; a rejected file or payment
+-- gives its limit back.
+-- =============================================================================================
+alter table aeoandiecpaymentstracking add column if not exists importid int;
+alter table adminexpensepaymentstracking add column if not exists importid int;
+create index if not exists aeoandiecpaymentstracking_import_idx on aeoandiecpaymentstracking (importid);
+create index if not exists adminexpensepaymentstracking_import_idx on adminexpensepaymentstracking (importid);
+alter table if exists importdetails add column if not exists accountlimit numeric(20, 2);
+
+-- The admin-expense file's upload module (its workflow is configured like the others').
+insert into modulemaster (moduleid, modulename, menuid, modulepath, sortorder, isworkflow)
+select (select max(moduleid) from modulemaster) + 1, 'Upload Monitoring and Supervision Payments', 3,
+       'upload-monitoring-supervision-payments', 9, 1
+where not exists (select 1 from modulemaster where modulename = 'Upload Monitoring and Supervision Payments');
+select setval('modulemaster_moduleid_seq', greatest((select max(moduleid) from modulemaster), 1));
+insert into rolemodulemapping (roleid, moduleid, add_, edit, view_, delete_, checker, import, export, sweepexecute, createdby)
+select 1, m.moduleid, 1, 1, 1, 1, 1, 1, 1, 1, 1 from modulemaster m
+where m.modulename = 'Upload Monitoring and Supervision Payments'
+on conflict do nothing;
+
+create table if not exists tblvalidateaeoandiecpaymentstracking (
+    id                 serial primary key,
+    fileid             int not null,
+    payeename          varchar(300),
+    payeeaccountnumber text,              -- encrypted (the controller encrypts the column)
+    ifsccode           varchar(50),
+    payeetype          varchar(50),       -- 'A & OE' or 'IEC' (the template's Expense Type)
+    amount             varchar(50),
+    remark             varchar(500),
+    status             int not null default 0,
+    errormessage       text,
+    inserteddate       timestamp not null default localtimestamp
+);
+create index if not exists tblvalidateaeoandiecpaymentstracking_file_idx on tblvalidateaeoandiecpaymentstracking (fileid);
+
+create table if not exists tblvalidateadminexpensepayment (
+    id                 serial primary key,
+    fileid             int not null,
+    payeename          varchar(300),
+    payeeaccountnumber text,              -- encrypted (the controller encrypts the column)
+    ifsccode           varchar(50),
+    amount             varchar(50),
+    remark             varchar(500),
+    jobcardnumber      varchar(50),
+    payeetype          varchar(50),       -- set by the controller: Beneficiary with a Job Card Number, else Vendor
+    status             int not null default 0,
+    errormessage       text,
+    inserteddate       timestamp not null default localtimestamp
+);
+create index if not exists tblvalidateadminexpensepayment_file_idx on tblvalidateadminexpensepayment (fileid);
+
+-- ---------------------------------------------------------------------------------------------
+-- ULB (A & OE / IEC) payment files
+-- ---------------------------------------------------------------------------------------------
+create or replace function aeoandiecpaymentstrackinginsertimportdetails(v_filename text, v_importedby int,
+    v_originalfilename text, v_mastername text, v_ulbaccountid text, v_ulbids text, v_childids text,
+    v_importid inout refcursor)
+language plpgsql as $$
+declare
+    v_id int;
+begin
+    insert into importdetails (filename, originalfilename, mastername, importedby, accountid, ulbid, childid, customerid)
+    values (v_filename, v_originalfilename, v_mastername, v_importedby, lms_payee_int(v_ulbaccountid),
+            coalesce(nullif(lms_payee_int(v_ulbids), 0), lms55_userulb(v_importedby)), nullif(lms_payee_int(v_childids), 0), 3707)
+    returning importid into v_id;
+    open v_importid for select v_id as "currentId";
+end $$;
+
+-- A file that could not be read: its reason and the status Failed (total -1).
+create or replace function aeoandiecpaymentstrackingupdateimportdata(v_filename text, v_updatedby int, v_failuredetail text,
+                                                                     v_totalcount int, v_importid int) returns int
+language plpgsql as $$
+begin
+    return udpupdateimportdata(v_filename, v_updatedby, v_failuredetail, v_totalcount, v_importid);
+end $$;
+
+-- Checks the rows of a ULB payment file: a payee name, an account of an active AOE/IEC payee of the
+-- row's expense type, an amount above 0, and each kind's total within the ULB's balance of it.
+-- All good: one payment a row (holding the limit) and the file starts its workflow. Answers the
+-- failed rows (srno, errormessage).
+create or replace function validateuploadaeoandiecpaymentstracking(p_userid int, p_importid int, p_errorfilename text,
+                                                                   p_ulbid int, p_childulbid int) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+    v_imp record;
+    v_ulb int;
+    v_total int;
+    v_failed int;
+    v_status text;
+    r record;
+begin
+    select * into v_imp from importdetails where importid = p_importid;
+    v_ulb := coalesce(nullif(p_ulbid, 0), v_imp.ulbid, lms55_userulb(p_userid));
+    update tblvalidateaeoandiecpaymentstracking t
+       set errormessage = nullif(concat_ws(', ',
+               case when coalesce(trim(t.payeename), '') = '' then 'Payee Name is required' end,
+               case when coalesce(trim(t.payeetype), '') not in ('A & OE', 'IEC') then 'Expense Type must be A & OE or IEC' end,
+               case when coalesce(t.payeeaccountnumber, '') = '' then 'Payee Account Number is required'
+                    when not exists (select 1 from aeoandiecpayeemaster p where p.isdelete = 0 and p.payeestatus = 1
+                                     and p.accountnumber = t.payeeaccountnumber)
+                    then 'Payee Account Number is not an AOE/IEC payee'
+                    when trim(t.payeetype) in ('A & OE', 'IEC') and not exists (
+                         select 1 from aeoandiecpayeemaster p where p.isdelete = 0 and p.payeestatus = 1
+                         and p.accountnumber = t.payeeaccountnumber and upper(coalesce(p.payeetype, '')) = upper(trim(t.payeetype)))
+                    then 'Payee is not an ' || trim(t.payeetype) || ' payee' end,
+               case when coalesce(lms_pay_num(t.amount), 0) <= 0 then 'Amount must be a number greater than zero' end), '')
+     where t.fileid = p_importid;
+    select count(*), count(*) filter (where errormessage is not null) into v_total, v_failed
+      from tblvalidateaeoandiecpaymentstracking where fileid = p_importid;
+    if v_failed = 0 then
+        for r in select trim(t.payeetype) as kind, sum(lms_pay_num(t.amount)) as total
+                 from tblvalidateaeoandiecpaymentstracking t where t.fileid = p_importid group by trim(t.payeetype) loop
+            if r.total > lms_ulbpay_balance(v_ulb, case when r.kind = 'A & OE' then 1 else 2 end) then
+                update tblvalidateaeoandiecpaymentstracking
+                   set errormessage = 'Total ' || r.kind || ' amount exceeds the ' || r.kind || ' balance limit'
+                 where fileid = p_importid and trim(payeetype) = r.kind;
+            end if;
+        end loop;
+        select count(*) filter (where errormessage is not null) into v_failed
+          from tblvalidateaeoandiecpaymentstracking where fileid = p_importid;
+    end if;
+    update tblvalidateaeoandiecpaymentstracking set status = case when errormessage is null then 1 else 2 end
+     where fileid = p_importid;
+    if v_failed = 0 and v_total > 0 then
+        v_status := lms_wf_act('Upload AOE And IEC Payments', p_importid, 3707, p_userid, 'I');
+        insert into aeoandiecpaymentstracking (ulbaccountid, configtype, configid, amount, remark, userid, mobileauthentication,
+                                               ulbid, childulbid, status, importid)
+        select v_imp.accountid, case when trim(t.payeetype) = 'A & OE' then 1 else 2 end, pm.payeeid, lms_pay_num(t.amount),
+               t.remark, p_userid, coalesce(v_imp.mobileauthentication, 0), v_ulb,
+               coalesce(nullif(p_childulbid, 0), v_imp.childid), v_status, p_importid
+        from tblvalidateaeoandiecpaymentstracking t
+        join lateral (select p.payeeid from aeoandiecpayeemaster p
+                      where p.isdelete = 0 and p.payeestatus = 1 and p.accountnumber = t.payeeaccountnumber
+                        and upper(coalesce(p.payeetype, '')) = upper(trim(t.payeetype)) order by p.payeeid limit 1) pm on true
+        where t.fileid = p_importid order by t.id;
+        perform adjustlimitanoenicepayments(p_userid, t.aeoandiecpaymentid, 'Debit', t.amount, t.configtype)
+           from aeoandiecpaymentstracking t where t.importid = p_importid;
+    end if;
+    update importdetails
+       set totalcount = v_total, ulbid = v_ulb,
+           failuredetail = case when v_failed > 0 then p_errorfilename else failuredetail end,
+           status = case when v_failed > 0 or v_total = 0 then 'Failed' else v_status end,
+           updatedby = p_userid, updateddate = localtimestamp
+     where importid = p_importid;
+    open c for
+        select n as srno, errormessage
+        from (select row_number() over (order by id) as n, errormessage from tblvalidateaeoandiecpaymentstracking
+              where fileid = p_importid) x
+        where errormessage is not null order by n;
+    return next c;
+end $$;
+
+-- The ULB payment files of the user's customer (of the ULB and child when given; one file with
+-- p_importid), a page of them.
+create or replace function getimportfiledataaeoiecpayment(p_userid int, p_pageno int, p_pagesize int,
+    p_mobileauthentication int, p_ulbid int, p_childid int, p_importid int default 0,
+    p_totalnoofrecords out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_cust int := lms_payee_usercustomer(p_userid);
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+begin
+    create temporary table if not exists lms_ulbpay_files (id int) on commit drop;
+    delete from lms_ulbpay_files;
+    insert into lms_ulbpay_files
+    select i.importid from importdetails i
+    where i.mastername = 'Upload AOE And IEC Payments'
+      and (coalesce(p_importid, 0) = 0 or i.importid = p_importid)
+      and (coalesce(p_importid, 0) <> 0 or i.importedby = p_userid or lms_payee_usercustomer(i.importedby) = v_cust)
+      and (coalesce(p_importid, 0) <> 0 or coalesce(p_ulbid, 0) = 0 or coalesce(i.ulbid, 0) in (0, p_ulbid))
+      and (coalesce(p_importid, 0) <> 0 or coalesce(p_childid, 0) = 0 or coalesce(i.childid, 0) in (0, p_childid));
+    select count(*) into p_totalnoofrecords from lms_ulbpay_files;
+    open p_cursor for
+        select i.importid as "ImportId", i.filename as "FileName", i.originalfilename as "OriginalFileName",
+               to_char(i.importeddate, 'DD-MM-YYYY HH12:MI AM') as "ImportedDate", i.importedby as "userId",
+               coalesce(lms_username(i.importedby), '') as username, coalesce(i.totalcount, 0) as "TotalCount",
+               (select coalesce(sum(p.amount), 0) from aeoandiecpaymentstracking p where p.importid = i.importid) as "TotalAmount",
+               i.failuredetail as "FailureDetail", i.status as "Status", coalesce(i.customerid, 0)::text as customerid,
+               coalesce(i.ulbid, 0) as "ulbId", coalesce(i.childid, 0) as "childId",
+               lms_wf_path('Upload AOE And IEC Payments', i.importid, 3707, p_userid) as actionuserids,
+               0 as "workflowStageNumber", 0 as "canApproveRecord", i.mobileauthentication as "MobileAuthentication",
+               coalesce(i.rejectionremark, '') as "RejectionRemark"
+        from importdetails i where i.importid in (select id from lms_ulbpay_files)
+        order by i.importid desc
+        offset case when coalesce(p_importid, 0) <> 0 then 0 else (greatest(coalesce(p_pageno, 1), 1) - 1) * v_size end
+        limit v_size;
+end $$;
+
+-- The payments of one ULB file, a page of them.
+create or replace function gettemplatefileaeoiecpaymentdata(p_userid int, p_pageno int, p_pagesize int, p_fileid int,
+                                                            p_totalnoofrecords out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+begin
+    select count(*) into p_totalnoofrecords from aeoandiecpaymentstracking where importid = p_fileid;
+    open p_cursor for
+        select t.aeoandiecpaymentid as "AeoandIecPaymentId", t.aeoandiecpaymentid as pid, p.payeename as "PAYEENAME",
+               coalesce(p.ifsccode, '') as "IFSCCODE", lms_ulbpay_configname(t.configtype) as "EXPENSETYPE",
+               t.amount as "Amount", coalesce(t.remark, '') as "Remark", t.status as "Status", t.isexecuted as "IsExecuted",
+               t.importid as "ImportId"
+        from aeoandiecpaymentstracking t left join aeoandiecpayeemaster p on p.payeeid = t.configid
+        where t.importid = p_fileid
+        order by t.aeoandiecpaymentid
+        offset (greatest(coalesce(p_pageno, 1), 1) - 1) * v_size limit v_size;
+end $$;
+
+-- Takes one payment out of its file before the file is approved; its limit comes back.
+create or replace function rejectaoeiecpaymentrecordsingle(p_pid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+    v record;
+begin
+    update aeoandiecpaymentstracking set status = 'Rejected', approvedrejected = 2, updateddate = localtimestamp
+     where aeoandiecpaymentid = p_pid and isexecuted = 0 and status <> 'Rejected'
+    returning * into v;
+    if found then
+        perform adjustlimitanoenicepayments(v.userid, v.aeoandiecpaymentid, 'Credit', v.amount + v.tds, v.configtype);
+    end if;
+    open c for select aeoandiecpaymentid as pid, status from aeoandiecpaymentstracking where aeoandiecpaymentid = p_pid;
+    return next c;
+end $$;
+
+-- The file's stage after a step of its workflow; its payments follow (a rejection gives their limit back).
+create or replace function updateaeoiecimportdetails(p_status text, p_importid int, p_approvereject text,
+    p_mobileauthentication int, p_rejectionremark text, p_userid int, p_approvedstagecompleted int) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    update importdetails
+       set status = p_status, mobileauthentication = coalesce(p_mobileauthentication, mobileauthentication),
+           rejectionremark = case when upper(p_approvereject) = 'R' then nullif(p_rejectionremark, '') else rejectionremark end,
+           updatedby = p_userid, updateddate = localtimestamp
+     where importid = p_importid;
+    if upper(p_approvereject) = 'R' then
+        perform adjustlimitanoenicepayments(p_userid, t.aeoandiecpaymentid, 'Credit', t.amount + t.tds, t.configtype)
+           from aeoandiecpaymentstracking t where t.importid = p_importid and t.status <> 'Rejected' and t.isexecuted = 0;
+    end if;
+    update aeoandiecpaymentstracking
+       set status = case when upper(p_approvereject) = 'R' then 'Rejected' when p_approvedstagecompleted = 1 then 'Approved' else p_status end,
+           approvedrejected = case when upper(p_approvereject) = 'R' then 2 when p_approvedstagecompleted = 1 then 1 else approvedrejected end,
+           rejectionremark = case when upper(p_approvereject) = 'R' then nullif(p_rejectionremark, '') else rejectionremark end,
+           updatedby = p_userid, updateddate = localtimestamp
+     where importid = p_importid and status <> 'Rejected' and isexecuted = 0;
+    open c for select importid as "ImportId", status as "Status" from importdetails where importid = p_importid;
+    return next c;
+end $$;
+
+-- Puts the approved payments of an approved ULB file on the transaction queue, as the single
+-- payments go (module 'AOE and IEC Payments', the payment id as particular, account numbers,
+-- names and the mobile number encrypted as stored).
+create or replace function executeaeoiecbulkfile(p_importid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    create temporary table if not exists lms_ulbpay_bulk (id int) on commit drop;
+    delete from lms_ulbpay_bulk;
+    insert into lms_ulbpay_bulk select aeoandiecpaymentid from aeoandiecpaymentstracking
+     where importid = p_importid and status = 'Approved' and isexecuted = 0;
+    insert into transactionqueue (debitacctno, creditacctno, txnamount, transparticular, tranremarks, remarks, debitifsc,
+                                  creditifsc, debitaccname, creditaccname, transactionmode, creditaccmobile, batchid, status,
+                                  solid, modulename, istds)
+    select d.accountnumber, p.accountnumber, t.amount, t.aeoandiecpaymentid::text, 'payments', coalesce(t.remark, ''),
+           coalesce(db.ifsccode, ''), coalesce(p.ifsccode, ''), d.accountname, p.payeename,
+           case when upper(left(coalesce(db.ifsccode, ''), 4)) = upper(left(coalesce(p.ifsccode, ''), 4)) then 'Fund Trans' else 'NEFT' end,
+           p.mobilenumber, p_importid::text, 'I', coalesce(db.solid, ''), 'AOE and IEC Payments', '0'
+    from aeoandiecpaymentstracking t
+    join aeoandiecpayeemaster p on p.payeeid = t.configid
+    left join accountmaster d on d.accountid = t.ulbaccountid
+    left join branchmaster db on db.branchid = d.branchid
+    where t.aeoandiecpaymentid in (select id from lms_ulbpay_bulk);
+    update aeoandiecpaymentstracking set isexecuted = 1, updateddate = localtimestamp
+     where aeoandiecpaymentid in (select id from lms_ulbpay_bulk);
+    update importdetails set status = 'Executed', updateddate = localtimestamp
+     where importid = p_importid and exists (select 1 from lms_ulbpay_bulk);
+    open c for select count(*)::int as "Queued" from lms_ulbpay_bulk;
+    return next c;
+end $$;
+
+-- ---------------------------------------------------------------------------------------------
+-- Admin-expense payment files
+-- ---------------------------------------------------------------------------------------------
+create or replace function adminexpensepaymentinsertimportdetails(v_filename text, v_importedby int, v_originalfilename text,
+    v_mastername text, v_snaaccountid text, v_snaaccountlimit text, v_importid inout refcursor)
+language plpgsql as $$
+declare
+    v_id int;
+begin
+    insert into importdetails (filename, originalfilename, mastername, importedby, accountid, accountlimit, customerid)
+    values (v_filename, v_originalfilename, v_mastername, v_importedby, lms_payee_int(v_snaaccountid),
+            lms_pay_num(v_snaaccountlimit), lms_payee_usercustomer(v_importedby))
+    returning importid into v_id;
+    open v_importid for select v_id as "currentId";
+end $$;
+
+-- Checks the rows of an admin-expense file: a payee name, an account of an active payee, an amount
+-- above 0, and the file's total within the SNA account limit that the file was given. All good:
+-- one payment a row (holding the limit) and the file starts its workflow. Answers the failed rows (srno, errormessage).
+create or replace function validateuploadadminexpensepayments(p_userid int, p_importid int, p_errorfilename text)
+returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+    v_imp record;
+    v_total int;
+    v_failed int;
+    v_sum numeric;
+    v_status text;
+begin
+    select * into v_imp from importdetails where importid = p_importid;
+    update tblvalidateadminexpensepayment t
+       set errormessage = nullif(concat_ws(', ',
+               case when coalesce(trim(t.payeename), '') = '' then 'Payee Name is required' end,
+               case when coalesce(t.payeeaccountnumber, '') = '' then 'Payee Account Number is required'
+                    when not exists (select 1 from payeemaster p where p.isdelete = 0 and p.payeestatus = 1
+                                     and p.accountnumber = t.payeeaccountnumber)
+                    then 'Payee Account Number is not a payee' end,
+               case when coalesce(lms_pay_num(t.amount), 0) <= 0 then 'Amount must be a number greater than zero' end), '')
+     where t.fileid = p_importid;
+    select count(*), count(*) filter (where errormessage is not null), coalesce(sum(lms_pay_num(amount)), 0)
+      into v_total, v_failed, v_sum from tblvalidateadminexpensepayment where fileid = p_importid;
+    if v_failed = 0 and v_imp.accountlimit is not null and v_sum > v_imp.accountlimit then
+        update tblvalidateadminexpensepayment set errormessage = 'Total amount exceeds the SNA account limit' where fileid = p_importid;
+        v_failed := v_total;
+    end if;
+    update tblvalidateadminexpensepayment set status = case when errormessage is null then 1 else 2 end where fileid = p_importid;
+    if v_failed = 0 and v_total > 0 then
+        v_status := lms_wf_act('Upload Monitoring and Supervision Payments', p_importid, 0, p_userid, 'I');
+        insert into adminexpensepaymentstracking (snaaccountid, payeeid, amount, remark, userid, mobileauthentication, status, importid)
+        select v_imp.accountid, pm.payeeid, lms_pay_num(t.amount), t.remark, p_userid, coalesce(v_imp.mobileauthentication, 0),
+               v_status, p_importid
+        from tblvalidateadminexpensepayment t
+        join lateral (select p.payeeid from payeemaster p
+                      where p.isdelete = 0 and p.payeestatus = 1 and p.accountnumber = t.payeeaccountnumber
+                      order by p.payeeid limit 1) pm on true
+        where t.fileid = p_importid order by t.id;
+        perform adjustlimitadminexpensespayments(p_userid, t.adminexpensepaymentid, 'Debit', t.amount, t.snaaccountid)
+           from adminexpensepaymentstracking t where t.importid = p_importid;
+    end if;
+    update importdetails
+       set totalcount = v_total,
+           failuredetail = case when v_failed > 0 then p_errorfilename else failuredetail end,
+           status = case when v_failed > 0 or v_total = 0 then 'Failed' else v_status end,
+           updatedby = p_userid, updateddate = localtimestamp
+     where importid = p_importid;
+    open c for
+        select n as srno, errormessage
+        from (select row_number() over (order by id) as n, errormessage from tblvalidateadminexpensepayment
+              where fileid = p_importid) x
+        where errormessage is not null order by n;
+    return next c;
+end $$;
+
+-- The admin-expense files of the user's customer (one file with p_importid), a page of them.
+create or replace function udpgetimportfileadminexpensepayments(p_userid int, p_pageno int, p_pagesize int,
+    p_mobileauthentication int, p_importid int default 0, p_totalnoofrecords out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_cust int := lms_payee_usercustomer(p_userid);
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+begin
+    create temporary table if not exists lms_ulbpay_adminfiles (id int) on commit drop;
+    delete from lms_ulbpay_adminfiles;
+    insert into lms_ulbpay_adminfiles
+    select i.importid from importdetails i
+    where i.mastername = 'Upload Monitoring and Supervision Payments'
+      and (coalesce(p_importid, 0) = 0 or i.importid = p_importid)
+      and (coalesce(p_importid, 0) <> 0 or i.importedby = p_userid or coalesce(i.customerid, lms_payee_usercustomer(i.importedby)) = v_cust);
+    select count(*) into p_totalnoofrecords from lms_ulbpay_adminfiles;
+    open p_cursor for
+        select i.importid as "ImportId", i.filename as "FileName", i.originalfilename as "OriginalFileName",
+               to_char(i.importeddate, 'DD-MM-YYYY HH12:MI AM') as "ImportedDate", i.importedby as "userId",
+               coalesce(lms_username(i.importedby), '') as username, coalesce(i.totalcount, 0) as "TotalCount",
+               (select coalesce(sum(p.amount), 0) from adminexpensepaymentstracking p where p.importid = i.importid) as "TotalAmount",
+               i.failuredetail as "FailureDetail", i.status as "Status", coalesce(i.customerid, 0)::text as customerid,
+               lms_wf_path('Upload Monitoring and Supervision Payments', i.importid, 0, p_userid) as actionuserids,
+               0 as "workflowStageNumber", 0 as "canApproveRecord", i.mobileauthentication as "MobileAuthentication",
+               coalesce(i.rejectionremark, '') as "RejectionRemark"
+        from importdetails i where i.importid in (select id from lms_ulbpay_adminfiles)
+        order by i.importid desc
+        offset case when coalesce(p_importid, 0) <> 0 then 0 else (greatest(coalesce(p_pageno, 1), 1) - 1) * v_size end
+        limit v_size;
+end $$;
+
+-- The payments of one admin-expense file, a page of them (payee and SNA account names and the
+-- credit account number as stored: encrypted).
+create or replace function gettemplatefileadminexppaymentdata(p_userid int, p_pageno int, p_pagesize int, p_fileid int,
+                                                              p_totalnoofrecords out int, p_cursor out refcursor)
+language plpgsql as $$
+declare
+    v_size int := greatest(coalesce(p_pagesize, 5), 1);
+begin
+    select count(*) into p_totalnoofrecords from adminexpensepaymentstracking where importid = p_fileid;
+    open p_cursor for
+        select t.adminexpensepaymentid as "AdminExpensePaymentId", t.adminexpensepaymentid as pid, p.payeename as "PAYEENAME",
+               p.accountnumber as "CREDITACCOUNTNUMBER", coalesce(p.ifsccode, '') as "CREDITIFSC", a.accountname as "SNAACCOUNTNAME",
+               t.amount as "Amount", coalesce(t.remark, '') as "Remark", t.status as "Status", t.isexecuted as "IsExecuted",
+               t.importid as "ImportId"
+        from adminexpensepaymentstracking t
+        left join payeemaster p on p.payeeid = t.payeeid
+        left join accountmaster a on a.accountid = t.snaaccountid
+        where t.importid = p_fileid
+        order by t.adminexpensepaymentid
+        offset (greatest(coalesce(p_pageno, 1), 1) - 1) * v_size limit v_size;
+end $$;
+
+create or replace function rejectadadminexpensepaymentrecordsingle(p_pid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+    v record;
+begin
+    update adminexpensepaymentstracking set status = 'Rejected', approvedrejected = 2, updateddate = localtimestamp
+     where adminexpensepaymentid = p_pid and isexecuted = 0 and status <> 'Rejected'
+    returning * into v;
+    if found then
+        perform adjustlimitadminexpensespayments(v.userid, v.adminexpensepaymentid, 'Credit', v.amount + v.tds, v.snaaccountid);
+    end if;
+    open c for select adminexpensepaymentid as pid, status from adminexpensepaymentstracking where adminexpensepaymentid = p_pid;
+    return next c;
+end $$;
+
+create or replace function updateadminexpimportdetails(p_status text, p_importid int, p_approvereject text,
+    p_mobileauthentication int, p_rejectionremark text, p_userid int, p_approvedstagecompleted int) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    update importdetails
+       set status = p_status, mobileauthentication = coalesce(p_mobileauthentication, mobileauthentication),
+           rejectionremark = case when upper(p_approvereject) = 'R' then nullif(p_rejectionremark, '') else rejectionremark end,
+           updatedby = p_userid, updateddate = localtimestamp
+     where importid = p_importid;
+    if upper(p_approvereject) = 'R' then
+        perform adjustlimitadminexpensespayments(p_userid, t.adminexpensepaymentid, 'Credit', t.amount + t.tds, t.snaaccountid)
+           from adminexpensepaymentstracking t where t.importid = p_importid and t.status <> 'Rejected' and t.isexecuted = 0;
+    end if;
+    update adminexpensepaymentstracking
+       set status = case when upper(p_approvereject) = 'R' then 'Rejected' when p_approvedstagecompleted = 1 then 'Approved' else p_status end,
+           approvedrejected = case when upper(p_approvereject) = 'R' then 2 when p_approvedstagecompleted = 1 then 1 else approvedrejected end,
+           rejectionremark = case when upper(p_approvereject) = 'R' then nullif(p_rejectionremark, '') else rejectionremark end,
+           updatedby = p_userid, updateddate = localtimestamp
+     where importid = p_importid and status <> 'Rejected' and isexecuted = 0;
+    open c for select importid as "ImportId", status as "Status" from importdetails where importid = p_importid;
+    return next c;
+end $$;
+
+-- Puts the approved payments of an approved admin-expense file on the transaction queue, as the
+-- single payments go (module 'Monitoring and Supervision Payments').
+create or replace function executeadminexpbulkfile(p_importid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
+begin
+    create temporary table if not exists lms_ulbpay_adminbulk (id int) on commit drop;
+    delete from lms_ulbpay_adminbulk;
+    insert into lms_ulbpay_adminbulk select adminexpensepaymentid from adminexpensepaymentstracking
+     where importid = p_importid and status = 'Approved' and isexecuted = 0;
+    insert into transactionqueue (debitacctno, creditacctno, txnamount, transparticular, tranremarks, remarks, debitifsc,
+                                  creditifsc, debitaccname, creditaccname, transactionmode, creditaccmobile, batchid, status,
+                                  solid, modulename, istds)
+    select d.accountnumber, p.accountnumber, t.amount, t.adminexpensepaymentid::text, 'AdminExpensePayment', coalesce(t.remark, ''),
+           coalesce(db.ifsccode, ''), coalesce(p.ifsccode, ''), d.accountname, p.payeename,
+           case when upper(left(coalesce(db.ifsccode, ''), 4)) = upper(left(coalesce(p.ifsccode, ''), 4)) then 'Fund Trans' else 'NEFT' end,
+           p.mobilenumber, p_importid::text, 'I', coalesce(db.solid, ''), 'Monitoring and Supervision Payments', '0'
+    from adminexpensepaymentstracking t
+    join payeemaster p on p.payeeid = t.payeeid
+    left join accountmaster d on d.accountid = t.snaaccountid
+    left join branchmaster db on db.branchid = d.branchid
+    where t.adminexpensepaymentid in (select id from lms_ulbpay_adminbulk);
+    update adminexpensepaymentstracking set isexecuted = 1, updateddate = localtimestamp
+     where adminexpensepaymentid in (select id from lms_ulbpay_adminbulk);
+    update importdetails set status = 'Executed', updateddate = localtimestamp
+     where importid = p_importid and exists (select 1 from lms_ulbpay_adminbulk);
+    open c for select count(*)::int as "Queued" from lms_ulbpay_adminbulk;
+    return next c;
+end $$;

@@ -250,5 +250,184 @@ namespace LMSBankApi.Tests
             Assert.Equal(active ? "Budget is available" : "Budget is not configured for the current financial year",
                          (string)Api.Get(Ulb + "checkBudgetMasterData"));
         }
+            // ---- payment files: PostFile, GetAndInsertImportFileData (checked rows), the file's payments, approval ----
+        static readonly string Root = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+
+        static byte[] Xlsx(string[] header, params string[][] rows)
+        {
+            var stream = new System.IO.MemoryStream();
+            using (var doc = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Create(stream, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
+            {
+                var book = doc.AddWorkbookPart();
+                book.Workbook = new DocumentFormat.OpenXml.Spreadsheet.Workbook();
+                var sheet = book.AddNewPart<DocumentFormat.OpenXml.Packaging.WorksheetPart>();
+                var data = new DocumentFormat.OpenXml.Spreadsheet.SheetData();
+                foreach (var row in new[] { header }.Concat(rows))
+                    data.AppendChild(new DocumentFormat.OpenXml.Spreadsheet.Row(row.Select(v => new DocumentFormat.OpenXml.Spreadsheet.Cell
+                    {
+                        DataType = DocumentFormat.OpenXml.Spreadsheet.CellValues.InlineString,
+                        InlineString = new DocumentFormat.OpenXml.Spreadsheet.InlineString(new DocumentFormat.OpenXml.Spreadsheet.Text(v))
+                    })));
+                sheet.Worksheet = new DocumentFormat.OpenXml.Spreadsheet.Worksheet(data);
+                book.Workbook.AppendChild(new DocumentFormat.OpenXml.Spreadsheet.Sheets(new DocumentFormat.OpenXml.Spreadsheet.Sheet { Id = book.GetIdOfPart(sheet), SheetId = 1, Name = "Sheet1" }));
+            }
+            return stream.ToArray();
+        }
+
+        /// <summary>Uploads a sheet with the template's columns, each row a column name to value map.</summary>
+        static string PostFile(string api, string template, params System.Collections.Generic.Dictionary<string, string>[] rows)
+        {
+            PaymentTests.AllDayBusinessDay();
+            string[] header = Api.Post(api + "GetTemplateFileColumns?tfn=" + template, null).Select(c => (string)c).ToArray();
+            var form = new System.Net.Http.MultipartFormDataContent();
+            form.Add(new System.Net.Http.ByteArrayContent(Xlsx(header, rows.Select(r => header.Select(h => r[h]).ToArray()).ToArray())), "file", "pay_" + Run + ".xlsx");
+            return JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, api + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
+        }
+
+        static System.Collections.Generic.Dictionary<string, string> Row(int payee, string table, string type, string amount)
+        {
+            var stored = payee == 0 ? null : UserDb.Row("select payeename, accountnumber, ifsccode from " + table + " where payeeid = :p0", payee);
+            var row = new System.Collections.Generic.Dictionary<string, string>
+            {
+                { "Payee Name", stored == null ? "Nobody" : Enc.Decrypt((string)stored["payeename"]) },
+                { "Payee Account Number", stored == null ? "99" + Run : Enc.Decrypt((string)stored["accountnumber"]) },
+                { "IFSC Code", stored == null ? "ABCD0001001" : (string)stored["ifsccode"] }, { "Net Amount", amount }, { "Remark", "File " + Run }
+            };
+            if (type != null) row["Expense Type"] = type;
+            return row;
+        }
+
+        static void UlbFileWorkflow()
+        {
+            Workflow();
+            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "ULB File Checker" }.Select((name, i) => new
+            {
+                workFlowModuleId = 26, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
+                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
+                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 3707
+            }).ToArray()));
+        }
+
+        static JToken UlbFile(Tuple<int, int> ulb, params System.Collections.Generic.Dictionary<string, string>[] rows)
+        {
+            string stored = PostFile(Ulb, "AOEIECPaymentTemplate.xlsx", rows);
+            return Api.Post(Ulb + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored) + "&pageNo=1&ULBAccountId=" + ulb.Item2 +
+                            "&ulbid=" + ulb.Item1 + "&childId=0", new { });
+        }
+
+        static void DecideFile(string api, int import, string approveReject, string ulb = "")
+        {
+            Api.Post(api + "ApproveRejectFile?userId=" + E("1") + "&iid=" + import + "&approveReject=" + approveReject + ulb + "&RejectionRemarks=Not%20due", new { });
+        }
+
+        static object Queued(string module, object id)
+        {
+            return UserDb.Scalar("select txnamount from transactionqueue where modulename = :p0 and transparticular = :p1", module, id.ToString());
+        }
+
+        [Fact]
+        public void UlbPaymentFile_IsCheckedHoldsTheLimitsIsApprovedAndQueued_ButOneTakenOut()
+        {
+            UlbFileWorkflow();
+            var ulb = UlbAndAccount();
+            int aoe = Payee("A & OE"), iec = Payee("IEC");
+            var answer = UlbFile(ulb, Row(aoe, "aeoandiecpayeemaster", "A & OE", "30"), Row(iec, "aeoandiecpayeemaster", "IEC", "20"));
+            Assert.True((bool)answer["userIdFound"]);
+            int import = (int)answer["importid"];
+            var file = answer["resultdt"].Single(f => (int)f["ImportId"] == import);
+            Assert.Equal("ULB File Checker", (string)file["Status"]);
+            Assert.Equal(50m, (decimal)file["TotalAmount"]);
+            Assert.Equal(1, (int)file["canApproveRecord"]);
+            Assert.Equal(70, Limit(ulb, "1"));
+            Assert.Equal(30, Limit(ulb, "2"));
+
+            var viewed = Api.Post(Ulb + "GetTemplateFilePaymentData?userId=" + E("1") + "&importid=" + import + "&pageNo=1", new { });
+            Assert.Equal(2, (int)viewed["totalnoofrecords"]);
+            Assert.Equal(new[] { "A & OE", "IEC" }, viewed["result"].Select(p => (string)p["EXPENSETYPE"]));
+            Assert.StartsWith("Ulb Payee " + Run, (string)viewed["result"][0]["PAYEENAME"]);
+            int kept = (int)viewed["result"][0]["pid"], taken = (int)viewed["result"][1]["pid"];
+
+            Api.Post(Ulb + "RejectPaymentRecordSingle?pid=" + taken, new { });
+            Assert.Equal(50, Limit(ulb, "2"));
+            DecideFile(Ulb, import, "A", "&ulbId=" + ulb.Item1 + "&childId=0");
+            Assert.Equal(30m, Convert.ToDecimal(Queued("AOE and IEC Payments", kept)));
+            Assert.Null(Queued("AOE and IEC Payments", taken));
+            Assert.Equal("Executed", (string)UserDb.Scalar("select status from importdetails where importid = :p0", import));
+            Assert.Equal(70, Limit(ulb, "1"));
+        }
+
+        [Fact]
+        public void UlbPaymentFile_BadRowsOrATotalOverTheLimitFailIt_AndARejectedFileGivesItsLimitBack()
+        {
+            UlbFileWorkflow();
+            var ulb = UlbAndAccount();
+            int iec = Payee("IEC"), aoe = Payee("A & OE");
+            var bad = UlbFile(ulb, Row(iec, "aeoandiecpayeemaster", "IEC", "10"), Row(0, "aeoandiecpayeemaster", "IEC", "0"), Row(aoe, "aeoandiecpayeemaster", "IEC", "5"));
+            Assert.False((bool)bad["userIdFound"]);
+            var failed = bad["resultdt"].Single(f => (int)f["ImportId"] == (int)bad["importid"]);
+            Assert.Equal("Failed", (string)failed["Status"]);
+            string[] errors = System.IO.File.ReadAllLines(System.IO.Path.Combine(Root, (string)failed["FailureDetail"]));
+            Assert.Equal(new[] { "2:Payee Account Number is not an AOE/IEC payee, Amount must be a number greater than zero", "3:Payee is not an IEC payee" }, errors);
+
+            var over = UlbFile(ulb, Row(iec, "aeoandiecpayeemaster", "IEC", "30"), Row(iec, "aeoandiecpayeemaster", "IEC", "30"));
+            Assert.Equal("Failed", (string)over["resultdt"].Single(f => (int)f["ImportId"] == (int)over["importid"])["Status"]);
+            Assert.Equal(50, Limit(ulb, "2"));
+            Assert.Equal(0L, Convert.ToInt64(UserDb.Scalar("select count(*) from aeoandiecpaymentstracking where importid in (:p0, :p1)", (int)bad["importid"], (int)over["importid"])));
+
+            int import = (int)UlbFile(ulb, Row(iec, "aeoandiecpayeemaster", "IEC", "45"))["importid"];
+            Assert.Equal(5, Limit(ulb, "2"));
+            DecideFile(Ulb, import, "R", "&ulbId=" + ulb.Item1 + "&childId=0");
+            Assert.Equal(50, Limit(ulb, "2"));
+            Assert.Equal("Rejected", (string)UserDb.Scalar("select status from aeoandiecpaymentstracking where importid = :p0", import));
+            Assert.Equal("Rejected", (string)UserDb.Scalar("select status from importdetails where importid = :p0", import));
+        }
+
+        [Fact]
+        public void AdminExpensePaymentFile_OverTheGivenLimitFails_WithinItIsApprovedAndQueued_ButOneTakenOut()
+        {
+            int module = Convert.ToInt32(UserDb.Scalar("select moduleid from modulemaster where modulename = 'Upload Monitoring and Supervision Payments'"));
+            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "Admin File Checker" }.Select((name, i) => new
+            {
+                workFlowModuleId = module, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
+                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
+                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 0
+            }).ToArray()));
+            int sna = Convert.ToInt32(UserDb.Scalar(
+                "insert into accountmaster (accountname, accountnumber, accounttype, branchid, bankname, accountstatus, reviewstatus, sna) " +
+                "values (:p0, :p1, 'Current', 2, 'LMS Bank', 1, 1, '1') returning accountid", Enc.Encrypt("SNA File Account " + Run), Enc.Encrypt("7" + Run)));
+            int payee = (int)Api.Post("/api/PayeeMasterApi/AddEditPayee", new
+            {
+                PayeeId = 0, PayeeTitle = "Mr", PayeeName = "Admin File Payee " + Run, PayeeType = "Vendor", MobileNumber = "9876543210", EmailId = "payee@example.org",
+                Address = "Main Road 1", BankName = "LMS Bank", AccountNumber = "3" + Run, IFSCCode = "LMSB0000002", AadharNumber = "123412341234",
+                PAN = "ABCDE1234F", TAN = "", GSTIN = "", PayeeStatus = "1", ReviewStatus = 1, userId = Api.Field("1"), JobCardNumber = "JC" + Run,
+                WardId = "3", Status = 0, OtherPayeeType = "Vendor", FatherName = "Father", AccountType = "Single"
+            })["PayeeId"];
+            Func<double> limit = () => (double)Api.Get(Admin + "GetSNAAccount?userId=" + E("1")).Single(a => Enc.DecryptStringAES((string)a["AccountId"]) == sna.ToString())["AdminAmountLimit"];
+            Func<string, string, JToken> upload = (stored, given) => Api.Post(Admin + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored) + "&pageNo=1&snaAccount=" +
+                                                                             E(sna.ToString()) + "&snaAccountLimit=" + E(given), new { });
+            double before = limit();
+
+            int import = (int)upload(PostFile(Admin, "AdminExpensePaymentTemplate.xlsx", Row(payee, "payeemaster", null, "25"), Row(payee, "payeemaster", null, "15")), "100")["m_Item4"];
+            Assert.Equal(before - 40, limit());
+            var over = upload(PostFile(Admin, "AdminExpensePaymentTemplate.xlsx", Row(payee, "payeemaster", null, "60")), "50");  // lists the files before it
+            Assert.False((bool)over["m_Item3"]);
+            Assert.Equal("Failed", (string)UserDb.Scalar("select status from importdetails where importid = :p0", (int)over["m_Item4"]));
+            Assert.Equal(before - 40, limit());
+            var file = over["m_Item1"].Single(f => (int)f["ImportId"] == import);
+            Assert.Equal("Admin File Checker", (string)file["Status"]);
+            Assert.Equal(1, (int)file["canApproveRecord"]);
+
+            var viewed = Api.Post(Admin + "GetTemplateFilePaymentData?userId=" + E("1") + "&importid=" + import + "&pageNo=1", new { });
+            Assert.Equal(2, (int)viewed["m_Item2"]);
+            Assert.Equal("Admin File Payee " + Run, (string)viewed["m_Item1"][0]["PAYEENAME"]);
+            Assert.Equal("SNA File Account " + Run, (string)viewed["m_Item1"][0]["SNAACCOUNTNAME"]);
+            int kept = (int)viewed["m_Item1"][0]["pid"], taken = (int)viewed["m_Item1"][1]["pid"];
+            Api.Post(Admin + "RejectPaymentRecordSingle?pid=" + taken, new { });
+            Assert.Equal(before - 25, limit());
+            DecideFile(Admin, import, "A");
+            Assert.Equal(25m, Convert.ToDecimal(Queued("Monitoring and Supervision Payments", kept)));
+            Assert.Null(Queued("Monitoring and Supervision Payments", taken));
+            Assert.Equal("Executed", (string)UserDb.Scalar("select status from importdetails where importid = :p0", import));
+        }
     }
 }

@@ -1057,7 +1057,7 @@ namespace LMSBankApi.Controllers
 
                         try
                         {
-                            using (var stream = File.Open(p1 + "\\" + tfn, FileMode.Open, FileAccess.Read))
+                            using (var stream = File.Open(Path.Combine(p1, tfn), FileMode.Open, FileAccess.Read))
                             {
                                 using (var reader = ExcelReaderFactory.CreateReader(stream))
                                 {
@@ -1115,7 +1115,7 @@ namespace LMSBankApi.Controllers
                                         {
                                             lastStageCompleted = true;
                                         }
-                                        File.Move(p1 + "\\" + tfn, p2 + "\\" + tfn);
+                                        File.Move(Path.Combine(p1, tfn), Path.Combine(p2, tfn));
 
                                         if (dt2 != null && dt2.Rows.Count != 0)
                                         {
@@ -1130,7 +1130,7 @@ namespace LMSBankApi.Controllers
                                     }
                                     else
                                     {
-                                        File.Move(p1 + "\\" + tfn, p3 + "\\" + tfn);
+                                        File.Move(Path.Combine(p1, tfn), Path.Combine(p3, tfn));
                                         uploadBAL2.UpdateImportDataTran(tfn, uid, i.message, -1, importid1, conn, trans);
                                     }
                                 }
@@ -1138,7 +1138,7 @@ namespace LMSBankApi.Controllers
                         }
                         catch (Exception ex)
                         {
-                            File.Move(p1 + "\\" + tfn, p3 + "\\" + tfn);
+                            File.Move(Path.Combine(p1, tfn), Path.Combine(p3, tfn));
                             uploadBAL2.UpdateImportDataTran(tfn, uid, ex.Message, -1, importid1, conn, trans);
                         }
                     }

@@ -1217,7 +1217,7 @@ namespace LMSBankApi.Controllers
                         fileName = EDC.DecryptStringAES(fileName);
                         try
                         {
-                            using (var stream = File.Open(_TargetPath + "\\" + fileName, FileMode.Open, FileAccess.Read))
+                            using (var stream = File.Open(Path.Combine(_TargetPath, fileName), FileMode.Open, FileAccess.Read))
                             {
                                 var _excel = ExcelDataReader.ExcelReaderFactory.CreateReader(stream);
                                 var _excelConfig = new ExcelDataReader.ExcelDataSetConfiguration()
@@ -1265,7 +1265,7 @@ namespace LMSBankApi.Controllers
                                         userIdFound = true;
                                     }
 
-                                    System.IO.File.Move(_TargetPath + "\\" + fileName, _Archivefile + "\\" + fileName);
+                                    System.IO.File.Move(Path.Combine(_TargetPath, fileName), Path.Combine(_Archivefile, fileName));
 
                                     if (result != null && result.Rows.Count != 0)
                                     {
