@@ -279,8 +279,13 @@ namespace LMSBankApi.Tests
         {
             PaymentTests.AllDayBusinessDay();
             string[] header = Api.Post(api + "GetTemplateFileColumns?tfn=" + template, null).Select(c => (string)c).ToArray();
+            return PostFile(api, Xlsx(header, rows.Select(r => header.Select(h => r[h]).ToArray()).ToArray()));
+        }
+
+        static string PostFile(string api, byte[] content)
+        {
             var form = new System.Net.Http.MultipartFormDataContent();
-            form.Add(new System.Net.Http.ByteArrayContent(Xlsx(header, rows.Select(r => header.Select(h => r[h]).ToArray()).ToArray())), "file", "pay_" + Run + ".xlsx");
+            form.Add(new System.Net.Http.ByteArrayContent(content), "file", "pay_" + Run + ".xlsx");
             return JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, api + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
         }
 
@@ -310,7 +315,11 @@ namespace LMSBankApi.Tests
 
         static JToken UlbFile(Tuple<int, int> ulb, params System.Collections.Generic.Dictionary<string, string>[] rows)
         {
-            string stored = PostFile(Ulb, "AOEIECPaymentTemplate.xlsx", rows);
+            return UlbFile(ulb, PostFile(Ulb, "AOEIECPaymentTemplate.xlsx", rows));
+        }
+
+        static JToken UlbFile(Tuple<int, int> ulb, string stored)
+        {
             return Api.Post(Ulb + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored) + "&pageNo=1&ULBAccountId=" + ulb.Item2 +
                             "&ulbid=" + ulb.Item1 + "&childId=0", new { });
         }
@@ -357,7 +366,7 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
-        public void UlbPaymentFile_BadRowsOrATotalOverTheLimitFailIt_AndARejectedFileGivesItsLimitBack()
+        public void UlbPaymentFile_BadRowsAnUnreadableSheetOrATotalOverTheLimitFailIt_AndARejectedFileGivesItsLimitBack()
         {
             UlbFileWorkflow();
             var ulb = UlbAndAccount();
@@ -368,6 +377,12 @@ namespace LMSBankApi.Tests
             Assert.Equal("Failed", (string)failed["Status"]);
             string[] errors = System.IO.File.ReadAllLines(System.IO.Path.Combine(Root, (string)failed["FailureDetail"]));
             Assert.Equal(new[] { "2:Payee Account Number is not an AOE/IEC payee, Amount must be a number greater than zero", "3:Payee is not an IEC payee" }, errors);
+
+            var unread = UlbFile(ulb, PostFile(Ulb, new byte[] { 1, 2, 3 }));
+            var broken = unread["resultdt"].Single(f => (int)f["ImportId"] == (int)unread["importid"]);
+            Assert.Equal("Failed", (string)broken["Status"]);
+            Assert.False(string.IsNullOrEmpty((string)broken["FailureDetail"]));
+            Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Root, "App_Data/files/error", (string)broken["FileName"])));
 
             var over = UlbFile(ulb, Row(iec, "aeoandiecpayeemaster", "IEC", "30"), Row(iec, "aeoandiecpayeemaster", "IEC", "30"));
             Assert.Equal("Failed", (string)over["resultdt"].Single(f => (int)f["ImportId"] == (int)over["importid"])["Status"]);

@@ -684,7 +684,6 @@ namespace LMSBankApi.OracleServices
             try
             {
                 CommanCls.informationLog("AdminPayeeMasterApiController", "UpdateAEOANDIECPAYMENTSTRACKINGImportData", "SP UDPUpdateImportData ", "Step 1");
-                ClsOracleDataBase.ExecuteNonQuery("UDPUpdateImportData", cmd);
                 cmd = new OracleCommand();
                 cmd.Parameters.Add("v_FileName", OracleDbType.Varchar2).Value = fileName;
                 cmd.Parameters.Add("v_UpdatedBy", OracleDbType.Int32).Value = Convert.ToInt32(UpdatedBy);
