@@ -722,7 +722,8 @@ declare
 begin
     insert into importdetails (filename, originalfilename, mastername, importedby, accountid, ulbid, childid, customerid)
     values (v_filename, v_originalfilename, v_mastername, v_importedby, lms_payee_int(v_ulbaccountid),
-            coalesce(nullif(lms_payee_int(v_ulbids), 0), lms55_userulb(v_importedby)), nullif(lms_payee_int(v_childids), 0), 3707)
+            coalesce(nullif(lms_payee_int(v_ulbids), 0), lms55_userulb(v_importedby)), nullif(lms_payee_int(v_childids), 0),
+            lms_payee_usercustomer(v_importedby))
     returning importid into v_id;
     open v_importid for select v_id as "currentId";
 end $$;
