@@ -918,6 +918,9 @@ begin
         end if;
     end if;
     open c for select id as "ID", approvedrejected as "APPROVEDREJECTED" from paymentadjustmentfile where id = p_fileid;
+    return next c;
+end $$;
+
 -- =============================================================================================
 -- file imports of ULB and admin-expense payments
 -- A payment file (PostFile, then GetAndInsertImportFileData) is an importdetails row (master
