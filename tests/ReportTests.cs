@@ -424,5 +424,29 @@ namespace LMSBankApi.Tests
                 Assert.Equal(System.Net.HttpStatusCode.NotFound, get("../../Web.config").StatusCode);
             }
         }
+        [Fact]
+        public void AdjustmentReport_ListsTheReturnedTransferWithItsNewUtr_ByPaymentTypeAndModule()
+        {
+            string utr = "UTRO" + Run, newUtr = "UTRN" + Run;
+            int id = PostedPayment("89" + Run, "90" + Run, utr);
+            long q = Convert.ToInt64(UserDb.Scalar("select transactionqueueid from transactionqueue where modulename = 'payments' and transparticular = :p0", id.ToString()));
+            int file = Convert.ToInt32(UserDb.Scalar("insert into paymentadjustmentfile (filename, paymenttype, status, rowcount, createdby) values (:p0, '1', 'Processed', 1, 1) returning id", "Adjust" + Run + ".xlsx"));
+            UserDb.Scalar("insert into paymentadjustment (importid, paymenttype, oldutr, newutr, status, remark, transactionqueueid, createdby) " +
+                          "values (:p0, 1, :p1, :p2, 'Failed', 'Returned by the bank', :p3, 1) returning id", file, utr, newUtr, q);
+            Api.Post("/api/AdjustmentPaymentApi/ApproveRejectFile?userId=1&fileId=" + file + "&rejectionRemark=&approveReject=A&pageNo=1&pageSize=10", new { });
+            string list = Rep + "GetAllAdjustmentPaymentTransactionReports?userId=" + E("1") + "&debitAccountNumber=89" + Run + "&creditAccountNumber=&fromDate=&toDate=" +
+                          "&status=&sortOrder=desc&PageNo=1&PageSize=10&refNo=&isTds=0&module=";
+            var row = Api.Get(list + Uri.EscapeDataString("Project Payment") + "&PaymentType=PROJECT").Single();
+            Assert.Equal(q, (long)row["PaymentId"]);
+            Assert.Equal("90" + Run, (string)row["CreditAccountNumber"]);
+            Assert.Equal(newUtr, (string)row["NewUTRNo"]);
+            Assert.Equal(utr, (string)row["UtrNo"]);
+            Assert.Equal("Failed", (string)row["TransactionStatus"]);
+            Assert.Equal("Returned by the bank", (string)row["Comments"]);
+            Assert.Equal("PROJECT", (string)row["PaymentType"]);
+            Assert.Equal(1, (int)row["TotalCount"]);
+            Assert.Empty(Api.Get(list + Uri.EscapeDataString("Project Payment") + "&PaymentType=ADMIN"));
+            Assert.Empty(Api.Get(list + Uri.EscapeDataString("AANDOE And IEC") + "&PaymentType=undefined"));
+        }
     }
 }
