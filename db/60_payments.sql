@@ -413,12 +413,12 @@ end $$;
 
 create or replace function getretrysweepbyid(p_sweepid int, p_cursor inout refcursor) language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['sweep', 'sweep tds', 'schemesweep'], null, p_sweepid, array['I', 'F', 'E']);
+    open p_cursor for select * from lms_pay_queue(array['account link sweep', 'account link reversesweep'], 'CLMS' || p_sweepid, null, array['I', 'F', 'E']);
 end $$;
 
 create or replace function getsweepstatuscheckbyid(p_sweepid bigint, p_cursor inout refcursor) language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['sweep', 'sweep tds', 'schemesweep'], null, p_sweepid, array['P', 'S']);
+    open p_cursor for select * from lms_pay_queue(array['account link sweep', 'account link reversesweep'], 'CLMS' || p_sweepid, null, array['P', 'S']);
 end $$;
 
 -- Writes one posting's result: the row's status (S successful, P pending at the bank, F failed,

@@ -448,5 +448,27 @@ namespace LMSBankApi.Tests
             Assert.Empty(Api.Get(list + Uri.EscapeDataString("Project Payment") + "&PaymentType=ADMIN"));
             Assert.Empty(Api.Get(list + Uri.EscapeDataString("AANDOE And IEC") + "&PaymentType=undefined"));
         }
+
+        [Fact]
+        public void SweepRetry_IsRefusedWhileAnotherTransferOfTheAccountHasAPostingError_ThenPostsTheFailedTransfer()
+        {
+            int id = Convert.ToInt32(UserDb.Scalar("insert into sweeptracking (sweepid, aclinkid, transactionstatus, refno, balancetransfer) values (0, 0, 'F', :p0, 10) returning transactionid", "SWR" + Run));
+            Func<string, string, string, long> queue = (particular, status, reference) => Convert.ToInt64(UserDb.Scalar(
+                "insert into transactionqueue (debitacctno, creditacctno, refno, txnamount, transparticular, tranremarks, debitifsc, creditifsc, transactionmode, modulename, status) " +
+                "values ('100000000002', '100000000001', :p0, 10, :p1, 'Account Link Sweep', 'LMSB0000001', 'LMSB0000001', 'Fund Trans', 'Account Link Sweep', :p2) returning transactionqueueid",
+                reference, particular, status));
+            queue("CLMS" + id, "F", "SWR" + Run);
+            long other = queue("CLMSX" + Run, "E", "SWX" + Run);
+            string retry = Rep + "RetryPostingSweep?Id=" + E(id.ToString()), check = Rep + "CheckStatusPostingSweep?Id=" + E(id.ToString());
+            Assert.Equal("Transaction foun with posting error", (string)Api.Get(retry));
+            Assert.Equal("", (string)Api.Get(check));
+
+            UserDb.Scalar("update transactionqueue set status = 'F' where transactionqueueid = :p0 returning 1", other);
+            Assert.Equal("Successful", (string)Api.Get(retry));
+            Assert.Equal("S", (string)UserDb.Scalar("select status from transactionqueue where transparticular = :p0", "CLMS" + id));
+            Assert.Equal("", (string)Api.Get(retry));
+            Assert.Equal("Successful", (string)Api.Get(check));
+            Assert.NotEqual("", (string)Api.Get(Rep + "GetTransactionStatusSweep?Id=" + E(id.ToString())));
+        }
     }
 }
