@@ -532,9 +532,14 @@ begin
     open v_cursor for select * from lms_pay_accounts(p_custid);
 end $$;
 
-create or replace function getcraccountnumberspayments(p_userid int, p_custid int, v_cursor inout refcursor) language plpgsql as $$
+-- GetCreditAcccounts adds no cursor parameter: the accounts come back as the procedure's implicit result.
+drop function if exists getcraccountnumberspayments(int, int, refcursor);
+create or replace function getcraccountnumberspayments(p_userid int, p_custid int) returns setof refcursor language plpgsql as $$
+declare
+    c refcursor;
 begin
-    open v_cursor for select * from lms_pay_accounts(p_custid);
+    open c for select * from lms_pay_accounts(p_custid);
+    return next c;
 end $$;
 
 -- ---------------------------------------------------------------------------------------------

@@ -103,6 +103,19 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void DebitAndCreditAccountPickers_ListTheCustomersActiveAccounts()
+        {
+            var acc = Accounts();
+            string query = "?uid=" + E("1") + "&custid=" + E(acc.Item1.ToString());
+            foreach (string action in new[] { "GetAcccounts", "GetCreditAcccounts" })
+            {
+                var ids = Api.Post(Pay + action + query, new { }).Select(a => Convert.ToInt32(Enc.DecryptStringAES((string)a["AcId"]))).ToList();
+                Assert.Contains(acc.Item2, ids);
+                Assert.Contains(acc.Item3, ids);
+            }
+        }
+
+        [Fact]
         public void RejectedPayment_IsNotQueuedAndGivesItsLimitBack_AndADuplicateInvoiceIsRefused()
         {
             Workflow();
