@@ -1224,9 +1224,23 @@ language plpgsql as $$
 begin
     open v_cur for
         select lms55_accountno(a.accountid) as "AccountnUmber",
-               coalesce(to_jsonb(a) ->> 'isnotionalpoolaccount', '0') as "ISNOTIONALPOOLACCOUNT"
+               case when a.mappedaccountid > 0 then '1' else '0' end as "ISNOTIONALPOOLACCOUNT"
           from bizrulemaster r join accountmaster a on a.accountid in (r.fromaccountid, r.toaccountid)
          where r.ruleid = v_ruleid;
+end $$;
+
+-- The balances of notional pool accounts (CommanCls.checkBalanceFromDb), which the bank does not
+-- keep: the stored balance, by the account numbers as the rule's list gave them.
+create or replace function getbalancefromaccount(p_xmldata text) returns setof refcursor
+language plpgsql as $$
+declare
+    c refcursor;
+begin
+    open c for
+        select x.no as "AccountNumber", a.currentbalance as "CurrentBalance"
+          from xmltable('/rows/xmldata' passing xmlparse(document p_xmldata) columns no text path 'AccountNumber') x
+          join accountmaster a on a.accountnumber in (x.no, lms_encrypt(x.no));
+    return next c;
 end $$;
 
 -- Approved rules go back to "Send for approval" for their next run (the XML of approveRejectWorkflow).

@@ -156,6 +156,15 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void SaveBizRuleExecuteMaster_TakesANotionalPoolParentsBalanceFromTheDatabase()
+        {
+            var t = new Tree(100000);
+            UserDb.Scalar("update accountmaster set mappedaccountid = :p0, currentbalance = 3000 where accountid = :p1 returning 1", t.Child, t.Parent);
+            int rule = Save(Rule(t, 0, Name("Pool Rule"), "10", 1, "Percentage"));
+            Assert.Equal("300.00", (string)Api.Post(B + "SaveBizRuleExecuteMaster", Listed(t, rule))["TransactionAmount"]);
+        }
+
+        [Fact]
         public void ApproveReject_SendsARuleForApprovalAndRunsItOnceApproved()
         {
             var t = new Tree(50000);
