@@ -161,11 +161,6 @@ $$;
 -- ---------------------------------------------------------------------------------------------
 -- Internal helpers (not called by the code)
 -- ---------------------------------------------------------------------------------------------
-create or replace function lms_toint(p text) returns int
-language sql immutable as $$
-    select case when trim(p) ~ '^-?[0-9]+$' then trim(p)::int end
-$$;
-
 create or replace function lms_usertypename(p_usertype int) returns text
 language sql immutable as $$
     select case p_usertype when 1 then 'Bank User' when 2 then 'Government Official'
@@ -244,7 +239,7 @@ begin
     insert into userrolemapping (userid, roleid)
     select distinct p_userid, r.roleid
     from unnest(xpath('/rows/UserRole/RoleId/text()', p_rolexml::xml)::text[]) x(v)
-    join rolemaster r on r.roleid = lms_toint(x.v)
+    join rolemaster r on r.roleid = lms_int(x.v)
     on conflict do nothing;
 end $$;
 
@@ -295,11 +290,11 @@ begin
                                     usercreationfilepath, requestedby, createdby, createddate)
             values (p_username, p_firstname, p_middlename, p_lastname, p_email, p_email2, p_aduserid,
                     p_netbankingloginid, p_password, p_gender, p_birthdate, p_mobilenumber, p_altmobilenumber,
-                    p_address, p_altaddress, p_countryid, p_stateid, p_cityid, lms_toint(p_pincode),
+                    p_address, p_altaddress, p_countryid, p_stateid, p_cityid, lms_int(p_pincode),
                     coalesce(p_employeeid, 0), coalesce(p_usertype, 2), nullif(p_ulbid, 0), v_active,
-                    coalesce(lms_toint(p_userstatus), 1), case when v_status = 2 then 2 else 1 end,
+                    coalesce(lms_int(p_userstatus), 1), case when v_status = 2 then 2 else 1 end,
                     localtimestamp, 0, coalesce(p_transactionlimit, 0), p_limit, coalesce(p_bankcorpuser, 0),
-                    coalesce(p_branchuser, 0), p_finacleuserid, p_associatedacno, coalesce(lms_toint(p_ismobileapp), 0),
+                    coalesce(p_branchuser, 0), p_finacleuserid, p_associatedacno, coalesce(lms_int(p_ismobileapp), 0),
                     coalesce(p_uddstatus, 0), nullif(p_ulbchildid, 0), coalesce(p_childuser, 0), p_empdesignation,
                     p_empgrade, p_ulbids, p_ifsccode, p_usercreationfilename, p_usercreationfilepath,
                     coalesce(p_createdby, v_by), coalesce(p_createdby, v_by), localtimestamp)
@@ -335,21 +330,21 @@ begin
                        netbankingloginid = p_netbankingloginid, gender = p_gender, birthdate = p_birthdate,
                        mobilenumber = p_mobilenumber, altmobilenumber = p_altmobilenumber,
                        address = p_address, altaddress = p_altaddress, countryid = p_countryid, stateid = p_stateid,
-                       cityid = p_cityid, pincode = lms_toint(p_pincode), usertype = coalesce(p_usertype, usertype),
+                       cityid = p_cityid, pincode = lms_int(p_pincode), usertype = coalesce(p_usertype, usertype),
                        ulbid = nullif(p_ulbid, 0), isactive = v_active,
-                       userstatus = coalesce(lms_toint(p_userstatus), userstatus),
+                       userstatus = coalesce(lms_int(p_userstatus), userstatus),
                        reviewstatus = case when v_status = 7 then 7 when u.reviewstatus in (1, 3) then 1 else 4 end,
                        transactionlimit = coalesce(p_transactionlimit, 0), userlimit = p_limit,
                        bankcorpuser = coalesce(p_bankcorpuser, 0), branchuser = coalesce(p_branchuser, 0),
                        finacleuserid = p_finacleuserid, associatedaccountnumber = p_associatedacno,
-                       ismobileapp = coalesce(lms_toint(p_ismobileapp), 0), uddstatus = coalesce(p_uddstatus, 0),
+                       ismobileapp = coalesce(lms_int(p_ismobileapp), 0), uddstatus = coalesce(p_uddstatus, 0),
                        ulbchildid = nullif(p_ulbchildid, 0), childuser = coalesce(p_childuser, 0),
                        empdesignation = p_empdesignation, empgrade = p_empgrade, ulbids = p_ulbids,
                        ifsccode = p_ifsccode, usercreationfilename = p_usercreationfilename,
                        usercreationfilepath = p_usercreationfilepath,
-                       userlocked = case when lms_toint(p_userlocked) = 0 then 0 else userlocked end,
-                       invalidattempts = case when lms_toint(p_userlocked) = 0 then 0 else invalidattempts end,
-                       isdormant = case when lms_toint(p_isdormant) = 0 then 0 else isdormant end,
+                       userlocked = case when lms_int(p_userlocked) = 0 then 0 else userlocked end,
+                       invalidattempts = case when lms_int(p_userlocked) = 0 then 0 else invalidattempts end,
+                       isdormant = case when lms_int(p_isdormant) = 0 then 0 else isdormant end,
                        requestedby = v_by, updatedby = coalesce(p_updateby, v_by), updateddate = localtimestamp
                  where userid = v_id;
                 if p_roleid ~ '<RoleId>' then
@@ -381,10 +376,10 @@ begin
     if v_saved and v_xml ~ '<AssociatedAcNoCustomer>' then
         delete from useraccountmapping where userid = v_id;
         insert into useraccountmapping (userid, customerid, accountid, status)
-        select v_id, coalesce(lms_toint((xpath('/*/CustomerId/text()', x))[1]::text), 0),
-               coalesce(lms_toint((xpath('/*/AccountId/text()', x))[1]::text), 0), (xpath('/*/Status/text()', x))[1]::text
+        select v_id, coalesce(lms_int((xpath('/*/CustomerId/text()', x))[1]::text), 0),
+               coalesce(lms_int((xpath('/*/AccountId/text()', x))[1]::text), 0), (xpath('/*/Status/text()', x))[1]::text
         from unnest(xpath('/rows/AssociatedAcNoCustomer', v_xml::xml)) x
-        where coalesce(lms_toint((xpath('/*/AccountId/text()', x))[1]::text), 0) <> 0;
+        where coalesce(lms_int((xpath('/*/AccountId/text()', x))[1]::text), 0) <> 0;
     end if;
     open v_cursor for select v_msg as "Message", v_id as "UserId";
 end $$;
@@ -451,7 +446,7 @@ declare
     c1 refcursor;
     c2 refcursor;
     v_ids int[];
-    v_days int := coalesce(lms_toint(v_dormnant), 0);
+    v_days int := coalesce(lms_int(v_dormnant), 0);
     v_size int := case when coalesce(v_pagesize, 0) > 0 then v_pagesize else 1000000 end;
     v_offset int := greatest(coalesce(v_pageno, 1) - 1, 0) * case when coalesce(v_pagesize, 0) > 0 then v_pagesize else 0 end;
 begin
@@ -469,7 +464,7 @@ begin
       and (v_createddate is null or u.createddate::date = v_createddate::date)
       and (v_requesttype is null or r."RequestType" = v_requesttype)
       and (v_status is null
-           or (lms_toint(v_status) is not null and r."UserFilterStatus" = lms_toint(v_status))
+           or (lms_int(v_status) is not null and r."UserFilterStatus" = lms_int(v_status))
            or (lower(v_status) = 'active' and u.isactive = 1)
            or (lower(v_status) = 'inactive' and u.isactive = 0)
            or (lower(v_status) = 'locked' and u.userlocked = 1)
@@ -734,7 +729,7 @@ begin
         values (null, usersignup.firstname, usersignup.middlename, usersignup.lastname, usersignup.password,
                 usersignup.gender, usersignup.birthdate, usersignup.email, usersignup.mobilenumber,
                 usersignup.altmobilenumber, usersignup.address, usersignup.altaddress, usersignup.countryid,
-                usersignup.stateid, usersignup.cityid, lms_toint(usersignup.pincode), 2, 1, localtimestamp, 1)
+                usersignup.stateid, usersignup.cityid, lms_int(usersignup.pincode), 2, 1, localtimestamp, 1)
         returning usermaster.userid into userid;
         update usermaster set createdby = userid, requestedby = userid where usermaster.userid = usersignup.userid;
         if usersignup.password is not null then
@@ -755,12 +750,12 @@ declare
     n int;
 begin
     insert into useraccountroleaccess (userid, accountid, roleid)
-    select lms_toint((xpath('/*/UserId/text()', x))[1]::text), lms_toint((xpath('/*/AccountId/text()', x))[1]::text),
-           lms_toint((xpath('/*/RoleId/text()', x))[1]::text)
+    select lms_int((xpath('/*/UserId/text()', x))[1]::text), lms_int((xpath('/*/AccountId/text()', x))[1]::text),
+           lms_int((xpath('/*/RoleId/text()', x))[1]::text)
     from unnest(xpath('/rows/UserAccessForAccounts', xmldata::xml)) x
-    join usermaster u on u.userid = lms_toint((xpath('/*/UserId/text()', x))[1]::text)
-    join rolemaster r on r.roleid = lms_toint((xpath('/*/RoleId/text()', x))[1]::text)
-    where lms_toint((xpath('/*/AccountId/text()', x))[1]::text) > 0
+    join usermaster u on u.userid = lms_int((xpath('/*/UserId/text()', x))[1]::text)
+    join rolemaster r on r.roleid = lms_int((xpath('/*/RoleId/text()', x))[1]::text)
+    where lms_int((xpath('/*/AccountId/text()', x))[1]::text) > 0
     on conflict (userid, accountid) do update set roleid = excluded.roleid, createddate = localtimestamp;
     get diagnostics n = row_count;
     message := case when n > 0 then 'User role access saved successfully' else 'No valid user, account and role given' end;
@@ -782,10 +777,10 @@ begin
     else
         delete from usercustomermapping where userid = v_userid;
         insert into usercustomermapping (userid, customerid)
-        select distinct coalesce(lms_toint((xpath('/*/UserId/text()', x))[1]::text), v_userid),
-               lms_toint((xpath('/*/CustomerId/text()', x))[1]::text)
+        select distinct coalesce(lms_int((xpath('/*/UserId/text()', x))[1]::text), v_userid),
+               lms_int((xpath('/*/CustomerId/text()', x))[1]::text)
         from unnest(xpath('/UserCustomer/Rows', v_xmldata::xml)) x
-        where lms_toint((xpath('/*/CustomerId/text()', x))[1]::text) > 0
+        where lms_int((xpath('/*/CustomerId/text()', x))[1]::text) > 0
         on conflict do nothing;
         v_msg := 'User customer mapping saved successfully';
     end if;
@@ -876,8 +871,8 @@ begin
                                 hasresetpassword, requestedby, createdby)
         values (trim(r.firstname), lms_encrypt(trim(r.firstname)), lms_encrypt(trim(r.middlename)), lms_encrypt(trim(r.lastname)),
                 lms_encrypt(trim(r.email)), r.password, r.gender, lms_encrypt(lms_isodate(r.birthdate)), lms_encrypt(trim(r.mobile)),
-                lms_encrypt(trim(r.othernumber)), coalesce(lms_toint(r.usertype), 2), coalesce(lms_toint(r.bankcorpuser), 0),
-                coalesce(lms_toint(r.branchuser), 0), coalesce(nullif(trim(r.txnlimit), '')::numeric, 0), r.finacleuserid,
+                lms_encrypt(trim(r.othernumber)), coalesce(lms_int(r.usertype), 2), coalesce(lms_int(r.bankcorpuser), 0),
+                coalesce(lms_int(r.branchuser), 0), coalesce(nullif(trim(r.txnlimit), '')::numeric, 0), r.finacleuserid,
                 r.accountnumber, case when lower(coalesce(r.status, '')) in ('0', 'inactive') then 0 else 1 end, 1,
                 localtimestamp, 0, v_userid, v_userid)
         returning userid into v_id;

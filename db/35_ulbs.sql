@@ -101,11 +101,6 @@ alter table usermaster add column if not exists bankcorpuser int not null defaul
 -- ---------------------------------------------------------------------------------------------
 -- Helpers
 -- ---------------------------------------------------------------------------------------------
-create or replace function lms35_int(p text) returns int
-language sql immutable as $$
-    select case when btrim(p) ~ '^-?[0-9]+$' then btrim(p)::int end
-$$;
-
 create or replace function lms35_num(p text) returns numeric
 language sql immutable as $$
     select case when btrim(p) ~ '^-?[0-9]+(\.[0-9]+)?$' then btrim(p)::numeric end
@@ -185,9 +180,9 @@ create or replace function udpinsertupdateulbmaster(
 language plpgsql as $$
 declare
     v_id int := coalesce(p_id, 0);
-    v_status int := coalesce(lms35_int(p_status), 2);
-    v_review int := coalesce(lms35_int(p_reviewstatus), 1);
-    v_user int := coalesce(lms35_int(p_updatedby), lms35_int(p_createdby));
+    v_status int := coalesce(lms_int(p_status), 2);
+    v_review int := coalesce(lms_int(p_reviewstatus), 1);
+    v_user int := coalesce(lms_int(p_updatedby), lms_int(p_createdby));
     v_msg text;
 begin
     if v_id = 0 then
@@ -199,10 +194,10 @@ begin
             insert into ulbmaster (ulbid, ulbname, population, area, longitude, latitude, stateid, districtid,
                                    tax_allocation, audit_allocation, customerid, status, reviewstatus, createdby)
             values (p_ulbid, btrim(p_ulbname), p_population, p_area, p_longitude, p_latitude,
-                    lms35_int(p_stateid), lms35_int(p_districtid), coalesce(lms35_int(p_tax_allocation), 0),
-                    coalesce(lms35_int(p_audit_allocation), 0),
-                    (select nullif(bankcorpuser, 0) from usermaster where userid = lms35_int(p_createdby)),
-                    v_status, v_review, lms35_int(p_createdby))
+                    lms_int(p_stateid), lms_int(p_districtid), coalesce(lms_int(p_tax_allocation), 0),
+                    coalesce(lms_int(p_audit_allocation), 0),
+                    (select nullif(bankcorpuser, 0) from usermaster where userid = lms_int(p_createdby)),
+                    v_status, v_review, lms_int(p_createdby))
             returning id into v_id;
             v_msg := case when v_status = 2 then 'ULB details have been sent to checker for review'
                           else 'ULB details saved successfully' end;
@@ -219,8 +214,8 @@ begin
         insert into ulbmasteredit (ulb_id, ulbid, ulbname, population, area, longitude, latitude, stateid,
                                    districtid, tax_allocation, audit_allocation, status, reviewstatus, createdby)
         values (v_id, p_ulbid, btrim(p_ulbname), p_population, p_area, p_longitude, p_latitude,
-                lms35_int(p_stateid), lms35_int(p_districtid), coalesce(lms35_int(p_tax_allocation), 0),
-                coalesce(lms35_int(p_audit_allocation), 0), v_status, v_review, v_user)
+                lms_int(p_stateid), lms_int(p_districtid), coalesce(lms_int(p_tax_allocation), 0),
+                coalesce(lms_int(p_audit_allocation), 0), v_status, v_review, v_user)
         on conflict (ulb_id) do update set
             ulbid = excluded.ulbid, ulbname = excluded.ulbname, population = excluded.population,
             area = excluded.area, longitude = excluded.longitude, latitude = excluded.latitude,
@@ -255,7 +250,7 @@ begin
         -- add approved (2) or rejected (3), delete asked (7; the ULB stays as it is meanwhile) or
         -- rejected (9), or a plain change
         update ulbmaster set status = case when v_review = 7 then status else v_status end, reviewstatus = v_review, updatedby = v_user, updateddate = localtimestamp,
-               isdelete = coalesce(lms35_int(p_isdelete), isdelete)
+               isdelete = coalesce(lms_int(p_isdelete), isdelete)
          where id = v_id;
         v_msg := case v_review when 2 then 'ULB details approved successfully'
                                when 3 then 'ULB details rejected successfully'
@@ -274,8 +269,8 @@ declare
     v_id int;
 begin
     insert into ulbchild (ulbid, name, newname, type, active, isdelete, createdby, updateby)
-    values (lms35_int(p_ulbid), p_name, p_name, p_type, coalesce(p_active, 0),
-            coalesce(lms35_int(p_isdelete), 0), p_createdby, p_updatedby)
+    values (lms_int(p_ulbid), p_name, p_name, p_type, coalesce(p_active, 0),
+            coalesce(lms_int(p_isdelete), 0), p_createdby, p_updatedby)
     returning id into v_id;
     return v_id;
 end $$;
@@ -290,9 +285,9 @@ begin
        set newname = case when p_reviewstatus = 6 then name else p_name end,
            name = case when p_reviewstatus in (2, 5) then p_name else name end,
            type = coalesce(p_type, type), active = coalesce(p_active, active),
-           isdelete = coalesce(lms35_int(p_isdelete), isdelete), reviewstatus = p_reviewstatus,
+           isdelete = coalesce(lms_int(p_isdelete), isdelete), reviewstatus = p_reviewstatus,
            updateby = p_updatedby, updatedon = localtimestamp
-     where id = p_id and ulbid = lms35_int(p_ulbid);
+     where id = p_id and ulbid = lms_int(p_ulbid);
     return p_id;
 end $$;
 
@@ -373,7 +368,7 @@ end $$;
 create or replace function udp_delete_ulb(p_userid text, p_ulbid int, p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    update ulbmaster set isdelete = 1, status = 0, reviewstatus = 8, updatedby = lms35_int(p_userid),
+    update ulbmaster set isdelete = 1, status = 0, reviewstatus = 8, updatedby = lms_int(p_userid),
                          updateddate = localtimestamp
      where id = p_ulbid and isdelete = 0;
     open p_cursor for
@@ -505,7 +500,7 @@ begin
         select m.id as "ID", m.ulbname as "ULBNAME"
           from ulbmaster m
          where m.isdelete = 0 and m.status = 1
-           and m.id in (select lms35_userulbs(coalesce(lms35_int(p_userid), 0)))
+           and m.id in (select lms35_userulbs(coalesce(lms_int(p_userid), 0)))
          order by m.ulbname;
 end $$;
 
@@ -549,7 +544,7 @@ create or replace function getulbchildbyid(p_ulbid int, p_cursor inout refcursor
 language plpgsql as $$
 begin
     open p_cursor for
-        select c.id as "CHILDID", c.ulbid as "ULBID", c.name as "CHILDNAME", coalesce(lms35_int(c.type), 0) as "CHILDTYPE",
+        select c.id as "CHILDID", c.ulbid as "ULBID", c.name as "CHILDNAME", coalesce(lms_int(c.type), 0) as "CHILDTYPE",
                l.childlimitid as "CHILDLIMITID", coalesce(l.newlimit, l.childlimit) as "CHILDLIMIT",
                coalesce(l.status, 0) as "STATUS", coalesce(l.reviewstatus, 0) as "REVIEWSTATUS",
                lms35_statustype(l.status) as "Status_Type", coalesce(lms35_requesttype(l.reviewstatus), '') as "RequestType",
@@ -638,10 +633,10 @@ create or replace function udpinsertupdatewardmaster(
 language plpgsql as $$
 declare
     v_id int := coalesce(p_wardid, 0);
-    v_ulb int := lms35_int(p_ulb);
-    v_status int := coalesce(lms35_int(p_wardmasterstatus), 2);
+    v_ulb int := lms_int(p_ulb);
+    v_status int := coalesce(lms_int(p_wardmasterstatus), 2);
     v_review int := coalesce(nullif(p_reviewstatus, 0), 1);
-    v_user int := coalesce(nullif(p_loggedinuser, 0), lms35_int(p_updtedby), lms35_int(p_createdby));
+    v_user int := coalesce(nullif(p_loggedinuser, 0), lms_int(p_updtedby), lms_int(p_createdby));
     v_msg text;
 begin
     if (v_id = 0 or v_review = 4)
@@ -861,7 +856,7 @@ create or replace function insertupdatetalathimaster(
     v_updtedby text, v_cursor inout refcursor)
 language plpgsql as $$
 declare
-    v_id int := coalesce(lms35_int(v_talathiid), 0);
+    v_id int := coalesce(lms_int(v_talathiid), 0);
     v_st int := coalesce(v_status, 2);
     v_review int := coalesce(nullif(v_reviewstatus, 0), 1);
 begin
@@ -872,7 +867,7 @@ begin
         insert into talathimaster (name, mobilenumber, email, password, city, urlcode, talathistatus, status,
                                    reviewstatus, isdelete, userid, createdby)
         values (btrim(v_name), v_mobilenumber, v_email, v_password, v_city, v_urlcode, v_talathistatus, v_st,
-                v_review, coalesce(lms35_int(v_isdelete), 0), v_userid, v_userid)
+                v_review, coalesce(lms_int(v_isdelete), 0), v_userid, v_userid)
         returning talathiid into v_id;
     elsif v_review = 4 then
         insert into talathimasteredit (talathiid, name, mobilenumber, email, password, city, urlcode, talathistatus, createdby)
@@ -880,14 +875,14 @@ begin
         on conflict (talathiid) do update set name = excluded.name, mobilenumber = excluded.mobilenumber,
                email = excluded.email, password = excluded.password, city = excluded.city, urlcode = excluded.urlcode,
                talathistatus = excluded.talathistatus, createdby = excluded.createdby, createddate = localtimestamp;
-        update talathimaster set reviewstatus = 4, updatedby = lms35_int(v_updtedby), updateddate = localtimestamp
+        update talathimaster set reviewstatus = 4, updatedby = lms_int(v_updtedby), updateddate = localtimestamp
          where talathiid = v_id;
     elsif v_review = 5 then
         update talathimaster t set name = e.name, mobilenumber = e.mobilenumber, email = e.email,
                password = e.password, city = e.city, urlcode = e.urlcode, talathistatus = e.talathistatus
           from talathimasteredit e where e.talathiid = t.talathiid and t.talathiid = v_id;
         delete from talathimasteredit where talathiid = v_id;
-        update talathimaster set status = v_st, reviewstatus = 5, updatedby = lms35_int(v_updtedby),
+        update talathimaster set status = v_st, reviewstatus = 5, updatedby = lms_int(v_updtedby),
                                  updateddate = localtimestamp
          where talathiid = v_id;
     else
@@ -895,8 +890,8 @@ begin
             delete from talathimasteredit where talathiid = v_id;
         end if;
         update talathimaster set status = case when v_review = 7 then status else v_st end, reviewstatus = v_review,
-               isdelete = case when v_review = 8 then 1 else coalesce(lms35_int(v_isdelete), isdelete) end,
-               updatedby = lms35_int(v_updtedby), updateddate = localtimestamp
+               isdelete = case when v_review = 8 then 1 else coalesce(lms_int(v_isdelete), isdelete) end,
+               updatedby = lms_int(v_updtedby), updateddate = localtimestamp
          where talathiid = v_id;
     end if;
     open v_cursor for select talathiid as "Talathiid", name as "Name", status as "Status", reviewstatus as "Reviewstatus"
@@ -1094,8 +1089,8 @@ create or replace function ulbfundauthorize(
     v_createdby text, v_updtedby text, v_cursor inout refcursor)
 language plpgsql as $$
 declare
-    v_review int := lms35_int(v_reviewstatus);
-    v_st int := coalesce(lms35_int(v_status), case when v_review in (3, 8) then 0 else 1 end);
+    v_review int := lms_int(v_reviewstatus);
+    v_st int := coalesce(lms_int(v_status), case when v_review in (3, 8) then 0 else 1 end);
     v_limit int;
 begin
     if coalesce(v_editedlimitid, 0) <> 0 then
@@ -1115,7 +1110,7 @@ begin
         delete from ulblimitdetailedit where editedlimitid = v_editedlimitid;
     else
         select id into v_limit from ulblimitdetail
-         where ulbid = lms35_int(v_ulbaccountid) and isdelete = 0 and reviewstatus in (1, 4, 7)
+         where ulbid = lms_int(v_ulbaccountid) and isdelete = 0 and reviewstatus in (1, 4, 7)
          order by id desc limit 1;
         if v_limit is null then
             raise exception 'No limit of ULB % waits for approval', v_ulbaccountid;
@@ -1132,7 +1127,7 @@ begin
     end if;
     update ulblimitdetail set status = v_st, reviewstatus = coalesce(v_review, reviewstatus),
            isdelete = case when v_review = 8 then 1 else isdelete end,
-           updatedby = coalesce(v_loggedinuser, lms35_int(v_updtedby)), updateddate = localtimestamp
+           updatedby = coalesce(v_loggedinuser, lms_int(v_updtedby)), updateddate = localtimestamp
      where id = v_limit;
     open v_cursor for
         select id as "ULBLimitDetailID", status as "Status", reviewstatus as "ReviewStatus",
@@ -1167,7 +1162,7 @@ language sql stable as $$
       join ulbmaster m on m.id = l.ulbid and m.isdelete = 0
       left join alloc a on a.ulbid = l.ulbid and a.financialyear is not distinct from l.financialyear
      where l.ulbid in (select lms35_userulbs(p_userid))
-       and (coalesce(p_ulb, '') = '' or l.ulbid = lms35_int(p_ulb))
+       and (coalesce(p_ulb, '') = '' or l.ulbid = lms_int(p_ulb))
        and (coalesce(p_fy, '') = '' or l.financialyear = p_fy)
 $$;
 

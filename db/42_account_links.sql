@@ -260,7 +260,7 @@ end $$;
 
 -- The ids of <rows><AcLinkIdList><AcLinkId>..</AcLinkId></AcLinkIdList></rows> (GetAcLinkXmlPath).
 create or replace function lms_acl_ids(p_xml text) returns int[] language sql immutable as $$
-    select coalesce(array_agg(lms_toint(x::text)) filter (where lms_toint(x::text) > 0), '{}')
+    select coalesce(array_agg(lms_int(x::text)) filter (where lms_int(x::text) > 0), '{}')
       from unnest(xpath('/rows/AcLinkIdList/AcLinkId/text()', coalesce(nullif(p_xml, ''), '<rows/>')::xml)) x
 $$;
 
@@ -796,7 +796,7 @@ declare
     v_last int;
     v_ids int[] := '{}';
     v_new int[];
-    v_list int[] := (select coalesce(array_agg(lms_toint(x)) filter (where lms_toint(x) > 0), '{}')
+    v_list int[] := (select coalesce(array_agg(lms_int(x)) filter (where lms_int(x) > 0), '{}')
                        from regexp_split_to_table(coalesce(p_aclinkidlist, ''), ',') x);
 begin
     for v_link in select lms_acl_sweeplinks(p_aclinkid, v_list) loop
@@ -834,10 +834,10 @@ end $$;
 create or replace function updatesweeptrackingbulk(p_xmldata text) returns void language plpgsql as $$
 begin
     update sweeptracking t
-       set fromaccountid = coalesce(lms_toint(lms_acl_val(x, 'debitAccId')), t.fromaccountid),
-           toaccountid = coalesce(lms_toint(lms_acl_val(x, 'creditAccId')), t.toaccountid),
+       set fromaccountid = coalesce(lms_int(lms_acl_val(x, 'debitAccId')), t.fromaccountid),
+           toaccountid = coalesce(lms_int(lms_acl_val(x, 'creditAccId')), t.toaccountid),
            sweepmethod = lms_acl_val(x, 'sweepMethod'),
-           isnegative = coalesce(lms_toint(lms_acl_val(x, 'isNegative')), 0),
+           isnegative = coalesce(lms_int(lms_acl_val(x, 'isNegative')), 0),
            structuretype = lms_acl_val(x, 'structureType'),
            errormessage = lms_acl_val(x, 'errorMessage'),
            transactionstatus = coalesce(lms_acl_val(x, 'transctionStatus'),
@@ -853,7 +853,7 @@ begin
            refno = coalesce(lms_acl_val(x, 'refNo'), t.refno),
            updateddate = localtimestamp
       from unnest(xpath('/rows/xmldata', p_xmldata::xml)) x
-     where t.transactionid = lms_toint(lms_acl_val(x, 'transactionId'));
+     where t.transactionid = lms_int(lms_acl_val(x, 'transactionId'));
 end $$;
 
 -- The transfers handed to the queue (Q) or refused (F): <rows><xmldata><transactionId/><batchId/>
@@ -862,7 +862,7 @@ create or replace function updatesweeptrackingbulkafterttum(p_xmldata text) retu
 begin
     update sweeptracking t
        set batchid = lms_acl_val(x, 'batchId')::bigint,
-           sweepmessage = lms_toint(lms_acl_val(x, 'SWEEPMESSAGE')),
+           sweepmessage = lms_int(lms_acl_val(x, 'SWEEPMESSAGE')),
            postingstatus = lms_acl_val(x, 'POSTING_STATUS'),
            transactionstatus = coalesce(lms_acl_val(x, 'TRANSACTIONSTATUS'), t.transactionstatus),
            balancetransfer = coalesce(lms_acl_val(x, 'BALANCETRANSFER')::numeric, t.balancetransfer),
@@ -871,13 +871,13 @@ begin
                                then 'For RTGS transfer amount has to be above 2 Lakhs.' else t.errormessage end,
            updateddate = localtimestamp
       from unnest(xpath('/rows/xmldata', p_xmldata::xml)) x
-     where t.transactionid = lms_toint(lms_acl_val(x, 'transactionId'));
+     where t.transactionid = lms_int(lms_acl_val(x, 'transactionId'));
 end $$;
 
 -- Undoes the sweeps of <rows><SweepIdList><SweepId>..</SweepId></SweepIdList></rows>.
 create or replace function deletesweeptrackingrecords(p_sweepidlist text) returns void language plpgsql as $$
 declare
-    v_ids int[] := (select coalesce(array_agg(lms_toint(x::text)), '{}')
+    v_ids int[] := (select coalesce(array_agg(lms_int(x::text)), '{}')
                       from unnest(xpath('/rows/SweepIdList/SweepId/text()', p_sweepidlist::xml)) x);
 begin
     delete from sweeptracking where sweepid = any(v_ids);

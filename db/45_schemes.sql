@@ -207,21 +207,6 @@ create index if not exists limitheadcomponent_scheme_idx on limitheadcomponent (
 -- ---------------------------------------------------------------------------------------------
 -- Helpers
 -- ---------------------------------------------------------------------------------------------
--- The customer a user belongs to (0: a bank user, who sees every customer).
-create or replace function lms45_usercustomer(p_userid int) returns int
-language sql stable as $$
-    select coalesce((select bankcorpuser from usermaster where userid = p_userid), 0)
-$$;
-
-create or replace function lms45_requesttype(p_reviewstatus int) returns text
-language sql immutable as $$
-    select case p_reviewstatus
-        when 1 then 'Pending for Add'    when 2 then 'Add Approved'    when 3 then 'Add Rejected'
-        when 4 then 'Pending for Edit'   when 5 then 'Edit Approved'   when 6 then 'Edit Rejected'
-        when 7 then 'Pending for Delete' when 8 then 'Delete Approved' when 9 then 'Delete Rejected'
-        else '' end
-$$;
-
 -- A scheme's status as the list shows it.
 create or replace function lms45_statustitle(p_status int, p_reviewstatus int) returns text
 language sql immutable as $$
@@ -236,7 +221,7 @@ $$;
 create or replace function udpschememaster(v_smschemeid int, v_userid int, v_cursor inout refcursor)
 language plpgsql as $$
 declare
-    v_cust int := lms45_usercustomer(v_userid);
+    v_cust int := lms_usercustomer(v_userid);
 begin
     open v_cursor for
         select s.smschemeid as "smSchemeId", s.smschemename as "smSchemeName",
@@ -453,7 +438,7 @@ end $$;
 create or replace function getaccountsforschemeparentaccount(p_userid int, p_customerid int, cur inout refcursor)
 language plpgsql as $$
 declare
-    v_cust int := coalesce(nullif(p_customerid, 0), lms45_usercustomer(p_userid));
+    v_cust int := coalesce(nullif(p_customerid, 0), lms_usercustomer(p_userid));
 begin
     open cur for
         select a.accountid as "AccountId", a.accountname as "AccountName", a.accountnumber as "AccountNumber",
@@ -975,13 +960,6 @@ language sql stable as $$
        and (p_createddate is null or h.createddate::date = p_createddate::date)
 $$;
 
--- The role names of a user.
-create or replace function lms45_rolenames(p_userid int) returns text
-language sql stable as $$
-    select coalesce(string_agg(r.rolename, ',' order by r.roleid), '')
-      from userrolemapping m join rolemaster r on r.roleid = m.roleid where m.userid = p_userid
-$$;
-
 -- GETSCHEMEHEADDATA: a page of heads, newest first (or oldest, sort order 'asc'); the count; the
 -- components of the head v_schemeheadid.
 create or replace function getschemeheaddata(v_userid int, v_schemeheadid int, v_pageno int, v_pagesize int,
@@ -999,9 +977,9 @@ begin
                h.schemelimit as "SchemeLimit", h.officeordernumber as "OFFICEORDERNUMBER",
                h.officeorderpath as "OFFICEORDERPATH", h.remarks as "REMARKS", h.officeordername as "OFFICEORDERNAME",
                h.createddate as "createddate", h.createdby as "createdby", h.status as "Status",
-               h.reviewstatus as "reviewstatus", lms45_requesttype(h.reviewstatus) as "requesttype",
-               u.firstname as "createdname", lms45_rolenames(h.createdby) as "RoleName",
-               lms45_rolenames(v_userid) as "RoleNames"
+               h.reviewstatus as "reviewstatus", lms35_requesttype(h.reviewstatus) as "requesttype",
+               u.firstname as "createdname", lms_userroles(h.createdby) as "RoleName",
+               lms_userroles(v_userid) as "RoleNames"
           from lms45_headrows(v_schemeheadid, v_schemename, v_schemecode, v_schemelimit, v_status, v_requesttype,
                               v_createdby, v_createddate) h
           left join usermaster u on u.userid = h.createdby
@@ -1079,7 +1057,7 @@ begin
                h.schemecode as "SchemeCode", h.schemelimit as "SchemeLimit",
                coalesce(h.updateddate, h.createddate) as "sortdate", cu.username as "CreatedName",
                uu.username as "Updatedby", h.updateddate as "updateddate", h.status as "Status",
-               h.reviewstatus as "reviewstatus", lms45_requesttype(h.reviewstatus) as "RequestType",
+               h.reviewstatus as "reviewstatus", lms35_requesttype(h.reviewstatus) as "RequestType",
                h.createdby as "createdby"
           from schemeheadmaster h
           left join usermaster cu on cu.userid = h.createdby

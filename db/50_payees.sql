@@ -256,17 +256,6 @@ create index if not exists payeeexportrequest_user_idx on payeeexportrequest (mo
 -- ---------------------------------------------------------------------------------------------
 -- Helpers
 -- ---------------------------------------------------------------------------------------------
--- The customer a user works for (0: the bank's users).
-create or replace function lms_payee_usercustomer(p_userid int) returns int
-language sql stable as $$
-    select coalesce((select u.bankcorpuser from usermaster u where u.userid = p_userid), 0)
-$$;
-
-create or replace function lms_payee_int(p text) returns int
-language sql immutable as $$
-    select case when trim(p) ~ '^-?[0-9]+$' then trim(p)::int end
-$$;
-
 -- A value of an XML row by element name.
 create or replace function lms_payee_xml(p_row xml, p_name text) returns text
 language sql immutable as $$
@@ -374,7 +363,7 @@ begin
             customerid, createdby)
         values (v_payeetitle, v_payeename, v_payeetype, v_mobilnumber, v_address, v_emailid, v_bankname, v_accountnumber,
             upper(v_ifsccode), v_aadharnumber, v_pan, v_tan, v_gstin, v_jobcardnumber, v_wardid, coalesce(v_payeestatus, 1),
-            coalesce(lms_payee_int(v_status), 0), 1, 1, lms_payee_usercustomer(v_userid), v_userid)
+            coalesce(lms_int(v_status), 0), 1, 1, lms_usercustomer(v_userid), v_userid)
         returning * into v_new;
         v_id := v_new.payeeid;
         insert into payeemasteredited (payeeid, payeetitle, payeename, payeetype, mobilenumber, address, emailid, bankname,
@@ -403,7 +392,7 @@ begin
     v_new.aadharnumber := v_aadharnumber; v_new.pan := v_pan; v_new.tan := v_tan; v_new.gstin := v_gstin;
     v_new.jobcardnumber := v_jobcardnumber; v_new.wardid := v_wardid;
     v_new.payeestatus := coalesce(v_payeestatus, v_old.payeestatus);
-    v_new.status := coalesce(lms_payee_int(v_status), v_old.status);
+    v_new.status := coalesce(lms_int(v_status), v_old.status);
     if v_old.reviewstatus in (1, 3) then
         -- never approved: the add request itself changes and waits again
         update payeemaster
@@ -562,7 +551,7 @@ begin
         from payeemaster p
         where p.isdelete = 0 and p.payeeid <> coalesce(v_payeeid, 0) and p.accountnumber = v_accountnumber
           and (p.ifsccode = v_ifsccode or lms_encrypt(p.ifsccode) = v_ifsccode)
-          and lms_benef_usercustomer(lms_payee_int(v_userid), p.customerid);
+          and lms_benef_usercustomer(lms_int(v_userid), p.customerid);
 end $$;
 
 create or replace function getcreatednupateddateofpayeemaster(v_payeeid int, v_cursor inout refcursor,
@@ -619,7 +608,7 @@ begin
                 lms_payee_xml(r, 'PayeeAccountType'),
                 case when v_value ~ '^[0-9]+$' then lms_encrypt(v_value) end,
                 case when v_value ~ '^[0-9]+$' then null else upper(v_value) end,
-                1, 1, 1, lms_payee_usercustomer(v_userid), v_userid)
+                1, 1, 1, lms_usercustomer(v_userid), v_userid)
         returning payeeid into v_id;
         insert into payeeaudithistory (payeeid, fieldname, oldvalue, newvalue, action, createdby)
         values (v_id, 'PayeeAccountType', '', lms_payee_xml(r, 'PayeeAccountType'), 4, v_userid);
@@ -669,7 +658,7 @@ begin
     insert into payeeexportrequest (module, payeename, payeetype, createdby, createddate, requesttype, jobcardnumber,
         status, requestcreatedby, filename, servicestatus, totalcount)
     values (p_module, p_payeename, p_payeetype, p_createdby, p_createddate, p_requesttype, p_jobcardnumber, p_status,
-        lms_payee_int(p_requestcreatedby), p_filename, coalesce(p_servicestatus, 'Pending'), p_totalcount)
+        lms_int(p_requestcreatedby), p_filename, coalesce(p_servicestatus, 'Pending'), p_totalcount)
     returning requestid into v_id;
     return v_id;
 end $$;
@@ -691,7 +680,7 @@ language plpgsql as $$
 begin
     open p_cursor for
         select requestid as "REQUESTID", requestdate as "REQUESTDATE", filename as "FILENAME", servicestatus as "SERVICESTATUS"
-        from payeeexportrequest where module = 'PAYEE' and requestcreatedby = lms_payee_int(v_userid)
+        from payeeexportrequest where module = 'PAYEE' and requestcreatedby = lms_int(v_userid)
         order by requestid desc;
 end $$;
 
@@ -712,7 +701,7 @@ language plpgsql as $$
 begin
     open p_cursor for
         select requestid as "REQUESTID", requestdate as "REQUESTDATE", filename as "FILENAME", servicestatus as "SERVICESTATUS"
-        from payeeexportrequest where module = 'AOEIECPAYEE' and requestcreatedby = lms_payee_int(v_userid)
+        from payeeexportrequest where module = 'AOEIECPAYEE' and requestcreatedby = lms_int(v_userid)
         order by requestid desc;
 end $$;
 
@@ -806,8 +795,8 @@ begin
             accounttype, payeestatus, status, reviewstatus, requesttype, customerid, createdby)
         values (v_payeetitle, v_payeename, v_payeetype, v_mobilnumber, v_address, v_emailid, v_bankname, v_accountnumber,
             upper(v_ifsccode), v_otherpayeetype, v_jobcardnumber, v_fathername, v_aadharnumber, v_pan, v_tan, v_gstin,
-            v_wardid, coalesce(v_accounttype, 'Single'), coalesce(v_payeestatus, 1), coalesce(lms_payee_int(v_status), 0),
-            1, 1, lms_payee_usercustomer(v_userid), v_userid)
+            v_wardid, coalesce(v_accounttype, 'Single'), coalesce(v_payeestatus, 1), coalesce(lms_int(v_status), 0),
+            1, 1, lms_usercustomer(v_userid), v_userid)
         returning * into v_new;
         v_id := v_new.payeeid;
         perform lms_aoepayee_audit(v_id, null::aeoandiecpayeemaster, v_new, 3, v_userid);
@@ -831,7 +820,7 @@ begin
     v_new.aadharnumber := v_aadharnumber; v_new.pan := v_pan; v_new.tan := v_tan; v_new.gstin := v_gstin;
     v_new.wardid := v_wardid; v_new.accounttype := coalesce(v_accounttype, v_old.accounttype);
     v_new.payeestatus := coalesce(v_payeestatus, v_old.payeestatus);
-    v_new.status := coalesce(lms_payee_int(v_status), v_old.status);
+    v_new.status := coalesce(lms_int(v_status), v_old.status);
     if v_old.reviewstatus in (1, 3) then
         update aeoandiecpayeemaster
            set payeetitle = v_new.payeetitle, payeename = v_new.payeename, payeetype = v_new.payeetype,
@@ -997,7 +986,7 @@ begin
         from aeoandiecpayeemaster p
         where p.isdelete = 0 and p.payeeid <> coalesce(v_payeeid, 0) and p.accountnumber = v_accountnumber
           and (p.ifsccode = v_ifsccode or lms_encrypt(p.ifsccode) = v_ifsccode)
-          and lms_benef_usercustomer(lms_payee_int(v_userid), p.customerid);
+          and lms_benef_usercustomer(lms_int(v_userid), p.customerid);
 end $$;
 
 create or replace function getcreatednupateddateofaeoandiecpayeemaster(v_payeeid int, v_cursor inout refcursor,
@@ -1134,7 +1123,7 @@ begin
                nullif(trim(t.mobilenumber), ''), nullif(trim(t.address), ''), nullif(trim(t.emailid), ''),
                nullif(trim(t.bankname), ''), trim(t.bankaccountnumber), upper(trim(t.ifsccode)),
                nullif(trim(t.aadharnumber), ''), nullif(trim(t.pan), ''), nullif(trim(t.tan), ''), nullif(trim(t.gstin), ''),
-               nullif(trim(t.jobcardnumber), ''), nullif(trim(t.ward), ''), 1, 1, 1, lms_payee_usercustomer(p_userid),
+               nullif(trim(t.jobcardnumber), ''), nullif(trim(t.ward), ''), 1, 1, 1, lms_usercustomer(p_userid),
                p_importid, p_userid
         from tblvalidatepayee t where t.fileid = p_importid order by t.id;
         insert into payeemasteredited (payeeid, payeetitle, payeename, payeetype, mobilenumber, address, emailid, bankname,
@@ -1186,7 +1175,7 @@ begin
         select nullif(trim(t.payeetitle), ''), trim(t.payeename), trim(t.payeetype), nullif(trim(t.mobilenumber), ''),
                nullif(trim(t.address), ''), nullif(trim(t.emailid), ''), nullif(trim(t.bankname), ''),
                trim(t.bankaccountnumber), upper(trim(t.ifsccode)), t.otherpayeetype, nullif(trim(t.jobcardnumber), ''),
-               nullif(trim(t.aadharnumber), ''), 1, 1, 1, lms_payee_usercustomer(p_userid), p_importid, p_userid
+               nullif(trim(t.aadharnumber), ''), 1, 1, 1, lms_usercustomer(p_userid), p_importid, p_userid
         from tblvalidateaeoandiecpayee t where t.fileid = p_importid order by t.id;
         insert into aeoandiecpayeeaudithistory (payeeid, fieldname, oldvalue, newvalue, action, createdby)
         select payeeid, 'FileId', '', p_importid::text, 4, p_userid from aeoandiecpayeemaster where fileid = p_importid;
@@ -1238,7 +1227,7 @@ begin
            i.totalcount, i.successcount, i.failcount, i.failuredetail, i.status, i.payeetype
     from importdetails i left join usermaster u on u.userid = i.importedby
     where i.mastername = p_mastername and (coalesce(p_importid, 0) = 0 or i.importid = p_importid)
-      and lms_benef_usercustomer(p_userid, lms_payee_usercustomer(i.importedby));
+      and lms_benef_usercustomer(p_userid, lms_usercustomer(i.importedby));
 end $$;
 
 create or replace function getimportfiledatapayee(p_userid int, p_pageno int, p_pagesize int, p_importid int default 0,

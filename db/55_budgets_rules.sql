@@ -334,7 +334,7 @@ begin
     elsif coalesce(p_id, 0) = 0 then
         insert into budgetmaster (financialyear, fab, bsd, tax, status, reviewstatus, createdby)
         values (btrim(p_financialyear), lms55_num(p_allocatedamt), p_bsd, coalesce(lms55_num(p_tax), 0), 2,
-                coalesce(p_reviewstatus, 1), coalesce(p_loggedinuser, lms35_int(p_createdby)))
+                coalesce(p_reviewstatus, 1), coalesce(p_loggedinuser, lms_int(p_createdby)))
         returning id into v_id;
         v_msg := 'Budget saved successfully';
     elsif not exists (select 1 from budgetmaster where id = p_id and isdelete = 0) then
@@ -345,17 +345,17 @@ begin
         -- not approved yet: the maker changes it in place and it waits (again) as an add
         update budgetmaster set financialyear = btrim(p_financialyear), fab = lms55_num(p_allocatedamt), bsd = p_bsd,
                tax = coalesce(lms55_num(p_tax), tax), status = 2, reviewstatus = 1,
-               updatedby = coalesce(p_loggedinuser, lms35_int(p_updtedby)), updateddate = localtimestamp
+               updatedby = coalesce(p_loggedinuser, lms_int(p_updtedby)), updateddate = localtimestamp
          where id = p_id;
         v_id := p_id;
         v_msg := 'Budget updated successfully';
     else
         insert into budgetmasteredit (budgetid, financialyear, fab, bsd, tax, createdby)
         values (p_id, btrim(p_financialyear), lms55_num(p_allocatedamt), p_bsd, coalesce(lms55_num(p_tax), 0),
-                coalesce(p_loggedinuser, lms35_int(p_updtedby)))
+                coalesce(p_loggedinuser, lms_int(p_updtedby)))
         on conflict (budgetid) do update set financialyear = excluded.financialyear, fab = excluded.fab, bsd = excluded.bsd,
                tax = excluded.tax, createdby = excluded.createdby, createddate = localtimestamp;
-        update budgetmaster set reviewstatus = 4, updatedby = coalesce(p_loggedinuser, lms35_int(p_updtedby)),
+        update budgetmaster set reviewstatus = 4, updatedby = coalesce(p_loggedinuser, lms_int(p_updtedby)),
                updateddate = localtimestamp
          where id = p_id;
         v_id := p_id;
@@ -415,14 +415,14 @@ begin
         insert into budgetsanction (budgetid, sanctionamt, fundallocation1, fundallocation2, fundallocation3,
                                     fundallocation4, tax, status, reviewstatus, createdby)
         values (p_budgetid, v_amt, p_fundallocation1, p_fundallocation2, p_fundallocation3, p_fundallocation4,
-                coalesce(p_tax, 0), coalesce(p_status, 1), coalesce(p_reviewstatus, 1), coalesce(p_loggedinuser, lms35_int(p_createdby)))
+                coalesce(p_tax, 0), coalesce(p_status, 1), coalesce(p_reviewstatus, 1), coalesce(p_loggedinuser, lms_int(p_createdby)))
         returning id into v_id;
         v_msg := 'Sanction saved successfully';
     else
         update budgetsanction set sanctionamt = v_amt, fundallocation1 = p_fundallocation1,
                fundallocation2 = p_fundallocation2, fundallocation3 = p_fundallocation3,
                fundallocation4 = p_fundallocation4, tax = coalesce(p_tax, tax), status = coalesce(p_status, 1),
-               reviewstatus = coalesce(p_reviewstatus, 1), updatedby = coalesce(p_loggedinuser, lms35_int(p_updtedby)),
+               reviewstatus = coalesce(p_reviewstatus, 1), updatedby = coalesce(p_loggedinuser, lms_int(p_updtedby)),
                updateddate = localtimestamp
          where id = p_id and budgetid = p_budgetid;
         v_id := p_id;
@@ -630,7 +630,7 @@ language plpgsql as $$
 begin
     open v_cursor for
         select c.adminexpense as "ADMINEXPENSE", c.ulbaandoe as "ULBAANDOE", c.ulbiec as "ULBIEC",
-               coalesce((select b.fab - lms55_sanctioned(b.id, true) from budgetmaster b where b.id = lms35_int(v_id)), 0)::text
+               coalesce((select b.fab - lms55_sanctioned(b.id, true) from budgetmaster b where b.id = lms_int(v_id)), 0)::text
                    as "RemainingAllocatedAmount",
                c.area as "AREA", c.tax as "TAX", c.auditvalue as "AUDITVALUE", c.populationpercentage as "POPULATIONPERCENTAGE"
           from lms55_adminconfig() c;
@@ -678,7 +678,7 @@ language plpgsql as $$
 declare
     v_amt numeric := lms55_num(p_amount);
     v_parent workordermaster;
-    v_user int := coalesce(p_loggedinuser, lms35_int(p_createdby));
+    v_user int := coalesce(p_loggedinuser, lms_int(p_createdby));
     v_ulb int;
     v_id int := 0;
     v_err int := 1;
@@ -686,7 +686,7 @@ declare
     v_old workordermaster;
     v_new workordermaster;
 begin
-    v_ulb := coalesce(lms35_int(p_ulb), (select id from ulbmaster where lower(ulbname) = lower(btrim(p_ulb)) and isdelete = 0 limit 1),
+    v_ulb := coalesce(lms_int(p_ulb), (select id from ulbmaster where lower(ulbname) = lower(btrim(p_ulb)) and isdelete = 0 limit 1),
                       lms55_userulb(v_user));
     if coalesce(p_parentid, 0) > 0 then
         select * into v_parent from workordermaster where workorderid = p_parentid and isdelete = 0;
@@ -707,13 +707,13 @@ begin
             workordercreateby, workorderapplicableby, isshgapplicable, shgid, workorderlettername, workorderletterpath,
             wardid, worktype, womendays, startdate, enddate, workorderstatus, closeworkorder, remark, reason, parentid,
             status, reviewstatus, createdby)
-        select btrim(p_workordernumber), v_amt, coalesce(lms35_int(p_schemeid), v_parent.schemeid),
-            coalesce(lms35_int(p_subschemeid), v_parent.subschemeid),
+        select btrim(p_workordernumber), v_amt, coalesce(lms_int(p_schemeid), v_parent.schemeid),
+            coalesce(lms_int(p_subschemeid), v_parent.subschemeid),
             coalesce((select ulbname from ulbmaster where id = v_ulb), p_ulb), coalesce(v_ulb, v_parent.ulbid),
             coalesce((to_jsonb(u) ->> 'ulbchildid')::int, v_parent.ulbchildid),
             p_workordercreateby, p_workorderapplicableby, coalesce(p_isshgapplicable, 0), p_shgid, p_workorderlettername,
-            p_workorderletterpath, lms35_int(p_wardid), p_worktype, p_womendays, lms_todate(p_startdate), lms_todate(p_enddate),
-            case when coalesce(p_closeworkorder, 0) = 1 then 2 else coalesce(lms35_int(p_workorderstatus), 1) end,
+            p_workorderletterpath, lms_int(p_wardid), p_worktype, p_womendays, lms_todate(p_startdate), lms_todate(p_enddate),
+            case when coalesce(p_closeworkorder, 0) = 1 then 2 else coalesce(lms_int(p_workorderstatus), 1) end,
             coalesce(p_closeworkorder, 0), p_remark, p_reason, nullif(p_parentid, 0), 2, coalesce(p_reviewstatus, 1), v_user
         from (select 1) d left join usermaster u on u.userid = v_user
         returning workorderid into v_id;
@@ -728,15 +728,15 @@ begin
     else
         select * into v_old from workordermaster where workorderid = p_workorderid;
         update workordermaster set workordernumber = btrim(p_workordernumber), amount = v_amt,
-               schemeid = coalesce(lms35_int(p_schemeid), schemeid), subschemeid = coalesce(lms35_int(p_subschemeid), subschemeid),
+               schemeid = coalesce(lms_int(p_schemeid), schemeid), subschemeid = coalesce(lms_int(p_subschemeid), subschemeid),
                ulb = coalesce((select ulbname from ulbmaster where id = v_ulb), p_ulb, ulb), ulbid = coalesce(v_ulb, ulbid),
                workordercreateby = p_workordercreateby, workorderapplicableby = p_workorderapplicableby,
                isshgapplicable = coalesce(p_isshgapplicable, 0), shgid = p_shgid,
                workorderlettername = coalesce(nullif(p_workorderlettername, ''), workorderlettername),
                workorderletterpath = coalesce(nullif(p_workorderletterpath, ''), workorderletterpath),
-               wardid = lms35_int(p_wardid), worktype = p_worktype, womendays = p_womendays,
+               wardid = lms_int(p_wardid), worktype = p_worktype, womendays = p_womendays,
                startdate = lms_todate(p_startdate), enddate = lms_todate(p_enddate),
-               workorderstatus = case when coalesce(p_closeworkorder, 0) = 1 then 2 else coalesce(lms35_int(p_workorderstatus), workorderstatus) end,
+               workorderstatus = case when coalesce(p_closeworkorder, 0) = 1 then 2 else coalesce(lms_int(p_workorderstatus), workorderstatus) end,
                closeworkorder = coalesce(p_closeworkorder, 0), remark = p_remark, reason = p_reason,
                reviewstatus = coalesce(p_reviewstatus, 4), updatedby = v_user, updateddate = localtimestamp
          where workorderid = p_workorderid;
@@ -755,10 +755,10 @@ language plpgsql stable as $$
 declare
     v text;
 begin
-    if lms35_int(p_shgid) is null or not lms_hascolumn('payeemaster', 'payeename') then
+    if lms_int(p_shgid) is null or not lms_hascolumn('payeemaster', 'payeename') then
         return null;
     end if;
-    execute 'select payeename::text from payeemaster where payeeid = $1' into v using lms35_int(p_shgid);
+    execute 'select payeename::text from payeemaster where payeeid = $1' into v using lms_int(p_shgid);
     return v;
 end $$;
 
@@ -965,7 +965,7 @@ end $$;
 create or replace function getworkorderulblimit(p_userid text, v_cursor inout refcursor)
 language plpgsql as $$
 declare
-    v_ulb int := lms55_userulb(lms35_int(p_userid));
+    v_ulb int := lms55_userulb(lms_int(p_userid));
 begin
     open v_cursor for
         with heads as (
@@ -1079,8 +1079,8 @@ begin
                childbudgetamt as "ChildBudgetAmt", createdby as "CreatedBy", updatedby as "UpdatedBy",
                fromaccno as "FromAccNO", transfertype as "TransferType", actionuserids as "actionuserids"
           from lms55_rulecolumns(v_userid, v_customerid)
-         where schemeid = lms35_int(v_schemeid)
-           and (coalesce(lms35_int(v_fromaccountid), 0) = 0 or fromaccountid = lms35_int(v_fromaccountid))
+         where schemeid = lms_int(v_schemeid)
+           and (coalesce(lms_int(v_fromaccountid), 0) = 0 or fromaccountid = lms_int(v_fromaccountid))
          order by frequency, priority, ruleid;
 end $$;
 
@@ -1094,7 +1094,7 @@ begin
                txvalue as "TxValue", priority as "Priority", frequency as "Frequency", status as "Status",
                createddate as "CreatedDate", updateddate as "UpdatedDate", createdby as "CreatedBy",
                updatedby as "UpdatedBy", transfertype as "TransferType"
-          from bizrulemaster where ruleid = lms35_int(v_ruleid) and isdelete = 0;
+          from bizrulemaster where ruleid = lms_int(v_ruleid) and isdelete = 0;
 end $$;
 
 -- 1 when another rule of the scheme has the name.
@@ -1125,7 +1125,7 @@ begin
         return;
     end if;
     for v_to in
-        select lms35_int(v_toaccountid) where coalesce(v_toaccountid, '') !~ '^\s*<'
+        select lms_int(v_toaccountid) where coalesce(v_toaccountid, '') !~ '^\s*<'
         union all
         select (x.id)::int from xmltable('/rows/ChildAccountTable' passing xmlparse(document v_toaccountid)
                                          columns id text path 'ChildAccountId') x
@@ -1133,7 +1133,7 @@ begin
     loop
         if coalesce(v_ruleid, 0) <> 0 and v_id = 0 then
             update bizrulemaster set schemeid = v_schemeid, transactiontype = v_transactiontype, rulename = btrim(v_rulename),
-                   fromaccounttype = v_fromaccounttype, fromaccountid = lms35_int(v_fromaccountid), field = v_field,
+                   fromaccounttype = v_fromaccounttype, fromaccountid = lms_int(v_fromaccountid), field = v_field,
                    condition = v_condition, value = v_value, toaccounttype = v_toaccounttype, toaccountid = v_to,
                    txvalue = v_txvalue, priority = coalesce(v_priority, priority), frequency = v_frequency, status = v_st,
                    transfertype = coalesce(v_tranfertype, transfertype), updatedby = v_updatedby, updateddate = localtimestamp
@@ -1142,7 +1142,7 @@ begin
         else
             insert into bizrulemaster (schemeid, transactiontype, rulename, fromaccounttype, fromaccountid, field, condition,
                 value, toaccounttype, toaccountid, txvalue, priority, frequency, status, transfertype, createdby)
-            values (v_schemeid, v_transactiontype, btrim(v_rulename), v_fromaccounttype, lms35_int(v_fromaccountid), v_field,
+            values (v_schemeid, v_transactiontype, btrim(v_rulename), v_fromaccounttype, lms_int(v_fromaccountid), v_field,
                 v_condition, v_value, v_toaccounttype, v_to, v_txvalue, coalesce(v_priority, 1), v_frequency, v_st,
                 coalesce(v_tranfertype, 1), v_createdby)
             returning ruleid into v_id;
@@ -1191,7 +1191,7 @@ language plpgsql as $$
 begin
     open v_cursor for
         select ruleid as "RuleId", rulename as "RuleName" from bizrulemaster
-         where isdelete = 0 and schemeid = lms35_int(v_schemeid) and fromaccountid = lms35_int(v_parentaccountid)
+         where isdelete = 0 and schemeid = lms_int(v_schemeid) and fromaccountid = lms_int(v_parentaccountid)
          order by priority, ruleid;
 end $$;
 
@@ -1215,7 +1215,7 @@ begin
           where r.schacclinkid = $1 and ($2 = 0 or l.schemeid = $2) and l.isdelete = 0
           group by a.accountid, b.correspondentbank, b.bankname
           order by a.accountid'
-        using coalesce(lms35_int(v_scaclinkid), 0), coalesce(lms35_int(v_schemeid), 0);
+        using coalesce(lms_int(v_scaclinkid), 0), coalesce(lms_int(v_schemeid), 0);
 end $$;
 
 -- A rule's accounts as the gateway knows them, and whether each is a notional pool account.

@@ -295,6 +295,16 @@ begin
     return v;
 end $$;
 
+-- The queue modules of the ULB (A & OE / IEC) payments and of the admin-expense payments (db/62_payments_ulb.sql
+-- queues them as 'AOE and IEC Payments' / '... tds' and 'Monitoring and Supervision Payments').
+create or replace function lms_pay_aeomodules() returns text[] language sql immutable as $$
+    select array['aeoniec', 'aeoniec tds', 'aoe and iec payments', 'aoe and iec payments tds']
+$$;
+create or replace function lms_pay_adminmodules() returns text[] language sql immutable as $$
+    select array['adminexpense', 'adminexpense tds', 'admin expense payments', 'monitoring and supervision payments',
+                 'monitoring and supervision payments tds']
+$$;
+
 create or replace function lms_pay_queue(p_modules text[], p_particular text, p_id bigint, p_statuses text[])
 returns table ("debitAcctNo" text, "creditAcctNo" text, "txnAmount" text, "refNo" text, "transParticular" text,
                "tranRemarks" text, "creditIfsc" text, "debitIfsc" text, "tranId" text, stanid text, "solId" text,
@@ -347,14 +357,14 @@ end $$;
 create or replace function getaeoniectransactionqueuebypaymentid(p_aeoandiecpaymentid int, p_istds int, p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aoe and iec payments', 'aoe and iec payments tds'],
+    open p_cursor for select * from lms_pay_queue(lms_pay_aeomodules(),
         p_aeoandiecpaymentid::text || case when p_istds = 1 then 'tds' else '' end, null, array['I', 'F', 'E']);
 end $$;
 
 create or replace function getaeoniectransactionqueuebytransid(p_transactionqueueid int, p_istds int, p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aoe and iec payments', 'aoe and iec payments tds'], null,
+    open p_cursor for select * from lms_pay_queue(lms_pay_aeomodules(), null,
         p_transactionqueueid, array['I', 'F', 'E']);
 end $$;
 
@@ -362,7 +372,7 @@ create or replace function getaeoniectransactionqueuestatuscheckbyaeoniecpayment
                                                                                    p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aoe and iec payments', 'aoe and iec payments tds'],
+    open p_cursor for select * from lms_pay_queue(lms_pay_aeomodules(),
         p_aeoandiecpaymentid::text || case when p_istds = 1 then 'tds' else '' end, null, array['P', 'S']);
 end $$;
 
@@ -370,7 +380,7 @@ create or replace function getaeoniectransactionqueuestatuscheckbyaeoniectransid
                                                                                  p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['aeoniec', 'aeoniec tds', 'aoe and iec payments', 'aoe and iec payments tds'], null,
+    open p_cursor for select * from lms_pay_queue(lms_pay_aeomodules(), null,
         p_transactionqueueid, array['P', 'S']);
 end $$;
 
@@ -378,14 +388,14 @@ create or replace function getadminexpensetransactionqueuebypaymnetid(p_adminexp
                                                                       p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments', 'monitoring and supervision payments'],
+    open p_cursor for select * from lms_pay_queue(lms_pay_adminmodules(),
         p_adminexpensepaymenttrackingid::text || case when p_istds = 1 then 'tds' else '' end, null, array['I', 'F', 'E']);
 end $$;
 
 create or replace function getadminexpensetransactionqueuebytransid(p_transactionqueueid int, p_istds int, p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments', 'monitoring and supervision payments'], null,
+    open p_cursor for select * from lms_pay_queue(lms_pay_adminmodules(), null,
         p_transactionqueueid, array['I', 'F', 'E']);
 end $$;
 
@@ -393,7 +403,7 @@ create or replace function getadminexptransactionqueuestatuscheckbypaymnetid(p_a
                                                                              p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments', 'monitoring and supervision payments'],
+    open p_cursor for select * from lms_pay_queue(lms_pay_adminmodules(),
         p_adminexpensepaymenttrackingid::text || case when p_istds = 1 then 'tds' else '' end, null, array['P', 'S']);
 end $$;
 
@@ -401,7 +411,7 @@ create or replace function getadminexptransactionqueuestatuscheckbytransid(p_tra
                                                                            p_cursor inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_pay_queue(array['adminexpense', 'adminexpense tds', 'admin expense payments', 'monitoring and supervision payments'], null,
+    open p_cursor for select * from lms_pay_queue(lms_pay_adminmodules(), null,
         p_transactionqueueid, array['P', 'S']);
 end $$;
 
@@ -552,9 +562,9 @@ returns setof payeemaster language sql stable as $$
     select p.* from payeemaster p
      where p.isdelete = 0 and p.payeestatus = 1
        and (coalesce(btrim(p_payeetype), '') in ('', '0', 'All') or upper(p.payeetype) = upper(btrim(p_payeetype)))
-       and (case when coalesce(lms35_int(p_ulbid), 0) > 0
-                 then p.customerid = coalesce((select customerid from ulbmaster where id = lms35_int(p_ulbid)), p.customerid)
-                 else lms45_usercustomer(coalesce(lms35_int(p_userid), 0)) in (0, p.customerid) end)
+       and (case when coalesce(lms_int(p_ulbid), 0) > 0
+                 then p.customerid = coalesce((select customerid from ulbmaster where id = lms_int(p_ulbid)), p.customerid)
+                 else lms_usercustomer(coalesce(lms_int(p_userid), 0)) in (0, p.customerid) end)
      order by p.payeeid
 $$;
 
@@ -601,7 +611,7 @@ end $$;
 create or replace function getworkorderlist(v_workordertype text, v_schemeid text, v_subschemeid text, v_userid text,
     v_userulbid text, v_selectedchildid text, v_cursor inout refcursor) language plpgsql as $$
 declare
-    v_ulb int := coalesce(nullif(lms35_int(v_userulbid), 0), lms55_userulb(lms35_int(v_userid)));
+    v_ulb int := coalesce(nullif(lms_int(v_userulbid), 0), lms55_userulb(lms_int(v_userid)));
 begin
     open v_cursor for
         select w.workorderid as "WORKORDERID", w.workordernumber as "WORKORDERNUMBER", w.amount as "AMOUNT",
@@ -611,10 +621,10 @@ begin
                w.releasedamount as "WoUtilized"
         from workordermaster w left join ulbmaster m on m.id = w.ulbid
         where w.isdelete = 0 and w.workorderstatus = 1 and w.closeworkorder = 0
-          and (lms35_int(v_schemeid) is null or w.schemeid = lms35_int(v_schemeid))
-          and (lms35_int(v_subschemeid) is null or w.subschemeid = lms35_int(v_subschemeid))
+          and (lms_int(v_schemeid) is null or w.schemeid = lms_int(v_schemeid))
+          and (lms_int(v_subschemeid) is null or w.subschemeid = lms_int(v_subschemeid))
           and (v_ulb is null or w.ulbid = v_ulb)
-          and (coalesce(lms35_int(v_selectedchildid), 0) = 0 or w.ulbchildid = lms35_int(v_selectedchildid))
+          and (coalesce(lms_int(v_selectedchildid), 0) = 0 or w.ulbchildid = lms_int(v_selectedchildid))
           and (coalesce(btrim(v_workordertype), '') in ('', '0', 'All')
                or (upper(btrim(v_workordertype)) = 'SHG' and w.isshgapplicable = 1)
                or upper(w.worktype) = upper(btrim(v_workordertype)))
@@ -632,7 +642,7 @@ create or replace function getworkorderdetailsbyid(p_workorderid text, v_cursor 
 begin
     open v_cursor for
         select w.workorderid, w.worktype, w.startdate, w.enddate, w.womendays from workordermaster w
-        where w.workorderid = lms35_int(p_workorderid) and w.isdelete = 0;
+        where w.workorderid = lms_int(p_workorderid) and w.isdelete = 0;
 end $$;
 
 -- The ULBs a user may pay from.
@@ -640,7 +650,7 @@ create or replace function get_user_ulb_details(p_userid text, p_result inout re
 begin
     open p_result for
         select m.id as "ID", m.ulbname as "ULBNAME" from ulbmaster m
-        where m.id in (select lms35_userulbs(lms35_int(p_userid))) order by m.ulbname;
+        where m.id in (select lms35_userulbs(lms_int(p_userid))) order by m.ulbname;
 end $$;
 
 -- The user's ULB, its (first) account and balance, the ULB's allocated and unused limits, the account's
@@ -655,7 +665,7 @@ begin
         from ulbmaster m
         left join lateral (select x.accountid, x.currentbalance, x.accountstatus, x.accountnumber from accountmaster x
                             where x.ulbid = m.id order by x.accountid limit 1) a on true
-        where m.id = lms55_userulb(lms35_int(p_userid));
+        where m.id = lms55_userulb(lms_int(p_userid));
 end $$;
 
 -- The chosen ULB (else the user's) for a project payment: the account of the chosen child (else
@@ -664,8 +674,8 @@ end $$;
 create or replace function getuserulb_projectpayment(v_userid text, v_selectedulbid text, v_selectedchildid text,
     v_cursor inout refcursor) language plpgsql as $$
 declare
-    v_ulb int := coalesce(nullif(lms35_int(v_selectedulbid), 0), lms55_userulb(lms35_int(v_userid)));
-    v_child int := coalesce(lms35_int(v_selectedchildid), 0);
+    v_ulb int := coalesce(nullif(lms_int(v_selectedulbid), 0), lms55_userulb(lms_int(v_userid)));
+    v_child int := coalesce(lms_int(v_selectedchildid), 0);
 begin
     open v_cursor for
         with heads as (
@@ -729,7 +739,7 @@ declare
     v_text text := coalesce(p_msg, lms_pay_otpmessage(p_otp));
 begin
     insert into paymentotp (userid, mobile_no, otp, paymentid, isimport, message)
-    values (lms35_int(p_userid), v_encryptmobilenumber, v_encryptotpnumber, p_paymentid, v_verifyimportotp, v_text);
+    values (lms_int(p_userid), v_encryptmobilenumber, v_encryptotpnumber, p_paymentid, v_verifyimportotp, v_text);
     open v_cursor for select p_mobilenumber as "MOBILE_NO", v_text as "MESSAGE";
 end $$;
 
@@ -753,7 +763,7 @@ declare
     v_id int;
 begin
     insert into paymentotp (userid, mobile_no, otp, paymentid, isimport, message)
-    values (lms35_int(p_userid), lms_encrypt(p_mobilenumber), lms_encrypt(p_otp), p_fileid, '1',
+    values (lms_int(p_userid), lms_encrypt(p_mobilenumber), lms_encrypt(p_otp), p_fileid, '1',
             coalesce(p_msg, lms_pay_otpmessage(p_otp)))
     returning id into v_id;
     open v_cursor for select v_id as "Id";
@@ -772,7 +782,7 @@ begin
         order by o.id desc limit 1;
     open v_cursor1 for
         select p.mobileauthentication as "MobileAuthentication" from paymentstracking p
-        where p.paymentstrackingid = lms35_int(v_paymentid) and coalesce(v_verifyimportotp, '') not in ('1', 'true', 'True');
+        where p.paymentstrackingid = lms_int(v_paymentid) and coalesce(v_verifyimportotp, '') not in ('1', 'true', 'True');
 end $$;
 
 -- Whether the customer of the payment approves with an OTP or a DSC.
@@ -890,9 +900,9 @@ declare
 begin
     insert into importdetails (filename, originalfilename, mastername, importedby, accountid, schemeid, subschemeid, payeetype,
                                schemelimit, workorderid, ulbid, childid, workorderlimit, shgreserve, isshgapplicable, currentbalance)
-    values (v_filename, v_originalfilename, v_mastername, v_importedby, lms_payee_int(v_accountid), lms_payee_int(v_schemeid),
-            lms_payee_int(v_subschemeid), v_payeetype, lms_pay_num(v_schemelimit), lms_payee_int(v_workorderid),
-            lms_payee_int(v_ulbids), lms_payee_int(v_childids), lms_pay_num(v_workorderlimit), lms_pay_num(v_shgreserve),
+    values (v_filename, v_originalfilename, v_mastername, v_importedby, lms_int(v_accountid), lms_int(v_schemeid),
+            lms_int(v_subschemeid), v_payeetype, lms_pay_num(v_schemelimit), lms_int(v_workorderid),
+            lms_int(v_ulbids), lms_int(v_childids), lms_pay_num(v_workorderlimit), lms_pay_num(v_shgreserve),
             v_isshgapplicable, lms_pay_num(v_currentbalance))
     returning importid into v_id;
     open v_importid for select v_id as "currentId";
@@ -959,7 +969,7 @@ begin
             customerid, addhoqcrditacifsc, addhoqcrditacname, schemeid, subschemeid, workorderid, payeetype, payeeid, invoiceid,
             tds, mobileauthentication, ulbid, childid, status, importid)
         select v_imp.accountid, null, t.payeeaccountnumber, lms_pay_num(t.amount), t.comments, 1, p_userid,
-               coalesce(v_imp.customerid, lms_payee_usercustomer(p_userid)), coalesce(nullif(upper(trim(t.ifsccode)), ''), pm.ifsccode),
+               coalesce(v_imp.customerid, lms_usercustomer(p_userid)), coalesce(nullif(upper(trim(t.ifsccode)), ''), pm.ifsccode),
                lms_encrypt(trim(t.payeename)), v_imp.schemeid, v_imp.subschemeid, v_imp.workorderid,
                lms_pay_num(v_imp.payeetype)::int, pm.payeeid, nullif(trim(t.invoicenumber), ''), coalesce(lms_pay_num(t.tds), 0),
                v_imp.mobileauthentication, coalesce(nullif(p_ulbid, 0), v_imp.ulbid), coalesce(nullif(p_childulbid, 0), v_imp.childid),
@@ -968,7 +978,7 @@ begin
         left join lateral (select p.payeeid, p.ifsccode from payeemaster p
                            where p.isdelete = 0 and p.accountnumber = t.payeeaccountnumber order by p.payeeid limit 1) pm on true
         where t.fileid = p_importid order by t.id;
-        perform lms_wf_act('Upload Payments', p_importid, coalesce(v_imp.customerid, lms_payee_usercustomer(p_userid))::int,
+        perform lms_wf_act('Upload Payments', p_importid, coalesce(v_imp.customerid, lms_usercustomer(p_userid))::int,
                            p_userid, 'I');
     end if;
     update importdetails
@@ -989,7 +999,7 @@ create or replace function udpgetimportfiledatapayments(p_userid int, p_pageno i
     p_ulbid int, p_childid int, p_importid int default 0, p_totalnoofrecords out int, p_cursor out refcursor)
 language plpgsql as $$
 declare
-    v_cust int := lms_payee_usercustomer(p_userid);
+    v_cust int := lms_usercustomer(p_userid);
     v_size int := greatest(coalesce(p_pagesize, 5), 1);
 begin
     create temporary table if not exists lms_pay_files (id int) on commit drop;
@@ -998,7 +1008,7 @@ begin
     select i.importid from importdetails i
     where i.mastername = 'Upload Payments'
       and (coalesce(p_importid, 0) = 0 or i.importid = p_importid)
-      and (coalesce(p_importid, 0) <> 0 or i.importedby = p_userid or coalesce(i.customerid, lms_payee_usercustomer(i.importedby)) = v_cust)
+      and (coalesce(p_importid, 0) <> 0 or i.importedby = p_userid or coalesce(i.customerid, lms_usercustomer(i.importedby)) = v_cust)
       and (coalesce(p_ulbid, 0) = 0 or coalesce(i.ulbid, 0) in (0, p_ulbid))
       and (coalesce(p_childid, 0) = 0 or coalesce(i.childid, 0) in (0, p_childid));
     select count(*) into p_totalnoofrecords from lms_pay_files;
@@ -1008,7 +1018,7 @@ begin
                coalesce(lms_username(i.importedby), '') as username, coalesce(i.totalcount, 0) as "TotalCount",
                (select coalesce(sum(p.amount), 0) from paymentstracking p where p.importid = i.importid) as "TotalAmount",
                i.failuredetail as "FailureDetail", i.status as "Status", coalesce(i.customerid, 0)::text as customerid,
-               lms_wf_path('Upload Payments', i.importid, coalesce(i.customerid, lms_payee_usercustomer(i.importedby)), p_userid)
+               lms_wf_path('Upload Payments', i.importid, coalesce(i.customerid, lms_usercustomer(i.importedby)), p_userid)
                    as actionuserids,
                0 as "workflowStageNumber", 0 as "canApproveRecord", i.mobileauthentication as "MobileAuthentication",
                coalesce(i.rejectionremark, '') as "RejectionRemark"
@@ -1108,7 +1118,7 @@ declare
     c refcursor;
 begin
     open c for select "AccountId" as accountid, "AccountNumber" as accountnumber, "ACHName" as achname, "IFSC" as ifsc
-               from lms_pay_accounts(nullif(lms_payee_usercustomer(p_userid), 0));
+               from lms_pay_accounts(nullif(lms_usercustomer(p_userid), 0));
     return next c;
 end $$;
 
@@ -1130,8 +1140,8 @@ begin
     ), ins as (
         insert into paymentstracking (debitaccountid, creditaccountid, creditaccountnumber, amount, comments, structureid, userid,
             customerid, addhoqcrditacifsc, addhoqcrditacname, addhoqcrditaccode, addhoqcrditacaddress, addhoqcrditacemailid, status)
-        select lms_payee_int(debitaccountid), lms_payee_int(creditaccountid), lms_encrypt(nullif(trim(creditaccountnumber), '')),
-               lms_pay_num(amount), comments, lms_payee_int(structureid), v_userid, lms_payee_int(customerid),
+        select lms_int(debitaccountid), lms_int(creditaccountid), lms_encrypt(nullif(trim(creditaccountnumber), '')),
+               lms_pay_num(amount), comments, lms_int(structureid), v_userid, lms_int(customerid),
                nullif(upper(trim(ifsc)), ''), lms_encrypt(nullif(trim(holdername), '')), nullif(holdercode, ''),
                nullif(holderaddress, ''), nullif(holderemail, ''), ''
         from x where coalesce(lms_pay_num(amount), 0) > 0

@@ -264,7 +264,7 @@ $$;
 create or replace function getsnauser(p_userid text, v_cursor inout refcursor, v_cursor1 inout refcursor)
 language plpgsql as $$
 declare
-    v_cust int := coalesce(lms45_usercustomer(coalesce(lms35_int(p_userid), 0)), 0);
+    v_cust int := coalesce(lms_usercustomer(coalesce(lms_int(p_userid), 0)), 0);
 begin
     open v_cursor for
         select a.accountid as "AccountId", a.accountname as "AccountName", a.accountnumber as "Accountnumber",
@@ -494,7 +494,7 @@ begin
         select a."AccountId", a."AccountNumber", a."BankName", a."IFSC", a."ACHName", a."ACHMobile", a."CustomerName",
                a."IsNotionalPoolAccount", a."MappedAccountId", coalesce(m.pfmsaccounttype, '') as "pfmsaccounttype",
                a.accounttype as "ACCOUNTTYPE"
-        from lms_pay_accounts(coalesce(lms45_usercustomer(p_userid), 0)) a
+        from lms_pay_accounts(coalesce(lms_usercustomer(p_userid), 0)) a
         join accountmaster m on m.accountid = a."AccountId";
     return next c;
 end $$;
@@ -691,7 +691,7 @@ begin
                               remarks text path 'REMARKS', amount text path 'AMOUNT') x
     loop
         select a."AccountId", a.customerid into v_account, v_customer
-          from lms_pay_accounts(lms45_usercustomer(v_userid)) a
+          from lms_pay_accounts(lms_usercustomer(v_userid)) a
          where a."AccountNumber" = lms_encrypt(r.parentacno)
          limit 1;
         v_drcr := case when r.paymenttype in ('DR', 'DEBIT') then 'Dr' when r.paymenttype in ('CR', 'CREDIT') then 'Cr' end;
@@ -789,13 +789,13 @@ begin
     elsif coalesce(p_id, 0) = 0 then
         insert into paymentadjustmentfile (filename, paymenttype, status, rowcount, errorfile, approvedrejected, createdby, updatedby)
         values (p_filename, p_mastername, coalesce(p_status, 'Uploaded'), coalesce(p_count_value, 0), p_errorfile,
-                coalesce(p_approvereject, 0), lms_payee_int(p_created_by), lms_payee_int(p_updated_by))
+                coalesce(p_approvereject, 0), lms_int(p_created_by), lms_int(p_updated_by))
         returning id into p_importid;
     else
         update paymentadjustmentfile
            set status = coalesce(p_status, status), paymenttype = coalesce(p_mastername, paymenttype),
                rowcount = coalesce(p_count_value, rowcount), errorfile = coalesce(p_errorfile, errorfile),
-               updatedby = coalesce(lms_payee_int(p_updated_by), updatedby), updateddate = localtimestamp
+               updatedby = coalesce(lms_int(p_updated_by), updatedby), updateddate = localtimestamp
          where id = p_id
         returning id into p_importid;
     end if;
@@ -840,7 +840,7 @@ end $$;
 create or replace function getpaymentimportedfiledata(p_userid int, p_pageno int, p_pagesize int, p_result inout refcursor)
 language plpgsql as $$
 declare
-    v_cust int := lms_payee_usercustomer(p_userid);
+    v_cust int := lms_usercustomer(p_userid);
     v_size int := greatest(coalesce(nullif(p_pagesize, 0), 10), 1);
 begin
     open p_result for
@@ -854,7 +854,7 @@ begin
                case when f.status = 'Processed' and f.approvedrejected = 0 then '1' else '0' end as "CANAPPROVED"
         from paymentadjustmentfile f
         left join usermaster u on u.userid = f.createdby
-        where v_cust = 0 or lms_payee_usercustomer(f.createdby) = v_cust
+        where v_cust = 0 or lms_usercustomer(f.createdby) = v_cust
         order by f.id desc
         offset (greatest(coalesce(p_pageno, 1), 1) - 1) * v_size limit v_size;
 end $$;
@@ -992,9 +992,9 @@ declare
     v_id int;
 begin
     insert into importdetails (filename, originalfilename, mastername, importedby, accountid, ulbid, childid, customerid)
-    values (v_filename, v_originalfilename, v_mastername, v_importedby, lms_payee_int(v_ulbaccountid),
-            coalesce(nullif(lms_payee_int(v_ulbids), 0), lms55_userulb(v_importedby)), nullif(lms_payee_int(v_childids), 0),
-            lms_payee_usercustomer(v_importedby))
+    values (v_filename, v_originalfilename, v_mastername, v_importedby, lms_int(v_ulbaccountid),
+            coalesce(nullif(lms_int(v_ulbids), 0), lms55_userulb(v_importedby)), nullif(lms_int(v_childids), 0),
+            lms_usercustomer(v_importedby))
     returning importid into v_id;
     open v_importid for select v_id as "currentId";
 end $$;
@@ -1091,7 +1091,7 @@ create or replace function getimportfiledataaeoiecpayment(p_userid int, p_pageno
     p_totalnoofrecords out int, p_cursor out refcursor)
 language plpgsql as $$
 declare
-    v_cust int := lms_payee_usercustomer(p_userid);
+    v_cust int := lms_usercustomer(p_userid);
     v_size int := greatest(coalesce(p_pagesize, 5), 1);
 begin
     create temporary table if not exists lms_ulbpay_files (id int) on commit drop;
@@ -1100,7 +1100,7 @@ begin
     select i.importid from importdetails i
     where i.mastername = 'Upload AOE And IEC Payments'
       and (coalesce(p_importid, 0) = 0 or i.importid = p_importid)
-      and (coalesce(p_importid, 0) <> 0 or i.importedby = p_userid or lms_payee_usercustomer(i.importedby) = v_cust)
+      and (coalesce(p_importid, 0) <> 0 or i.importedby = p_userid or lms_usercustomer(i.importedby) = v_cust)
       and (coalesce(p_importid, 0) <> 0 or coalesce(p_ulbid, 0) = 0 or coalesce(i.ulbid, 0) in (0, p_ulbid))
       and (coalesce(p_importid, 0) <> 0 or coalesce(p_childid, 0) = 0 or coalesce(i.childid, 0) in (0, p_childid));
     select count(*) into p_totalnoofrecords from lms_ulbpay_files;
@@ -1222,8 +1222,8 @@ declare
     v_id int;
 begin
     insert into importdetails (filename, originalfilename, mastername, importedby, accountid, accountlimit, customerid)
-    values (v_filename, v_originalfilename, v_mastername, v_importedby, lms_payee_int(v_snaaccountid),
-            lms_pay_num(v_snaaccountlimit), lms_payee_usercustomer(v_importedby))
+    values (v_filename, v_originalfilename, v_mastername, v_importedby, lms_int(v_snaaccountid),
+            lms_pay_num(v_snaaccountlimit), lms_usercustomer(v_importedby))
     returning importid into v_id;
     open v_importid for select v_id as "currentId";
 end $$;
@@ -1290,7 +1290,7 @@ create or replace function udpgetimportfileadminexpensepayments(p_userid int, p_
     p_mobileauthentication int, p_importid int default 0, p_totalnoofrecords out int, p_cursor out refcursor)
 language plpgsql as $$
 declare
-    v_cust int := lms_payee_usercustomer(p_userid);
+    v_cust int := lms_usercustomer(p_userid);
     v_size int := greatest(coalesce(p_pagesize, 5), 1);
 begin
     create temporary table if not exists lms_ulbpay_adminfiles (id int) on commit drop;
@@ -1299,7 +1299,7 @@ begin
     select i.importid from importdetails i
     where i.mastername = 'Upload Monitoring and Supervision Payments'
       and (coalesce(p_importid, 0) = 0 or i.importid = p_importid)
-      and (coalesce(p_importid, 0) <> 0 or i.importedby = p_userid or coalesce(i.customerid, lms_payee_usercustomer(i.importedby)) = v_cust);
+      and (coalesce(p_importid, 0) <> 0 or i.importedby = p_userid or coalesce(i.customerid, lms_usercustomer(i.importedby)) = v_cust);
     select count(*) into p_totalnoofrecords from lms_ulbpay_adminfiles;
     open p_cursor for
         select i.importid as "ImportId", i.filename as "FileName", i.originalfilename as "OriginalFileName",

@@ -186,20 +186,6 @@ create table if not exists creditinterestchargeaccountmaster (
 -- ---------------------------------------------------------------------------------------------
 -- Helpers
 -- ---------------------------------------------------------------------------------------------
--- clsEncr.Decrypt of a stored value (UTF-16LE under the stored-value key of db/32_users.sql).
-create or replace function lms_chg_decrypt(p text) returns text
-language plpgsql stable as $$
-declare b bytea;
-begin
-    if p is null or p = '' then return p; end if;
-    select decrypt_iv(decode(p, 'base64'), substring(keyiv from 1 for 32), substring(keyiv from 33 for 16), 'aes-cbc/pad:pkcs')
-      into b from lms_storedvaluekey where id = 1;
-    return (select string_agg(chr(get_byte(b, i) + 256 * get_byte(b, i + 1)), '' order by i)
-              from generate_series(0, length(b) - 2, 2) i);
-exception when others then
-    return p;
-end $$;
-
 create or replace function lms_chg_statusname(p int, p_interest boolean default false) returns text
 language sql immutable as $$
     select case p when 0 then case when p_interest then 'Not Deducted' else 'Uncharged' end
@@ -246,8 +232,8 @@ begin
                                         chargeaccountnumber, accountnumber, fromaccount, toaccount, transbalance,
                                         charges, gst, ismennualchargeallowed, trandate)
         select 'Sweep', p_isinterest, t.transactionid::text, l.customerid, c.cid, m.chargesmethod::int,
-               m.chargeaccountnumber, lms_chg_decrypt(fa.accountnumber), lms_chg_decrypt(fa.accountname),
-               lms_chg_decrypt(ta.accountname), t.balancetransfer, lms_chg_amount(c.cid, t.balancetransfer),
+               m.chargeaccountnumber, lms_acl_plain(fa.accountnumber), lms_acl_plain(fa.accountname),
+               lms_acl_plain(ta.accountname), t.balancetransfer, lms_chg_amount(c.cid, t.balancetransfer),
                case when p_isinterest = 1 then 0 else round(lms_chg_amount(c.cid, t.balancetransfer) * 18 / 100, 2) end,
                m.ismennualchargeallowed, t.createddate
           from sweeptracking t
@@ -265,7 +251,7 @@ begin
                                         chargeaccountnumber, accountnumber, fromaccount, toaccount, transbalance,
                                         charges, gst, ismennualchargeallowed, trandate)
         select 'Payments', $1, p.paymentstrackingid::text, a.customerid, c.cid, m.chargesmethod::int, m.chargeaccountnumber,
-               lms_chg_decrypt(a.accountnumber), lms_chg_decrypt(a.accountname), lms_chg_decrypt(p.addhoqcrditacname), p.amount,
+               lms_acl_plain(a.accountnumber), lms_acl_plain(a.accountname), lms_acl_plain(p.addhoqcrditacname), p.amount,
                lms_chg_amount(c.cid, p.amount),
                case when $1 = 1 then 0 else round(lms_chg_amount(c.cid, p.amount) * 18 / 100, 2) end,
                m.ismennualchargeallowed, p.createddate
@@ -333,12 +319,12 @@ declare k text := case when p_isinterest = 1 then 'Interest' else 'Charge' end; 
 begin
     foreach r in array xpath('/rows/xmldata', p_xml::xml) loop
         update chargetransactions t set
-            chargestatus = coalesce(lms_toint(lms_chg_x(r, k || 'Status')), chargestatus),
-            waiveoffstatus = coalesce(lms_toint(lms_chg_x(r, 'waiveOffStatus')), waiveoffstatus),
-            waiveoffstatusgst = coalesce(lms_toint(lms_chg_x(r, 'waiveOffStatusGst')), waiveoffstatusgst),
-            sendforchargeby = coalesce(lms_toint(lms_chg_x(r, 'sendFor' || k || 'By')), sendforchargeby),
-            chargedorwiwedoffby = case when lms_toint(lms_chg_x(r, k || 'Status')) is not null
-                                       then lms_toint(lms_chg_x(r, k || 'dOrWiwedOffBy')) else chargedorwiwedoffby end,
+            chargestatus = coalesce(lms_int(lms_chg_x(r, k || 'Status')), chargestatus),
+            waiveoffstatus = coalesce(lms_int(lms_chg_x(r, 'waiveOffStatus')), waiveoffstatus),
+            waiveoffstatusgst = coalesce(lms_int(lms_chg_x(r, 'waiveOffStatusGst')), waiveoffstatusgst),
+            sendforchargeby = coalesce(lms_int(lms_chg_x(r, 'sendFor' || k || 'By')), sendforchargeby),
+            chargedorwiwedoffby = case when lms_int(lms_chg_x(r, k || 'Status')) is not null
+                                       then lms_int(lms_chg_x(r, k || 'dOrWiwedOffBy')) else chargedorwiwedoffby end,
             charges = coalesce(nullif(lms_chg_x(r, k || 's'), '')::numeric, charges),
             gst = coalesce(nullif(lms_chg_x(r, 'gst'), '')::numeric, gst),
             creditstatus = coalesce(nullif(lms_chg_x(r, 'creditStatus'), ''), creditstatus),
@@ -350,17 +336,17 @@ begin
             gstrejectreasondesc = coalesce(nullif(lms_chg_x(r, 'gstRejectReasonDesc'), ''), gstrejectreasondesc),
             gstrejectreasoncode = coalesce(nullif(lms_chg_x(r, 'gstRejectReasonCode'), ''), gstrejectreasoncode),
             gststanid = coalesce(nullif(lms_chg_x(r, 'gstStanId'), ''), gststanid),
-            sendforreverseby = coalesce(lms_toint(lms_chg_x(r, 'sendForReverseBy')), sendforreverseby),
-            reveseorrejectby = case when lms_toint(lms_chg_x(r, 'waiveOffStatus')) is not null
-                                    then lms_toint(lms_chg_x(r, 'reveseOrRejectBy')) else reveseorrejectby end,
+            sendforreverseby = coalesce(lms_int(lms_chg_x(r, 'sendForReverseBy')), sendforreverseby),
+            reveseorrejectby = case when lms_int(lms_chg_x(r, 'waiveOffStatus')) is not null
+                                    then lms_int(lms_chg_x(r, 'reveseOrRejectBy')) else reveseorrejectby end,
             reversalcreditstatus = coalesce(nullif(lms_chg_x(r, 'reversalCreditStatus'), ''), reversalcreditstatus),
             reversalrejectreasondesc = coalesce(nullif(lms_chg_x(r, 'reversalRejectReasonDesc'), ''), reversalrejectreasondesc),
             reversalrejectreasoncode = coalesce(nullif(lms_chg_x(r, 'reversalRejectReasonCode'), ''), reversalrejectreasoncode),
             reversaltranid = coalesce(nullif(lms_chg_x(r, 'reversalTranId'), ''), reversaltranid),
             reversalrefno = coalesce(nullif(lms_chg_x(r, 'reversalRefNo'), ''), reversalrefno),
-            sendforreversegstby = coalesce(lms_toint(lms_chg_x(r, 'sendForReverseGstBy')), sendforreversegstby),
-            reveseorrejectgstby = case when lms_toint(lms_chg_x(r, 'waiveOffStatusGst')) is not null
-                                       then lms_toint(lms_chg_x(r, 'reveseOrRejectGstBy')) else reveseorrejectgstby end,
+            sendforreversegstby = coalesce(lms_int(lms_chg_x(r, 'sendForReverseGstBy')), sendforreversegstby),
+            reveseorrejectgstby = case when lms_int(lms_chg_x(r, 'waiveOffStatusGst')) is not null
+                                       then lms_int(lms_chg_x(r, 'reveseOrRejectGstBy')) else reveseorrejectgstby end,
             reversalcreditstatusgst = coalesce(nullif(lms_chg_x(r, 'reversalCreditStatusGst'), ''), reversalcreditstatusgst),
             reversalrejectreasondescgst = coalesce(nullif(lms_chg_x(r, 'reversalRejectReasonDescGst'), ''), reversalrejectreasondescgst),
             reversalrejectreasoncodegst = coalesce(nullif(lms_chg_x(r, 'reversalRejectReasonCodeGst'), ''), reversalrejectreasoncodegst),
@@ -369,7 +355,7 @@ begin
             menualchargecomment = coalesce(nullif(lms_chg_x(r, 'menual' || k || 'Comment'), ''), menualchargecomment),
             updateddate = localtimestamp
          where t.modulename = p_module and t.isinterest = p_isinterest
-           and t.chargeid = lms_toint(lms_chg_x(r, k || 'Id'));
+           and t.chargeid = lms_int(lms_chg_x(r, k || 'Id'));
     end loop;
 end $$;
 
@@ -592,28 +578,28 @@ language plpgsql as $$
 declare r xml; v_id int; v_join int; v_join2 text;
 begin
     foreach r in array xpath('/accList/Rows', v_xmlaccountwise::xml) loop
-        v_join := lms_toint((xpath('/Rows/JoinId/text()', r))[1]::text);
+        v_join := lms_int((xpath('/Rows/JoinId/text()', r))[1]::text);
         v_join2 := (xpath('/Rows/joinid2/text()', r))[1]::text;
         delete from accsweepchargerange where accsweepchargesid in
             (select accsweepchargesid from accsweepcharges where sweepchargeid = v_sweepchargesid
-                and accountid = lms_toint((xpath('/Rows/AccountId/text()', r))[1]::text) and coalesce(joinid2, '') <> v_join2);
+                and accountid = lms_int((xpath('/Rows/AccountId/text()', r))[1]::text) and coalesce(joinid2, '') <> v_join2);
         delete from accsweepcharges where sweepchargeid = v_sweepchargesid
-           and accountid = lms_toint((xpath('/Rows/AccountId/text()', r))[1]::text) and coalesce(joinid2, '') <> v_join2;
+           and accountid = lms_int((xpath('/Rows/AccountId/text()', r))[1]::text) and coalesce(joinid2, '') <> v_join2;
         insert into accsweepcharges (sweepchargeid, accountid, creditaccountid, accountnumber, creditaccountnumber, customerid,
                                      chargetype, rate, frequency, type, rangetype, chargeaccountnumber, joinid, joinid2)
-        values (v_sweepchargesid, lms_toint((xpath('/Rows/AccountId/text()', r))[1]::text),
-                lms_toint((xpath('/Rows/CreditAccountId/text()', r))[1]::text),
+        values (v_sweepchargesid, lms_int((xpath('/Rows/AccountId/text()', r))[1]::text),
+                lms_int((xpath('/Rows/CreditAccountId/text()', r))[1]::text),
                 (xpath('/Rows/AccountNumber/text()', r))[1]::text, (xpath('/Rows/CreditAccountNumber/text()', r))[1]::text,
-                lms_toint((xpath('/Rows/CustomerId/text()', r))[1]::text), lms_toint((xpath('/Rows/ChargeType/text()', r))[1]::text),
-                (xpath('/Rows/Rate/text()', r))[1]::text, lms_toint((xpath('/Rows/Frequency/text()', r))[1]::text),
-                lms_toint((xpath('/Rows/Type/text()', r))[1]::text), lms_toint((xpath('/Rows/RangeType/text()', r))[1]::text),
+                lms_int((xpath('/Rows/CustomerId/text()', r))[1]::text), lms_int((xpath('/Rows/ChargeType/text()', r))[1]::text),
+                (xpath('/Rows/Rate/text()', r))[1]::text, lms_int((xpath('/Rows/Frequency/text()', r))[1]::text),
+                lms_int((xpath('/Rows/Type/text()', r))[1]::text), lms_int((xpath('/Rows/RangeType/text()', r))[1]::text),
                 (xpath('/Rows/ChargeAccountNumber/text()', r))[1]::text, v_join, v_join2)
         returning accsweepchargesid into v_id;
         insert into accsweepchargerange (accsweepchargesid, fromrange, torange, rate)
-        select v_id, lms_toint((xpath('/Rows/FromRange/text()', x))[1]::text), lms_toint((xpath('/Rows/ToRange/text()', x))[1]::text),
+        select v_id, lms_int((xpath('/Rows/FromRange/text()', x))[1]::text), lms_int((xpath('/Rows/ToRange/text()', x))[1]::text),
                (xpath('/Rows/Rate/text()', x))[1]::text
           from unnest(xpath('/accList/Rows', v_xmlaccountwiserange::xml)) x
-         where lms_toint((xpath('/Rows/JoinId/text()', x))[1]::text) = v_join
+         where lms_int((xpath('/Rows/JoinId/text()', x))[1]::text) = v_join
            and (xpath('/Rows/joinid2/text()', x))[1]::text = v_join2;
     end loop;
     open v_cursor for select v_sweepchargesid as "SweepChargeId";
@@ -626,7 +612,7 @@ language plpgsql as $$
 begin
     open v_cursor for
         select s.accsweepchargesid as "AccSweepChargesId", coalesce(s.sweepchargeid, p_sweepchargeid) as "SweepChargeId",
-               a.accountid as "AccountId", a.customerid as "CustomerId", lms_chg_decrypt(a.accountnumber) as "AccountNumber",
+               a.accountid as "AccountId", a.customerid as "CustomerId", lms_acl_plain(a.accountnumber) as "AccountNumber",
                s.chargeaccountnumber as "ChargeAccountNumber", s.chargetype as "ChargeType", s.rate as "Rate",
                s.frequency as "Frequency", s.type as "Type", s.rangetype as "RangeType",
                s.creditaccountid as "CreditAccountId", s.creditaccountnumber as "CreditAccountNumber"
@@ -668,8 +654,8 @@ language plpgsql as $$
 begin
     insert into debitinterest (transactionid, customerid, interesttype, debitaccountnumber, creditaccountnumber, fromaccount,
                                toaccount, transbalance, interest, ismenuualinterestallowed, trandate)
-    select t.transactionid::text, l.customerid, m.chargesmethod::int, lms_chg_decrypt(fa.accountnumber),
-           lms_chg_decrypt(ta.accountnumber), lms_chg_decrypt(fa.accountname), lms_chg_decrypt(ta.accountname),
+    select t.transactionid::text, l.customerid, m.chargesmethod::int, lms_acl_plain(fa.accountnumber),
+           lms_acl_plain(ta.accountnumber), lms_acl_plain(fa.accountname), lms_acl_plain(ta.accountname),
            t.balancetransfer, lms_chg_amount(c.cid, t.balancetransfer), m.ismennualchargeallowed, t.createddate
       from sweeptracking t
       join accountlinkmaster l on l.aclinkid = t.aclinkid
@@ -725,20 +711,20 @@ declare r xml;
 begin
     foreach r in array xpath('/rows/xmldata', p_xmldata::xml) loop
         update debitinterest set
-            intereststatus = coalesce(lms_toint(lms_chg_x(r, 'InterestStatus')), intereststatus),
-            waiveoffstatus = coalesce(lms_toint(lms_chg_x(r, 'waiveOffStatus')), waiveoffstatus),
-            sendforinterestby = coalesce(lms_toint(lms_chg_x(r, 'sendForInterestBy')), sendforinterestby),
-            interestorwiwedoffby = case when lms_toint(lms_chg_x(r, 'InterestStatus')) is not null
-                                        then lms_toint(lms_chg_x(r, 'InterestOrWiwedOffBy')) else interestorwiwedoffby end,
+            intereststatus = coalesce(lms_int(lms_chg_x(r, 'InterestStatus')), intereststatus),
+            waiveoffstatus = coalesce(lms_int(lms_chg_x(r, 'waiveOffStatus')), waiveoffstatus),
+            sendforinterestby = coalesce(lms_int(lms_chg_x(r, 'sendForInterestBy')), sendforinterestby),
+            interestorwiwedoffby = case when lms_int(lms_chg_x(r, 'InterestStatus')) is not null
+                                        then lms_int(lms_chg_x(r, 'InterestOrWiwedOffBy')) else interestorwiwedoffby end,
             interest = coalesce(nullif(lms_chg_x(r, 'interest'), '')::numeric, interest),
             creditstatus = coalesce(nullif(lms_chg_x(r, 'creditStatus'), ''), creditstatus),
             rejectreasondesc = coalesce(nullif(lms_chg_x(r, 'rejectReasonDesc'), ''), rejectreasondesc),
             rejectreasoncode = coalesce(nullif(lms_chg_x(r, 'rejectReasonCode'), ''), rejectreasoncode),
             tranid = coalesce(nullif(lms_chg_x(r, 'tranId'), ''), tranid),
             refno = coalesce(nullif(lms_chg_x(r, 'refNo'), ''), refno),
-            sendforreverseby = coalesce(lms_toint(lms_chg_x(r, 'sendForReverseBy')), sendforreverseby),
-            reveseorrejectby = case when lms_toint(lms_chg_x(r, 'waiveOffStatus')) is not null
-                                    then lms_toint(lms_chg_x(r, 'reveseOrRejectBy')) else reveseorrejectby end,
+            sendforreverseby = coalesce(lms_int(lms_chg_x(r, 'sendForReverseBy')), sendforreverseby),
+            reveseorrejectby = case when lms_int(lms_chg_x(r, 'waiveOffStatus')) is not null
+                                    then lms_int(lms_chg_x(r, 'reveseOrRejectBy')) else reveseorrejectby end,
             reversalcreditstatus = coalesce(nullif(lms_chg_x(r, 'reversalCreditStatus'), ''), reversalcreditstatus),
             reversalrejectreasondesc = coalesce(nullif(lms_chg_x(r, 'reversalRejectReasonDesc'), ''), reversalrejectreasondesc),
             reversalrejectreasoncode = coalesce(nullif(lms_chg_x(r, 'reversalRejectReasonCode'), ''), reversalrejectreasoncode),
@@ -746,7 +732,7 @@ begin
             reversalrefno = coalesce(nullif(lms_chg_x(r, 'reversalRefNo'), ''), reversalrefno),
             menualinterestcomment = coalesce(nullif(lms_chg_x(r, 'menualInterestComment'), ''), menualinterestcomment),
             updateddate = localtimestamp
-         where interestid = lms_toint(lms_chg_x(r, 'InterestId'));
+         where interestid = lms_int(lms_chg_x(r, 'InterestId'));
     end loop;
 end $$;
 
@@ -761,27 +747,27 @@ $$;
 create or replace function udpaddcreditinterestdetails(p_creditinterestid text, p_tenure text, p_isfixed text, p_rate text,
     p_customerid text, p_userid text, p_reviewstatus text, p_status text, p_cursor inout refcursor)
 language plpgsql as $$
-declare v_id int := coalesce(lms_toint(p_creditinterestid), 0);
+declare v_id int := coalesce(lms_int(p_creditinterestid), 0);
 begin
-    if lms_toint(p_tenure) not between 1 and 4 then
+    if lms_int(p_tenure) not between 1 and 4 then
         open p_cursor for select 0 as "CurrID", 'Select a tenure.' as "Message";
         return;
     end if;
     if v_id <= 0 then
-        if exists (select 1 from creditinterestconfig where customerid = lms_toint(p_customerid)) then
+        if exists (select 1 from creditinterestconfig where customerid = lms_int(p_customerid)) then
             open p_cursor for select 0 as "CurrID", 'Credit interest is already configured for this customer.' as "Message";
             return;
         end if;
         insert into creditinterestconfig (customerid, tenure, interesttype, rate, status, reviewstatus, createdby)
-        values (lms_toint(p_customerid), lms_toint(p_tenure), coalesce(lms_toint(p_isfixed), 0), coalesce(lms_toint(p_rate), 0),
-                coalesce(lms_toint(p_status), 1), coalesce(nullif(lms_toint(p_reviewstatus), 0), 1), lms_toint(p_userid))
+        values (lms_int(p_customerid), lms_int(p_tenure), coalesce(lms_int(p_isfixed), 0), coalesce(lms_int(p_rate), 0),
+                coalesce(lms_int(p_status), 1), coalesce(nullif(lms_int(p_reviewstatus), 0), 1), lms_int(p_userid))
         returning creditinterestid into v_id;
         open p_cursor for select v_id as "CurrID", 'Record Saved Successfully.' as "Message";
     else
-        update creditinterestconfig set tenure = lms_toint(p_tenure), interesttype = coalesce(lms_toint(p_isfixed), 0),
-               rate = coalesce(lms_toint(p_rate), 0), status = coalesce(lms_toint(p_status), status),
-               reviewstatus = coalesce(nullif(lms_toint(p_reviewstatus), 0), reviewstatus),
-               updateby = lms_toint(p_userid), updateddate = localtimestamp
+        update creditinterestconfig set tenure = lms_int(p_tenure), interesttype = coalesce(lms_int(p_isfixed), 0),
+               rate = coalesce(lms_int(p_rate), 0), status = coalesce(lms_int(p_status), status),
+               reviewstatus = coalesce(nullif(lms_int(p_reviewstatus), 0), reviewstatus),
+               updateby = lms_int(p_userid), updateddate = localtimestamp
          where creditinterestid = v_id;
         open p_cursor for select v_id as "CurrID", 'Record Updated Successfully.' as "Message";
     end if;
@@ -791,8 +777,8 @@ end $$;
 create or replace function getcreditinterestconfig(p_customerid text, p_cursor inout refcursor, p_cursor2 inout refcursor)
 language plpgsql as $$
 begin
-    open p_cursor for select * from lms_chg_creditconfig(lms_toint(p_customerid), false);
-    open p_cursor2 for select * from lms_chg_creditconfig(lms_toint(p_customerid), true);
+    open p_cursor for select * from lms_chg_creditconfig(lms_int(p_customerid), false);
+    open p_cursor2 for select * from lms_chg_creditconfig(lms_int(p_customerid), true);
 end $$;
 
 create or replace function lms_chg_creditconfig(p_customerid int, p_pending boolean)
@@ -816,37 +802,37 @@ create or replace function insertintocreditinterestchargeaccountmaster(p_custome
 language plpgsql as $$
 begin
     insert into creditinterestchargeaccountmaster (creditinterestid, customerid, accountid, amount, createdby)
-    select c.creditinterestid, a.customerid, a.accountid, a.currentbalance, lms_toint(p_loginuserid)
+    select c.creditinterestid, a.customerid, a.accountid, a.currentbalance, lms_int(p_loginuserid)
       from accountmaster a join creditinterestconfig c on c.customerid = a.customerid and c.status = 1
-     where a.customerid = lms_toint(p_customerid) and a.accountstatus = 1
+     where a.customerid = lms_int(p_customerid) and a.accountstatus = 1
        and not exists (select 1 from creditinterestchargeaccountmaster m
                         where m.accountid = a.accountid and m.chargestatus in (0, 1));
     open v_cursor for select count(*) as "Count" from creditinterestchargeaccountmaster
-                       where customerid = lms_toint(p_customerid) and chargestatus in (0, 1);
+                       where customerid = lms_int(p_customerid) and chargestatus in (0, 1);
 end $$;
 
 create or replace function getaccountforcreditinterestwithpage(p_customerid text, p_loginuserid text, p_reviewstatus text,
     p_ids text, p_pageno text, p_pagesize text, out p_totalnoofrecords text, p_cursor inout refcursor)
 language plpgsql as $$
-declare v_size int := coalesce(lms_toint(p_pagesize), 0); v_page int := coalesce(lms_toint(p_pageno), 1);
+declare v_size int := coalesce(lms_int(p_pagesize), 0); v_page int := coalesce(lms_int(p_pageno), 1);
 begin
     select count(*)::text into p_totalnoofrecords
       from creditinterestchargeaccountmaster m
-     where m.customerid = lms_toint(p_customerid)
+     where m.customerid = lms_int(p_customerid)
        and (coalesce(p_reviewstatus, '') = '' or m.reviewstatus::text = p_reviewstatus)
        and (coalesce(p_ids, '') = '' or m.creditinterestchargeaccountmasterid::text = any (string_to_array(replace(p_ids, ' ', ''), ',')));
     open p_cursor for
-        select m.accountid as "accountid", m.amount as "amount", lms_chg_decrypt(a.accountnumber) as "accountnumber",
+        select m.accountid as "accountid", m.amount as "amount", lms_acl_plain(a.accountnumber) as "accountnumber",
                coalesce(to_char(coalesce(m.lastintrestchargeddate, c.lastchargeddate), 'YYYY-MM-DD HH24:MI:SS'), '') as "LASTINTRESTCHARGEDDATE",
                case when c.interesttype = 1 then 'Fixed' else 'Percentage' end as "INTERESTTYPEDESC",
                c.interesttype as "INTERESTTYPE", c.rate as "RATE", lms_chg_tenuredesc(c.tenure) as "TENUREDESC",
-               m.customerid as "CUSTOMERID", lms_chg_decrypt(a.accountname) as "ACCOUNTNAME",
+               m.customerid as "CUSTOMERID", lms_acl_plain(a.accountname) as "ACCOUNTNAME",
                m.creditinterestchargeaccountmasterid as "creditinterestchargeaccountmasterid",
                m.chargestatus as "chargeStatus", m.reviewstatus as "Reviewstatus", ''::text as "SolId"
           from creditinterestchargeaccountmaster m
           join creditinterestconfig c on c.creditinterestid = m.creditinterestid
           join accountmaster a on a.accountid = m.accountid
-         where m.customerid = lms_toint(p_customerid)
+         where m.customerid = lms_int(p_customerid)
            and (coalesce(p_reviewstatus, '') = '' or m.reviewstatus::text = p_reviewstatus)
            and (coalesce(p_ids, '') = '' or m.creditinterestchargeaccountmasterid::text = any (string_to_array(replace(p_ids, ' ', ''), ',')))
          order by m.creditinterestchargeaccountmasterid
@@ -861,14 +847,14 @@ language plpgsql as $$
 declare r xml; v_id int;
 begin
     foreach r in array xpath('/rows/xmldata', p_xmldata::xml) loop
-        v_id := lms_toint(lms_chg_x(r, 'creditinterestchargeaccountmasterid'));
+        v_id := lms_int(lms_chg_x(r, 'creditinterestchargeaccountmasterid'));
         update creditinterestchargeaccountmaster
-           set reviewstatus = lms_toint(p_reviewstatus), chargestatus = lms_toint(p_chargestatus),
+           set reviewstatus = lms_int(p_reviewstatus), chargestatus = lms_int(p_chargestatus),
                refno = coalesce(nullif(trim(lms_chg_x(r, 'refno')), ''), refno),
-               lastintrestchargeddate = case when lms_toint(p_chargestatus) = 4 then localtimestamp else lastintrestchargeddate end,
-               updatedby = lms_toint(p_loginid), updateddate = localtimestamp
+               lastintrestchargeddate = case when lms_int(p_chargestatus) = 4 then localtimestamp else lastintrestchargeddate end,
+               updatedby = lms_int(p_loginid), updateddate = localtimestamp
          where creditinterestchargeaccountmasterid = v_id;
-        if lms_toint(p_chargestatus) = 4 then
+        if lms_int(p_chargestatus) = 4 then
             update creditinterestconfig c set lastchargeddate = localtimestamp
               from creditinterestchargeaccountmaster m
              where m.creditinterestchargeaccountmasterid = v_id and c.creditinterestid = m.creditinterestid;

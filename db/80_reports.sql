@@ -180,21 +180,11 @@ begin
         having count(*) > 0;
 end $$;
 
--- The queue modules of the ULB (A & OE / IEC) payments and of the admin-expense payments (db/62_payments_ulb.sql
--- queues them as 'AOE and IEC Payments' / '... tds' and 'Monitoring and Supervision Payments').
-create or replace function lms_r24_aeomodules() returns text[] language sql immutable as $$
-    select array['aeoniec', 'aeoniec tds', 'aoe and iec payments', 'aoe and iec payments tds']
-$$;
-create or replace function lms_r24_adminmodules() returns text[] language sql immutable as $$
-    select array['adminexpense', 'adminexpense tds', 'admin expense payments', 'monitoring and supervision payments',
-                 'monitoring and supervision payments tds']
-$$;
-
 -- The module of a queue row as the transaction report names it (and its status check, retry and mark jobs switch on).
 create or replace function lms_rpt_module(p_modulename text) returns text language sql immutable as $$
     select case when lower(p_modulename) in ('payments', 'payments tds') then 'Project Payment'
-                when lower(p_modulename) = any (lms_r24_aeomodules()) then 'AANDOE And IEC'
-                when lower(p_modulename) = any (lms_r24_adminmodules()) then 'Montoring And Supervision Expense'
+                when lower(p_modulename) = any (lms_pay_aeomodules()) then 'AANDOE And IEC'
+                when lower(p_modulename) = any (lms_pay_adminmodules()) then 'Montoring And Supervision Expense'
                 when lower(p_modulename) in ('adjustment', 'adjustment payments') then 'Adjustment Payment'
                 when lower(p_modulename) in ('sweep', 'sweep tds', 'schemesweep') then 'Sweep'
                 else coalesce(p_modulename, '') end
@@ -363,26 +353,6 @@ end $$;
 -- ---------------------------------------------------------------------------------------------
 -- Sweep reports (sweeptracking of db/42_account_links.sql)
 -- ---------------------------------------------------------------------------------------------
--- The plain text of a value stored with clsEncr (lms_encrypt's inverse); a value that is not
--- encrypted comes back as it is.
-create or replace function lms_rpt_decrypt(p text) returns text language plpgsql stable as $$
-declare
-    b bytea;
-    r text := '';
-begin
-    if p is null or p = '' then return p; end if;
-    begin
-        select decrypt_iv(decode(p, 'base64'), substring(keyiv from 1 for 32), substring(keyiv from 33 for 16), 'aes-cbc/pad:pkcs')
-          into b from lms_storedvaluekey where id = 1;
-    exception when others then
-        return p;
-    end;
-    for i in 0 .. length(b) / 2 - 1 loop
-        r := r || chr(get_byte(b, 2 * i) + 256 * get_byte(b, 2 * i + 1));
-    end loop;
-    return r;
-end $$;
-
 -- A sweep transfer's status as a word: P checked (done), F failed, Q queued.
 create or replace function lms_rpt_sweepstatus(p text) returns text language sql immutable as $$
     select case p when 'P' then 'Success' when 'F' then 'Failed' when 'Q' then 'Queued' else coalesce(p, '') end
@@ -429,10 +399,10 @@ declare
 begin
     open c for
         select * from (
-            select coalesce(cm.customername, '') as customername, coalesce(lms_rpt_decrypt(fa.accountname), '') as fromaccountname,
-                   coalesce(lms_rpt_decrypt(fa.accountnumber), '') as fromaccountnumber,
-                   coalesce(lms_rpt_decrypt(ta.accountname), '') as toaccountname,
-                   coalesce(lms_rpt_decrypt(ta.accountnumber), '') as toaccountnumber,
+            select coalesce(cm.customername, '') as customername, coalesce(lms_acl_plain(fa.accountname), '') as fromaccountname,
+                   coalesce(lms_acl_plain(fa.accountnumber), '') as fromaccountnumber,
+                   coalesce(lms_acl_plain(ta.accountname), '') as toaccountname,
+                   coalesce(lms_acl_plain(ta.accountnumber), '') as toaccountnumber,
                    coalesce(t.balancetransfer, 0) as balancetransfer,
                    case when t.isreversesweep = 1 then 'Reverse' else 'Forward' end as intresttype,
                    0::numeric as intrestamount, 0::numeric as sweepcharge, coalesce(t.sweepmessage::text, '') as sweepmessage,
@@ -483,7 +453,7 @@ begin
     insert into exportsweepqueue (debitaccountnumber, creditaccountnumber, fromdate, todate, status, createdby, filename,
                                   servicestatus, totalcount)
     values (nullif(v_debitaccountnumber, ''), nullif(v_creditaccountnumber, ''), v_fromdate, v_todate, v_status,
-            lms_toint(v_createdby), coalesce(v_filename, ''), coalesce(nullif(v_servicestatus, ''), 'Pending'), v_totalcount)
+            lms_int(v_createdby), coalesce(v_filename, ''), coalesce(nullif(v_servicestatus, ''), 'Pending'), v_totalcount)
     returning id into v_id;
     open p_cursor for select v_id as id;
 end $$;
@@ -493,7 +463,7 @@ language plpgsql as $$
 begin
     open p_cursor for
         select e.createddate, coalesce(e.filename, '') as filename, e.servicestatus
-        from exportsweepqueue e where e.createdby = lms_toint(v_userid)
+        from exportsweepqueue e where e.createdby = lms_int(v_userid)
         order by e.id desc;
 end $$;
 
@@ -546,7 +516,7 @@ language sql stable as $$
 $$;
 
 -- The rows of one page: rn counts from 1.
-create or replace function lms_r24_onpage(p_rn bigint, p_pageno int, p_pagesize int) returns boolean
+create or replace function lms_rpt_onpage(p_rn bigint, p_pageno int, p_pagesize int) returns boolean
 language sql immutable as $$
     select p_rn > (greatest(coalesce(p_pageno, 1), 1) - 1) * coalesce(nullif(p_pagesize, 0), 1000000)
        and p_rn <= greatest(coalesce(p_pageno, 1), 1) * coalesce(nullif(p_pagesize, 0), 1000000)
@@ -582,7 +552,7 @@ begin
             left join ulbmaster u on u.id = t.ulbid
             left join ulbchild c on c.id = t.childulbid
             left join usermaster um on um.userid = coalesce(t.updatedby, t.userid)
-            left join lateral lms_r24_lastq(lms_r24_aeomodules(), t.aeoandiecpaymentid, 0) q on true
+            left join lateral lms_r24_lastq(lms_pay_aeomodules(), t.aeoandiecpaymentid, 0) q on true
             where (v_userulb is null or t.ulbid = v_userulb)
               and (coalesce(v_ulb, 0) = 0 or t.ulbid = v_ulb)
               and (coalesce(v_debitaccountnumber, '') = '' or a.accountnumber = v_debitaccountnumber)
@@ -591,7 +561,7 @@ begin
               and (lms_rpt_date(v_todate) is null or t.createddate::date <= lms_rpt_date(v_todate))
               and (coalesce(v_status, '') in ('', 'null', 'All', 'ALL') or t.status ilike v_status or t.postingstatus ilike v_status
                    or q.transactionstatus ilike v_status or lms_rpt_qstatus(q.status) ilike v_status)) r
-        where lms_r24_onpage(r.rn, v_pageno, v_pagesize)
+        where lms_rpt_onpage(r.rn, v_pageno, v_pagesize)
         order by r.rn;
 end $$;
 
@@ -618,14 +588,14 @@ begin
             left join accountmaster a on a.accountid = t.snaaccountid
             left join payeemaster p on p.payeeid = t.payeeid
             left join usermaster um on um.userid = coalesce(t.updatedby, t.userid)
-            left join lateral lms_r24_lastq(lms_r24_adminmodules(), t.adminexpensepaymentid, 0) q on true
+            left join lateral lms_r24_lastq(lms_pay_adminmodules(), t.adminexpensepaymentid, 0) q on true
             where (coalesce(v_debitaccountnumber, '') = '' or a.accountnumber = v_debitaccountnumber)
               and (coalesce(v_creditaccountnumber, '') = '' or p.accountnumber = v_creditaccountnumber)
               and (lms_rpt_date(v_fromdate) is null or t.createddate::date >= lms_rpt_date(v_fromdate))
               and (lms_rpt_date(v_todate) is null or t.createddate::date <= lms_rpt_date(v_todate))
               and (coalesce(v_status, '') in ('', 'null', 'All', 'ALL') or t.status ilike v_status or t.postingstatus ilike v_status
                    or q.transactionstatus ilike v_status or lms_rpt_qstatus(q.status) ilike v_status)) r
-        where lms_r24_onpage(r.rn, v_pageno, v_pagesize)
+        where lms_rpt_onpage(r.rn, v_pageno, v_pagesize)
         order by r.rn;
 end $$;
 
@@ -645,7 +615,7 @@ language sql stable as $$
     where p_type = 1 and p.paymentstrackingid = p_id
     union all
     select t.aeoandiecpaymentid, a.accountnumber, p.accountnumber, a.accountname, p.payeename, t.amount, t.remark::text,
-           (lms_r24_lastq(lms_r24_aeomodules(), t.aeoandiecpaymentid, 0)).refno::text, t.status::text,
+           (lms_r24_lastq(lms_pay_aeomodules(), t.aeoandiecpaymentid, 0)).refno::text, t.status::text,
            t.tds, t.it, t.cgst, t.sgst, t.igst, t.secdep, lms_ulbpay_configname(t.configtype)
     from aeoandiecpaymentstracking t
     left join accountmaster a on a.accountid = t.ulbaccountid
@@ -653,7 +623,7 @@ language sql stable as $$
     where p_type = 2 and t.aeoandiecpaymentid = p_id
     union all
     select t.adminexpensepaymentid, a.accountnumber, p.accountnumber, a.accountname, p.payeename, t.amount, t.remark::text,
-           (lms_r24_lastq(lms_r24_adminmodules(), t.adminexpensepaymentid, 0)).refno::text, t.status::text,
+           (lms_r24_lastq(lms_pay_adminmodules(), t.adminexpensepaymentid, 0)).refno::text, t.status::text,
            t.tds, t.it, t.cgst, t.sgst, t.igst, t.secdep, 'Admin Expense'::text
     from adminexpensepaymentstracking t
     left join accountmaster a on a.accountid = t.snaaccountid
@@ -687,7 +657,7 @@ language plpgsql as $$
 begin
     open p_cursor for
         select coalesce(q.transactionstatus, '') as transactionstatus, q.status
-        from lms_r24_lastq(lms_r24_aeomodules(), p_paymenttrackingid, p_istds) q where q.transactionqueueid is not null;
+        from lms_r24_lastq(lms_pay_aeomodules(), p_paymenttrackingid, p_istds) q where q.transactionqueueid is not null;
 end $$;
 
 create or replace function getadminexpensetransactionstatusbypaymenttrackingid(p_paymenttrackingid int, p_istds int,
@@ -696,7 +666,7 @@ language plpgsql as $$
 begin
     open p_cursor for
         select coalesce(q.transactionstatus, '') as transactionstatus, q.status
-        from lms_r24_lastq(lms_r24_adminmodules(), p_paymenttrackingid, p_istds) q where q.transactionqueueid is not null;
+        from lms_r24_lastq(lms_pay_adminmodules(), p_paymenttrackingid, p_istds) q where q.transactionqueueid is not null;
 end $$;
 
 create or replace function getaeoandiectransactionstatusbypaymenttransid(p_transactionqueueid int, p_istds int,
@@ -705,7 +675,7 @@ language plpgsql as $$
 begin
     open p_cursor for
         select coalesce(q.transactionstatus, '') as transactionstatus, q.status from transactionqueue q
-        where q.transactionqueueid = p_transactionqueueid and lower(q.modulename) = any (lms_r24_aeomodules());
+        where q.transactionqueueid = p_transactionqueueid and lower(q.modulename) = any (lms_pay_aeomodules());
 end $$;
 
 create or replace function getadminexpensetransactionstatusbytransid(p_transactionqueueid int, p_istds int,
@@ -714,7 +684,7 @@ language plpgsql as $$
 begin
     open p_cursor for
         select coalesce(q.transactionstatus, '') as transactionstatus, q.status from transactionqueue q
-        where q.transactionqueueid = p_transactionqueueid and lower(q.modulename) = any (lms_r24_adminmodules());
+        where q.transactionqueueid = p_transactionqueueid and lower(q.modulename) = any (lms_pay_adminmodules());
 end $$;
 
 -- Retry: a failed transfer goes to the bank again under a new reference (lms_pay_ref of
@@ -734,7 +704,7 @@ end $$;
 create or replace function admin_payment_retry(p_transactionid int) returns refcursor language plpgsql as $$
 begin
     return lms_r24_renew(array(select q.transactionqueueid from transactionqueue q
-                               where lower(q.modulename) = any (lms_r24_adminmodules())
+                               where lower(q.modulename) = any (lms_pay_adminmodules())
                                  and q.transparticular in (p_transactionid::text, p_transactionid::text || 'tds')));
 end $$;
 
@@ -742,7 +712,7 @@ create or replace function aoeiec_payment_retry(p_transactionid int) returns ref
 begin
     return lms_r24_renew(array(select q.transactionqueueid from transactionqueue q
                                where q.transactionqueueid = p_transactionid
-                                 and lower(q.modulename) = any (lms_r24_aeomodules() || lms_r24_adminmodules())));
+                                 and lower(q.modulename) = any (lms_pay_aeomodules() || lms_pay_adminmodules())));
 end $$;
 
 -- Marks a payment's (or its TDS's) queue rows in one of p_from as p_code (F or S) with the new
@@ -771,7 +741,7 @@ create or replace function lms_r24_markpayment(p_admin boolean, p_paymentid int,
     p_code text) returns refcursor language plpgsql as $$
 declare
     c refcursor;
-    v_ids bigint[] := lms_r24_markq(case when p_admin then lms_r24_adminmodules() else lms_r24_aeomodules() end, p_paymentid,
+    v_ids bigint[] := lms_r24_markq(case when p_admin then lms_pay_adminmodules() else lms_pay_aeomodules() end, p_paymentid,
                                     p_newrefno, p_istds, p_code,
                                     case p_code when 'S' then array['I', 'P', 'E', 'F'] else array['I', 'P', 'E'] end);
     v_posting text := case p_code when 'S' then 'Successful' else 'Failed' end;
@@ -849,7 +819,7 @@ begin
               and (coalesce(v_reporttype, '') in ('', 'null', 'All', 'ALL') or lms_rpt_module(q.modulename) = v_reporttype)
               and (coalesce(v_referencenumber, '') in ('', 'null') or v_referencenumber in (q.refno, q.utrno, q.tranrefno, a.oldutr, a.newutr))
               and (coalesce(v_paymenttype, '') in ('', 'null', 'All', 'ALL') or lms_rpt_paytype(v_paymenttype) = a.paymenttype)) r
-        where lms_r24_onpage(r.rn, v_pageno, v_pagesize)
+        where lms_rpt_onpage(r.rn, v_pageno, v_pagesize)
         order by r.rn;
 end $$;
 
@@ -869,6 +839,6 @@ begin
             where (coalesce(v_accountid, 0) = 0 or h.accountid = v_accountid)
               and (v_createddate is null or h.createddate::date = v_createddate)
               and (v_action is null or h.action = v_action)) r
-        where lms_r24_onpage(r.rn, v_pageno, v_pagesize)
+        where lms_rpt_onpage(r.rn, v_pageno, v_pagesize)
         order by r.rn;
 end $$;

@@ -102,12 +102,6 @@ end $$;
 -- (page 0 or size 0: all), newest first, each row with the count of all that match; modifiedby
 -- is the changing user's first name as stored (encrypted).
 -- ---------------------------------------------------------------------------------------------
-create or replace function lms_rpt_onpage(p_rn bigint, p_pageno int, p_pagesize int) returns boolean
-language sql immutable as $$
-    select p_rn > (greatest(coalesce(p_pageno, 1), 1) - 1) * coalesce(nullif(p_pagesize, 0), 1000000)
-       and p_rn <= greatest(coalesce(p_pageno, 1), 1) * coalesce(nullif(p_pagesize, 0), 1000000)
-$$;
-
 create or replace function udpgetrolemasteraudithistory(v_roleid int, v_userloginid int, v_createddate date,
     v_pageno int, v_pagesize int, v_rolename text, v_action int, v_createdby int, v_cursor inout refcursor)
 language plpgsql as $$
@@ -556,7 +550,7 @@ create or replace function getbudgetreportfinancialyearwise(v_userid text, v_fin
     p_cursor inout refcursor)
 language plpgsql as $$
 declare
-    v_user int := lms35_int(v_userid);
+    v_user int := lms_int(v_userid);
 begin
     open p_cursor for
         select r.financialyear, r.ulbname, r.sanction as sanctionedamount, r.allocated as allocatedamount,
@@ -592,16 +586,16 @@ declare
 begin
     open v_cursor for
         select t.cashbooktrackingid, coalesce(c.customername, '') as customer, t.customerid, t.debitaccountid as customeraccountid,
-               coalesce(lms_rpt_decrypt(a.accountname), '') as customeraccountname,
-               coalesce(lms_rpt_decrypt(a.accountnumber), '') as customeraccountnumber, t.amount, coalesce(t.comments, '') as comments,
+               coalesce(lms_acl_plain(a.accountname), '') as customeraccountname,
+               coalesce(lms_acl_plain(a.accountnumber), '') as customeraccountnumber, t.amount, coalesce(t.comments, '') as comments,
                coalesce(t.revieweddate, t.createddate) as executiondate, coalesce(a.currentbalance, 0) as currentbalance,
                coalesce(t.drcr, '') as drcr
           from cashbooktracking t
           left join accountmaster a on a.accountid = t.debitaccountid
           left join customermaster c on c.custpkid = t.customerid
          where (coalesce(v_customer, '') in ('', '0') or t.customerid::text = v_customer or c.customername ilike '%' || v_customer || '%')
-           and (coalesce(v_customername, '') = '' or lms_rpt_decrypt(a.accountname) ilike '%' || v_customername || '%'
-                or lms_rpt_decrypt(a.accountnumber) = v_customername)
+           and (coalesce(v_customername, '') = '' or lms_acl_plain(a.accountname) ilike '%' || v_customername || '%'
+                or lms_acl_plain(a.accountnumber) = v_customername)
            and (coalesce(v_drcr, '') in ('', 'All', 'ALL') or upper(t.drcr) = upper(v_drcr))
            and (v_from is null or coalesce(t.revieweddate, t.createddate)::date >= v_from)
            and (v_to is null or coalesce(t.revieweddate, t.createddate)::date <= v_to)
@@ -616,13 +610,13 @@ create or replace function lms_rpttx_rows(p_fromdate text, p_todate text, p_acco
 returns table (rwnumber bigint, createddate timestamp, debitacctno text, debitaccname text, debitifsc text, txnamount numeric,
                refno text, trantype text, status text, utrnum text)
 language sql stable as $$
-    select row_number() over (order by q.createddate desc, q.transactionqueueid desc), q.createddate, lms_rpt_decrypt(q.debitacctno),
-           coalesce(lms_rpt_decrypt(q.debitaccname), ''), coalesce(q.debitifsc, '')::text, q.txnamount, coalesce(q.refno, '')::text,
+    select row_number() over (order by q.createddate desc, q.transactionqueueid desc), q.createddate, lms_acl_plain(q.debitacctno),
+           coalesce(lms_acl_plain(q.debitaccname), ''), coalesce(q.debitifsc, '')::text, q.txnamount, coalesce(q.refno, '')::text,
            coalesce(q.transactionmode, '')::text, lms_rpt_qstatus(q.status), coalesce(q.utrno, q.tranrefno, '')::text
       from transactionqueue q
       left join lateral (select a.customerid from accountmaster a where a.accountnumber in (q.debitacctno, lms_encrypt(q.debitacctno))
                           order by a.accountid limit 1) a on true
-     where (coalesce(p_accountnumber, '') = '' or lms_rpt_decrypt(q.debitacctno) = p_accountnumber)
+     where (coalesce(p_accountnumber, '') = '' or lms_acl_plain(q.debitacctno) = p_accountnumber)
        and (lms_rpt_date(p_fromdate) is null or q.createddate::date >= lms_rpt_date(p_fromdate))
        and (lms_rpt_date(p_todate) is null or q.createddate::date <= lms_rpt_date(p_todate))
        and (coalesce(p_customerid, '') in ('', '0') or a.customerid::text = p_customerid)
@@ -655,17 +649,17 @@ create or replace function getpayementreportsexport(v_fromdate text, v_todate te
 language plpgsql as $$
 begin
     open v_cursor for
-        select p.paymentstrackingid as paymentid, p.createddate, coalesce(lms_rpt_decrypt(da.accountnumber), '') as debitaccountnumber,
-               coalesce(lms_rpt_decrypt(da.accountname), '') as debitaccountname,
-               coalesce(lms_rpt_decrypt(coalesce(ca.accountnumber, p.creditaccountnumber)), '') as creditaccountnumber,
-               coalesce(lms_rpt_decrypt(coalesce(ca.accountname, p.addhoqcrditacname)), '') as creditaccountname,
+        select p.paymentstrackingid as paymentid, p.createddate, coalesce(lms_acl_plain(da.accountnumber), '') as debitaccountnumber,
+               coalesce(lms_acl_plain(da.accountname), '') as debitaccountname,
+               coalesce(lms_acl_plain(coalesce(ca.accountnumber, p.creditaccountnumber)), '') as creditaccountnumber,
+               coalesce(lms_acl_plain(coalesce(ca.accountname, p.addhoqcrditacname)), '') as creditaccountname,
                p.amount, coalesce(p.comments, '') as comments, p.status, coalesce(p.refnumber, '') as refno,
                coalesce(u.username, '') as username
           from paymentstracking p
           left join accountmaster da on da.accountid = p.debitaccountid
           left join accountmaster ca on ca.accountid = p.creditaccountid
           left join usermaster u on u.userid = p.userid
-         where (coalesce(v_accountnumber, '') = '' or lms_rpt_decrypt(da.accountnumber) = v_accountnumber)
+         where (coalesce(v_accountnumber, '') = '' or lms_acl_plain(da.accountnumber) = v_accountnumber)
            and (coalesce(v_customerid, '') in ('', '0') or p.customerid::text = v_customerid)
            and (coalesce(v_username, '') = '' or u.username ilike v_username)
            and (coalesce(v_status, '') in ('', 'All', 'ALL') or p.status ilike v_status)
@@ -683,8 +677,8 @@ language plpgsql as $$
 begin
     open p_cursor for
         select a.limitconfigmasterid, coalesce(c.customername, '') as customername,
-               coalesce(lms_rpt_decrypt(l.accountnumber), '') as accountnumber, coalesce(lms_rpt_decrypt(ac.accountname), '') as accountname,
-               a.fieldname, a.oldvalue, a.newvalue, a.action, a.createddate, coalesce(lms_rpt_decrypt(m.firstname), '') as modifiedby
+               coalesce(lms_acl_plain(l.accountnumber), '') as accountnumber, coalesce(lms_acl_plain(ac.accountname), '') as accountname,
+               a.fieldname, a.oldvalue, a.newvalue, a.action, a.createddate, coalesce(lms_acl_plain(m.firstname), '') as modifiedby
           from limitconfigaudithistory a
           join limitconfigmaster l on l.limitconfigmasterid = a.limitconfigmasterid
           left join customermaster c on c.custpkid = l.customerid

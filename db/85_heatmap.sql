@@ -97,8 +97,8 @@ language sql stable as $$
        and (nullif(p_ulbname, '') is null or upper(u.ulbname) = upper(p_ulbname))
        and (nullif(p_projectname, '') is null or upper(s.schemename) = upper(p_projectname))
        and (nullif(p_financialyear, '') is null
-            or w.createddate >= make_date(lms_toint(left(p_financialyear, 4)), 4, 1)
-               and w.createddate < make_date(lms_toint(left(p_financialyear, 4)) + 1, 4, 1))
+            or w.createddate >= make_date(lms_int(left(p_financialyear, 4)), 4, 1)
+               and w.createddate < make_date(lms_int(left(p_financialyear, 4)) + 1, 4, 1))
        and (coalesce((select um.ulbid from usermaster um where um.userid = p_userid), 0) = 0
             or u.id = (select um.ulbid from usermaster um where um.userid = p_userid))
 $$;
@@ -294,8 +294,8 @@ begin
                  on t.cls = s.cls
                 and (nullif(v_ulbname, '') is null or upper(t.ulbname) = upper(v_ulbname))
                 and (nullif(v_financialyear, '') is null
-                     or t.createddate >= make_date(lms_toint(left(v_financialyear, 4)), 4, 1)
-                        and t.createddate < make_date(lms_toint(left(v_financialyear, 4)) + 1, 4, 1))
+                     or t.createddate >= make_date(lms_int(left(v_financialyear, 4)), 4, 1)
+                        and t.createddate < make_date(lms_int(left(v_financialyear, 4)) + 1, 4, 1))
          group by s.cls, s.n order by s.n;
 end $$;
 
@@ -464,9 +464,9 @@ begin
         select distinct c.headcomponent as "HEADCOMPONENT", c.limitheadcomponentid as "LIMITHEADCOMPONENTID"
           from limitheadcomponent c
          where c.isdelete = 0 and (coalesce(p_schemeheadid, 0) = 0 or c.schemeid = p_schemeheadid)
-           and (lms_toint(p_customerid) is null
+           and (lms_int(p_customerid) is null
                 or exists (select 1 from headwiselimitconfiguration h join limitconfigmaster l on l.limitconfigmasterid = h.limitconfigmasterid
-                            where h.limitheadcomponentid = c.limitheadcomponentid and l.customerid = lms_toint(p_customerid)))
+                            where h.limitheadcomponentid = c.limitheadcomponentid and l.customerid = lms_int(p_customerid)))
          order by 2;
 end $$;
 
@@ -483,7 +483,7 @@ begin
          where l.customerid = v_customerid and h.isdelete = 0
            and (nullif(v_accountnumber, '') is null or l.accountnumber = lms_encrypt(v_accountnumber))
            and (nullif(v_headcomponent, '') is null or h.headcomponent = v_headcomponent
-                or h.limitheadcomponentid = lms_toint(v_headcomponent))
+                or h.limitheadcomponentid = lms_int(v_headcomponent))
          group by h.headcomponent, l.accountnumber order by 1;
 end $$;
 
@@ -502,9 +502,9 @@ begin
           from (select distinct on (x.accountid) x.accountid, x.parentid
                   from accountlinkrelation x join accountlinkmaster m on m.aclinkid = x.aclinkid
                  where m.isdelete = 0
-                   and (lms_toint(v_customerid_or_year) is null or m.customerid = lms_toint(v_customerid_or_year))
+                   and (lms_int(v_customerid_or_year) is null or m.customerid = lms_int(v_customerid_or_year))
                  order by x.accountid, x.id desc) r
-          join (select h.*, am.accountname as accountname_enc from lms_hm_accounts(v_userid, lms_toint(v_customerid_or_year)) h
+          join (select h.*, am.accountname as accountname_enc from lms_hm_accounts(v_userid, lms_int(v_customerid_or_year)) h
                   join accountmaster am on am.accountid = h.accountid) a on a.accountid = r.accountid
          order by r.parentid, r.accountid;
 end $$;
@@ -687,7 +687,7 @@ language sql stable as $$
       left join ulbmaster u on u.id = p.ulbid
       left join workordermaster w on w.workorderid = p.workorderid
       left join wardmaster wo on wo.wardid = w.wardid
-      left join wardmaster wd on wd.wardid = lms_toint(pm.wardid)
+      left join wardmaster wd on wd.wardid = lms_int(pm.wardid)
      where coalesce((select um.ulbid from usermaster um where um.userid = p_userid), 0) = 0
         or p.ulbid = (select um.ulbid from usermaster um where um.userid = p_userid)
 $$;

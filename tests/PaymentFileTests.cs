@@ -227,6 +227,7 @@ namespace LMSBankApi.Tests
         /// <summary>PostFile, then GetAndInsertImportFileData of the stored file: answers the stored name and the answer.</summary>
         static Tuple<string, JToken> Upload(byte[] content, string schemeLimit = "1000")
         {
+            PaymentTests.AllDayBusinessDay();  // PostFile refuses files outside the business day
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(content), "file", "Payments_" + Run + ++serial + ".xlsx");
             string stored = JToken.Parse(Api.Send(HttpMethod.Post, Pay + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
