@@ -47,31 +47,6 @@ namespace LMSBankApi.Tests
 
         static string Enc(object plain) { return Uri.EscapeDataString(Api.Field(plain.ToString())); }
 
-        /// <summary>An .xlsx of one sheet: the header row, then the rows.</summary>
-        static byte[] Xlsx(params string[][] rows)
-        {
-            var stream = new MemoryStream();
-            using (var doc = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Create(stream, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
-            {
-                var book = doc.AddWorkbookPart();
-                book.Workbook = new DocumentFormat.OpenXml.Spreadsheet.Workbook();
-                var sheetPart = book.AddNewPart<DocumentFormat.OpenXml.Packaging.WorksheetPart>();
-                var data = new DocumentFormat.OpenXml.Spreadsheet.SheetData();
-                foreach (var row in rows)
-                    data.AppendChild(new DocumentFormat.OpenXml.Spreadsheet.Row(row.Select(v => new DocumentFormat.OpenXml.Spreadsheet.Cell
-                    {
-                        DataType = DocumentFormat.OpenXml.Spreadsheet.CellValues.InlineString,
-                        InlineString = new DocumentFormat.OpenXml.Spreadsheet.InlineString(new DocumentFormat.OpenXml.Spreadsheet.Text(v))
-                    })));
-                sheetPart.Worksheet = new DocumentFormat.OpenXml.Spreadsheet.Worksheet(data);
-                book.Workbook.AppendChild(new DocumentFormat.OpenXml.Spreadsheet.Sheets(new DocumentFormat.OpenXml.Spreadsheet.Sheet
-                {
-                    Id = book.GetIdOfPart(sheetPart), SheetId = 1, Name = "Sheet1"
-                }));
-            }
-            return stream.ToArray();
-        }
-
         static string PostFile(string name, byte[] content)
         {
             var form = new MultipartFormDataContent();
@@ -82,7 +57,7 @@ namespace LMSBankApi.Tests
         /// <summary>A customer with a mapping (Name, Account, Village, Amount) and an upload of its rows.</summary>
         static JToken Upload(int customer, int repair, params string[][] rows)
         {
-            string stored = PostFile("tahsil_" + Run + ".xlsx", Xlsx(new[] { new[] { "Name", "Account", "Village", "Amount" } }.Concat(rows).ToArray()));
+            string stored = PostFile("tahsil_" + Run + ".xlsx", PaymentFileTests.Xlsx(new[] { new[] { "Name", "Account", "Village", "Amount" } }.Concat(rows).ToArray()));
             return Api.Get("/api/MiscellaneousApi/GetAndInsertImportFileData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&CustId=" + Enc(customer)
                            + "&SchemeId=" + Enc(7) + "&BillId=" + Enc(3) + "&pageNo=1&repaireFile=" + repair);
         }
@@ -355,7 +330,7 @@ namespace LMSBankApi.Tests
         [Fact]
         public void DownloadUploadedFile_ReadsAnUploadedSheetAndRefusesAPathOutsideTheUploads()
         {
-            string stored = PostFile("sheet_" + Run + ".xlsx", Xlsx(new[] { "Village", "Amount" }, new[] { "Wadi", "10" }));
+            string stored = PostFile("sheet_" + Run + ".xlsx", PaymentFileTests.Xlsx(new[] { "Village", "Amount" }, new[] { "Wadi", "10" }));
             var rows = Api.Post("/api/MiscellaneousApi/downloadUloadedFile?fileName=" + Uri.EscapeDataString("App_Data/files/" + stored), null);
             Assert.Equal("Wadi", (string)rows.Single()["Village"]);
             var outside = Api.Send(HttpMethod.Post, "/api/MiscellaneousApi/downloadUloadedFile?fileName=Web.config", Api.AdminToken);

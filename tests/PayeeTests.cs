@@ -280,30 +280,6 @@ namespace LMSBankApi.Tests
             Assert.Contains("Payee Name is required", File.ReadAllText(Path.Combine(Root, (string)record["failuredetail"])));
         }
 
-        static byte[] Xlsx(params string[][] rows)
-        {
-            var stream = new MemoryStream();
-            using (var doc = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Create(stream, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
-            {
-                var book = doc.AddWorkbookPart();
-                book.Workbook = new DocumentFormat.OpenXml.Spreadsheet.Workbook();
-                var sheetPart = book.AddNewPart<DocumentFormat.OpenXml.Packaging.WorksheetPart>();
-                var data = new DocumentFormat.OpenXml.Spreadsheet.SheetData();
-                foreach (var row in rows)
-                    data.AppendChild(new DocumentFormat.OpenXml.Spreadsheet.Row(row.Select(v => new DocumentFormat.OpenXml.Spreadsheet.Cell
-                    {
-                        DataType = DocumentFormat.OpenXml.Spreadsheet.CellValues.InlineString,
-                        InlineString = new DocumentFormat.OpenXml.Spreadsheet.InlineString(new DocumentFormat.OpenXml.Spreadsheet.Text(v))
-                    })));
-                sheetPart.Worksheet = new DocumentFormat.OpenXml.Spreadsheet.Worksheet(data);
-                book.Workbook.AppendChild(new DocumentFormat.OpenXml.Spreadsheet.Sheets(new DocumentFormat.OpenXml.Spreadsheet.Sheet
-                {
-                    Id = book.GetIdOfPart(sheetPart), SheetId = 1, Name = "Sheet1"
-                }));
-            }
-            return stream.ToArray();
-        }
-
         static string PostFile(string api, string name, byte[] content)
         {
             var form = new MultipartFormDataContent();
@@ -319,7 +295,7 @@ namespace LMSBankApi.Tests
         public void PayeeFileUpload_ValidRowsWaitForTheFilesApproval()
         {
             string a1 = Account(), a2 = Account(), n1 = Name();
-            string stored = PostFile(Payee, "payees_" + Run + ".xlsx", Xlsx(VendorHeader,
+            string stored = PostFile(Payee, "payees_" + Run + ".xlsx", PaymentFileTests.Xlsx(VendorHeader,
                 new[] { "Mr", n1, "one@example.org", "9876543210", "Road 1", "ABCD Bank", a1, "ABCD0001001", "ABCDE1234F", "", "" },
                 new[] { "Ms", Name(), "", "", "", "LMS Bank", a2, "LMSB0000001", "", "", "" }));
             var answer = Api.Get(Payee + "GetAndInsertImportFilePayeeData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&pageNo=1&payeeType=Vendor");
@@ -346,7 +322,7 @@ namespace LMSBankApi.Tests
             Assert.Equal("Vendor", (string)listed["PayeeType"]);
 
             // the same accounts again: every row is refused with its reason in the error file
-            stored = PostFile(Payee, "again_" + Run + ".xlsx", Xlsx(VendorHeader,
+            stored = PostFile(Payee, "again_" + Run + ".xlsx", PaymentFileTests.Xlsx(VendorHeader,
                 new[] { "Mr", Name(), "", "98765", "", "ABCD Bank", a1, "ABCD0001001", "", "", "" }));
             answer = Api.Get(Payee + "GetAndInsertImportFilePayeeData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&pageNo=1&payeeType=Vendor");
             Assert.False((bool)answer["isExetuteSP"]);
@@ -367,7 +343,7 @@ namespace LMSBankApi.Tests
             var header = new[] { "Payee Title", "Payee Name", "Email Id", "Mobile Number", "Address", "Bank Name", "Bank Account Number", "IFSC Code", "Aadhar Number" }
                 .Concat(extra.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)).ToArray();
             var row = new[] { "Mrs", name, "", "9876543210", "", "ABCD Bank", account, "ABCD0001001", "432143214321", "JC77", "12" }.Take(header.Length).ToArray();
-            string stored = PostFile(Payee, "layout_" + Run + ".xlsx", Xlsx(header, row));
+            string stored = PostFile(Payee, "layout_" + Run + ".xlsx", PaymentFileTests.Xlsx(header, row));
             var answer = Api.Get(Payee + "GetAndInsertImportFilePayeeData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&pageNo=1&payeeType=" + payeeType);
             Assert.True((bool)answer["isExetuteSP"]);
             var payee = UserDb.Row("select payeeid, payeetype, aadharnumber, jobcardnumber, wardid, isshg from payeemaster where importid = :0", (int)answer["ImoprtId"]);
@@ -386,7 +362,7 @@ namespace LMSBankApi.Tests
             string account = "55" + Run.Substring(Run.Length - 10);
             string[] header = { "Payee Title", "Payee Name", "Expense Payee Type", "Email Id", "Mobile Number", "Address", "Bank Name",
                                 "Bank Account Number", "IFSC Code", "Aadhar Number", "Job Card Number" };
-            string stored = PostFile(api, "unknown_" + Run + ".xlsx", Xlsx(header,
+            string stored = PostFile(api, "unknown_" + Run + ".xlsx", PaymentFileTests.Xlsx(header,
                 new[] { "Mr", Name(), "IEC", "", "", "", "Zaltavia Bank", account, "ZALTAVIA001", "123412341234", "JC1" }));
             var answer = api == Payee
                 ? Api.Get(api + "GetAndInsertImportFilePayeeData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&pageNo=1&payeeType=Vendor")
@@ -406,7 +382,7 @@ namespace LMSBankApi.Tests
             string a1 = Account(), n1 = Name();
             string[] header = { "Payee Title", "Payee Name", "Expense Payee Type", "Email Id", "Mobile Number", "Address", "Bank Name",
                                 "Bank Account Number", "IFSC Code", "Aadhar Number", "Job Card Number" };
-            string stored = PostFile(Aoe, "aoe_" + Run + ".xlsx", Xlsx(header,
+            string stored = PostFile(Aoe, "aoe_" + Run + ".xlsx", PaymentFileTests.Xlsx(header,
                 new[] { "Mr", n1, "IEC", "aoe@example.org", "9876543210", "Road 2", "ABCD Bank", a1, "ABCD0001001", "123412341234", "JC9" }));
             var answer = Api.Get(Aoe + "GetAndInsertImportFileData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&pageNo=1");
             Assert.True((bool)answer["isSuccess"]);
@@ -435,7 +411,7 @@ namespace LMSBankApi.Tests
             Assert.Contains(imports, i => (string)i["FileName"] == stored);
 
             string template = "payeetemplate_" + Run + ".xlsx";
-            File.WriteAllBytes(Path.Combine(Root, "App_Data/templates", template), Xlsx(VendorHeader));
+            File.WriteAllBytes(Path.Combine(Root, "App_Data/templates", template), PaymentFileTests.Xlsx(VendorHeader));
             try
             {
                 Assert.Equal(VendorHeader, Api.Post(Payee + "GetTemplateFileColumns?tfn=" + template, null).Select(c => (string)c).ToArray());

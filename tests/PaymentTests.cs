@@ -31,13 +31,16 @@ namespace LMSBankApi.Tests
         }
 
         /// <summary>Payments: a maker's stage and a checker's stage, both for the administrator.</summary>
-        static void Workflow()
+        internal static void Workflow() { Stages(23, 0, "Payment Checker"); }
+
+        /// <summary>A module's workflow for a customer: a maker's stage and a checker's stage, both for the administrator.</summary>
+        internal static void Stages(int module, int customer, string checker)
         {
-            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "Payment Checker" }.Select((name, i) => new
+            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", checker }.Select((name, i) => new
             {
-                workFlowModuleId = 23, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
+                workFlowModuleId = module, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
                 approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
-                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 0
+                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = customer
             }).ToArray()));
         }
 

@@ -46,16 +46,11 @@ namespace LMSBankApi.Tests
         }
 
         /// <summary>AOE and IEC Payments: a maker's stage and a checker's stage, both for the administrator (customer 3707, as the code asks).</summary>
-        static void Workflow()
+        internal static void Workflow()
         {
             UserDb.Scalar("insert into customermaster (custpkid, customername, status, reviewstatus, isdelete) " +
                           "values (3707, 'Urban Development Department', 1, 2, 0) on conflict do nothing returning custpkid");
-            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "ULB Checker" }.Select((name, i) => new
-            {
-                workFlowModuleId = 25, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
-                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
-                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 3707
-            }).ToArray()));
+            PaymentTests.Stages(25, 3707, "ULB Checker");
         }
 
         static object Body(Tuple<int, int> ulb, string action, double amount, int configType = 1, int payee = 0)
@@ -134,12 +129,7 @@ namespace LMSBankApi.Tests
         [Fact]
         public void AdminExpensePayment_IsMadeApprovedAndQueued_AndARejectedOneGivesItsLimitBack()
         {
-            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "Admin Checker" }.Select((name, i) => new
-            {
-                workFlowModuleId = 27, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
-                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
-                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 0
-            }).ToArray()));
+            PaymentTests.Stages(27, 0, "Admin Checker");
             int sna = Convert.ToInt32(UserDb.Scalar(
                 "insert into accountmaster (accountname, accountnumber, accounttype, branchid, bankname, accountstatus, reviewstatus, sna) " +
                 "values (:p0, :p1, 'Current', 2, 'LMS Bank', 1, 1, '1') returning accountid", Enc.Encrypt("SNA Account " + Run), Enc.Encrypt("6" + Run)));
@@ -253,33 +243,12 @@ namespace LMSBankApi.Tests
             // ---- payment files: PostFile, GetAndInsertImportFileData (checked rows), the file's payments, approval ----
         static readonly string Root = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
 
-        static byte[] Xlsx(string[] header, params string[][] rows)
-        {
-            var stream = new System.IO.MemoryStream();
-            using (var doc = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Create(stream, DocumentFormat.OpenXml.SpreadsheetDocumentType.Workbook))
-            {
-                var book = doc.AddWorkbookPart();
-                book.Workbook = new DocumentFormat.OpenXml.Spreadsheet.Workbook();
-                var sheet = book.AddNewPart<DocumentFormat.OpenXml.Packaging.WorksheetPart>();
-                var data = new DocumentFormat.OpenXml.Spreadsheet.SheetData();
-                foreach (var row in new[] { header }.Concat(rows))
-                    data.AppendChild(new DocumentFormat.OpenXml.Spreadsheet.Row(row.Select(v => new DocumentFormat.OpenXml.Spreadsheet.Cell
-                    {
-                        DataType = DocumentFormat.OpenXml.Spreadsheet.CellValues.InlineString,
-                        InlineString = new DocumentFormat.OpenXml.Spreadsheet.InlineString(new DocumentFormat.OpenXml.Spreadsheet.Text(v))
-                    })));
-                sheet.Worksheet = new DocumentFormat.OpenXml.Spreadsheet.Worksheet(data);
-                book.Workbook.AppendChild(new DocumentFormat.OpenXml.Spreadsheet.Sheets(new DocumentFormat.OpenXml.Spreadsheet.Sheet { Id = book.GetIdOfPart(sheet), SheetId = 1, Name = "Sheet1" }));
-            }
-            return stream.ToArray();
-        }
-
         /// <summary>Uploads a sheet with the template's columns, each row a column name to value map.</summary>
         static string PostFile(string api, string template, params System.Collections.Generic.Dictionary<string, string>[] rows)
         {
             PaymentTests.AllDayBusinessDay();
             string[] header = Api.Post(api + "GetTemplateFileColumns?tfn=" + template, null).Select(c => (string)c).ToArray();
-            return PostFile(api, Xlsx(header, rows.Select(r => header.Select(h => r[h]).ToArray()).ToArray()));
+            return PostFile(api, PaymentFileTests.Xlsx(new[] { header }.Concat(rows.Select(r => header.Select(h => r[h]).ToArray())).ToArray()));
         }
 
         static string PostFile(string api, byte[] content)
@@ -305,12 +274,7 @@ namespace LMSBankApi.Tests
         static void UlbFileWorkflow()
         {
             Workflow();
-            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "ULB File Checker" }.Select((name, i) => new
-            {
-                workFlowModuleId = 26, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
-                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
-                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 3707
-            }).ToArray()));
+            PaymentTests.Stages(26, 3707, "ULB File Checker");
         }
 
         static JToken UlbFile(Tuple<int, int> ulb, params System.Collections.Generic.Dictionary<string, string>[] rows)
@@ -401,12 +365,7 @@ namespace LMSBankApi.Tests
         public void AdminExpensePaymentFile_OverTheGivenLimitFails_WithinItIsApprovedAndQueued_ButOneTakenOut()
         {
             int module = Convert.ToInt32(UserDb.Scalar("select moduleid from modulemaster where modulename = 'Upload Monitoring and Supervision Payments'"));
-            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "Admin File Checker" }.Select((name, i) => new
-            {
-                workFlowModuleId = module, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
-                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
-                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 0
-            }).ToArray()));
+            PaymentTests.Stages(module, 0, "Admin File Checker");
             int sna = Convert.ToInt32(UserDb.Scalar(
                 "insert into accountmaster (accountname, accountnumber, accounttype, branchid, bankname, accountstatus, reviewstatus, sna) " +
                 "values (:p0, :p1, 'Current', 2, 'LMS Bank', 1, 1, '1') returning accountid", Enc.Encrypt("SNA File Account " + Run), Enc.Encrypt("7" + Run)));

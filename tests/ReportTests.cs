@@ -216,22 +216,12 @@ namespace LMSBankApi.Tests
         }
 
         // ---- The ULB (A & OE / IEC) and admin-expense payments: their reports, status, retry and marks ----
-        static void Stages(int module, int customer, string checker)
-        {
-            Assert.StartsWith("Workflow configuration saved", (string)Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", checker }.Select((name, i) => new
-            {
-                workFlowModuleId = module, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
-                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
-                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = customer
-            }).ToArray()));
-        }
-
         /// <summary>An A &amp; OE payment (CGST 1.5) of a new ULB from an account numbered debit to a new AOE/IEC payee of another bank, approved and so queued; answers the ULB and the payment.</summary>
         static Tuple<int, int> UlbPayment(string debit)
         {
             UserDb.Scalar("insert into customermaster (custpkid, customername, status, reviewstatus, isdelete) " +
                           "values (3707, 'Urban Development Department', 1, 2, 0) on conflict do nothing returning custpkid");
-            Stages(25, 3707, "ULB Checker");
+            PaymentTests.Stages(25, 3707, "ULB Checker");
             int ulb = Convert.ToInt32(UserDb.Scalar("insert into ulbmaster (ulbid, ulbname, status) values (:p0, :p1, 1) returning id", "R" + Run + debit.Length, "Report ULB " + Run + " " + debit.Length));
             UserDb.Scalar("insert into ulblimitdetail (sanctionid, ulbid, financialyear, sanctionamount, allocatedlimit, balancelimit, ulbaandoelimit, ulbieclimit, status, reviewstatus, createdby) " +
                           "values (1, :p0, '2026-2027', 150, 150, 150, 100, 50, 1, 1, 1) returning id", ulb);
@@ -303,7 +293,7 @@ namespace LMSBankApi.Tests
         [Fact]
         public void AdminPaymentRefusedByTheBank_IsRetriedUnderANewReference_ThenMarkedFailedOrSuccessful()
         {
-            Stages(27, 0, "Admin Checker");
+            PaymentTests.Stages(27, 0, "Admin Checker");
             string sna = "86" + Run;
             int account = Convert.ToInt32(UserDb.Scalar(
                 "insert into accountmaster (accountname, accountnumber, accounttype, branchid, bankname, accountstatus, reviewstatus, sna) " +

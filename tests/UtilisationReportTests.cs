@@ -74,17 +74,6 @@ namespace LMSBankApi.Tests
             return w;
         }
 
-        /// <summary>Payments: a maker's stage and a checker's stage, both for the administrator.</summary>
-        static void Workflow()
-        {
-            Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "Payment Checker" }.Select((name, i) => new
-            {
-                workFlowModuleId = 23, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
-                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
-                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 0
-            }).ToArray());
-        }
-
         static object Body(World w, string action, double amount, int child = 0, int sub = 0)
         {
             return new
@@ -100,7 +89,7 @@ namespace LMSBankApi.Tests
         /// <summary>A payment made and approved ("A") or rejected ("R"); an approved one posted to the bank when asked.</summary>
         static int Payment(World w, double amount, string decision = "A", bool post = true, int child = 0, int sub = 0)
         {
-            Workflow();
+            PaymentTests.Workflow();
             var added = Api.Post(Pay + "GetPayments", Body(w, "add", amount, child, sub));
             Assert.Equal("", (string)added["ErrorMsg"]);
             int id = (int)added["payments"].Max(p => (int)p["PaymentsTrackingId"]);
@@ -115,14 +104,7 @@ namespace LMSBankApi.Tests
         static int AoePayment(World w, double amount)
         {
             const string Ulb = "/api/PaymentULBApi/";
-            UserDb.Scalar("insert into customermaster (custpkid, customername, status, reviewstatus, isdelete) " +
-                          "values (3707, 'Urban Development Department', 1, 2, 0) on conflict do nothing returning custpkid");
-            Api.Post("/api/WorkFlowConfigApi/SendWorkflowConfig", new[] { "Maker", "ULB Checker" }.Select((name, i) => new
-            {
-                workFlowModuleId = 25, workFlowRoleId = 0, workFlowStageName = name, workFlowStageNumber = i + 1,
-                approveButtonName = "Approve", rejectButtonName = "Reject", stageNumberAfterRejection = 0,
-                workflowParamaters = new[] { "Administrator" }, enLoginUserId = Api.Field("1"), customerId = 3707
-            }).ToArray());
+            PaymentUlbTests.Workflow();
             int payee = (int)Api.Post("/api/AOEandIECPayeeApi/AddEditAEOandIECPayee?MMID=", new
             {
                 PayeeId = 0, PayeeTitle = "Mr", PayeeName = "Ut Payee " + Run, PayeeType = "A & OE", MobileNumber = "9876543210",
