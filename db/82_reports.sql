@@ -7,6 +7,13 @@
 -- Oracle's TRUNC(date) for the given SQL of the dynamic reports' date-range filter.
 create or replace function trunc(timestamp) returns date language sql immutable as $$ select $1::date $$;
 
+-- api/ReportsApi/GetReportData: each row is a report query, in PostgreSQL's SQL, that the action runs
+-- and answers under its id with its columns and rows.
+create table if not exists rpttmpqrys (
+    id  int primary key,
+    qry text not null
+);
+
 -- ---------------------------------------------------------------------------------------------
 -- Dynamic reports: a definition is a menu name, a header, a description, a query and its filters
 -- ('[Column:Dropdown]|[Column:Textbox]|[Column:Date]|[Column:Daterange]').

@@ -390,6 +390,28 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void ReportData_RunsEachStoredQueryUnderItsId()
+        {
+            int first = Environment.TickCount & 0x3fffffff, second = first + 1;
+            UserDb.Scalar("insert into rpttmpqrys (id, qry) values (:0, :1), (:2, :3) returning id",
+                first, "select statename \"State\" from statemaster where statename = 'Gujarat'", second, "select 2 as two, 'b' as letter");
+            try
+            {
+                var tables = (JArray)Api.Get(Rep + "GetReportData");
+                var one = tables.Single(t => (int)t["Key"] == first);
+                Assert.Equal(new[] { "State" }, one["c"].Select(c => (string)c).ToArray());
+                Assert.Equal("Gujarat", (string)one["Value"].Single()["State"]);
+                var two = tables.Single(t => (int)t["Key"] == second);
+                Assert.Equal(new[] { "two", "letter" }, two["c"].Select(c => (string)c).ToArray());
+                Assert.Equal("b", (string)two["Value"].Single()["letter"]);
+            }
+            finally
+            {
+                UserDb.Scalar("delete from rpttmpqrys where id in (:0, :1) returning id", first, second);
+            }
+        }
+
+        [Fact]
         public void TransactionReportFile_IsDownloadedByItsName()
         {
             string folder = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../App_Data/reports"));
