@@ -4,7 +4,9 @@
 --    limits the rows to those made since lms_hm_since(type);
 --  * a customer id > 0 limits to that customer's accounts, else the user's mapped accounts
 --    (useraccountmapping), else every account;
---  * a status is counted as success, failure or pending through lms_hm_class.
+--  * a status is counted as success, failure or pending through lms_hm_class;
+--  * a transfer is queued from an account's plain number (sweeps) or its stored, encrypted one
+--    (payments): both count as the account's.
 
 create or replace function lms_hm_since(p_type text) returns timestamp
 language sql immutable as $$
@@ -59,7 +61,7 @@ language sql stable as $$
     select q.transactionqueueid, a.accountid, a.customerid, a.accountno, a.accountname, a.districtname, a.statename,
            a.ulbname, coalesce(q.txnamount, 0), lms_hm_class(q.status), q.createddate
       from lms_hm_accounts(p_userid, p_customerid) a
-      join transactionqueue q on q.debitacctno = a.accountno
+      join transactionqueue q on q.debitacctno in (a.accountno, a.accountenc)
      where q.createddate >= lms_hm_since(p_type)
 $$;
 
@@ -225,9 +227,10 @@ end $$;
 create or replace function getdscstatus(v_cursor inout refcursor) language plpgsql as $$
 begin
     open v_cursor for
-        select count(*) as tcount, count(*) filter (where lms_hm_class(approvalstatus) = 'S') as scount,
-               count(*) filter (where lms_hm_class(approvalstatus) = 'F') as fcount,
-               count(*) filter (where lms_hm_class(approvalstatus) = 'P') as pcount
+        -- the checker's decision (udpapproverejectdsc): reviewstatus 2 approved, 3 rejected, else pending
+        select count(*) as tcount, count(*) filter (where reviewstatus = 2) as scount,
+               count(*) filter (where reviewstatus = 3) as fcount,
+               count(*) filter (where reviewstatus not in (2, 3)) as pcount
           from dscsignatories where isdelete = 0;
 end $$;
 
@@ -400,7 +403,7 @@ end $$;
 -- ---------------------------------------------------------------------------------------------
 create or replace function lms_hm_utilized(p_accountno text) returns numeric
 language sql stable as $$
-    select coalesce(sum(txnamount), 0) from transactionqueue where debitacctno = p_accountno and lms_hm_class(status) = 'S'
+    select coalesce(sum(txnamount), 0) from transactionqueue where debitacctno in (p_accountno, lms_encrypt(p_accountno)) and lms_hm_class(status) = 'S'
 $$;
 
 create or replace function gettotalschemeutilizedashboard(v_userid int, v_customerid int, v_cursor inout refcursor) language plpgsql as $$
@@ -453,7 +456,7 @@ create or replace function getacwiseutilizebyduration(v_type text, v_customerid 
 begin
     open v_cursor for
         select a.accountname, a.accountno as accountnumber,
-               coalesce((select sum(t.txnamount) from transactionqueue t where t.debitacctno = a.accountno
+               coalesce((select sum(t.txnamount) from transactionqueue t where t.debitacctno in (a.accountno, a.accountenc)
                           and lms_hm_class(t.status) = 'S' and t.createddate >= lms_hm_since(v_type)), 0) as utilization
           from lms_hm_accounts(v_userid, v_customerid) a order by a.accountid;
 end $$;
@@ -496,7 +499,7 @@ begin
                a.currentbalance as balanceamount,
                a.accountname_enc as "ACCOUNTNAME", a.accountenc as "ACCOUNTNUMBER", a.acclimit as "ALLOCATIONLIMIT",
                lms_hm_utilized(a.accountno) as "UTILIZEDLIMIT",
-               coalesce((select sum(q.txnamount) from transactionqueue q where q.debitacctno = a.accountno
+               coalesce((select sum(q.txnamount) from transactionqueue q where q.debitacctno in (a.accountno, a.accountenc)
                           and lms_hm_class(q.status) = 'P'), 0) as "OUTSTANDINGAMT",
                a.acclimit - lms_hm_utilized(a.accountno) as "BALANCELIMIT"
           from (select distinct on (x.accountid) x.accountid, x.parentid
@@ -515,9 +518,9 @@ begin
         select r.accountid, r.parentid, lms_acl_plain(a.accountnumber) as childacno, lms_acl_plain(a.accountname) as childacname,
                coalesce((select sum(l.amount) from limitconfigmaster l where l.accountnumber = a.accountnumber), 0) as childlimit,
                a.currentbalance,
-               coalesce((select sum(q.txnamount) from transactionqueue q where q.creditacctno = lms_acl_plain(a.accountnumber)
+               coalesce((select sum(q.txnamount) from transactionqueue q where q.creditacctno in (lms_acl_plain(a.accountnumber), a.accountnumber)
                           and lms_hm_class(q.status) = 'S' and q.createddate >= lms_hm_since(v_type::text)), 0) as creditamt,
-               coalesce((select sum(q.txnamount) from transactionqueue q where q.debitacctno = lms_acl_plain(a.accountnumber)
+               coalesce((select sum(q.txnamount) from transactionqueue q where q.debitacctno in (lms_acl_plain(a.accountnumber), a.accountnumber)
                           and lms_hm_class(q.status) = 'S' and q.createddate >= lms_hm_since(v_type::text)), 0) as debitamt
           from (select distinct on (x.accountid) x.accountid, x.parentid
                   from accountlinkrelation x join accountlinkmaster m on m.aclinkid = x.aclinkid
@@ -538,7 +541,7 @@ end $$;
 create or replace function gettransactiondetailsdashboard(v_userid bigint, v_customerid bigint, out v_cursor refcursor) language plpgsql as $$
 begin
     open v_cursor for
-        select q.debitacctno, q.creditacctno, q.refno, q.txnamount, q.debitifsc, q.creditifsc, q.debitaccname, q.creditaccname,
+        select t.accountno as debitacctno, q.creditacctno, q.refno, q.txnamount, q.debitifsc, q.creditifsc, q.debitaccname, q.creditaccname,
                case t.cls when 'S' then 'Success' when 'F' then 'Failed' else 'Pending' end as "Status", q.createddate
           from lms_hm_txns(v_userid, v_customerid, null) t join transactionqueue q on q.transactionqueueid = t.transactionqueueid
          order by q.createddate desc, q.transactionqueueid desc limit 10;
@@ -547,7 +550,7 @@ end $$;
 create or replace function gettribaltoptransaction(v_userid bigint, v_customerid bigint, v_cursor inout refcursor) language plpgsql as $$
 begin
     open v_cursor for
-        select q.debitacctno, q.refno, q.txnamount, q.debitifsc, q.debitaccname, coalesce(q.transactionmode, '') as trantype,
+        select t.accountno as debitacctno, q.refno, q.txnamount, q.debitifsc, q.debitaccname, coalesce(q.transactionmode, '') as trantype,
                case t.cls when 'S' then 'Success' when 'F' then 'Failed' else 'Pending' end as "Status", q.createddate
           from lms_hm_txns(v_userid, v_customerid, null) t join transactionqueue q on q.transactionqueueid = t.transactionqueueid
          order by q.txnamount desc, q.transactionqueueid desc limit 10;
@@ -580,7 +583,7 @@ begin
                coalesce(sum(q.txnamount) filter (where exists (select 1 from beneficiary b where b.bban = q.creditacctno)), 0) as bspent,
                coalesce(sum(q.txnamount) filter (where exists (select 1 from vendoraccounts v where v.bban = q.creditacctno)), 0) as vspent
           from accountmaster a
-          join transactionqueue q on q.debitacctno = lms_acl_plain(a.accountnumber)
+          join transactionqueue q on q.debitacctno in (lms_acl_plain(a.accountnumber), a.accountnumber)
                                  and lms_hm_class(q.status) = 'S' and q.createddate >= lms_hm_since(v_type::text)
          group by a.accountid, a.accountnumber, a.currentbalance order by a.accountid;
 end $$;

@@ -133,7 +133,7 @@ namespace LMSBankApi.Tests
             Assert.Equal("Ahmedabad", (string)listed["City"]);
         }
 
-        static string Id(JToken saved) { return Plain(saved["CustPkId"]); }
+        internal static string Id(JToken saved) { return Plain(saved["CustPkId"]); }
 
         [Fact]
         public void EditDeleteAndAudit_FollowTheCheckerAndAreRecorded()
@@ -227,7 +227,7 @@ namespace LMSBankApi.Tests
         // ---- DSC ----------------------------------------------------------------------------
 
         /// <summary>A self-signed signing certificate made here (by openssl: Mono has no CertificateRequest), with its private key.</summary>
-        static X509Certificate2 MakeCertificate(string name)
+        internal static X509Certificate2 MakeCertificate(string name)
         {
             var dir = Path.Combine(Path.GetTempPath(), "lmscert" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
@@ -254,7 +254,7 @@ namespace LMSBankApi.Tests
             }
         }
 
-        static string SaveSignatory(string custId, X509Certificate2 cert, long signatoryId = 0, string addCanc = "Add")
+        internal static string SaveSignatory(string custId, X509Certificate2 cert, long signatoryId = 0, string addCanc = "Add")
         {
             // the enrolment file goes to the SFTP replica folder, which the host start makes
             Directory.CreateDirectory(Path.Combine(Root, "App_Data/sftp/LMS/DSCEnrollmentData/ToMIVIVO"));
@@ -270,11 +270,11 @@ namespace LMSBankApi.Tests
 
         static JToken Dsc(string custId) { return Api.Get("/api/CustomerMasterApi/GetDsc?editedcustId=" + Q(custId)); }
         static JToken DscFileStatus(string custId) { return Api.Get("/api/CustomerMasterApi/GetDscFileStatus?Customerid=" + Q(custId) + "&userid=" + Q("1")); }
-        static string ApproveReject(string custId, string decision)
+        internal static string ApproveReject(string custId, string decision)
         {
             return (string)Api.Get("/api/CustomerMasterApi/ApproveRejectDSC?userId=" + Q("1") + "&customerId=" + Q(custId) + "&approveReject=" + decision);
         }
-        static int Token(string custId) { return (int)Api.Post("/api/CustomerMasterApi/GetTocken?userId=" + Q("1") + "&key=" + Q(custId), null); }
+        internal static int Token(string custId) { return (int)Api.Post("/api/CustomerMasterApi/GetTocken?userId=" + Q("1") + "&key=" + Q(custId), null); }
 
         [Fact]
         public void Dsc_EnrolmentIsApprovedThenSignedOnceWithAToken()

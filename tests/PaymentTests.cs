@@ -106,6 +106,32 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void PostedPaymentAndApprovedDsc_CountInTheDashboards()
+        {
+            Workflow();
+            var acc = Accounts();
+            // other customers' accounts of these tests share the pool's number: what this payment adds counts
+            string query = "?type=" + E("1") + "&Userid=" + E("1") + "&customerid=" + E(acc.Item1.ToString());
+            Func<double> paid = () => Api.Get("/api/Heatmap/GetPaymentDetails" + query).Sum(r => (double)r["amountinlac"]);
+            Func<int[]> tiles = () => { var t = Api.Get("/api/Heatmap/GetTotalTransactionStatusCount" + query)[0]; return new[] { (int)t["tcount"], (int)t["scount"] }; };
+            double paidBefore = paid();
+            int[] before = tiles();
+            int id = (int)Api.Post(Pay + "GetPayments", Body(acc, "add", 10000))["payments"].Max(p => (int)p["PaymentsTrackingId"]);
+            Decide(acc, id, "A");
+            Assert.Equal("Successful", new ReportsOrclBAL().RetryPosting(Api.Field(id.ToString()), 0));
+            Assert.Equal(paidBefore + 0.1, paid(), 6);
+            Assert.Equal(new[] { before[0] + 1, before[1] + 1 }, tiles());
+
+            string customer = CustomerTests.Id(CustomerTests.NewCustomer());
+            CustomerTests.SaveSignatory(customer, CustomerTests.MakeCertificate("Dashboard " + Run));
+            var dscs = Api.Get("/api/Heatmap/GetDscStatus")[0];
+            Assert.Equal("Approved", CustomerTests.ApproveReject(customer, "A"));
+            Assert.Equal(1, CustomerTests.Token(customer));  // the signer's token ends the checker's approval
+            var approved = Api.Get("/api/Heatmap/GetDscStatus")[0];
+            Assert.Equal(new[] { (int)dscs["scount"] + 1, (int)dscs["pcount"] - 1 }, new[] { (int)approved["scount"], (int)approved["pcount"] });
+        }
+
+        [Fact]
         public void DebitAndCreditAccountPickers_ListTheCustomersActiveAccounts()
         {
             var acc = Accounts();
