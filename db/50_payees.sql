@@ -259,7 +259,7 @@ create index if not exists payeeexportrequest_user_idx on payeeexportrequest (mo
 -- A value of an XML row by element name.
 create or replace function lms_payee_xml(p_row xml, p_name text) returns text
 language sql immutable as $$
-    select nullif(trim((xpath(p_name || '/text()', p_row))[1]::text), '')
+    select nullif(trim((xpath('/*/' || p_name || '/text()', p_row))[1]::text), '')
 $$;
 
 create or replace function lms_payee_statustext(p_reviewstatus int) returns text

@@ -280,6 +280,38 @@ namespace LMSBankApi.Tests
             Assert.Contains("Payee Name is required", File.ReadAllText(Path.Combine(Root, (string)record["failuredetail"])));
         }
 
+        [Theory]
+        [InlineData(Payee, "UploadPayee")]
+        [InlineData(Aoe, "UploadAOEandIECPayee")]
+        [InlineData(Payee, "UploadPayeeFromService")]
+        [InlineData(Aoe, "UploadAOEandIECPayeeFromService")]
+        public void UploadImportsGoodRowsAsPayeesAndRefusesOneInUse(string api, string job)
+        {
+            bool service = job.EndsWith("FromService");
+            Func<object[], string> upload = rows => Text(Api.Post(api + job + "?headerColumns=" + (service
+                ? Uri.EscapeDataString("PayeeName,PayeeAccountNumber,PayeeAccountType,MobileOrIFSC") + "&UserId=1&FileName=payees.xlsx&importId=0"
+                : Enc("PayeeName,PayeeAccountNumber,PayeeAccountType,MobileOrIFSC") + "&UserId=" + Enc(1)), rows));
+            string[] names = { Name(), Name() }, accounts = { Account(), Account() };
+            Assert.Contains("Records 2/2 imported", upload(names.Select((n, i) => (object)new
+                { PayeeName = n, PayeeAccountNumber = accounts[i], PayeeAccountType = "Saving A/c", MobileOrIFSC = "LMSB0000001" }).ToArray()));
+            for (int i = 0; i < 2; i++)
+            {
+                // the AOE uploads make payee master rows, as UDPUploadPayee does
+                int id = Convert.ToInt32(UserDb.Scalar("select payeeid from payeemaster where payeename = :0", new clsEncr().Encrypt(names[i])));
+                var row = Listed(Payee, id);
+                Assert.Equal(new[] { names[i], accounts[i], "LMSB0000001" }, new[] { (string)row["PayeeName"], (string)row["AccountNumber"], (string)row["IFSCCode"] });
+            }
+            // the template uploads refuse a name that an account has (UDPISACCOUNTNAMEINUSED); the service's, an account number in use
+            string taken = Name();
+            object account = UserDb.Scalar("insert into accountmaster (accountname, accountnumber, customerid) values (:0, :1, 1) returning accountid",
+                new clsEncr().Encrypt(taken), new clsEncr().Encrypt(Account()));
+            string refused = upload(new object[] { new { PayeeName = service ? Name() : taken, PayeeAccountNumber = service ? accounts[0] : Account(),
+                                                         PayeeAccountType = "Saving A/c", MobileOrIFSC = "LMSB0000001" } });
+            UserDb.Scalar("delete from accountmaster where accountid = :0 returning accountid", account);
+            Assert.Contains("Records 0/1 imported", refused);
+            Assert.Contains(service ? "Payee Number is already exists" : "Payee Name is already exists", refused);
+        }
+
         static string PostFile(string api, string name, byte[] content)
         {
             var form = new MultipartFormDataContent();

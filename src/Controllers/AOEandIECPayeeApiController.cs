@@ -509,7 +509,7 @@ namespace LMSBankApi.Controllers
                     {
                         if (isPayeeNumberDuplicate == true)
                         {
-                            if (isSingleLiner == true && isActive == 1)
+                            if (isSingleLiner == true)
                             {
                                 if (isValid)
                                 {

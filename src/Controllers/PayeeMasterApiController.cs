@@ -374,7 +374,7 @@ namespace LMSBankApi.Controllers
 
                     string CompleteString = String.Empty;
                     int checkAvailabilityPayeeName = 0;
-                    int checkAvailabilityAccount = 2;
+                    int checkAvailabilityAccount = 1;
                     int checkAccountInAmsPayee = 0;
                     OracleCommand cmd = new OracleCommand();
 
