@@ -390,7 +390,7 @@ namespace LMSBankApi.Tests
             return new
             {
                 CustomerId = "U" + Run + n, CustomerName = "Upload " + Run + " " + n, GSTIN = Gstin(500 + n),
-                CorporationCode = "UC" + Run + n, DateOfEstablishment = "03-03-2001", ContactPerson = "Contact " + n,
+                CorporationCode = "UC" + Run + n, DateOfEstablishment = "14-02-2003", ContactPerson = "Contact " + n,
                 MobileNumber = "9876543210", Email = "upload" + n + "@example.org", Address1 = "Street " + n, Address2 = "",
                 Country = "India", State = "Maharashtra", City = city, ZipCode = "411001", Description = "Uploaded",
             };
@@ -406,7 +406,7 @@ namespace LMSBankApi.Tests
             var listed = List("Upload " + Run + " 1").Single();
             Assert.Equal("Pending", (string)listed["Status"]);
             Assert.Equal("Pune", (string)listed["City"]);
-            Assert.Equal("2001-03-03", (string)listed["DateOfEshtablishment"]);
+            Assert.Equal("2003-02-14", (string)listed["DateOfEshtablishment"]);
 
             var bad = Api.Post("/api/CustomerMasterApi/UploadCustomer?headerColumns=" + Q(Header) + "&UserId=" + Q("1"), new[] { Row(3), Row(4, "Surat") });
             Assert.StartsWith("Red,@Records 0 / 2 imported", Summary(bad));

@@ -311,12 +311,12 @@ namespace LMSBankApi.Tests
             var u = new User();
             string header = F("FirstName,MiddleName,LastName,Password,Gender,BirthDate,EmailId,MobileNumber,OtherNumber,TransactionLimit,Role,UserType,BankCorpUser,BranchUser");
             var rows = new[] { new { FirstName = u.First, MiddleName = "", LastName = "Loaded", Password = u.Password, Gender = "Female",
-                BirthDate = "05-05-1990", EmailId = u.Email, MobileNumber = u.Mobile, OtherNumber = "", TransactionLimit = "2500",
+                BirthDate = "25-12-1990", EmailId = u.Email, MobileNumber = u.Mobile, OtherNumber = "", TransactionLimit = "2500",
                 Role = "Administrator", UserType = "Bank User", BankCorpUser = "", BranchUser = "", AssociatedAccountNumber = "" } };
             Func<string> upload = () => (string)Api.Post(Job("UploadUser", "headerColumns", header, "UserId", "1"), rows)["m_StringValue"];
             Assert.Equal("Green,<br/> Records 1/1 imported,<br/>", upload());
             var user = UserDb.Row("select userid, firstname, birthdate, password, usertype, reviewstatus from usermaster where email = :0", Stored(u.Email));
-            Assert.Equal(new object[] { Stored(u.First), Stored("1990-05-05"), Stored(u.Password), 1, 1 }, user.ItemArray.Skip(1).ToArray());
+            Assert.Equal(new object[] { Stored(u.First), Stored("1990-12-25"), Stored(u.Password), 1, 1 }, user.ItemArray.Skip(1).ToArray());
             Assert.Equal(1, Convert.ToInt32(UserDb.Scalar("select roleid from userrolemapping where userid = :0", user[0])));
             Assert.Contains("EmailId already exists", upload());
         }
