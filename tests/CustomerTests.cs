@@ -309,6 +309,27 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void EditApproval_CopiesTheDscEnrolmentToTheMivivoFolder()
+        {
+            var saved = NewCustomer();
+            var id = Id(saved);
+            Api.Post("/api/CustomerMasterApi/CustomerBulkAuthorize?UserId=" + Q("1") + "&AuthorizeStatus=1", new[] { new { CustPkId = id, ReviewStatus = 1 } });
+            SaveSignatory(id, MakeCertificate("Edited " + Run));
+            var edit = (JObject)saved;
+            edit["CustPkId"] = Api.Field(id); edit["CustomerId"] = Api.Field((string)saved["CustomerId"]);
+            edit["LoggedInUser"] = Api.Field("1"); edit["accountNumber"] = null; edit["ContactPerson"] = "Edited Contact"; edit["Status"] = "2";
+            Api.Post("/api/CustomerMasterApi/SaveCustomerMasterDetailsGlms", edit);
+
+            // the checker approves the edit (Status 1, ReviewStatus 5) of this REAT, model-2 customer
+            edit["Status"] = "1"; edit["ReviewStatus"] = 5;
+            var approved = Api.Post("/api/CustomerMasterApi/SaveCustomerMasterDetailsGlms", edit);
+            Assert.Equal("Customer verified Successfully", (string)approved["msg"]);
+            Assert.Equal(id, Id(approved));
+            string enrolment = (string)UserDb.Scalar("select filestoragepath from sftpfileregister where filetype = 'DSCEnroll' and customerid = :0 order by fileid desc limit 1", int.Parse(id));
+            Assert.True(File.Exists(Path.Combine(Root, "App_Data/mivivo/LMS/DSCEnrollmentData/ToMIVIVO", Path.GetFileName(enrolment))));
+        }
+
+        [Fact]
         public void Dsc_DeleteRejectAndExpiredToken()
         {
             var id = Id(NewCustomer());
