@@ -1337,12 +1337,27 @@ begin
          where e.id = v_id;
 end $$;
 
--- The transfers of a run as queued (<rows><BizRuleFinResult><tranId>..<creditStatus>..<posting_status>..).
+-- The transfers of a run as queued (<rows><BizRuleFinResult><tranId>..<creditStatus>..<posting_status>..):
+-- each one marked Q goes on the transaction queue (module 'Scheme Master', as the code names it).
 create or replace function udpexecutebizrulewithschemeaclink(p_bizrulefinresultlist text) returns setof refcursor
 language plpgsql as $$
 declare
     c refcursor;
 begin
+    insert into transactionqueue (debitacctno, creditacctno, refno, txnamount, transparticular, tranremarks, tranid,
+                                  debitifsc, creditifsc, debitaccname, creditaccname, transactionmode, modulename)
+    select x.debit, x.credit, x.refno, x.amount::numeric, x.particular, x.remarks, x.tranid, fb.ifsccode, tb.ifsccode,
+           fa.accountname, ta.accountname, case when x.mode = 'Fund Transfer' then 'Fund Trans' else x.mode end, 'Scheme Master'
+      from xmltable('/rows/BizRuleFinResult' passing xmlparse(document p_bizrulefinresultlist)
+                    columns debit text path 'debitAcctNo', credit text path 'creditAcctNo', amount text path 'txnAmount',
+                            refno text path 'refNo', particular text path 'transParticular', remarks text path 'tranRemarks',
+                            tranid text path 'tranId', posting text path 'posting_status', mode text path 'TransaferType') x
+      join bizruleexecutiondetail e on e.transactionid = x.tranid
+      left join accountmaster fa on fa.accountid = e.fromaccountid
+      left join accountmaster ta on ta.accountid = e.toaccountid
+      left join branchmaster fb on fb.branchid = fa.branchid
+      left join branchmaster tb on tb.branchid = ta.branchid
+     where x.posting = 'Q';
     update bizruleexecutiondetail e set transactionstatus = x.credit, postingstatus = x.posting,
            executiondetail = case when x.posting = 'Q' then 'Pushed To Queue' else e.executiondetail end
       from xmltable('/rows/BizRuleFinResult' passing xmlparse(document p_bizrulefinresultlist)

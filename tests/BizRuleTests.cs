@@ -20,13 +20,12 @@ namespace LMSBankApi.Tests
         class Tree
         {
             public int Scheme, Link, Parent, Child;
+            public string ParentNo, ChildNo;
             public Tree(decimal parentBalance)
             {
-                string parentNo;
-                Parent = Account(out parentNo);
-                string childNo;
-                Child = Account(out childNo);
-                UserDb.Scalar("insert into finaclegam (foracid, acct_name, clr_bal_amt) values (:p0, 'Rule parent', :p1) returning foracid", parentNo, parentBalance);
+                Parent = Account(out ParentNo);
+                Child = Account(out ChildNo);
+                UserDb.Scalar("insert into finaclegam (foracid, acct_name, clr_bal_amt) values (:p0, 'Rule parent', :p1) returning foracid", ParentNo, parentBalance);
                 string name = Name("Rule Scheme");
                 Api.Post("/api/SchemeMasterApi/AddEditScheme", new { SchemeId = 0, SchemeName = name, Amount = "900000", Status = 1, CustomerId = 0,
                                                                     userid = Api.Field("1"), reviewstatus = 0, AccountId = 0 });
@@ -140,6 +139,9 @@ namespace LMSBankApi.Tests
             Assert.Equal(0, (int)ran["IsFailed"]);
             Assert.Equal("2500.00", (string)ran["TransactionAmount"]);
             Assert.Equal("Pushed To Queue", (string)ran["ExecutionDetail"]);
+            var queued = UserDb.Row("select lms_acl_plain(debitacctno), lms_acl_plain(creditacctno), txnamount, status from transactionqueue where modulename = 'Scheme Master' and refno = :p0",
+                                    (string)ran["RefrenceNumber"]);
+            Assert.Equal(new object[] { t.ParentNo, t.ChildNo, 2500m, "I" }, queued.ItemArray);
 
             int share = Save(Rule(t, 0, Name("Share Rule"), "10", 3, "Percentage"));
             int unmet = Save(Rule(t, 0, Name("Unmet Rule"), "10", 4, above: "200000"));
