@@ -134,10 +134,14 @@ namespace LMSBankApi.Tests
             Api.Post(B + "ChargeApproveReject", Filter(c.Item2, "1", "A"));
             Assert.Equal("Pending", (string)Api.Post(B + "GetSweepChargesList", Filter(c.Item2, "1"))["SweepCharges"][0]["chargeStatus"]);
 
+            double charged = GatewayTests.Account("100000000001").BalanceBook;
             Api.Post(B + "ChargeApproveReject", Filter(c.Item2, "2", "A"));
             row = Api.Post(B + "GetSweepChargesList", Filter(c.Item2, "1"))["SweepCharges"][0];
             Assert.Equal("Charged", (string)row["chargeStatus"]);
-            Assert.Equal("P", (string)UserDb.Scalar("select creditstatus from chargetransactions where chargeid = :0", (int)row["ChargeID"]));
+            // the charge and its GST, both under the charge's reference
+            var status = UserDb.Row("select creditstatus, gstcreditstatus from chargetransactions where chargeid = :0", (int)row["ChargeID"]);
+            Assert.Equal(new object[] { "P", "P" }, status.ItemArray);
+            Assert.Equal(charged - 23.6, GatewayTests.Account("100000000001").BalanceBook, 2);
 
             Api.Post(B + "SendForReverse", Filter(c.Item2, "1"));
             Api.Post(B + "ReversalApproveReject", Filter(c.Item2, "2", "R"));

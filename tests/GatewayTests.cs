@@ -38,7 +38,7 @@ namespace LMSBankApi.Tests
                 tranRemarks = "gateway test", creditIfsc = ifsc, creditAccName = Stored("Test Payee") };
         }
 
-        static AccountDetail Account(string number) { return CommanCls.validateDebitAccount(number).Data.AccountDetails.Single(); }
+        internal static AccountDetail Account(string number) { return CommanCls.validateDebitAccount(number).Data.AccountDetails.Single(); }
 
         [Fact]
         public void SignInOtpReachesTheSmsOutbox()
@@ -94,10 +94,13 @@ namespace LMSBankApi.Tests
             }
             Assert.Equal(pool, Account(Pool).BalanceBook, 2);
 
+            // the same transfer twice is refused; another amount under its reference (a charge's GST) is posted
             var once = Transfer(Pool, Vendor, "1");
             Assert.Equal("Successful", Posting("internalFundTransfer", once).status);
             Assert.StartsWith("Duplicate reference", Posting("internalFundTransfer", once).transactionStatus);
-            Assert.Equal(pool - 1, Account(Pool).BalanceBook, 2);
+            once.txnAmount = "0.18";
+            Assert.Equal("Successful", Posting("internalFundTransfer", once).status);
+            Assert.Equal(pool - 1.18, Account(Pool).BalanceBook, 2);
         }
 
         [Fact]

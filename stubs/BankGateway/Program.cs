@@ -159,7 +159,10 @@ namespace BankGateway
         {
             try
             {
-                if (!string.IsNullOrEmpty(reference) && state.Transfers.Any(t => t.Reference == reference && t.Status == "SUCCESSFUL"))
+                // A repeat of a posted transfer is refused; another transfer under the same reference
+                // (a charge's GST) is posted.
+                if (!string.IsNullOrEmpty(reference) && state.Transfers.Any(t => t.Reference == reference && t.Status == "SUCCESSFUL"
+                                                                             && t.From == fromId && t.To == toId && t.Amount == amount))
                     throw new Refusal("1010", "Duplicate reference " + reference);
                 bool inside = string.IsNullOrEmpty(ifsc) || OwnBank(ifsc);
                 if (!string.IsNullOrEmpty(ifsc) && FindIfsc(ifsc) == null) throw new Refusal("1005", "Invalid IFSC " + ifsc);
@@ -387,7 +390,8 @@ namespace BankGateway
         {
             string reference = (string)r.SelectToken("Data.UserReferenceNumber");
             string session = (string)r.SelectToken("Data.SessionContext.ExternalReferenceNo");
-            var t = state.Transfers.LastOrDefault(x => x.Kind == "INTERNAL" && x.Reference == reference);
+            var t = state.Transfers.LastOrDefault(x => x.Kind == "INTERNAL" && x.Reference == reference && x.Status == "SUCCESSFUL")
+                    ?? state.Transfers.LastOrDefault(x => x.Kind == "INTERNAL" && x.Reference == reference);
             if (t == null)
             {
                 Refused(c, "1020", new { TransactionStatus = ReplyStatus("1020", "No transaction with reference " + reference, session) });
