@@ -93,7 +93,7 @@ returns table (paymentstrackingid int, debitaccountid int, debitachname text, cr
                mobileauthentication int, debitnotionalaccountnumber text, tds numeric, it numeric, cgst numeric,
                sgst numeric, igst numeric, secdep numeric, jobcardnumber text, exeutiondate text)
 language sql stable as $$
-    select p.paymentstrackingid, p.debitaccountid, d.accountname, p.creditaccountid,
+    select p.paymentstrackingid, p.debitaccountid, d.accountname, coalesce(p.creditaccountid, 0),
            coalesce(c.accountname, p.addhoqcrditacname), d.accountnumber, coalesce(c.accountnumber, p.creditaccountnumber),
            coalesce(p.structureid, 0), ''::text, coalesce(p.comments, ''), p.amount, p.isexecuted, coalesce(p.refnumber, ''),
            p.userid, lms_wf_path('Payments', p.paymentstrackingid, 0, p_userid), p.status,

@@ -190,6 +190,9 @@ namespace LMSBankApi.Tests
 
             send(Columns, debit, "Service " + Run);
             Assert.Equal(55.25m, Convert.ToDecimal(made("Service " + Run)));
+            // with no credit account of its own, the payment is listed with CreditAccountId 0
+            var listed = Api.Post(Pay + "GetPayments", new { userId = Api.Field("1"), Action = "get", CustomerId = Api.Field(customer.Item1.ToString()), PageNo = 1, PageSize = 50 });
+            Assert.Equal(0, (int)listed["payments"].Single(p => (string)p["Comments"] == "Service " + Run)["CreditAccountId"]);
             send(Columns + ",Bogus", debit, "Bogus column " + Run);
             Assert.Null(made("Bogus column " + Run));
             send(Columns, "1" + debit, "Unknown debit " + Run);
