@@ -239,6 +239,31 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
+        public void PostedSweep_ShowsAsDoneInTheReportAndIsCharged()
+        {
+            var s = new Setup();
+            // two accounts of the customer that the bank gateway holds, so that the sweep is posted
+            Func<string, string> known = number => Convert.ToString(UserDb.Scalar("insert into accountmaster (accountname, accountnumber, customerid, branchid, " +
+                "accountstatus, reviewstatus) values (:0, :1, :2, 1, 1, 2) returning accountid", Enc.Encrypt("Known " + number), Enc.Encrypt(number), int.Parse(s.CustomerId)));
+            s.Parent = known("100000000001");
+            s.Child = known("100000000002");
+            string id = Id(s.Save("Posted " + seq));
+            Approve(id);
+            Property(id, s.Child, "Fixed Sweep", 75);
+            ChargeTests.SaveConfig(int.Parse(s.CustomerId), "3", "1");
+            Api.Get(Base + "SweepOnAccounts?AclinkId=" + Q(id) + "&UserId=" + Q(UserWithLimit("500000")));
+            string sweep = Convert.ToString(UserDb.Scalar("select transactionid from sweeptracking where aclinkid = :0", int.Parse(id)));
+            Assert.Equal("Successful", (string)Api.Get("/api/ReportsApi/RetryPostingSweep?Id=" + Q(sweep)));
+
+            var done = Api.Get("/api/ReportsApi/GetAllSweepReports?userId=" + Q("1") + "&debitAccountNumber=100000000002&creditAccountNumber=" +
+                               "&fromDate=&toDate=&sortOrder=desc&PageNo=1&PageSize=10&status=Success");
+            Assert.Contains(done, r => (string)r["SweepId"] == sweep);
+            string customer = (string)UserDb.Scalar("select customername from customermaster where custpkid = :0", int.Parse(s.CustomerId));
+            var charge = Api.Post("/api/SweepChargesApi/GetSweepChargesList", ChargeTests.Filter(customer, "1"))["SweepCharges"].Single();
+            Assert.Equal(0.75, (double)charge["charges"]);  // 1 percent of the sweep
+        }
+
+        [Fact]
         public void SweepChecksRefuseWhatTheRulesForbid()
         {
             var s = new Setup(childBalance: 500);

@@ -23,7 +23,7 @@ namespace LMSBankApi.Tests
             return Tuple.Create(int.Parse(Enc.DecryptStringAES((string)c["CustPkId"])), name);
         }
 
-        static JToken SaveConfig(int customerId, string method, string rate, int reviewStatus = 2, int isInterest = 0,
+        internal static JToken SaveConfig(int customerId, string method, string rate, int reviewStatus = 2, int isInterest = 0,
                                  int id = 0, object ranges = null, object accounts = null)
         {
             return Api.Post(Master + "fnSaveSweepCharges", new
@@ -54,7 +54,7 @@ namespace LMSBankApi.Tests
                                                  Enc.Encrypt("Account " + number), Enc.Encrypt(number), customerId));
         }
 
-        static object Filter(string name, string user, string approval = null, int isInterest = 0, string module = "Sweep")
+        internal static object Filter(string name, string user, string approval = null, int isInterest = 0, string module = "Sweep")
         {
             return new { customerName = name, LoginUserId = Api.Field(user), ApprovalStatus = approval, PageNo = 1, PageSize = 10,
                          isInterest = isInterest, ModuleName = module, lstMennualChargesData = new object[0],
