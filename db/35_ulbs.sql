@@ -418,7 +418,8 @@ create table if not exists ulblimitdetailedit (
 );
 
 -- Funds allocated (released) to a ULB in a financial year, split into A&OE, IEC and project
--- parts; the outstanding amounts fall as payments use them.
+-- parts; the outstanding amounts fall as payments use them. The ULB fund checker's approval of a
+-- limit (ULBFUNDAUTHORIZE) makes its allocation.
 create table if not exists ulbfundallocation (
     id                  serial primary key,
     ulbid               int not null references ulbmaster (id),
@@ -1129,6 +1130,17 @@ begin
            isdelete = case when v_review = 8 then 1 else isdelete end,
            updatedby = coalesce(v_loggedinuser, lms_int(v_updtedby)), updateddate = localtimestamp
      where id = v_limit;
+    -- The approved limit releases the ULB's funds of its year, once: the allocation with its A&OE,
+    -- IEC and project parts (the rest), all outstanding.
+    if v_review in (2, 5) then
+        insert into ulbfundallocation (ulbid, ulblimitdetailid, financialyear, amount, anoeamount, iecamount, projectamount,
+                                       outstandingamount, anoeoutstanding, iecoutstanding, projectoutstanding, createdby)
+        select ulbid, id, financialyear, allocatedlimit, ulbaandoelimit, ulbieclimit, allocatedlimit - ulbaandoelimit - ulbieclimit,
+               allocatedlimit, ulbaandoelimit, ulbieclimit, allocatedlimit - ulbaandoelimit - ulbieclimit, coalesce(v_loggedinuser, lms_int(v_updtedby))
+          from ulblimitdetail l
+         where id = v_limit and financialyear is not null
+           and not exists (select 1 from ulbfundallocation a where a.ulblimitdetailid = l.id);
+    end if;
     open v_cursor for
         select id as "ULBLimitDetailID", status as "Status", reviewstatus as "ReviewStatus",
                allocatedlimit as "ALLOCATEDLIMIT", balancelimit as "BALANCELIMIT"

@@ -116,6 +116,15 @@ namespace LMSBankApi.Tests
             Assert.Equal("600000.00", (string)row["Pending"]);
             Assert.Equal(1, (int)row["CanAllocateFund"]);
 
+            // the ULB fund checker approves the limit the sanction made: the ULB's funds are allocated
+            Assert.Equal(1, (int)Api.Get("/api/BudgetMasterApi/GetSanctionedBudgetById?Id=" + sanctionId)["AccountDetails"].Single()["IsFirstAllocation"]);
+            Assert.Equal("", UlbTests.Authorize(0, ulbId, "400000", "1", 2));
+            var funds = Api.Get("/api/ULBFundManagementApi/GetULBFundAllocated?UserId=" + Enc("1") + "&Id=" + Enc(ulbId.ToString()) + "&FinancialYear=" + fy +
+                                "&PageNo=" + Enc("1") + "&PageSize=" + Enc("10") + "&SortOrder=").Single();
+            Assert.Equal(new[] { "400000.00", "400000.00", "1000.00" }, new[] { (string)funds["AllocatedFund"], (string)funds["AvailableAmount"], (string)funds["AllocatedANOEAmount"] });
+            Assert.Equal(0, (int)Api.Get("/api/BudgetMasterApi/GetSanctionedBudgetById?Id=" + sanctionId)["AccountDetails"].Single()["IsFirstAllocation"]);
+            Assert.Equal(0, (int)Api.Get("/api/PaymentsApi/ValidateFundAllocation")["flag"]);
+
             // an edit of the approved budget waits beside it; it may not go below what is sanctioned
             Assert.Equal("Allocated amount is less than the amount already sanctioned", (string)SaveBudget(id.ToString(), fy, "300000", 4)["msg"]);
             Assert.Equal("Budget updated successfully", (string)SaveBudget(id.ToString(), fy, "1200000", 4)["msg"]);

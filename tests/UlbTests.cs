@@ -279,7 +279,7 @@ namespace LMSBankApi.Tests
                                       "&CreatedBy=&SactionAmount=&CreatedDate=&RequestType=&Status=&SortOrder=").Where(r => (int)r["ULBAccountId"] == ulb));
         }
 
-        static string Authorize(int editedId, int ulb, string allocated, string status, int review)
+        internal static string Authorize(int editedId, int ulb, string allocated, string status, int review)
         {
             return (string)Api.Post("/api/ULBFundManagementApi/ULBFundAuthorize", new { LimitId = editedId, SanctionAmount = allocated, AllocatedLimit = allocated,
                 BalanceLimit = allocated, ULBAANDOELimit = "1000", ULBIECLimit = "500", ULBAccountId = ulb, LimitMasterStatus = status, ReviewStatus = review,
@@ -319,24 +319,25 @@ namespace LMSBankApi.Tests
         {
             int ulb = ApprovedUlb("Ulb Allocated " + Run);
             Limit(ulb, "2026-2027", 50000, 5000, 2000);
-            Authorize(0, ulb, "50000", "1", 2);
-            UserDb.Scalar("insert into ulbfundallocation (ulbid, financialyear, amount, anoeamount, iecamount, projectamount, outstandingamount, anoeoutstanding, iecoutstanding, projectoutstanding) " +
-                          "values (:0, '2026-2027', 20000, 2000, 1000, 17000, 15000, 1500, 1000, 12500) returning id", ulb);
+            Authorize(0, ulb, "50000", "1", 2);  // allocates the limit's 50000 (A&OE 1000, IEC 500 as approved)
+            // what payments have used of it (no job of these areas lowers the outstanding amounts)
+            UserDb.Scalar("update ulbfundallocation set outstandingamount = 45000 where ulbid = :0 returning id", ulb);
 
             var year = Api.Get("/api/ULBFundManagementApi/GetULBFundAllocated?UserId=" + Admin1 + "&Id=" + Enc(ulb.ToString()) + "&FinancialYear=2026-2027&PageNo=" + Enc("1") +
                                "&PageSize=" + Enc("10") + "&SortOrder=").Single();
             Assert.Equal("50000.00", (string)year["SanctionBudget"]);
-            Assert.Equal("20000.00", (string)year["AllocatedFund"]);
+            Assert.Equal("50000.00", (string)year["AllocatedFund"]);
             Assert.Equal("5000.00", (string)year["UtilizedAmount"]);
-            Assert.Equal("30000.00", (string)year["FundToBeReceived"]);
+            Assert.Equal("0.00", (string)year["FundToBeReceived"]);
+            Assert.Equal("48500.00", (string)year["ProjectFundAmount"]);
             Assert.Equal("1000.00", (string)year["ULBANOEAmount"]); // the approved A&OE part
             Assert.Equal(1, (int)year["ULBFundAllocatedCount"]);
             Assert.Empty(Api.Get("/api/ULBFundManagementApi/GetULBFundAllocated?UserId=" + Admin1 + "&Id=" + Enc(ulb.ToString()) + "&FinancialYear=2025-2026&PageNo=" + Enc("1") +
                                  "&PageSize=" + Enc("10") + "&SortOrder="));
 
             var detail = Api.Get("/api/ULBFundManagementApi/GetAllocatedFundDetails?Id=" + Enc(ulb.ToString()) + "&fy=2026-2027").Single();
-            Assert.Equal("20000.00", (string)detail["AllocatedBudgetAmount"]);
-            Assert.Equal("15000.00", (string)detail["OutstandingAmount"]);
+            Assert.Equal("50000.00", (string)detail["AllocatedBudgetAmount"]);
+            Assert.Equal("45000.00", (string)detail["OutstandingAmount"]);
             Assert.Single(Api.Get("/api/ULBFundManagementApi/GetAllocatedFundDetails?Id=" + Enc(ulb.ToString()) + "&fy=")); // every year
         }
 

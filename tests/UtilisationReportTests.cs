@@ -281,11 +281,12 @@ namespace LMSBankApi.Tests
                 Api.Post("/api/ULBFundManagementApi/ULBFundAuthorize", new { LimitId = 0, SanctionAmount = "50000", AllocatedLimit = "50000", BalanceLimit = "50000",
                     ULBAANDOELimit = "5000", ULBIECLimit = "2000", ULBAccountId = ulb, LimitMasterStatus = "1", ReviewStatus = 2, UserId = Api.Field("1"), CreatedBy = "1" });
             }
-            // the funds released to the ULB each year, as the fund allocation keeps them
-            UserDb.Scalar("insert into ulbfundallocation (ulbid, financialyear, amount, anoeamount, iecamount, projectamount, outstandingamount, anoeoutstanding, iecoutstanding, projectoutstanding) " +
-                          "values (:p0, '2025-2026', 10000, 1000, 500, 8000, 3000, 300, 200, 2000) returning id", ulb);
-            UserDb.Scalar("insert into ulbfundallocation (ulbid, financialyear, amount, anoeamount, iecamount, projectamount, outstandingamount, anoeoutstanding, iecoutstanding, projectoutstanding) " +
-                          "values (:p0, '2026-2027', 20000, 2000, 1000, 16000, 15000, 1500, 1000, 12500) returning id", ulb);
+            // each approval allocated the year's funds; here they are released in other parts (a monitoring
+            // rest beside the project part) and partly used, which no job of these areas records
+            const string Released = "update ulbfundallocation set amount = :p0, anoeamount = :p1, iecamount = :p2, projectamount = :p3, outstandingamount = :p4, " +
+                                    "anoeoutstanding = :p5, iecoutstanding = :p6, projectoutstanding = :p7 where ulbid = :p8 and financialyear = :p9 returning id";
+            UserDb.Scalar(Released, 10000, 1000, 500, 8000, 3000, 300, 200, 2000, ulb, "2025-2026");
+            UserDb.Scalar(Released, 20000, 2000, 1000, 16000, 15000, 1500, 1000, 12500, ulb, "2026-2027");
 
             Func<string, JToken> report = fy => Api.Get(R + "GetBudgetReportFinancialYearWise?UserId=" + U + "&financialYear=" + Q(fy) + "&ULBNAME=" + Q(name));
             var year = report("2026-2027").Single();
