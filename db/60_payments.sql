@@ -452,6 +452,12 @@ begin
         update paymentstracking set postingstatus = p_status, refnumber = q.refno, updateddate = localtimestamp
         where paymentstrackingid = q.transparticular::int;
     end if;
+    -- a sweep's own row (queued as CLMS<id>) follows: P once the bank has posted it, F when it refuses it
+    if q.transactionqueueid is not null and lower(q.modulename) in ('account link sweep', 'account link reversesweep')
+       and p_status in ('Successful', 'Failed') then
+        update sweeptracking set transactionstatus = case p_status when 'Successful' then 'P' else 'F' end, updateddate = localtimestamp
+        where 'CLMS' || transactionid = q.transparticular;
+    end if;
 end $$;
 
 create or replace function sp_updatetransactionqueue(p_transactionqueueid text, p_ftretval text, p_ftreqval text, p_status text,
@@ -468,13 +474,6 @@ returns void language plpgsql as $$
 begin
     perform lms_pay_post(p_transactionqueueid, p_ftretval, p_ftreqval, p_status, p_transactionstatus, p_refno, p_tranmode,
                          p_step, null, null);
-    -- the sweep's own row (queued as CLMS<id>) follows: P once the bank has posted it, F when it refuses it
-    if p_status in ('Successful', 'Failed') then
-        update sweeptracking t set transactionstatus = case p_status when 'Successful' then 'P' else 'F' end, updateddate = localtimestamp
-          from transactionqueue q
-         where q.transactionqueueid = p_transactionqueueid::bigint and q.transparticular = 'CLMS' || t.transactionid
-           and lower(q.modulename) in ('account link sweep', 'account link reversesweep');
-    end if;
 end $$;
 
 create or replace function sp_updateaeoniectransactionqueue(p_transactionqueueid text, p_ftretval text, p_ftreqval text,
