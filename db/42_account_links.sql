@@ -813,7 +813,7 @@ begin
               join accountlinkrelation r on r.aclinkid = t.aclinkid and r.aclinkrelationid = t.aclinkrelationid and r.isedited = 0
               left join accountproperties p on p.acpropertyid = (select max(x.acpropertyid) from accountproperties x
                                                                   where x.aclinkrelationid = t.aclinkrelationid)
-             where t.sweepid = v_last and t.transactionstatus in ('Q', 'S') and t.fromaccountid = r.accountid
+             where t.sweepid = v_last and t.transactionstatus in ('Q', 'S', 'P') and t.fromaccountid = r.accountid
                and coalesce(t.balancetransfer, 0) > 0 and coalesce(p.reversesweep, 0) = 1
                and not exists (select 1 from sweeptracking z where z.reversedtransactionid = t.transactionid)
             returning transactionid)

@@ -62,6 +62,13 @@ namespace LMSBankApi.Tests
                 };
             }
 
+            /// <summary>An approved account of the customer under a number that the bank gateway holds.</summary>
+            public string Known(string number)
+            {
+                return Convert.ToString(UserDb.Scalar("insert into accountmaster (accountname, accountnumber, customerid, branchid, accountstatus, " +
+                    "reviewstatus) values (:0, :1, :2, 1, 1, 2) returning accountid", Enc.Encrypt("Known " + number), Enc.Encrypt(number), int.Parse(CustomerId)));
+            }
+
             public JToken Save(string name, string id = "0", string status = "1") { return Api.Post(Base + "AccountLink", Link(name, id, status)); }
         }
 
@@ -211,6 +218,8 @@ namespace LMSBankApi.Tests
         public void SweepQueuesTheTransferWritesTheTtumAndIsReversed()
         {
             var s = new Setup();
+            s.Child = s.Known(s.ChildNo = "100000000001");  // accounts that the bank gateway holds, so that the sweep is posted
+            s.Parent = s.Known(s.ParentNo = "100000000005");
             string id = Id(s.Save("Sweep " + seq));
             Approve(id);
             Property(id, s.Child, "Fixed Sweep", 1200, reverse: true, direction: "Two-way Sweep");
@@ -231,9 +240,14 @@ namespace LMSBankApi.Tests
             Assert.Contains(s.ChildNo + "     INR", ttum);
             Assert.Contains(s.ParentNo + "     INR", ttum);
 
+            // the bank posts the sweep; a posted sweep is reversed
+            string sweep = Convert.ToString(UserDb.Scalar("select transactionid from sweeptracking where aclinkid = :0", int.Parse(id)));
+            Assert.Equal("Successful", (string)Api.Get("/api/ReportsApi/RetryPostingSweep?Id=" + Q(sweep)));
             msg = (string)Api.Get(Base + "ReverseSweepOnAccounts?AcLinkId=" + Q(id) + "&UserId=" + Q(user));
             Assert.Equal("ReverseSweep Execution Pushed to Queue, please check sweep summary report for more detail.", msg);
-            Assert.Equal("Account Link ReverseSweep", (string)UserDb.Scalar("select modulename from transactionqueue where debitacctno = :0 and creditacctno = :1", s.ParentNo, s.ChildNo));
+            var back = UserDb.Row("select modulename, txnamount from transactionqueue where debitacctno = :0 and creditacctno = :1 order by transactionqueueid desc", s.ParentNo, s.ChildNo);
+            Assert.Equal("Account Link ReverseSweep", (string)back["modulename"]);
+            Assert.Equal(1200m, (decimal)back["txnamount"]);
             // undone once: nothing is left to reverse
             Assert.Equal("No Transactions For Revese Sweep.", (string)Api.Get(Base + "ReverseSweepOnAccounts?AcLinkId=" + Q(id) + "&UserId=" + Q(user)));
         }
@@ -243,10 +257,8 @@ namespace LMSBankApi.Tests
         {
             var s = new Setup();
             // two accounts of the customer that the bank gateway holds, so that the sweep is posted
-            Func<string, string> known = number => Convert.ToString(UserDb.Scalar("insert into accountmaster (accountname, accountnumber, customerid, branchid, " +
-                "accountstatus, reviewstatus) values (:0, :1, :2, 1, 1, 2) returning accountid", Enc.Encrypt("Known " + number), Enc.Encrypt(number), int.Parse(s.CustomerId)));
-            s.Parent = known("100000000001");
-            s.Child = known("100000000002");
+            s.Parent = s.Known("100000000001");
+            s.Child = s.Known("100000000002");
             string id = Id(s.Save("Posted " + seq));
             Approve(id);
             Property(id, s.Child, "Fixed Sweep", 75);
