@@ -432,13 +432,16 @@ begin
 end $$;
 
 -- Writes one posting's result: the row's status (S successful, P pending at the bank, F failed,
--- E posting error), the bank's answer and references; the payment carries the outcome.
+-- E posting error), the bank's answer and references; the payment carries the outcome. A payment
+-- whose transfer turns successful uses its funds, once (see lms_ut_paid, db/82).
 create or replace function lms_pay_post(p_id text, p_ftretval text, p_ftreqval text, p_status text, p_transactionstatus text,
                                         p_refno text, p_tranmode text, p_step int, p_utrno text, p_tranrefno text)
 returns void language plpgsql as $$
 declare
     v_code text := case p_status when 'Successful' then 'S' when 'Pending' then 'P' when 'Failed' then 'F' else 'E' end;
+    v_was text := (select status from transactionqueue where transactionqueueid = p_id::bigint);
     q record;
+    u record;
 begin
     update transactionqueue t
        set status = v_code, poststatus = p_status, apiresponse = p_ftretval, apirequest = p_ftreqval,
@@ -457,6 +460,25 @@ begin
        and p_status in ('Successful', 'Failed') then
         update sweeptracking set transactionstatus = case p_status when 'Successful' then 'P' else 'F' end, updateddate = localtimestamp
         where 'CLMS' || transactionid = q.transparticular;
+    end if;
+    -- a project payment uses its work order, sub-scheme, child and the project part of its ULB's newest
+    -- allocation; an A & OE (configtype 1) or IEC (2) payment that part of the allocation
+    if v_code = 'S' and v_was is distinct from 'S' and q.transparticular ~ '^\d+$' then
+        select x.*, coalesce(t.configtype, 0) as part into u from lms_ut_paid() x
+          left join aeoandiecpaymentstracking t on x.kind = 'AOEIEC' and t.aeoandiecpaymentid = x.paymentid
+         where x.paymentid = q.transparticular::int
+           and x.kind = case lower(q.modulename) when 'payments' then 'PROJECT' when 'aoe and iec payments' then 'AOEIEC' end;
+        if found then
+            update workordermaster set releasedamount = releasedamount + u.amount where workorderid = u.workorderid;
+            update limitheadcomponent set utilizedamount = utilizedamount + u.amount where limitheadcomponentid = u.subschemeid;
+            update ulbchildlimit set utilized = utilized + u.amount where childid = u.childid and u.part = 0;
+            update ulbfundallocation
+               set outstandingamount = outstandingamount - u.amount,
+                   projectoutstanding = projectoutstanding - case u.part when 0 then u.amount else 0 end,
+                   anoeoutstanding = anoeoutstanding - case u.part when 1 then u.amount else 0 end,
+                   iecoutstanding = iecoutstanding - case u.part when 2 then u.amount else 0 end
+             where id = (select max(id) from ulbfundallocation where ulbid = u.ulbid);
+        end if;
     end if;
 end $$;
 

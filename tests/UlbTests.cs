@@ -228,9 +228,9 @@ namespace LMSBankApi.Tests
             Assert.Equal(JTokenType.Null, Api.Get("/api/ULBMasterApi/GetULBDeleteById?id=" + Admin1 + "&ULBID=" + id).Type);
         }
 
-        static JToken ChildLimits(int ulb) { return Api.Get("/api/ULBMasterApi/GetULBChildListbyId?ulbId=" + ulb); }
+        internal static JToken ChildLimits(int ulb) { return Api.Get("/api/ULBMasterApi/GetULBChildListbyId?ulbId=" + ulb); }
 
-        static void SetLimit(JToken child, decimal? limit, int status, int review, string remark = null)
+        internal static void SetLimit(JToken child, decimal? limit, int status, int review, string remark = null)
         {
             var answer = Api.Post("/api/ULBMasterApi/UpdateULBChildLimit", new[] { new { ChildId = (int)child["ChildId"], UlbId = (int)child["UlbId"],
                 ChildLimitId = (int?)child["ChildLimitId"], ChildLimit = limit, Status = status, ReviewStatus = review, RejectionRemark = remark } });
@@ -320,7 +320,7 @@ namespace LMSBankApi.Tests
             int ulb = ApprovedUlb("Ulb Allocated " + Run);
             Limit(ulb, "2026-2027", 50000, 5000, 2000);
             Authorize(0, ulb, "50000", "1", 2);  // allocates the limit's 50000 (A&OE 1000, IEC 500 as approved)
-            // what payments have used of it (no job of these areas lowers the outstanding amounts)
+            // what payments have used of it (posted payments lower it, see UtilisationReportTests)
             UserDb.Scalar("update ulbfundallocation set outstandingamount = 45000 where ulbid = :0 returning id", ulb);
 
             var year = Api.Get("/api/ULBFundManagementApi/GetULBFundAllocated?UserId=" + Admin1 + "&Id=" + Enc(ulb.ToString()) + "&FinancialYear=2026-2027&PageNo=" + Enc("1") +

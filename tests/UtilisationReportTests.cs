@@ -105,13 +105,7 @@ namespace LMSBankApi.Tests
         {
             const string Ulb = "/api/PaymentULBApi/";
             PaymentUlbTests.Workflow();
-            int payee = (int)Api.Post("/api/AOEandIECPayeeApi/AddEditAEOandIECPayee?MMID=", new
-            {
-                PayeeId = 0, PayeeTitle = "Mr", PayeeName = "Ut Payee " + Run, PayeeType = "A & OE", MobileNumber = "9876543210",
-                EmailId = "payee@example.org", Address = "Main Road 1", BankName = "ABCD Bank", AccountNumber = "8" + Run + "7", IFSCCode = "ABCD0001001",
-                AadharNumber = "123412341234", PAN = "ABCDE1234F", TAN = "", GSTIN = "", PayeeStatus = "1", ReviewStatus = 1, userId = Api.Field("1"),
-                JobCardNumber = "JC" + Run, WardId = "3", Status = 0, OtherPayeeType = "Vendor", FatherName = "Father", AccountType = "Single"
-            })["PayeeId"];
+            int payee = AoePayee.Value;
             Func<string, double, object> body = (action, amt) => new
             {
                 UserId = Api.Field("1"), Action = action, ULBAccountId = w.Account.ToString(), PayeeConfigType = "1", PayeeConfigId = payee.ToString(),
@@ -124,6 +118,15 @@ namespace LMSBankApi.Tests
             Assert.Equal("Pending", new ReportsOrclBAL().AeoAndIecRetryPosting(Api.Field(id.ToString()), 0));
             return id;
         }
+
+        /// <summary>The A &amp; OE payee of the tests' payments (a payee's account is saved once).</summary>
+        static readonly Lazy<int> AoePayee = new Lazy<int>(() => (int)Api.Post("/api/AOEandIECPayeeApi/AddEditAEOandIECPayee?MMID=", new
+            {
+                PayeeId = 0, PayeeTitle = "Mr", PayeeName = "Ut Payee " + Run, PayeeType = "A & OE", MobileNumber = "9876543210",
+                EmailId = "payee@example.org", Address = "Main Road 1", BankName = "ABCD Bank", AccountNumber = "8" + Run + "7", IFSCCode = "ABCD0001001",
+                AadharNumber = "123412341234", PAN = "ABCDE1234F", TAN = "", GSTIN = "", PayeeStatus = "1", ReviewStatus = 1, userId = Api.Field("1"),
+                JobCardNumber = "JC" + Run, WardId = "3", Status = 0, OtherPayeeType = "Vendor", FatherName = "Father", AccountType = "Single"
+            })["PayeeId"]);
 
         static readonly Lazy<World> Paid = new Lazy<World>(() =>
         {
@@ -204,15 +207,50 @@ namespace LMSBankApi.Tests
             Assert.All(subs, s => Assert.Equal(499874.5m, (decimal)s["UnUtilization"]));  // what is left of the head
         }
 
-        [Fact]
-        public void UlbAndChildReports_ShowEachAccountsAndChildsLimitAgainstItsPayments()
+        /// <summary>The ULB's limit of the year, approved by the fund checker: 9000 allocated (A &amp; OE 900, IEC 450).</summary>
+        static void Allocate(World w)
         {
-            var w = Make("C");
             int limit = Int("insert into ulblimitdetail (sanctionid, ulbid, financialyear, sanctionamount, allocatedlimit, balancelimit, ulbaandoelimit, ulbieclimit, status, reviewstatus, createdby) " +
                             "values (1, :p0, :p1, 9000, 9000, 9000, 900, 450, 2, 1, 1) returning id", w.Ulb, Fy);
             Api.Post("/api/ULBFundManagementApi/ULBFundAuthorize", new { LimitId = 0, SanctionAmount = "9000", AllocatedLimit = "9000", BalanceLimit = "9000",
                 ULBAANDOELimit = "900", ULBIECLimit = "450", ULBAccountId = w.Ulb, LimitMasterStatus = "1", ReviewStatus = 2, UserId = Api.Field("1"), CreatedBy = "1" });
             Assert.Equal(1, Int("select status from ulblimitdetail where id = :p0", limit));
+        }
+
+        [Fact]
+        public void PostedPayments_AreUsedOnce_ByTheirWorkOrderSubSchemeChildAndUlbFunds()
+        {
+            var w = Make("F");
+            Allocate(w);
+            Func<JToken> zone = () => UlbTests.ChildLimits(w.Ulb).Single(c => (int)c["ChildId"] == w.Zone);
+            UlbTests.SetLimit(zone(), 5000, 2, 1);
+            UlbTests.SetLimit(zone(), 5000, 1, 2);
+            int paid = Payment(w, 40, child: w.Zone);
+            int aoe = AoePayment(w, 15);
+            var bank = new ReportsOrclBAL();
+            foreach (int ask in new[] { 1, 2 })  // the bank is asked twice: each payment is used once
+            {
+                Assert.Equal("Successful", bank.CheckStatusPosting(Api.Field(paid.ToString()), 0));
+                Assert.Equal("Successful", bank.AeoAndIecCheckStatusPosting(Api.Field(aoe.ToString()), 0));
+            }
+
+            string none = Uri.EscapeDataString(Api.Field(""));
+            var order = Api.Get(Pay + "GetWorkOrderList?WorkOrderType=" + none + "&SchemeId=" + none + "&SubSchemeId=" + none + "&userId=" + U + "&ulbid=" + w.Ulb + "&childId=0");
+            Assert.Equal("40.00", (string)order.Single(o => (string)o["WorkOrderNumber"] == w.WorkOrderNumber)["WoUtilized"]);
+            var year = Api.Get("/api/ULBFundManagementApi/GetULBFundAllocated?UserId=" + U + "&Id=" + Q(Api.Field(w.Ulb.ToString())) + "&FinancialYear=" + Fy +
+                               "&PageNo=" + Q(Api.Field("1")) + "&PageSize=" + Q(Api.Field("10")) + "&SortOrder=").Single();
+            Assert.Equal(new[] { "55.00", "40.00", "15.00", "0.00" }, new[] { "UtilizedAmount", "ProjectUtilizedAmount", "UtilizedANOEAmount", "UtilizedIECAmount" }
+                                                                     .Select(k => (string)year[k]));
+            var head = Api.Get("/api/SchemeMasterApi/GetSchemeReport?userId=" + U + "&ULBAccount=").Single(h => (string)h["SchemeName"] == w.HeadName);
+            Assert.Equal("40.00", (string)head["UtilizedAmount"]);
+            Assert.Equal("4960.00", (string)zone()["outstandingbalance"]);
+        }
+
+        [Fact]
+        public void UlbAndChildReports_ShowEachAccountsAndChildsLimitAgainstItsPayments()
+        {
+            var w = Make("C");
+            Allocate(w);
             Payment(w, 40, child: w.Zone);
             int aoe = AoePayment(w, 15);  // of the ULB's account, for no child
             Assert.Equal(40m, (decimal)Ulbs(w, w.AccountName).Single()["Utilization"]);  // not paid while pending at the bank
@@ -282,7 +320,7 @@ namespace LMSBankApi.Tests
                     ULBAANDOELimit = "5000", ULBIECLimit = "2000", ULBAccountId = ulb, LimitMasterStatus = "1", ReviewStatus = 2, UserId = Api.Field("1"), CreatedBy = "1" });
             }
             // each approval allocated the year's funds; here they are released in other parts (a monitoring
-            // rest beside the project part) and partly used, which no job of these areas records
+            // rest beside the project part) and partly used, which no job of these areas makes
             const string Released = "update ulbfundallocation set amount = :p0, anoeamount = :p1, iecamount = :p2, projectamount = :p3, outstandingamount = :p4, " +
                                     "anoeoutstanding = :p5, iecoutstanding = :p6, projectoutstanding = :p7 where ulbid = :p8 and financialyear = :p9 returning id";
             UserDb.Scalar(Released, 10000, 1000, 500, 8000, 3000, 300, 200, 2000, ulb, "2025-2026");
