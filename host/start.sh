@@ -6,7 +6,7 @@
 set -euo pipefail
 ROOT="$(cd "$(dirname "$0")/.." && pwd)"
 RUN="$ROOT/run"
-mkdir -p "$RUN/nginx" "$ROOT/App_Data/logs" "$ROOT/App_Data/files/archived" "$ROOT/App_Data/files/error" "$ROOT/App_Data/files/officeorder" "$ROOT/App_Data/reports" "$ROOT/App_Data/sftp/LMS/DSCEnrollmentData/ToMIVIVO" "$ROOT/App_Data/sftp/LMS/DSCEnrollmentData/ToCPSMS" "$ROOT/App_Data/mivivo/LMS/DSCEnrollmentData/ToMIVIVO" "$ROOT/LMS/DSCEnrollmentData/ToCPSMS"
+mkdir -p "$RUN/nginx" "$ROOT/App_Data/logs" "$ROOT/App_Data/files/archived" "$ROOT/App_Data/files/error" "$ROOT/App_Data/files/officeorder" "$ROOT/App_Data/reports" "$ROOT/App_Data/sftp/LMS/DSCEnrollmentData/ToMIVIVO" "$ROOT/App_Data/sftp/LMS/DSCEnrollmentData/ToCPSMS" "$ROOT/App_Data/mivivo/LMS/DSCEnrollmentData/ToMIVIVO" "$ROOT/LMS/DSCEnrollmentData/ToCPSMS" "$ROOT/ImportFiles"
 
 bash "$ROOT/db/load.sh"
 
