@@ -235,7 +235,7 @@ namespace LMSBankApi.Tests
 
             string file = (string)Api.Get(Base + "FnTTUMDownloadFile?UserId=" + Q(user));
             Assert.StartsWith("SweepChargesXlsx/TTUM_SweepTransaction_", file);
-            var response = Api.Send(System.Net.Http.HttpMethod.Get, Base + "FnDownloadTTUMTextFile", null);
+            var response = Api.Send(System.Net.Http.HttpMethod.Get, Base + "FnDownloadTTUMTextFile", Api.AdminToken);
             string ttum = response.Content.ReadAsStringAsync().Result;
             Assert.Contains(s.ChildNo + "     INR", ttum);
             Assert.Contains(s.ParentNo + "     INR", ttum);
@@ -315,19 +315,27 @@ namespace LMSBankApi.Tests
         [Fact]
         public void BulkSweepRequestIsApprovedThenRun()
         {
-            var s = new Setup();
-            string id = Id(s.Save("Bulk " + seq));
-            Approve(id);
-            Property(id, s.Child, "Fixed Sweep", 700);
-            Api.Post(Base + "UpdateAccountLinkMaster", new[] { new { AclinkId = id, status = "2", UserId = F("1"), sweepStatus = 7 } });
-            var row = Api.Get(Base + "GetAccountLinkingMaster?UserId=" + Q("1") + "&moduleName=" + Q("Account Link Sweep")).Single(l => Plain(l["AclinkId"]) == id);
+            var links = new[] { new Setup(), new Setup() };
+            string[] ids = links.Select((s, i) => Id(s.Save("Bulk " + i + " " + seq))).ToArray();
+            for (int i = 0; i < 2; i++)
+            {
+                Approve(ids[i]);
+                Property(ids[i], links[i].Child, "Fixed Sweep", 700);
+            }
+            Api.Post(Base + "UpdateAccountLinkMaster", ids.Select(id => new { AclinkId = id, status = "2", UserId = F("1"), sweepStatus = 7 }).ToArray());
+            var row = Api.Get(Base + "GetAccountLinkingMaster?UserId=" + Q("1") + "&moduleName=" + Q("Account Link Sweep")).Single(l => Plain(l["AclinkId"]) == ids[0]);
             Assert.Equal(1, (int)row["SweepExecutionApproval"]);
 
-            string user = UserWithLimit("500000");              // the approver runs the sweep
-            Workflow(id, "I", "7", "Account Link Sweep", "Bulk AccLink", "MOD", user);
-            Workflow(id, "A", "7", "Account Link Sweep", "Bulk AccLink", "MOD", user);
-            Assert.Equal(9, Convert.ToInt32(UserDb.Scalar("select sweepstatus from accountlinkmaster where aclinkid = :0", int.Parse(id))));
-            Assert.Equal(700m, (decimal)UserDb.Scalar("select txnamount from transactionqueue where debitacctno = :0", s.ChildNo));
+            // the approver runs the sweep of both links, approved in one batch: each is swept once
+            string user = UserWithLimit("500000");
+            foreach (string step in new[] { "I", "A" })
+                Api.Post(Base + "ApproveReject", ids.Select(id => new { moduleName = "Account Link Sweep", modulePrimaryKey = long.Parse(id), userId = F(user),
+                    aproveReject = step, customerId = 0, status = "7", fromModule = "Bulk AccLink", triggerPoint = "MOD" }).ToArray());
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(9, Convert.ToInt32(UserDb.Scalar("select sweepstatus from accountlinkmaster where aclinkid = :0", int.Parse(ids[i]))));
+                Assert.Equal("700.00", (string)UserDb.Scalar("select string_agg(txnamount::text, ',') from transactionqueue where debitacctno = :0", links[i].ChildNo));
+            }
         }
 
         [Fact]
@@ -377,7 +385,7 @@ namespace LMSBankApi.Tests
                      new[] { new { CustPkId = UserDb.Scalar("select custpkid from customermaster where customername = :0", customer).ToString(), ReviewStatus = 1 } });
             var form = new System.Net.Http.MultipartFormDataContent();
             form.Add(new System.Net.Http.ByteArrayContent(new byte[] { 80, 75, 3, 4 }), "file", "accounts" + seq + ".xlsx");
-            string file = (string)JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, Base + "PostFile", null, form).Content.ReadAsStringAsync().Result);
+            string file = (string)JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, Base + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result);
             Assert.StartsWith("accounts" + seq + "_", file);
             var import = Api.Get(Base + "GetAndInsertImportFileData?userId=" + Q("1") + "&fileName=" + Q(file)).First(i => (string)i["FileName"] == file);
             Assert.Equal("Uploaded", (string)import["Status"]);

@@ -576,6 +576,7 @@ namespace LMSBankApi.Controllers
                             {
                                 _accountLinkOrclBAL.AddSweepListToServiceTable(triggerPoint, "", aclinkeIds);
                             }
+                            break;
                         }
                         else
                         {
@@ -1367,7 +1368,6 @@ namespace LMSBankApi.Controllers
                 throw;
             }
         }
-        [AllowAnonymous]
         [Route("FnDownloadTTUMTextFile")]
         [System.Web.Http.HttpGet]
         public HttpResponseMessage FnDownloadTTUMTextFile()
@@ -1909,6 +1909,7 @@ namespace LMSBankApi.Controllers
                             }
                             catch
                             {
+                                isAccTypeOk = false;
                                 returnResult.Append(iCounter.ToString() + " Please provide valid district/State code\r\n");
                             }
                           
@@ -2068,7 +2069,6 @@ namespace LMSBankApi.Controllers
         }
 
         [Route("PostFile")]
-        [System.Web.Http.AllowAnonymous]
         [System.Web.Http.HttpPost]
         public string PostFile()
         {
@@ -2090,6 +2090,10 @@ namespace LMSBankApi.Controllers
                         var postedFile = httpRequest.Files[file];
                         string orignalFileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string lFileExtension = Path.GetExtension(postedFile.FileName);
+                        if (!new[] { ".xls", ".xlsx", ".xlsb", ".csv" }.Contains(lFileExtension.ToLowerInvariant()))
+                        {
+                            continue;
+                        }
                         string lFileName = orignalFileName + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + lFileExtension;
                         var filePath = HttpContext.Current.Server.MapPath("~/ImportFiles/" + lFileName);
                         postedFile.SaveAs(filePath);
