@@ -20,7 +20,6 @@ namespace LMSBankApi.Controllers
     {
 
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()
@@ -48,6 +47,10 @@ namespace LMSBankApi.Controllers
                 string ext = Path.GetRandomFileName().Replace(".", "");
                 string FileName = Path.GetFileNameWithoutExtension(file.FileName);
                 string FileExtension = Path.GetExtension(file.FileName);
+                if (!new[] { ".xls", ".xlsx", ".xlsb", ".csv" }.Contains(FileExtension, StringComparer.OrdinalIgnoreCase))
+                {
+                    return null;
+                }
                 string relativeFileName = $"{FileName}_{ext}_{DateTime.Now:ddMMyyyy_HHmmssfff}{FileExtension}";
                 string uniqueFileName = Path.Combine(serverFolder, relativeFileName);
                 file.SaveAs(uniqueFileName);
