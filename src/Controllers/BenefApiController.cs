@@ -194,7 +194,7 @@ namespace LMSBankApi.Controllers
                 orclcmd.Parameters.Add("p_CtryCd", OracleDbType.Varchar2).Value = Beneficiary.CtryCd;
                 orclcmd.Parameters.Add("p_PstCd", OracleDbType.Varchar2).Value = Beneficiary.PstCd;
                 orclcmd.Parameters.Add("p_Gendr", OracleDbType.Varchar2).Value = Beneficiary.Gendr;
-                orclcmd.Parameters.Add("p_BirthDt", OracleDbType.Date).Value = Convert.ToDateTime(Beneficiary.BirthDt); ;
+                orclcmd.Parameters.Add("p_BirthDt", OracleDbType.Date).Value = Beneficiary.BirthDt == "" ? (object)DBNull.Value : Convert.ToDateTime(Beneficiary.BirthDt); ;
                 orclcmd.Parameters.Add("p_ReltnCd", OracleDbType.Varchar2).Value = Beneficiary.ReltnCd;
                 orclcmd.Parameters.Add("p_ReltnNm", OracleDbType.Varchar2).Value = Beneficiary.ReltnNm;
                 orclcmd.Parameters.Add("p_ReltnNmRegLang", OracleDbType.Varchar2).Value = Beneficiary.ReltnNmRegLang;
@@ -547,7 +547,7 @@ namespace LMSBankApi.Controllers
                     filpath = sftpXML(ToXML(DbtBeneficiaries), DbtBeneficiaries.CstmrDtls.GrpHdr.MsgId, lstben[0].modeltype.ToString()),
                     connectedids = lstben.Select(o => o.BeneficiaryId).ToList()
                 });
-                dtFile = insertIntoFileRegisterMIVIVO(lstSftpFiles, "BeneficiaryData", lstben[0].modeltype.ToString());
+                dtFile.Merge(insertIntoFileRegisterMIVIVO(new List<sftpFiles>() { lstSftpFiles.Last() }, "BeneficiaryData", lstben[0].modeltype.ToString()));
 
 
             }
@@ -722,46 +722,46 @@ namespace LMSBankApi.Controllers
                     i++;
                     stxml.Append("<xmldata>"
                            + " <BeneficiaryId>" + E_ref.BeneficiaryId.ToString() + "</BeneficiaryId>"
-                           + "<OrgIdCd>" + E_ref.OrgIdCd + "</OrgIdCd>"
-                           + "<OrgIdNm>" + E_ref.OrgIdNm + "</OrgIdNm>"
-                           + "<OrgIdSchmeCd>" + E_ref.OrgIdSchmeCd + "</OrgIdSchmeCd>"
-                           + "<CstmrPurpCd>" + E_ref.CstmrPurpCd + "</CstmrPurpCd>"
-                           + "<CstmrPrTryId>" + E_ref.CstmrPrTryId + "</CstmrPrTryId>"
-                           + "<CPSMSId>" + E_ref.CPSMSId + "</CPSMSId>"
-                           + "<Tp>" + E_ref.Tp + "</Tp>"
-                           + "<Titl>" + E_ref.Titl + "</Titl>"
-                           + "<Nm>" + E_ref.Nm + "</Nm>"
-                           + "<NmRegLang>" + E_ref.NmRegLang + "</NmRegLang>"
-                           + "<AdrLine1>" + E_ref.AdrLine1 + "</AdrLine1>"
-                           + "<AdrLine2>" + E_ref.AdrLine2 + "</AdrLine2>"
-                           + "<AdrLine3>" + E_ref.AdrLine3 + "</AdrLine3>"
-                           + "<LctnCd>" + E_ref.LctnCd + "</LctnCd>"
-                           + "<TwnCd>" + E_ref.TwnCd + "</TwnCd>"
-                           + "<BlokCd>" + E_ref.BlokCd + "</BlokCd>"
-                           + "<SubDvsnCd>" + E_ref.SubDvsnCd + "</SubDvsnCd>"
-                           + "<DstCd>" + E_ref.DstCd + "</DstCd>"
-                           + "<PrvcCd>" + E_ref.PrvcCd + "</PrvcCd>"
-                           + "<CtryCd>" + E_ref.CtryCd + "</CtryCd>"
-                           + "<PstCd>" + E_ref.PstCd + "</PstCd>"
-                           + "<Gendr>" + E_ref.Gendr + "</Gendr>"
+                           + "<OrgIdCd>" + XmlEsc(E_ref.OrgIdCd) + "</OrgIdCd>"
+                           + "<OrgIdNm>" + XmlEsc(E_ref.OrgIdNm) + "</OrgIdNm>"
+                           + "<OrgIdSchmeCd>" + XmlEsc(E_ref.OrgIdSchmeCd) + "</OrgIdSchmeCd>"
+                           + "<CstmrPurpCd>" + XmlEsc(E_ref.CstmrPurpCd) + "</CstmrPurpCd>"
+                           + "<CstmrPrTryId>" + XmlEsc(E_ref.CstmrPrTryId) + "</CstmrPrTryId>"
+                           + "<CPSMSId>" + XmlEsc(E_ref.CPSMSId) + "</CPSMSId>"
+                           + "<Tp>" + XmlEsc(E_ref.Tp) + "</Tp>"
+                           + "<Titl>" + XmlEsc(E_ref.Titl) + "</Titl>"
+                           + "<Nm>" + XmlEsc(E_ref.Nm) + "</Nm>"
+                           + "<NmRegLang>" + XmlEsc(E_ref.NmRegLang) + "</NmRegLang>"
+                           + "<AdrLine1>" + XmlEsc(E_ref.AdrLine1) + "</AdrLine1>"
+                           + "<AdrLine2>" + XmlEsc(E_ref.AdrLine2) + "</AdrLine2>"
+                           + "<AdrLine3>" + XmlEsc(E_ref.AdrLine3) + "</AdrLine3>"
+                           + "<LctnCd>" + XmlEsc(E_ref.LctnCd) + "</LctnCd>"
+                           + "<TwnCd>" + XmlEsc(E_ref.TwnCd) + "</TwnCd>"
+                           + "<BlokCd>" + XmlEsc(E_ref.BlokCd) + "</BlokCd>"
+                           + "<SubDvsnCd>" + XmlEsc(E_ref.SubDvsnCd) + "</SubDvsnCd>"
+                           + "<DstCd>" + XmlEsc(E_ref.DstCd) + "</DstCd>"
+                           + "<PrvcCd>" + XmlEsc(E_ref.PrvcCd) + "</PrvcCd>"
+                           + "<CtryCd>" + XmlEsc(E_ref.CtryCd) + "</CtryCd>"
+                           + "<PstCd>" + XmlEsc(E_ref.PstCd) + "</PstCd>"
+                           + "<Gendr>" + XmlEsc(E_ref.Gendr) + "</Gendr>"
                            + "<BirthDt>" + (E_ref.BirthDt.ToString() == "" ? "" : Convert.ToDateTime(E_ref.BirthDt).ToString("yyyy-MM-dd")) + "</BirthDt>"
-                           + "<ReltnCd>" + E_ref.ReltnCd + "</ReltnCd>"
-                           + "<ReltnNm>" + E_ref.ReltnNm + "</ReltnNm>"
-                           + "<ReltnNmRegLang>" + E_ref.ReltnNmRegLang + "</ReltnNmRegLang>"
-                           + "<Ctg>" + E_ref.Ctg + "</Ctg>"
-                           + "<Rlg>" + E_ref.Rlg + "</Rlg>"
-                           + "<YrOfPs>" + E_ref.YrOfPs + "</YrOfPs>"
-                           + "<PhneNb>" + E_ref.PhneNb + "</PhneNb>"
-                           + "<MobNb>" + E_ref.MobNb + "</MobNb>"
-                           + "<EmailAdr>" + E_ref.EmailAdr + "</EmailAdr>"
-                           + "<BICFI>" + E_ref.BICFI.ToString().Replace("&", "&amp;") + "</BICFI>"
-                           + "<BrnchId>" + E_ref.BrnchId + "</BrnchId>"
-                           + "<BBAN>" + E_ref.BBAN + "</BBAN>"
-                           + "<SOSE>" + E_ref.SOSE + "</SOSE>"
+                           + "<ReltnCd>" + XmlEsc(E_ref.ReltnCd) + "</ReltnCd>"
+                           + "<ReltnNm>" + XmlEsc(E_ref.ReltnNm) + "</ReltnNm>"
+                           + "<ReltnNmRegLang>" + XmlEsc(E_ref.ReltnNmRegLang) + "</ReltnNmRegLang>"
+                           + "<Ctg>" + XmlEsc(E_ref.Ctg) + "</Ctg>"
+                           + "<Rlg>" + XmlEsc(E_ref.Rlg) + "</Rlg>"
+                           + "<YrOfPs>" + XmlEsc(E_ref.YrOfPs) + "</YrOfPs>"
+                           + "<PhneNb>" + XmlEsc(E_ref.PhneNb) + "</PhneNb>"
+                           + "<MobNb>" + XmlEsc(E_ref.MobNb) + "</MobNb>"
+                           + "<EmailAdr>" + XmlEsc(E_ref.EmailAdr) + "</EmailAdr>"
+                           + "<BICFI>" + XmlEsc(E_ref.BICFI.ToString()) + "</BICFI>"
+                           + "<BrnchId>" + XmlEsc(E_ref.BrnchId) + "</BrnchId>"
+                           + "<BBAN>" + XmlEsc(E_ref.BBAN) + "</BBAN>"
+                           + "<SOSE>" + XmlEsc(E_ref.SOSE) + "</SOSE>"
                            + "<fileId>" + E_ref.fileId.ToString() + "</fileId>"
-                           + "<Status>" + E_ref.status + "</Status>"
+                           + "<Status>" + XmlEsc(E_ref.status) + "</Status>"
                            + "<isExecuted>" + E_ref.isExecuted.ToString() + "</isExecuted>"
-                           + "<batchId>" + E_ref.batchId + "</batchId>"
+                           + "<batchId>" + XmlEsc(E_ref.batchId) + "</batchId>"
                            + "<userId>" + encr.DecryptStringAES(E_ref.userId) + "</userId>"
                        + "</xmldata>");
                     if (i % 1000 == 0 || i == Benef.Count)
@@ -781,6 +781,11 @@ namespace LMSBankApi.Controllers
                 CommanCls.logerrors("BenefApiController", "updateBenef", ex);
                 throw;
             }
+        }
+
+        private static string XmlEsc(string value)
+        {
+            return System.Security.SecurityElement.Escape(value);
         }
 
         public string ToXML(Object o)
@@ -1461,7 +1466,7 @@ namespace LMSBankApi.Controllers
                         returnResult.Append(count + " Bank Branch ID or Aadhaar Number is required. \r\n");
                         IsImport = true;
                     }
-                    else if (item.BrnchId.Length != 11)
+                    else if (!string.IsNullOrEmpty(item.BrnchId) && item.BrnchId.Length != 11)
                     {
                         returnResult.Append(count + " Bank Branch ID should be 11 Character. \r\n");
                         IsImport = true;
