@@ -163,7 +163,7 @@ namespace LMSBankApi.Tests
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "file", "benef.xlsx");
-            var response = Api.Send(HttpMethod.Post, Master + "PostFile", null, form);
+            var response = Api.Send(HttpMethod.Post, Master + "PostFile", Api.AdminToken, form);
             string stored = JToken.Parse(response.Content.ReadAsStringAsync().Result).ToString();
             Assert.StartsWith("benef_", stored);
 
@@ -179,7 +179,7 @@ namespace LMSBankApi.Tests
 
             form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(new byte[] { 7, 8, 9 }), "file", "order.pdf");
-            var affidavit = JArray.Parse(Api.Send(HttpMethod.Post, Master + "PostOfficeOrderFile", null, form).Content.ReadAsStringAsync().Result);
+            var affidavit = JArray.Parse(Api.Send(HttpMethod.Post, Master + "PostOfficeOrderFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result);
             Assert.Equal("order.pdf", (string)affidavit[0]);
             Assert.Equal(new byte[] { 7, 8, 9 }, File.ReadAllBytes((string)affidavit[1]));
         }

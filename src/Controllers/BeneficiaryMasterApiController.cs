@@ -272,7 +272,6 @@ namespace LMSBankApi.Controllers
             }
         }
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()
@@ -300,6 +299,8 @@ namespace LMSBankApi.Controllers
 
                         string filenameoriginal = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string extension = System.IO.Path.GetExtension(postedFile.FileName);
+                        if (IsServerExecutable(extension))
+                            continue;
                         string filename = filenameoriginal + '_' + Guid.NewGuid().ToString() + '_' + DateTime.Now.ToString("dd-MM-yyyy") + extension;
 
 
@@ -344,7 +345,6 @@ namespace LMSBankApi.Controllers
             }
         }
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostOfficeOrderFile")]
         public List<string> PostOfficeOrderFile()
@@ -365,6 +365,8 @@ namespace LMSBankApi.Controllers
 
                         string filenameoriginal = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string extension = System.IO.Path.GetExtension(postedFile.FileName);
+                        if (IsServerExecutable(extension))
+                            continue;
                         string time = System.DateTime.Now.ToString("dd-MM-yyyy");
                         string guid = System.Guid.NewGuid().ToString();
                         string filenamecombo = filenameoriginal + '_' + guid + '_' + time + extension;
@@ -387,6 +389,12 @@ namespace LMSBankApi.Controllers
                 throw ex;
             }
 
+        }
+
+        private static bool IsServerExecutable(string extension)
+        {
+            string[] blocked = { ".aspx", ".asp", ".ashx", ".asmx", ".axd", ".config", ".cshtml", ".vbhtml", ".svc", ".dll", ".exe", ".cs" };
+            return Array.IndexOf(blocked, (extension ?? string.Empty).ToLowerInvariant()) >= 0;
         }
 
         [Route("fnGetAccountDetails")]
