@@ -325,7 +325,11 @@ namespace LMSBankApi.Controllers
 
                 for (int i = 0; i < objRule.Count(); i++)
                 {
-                    DataRow singleRec = xmlRes.AsEnumerable().Where(o => o["modulePrimaryKey"].ToString() == objRule[i].RuleId.ToString()).First();
+                    DataRow singleRec = xmlRes.AsEnumerable().Where(o => o["modulePrimaryKey"].ToString() == objRule[i].RuleId.ToString()).FirstOrDefault();
+                    if (singleRec == null)
+                    {
+                        continue;
+                    }
                     if (objRule[i].workflowStatus == "Approved")
                     {
                         RuleSummaryReports TempResult = new RuleSummaryReports();
