@@ -362,7 +362,7 @@ namespace LMSBankApi.Tests
             {
                 var form = new MultipartFormDataContent();
                 form.Add(new ByteArrayContent(cert.Export(X509ContentType.Cert)), "file", "signer" + Run + ".cer");
-                var response = Api.Send(HttpMethod.Post, path, null, form);
+                var response = Api.Send(HttpMethod.Post, path, Api.AdminToken, form);
                 Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
                 return (string)JToken.Parse(response.Content.ReadAsStringAsync().Result);
             };
@@ -447,7 +447,7 @@ namespace LMSBankApi.Tests
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(new byte[] { 80, 75, 3, 4 }), "file", "customers" + Run + ".xlsx");
-            var posted = Api.Send(HttpMethod.Post, "/api/CustomerMasterApi/PostFile", null, form);
+            var posted = Api.Send(HttpMethod.Post, "/api/CustomerMasterApi/PostFile", Api.AdminToken, form);
             var fileName = (string)JToken.Parse(posted.Content.ReadAsStringAsync().Result);
             Assert.StartsWith("customers" + Run + "_", fileName);
             Assert.True(File.Exists(Path.Combine(Root, "ImportFiles", fileName)));

@@ -732,7 +732,7 @@ namespace LMSBankApi.Controllers
                             {
                                 if(isMaxLength)
                                 {
-                                    BatchXL.Append("<Rows> <CustomerId>" + item.CustomerId + "</CustomerId><BranchName>" + item.BranchName + "</BranchName><CustomerName>" + item.CustomerName + "</CustomerName><GSTIN>" + item.GSTIN + "</GSTIN><ContactPerson>" + item.ContactPerson + "</ContactPerson><CorporationCode>" + item.CorporationCode + "</CorporationCode><DateOfEstablishment>" + Convert.ToDateTime(item.DateOfEstablishment).ToString("yyyy-MM-dd") + "</DateOfEstablishment><Email>" + item.Email + "</Email><MobileNumber>" + item.MobileNumber + "</MobileNumber><Description>" + item.Description + "</Description><Address1>" + item.Address1 + "</Address1><Address2>" + item.Address2 + "</Address2><State>" + item.State + "</State><City>" + item.City + "</City><PinCode>" + item.ZipCode + "</PinCode></Rows>");
+                                    BatchXL.Append("<Rows> <CustomerId>" + item.CustomerId + "</CustomerId><BranchName>" + item.BranchName + "</BranchName><CustomerName>" + item.CustomerName + "</CustomerName><GSTIN>" + item.GSTIN + "</GSTIN><ContactPerson>" + item.ContactPerson + "</ContactPerson><CorporationCode>" + item.CorporationCode + "</CorporationCode><DateOfEstablishment>" + DateTime.ParseExact(item.DateOfEstablishment, "dd-MM-yyyy", new CultureInfo("en-GB")).ToString("yyyy-MM-dd") + "</DateOfEstablishment><Email>" + item.Email + "</Email><MobileNumber>" + item.MobileNumber + "</MobileNumber><Description>" + item.Description + "</Description><Address1>" + item.Address1 + "</Address1><Address2>" + item.Address2 + "</Address2><State>" + item.State + "</State><City>" + item.City + "</City><PinCode>" + item.ZipCode + "</PinCode></Rows>");
                                     rowCount++;
                                 }
                             }
@@ -1240,7 +1240,7 @@ namespace LMSBankApi.Controllers
                                 {
                                     if (isValidZipCode)
                                     {
-                                        BatchXL.Append("<Rows> <CustomerId>" + item.CustomerId + "</CustomerId><BranchName>" + item.BranchName + "</BranchName><CustomerName>" + item.CustomerName + "</CustomerName><GSTIN>" + item.GSTIN + "</GSTIN><ContactPerson>" + item.ContactPerson + "</ContactPerson><CorporationCode>" + item.CorporationCode + "</CorporationCode><DateOfEstablishment>" + item.DateOfEstablishment + "</DateOfEstablishment><Email>" + item.Email + "</Email><MobileNumber>" + item.MobileNumber + "</MobileNumber><Description>" + item.Description + "</Description><Address1>" + item.Address1 + "</Address1><Address2>" + item.Address2 + "</Address2><State>" + item.State + "</State><City>" + item.City + "</City><PinCode>" + item.ZipCode + "</PinCode></Rows>");
+                                        BatchXL.Append("<Rows> <CustomerId>" + item.CustomerId + "</CustomerId><BranchName>" + System.Net.WebUtility.HtmlEncode(item.BranchName) + "</BranchName><CustomerName>" + item.CustomerName + "</CustomerName><GSTIN>" + System.Net.WebUtility.HtmlEncode(item.GSTIN) + "</GSTIN><ContactPerson>" + item.ContactPerson + "</ContactPerson><CorporationCode>" + item.CorporationCode + "</CorporationCode><DateOfEstablishment>" + item.DateOfEstablishment + "</DateOfEstablishment><Email>" + item.Email + "</Email><MobileNumber>" + item.MobileNumber + "</MobileNumber><Description>" + item.Description + "</Description><Address1>" + item.Address1 + "</Address1><Address2>" + item.Address2 + "</Address2><State>" + System.Net.WebUtility.HtmlEncode(item.State) + "</State><City>" + System.Net.WebUtility.HtmlEncode(item.City) + "</City><PinCode>" + item.ZipCode + "</PinCode></Rows>");
                                         rowCount++;
                                     }
                                 }
@@ -1280,7 +1280,6 @@ namespace LMSBankApi.Controllers
             return BatchXL.ToString();
         }
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()
@@ -1392,7 +1391,6 @@ namespace LMSBankApi.Controllers
             }
         }
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFileSignature")]
         public string PostFileSignature()
@@ -1534,7 +1532,6 @@ namespace LMSBankApi.Controllers
                 throw;
             }
         }
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostDscCertificate")]
         public string PostDscCertificate()
