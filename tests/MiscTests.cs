@@ -51,7 +51,7 @@ namespace LMSBankApi.Tests
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(content), "file", name);
-            return JToken.Parse(Api.Send(HttpMethod.Post, "/api/MiscellaneousApi/PostFile", null, form).Content.ReadAsStringAsync().Result).ToString();
+            return JToken.Parse(Api.Send(HttpMethod.Post, "/api/MiscellaneousApi/PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
         }
 
         /// <summary>A customer with a mapping (Name, Account, Village, Amount) and an upload of its rows.</summary>
@@ -164,7 +164,7 @@ namespace LMSBankApi.Tests
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "file", "misc_" + Run + ".xlsx");
-            var stored = JToken.Parse(Api.Send(HttpMethod.Post, "/api/MiscellaneousApi/PostFile", null, form)
+            var stored = JToken.Parse(Api.Send(HttpMethod.Post, "/api/MiscellaneousApi/PostFile", Api.AdminToken, form)
                 .Content.ReadAsStringAsync().Result).ToString();
             Assert.StartsWith("misc_" + Run + "_", stored);
 
@@ -331,9 +331,9 @@ namespace LMSBankApi.Tests
         public void DownloadUploadedFile_ReadsAnUploadedSheetAndRefusesAPathOutsideTheUploads()
         {
             string stored = PostFile("sheet_" + Run + ".xlsx", PaymentFileTests.Xlsx(new[] { "Village", "Amount" }, new[] { "Wadi", "10" }));
-            var rows = Api.Post("/api/MiscellaneousApi/downloadUloadedFile?fileName=" + Uri.EscapeDataString("App_Data/files/" + stored), null);
+            var rows = Api.Post("/api/MiscellaneousApi/downloadUloadedFile?fileName=" + Uri.EscapeDataString(stored), null);
             Assert.Equal("Wadi", (string)rows.Single()["Village"]);
-            var outside = Api.Send(HttpMethod.Post, "/api/MiscellaneousApi/downloadUloadedFile?fileName=Web.config", Api.AdminToken);
+            var outside = Api.Send(HttpMethod.Post, "/api/MiscellaneousApi/downloadUloadedFile?fileName=../Web.config", Api.AdminToken);
             Assert.Equal(System.Net.HttpStatusCode.BadRequest, outside.StatusCode);
         }
     

@@ -26,7 +26,7 @@ namespace LMSBankApi.Controllers
     {
         OracleCommand cmd;
         clsEncr decrypt = new clsEncr();
-        [AllowAnonymous]
+        private static readonly HashSet<string> AllowedImportExtensions = new HashSet<string>(new[] { ".xls", ".xlsx", ".xlsb", ".csv" }, StringComparer.OrdinalIgnoreCase);
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()
@@ -55,6 +55,10 @@ namespace LMSBankApi.Controllers
                         string fileOriginalLoc;
                         string fileName = Path.GetFileNameWithoutExtension(postedFile.FileName);  
                         string fileExtension = Path.GetExtension(postedFile.FileName);
+                        if (!AllowedImportExtensions.Contains(fileExtension))
+                        {
+                            return "";
+                        }
                         var newFileName = fileName + "_" + System.Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + fileExtension;
                         string fileRelativeLoc = HttpContext.Current.Server.MapPath("~/ImportFiles/" + newFileName);
                         fileOriginalLoc = System.Configuration.ConfigurationManager.AppSettings["MiscellaneousFiles"].ToString() + newFileName;
@@ -375,7 +379,7 @@ namespace LMSBankApi.Controllers
                 foreach (approveRejectWorkflow obj in appRejWorkflow)
                 {
                     count++;
-                    sb.Append(@"<xmldata> <moduleName>" + obj.moduleName + "</moduleName>" + (obj.modulePrimaryKey == 0 ? "" : "<modulePrimaryKey>" + obj.modulePrimaryKey.ToString() + "</modulePrimaryKey>") + "<userId>" + obj.userId.ToString() + "</userId><aproveReject>" + obj.aproveReject + "</aproveReject><customerId>" + obj.customerId.ToString() + "</customerId></xmldata>");
+                    sb.Append(@"<xmldata> <moduleName>" + obj.moduleName + "</moduleName>" + (obj.modulePrimaryKey == 0 ? "" : "<modulePrimaryKey>" + obj.modulePrimaryKey.ToString() + "</modulePrimaryKey>") + "<userId>" + obj.userId.ToString() + "</userId><aproveReject>" + System.Security.SecurityElement.Escape(obj.aproveReject) + "</aproveReject><customerId>" + obj.customerId.ToString() + "</customerId></xmldata>");
                     if (count % 1000 == 0 || count == appRejWorkflow.Count)
                     {
                         sb.Append("</rows>");
@@ -489,7 +493,7 @@ namespace LMSBankApi.Controllers
         {
             try
             {
-                string fullPath = Path.GetFullPath(fileName);
+                string fullPath = Path.GetFullPath(Path.Combine(HttpContext.Current.Server.MapPath("~/ImportFiles/"), fileName));
                 if (!IsInsideFolder(fullPath, System.Configuration.ConfigurationManager.AppSettings["MiscellaneousFiles"])
                     && !IsInsideFolder(fullPath, HttpContext.Current.Server.MapPath("~/ImportFiles/")))
                 {
