@@ -45,7 +45,7 @@ namespace LMSBankApi.Tests
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(Columns + "\n")), "file", "cashbook" + Run + ".csv");
-            string name = JToken.Parse(Api.Send(HttpMethod.Post, Cb + "PostFile", null, form).Content.ReadAsStringAsync().Result).ToString();
+            string name = JToken.Parse(Api.Send(HttpMethod.Post, Cb + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
             var imports = Api.Get(Cb + "GetAndInsertImportFileData?userId=" + Uri.EscapeDataString(Api.Field("1")) + "&fileName=" + Uri.EscapeDataString(Api.Field(name)));
             return Tuple.Create(name, (int)imports.First(i => (string)i["FileName"] == name)["ImportId"]);
         }
@@ -53,7 +53,7 @@ namespace LMSBankApi.Tests
         static string Upload(Tuple<string, int> file, string columns, params object[] rows)
         {
             var answer = Api.Post(Cb + "UploadHolidayFromService?headerColumns=" + columns + "&UserId=1&FileName=" + Uri.EscapeDataString(file.Item1) + "&importId=" + file.Item2, rows);
-            return (string)answer["m_StringValue"];
+            return (string)answer;
         }
 
         [Fact]

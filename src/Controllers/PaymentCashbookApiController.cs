@@ -27,7 +27,6 @@ namespace LMSBankApi.Controllers
 
         int rowCount = 0;
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()
@@ -49,6 +48,10 @@ namespace LMSBankApi.Controllers
                         var postedFile = httpRequest.Files[file];
                         string originalFileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string fileExtension = Path.GetExtension(postedFile.FileName);
+                        if (!new[] { ".xls", ".xlsx", ".xlsb", ".csv" }.Contains(fileExtension.ToLowerInvariant()))
+                        {
+                            continue;
+                        }
                         string uniqueFileName = originalFileName + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + fileExtension;
                         var filePath = HttpContext.Current.Server.MapPath("~/ImportFiles/" + uniqueFileName);
                         postedFile.SaveAs(filePath);
@@ -176,7 +179,7 @@ namespace LMSBankApi.Controllers
             }
 
 
-            return Ok(returnResult);
+            return Ok(returnResult.ToString());
         }
 
 
@@ -344,7 +347,7 @@ namespace LMSBankApi.Controllers
                         {
                             Directory.CreateDirectory(saveToFile);
                         }
-                        string FileNameNew = FileName + "_" + importId.ToString() + ".txt";
+                        string FileNameNew = System.IO.Path.GetFileName(FileName) + "_" + importId.ToString() + ".txt";
 
                         string Path = saveToFile + FileNameNew;
                         //Begins the write content to your .txt file
