@@ -81,6 +81,7 @@ create or replace function lms_pay_ids(p_ids text) returns setof int language sq
     select s::int from unnest(string_to_array(coalesce(p_ids, ''), ',')) s where s ~ '^\s*-?\d+\s*$'
 $$;
 
+drop function if exists lms_pay_rows(int);
 create or replace function lms_pay_rows(p_userid int)
 returns table (paymentstrackingid int, debitaccountid int, debitachname text, creditaccountid int, creditachname text,
                debitaccountnumber text, creditaccountnumber text, structureid int, structuretypename text, comments text,
@@ -91,7 +92,8 @@ returns table (paymentstrackingid int, debitaccountid int, debitachname text, cr
                debitisnotionalpoolaccount text, debitmappedaccountid text, creditisnotionalpoolaccount text,
                creditmappedaccountid text, scheme text, subscheme text, workorder text, payeetype text,
                mobileauthentication int, debitnotionalaccountnumber text, tds numeric, it numeric, cgst numeric,
-               sgst numeric, igst numeric, secdep numeric, jobcardnumber text, exeutiondate text)
+               sgst numeric, igst numeric, secdep numeric, jobcardnumber text, exeutiondate text,
+               creditnotionalaccountnumber text)
 language sql stable as $$
     select p.paymentstrackingid, p.debitaccountid, d.accountname, coalesce(p.creditaccountid, 0),
            coalesce(c.accountname, p.addhoqcrditacname), d.accountnumber, coalesce(c.accountnumber, p.creditaccountnumber),
@@ -107,7 +109,8 @@ language sql stable as $$
            coalesce((select s.smschemename from schememaster s where s.smschemeid = p.schemeid), ''),
            ''::text, coalesce((select w.workordernumber from workordermaster w where w.workorderid = p.workorderid), ''),
            coalesce(p.payeetype::text, ''), p.mobileauthentication, d.accountnumber,
-           p.tds, p.it, p.cgst, p.sgst, p.igst, p.secdep, ''::text, to_char(p.createddate, 'DD-MM-YYYY HH24:MI:SS')
+           p.tds, p.it, p.cgst, p.sgst, p.igst, p.secdep, ''::text, to_char(p.createddate, 'DD-MM-YYYY HH24:MI:SS'),
+           coalesce(c.accountnumber, p.creditaccountnumber)
     from paymentstracking p
     left join accountmaster d on d.accountid = p.debitaccountid
     left join branchmaster db on db.branchid = d.branchid

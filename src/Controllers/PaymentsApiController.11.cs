@@ -167,7 +167,7 @@ namespace LMSBankApi.Controllers
                     objPayment.MobileAuthentication = Convert.ToBoolean(rw["MOBILEAUTHENTICATION"]);
                     objPayment.CreditMappedAccountId = rw["CreditMappedAccountId"].ToString();
                     objPayment.DebitNotionalAccountNumber = en.EncryptStringAES(en.Decrypt(rw["DebitNotionalAccountNumber"].ToString()));
-                    objPayment.CreditNotionalAccountNumber = en.EncryptStringAES(en.Decrypt(rw["DebitNotionalAccountNumber"].ToString()));
+                    objPayment.CreditNotionalAccountNumber = en.EncryptStringAES(en.Decrypt(rw["CreditNotionalAccountNumber"].ToString()));
                     objPayment.TDS = Convert.ToDouble(rw["TDS"]);
                     objPayment.IT = Convert.ToDouble(rw["IT"]);
                     objPayment.CGST = Convert.ToDouble(rw["CGST"]);
