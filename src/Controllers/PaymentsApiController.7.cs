@@ -51,7 +51,7 @@ namespace LMSBankApi.Controllers
                     if (payment1.TDS > 0)
                     {
 
-                        Random rand = new Random();
+                        Random rand = rand1;
                         int idNumber;
                         idNumber = rand.Next(0, 9999);
                         tdsMatchIdID = DateTime.Now.ToString("yyyyMMddHHmmssfff") + idNumber.ToString();
@@ -382,7 +382,7 @@ namespace LMSBankApi.Controllers
                     commands.Append("<xmldata> <PaymentsTrackingId>" + Item.PaymentsTrackingId.ToString() + "</PaymentsTrackingId>" +
                         "<DebitAccountId>" + Item.DebitAccountId.ToString() + "</DebitAccountId>" +
                         "<CreditAccountId>" + Item.CreditAccountId.ToString() + "</CreditAccountId><Amount>" + Item.Amount.ToString() + "</Amount>" +
-                        "<Comments>" + Item.Comments + "</Comments><StructureId>" + Item.StructureId.ToString() + "</StructureId>" +
+                        "<Comments>" + System.Security.SecurityElement.Escape(Item.Comments) + "</Comments><StructureId>" + Item.StructureId.ToString() + "</StructureId>" +
                         "<Status>" + Item.status + "</Status><RefNumber>" + Item.refNumber + "</RefNumber>"+
                         "<BeforeBalDA>" + Item.BeforeBalDA.ToString() + "</BeforeBalDA>" +
                         "<AfterBalDA>" + Item.AfterBalDA.ToString() + "</AfterBalDA>" +
@@ -392,12 +392,12 @@ namespace LMSBankApi.Controllers
                         "<batchId>" + Item.batchId.ToString() + "</batchId>" +
                         "<userId>" + encryptDecrypt.DecryptStringAES(Item.userId) + "</userId>" +
                         "<addhoqCrditAcIFSC>" + Item.CreditIFSC + "</addhoqCrditAcIFSC>" +
-                        "<addhoqCrditAcName>" + Item.CreditACHName + "</addhoqCrditAcName>" +
+                        "<addhoqCrditAcName>" + System.Security.SecurityElement.Escape(Item.CreditACHName) + "</addhoqCrditAcName>" +
                         "<addhoqCrditAcCode>" + Item.CreditACHCode + "</addhoqCrditAcCode>" +
-                        "<addhoqCrditAcAddress>" + Item.CrdeitACHAddress + "</addhoqCrditAcAddress>" +
+                        "<addhoqCrditAcAddress>" + System.Security.SecurityElement.Escape(Item.CrdeitACHAddress) + "</addhoqCrditAcAddress>" +
                         "<addhoqCrditAcEmailID>" + Item.CreditACHEmailId + "</addhoqCrditAcEmailID>" +
                         "<approvedRejected>" + Item.ApprovedRejected.ToString() + "</approvedRejected>" +
-                        "<RejectionRemark>" + Item.RejectionRemarks + "</RejectionRemark>" +
+                        "<RejectionRemark>" + System.Security.SecurityElement.Escape(Item.RejectionRemarks) + "</RejectionRemark>" +
                         "<UpdatedBy>" + encryptDecrypt.DecryptStringAES(UserId) + "</UpdatedBy></xmldata>");
 
                     if (i % 1000 == 0 || i == payments.Count)
