@@ -256,7 +256,9 @@ namespace LMSBankApi.Tests
             string otp = Enc.Decrypt((string)UserDb.Scalar("select otp from paymentotp where paymentid = :p0 order by id desc limit 1", file));
 
             string verify = Pay + "VerifyPaymentApprovalOtp?UserId=" + E("1") + "&mobileNumber=" + E(mobile) + "&paymentFileId=" + E(file) + "&OTPVerify=1&otpNumber=";
-            Assert.Null((string)Api.Get(verify + E(otp))["ErrorMsg"]);
+            var verified = Api.Get(verify + E(otp));
+            Assert.Null((string)verified["ErrorMsg"]);
+            Assert.Null((string)verified["otp"]);
             Assert.Equal("Invalid OTP", (string)Api.Get(verify + E(otp == "111111" ? "222222" : "111111"))["ErrorMsg"]);
 
             // the single payment's OTP (outside business hours the code answers -1 and sends none)

@@ -125,6 +125,7 @@ namespace LMSBankApi.Controllers
                             + "<CreditAccountIFSC>" + item.CreditAccountIFSC + "</CreditAccountIFSC>" + "<CreditAccountHolderName>" + item.CreditAccountHolderName + "</CreditAccountHolderName>" + "<CreditAccountHolderCode>" + item.CreditAccountHolderCode + "</CreditAccountHolderCode>" + "<CreditAccountHolderAddress>" + item.CreditAccountHolderAddress + "</CreditAccountHolderAddress>" + "<CreditAccountHolderEmailId>" + item.CreditAccountHolderEmailId + "</CreditAccountHolderEmailId>" + "</Rows>");
                         rowCount++;
                     }
+                    rCount++;
                 }
                 sXml.Append("</UploadPayments>");
 
@@ -152,6 +153,7 @@ namespace LMSBankApi.Controllers
             catch (Exception ex)
             {
                 CommanCls.logerrors("PaymentsMasterApiController", "GetXmlPath", ex);
+                throw;
             }
             return sXml.ToString();
         }
@@ -343,6 +345,8 @@ namespace LMSBankApi.Controllers
                 {
                     pa.ErrorMsg = "Invalid OTP";
                 }
+                pa.otp = null;
+                pa.MOBILE_NO = null;
 
                 CommanCls.informationLog("PaymentsApiController", "VerifyPaymentApprovalOtp", "Return Msg that OTP is Valid or Invalid", "Step 3 End");
                 return Ok(pa);
