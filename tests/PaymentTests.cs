@@ -77,6 +77,7 @@ namespace LMSBankApi.Tests
             Assert.Equal("Payment Checker", (string)row["status"]);
             Assert.Equal(12.25, (double)row["Amount"]);
             Assert.Equal(Pool, Enc.DecryptStringAES((string)row["DebitAccountNumber"]));
+            Assert.Equal((string)row["CreditAccountNumber"], (string)row["CreditNotionalAccountNumber"]);
 
             var listed = Api.Post(Pay + "GetPayments", Body(acc, "get", 0));
             Assert.Equal(1, (int)listed["TotalNoOfRecords"]);

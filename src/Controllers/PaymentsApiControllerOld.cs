@@ -251,7 +251,7 @@ namespace LMSBankApi.Controllers
 
 
                     p.DebitNotionalAccountNumber = dd.EncryptStringAES(dd.Decrypt(dr["DebitNotionalAccountNumber"].ToString()));
-                    p.CreditNotionalAccountNumber = dd.EncryptStringAES(dd.Decrypt(dr["DebitNotionalAccountNumber"].ToString()));
+                    p.CreditNotionalAccountNumber = dd.EncryptStringAES(dd.Decrypt(dr["CreditNotionalAccountNumber"].ToString()));
 
 
                     p.TDS = Convert.ToDouble(dr["TDS"]);
