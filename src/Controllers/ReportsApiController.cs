@@ -498,7 +498,8 @@ namespace LMSBankApi.Controllers
             }
             catch (Exception ex)
             {
-                return Ok(false);
+                CommanCls.logerrors("ReportsApiController", "CheckUtrExists", ex);
+                throw;
             }
         }
 
@@ -1013,6 +1014,7 @@ namespace LMSBankApi.Controllers
                     using (var memoryStream = new MemoryStream())
                     {
                         await fileStream.CopyToAsync(memoryStream);
+                        fileStream.Close();
                         var fileBytes = memoryStream.ToArray();
                         result.Content = new ByteArrayContent(fileBytes);
                     }
