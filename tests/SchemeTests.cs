@@ -469,7 +469,7 @@ namespace LMSBankApi.Tests
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(Encoding.ASCII.GetBytes("%PDF-1.4\n% order\n")), "file", "order.pdf");
-            var response = Api.Send(HttpMethod.Post, Sh + "PostSchemeOfficeOrderFile", null, form);
+            var response = Api.Send(HttpMethod.Post, Sh + "PostSchemeOfficeOrderFile", Api.AdminToken, form);
             string stored = JToken.Parse(response.Content.ReadAsStringAsync().Result).ToString();
             Assert.StartsWith("order_", stored);
 
@@ -480,7 +480,7 @@ namespace LMSBankApi.Tests
 
             var fake = new MultipartFormDataContent();
             fake.Add(new ByteArrayContent(Encoding.ASCII.GetBytes("not a pdf")), "file", "order.pdf");
-            Assert.Equal("Invalid file.", JToken.Parse(Api.Send(HttpMethod.Post, Sh + "PostSchemeOfficeOrderFile", null, fake).Content.ReadAsStringAsync().Result).ToString());
+            Assert.Equal("Invalid file.", JToken.Parse(Api.Send(HttpMethod.Post, Sh + "PostSchemeOfficeOrderFile", Api.AdminToken, fake).Content.ReadAsStringAsync().Result).ToString());
 
             Assert.Equal("Invalid file.", (string)SaveHead(0, Name("Head"), "SX" + Run, 1, 2, "order.docx")["msg"]);
             string name = Name("Head Order");

@@ -353,7 +353,7 @@ namespace LMSBankApi.Tests
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(Encoding.ASCII.GetBytes("%PDF-1.4\n% utilisation\n")), "file", "order.pdf");
-            string stored = JToken.Parse(Api.Send(HttpMethod.Post, "/api/SchemeHeadApi/PostSchemeOfficeOrderFile", null, form).Content.ReadAsStringAsync().Result).ToString();
+            string stored = JToken.Parse(Api.Send(HttpMethod.Post, "/api/SchemeHeadApi/PostSchemeOfficeOrderFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
             var download = Api.Send(HttpMethod.Get, R + "DownloadSchemeFile?filename=" + Q(stored), Api.AdminToken);
             Assert.Equal(HttpStatusCode.OK, download.StatusCode);
             Assert.Equal(stored, download.Content.Headers.ContentDisposition.FileName);

@@ -174,7 +174,6 @@ namespace LMSBankApi.Controllers
             }
         }
         /*SchemeOfficeOrderFileUpload*/
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostSchemeOfficeOrderFile")]
         public string PostSchemeOfficeOrderFile()
