@@ -378,10 +378,18 @@ namespace LMSBankApi.Tests
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(Encoding.ASCII.GetBytes("a,b\n1,2\n")), "file", "bills.csv");
-            var response = Api.Send(HttpMethod.Post, Sm + "PostFile", null, form);
+            var response = Api.Send(HttpMethod.Post, Sm + "PostFile", Api.AdminToken, form);
             string name = JToken.Parse(response.Content.ReadAsStringAsync().Result).ToString();
             Assert.StartsWith("bills_", name);
             Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Root, "ImportFiles", name)));
+            var anonymous = new MultipartFormDataContent();
+            anonymous.Add(new ByteArrayContent(Encoding.ASCII.GetBytes("a,b\n")), "file", "bills.csv");
+            Assert.Equal(System.Net.HttpStatusCode.Unauthorized, Api.Send(HttpMethod.Post, Sm + "PostFile", null, anonymous).StatusCode);
+            string script = "page" + Guid.NewGuid().ToString("N");   // a page the server would run is not kept
+            var page = new MultipartFormDataContent();
+            page.Add(new ByteArrayContent(Encoding.ASCII.GetBytes("<%@ Page %>")), "file", script + ".aspx");
+            Assert.Equal(JTokenType.Null, JToken.Parse(Api.Send(HttpMethod.Post, Sm + "PostFile", Api.AdminToken, page).Content.ReadAsStringAsync().Result).Type);
+            Assert.Empty(System.IO.Directory.GetFiles(System.IO.Path.Combine(Root, "ImportFiles"), script + "*"));
         }
 
         static readonly string Root = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));

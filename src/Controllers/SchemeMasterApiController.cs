@@ -20,6 +20,13 @@ namespace LMSBankApi.Controllers
 
         private clsEncr decrypt = new clsEncr();
 
+        private static readonly HashSet<string> BlockedUploadExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ".asp", ".aspx", ".ashx", ".asmx", ".asax", ".ascx", ".asa", ".axd", ".cdx", ".cer", ".idc",
+            ".config", ".cshtml", ".vbhtml", ".master", ".svc", ".soap", ".rem", ".xamlx", ".xoml",
+            ".shtml", ".shtm", ".stm", ".php", ".cs", ".vb", ".exe", ".dll", ".bat", ".cmd", ".ps1"
+        };
+
         [HttpGet]
         [Route("GetSchemMasterList")]
         public IHttpActionResult GetSchemMasterList(string UserId)
@@ -530,7 +537,6 @@ namespace LMSBankApi.Controllers
         }
 		
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()
@@ -557,7 +563,12 @@ namespace LMSBankApi.Controllers
                     {
                         var postedFile = httpRequest[file];
                         string fName = Path.GetFileNameWithoutExtension(postedFile.FileName);
-                        string fNewName = fName + "_" + System.Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + Path.GetExtension(postedFile.FileName);
+                        string fExt = Path.GetExtension(postedFile.FileName) ?? "";
+                        if (BlockedUploadExtensions.Contains(fExt.TrimEnd(' ', '.')))
+                        {
+                            continue;
+                        }
+                        string fNewName = fName + "_" + System.Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + fExt;
                         var filePath1 = HttpContext.Current.Server.MapPath("~/ImportFiles/" + fNewName);
                         postedFile.SaveAs(filePath1);
                         filePath.Add(filePath1);
