@@ -157,7 +157,7 @@ namespace LMSBankApi.Tests
             Assert.Equal(2000.0, (double)graph.Single()["BalanceTransfer"]);
             string file = (string)Api.Get(B + "FnTTUMSweepChargesFile?UserId=" + Q("1"));
             Assert.StartsWith("SweepChargesXlsx/TTUM_SweepCharges_", file);
-            string text = Api.Send(System.Net.Http.HttpMethod.Get, B + "FnDownloadTTUMTextFile", null).Content.ReadAsStringAsync().Result;
+            string text = Api.Send(System.Net.Http.HttpMethod.Get, B + "FnDownloadTTUMTextFile", Api.AdminToken).Content.ReadAsStringAsync().Result;
             Assert.Contains("100000000001     INR     LMS     D     23.60     LMS" + (int)row["ChargeID"], text);
         }
 

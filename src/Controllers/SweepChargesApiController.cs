@@ -196,7 +196,7 @@ namespace LMSBankApi.Controllers
 
         }
 
-        [Route("FnDownloadTTUMTextFile"), HttpGet, AllowAnonymous]
+        [Route("FnDownloadTTUMTextFile"), HttpGet]
         public HttpResponseMessage FnDownloadTTUMTextFile()
         {
             string FileName = @"TTUM_SweepCharges_" + DateTime.Now.ToString("dd-MM-yyyy") + ".txt";
