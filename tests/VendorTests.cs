@@ -46,7 +46,7 @@ namespace LMSBankApi.Tests
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "file", name);
-            var response = Api.Send(HttpMethod.Post, route, null, form);
+            var response = Api.Send(HttpMethod.Post, route, Api.AdminToken, form);
             return JToken.Parse(response.Content.ReadAsStringAsync().Result).ToString();
         }
     }
@@ -167,7 +167,7 @@ namespace LMSBankApi.Tests
 
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(new byte[] { 7, 8, 9 }), "file", "order.pdf");
-            var kept = JToken.Parse(Api.Send(HttpMethod.Post, Master + "PostOfficeOrderFile", null, form).Content.ReadAsStringAsync().Result);
+            var kept = JToken.Parse(Api.Send(HttpMethod.Post, Master + "PostOfficeOrderFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result);
             Assert.Equal("order.pdf", (string)kept[0]);
             Assert.Equal(new byte[] { 7, 8, 9 }, File.ReadAllBytes((string)kept[1]));
         }

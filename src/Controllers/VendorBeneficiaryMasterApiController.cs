@@ -292,7 +292,6 @@ namespace LMSBankApi.Controllers
         #endregion
 
         #region PostFile
-        [System.Web.Http.AllowAnonymous]
         [Route("PostFile")]
         [HttpPost]
         public string PostFile()
@@ -314,6 +313,10 @@ namespace LMSBankApi.Controllers
                         HttpPostedFile postedFile = request.Files[file];
                         string name = System.IO.Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string extension = System.IO.Path.GetExtension(postedFile.FileName);
+                        if (IsBlockedExtension(extension))
+                        {
+                            continue;
+                        }
                         string new_FileName = name + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + extension;
                         string filepath = HttpContext.Current.Server.MapPath("~/ImportFiles/" + new_FileName);
                         postedFile.SaveAs(filepath);
@@ -352,7 +355,6 @@ namespace LMSBankApi.Controllers
         #endregion
 
         #region PostOfficeOrderFile
-        [System.Web.Http.AllowAnonymous]
         [Route("PostOfficeOrderFile")]
         [HttpPost]
         public List<string> PostOfficeOrderFile()
@@ -369,6 +371,10 @@ namespace LMSBankApi.Controllers
                         HttpPostedFile postedFile = request.Files[file];
                         string name = System.IO.Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string extension = System.IO.Path.GetExtension(postedFile.FileName);
+                        if (IsBlockedExtension(extension))
+                        {
+                            continue;
+                        }
                         string new_FileName = name + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + extension;
                         string filepath = HttpContext.Current.Server.MapPath("~/AffidavitFile/" + new_FileName);
                         postedFile.SaveAs(filepath);
@@ -385,6 +391,13 @@ namespace LMSBankApi.Controllers
             }
         }
         #endregion
+
+        private static bool IsBlockedExtension(string extension)
+        {
+            string[] blocked = { ".aspx", ".asp", ".ashx", ".asmx", ".axd", ".svc", ".cshtml", ".vbhtml", ".config", ".asa", ".cer", ".shtml", ".stm", ".htm", ".html", ".js", ".exe", ".dll", ".bat", ".cmd", ".ps1", ".vbs", ".php" };
+            string ext = (extension ?? string.Empty).Trim().TrimEnd('.').ToLowerInvariant();
+            return Array.IndexOf(blocked, ext) >= 0;
+        }
 
         #region fnGetAccountDetails
         [HttpGet]
