@@ -182,7 +182,7 @@ namespace LMSBankApi.Tests
             Directory.CreateDirectory(Path.Combine(root, "App_Data", "files", "officeorder"));
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("letter " + Run)), "file", "letter.pdf");
-            var posted = Api.Send(HttpMethod.Post, "/api/WorkOrderApi/PostWorkOrderFile", null, form);
+            var posted = Api.Send(HttpMethod.Post, "/api/WorkOrderApi/PostWorkOrderFile", Api.AdminToken, form);
             Assert.Equal(HttpStatusCode.OK, posted.StatusCode);
             string name = JToken.Parse(posted.Content.ReadAsStringAsync().Result).ToString();
             Assert.StartsWith("letter_", name);

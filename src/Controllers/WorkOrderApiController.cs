@@ -26,6 +26,12 @@ namespace LMSBankApi.Controllers
     {
         private OracleCommand cmd = null;
 
+        private static readonly HashSet<string> BlockedUploadExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ".aspx", ".asp", ".ashx", ".asmx", ".ascx", ".asax", ".axd", ".cshtml", ".vbhtml", ".config", ".svc",
+            ".exe", ".dll", ".bat", ".cmd", ".com", ".ps1", ".vbs", ".js", ".msi", ".scr", ".php", ".jsp", ".cgi", ".pl", ".sh", ".htm", ".html", ".hta"
+        };
+
         [HttpGet]
         [Route("GetWorkOrderData")]
         public IHttpActionResult GetWorkOrderData(string id, int WorkOrderId, string PageNo, string PageSize, string WorkOrderNumber,string SchemeName,string ULB,string Status ,DateTime? CreatedDate, string CreatedBy ,string RequestType ,string sortOrder,string flag)
@@ -377,7 +383,6 @@ namespace LMSBankApi.Controllers
             }
         }
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostWorkOrderFile")]
         public string PostWorkOrderFile()
@@ -397,6 +402,10 @@ namespace LMSBankApi.Controllers
                         string orginalfilename = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         OriginalCopy = postedFile.FileName;
                         string extension = Path.GetExtension(postedFile.FileName);
+                        if (BlockedUploadExtensions.Contains(extension.Trim()))
+                        {
+                            throw new HttpResponseException(HttpStatusCode.BadRequest);
+                        }
                         FinalName = orginalfilename + "_" + Guid.NewGuid().ToString() + "_" + System.DateTime.Now.ToString("dd-MM-yyyy") + extension;
                         path = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["WorkOrderOfficeLetter"], FinalName);
                         postedFile.SaveAs(path);
