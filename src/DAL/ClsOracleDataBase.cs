@@ -557,6 +557,8 @@ namespace  LMSBankApi.DAL
                     }
                     string colName = output.ToString();
                     string colPara = output1.ToString();
+                    objData.isError = 0;
+                    objData.message = "";
 
 
                     try
@@ -576,11 +578,8 @@ namespace  LMSBankApi.DAL
                                 int size = 0;
                                 foreach (DataColumn column in dt.Columns)
                                 {
-                                    if (!row[column].ToString().Contains("Column"))
-                                    {
-                                        paraArr[size][i] = row[column].ToString();
-                                        size++;
-                                    }
+                                    paraArr[size][i] = row[column].ToString();
+                                    size++;
                                 }
                                 i++;
                             }
@@ -769,8 +768,6 @@ namespace  LMSBankApi.DAL
                         objData.isError = 1;
                         objData.message = e.Message;
                     }
-                    objData.isError = 0;
-                    objData.message = "";
                 }
             }
             catch (Exception kn)
@@ -885,7 +882,7 @@ namespace  LMSBankApi.DAL
                     }
                     else
                     {
-                        strOutput = (string)strReturn;
+                        strOutput = (strReturn == null || strReturn == DBNull.Value) ? null : Convert.ToString(strReturn);
                     }
                     return strOutput;
                 }
