@@ -82,7 +82,7 @@ namespace LMSBankApi.Models
                         string userMasterJson = "";
                         try
                         {
-                            userMasterJson = JsonConvert.SerializeObject(user);
+                            userMasterJson = JsonConvert.SerializeObject(new { user.userName, user.userLocked, user.invalidLogin });
                         }
                         catch (Exception ex)
                         {
