@@ -50,22 +50,22 @@ namespace LMSBankApi.Models
 
                     bool UserEXIST = Convert.ToBoolean(dt.Rows[0]["UserExist"]);
 
-                    userMaster.passWord = EC.Decrypt(dt.Rows[0]["Password"].ToString());
+                    string storedPass = EC.Decrypt(dt.Rows[0]["Password"].ToString());
                     userMaster.suspended = Convert.ToInt32(dt.Rows[0]["suspended"]);
                     userMaster.reviewstatus = Convert.ToInt32(dt.Rows[0]["reviewstatus"]);
 
-                    if (UserEXIST && (userMaster.passWord == pass || isads) && !isSSO)
+                    if (UserEXIST && (storedPass == pass || isads) && !isSSO)
                     {
                         DataTable dt1 = LockUser(Convert.ToInt32(dt.Rows[0]["userid"]), 1);
                         userMaster.userLocked = Convert.ToInt32(dt1.Rows[0]["userLocked"].ToString() == "" ? "0" : dt1.Rows[0]["userLocked"].ToString());
                         return userMaster;
                     }
 
-                    if (UserEXIST && (userMaster.passWord == pass || isads) && isSSO)
+                    if (UserEXIST && (storedPass == pass || isads) && isSSO)
                     {
                         return userMaster;
                     }
-                    else if (UserEXIST && userMaster.passWord != pass && !isads)
+                    else if (UserEXIST && storedPass != pass && !isads)
                     {
                         UnSuccessAtmOrclBAL UA = new UnSuccessAtmOrclBAL();
                         if (!isSSO)
