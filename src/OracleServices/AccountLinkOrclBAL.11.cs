@@ -285,10 +285,9 @@ namespace LMSBankApi.OracleServices
                     catch (Exception ex)
                     {
                         // After a rollback, the tracking records for every row in the result set
-                        // are deleted. Execution then continues into the second transaction.
+                        // are deleted. The method then returns without running the second transaction.
                         oraTran.Rollback();
-                        // This message is overwritten by one of the four summary assignments
-                        // below, because the method continues past this catch block.
+                        // This message is returned directly, so no summary assignment below replaces it.
                         result = "Last transaction was rolledback due to some technical issues, please try again";
                         CommanCls.logerrors("AccountLinkOrclBAL", "SweepOnAccounts", ex);
                         WriteToSweepExecutionLog("ReverseSweepOnAccounts", ex.Message, _isSweepLogEnabled);
@@ -296,6 +295,8 @@ namespace LMSBankApi.OracleServices
                         {
                             DeleteSweepTrackingRecords(gettable);
                         }
+                        conn.Close();
+                        return result;
                     }
                     // Queuing runs in its own transaction, so tracking rows already committed
                     // above are not rolled back if queuing fails. A failure here falls to the
