@@ -209,8 +209,8 @@ namespace LMSBankApi.OracleServices
                 List<SweepManagement> lstValidSweeps = SweepOnAccounts.Where(i => i.ParentId >= 0).ToList();
                 int recordCount = 0;
                 // First transaction: writes tracking rows for every sweep, both failed and valid.
-                // Any exception rolls back and deletes the tracking records, but execution still
-                // continues to the queue step.
+                // Any exception rolls back and deletes the tracking records, and the method
+                // returns without reaching the queue step.
                 trn = conn.BeginTransaction();
                 WriteToSweepExecutionLog("SweepOnAccounts", "SQL Transaciton Begin", IsSweepLogEnabled);
                 try
@@ -288,10 +288,10 @@ namespace LMSBankApi.OracleServices
                         double targetAccountBalance = isNormalSweep ? sourceBalance : targetBalance;
 
                         // Sol, email, mobile, code and address are chosen by direction. Note that
-                        // sourceSol takes the child value in a normal sweep, unlike the other
+                        // sourceSol takes the parent value in a normal sweep, like the other
                         // source fields.
-                        string sourceSol = isNormalSweep ? item.childsolid : item.parentsolid;
-                        string targetSol = isNormalSweep ? item.parentsolid : item.childsolid;
+                        string sourceSol = isNormalSweep ? item.parentsolid : item.childsolid;
+                        string targetSol = isNormalSweep ? item.childsolid : item.parentsolid;
                         string sourceEmailId = isNormalSweep ? item.parentEMAILID : item.childEMAILID;
                         string sourceMobileNumber = isNormalSweep ? item.parentMOBILENUMBER : item.childMOBILENUMBER;
                         string sourceAccountCode = isNormalSweep ? item.parentACCOUNTCODE : item.childACCOUNTCODE;
@@ -371,7 +371,7 @@ namespace LMSBankApi.OracleServices
                                             sourceIsNonMasterAcIFCE1, targetIsNonMasterAcIFSCE1, sourceIsNonMasterAccName1,
                                             targetIsNonMasterAccName1, sourceSol, targetSol, sourceEmailId, sourceMobileNumber,
                                             sourceAccountCode, sourceAddress, targetEmailId, targetMobileNumber, targetAccountCode, targetAddress,
-                                            item.CurrentBalance, sourceIsaccountNotionalPool1, targetIsaccountNotionalPool1);
+                                            sourceAccountBalance, sourceIsaccountNotionalPool1, targetIsaccountNotionalPool1);
                             // Applies the move to the in-memory balances so later rows sharing an
                             // account see the reduced or increased figure. This is why row order
                             // in the result matters.
@@ -410,6 +410,8 @@ namespace LMSBankApi.OracleServices
                         //deleting inserted queue if any exception happened.
                         DeleteSweepTrackingRecords(dt);
                     }
+                    conn.Close();
+                    return message;
                 }
 
                 // Second, separate transaction: queues core banking postings. Its failure does not
@@ -488,6 +490,7 @@ namespace LMSBankApi.OracleServices
                         else
                         {
                             transaction.SWEEPMESSAGE = 24;
+                            isSweepExecuted = true;
                             transaction.POSTING_STATUS = "F";
                             transaction.TRANSACTIONSTATUS = "F";
                         }
