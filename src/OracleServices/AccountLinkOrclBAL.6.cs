@@ -29,11 +29,11 @@ namespace LMSBankApi.OracleServices
                 // children, one per sweep record.
                 stringData.Append("<rows>");
                 foreach (var rows in lstFinacleSweep){
-                    // Values are appended as their plain text form without escaping, and the
-                    // element names must match what the stored procedure reads.
+                    // The sweep message is XML-escaped, other values are appended as their plain
+                    // text form, and the element names must match what the stored procedure reads.
                     stringData.Append("<xmldata> <transactionId>" + rows.TransactionId + "</transactionId>" +
                                                 "<batchId>" + rows.batchId + "</batchId>" +
-                                                "<SWEEPMESSAGE>" + rows.SWEEPMESSAGE + "</SWEEPMESSAGE>" +
+                                                "<SWEEPMESSAGE>" + System.Security.SecurityElement.Escape(Convert.ToString(rows.SWEEPMESSAGE)) + "</SWEEPMESSAGE>" +
                                                 "<POSTING_STATUS>" + rows.POSTING_STATUS + "</POSTING_STATUS>" +
                                                 "<TRANSACTIONSTATUS>" + rows.TRANSACTIONSTATUS + "</TRANSACTIONSTATUS>" +
                                                 "<BALANCETRANSFER>" + rows.txnAmount + "</BALANCETRANSFER>" +
