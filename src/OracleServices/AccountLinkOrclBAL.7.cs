@@ -5,6 +5,7 @@ using System.Data;
 using System.Linq;
 using System.Net.Http;
 using System.Net.NetworkInformation;
+using System.Security;
 using System.Security.Cryptography;
 using System.Text;
 using System.Web.Http;
@@ -18,7 +19,7 @@ namespace LMSBankApi.OracleServices
     {
         /// <summary>
         /// Appends one sweep result as an xmldata element to the shared batch; sb is passed by ref
-        /// because it is replaced after each flush. Values are concatenated without escaping.
+        /// because it is replaced after each flush. The error message and reject description are escaped; other values are concatenated as is.
         /// </summary>
         private void UpdateSweepTrackingBulk(ref StringBuilder sb, ref int cnt, int listCount, string TransactionId, string debitAccId,
            string creditAccId, string sweepMethod, string isNegative, string StructureType, string errorMessage, string lmsFromAcAfterBalance,
@@ -28,9 +29,9 @@ namespace LMSBankApi.OracleServices
             // StructureType is shortened to n, r, ft or i; any other value is written as an empty
             // element.
             sb.Append("<xmldata> <transactionId>" + TransactionId + "</transactionId><debitAccId>" + debitAccId + "</debitAccId><creditAccId>" + creditAccId + "</creditAccId>" +
-                "<sweepMethod>" + sweepMethod + "</sweepMethod><isNegative>" + isNegative + "</isNegative><structureType>" + (StructureType == "NEFT" ? "n" : StructureType == "RTGS" ? "r" : StructureType == "Fund Transfer" ? "ft" : StructureType == "IMPS" ? "i" : "") + "</structureType><errorMessage>" + errorMessage + "</errorMessage>" +
+                "<sweepMethod>" + sweepMethod + "</sweepMethod><isNegative>" + isNegative + "</isNegative><structureType>" + (StructureType == "NEFT" ? "n" : StructureType == "RTGS" ? "r" : StructureType == "Fund Transfer" ? "ft" : StructureType == "IMPS" ? "i" : "") + "</structureType><errorMessage>" + SecurityElement.Escape(errorMessage) + "</errorMessage>" +
                 "<transctionStatus>" + transctionStatus + "</transctionStatus><postingStatus>" + postingStatus + "</postingStatus>" +
-                "<rejectResonDesc>" + rejectResonDesc + "</rejectResonDesc><rejectResonCode>" + rejectResonCode + "</rejectResonCode><stanId>" + stanId + "</stanId>" +
+                "<rejectResonDesc>" + SecurityElement.Escape(rejectResonDesc) + "</rejectResonDesc><rejectResonCode>" + rejectResonCode + "</rejectResonCode><stanId>" + stanId + "</stanId>" +
                 "<finFromAcAfterBalance>" + finFromAcAfterBalance + "</finFromAcAfterBalance><finToAcAfterBalance>" + finToAcAfterBalance + "</finToAcAfterBalance>" +
                 "<lmsFromAcAfterBalance>" + lmsFromAcAfterBalance + "</lmsFromAcAfterBalance><lmsToAcAfterBalance>" + lmsToAcAfterBalance + "</lmsToAcAfterBalance>" +
                 "<refNo>" + refNo + "</refNo></xmldata>");
