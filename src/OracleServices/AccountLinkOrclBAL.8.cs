@@ -135,21 +135,20 @@ namespace LMSBankApi.OracleServices
             fieldParams.txnAmount = SweepAmount;
             fieldParams.transParticular = "CLMS" + TransactionId.ToString();
             fieldParams.tranRemarks = "From CLMS";
-            // The IFSC codes, account names, remitter and beneficiary fields below check only
-            // IsAccountNotionalPool, not the parent flag. With only the parent flag set,
-            // debitAcctNo and creditAcctNo hold mapped numbers while these fields keep the real
-            // From/To values, so the two sets can refer to different accounts.
-            fieldParams.debitIfsc = IsAccountNotionalPool ? debitMappedIFSCCode : FromAcIFSCCode;
-            fieldParams.creditIfsc = IsAccountNotionalPool ? creditMappedIFSCCode : ToAcIFSCCode;
-            fieldParams.debitAccName = IsAccountNotionalPool ? debitMappedAcccountName : FromAccountName;
-            fieldParams.creditAccName = IsAccountNotionalPool ? creditMappedAcccountName : ToAcccountName;
+            // The IFSC codes, account names, remitter and beneficiary fields below check either
+            // pool flag, the same as debitAcctNo and creditAcctNo, so all of them refer to the
+            // same accounts.
+            fieldParams.debitIfsc = (IsAccountNotionalPool || IsParentAccountNotionalPool) ? debitMappedIFSCCode : FromAcIFSCCode;
+            fieldParams.creditIfsc = (IsAccountNotionalPool || IsParentAccountNotionalPool) ? creditMappedIFSCCode : ToAcIFSCCode;
+            fieldParams.debitAccName = (IsAccountNotionalPool || IsParentAccountNotionalPool) ? debitMappedAcccountName : FromAccountName;
+            fieldParams.creditAccName = (IsAccountNotionalPool || IsParentAccountNotionalPool) ? creditMappedAcccountName : ToAcccountName;
             fieldParams.StructureType = StructureType;
             fieldParams.remitterMobileNo = mobileNo;
-            fieldParams.remitterAccNo = IsAccountNotionalPool ? debitMappedAccountNumber : FromAccountNumber;
-            fieldParams.remitterCustomerName = IsAccountNotionalPool ? debitMappedAcccountName : FromAccountName;
+            fieldParams.remitterAccNo = (IsAccountNotionalPool || IsParentAccountNotionalPool) ? debitMappedAccountNumber : FromAccountNumber;
+            fieldParams.remitterCustomerName = (IsAccountNotionalPool || IsParentAccountNotionalPool) ? debitMappedAcccountName : FromAccountName;
             fieldParams.tranRefNo = refNo;
-            fieldParams.beneficiaryIFSC = IsAccountNotionalPool ? creditMappedIFSCCode : ToAcIFSCCode;
-            fieldParams.beneficiaryAccNo = IsAccountNotionalPool ? creditMappedAccountNumber : ToAccountNumber;
+            fieldParams.beneficiaryIFSC = (IsAccountNotionalPool || IsParentAccountNotionalPool) ? creditMappedIFSCCode : ToAcIFSCCode;
+            fieldParams.beneficiaryAccNo = (IsAccountNotionalPool || IsParentAccountNotionalPool) ? creditMappedAccountNumber : ToAccountNumber;
             fieldParams.amount = SweepAmount;
             fieldParams.remark = "IMPSP2A";
 
