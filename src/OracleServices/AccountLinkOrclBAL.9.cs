@@ -184,7 +184,7 @@ namespace LMSBankApi.OracleServices
             cmd.Connection = sqlConnection;
             cmd.Parameters.Add("p_TransactionId", OracleDbType.Int32).Value = TransactionId;
             cmd.Parameters.Add("p_IntrestType", OracleDbType.Varchar2).Value = intrestType;
-            cmd.Parameters.Add("p_IntrestRate", OracleDbType.Int32).Value = _IntrestRate;
+            cmd.Parameters.Add("p_IntrestRate", OracleDbType.Double).Value = _IntrestRate;
             ClsOracleDataBase.GetDataSetTransaction("AddAccountSweepIntrest", cmd);
         }
 
