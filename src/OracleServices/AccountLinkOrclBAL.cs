@@ -321,7 +321,7 @@ namespace LMSBankApi.OracleServices
                                                          AccountNumber = dr["AccountNumber"].ToString(),
                                                          CurrentBalance = Convert.ToDouble(dr["CurrentBalance"].ToString()),
                                                          LimitAmt = dr["Limit"].ToString() != "" ? Convert.ToDouble(dr["Limit"].ToString()) : Convert.ToDouble(50000000),
-                                                         UtilizedAmt = dr["Utilized"].ToString() != "" && dr["Utilized"].ToString() != "0" ? Convert.ToDouble(dr["Utilized"]) : Convert.ToDouble(rnd.Next(111111, 15000000)),
+                                                         UtilizedAmt = dr["Utilized"].ToString() != "" ? Convert.ToDouble(dr["Utilized"]) : 0,
                                                          Accountstatus = Convert.ToInt32(dr["accountstatus"].ToString()),
                                                          IsNotionalPoolAccount = Convert.ToBoolean(Convert.ToInt32(dr["ISNOTIONALPOOLACCOUNT"].ToString())),
                                                          ACCOUNTNAME = dr["ACCOUNTNAME"].ToString(),
