@@ -223,17 +223,22 @@ namespace LMSBankApi.OracleServices
 
                                 // This runs after the stored procedure so that audit rows written
                                 // for this payee by the save are present. Rows whose old and new
-                                // values both fail the isEncrypted check are encrypted here, in
-                                // place.
+                                // values are each empty or fail the isEncrypted check are
+                                // encrypted here, in place.
                                 string getAdminAudit = "Select ADMINPAYEEAUDITID, OLDVALUE , NEWVALUE from ADMINPAYEEAUDITHISTORY Where ADMINPAYEEID =  " + payee.AdminPayeeId.ToString();
                                 DataTable dtAudit = ClsOracleDataBase.GetDataTable(getAdminAudit);
                                 foreach (DataRow dr in dtAudit.Rows) {
-                                    // A row is rewritten only when both columns look unencrypted.
+                                    // A row is rewritten only when both columns look unencrypted;
+                                    // an empty column counts as unencrypted and stays empty.
                                     // A row with one encrypted column and one plain column is left
                                     // as it is, which prevents encrypting a value twice.
-                                    if (!isEncrypted(dr["OLDVALUE"].ToString()) && !isEncrypted(dr["NEWVALUE"].ToString()))
+                                    string oldValue = dr["OLDVALUE"].ToString();
+                                    string newValue = dr["NEWVALUE"].ToString();
+                                    bool oldPlain = oldValue == "" || !isEncrypted(oldValue);
+                                    bool newPlain = newValue == "" || !isEncrypted(newValue);
+                                    if (oldPlain && newPlain && (oldValue != "" || newValue != ""))
                                     {
-                                        string updateAdminQuery = "Update ADMINPAYEEAUDITHISTORY SET  OLDVALUE = '" + encrypt.Encrypt(dr["OLDVALUE"].ToString()) + "', NEWVALUE ='" + encrypt.Encrypt(dr["NEWVALUE"].ToString()) + "' Where ADMINPAYEEAuditID = '" + dr["ADMINPAYEEAuditID"].ToString() + "'";
+                                        string updateAdminQuery = "Update ADMINPAYEEAUDITHISTORY SET  OLDVALUE = '" + (oldValue == "" ? "" : encrypt.Encrypt(oldValue)) + "', NEWVALUE ='" + (newValue == "" ? "" : encrypt.Encrypt(newValue)) + "' Where ADMINPAYEEAuditID = '" + dr["ADMINPAYEEAuditID"].ToString() + "'";
                                         ClsOracleDataBase.ExecuteNonQuery(updateAdminQuery);
                                         updateAdminQuery = "";
                                     }
@@ -826,9 +831,9 @@ namespace LMSBankApi.OracleServices
                 CommanCls.informationLog("AdminExpensesPayeeOrclBAL", "VerifyIFSCCode", " Verify IFSC Code", "Step 2");
                 bool keyValue; 
                 var sdResult = new ValidateIfscResponse(); 
-                // A missing setting counts as true, so without an explicit "false" every IFSC code
-                // is accepted and the branch lookup is skipped.
-                bool isDevMode = Convert.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["isDevMode"] ?? "true");
+                // A missing setting counts as false, so only an explicit "true" accepts every IFSC
+                // code and skips the branch lookup.
+                bool isDevMode = Convert.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["isDevMode"] ?? "false");
                 if (isDevMode)
                 {
                     keyValue = true; // 🔥 Force success in DEV/UAT mode
