@@ -52,7 +52,7 @@ namespace LMSBankApi.OracleServices
                     objBODEODConfig.EOD = Convert.ToString(dt.Rows[0]["EOD"] ?? "00:00");
                     objBODEODConfig.Status = Convert.ToInt32(dt.Rows[0]["status"]);
                     objBODEODConfig.ReviewStatus = Convert.ToInt32(dt.Rows[0]["ReviewStatus"]);
-                    objBODEODConfig.firstname = dt.Rows[0]["firstname"].ToString() == "" ? "Admin" : dt.Rows[0]["CreatedBy"].ToString();
+                    objBODEODConfig.firstname = dt.Rows[0]["firstname"].ToString() == "" ? "Admin" : dt.Rows[0]["firstname"].ToString();
                     objBODEODConfig.CreatedDate = Convert.ToString(dt.Rows[0]["CreatedDate"] ?? "");
                     // The updater's name is stored encrypted and is decrypted before it reaches
                     // the caller.
@@ -93,7 +93,7 @@ namespace LMSBankApi.OracleServices
                     objBODEODConfig.BODEODID = Convert.ToInt32(dt.Rows[0]["BODEODID"]);
                     objBODEODConfig.Status = Convert.ToInt32(dt.Rows[0]["status"]);
                     objBODEODConfig.ReviewStatus = Convert.ToInt32(dt.Rows[0]["ReviewStatus"]);
-                    objBODEODConfig.firstname = dt.Rows[0]["firstname"].ToString() == "" ? "Admin" : dt.Rows[0]["CreatedBy"].ToString();
+                    objBODEODConfig.firstname = dt.Rows[0]["firstname"].ToString() == "" ? "Admin" : dt.Rows[0]["firstname"].ToString();
                     objBODEODConfig.CreatedDate = Convert.ToString(dt.Rows[0]["CreatedDate"] ?? "");
                     objBODEODConfig.CreatedBy = dt.Rows[0]["CreatedBy"] != DBNull.Value ? Convert.ToInt32(dt.Rows[0]["CreatedBy"] ?? "") : 0;
                     objBODEODConfig.UpdatedBy = dt.Rows[0]["UpdatedBy"] != DBNull.Value ? Convert.ToInt32(dt.Rows[0]["UpdatedBy"] ?? "") : 0;
