@@ -416,7 +416,7 @@ namespace LMSBankApi.OracleServices
             }
             catch (Exception ex)
             {
-                CommanCls.logerrors("BeneficiaryMasterApiOrclBAL", "SaveBeneficiaryMasterDetails", ex); return objuser;
+                CommanCls.logerrors("BeneficiaryMasterApiOrclBAL", "SaveBeneficiaryMasterDetails", ex); throw;
             }
         }
 
@@ -749,6 +749,7 @@ namespace LMSBankApi.OracleServices
                 foreach (UploadBeneficiaryMaster item in Benef)
                 {
                     bool isCheck = false;
+                    int parsedStateCode;
                     item.CustomerName = WebUtility.HtmlEncode(item.CustomerName);
                     item.BeneficiaryTitle = WebUtility.HtmlEncode(item.BeneficiaryTitle);
                     item.BeneficiaryName = WebUtility.HtmlEncode(item.BeneficiaryName);
@@ -769,7 +770,7 @@ namespace LMSBankApi.OracleServices
                     {
                         stateList = GetStateCodeList();
                     }
-                    if (!string.IsNullOrEmpty(item.DistrictLGDCode))
+                    if (!string.IsNullOrEmpty(item.DistrictLGDCode) && int.TryParse(item.StateLGDCode, out parsedStateCode))
                     {
                         districtList = GetDistrictCodeList(item.StateLGDCode);
                     }
@@ -912,7 +913,7 @@ namespace LMSBankApi.OracleServices
                         returnResult.Append(rowIndex.ToString() + " State code should be less than 3 Character. \r\n");
                         isCheck = true;
                     }
-                    else if (stateList.Where(i => i.statelgdcode == Convert.ToInt32(item.StateLGDCode)).Count() == 0)
+                    else if (!int.TryParse(item.StateLGDCode, out parsedStateCode) || stateList.Where(i => i.statelgdcode == parsedStateCode).Count() == 0)
                     {
                         returnResult.Append(rowIndex.ToString() + " State code is Invalid. \r\n");
                         isCheck = true;
