@@ -266,7 +266,7 @@ namespace LMSBankApi.OracleServices
                         // SingleOrDefault throws if the balance list holds the same FORACID twice.
                         // It yields the default when the debit account had no balance fetched
                         // above.
-                        expandoObj.CurrentBalance = finacleAccBalanceDetails.Where(x => x.FORACID == item.FromAccountNumber).Select(x => x.clrBalAmt).SingleOrDefault();
+                        expandoObj.CurrentBalance = finacleAccBalanceDetails.Where(x => x.FORACID == (item.IsChildToParent == 1 ? item.ToAccountNumber : item.FromAccountNumber)).Select(x => x.clrBalAmt).SingleOrDefault();
                         lstFundTransferDetails2.Add(expandoObj);
                     }
                     // When every row failed there are no transfers, and the queue, balance refresh
@@ -314,10 +314,10 @@ namespace LMSBankApi.OracleServices
                             obj.moduleName = "Scheme Master";
                             obj.DebitIsNotionalPoolAccount = Convert.ToString(Convert.ToInt32(item.DebitIsNotionalPoolAccount));
                             obj.CreditIsNotionalPoolAccount = Convert.ToString(Convert.ToInt32(item.CreditIsNotionalPoolAccount));
-                            // These hold the resolved real account numbers, which overwrite the
-                            // notional numbers set in the expando for the queue entry.
-                            obj.DebitNotionalAccountNumber = item.debitAcctNo;
-                            obj.CreditNotionalAccountNumber = item.creditAcctNo;
+                            // These hold the notional numbers set in the expando, or the resolved
+                            // account numbers when that side is not notional.
+                            obj.DebitNotionalAccountNumber = ((IDictionary<string, object>)item).ContainsKey("DebitNotionalAccountNumber") ? item.DebitNotionalAccountNumber : item.debitAcctNo;
+                            obj.CreditNotionalAccountNumber = ((IDictionary<string, object>)item).ContainsKey("CreditNotionalAccountNumber") ? item.CreditNotionalAccountNumber : item.creditAcctNo;
                             obj.DebitAccountCurrentBalance = item.CurrentBalance;
                             // RTGS transfers are queued only when the amount is strictly above
                             // 200000. For example, an RTGS transfer of 150000 or of exactly 200000
@@ -376,18 +376,18 @@ namespace LMSBankApi.OracleServices
                         }
                     }
                 }
-                return lstBizRuleExecutionReports[0];
+                return lstBizRuleExecutionReports.Count > 0 ? lstBizRuleExecutionReports[0] : ruleout;
             }
             catch (Exception ex)
             {
-                // The error is recorded through ErrorFun, and the first report row is still
-                // returned, as on success.
+                // The error is recorded through ErrorFun, and the first report row, if any, is
+                // still returned, as on success.
                 if (ex.Message != "")
                 {
                     CommanCls objErr = new CommanCls();
                     result = objErr.ErrorFun();
                 }
-                return lstBizRuleExecutionReports[0];
+                return lstBizRuleExecutionReports.Count > 0 ? lstBizRuleExecutionReports[0] : ruleout;
             }
 
         }
