@@ -17,8 +17,8 @@ namespace LMSBankApi.OracleServices
         #region Finacle Entry
         /// <summary>
         /// Builds one rows document with a BizRuleFinResult element per NEFT item, in list order.
-        /// Values are concatenated without escaping, so any field with an angle bracket or
-        /// ampersand yields text that is not well-formed XML. An empty list gives
+        /// The particular and remarks are XML-escaped; other values are concatenated as they
+        /// are. An empty list gives
         /// "&lt;rows&gt;&lt;/rows&gt;".
         /// </summary>
         public string GetFinacleResultXmlPathNEFT(List<NeftDetails> neftList)
@@ -35,8 +35,8 @@ namespace LMSBankApi.OracleServices
                 // follows the server's culture settings.
                 neft_detail.Append("<txnAmount>" + item.txnAmount.ToString() + "</txnAmount>");
                 neft_detail.Append("<refNo>" + item.refNo + "</refNo>");
-                neft_detail.Append("<transParticular>" + item.transParticular + "</transParticular>");
-                neft_detail.Append("<tranRemarks>" + item.tranRemarks + "</tranRemarks>");
+                neft_detail.Append("<transParticular>" + System.Security.SecurityElement.Escape(item.transParticular) + "</transParticular>");
+                neft_detail.Append("<tranRemarks>" + System.Security.SecurityElement.Escape(item.tranRemarks) + "</tranRemarks>");
                 // The element named creditStatus holds neftMsg_Posting; the item's creditStatus
                 // goes into posting_status below.
                 neft_detail.Append("<creditStatus>" + item.neftMsg_Posting + "</creditStatus>");
