@@ -253,10 +253,10 @@ namespace LMSBankApi.OracleServices
                 {
                     CommanCls objCls = new CommanCls();
                     exptionError = objCls.ErrorFun();
-
+                    objRule.ErrorMsg = exptionError;
                 }
-                // On failure the input object comes back unchanged. RuleId keeps whatever the
-                // caller sent, and the error text is not attached.
+                // On failure the input object comes back with ErrorMsg set. RuleId keeps whatever
+                // the caller sent.
                 return objRule;
             }
         }
