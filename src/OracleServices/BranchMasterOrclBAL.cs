@@ -123,8 +123,8 @@ namespace LMSBankApi.OracleServices
 
         /// <summary>
         /// Takes a plain integer id, not an encrypted one, and returns an empty model when no row
-        /// matches. It calls the same procedure as the list method but binds only the id and one
-        /// cursor.
+        /// matches. It calls the same procedure as the list method, binding the id and leaving
+        /// every other filter unset.
         /// </summary>
         public BranchModel GetBranchDataById(int BranchId)
         {
@@ -134,8 +134,22 @@ namespace LMSBankApi.OracleServices
             {
                 cmd = new OracleCommand();
                 cmd.Parameters.Add("v_branchId", OracleDbType.Int32).Value = BranchId;
+                cmd.Parameters.Add("v_pageNo", OracleDbType.Int32).Value = null;
+                cmd.Parameters.Add("v_pageSize", OracleDbType.Int32).Value = null;
+                cmd.Parameters.Add("v_BankName", OracleDbType.Varchar2).Value = null;
+                cmd.Parameters.Add("v_BranchName", OracleDbType.Varchar2).Value = null;
+                cmd.Parameters.Add("v_BranchCode", OracleDbType.Varchar2).Value = null;
+                cmd.Parameters.Add("v_IFSCCode", OracleDbType.Varchar2).Value = null;
+                cmd.Parameters.Add("v_CreatedBy", OracleDbType.Varchar2).Value = null;
+                cmd.Parameters.Add("v_CreatedDate", OracleDbType.Date).Value = null;
+                cmd.Parameters.Add("v_RequestType", OracleDbType.Int32).Value = null;
+                cmd.Parameters.Add("v_Status", OracleDbType.Int32).Value = null;
+                cmd.Parameters.Add("v_CorespondentBank", OracleDbType.Varchar2).Value = null;
+                cmd.Parameters.Add("v_sortOrder", OracleDbType.Varchar2).Value = null;
+                cmd.Parameters.Add("v_userId", OracleDbType.Int32).Value = null;
                 cmd.Parameters.Add("v_cursor", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
-                dataTable = ClsOracleDataBase.GetDataTable("GetBranchMaster", cmd, "branchMaster");
+                cmd.Parameters.Add("v_cursor1", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
+                dataTable = ClsOracleDataBase.GetDataSet("GetBranchMaster", cmd).Tables[0];
                 if (dataTable.Rows.Count > 0)
                 {
                     branchModel.BranchId = dataTable.Rows[0]["BranchId"].ToString() == "" ? "" : decrypt.EncryptStringAES(dataTable.Rows[0]["BranchId"].ToString());
@@ -494,8 +508,8 @@ namespace LMSBankApi.OracleServices
         }
 
         /// <summary>
-        /// Only the branch id and user id are encrypted here; the other filters are bound exactly
-        /// as received, empty strings included.
+        /// Only the branch id and user id are encrypted here; the other filters are bound as
+        /// received, except that empty request type, status and date are bound as null.
         /// </summary>
         public List<BranchModel> GetBranchMasterExport(string BranchId, string BankName, string BranchName, string BranchCode, string BICCode, string Correspondent, string CreatedDate, string CreatedName, string RequestType, string BranchNewStatus, string sortOrder, string UserId)
         {
@@ -516,9 +530,9 @@ namespace LMSBankApi.OracleServices
                 cmd.Parameters.Add("v_CreatedBy", OracleDbType.Varchar2).Value = CreatedName;
                 // CreatedDate is a string bound to a DATE parameter, so its format must be one the
                 // provider can convert.
-                cmd.Parameters.Add("v_CreatedDate", OracleDbType.Date).Value = CreatedDate;
-                cmd.Parameters.Add("v_RequestType", OracleDbType.Int32).Value = RequestType;
-                cmd.Parameters.Add("v_Status", OracleDbType.Int32).Value = BranchNewStatus;
+                cmd.Parameters.Add("v_CreatedDate", OracleDbType.Date).Value = CreatedDate == "" ? null : CreatedDate;
+                cmd.Parameters.Add("v_RequestType", OracleDbType.Int32).Value = RequestType == "" ? null : RequestType;
+                cmd.Parameters.Add("v_Status", OracleDbType.Int32).Value = BranchNewStatus == "" ? null : BranchNewStatus;
                 cmd.Parameters.Add("v_CorespondentBank", OracleDbType.Varchar2).Value = Correspondent;
                 cmd.Parameters.Add("v_sortOrder", OracleDbType.Varchar2).Value = sortOrder;
                 cmd.Parameters.Add("v_userId", OracleDbType.Int32).Value = UserId == "" ? 0 : Convert.ToInt32(UserId);
