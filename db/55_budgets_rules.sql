@@ -293,18 +293,6 @@ begin
     open v_cursor1 for select count(*) as "count" from lms55_budgetlist;
 end $$;
 
-create or replace function getbudgetmaster(v_id int, v_pageno int, v_pagesize int, v_financialyear text,
-    v_allocatedamt text, v_tax text, v_afterdeduction text, v_createdby text, v_createddate timestamp,
-    v_requesttype int, v_status int, v_amtrecieved text, v_sortorder text,
-    v_cursor inout refcursor, v_cursor1 inout refcursor)
-language plpgsql as $$
-begin
-    select g.v_cursor, g.v_cursor1 into v_cursor, v_cursor1
-      from getbudgetmaster(coalesce(v_id, 0), v_pageno, v_pagesize, v_financialyear, v_allocatedamt, v_tax,
-                           v_afterdeduction, v_createdby, v_createddate, v_requesttype, v_status, v_amtrecieved,
-                           v_sortorder, null::int, v_cursor, v_cursor1) g;
-end $$;
-
 create or replace function geteditedbudgetmasterbyid(v_id int, v_cursor inout refcursor)
 language plpgsql as $$
 begin

@@ -153,7 +153,7 @@ namespace LMSBankApi.OracleServices
                 CommanCls.informationLog("BudgetMasterOrclBAL", "GetBudgetDataById", "Function Start", "Step 2");
 
                 cmd = new OracleCommand();
-                // The id arrives encrypted. Unlike GetBudgetData, there is no v_userId argument
+                // The id arrives encrypted. Unlike GetBudgetData, v_userId is sent as null
                 // here.
                 Id = clsEncr.DecryptStringAES(Id);
                 cmd.Parameters.Add("v_Id", OracleDbType.Int32).Value = Id;
@@ -171,6 +171,7 @@ namespace LMSBankApi.OracleServices
                 // null filters above.
                 cmd.Parameters.Add("v_amtRecieved", OracleDbType.Varchar2).Value = "";
                 cmd.Parameters.Add("v_sortOrder", OracleDbType.Varchar2).Value = "";
+                cmd.Parameters.Add("v_userId", OracleDbType.Int32).Value = null;
                 cmd.Parameters.Add("v_cursor", OracleDbType.RefCursor).Direction = System.Data.ParameterDirection.Output;
                 cmd.Parameters.Add("v_cursor1", OracleDbType.RefCursor).Direction = System.Data.ParameterDirection.Output;
                 CommanCls.informationLog("BudgetMasterOrclBAL", "GetBudgetDataById", "SP GETBUDGETMASTER", "Step 3");
