@@ -121,7 +121,7 @@ namespace LMSBankApi.OracleServices
                 cmd.Parameters.Add("p_Ids", OracleDbType.Clob).Value = chargesModel.Ids;
                 cmd.Parameters.Add("p_PageNo", OracleDbType.Varchar2).Value = chargesModel.PageNo;
                 cmd.Parameters.Add("p_PageSize", OracleDbType.Varchar2).Value = chargesModel.PageSize;
-                cmd.Parameters.Add("p_TotalNoOfRecords", OracleDbType.Varchar2).Direction = ParameterDirection.Output;
+                cmd.Parameters.Add("p_TotalNoOfRecords", OracleDbType.Varchar2, 32767).Direction = ParameterDirection.Output;
 
                 cmd.Parameters.Add("p_cursor", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
                 DataTable dt = ClsOracleDataBase.GetDataTable("GetAccountforCreditInterestwithPage", cmd, "");
@@ -143,7 +143,7 @@ namespace LMSBankApi.OracleServices
                     vM.chargeStatus = Convert.ToInt32(item["chargeStatus"]);
                     vM.Reviewstatus = Convert.ToInt32(item["Reviewstatus"]);
                     vM.SolId = item["SolId"].ToString();
-                    vM.InterestAmount = vM.INTERESTTYPE == 1 ? Convert.ToInt32(item["RATE"]) : Convert.ToInt32(item["amount"]) / Convert.ToInt32(item["RATE"]);
+                    vM.InterestAmount = vM.INTERESTTYPE == 1 ? Convert.ToInt32(item["RATE"]) : Convert.ToInt32(Convert.ToInt64(item["amount"]) * Convert.ToInt32(item["RATE"]) / 100);
 
                     if (vM.LASTCHARGEDDATE != null && vM.LASTCHARGEDDATE != "")
                     {
