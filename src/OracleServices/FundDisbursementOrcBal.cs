@@ -178,7 +178,7 @@ namespace LMSBankApi.OracleServices
                 OracleCommand cmdOrc2 = new OracleCommand();
                 cmdOrc2.Parameters.Add("v_StatusId", OracleDbType.Int32).Value = FundDisburs.Status;
                 cmdOrc2.Parameters.Add("v_StatusByUserId", OracleDbType.Int32).Value = FundDisburs.UserId;
-                cmdOrc2.Parameters.Add("v_IndentId", OracleDbType.Int32).Value = FundDisburs.Id;
+                cmdOrc2.Parameters.Add("v_IndentId", OracleDbType.Int32).Value = Convert.ToInt32(dt.Tables[0].Rows[0][0]);
                 cmdOrc2.Parameters.Add("v_cursor", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
                 DataSet dt1 = ClsOracleDataBase.GetDataSet("UDPAddIndentStatus", cmdOrc2);
 
@@ -666,7 +666,7 @@ namespace LMSBankApi.OracleServices
             cmdOrc.Parameters.Add("v_stanId", OracleDbType.Varchar2).Value = standId;
             cmdOrc.Parameters.Add("v_postingStatus", OracleDbType.Varchar2).Value = postingStatus;
             cmdOrc.Parameters.Add("v_TransactionType", OracleDbType.Varchar2).Value = transactionType;
-            cmdOrc.Parameters.Add("p_IntrestRate", OracleDbType.Int32).Value = IntrestRate;
+            cmdOrc.Parameters.Add("p_IntrestRate", OracleDbType.Decimal).Value = IntrestRate;
             cmdOrc.Parameters.Add("v_UserId", OracleDbType.Int32).Value = loginUserId;
             cmdOrc.Parameters.Add("v_batchId", OracleDbType.Varchar2).Value = batchId;
             cmdOrc.Parameters.Add("v_refno", OracleDbType.Varchar2).Value = refno;
