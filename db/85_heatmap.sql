@@ -537,8 +537,8 @@ begin
         select associatedaccountnumber from usermaster where userid = v_userid;
 end $$;
 
--- Called with no cursor parameter: its rows come back as an implicit result.
-create or replace function gettransactiondetailsdashboard(v_userid bigint, v_customerid bigint, out v_cursor refcursor) language plpgsql as $$
+drop function if exists gettransactiondetailsdashboard(bigint, bigint);
+create or replace function gettransactiondetailsdashboard(v_userid bigint, v_customerid bigint, v_cursor inout refcursor) language plpgsql as $$
 begin
     open v_cursor for
         select t.accountno as debitacctno, q.creditacctno, q.refno, q.txnamount, q.debitifsc, q.creditifsc, q.debitaccname, q.creditaccname,

@@ -207,7 +207,8 @@ namespace LMSBankApi.Tests
             // no limit at all: the balance is the one the bank holds for the account
             var bare = Api.Get(H + "GetUtilizationstatus?" + user + "&customerid=" + Q(f.Bare.ToString()));
             Assert.Equal(new double[] { 0, 4000 }, new[] { (double)bare["utilized"], (double)bare["balance"] });
-            Assert.Empty(Api.Get(H + "GetAssociatedAcnoforDashboard?" + user + "&customerid=" + f.Customer));
+            string associated = Convert.ToString(UserDb.Scalar("select coalesce(associatedaccountnumber, '') from usermaster where userid = 1"));
+            Assert.Equal(new[] { associated }, Api.Get(H + "GetAssociatedAcnoforDashboard?" + user + "&customerid=" + f.Customer).Select(a => (string)a == "" ? "" : Enc.DecryptStringAES((string)a)));
         }
 
         [Fact]

@@ -304,6 +304,7 @@ namespace LMSBankApi.OracleServices
                 OracleCommand cmdlist = new OracleCommand();
                 cmdlist.Parameters.Add("v_userId", OracleDbType.Int64).Value = Convert.ToInt64(Userid);
                 cmdlist.Parameters.Add("v_customerId", OracleDbType.Int64).Value = Convert.ToInt64(customerid);
+                cmdlist.Parameters.Add("v_cursor", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
 
 
                 CommanCls.informationLog("HeatmapOrclBAL", "GetTransactionDetailsdashboard", "SP GETTRANSACTIONDETAILSDASHBOARD", "Step 3");
@@ -362,6 +363,7 @@ namespace LMSBankApi.OracleServices
                 // The indexing throws if the procedure returns no table or no row. The catch block
                 // then rethrows the exception.
                 test = table.Tables[0].Rows[0]["associatedaccountnumber"].ToString();
+                list.Add(test == "" ? "" : enobj.EncryptStringAES(test));
             }
             catch (Exception e)
             {
