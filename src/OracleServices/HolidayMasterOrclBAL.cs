@@ -8,6 +8,7 @@ using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
@@ -192,6 +193,7 @@ namespace LMSBankApi.OracleServices
                 {
                     CommanCls objcls = new CommanCls();
                     ErrMsg = objcls.ErrorFun();
+                    HolidayObj.ErrorMsg = ErrMsg;
                 }
                 return HolidayObj;
             }
@@ -272,7 +274,7 @@ namespace LMSBankApi.OracleServices
                 {
                     lstcreatedNupdated.Add(new HolidayCreatedUpdated
                     {
-                        UserName = decrypt.Decrypt(ds.Tables[0].Rows[0]["FirstName"].ToString()) + " " + decrypt.Decrypt(ds.Tables[0].Rows[0]["LastName"].ToString()),
+                        UserName = decrypt.Decrypt(ds.Tables[1].Rows[0]["FirstName"].ToString()) + " " + decrypt.Decrypt(ds.Tables[1].Rows[0]["LastName"].ToString()),
                         UpdatedDate = ds.Tables[1].Rows[0]["UpdatedDate"].ToString()
                     });
                 }
@@ -309,8 +311,8 @@ namespace LMSBankApi.OracleServices
                 string strHolidayId = decrypt.DecryptStringAES(HolidayId);
                 string strUserId = decrypt.DecryptStringAES(UserId);
                 cmd.CommandType = CommandType.StoredProcedure;
-                cmd.Parameters.Add("@HolidayId", HolidayId);
-                cmd.Parameters.Add("@UserId", UserId);
+                cmd.Parameters.Add("@HolidayId", strHolidayId);
+                cmd.Parameters.Add("@UserId", strUserId);
                 CommanCls.informationLog("HolidayMasterOrclBAL", "HolidayAsWorking", "SP InsertUpdateHolidayAsWorking ", "Step 3");
                 ClsOracleDataBase.GetDataSet("InsertUpdateHolidayAsWorking", cmd);
                 CommanCls.informationLog("HolidayMasterOrclBAL", "HolidayAsWorking", "Function End ", "Step 4");
@@ -461,6 +463,7 @@ namespace LMSBankApi.OracleServices
             foreach (var item in uploadHoliday)
             {
                 corrBank = true;
+                isValidSingleDate = true;
                 DataTable dttable = new DataTable();
                 //Check branch code and branch id properly matches
                 if (item.BranchCode != "" && item.BranchCode != null)
@@ -673,7 +676,8 @@ namespace LMSBankApi.OracleServices
                     Regex regex = new Regex(@"^(0[1-9]|[12][0-9]|3[01])[- /.](0[1-9]|1[012])[- /.](19|20)\d\d$");
                     bool dateFormat = regex.IsMatch(item.Date);
 
-                    if (Convert.ToDateTime(item.Date) <= DateTime.Now)
+                    DateTime parsedDate;
+                    if (DateTime.TryParse(item.Date, out parsedDate) && parsedDate <= DateTime.Now)
                     {
                         isValidSingleDate = false;
                         returnResult.Append(lastRow.ToString() + " Date should be greater than current date. <br/>");
@@ -738,7 +742,7 @@ namespace LMSBankApi.OracleServices
                 dsholiday.Parameters.Add("v_Leave", OracleDbType.Varchar2).Value = item.Leave;
                 dsholiday.Parameters.Add("v_BankName", OracleDbType.Varchar2).Value = item.BankName;
                 dsholiday.Parameters.Add("v_BranchName", OracleDbType.Varchar2).Value = item.BranchCode;
-                if (item.Leave.ToLower() == "single")
+                if (item.Leave != null && item.Leave.ToLower() == "single")
                 {
                     dsholiday.Parameters.Add("v_Date", OracleDbType.Varchar2).Value = Convert.ToDateTime(item.Date).ToString("dd/MM/yyyy");
                     dsholiday.Parameters.Add("v_DateFrom", OracleDbType.Varchar2).Value = "";
@@ -812,8 +816,8 @@ namespace LMSBankApi.OracleServices
                                             //unique record single holiday date based
                                             if (emptyrows == 0)
                                             {
-                                                sb.Append("<Rows> <CorrespondentBank>" + corrbankflag + "</CorrespondentBank><BankName>" + item.BankName + "</BankName><BranchCode>" + branchCode + "</BranchCode><BranchId>" + branchId.ToString() + "</BranchId><Leave>" + strLeave + "</Leave><Date>" + item.Date + "</Date><HolidayType>" + strHolidayType + "</HolidayType><Holiday>" + item.Holiday + "</Holiday>" +
-                                                    "<NoDays>" + item.NoDays.ToString() + "</NoDays><IsHolidayWorking>" + strisholidayworking + "</IsHolidayWorking><Country>" + item.Country + "</Country><State>" + item.State + "</State><city>" + item.City + "</city></Rows>");
+                                                sb.Append("<Rows> <CorrespondentBank>" + corrbankflag + "</CorrespondentBank><BankName>" + SecurityElement.Escape(item.BankName) + "</BankName><BranchCode>" + SecurityElement.Escape(branchCode) + "</BranchCode><BranchId>" + branchId.ToString() + "</BranchId><Leave>" + strLeave + "</Leave><Date>" + SecurityElement.Escape(item.Date) + "</Date><HolidayType>" + strHolidayType + "</HolidayType><Holiday>" + SecurityElement.Escape(item.Holiday) + "</Holiday>" +
+                                                    "<NoDays>" + item.NoDays.ToString() + "</NoDays><IsHolidayWorking>" + strisholidayworking + "</IsHolidayWorking><Country>" + SecurityElement.Escape(item.Country) + "</Country><State>" + SecurityElement.Escape(item.State) + "</State><city>" + SecurityElement.Escape(item.City) + "</city></Rows>");
                                                 rowCount++;
                                             }
                                         }
@@ -1556,8 +1560,8 @@ namespace LMSBankApi.OracleServices
                     int currentyear = DateTime.Now.Year;
                     string stCurDate = currenttday + "-" + currentmonth + "-" + currentyear;
                     DateTime dt = Convert.ToDateTime(item.Date);
-                    DateTime mindate = Convert.ToDateTime((-2000).ToString());
-                    DateTime maxtdate = Convert.ToDateTime("30/10/2020");
+                    DateTime mindate = DateTime.MinValue;
+                    DateTime maxtdate = new DateTime(2020, 10, 30);
                     if (Convert.ToDateTime(item.Date) <= Convert.ToDateTime(stCurDate))
                     {
                         isValidSingleDate = false;
