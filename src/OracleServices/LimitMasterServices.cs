@@ -138,10 +138,10 @@ namespace LMSBankApi.OracleServices
                 cmd.Parameters.Add("p_Quarter", OracleDbType.Varchar2).Value = objlimitConfig.Quarter;
                 cmd.Parameters.Add("p_OfficeOrderFileName", OracleDbType.Varchar2).Value = fileName;
                 cmd.Parameters.Add("p_FolderPath", OracleDbType.Varchar2).Value = folderPath;
-                cmd.Parameters.Add("p_OfficeOrderNo", OracleDbType.Varchar2).Value = Convert.ToInt32(objlimitConfig.OfficeOrderNo);
+                cmd.Parameters.Add("p_OfficeOrderNo", OracleDbType.Varchar2).Value = Convert.ToString(objlimitConfig.OfficeOrderNo);
                 cmd.Parameters.Add("p_Remarks", OracleDbType.Varchar2).Value = objlimitConfig.Remarks;
-                cmd.Parameters.Add("p_ControlSum", OracleDbType.Int32).Value = Convert.ToInt32(objlimitConfig.ControlSum);
-                cmd.Parameters.Add("p_TotalLimit", OracleDbType.Int32).Value = Convert.ToInt32(objlimitConfig.TotalLimit);
+                cmd.Parameters.Add("p_ControlSum", OracleDbType.Int32).Value = string.IsNullOrEmpty(objlimitConfig.ControlSum) ? 0 : Convert.ToInt32(objlimitConfig.ControlSum);
+                cmd.Parameters.Add("p_TotalLimit", OracleDbType.Int32).Value = string.IsNullOrEmpty(objlimitConfig.TotalLimit) ? 0 : Convert.ToInt32(objlimitConfig.TotalLimit);
                 cmd.Parameters.Add("p_ChildAgencyLimit", OracleDbType.Int32).Value = 0;
                 cmd.Parameters.Add("v_outCursor", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
                 ds = ClsOracleDataBase.GetDataSet("SaveLimitConfig", cmd);
@@ -252,7 +252,7 @@ namespace LMSBankApi.OracleServices
                         limitAlocation.CstmrCdtTrfInitn.PmtInf.CdtTrfTxInf.AllocationDt = Convert.ToDateTime(limitConfig[i].CREATEDDATE).ToString("yyyy-MM-dd");
                         limitAlocation.CstmrCdtTrfInitn.PmtInf.CdtTrfTxInf.Remarks = limitConfig[i].Remarks;
                         limitAlocation.CstmrCdtTrfInitn.PmtInf.CdtTrfTxInf.AcctTp = companydetails.Rows[0]["PFMSACCOUNTTYPE"].ToString();
-                        lst.Add(new limitSftpFiles { batchid = batcid, filpath = sftpXML(ToXML(limitAlocation), limitAlocation.CstmrCdtTrfInitn.GrpHdr.MsgId, companydetails.Rows[0]["MODELTYPE"].ToString()), connectedids = limitConfig.Select(o => o.LIMITCONFIGMASTERID).ToList() });
+                        lst.Add(new limitSftpFiles { batchid = batcid, filpath = sftpXML(ToXML(limitAlocation), limitAlocation.CstmrCdtTrfInitn.GrpHdr.MsgId, companydetails.Rows[0]["MODELTYPE"].ToString()), connectedids = limitConfig.Skip(i).Take(1).Select(o => o.LIMITCONFIGMASTERID).ToList() });
                         DataTable DTM = insertIntoFileRegisterMIVIVO(lst, "LimitAllocationData", companydetails.Rows[0]["MODELTYPE"].ToString());
                         foreach (var sftpFile in lst)
                         {
