@@ -31,7 +31,7 @@ namespace LMSBankApi.OracleServices
         {
             try
             {
-                var result = await GoogleCheck(integrityToken);
+                var result = await GoogleCheck(integrityToken, expectedNonce);
                 return result;
             }
             catch (Exception ex)
@@ -41,7 +41,7 @@ namespace LMSBankApi.OracleServices
             }
         }
 
-        private async Task<bool> GoogleCheck(string integrityToken)
+        private async Task<bool> GoogleCheck(string integrityToken, string expectedNonce)
         {
 
             string jsonKeyPath = ConfigurationManager.AppSettings["IntegrityToken"];
@@ -66,11 +66,21 @@ namespace LMSBankApi.OracleServices
                 };
 
                 var decodeResult = playIntegrityService.V1.DecodeIntegrityToken(
-                    requestBody, $"packageName={packageName}"
+                    requestBody, packageName
                 ).Execute();
 
                 // Extract and verify the payload
                 var payload = decodeResult;
+
+                // Check the request nonce, package name and app recognition verdict
+                var details = payload.TokenPayloadExternal.RequestDetails;
+                if (string.IsNullOrEmpty(expectedNonce) || details == null ||
+                    !string.Equals(details.Nonce, expectedNonce, StringComparison.Ordinal) ||
+                    !string.Equals(details.RequestPackageName, packageName, StringComparison.Ordinal) ||
+                    payload.TokenPayloadExternal.AppIntegrity?.AppRecognitionVerdict != "PLAY_RECOGNIZED")
+                {
+                    return false;
+                }
 
                 // Check if the device passes basic integrity checks
                 if (payload.TokenPayloadExternal.DeviceIntegrity.DeviceRecognitionVerdict != null &&

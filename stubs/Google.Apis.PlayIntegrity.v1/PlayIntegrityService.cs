@@ -49,6 +49,19 @@ namespace Google.Apis.PlayIntegrity.v1.Data
     public class TokenPayloadExternal
     {
         public DeviceIntegrity DeviceIntegrity { get; set; }
+        public RequestDetails RequestDetails { get; set; }
+        public AppIntegrity AppIntegrity { get; set; }
+    }
+
+    public class RequestDetails
+    {
+        public string Nonce { get; set; }
+        public string RequestPackageName { get; set; }
+    }
+
+    public class AppIntegrity
+    {
+        public string AppRecognitionVerdict { get; set; }
     }
 
     public class DeviceIntegrity
