@@ -280,9 +280,8 @@ namespace LMSBankApi.OracleServices
                 cmd.Parameters.Add("@FromDate", fromDate);
                 cmd.Parameters.Add("@Todate", toDate);
                 cmd.Parameters.Add("@charge", true);
-                // SqlDbType.Int is passed to an Oracle parameter, so the overload chosen treats it
-                // as an object value.
-                cmd.Parameters.Add("@TotalCount", SqlDbType.Int);
+                // The count comes back through this Int32 output parameter.
+                cmd.Parameters.Add("@TotalCount", OracleDbType.Int32);
                 cmd.Parameters["@TotalCount"].Direction = ParameterDirection.Output;
                 DataSet dt = ClsOracleDataBase.GetDataSet("PerSweepCharges", cmd);
 
