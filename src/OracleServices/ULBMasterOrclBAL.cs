@@ -94,9 +94,10 @@ namespace LMSBankApi.OracleServices
                     // reviewStatus 2 gives active 1.
                     int[] inactiveStatuses = { 1, 4, 3, 8, 7 };
                     int active = inactiveStatuses.Contains(reviewStatus) ? 0 : 1;
-                    // The return value of InsertUpdate is ignored. If a child write fails,
-                    // strMessage still holds the master save message.
-                    InsertUpdate(childUlb, CurrentId, active,reviewStatus);
+                    // If a child write fails, the error string from InsertUpdate replaces the
+                    // master save message.
+                    string childResult = InsertUpdate(childUlb, CurrentId, active,reviewStatus);
+                    if (childResult != "success") strMessage = childResult;
                 }
 
             }
@@ -110,7 +111,7 @@ namespace LMSBankApi.OracleServices
         }
 
         /// <summary>
-        /// Writes each child row. Rows with an empty Id are inserted, and rows with any other Id
+        /// Writes each child row. Rows with a null or empty Id are inserted, and rows with any other Id
         /// are updated. The parameters differ: inserts send p_CreatedBy, while updates send p_Id
         /// and p_ReviewStatus instead. Rows processed before an exception stay written, because
         /// nothing groups the calls into one transaction.
@@ -128,9 +129,8 @@ namespace LMSBankApi.OracleServices
                     // row do not carry over.
                     cmd = new OracleCommand();
 
-                    // Only an exact empty string counts as a new row. A null Id does not equal "",
-                    // so it takes the update path, and Convert.ToInt32(null) sends p_Id as 0.
-                    if (item.Id != "")
+                    // A null or empty Id counts as a new row and takes the insert path.
+                    if (!string.IsNullOrEmpty(item.Id))
                     {
                         cmd.Parameters.Add("p_Id", OracleDbType.Int32).Value = Convert.ToInt32(item.Id == "" ? "0" : item.Id);
                     }
@@ -143,7 +143,7 @@ namespace LMSBankApi.OracleServices
                         // The same active flag applies to every child in the batch.
                         cmd.Parameters.Add("p_Active", OracleDbType.Int32).Value = active;
                         cmd.Parameters.Add("p_IsDelete", OracleDbType.NVarchar2).Value = item.IsDelete ?? "";
-                        if (item.Id == "")
+                        if (string.IsNullOrEmpty(item.Id))
                         {
                             cmd.Parameters.Add("p_CreatedBy", OracleDbType.NVarchar2).Value = item.CreatedBy ?? "";
                         }
@@ -154,7 +154,7 @@ namespace LMSBankApi.OracleServices
                          cmd.Parameters.Add("p_UpdatedBy", OracleDbType.NVarchar2).Value = item.UpdateBy ?? "";
 
                         // For Newly Child ULB data
-                        if (item.Id == "")
+                        if (string.IsNullOrEmpty(item.Id))
                         {
                             CommanCls.informationLog("ULBMasterOrclBAL", "InsertUpdate", "For Newly Child ULB data. SP SP_Insert_ULBCHILD exe", "Step 4b");
                             DataSet ds = ClsOracleDataBase.GetDataSet("SP_Insert_ULBCHILD", cmd);
