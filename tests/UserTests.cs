@@ -136,6 +136,7 @@ namespace LMSBankApi.Tests
             Assert.Equal(1, (int)row["UserlistCount"]);
             Assert.Equal("Administrator", Plain(row["RoleNames"]));
             Assert.Equal("System", (string)row["CreatedName"]);
+            Assert.Equal("", (string)row["Password"]);
 
             var all = Api.Get(Job("GetUserData", "id", F("0"), "loginUserId", Admin, "PageNo", F("1"), "PageSize", F("2"),
                 "UserName", "", "Email", "", "Mobile", "", "UserType", "", "CreatedBy", "", "CreatedDate", "", "RequestType", "", "Status", "", "SortOrder", "", "flag", ""));

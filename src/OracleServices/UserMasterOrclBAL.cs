@@ -106,8 +106,8 @@ namespace LMSBankApi.OracleServices
                                 UserType = dr["UserType"].ToString(),
                                 BankCorpUser = dr["BankCorpUser"].ToString(),
                                 BranchUser = dr["BranchUser"].ToString(),
-                                Password = decrypt.Decrypt(dr["Password"].ToString()),
-                                CnfrmPassword = decrypt.Decrypt(dr["Password"].ToString()),
+                                Password = "",
+                                CnfrmPassword = "",
 
                                 ErrorMsg = "",
                                 TransactionLimit = Convert.ToString(dr["TransactionLimit"]),
@@ -492,6 +492,7 @@ namespace LMSBankApi.OracleServices
                     CommanCls clsLoginDAL = new CommanCls();
 
                     Message = clsLoginDAL.ErrorFun();
+                    objuser.msg = Message;
                 }
                 return objuser;
             }
@@ -1298,7 +1299,7 @@ namespace LMSBankApi.OracleServices
                                 UserId = dr["UserId"].ToString() == "" ? "" : dr["UserId"].ToString(),
                                 RoleName = dr["RoleName"].ToString() == "" ? "" : dr["RoleName"].ToString(),
                                 FirstName = encryptDecrypt.Decrypt(dr["FirstName"].ToString()),
-                                MiddleName = dr["MiddleName"].ToString(),
+                                MiddleName = encryptDecrypt.Decrypt(dr["MiddleName"].ToString()),
                                 LastName = encryptDecrypt.Decrypt(dr["LastName"].ToString()),
                                 UserName = (decrypt.Decrypt(dr["vName"].ToString().Split()[0]) + " " + encryptDecrypt.Decrypt(dr["vName"].ToString().Split()[1])),
                                 Gender =dr["Gender"].ToString(),
@@ -1791,6 +1792,7 @@ namespace LMSBankApi.OracleServices
                 CommanCls.logerrors("Catch LDAP", "error", ex);
                 retObj.erroMsg = ("User Not Found");
                 retObj.mail = ("");
+                retObj.isValid = (false);
             }
 
             CommanCls.informationLog("UserMasterOrclBAL", "GetUserAccountMappingData", "Functrion End to Check bank user", "Step 3 End");
