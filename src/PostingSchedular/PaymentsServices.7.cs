@@ -107,10 +107,10 @@ namespace PostingSchedular
                     }
                     catch
                     {
-                        // Any reply neither shape can read still ends as a plain failure instead
+                        // Any reply neither shape can read ends as "Status Error" instead
                         // of an exception.
-                        objFundTransfer.status = "Failed";
-                        objFundTransfer.transactionStatus = "Failed";
+                        objFundTransfer.status = "Status Error";
+                        objFundTransfer.transactionStatus = "Status Error";
                     }
                 }
                 WriteToErrorLog("updatetransactionqueue", "ft end");
