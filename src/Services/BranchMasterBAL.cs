@@ -319,8 +319,8 @@ namespace LMSBankApi.Services
             {
                 int count = 1;
 
-                // This counter is shared across all rows, not reset per row. After more than one
-                // duplicated row has been seen, each further row with a repeated code is rejected.
+                // Holds, for the current row, how many rows up to and including it share its code.
+                // Only the first row for each repeated code is kept; later ones are rejected.
                 int isValidBranchCode = 0;
 
                 // Numbering starts at 2, so the first record is reported as row 2.
@@ -364,7 +364,7 @@ namespace LMSBankApi.Services
                         var duplicatesBranch = uploadBranch.Where(a => a.BranchCode == value.BranchCode).Select(a => new { a.BranchCode });
                         if (duplicatesBranch.Count() > 1)
                         {
-                            isValidBranchCode++;
+                            isValidBranchCode = uploadBranch.Take(count - 2).Count(a => a.BranchCode == value.BranchCode) + 1;
                             if (isValidBranchCode > 1)
                             {
                                 IsValidBranch = false;
@@ -391,7 +391,7 @@ namespace LMSBankApi.Services
                     if (value.CorrespondentBank != null)
                     {
                         // Comparisons use ToLower, so "YES", "Yes" and "yes" are treated alike.
-                        // Values other than yes or no skip both branches.
+                        // Values other than yes or no skip both branches and get a message of their own.
                         if (value.CorrespondentBank.ToLower() == "no")
                         {
                             if (value.BankName == null)
@@ -416,6 +416,10 @@ namespace LMSBankApi.Services
                                 returnResult.Append(count.ToString() + " If Correspondent Bank is YES then Bank Name should not be SELSAVO BANK" + "<br/>");
                                 IsValidBankFollowsCBName = false;
                             }
+                        }
+                        if (value.CorrespondentBank.ToLower() != "yes" && value.CorrespondentBank.ToLower() != "no")
+                        {
+                            returnResult.Append(count.ToString() + " Correspondent bank should be YES or NO." + "<br/>");
                         }
                     }
                     if (value.IFSCCode != null)
@@ -573,9 +577,8 @@ namespace LMSBankApi.Services
                         else
                         {
                             // This path is reached for any correspondent value other than "yes".
-                            // Only "no" gets a stored flag; other values are written with an empty
-                            // CorrespondentBank.
-                            if (value.CorrespondentBank != null  && value.BranchCode != null  &&
+                            // Only "no" is imported here.
+                            if (value.CorrespondentBank != null  && value.CorrespondentBank.ToLower() == "no" && value.BranchCode != null  &&
                             value.BranchName != null )
                             {
                                 if (IsValidBIC   &&
