@@ -44,9 +44,10 @@ namespace LMSBankApi.Services
             }
             try
             {
-                // Both parts are the same four fractional-second digits, so extRef repeats every
-                // second and is not unique across calls. For example, 0123 gives "0123gfms-0123s".
-                String in1 = DateTime.Now.ToString("ffff");
+                // The first part is the date and time to the second and the second part is four
+                // fractional-second digits, so extRef does not repeat across seconds. For example,
+                // 250101120000 and 0123 give "250101120000gfms-0123s".
+                String in1 = DateTime.Now.ToString("yyMMddHHmmss");
                 String in2 = DateTime.Now.ToString("ffff");
                 var extRef = in1 + "gfms-" + in2 + "s";
                 Dictionary<string, string> headerParams = new Dictionary<string, string>();
@@ -66,7 +67,7 @@ namespace LMSBankApi.Services
                 apiRequest.Data.BusinessAquirerID = ConfigurationManager.AppSettings["BusinessAquirerID"];
                 apiRequest.Data.CODMntAction = "A";
                 // The sanction reference is the session id with its hyphen removed, so
-                // "0123gfms-0123s" becomes "0123gfms0123s".
+                // "250101120000gfms-0123s" becomes "250101120000gfms0123s".
                 apiRequest.Data.SanctionReferenceNumber = extRef.Replace("-", "");
                 apiRequest.Data.OverdraftDetailDTO = new System.Dynamic.ExpandoObject();
                 apiRequest.Data.OverdraftDetailDTO.DrawingPower = ConfigurationManager.AppSettings["DrawingPower"];
