@@ -19,6 +19,9 @@ namespace LMSBankApi.Services
         /// </summary>
         static public string token;
 
+        [ThreadStatic]
+        private static bool retryingAfterUnauthorized;
+
         /// <summary>
         /// Returns a status or error text instead of throwing, so callers must inspect the string.
         /// A missing EnableSmsSending setting counts as disabled.
@@ -68,10 +71,9 @@ namespace LMSBankApi.Services
             string hrs = month + "gfms-" + day + "s";
             headers.Add("x-session-id", hrs);
             string response = callLMSConnectApi("/prov/v1/transaction/sms", parameters, headers, "post");
-            // Backslashes are removed before parsing, so the reply must be a JSON string literal
-            // once they are stripped. A reply whose only backslashes were escapes inside the text
-            // parses to that text.
-            string data = JsonConvert.DeserializeObject<string>(response.Replace("\\", ""));
+            // The reply must be a JSON string literal. Escapes inside the text are decoded by the
+            // parser, so the result is that text.
+            string data = JsonConvert.DeserializeObject<string>(response);
             return data;
         }
         public static string callLMSConnectApiForSms(string methodUrl, object parameters, Dictionary<string, string> headers, bool encrypt = false, string apiVerb = "post")
@@ -236,7 +238,7 @@ namespace LMSBankApi.Services
                     {
                         // A new token is fetched only if the request actually carried an
                         // Authorization header. A 401 without one returns an empty string.
-                        if (httpClient.DefaultRequestHeaders.Contains("Authorization"))
+                        if (httpClient.DefaultRequestHeaders.Contains("Authorization") && !retryingAfterUnauthorized)
                         {
                             // This changes the caller's dictionary, so the caller keeps the
                             // refreshed Authorization header after the call returns.
@@ -254,11 +256,19 @@ namespace LMSBankApi.Services
 
                     httpClient.Dispose();
                     // The retry runs on a fresh HttpClient with identical arguments, including
-                    // encrypting the body again when doEncrypt is set. A second 401 fetches
-                    // another token and repeats.
+                    // encrypting the body again when doEncrypt is set. A second 401 on the retry
+                    // is not retried again.
                     if (shouldValidate)
                     {
-                        response = getDataFromAPIPost(url, parameters, headers, ApiVerb, doEncrypt, doSerialize);
+                        retryingAfterUnauthorized = true;
+                        try
+                        {
+                            response = getDataFromAPIPost(url, parameters, headers, ApiVerb, doEncrypt, doSerialize);
+                        }
+                        finally
+                        {
+                            retryingAfterUnauthorized = false;
+                        }
                     }
                 }
             }
