@@ -139,18 +139,16 @@ namespace LMSBankApi.Services
         }
         public static bool AlphaNumericSpecialChar(String textdata)
         {
-            // Inside the brackets ",-_" is a range, so every character from ',' to '_' is allowed.
-            // That includes digits, upper-case letters and many punctuation marks besides the ones
-            // listed.
-            Regex regex = new Regex(@"^[a-zA-Z0-9 .,-_()/\&@\s]*$");
+            // Inside the brackets the hyphen is escaped, so only the listed characters are allowed.
+            Regex regex = new Regex(@"^[a-zA-Z0-9 .,\-_()/\&@\s]*$");
             return regex.Match(textdata).Success;
         }
         public static bool AlphaNumericFront(String textdata)
         {
             // The lookahead rejects inputs that are all digits. The first character must be a
-            // letter or a digit, and in the rest "&-_" is a range from '&' to '_'. An empty string
-            // matches.
-            Regex regex = new Regex(@"^(?!\d+$)(?:[a-zA-Z0-9][a-zA-Z0-9 &-_]*)?$");
+            // letter or a digit, and the rest may hold letters, digits, spaces, '&', '-' and '_'.
+            // An empty string matches.
+            Regex regex = new Regex(@"^(?!\d+$)(?:[a-zA-Z0-9][a-zA-Z0-9 &\-_]*)?$");
             return regex.Match(textdata).Success;
         }
         #endregion
@@ -186,8 +184,7 @@ namespace LMSBankApi.Services
         }
 
         /// <summary>
-        /// Only a FormatException means "invalid". A null or empty address raises a different
-        /// exception, which reaches the caller.
+        /// A malformed, null or empty address means "invalid" and gives false.
         /// </summary>
         public static bool IsValidEmail(string emailAddress)
         {
@@ -197,6 +194,10 @@ namespace LMSBankApi.Services
                 return true;
             }
             catch (FormatException)
+            {
+                return false;
+            }
+            catch (ArgumentException)
             {
                 return false;
             }
@@ -223,11 +224,10 @@ namespace LMSBankApi.Services
 
             string file = Path.Combine(directoryPath, filename);
 
-            // The file stream and the reader are never disposed here, so the file stays open until
-            // the garbage collector finalizes them.
-            var stream = File.Open(file, FileMode.Open, FileAccess.Read);
-
-            IExcelDataReader excelReader = ExcelReaderFactory.CreateReader(stream);
+            // The file stream and the reader are disposed once the first worksheet has been read.
+            using (var stream = File.Open(file, FileMode.Open, FileAccess.Read))
+            using (IExcelDataReader excelReader = ExcelReaderFactory.CreateReader(stream))
+            {
 
             var conf = new ExcelDataSetConfiguration
             {
@@ -241,6 +241,7 @@ namespace LMSBankApi.Services
 
             // Only the first worksheet is read; any other sheets in the workbook are ignored.
             dtexcel = data.Tables[0];
+            }
 
             //Removing additional columns from data table 
             while (dtexcel.Columns.Count > maxColumnAllowed)
