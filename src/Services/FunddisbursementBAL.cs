@@ -225,9 +225,9 @@ namespace LMSBankApi.Services
                     fundDisbursementById.UserId = dt.Rows[0]["CreatedBy"].ToString();
                     fundDisbursementById.Comment1 = dt.Rows[0]["Comment1"].ToString();
                     fundDisbursementById.Comment2 = dt.Rows[0]["Comment2"].ToString();
-                    // Unlike GetIndentData, the invoice is not ASCII-decoded here; ToString on a
-                    // byte array gives the type name, not the content.
-                    fundDisbursementById.Uploadedinvoice = dt.Rows[0]["Uploadedinvoice"].ToString();
+                    // As in GetIndentData, the invoice is ASCII-decoded here; a missing invoice
+                    // gives an empty string.
+                    fundDisbursementById.Uploadedinvoice = dt.Rows[0]["Uploadedinvoice"] is byte[] invoiceBytes ? ascii.GetString(invoiceBytes) : dt.Rows[0]["Uploadedinvoice"].ToString();
                 }
             }
             catch (Exception ex)
