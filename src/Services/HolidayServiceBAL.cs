@@ -11,6 +11,8 @@ using System.Text;
 using System.Web;
 using System.Web.Http;
 using System.Text.RegularExpressions;
+using System.Globalization;
+using System.Security;
 
 namespace LMSBankApi.Services
 {
@@ -310,6 +312,11 @@ namespace LMSBankApi.Services
             foreach (UploadHoliday uh in uploadHoliday)
             {
                 isMailValid = true;
+                isholidayTypeValid = true;
+                isLeaveValid = true;
+                isValidSingleDate = true;
+                isValidFromDate = true;
+                isValidToDate = true;
                 DataTable dt = new DataTable();
 
 
@@ -329,7 +336,7 @@ namespace LMSBankApi.Services
                 {
                     returnResult.Append(rowNo.ToString() + " Bank Name is required.<br/>");
                 }
-                if (uh.CorrespondentBank != null && uh.CorrespondentBank.ToLower() == "no")
+                if (uh.CorrespondentBank != null && uh.CorrespondentBank.ToLower() == "no" && uh.BankName != null)
                 {
                     string tempBankName = uh.BankName.ToLower();
                     if (uh.BankName.ToLower() != "selsavo" && uh.BankName.ToLower() != "selsavo bank")
@@ -503,7 +510,7 @@ namespace LMSBankApi.Services
                                     string isCorrespondentBank;
                                     string isHolidayWorking;
 
-                                    if (uh.CorrespondentBank.ToLower() == "yes")
+                                    if (uh.CorrespondentBank != null && uh.CorrespondentBank.ToLower() == "yes")
                                     {
                                         isCorrespondentBank = "1";
                                     }
@@ -512,7 +519,7 @@ namespace LMSBankApi.Services
                                         isCorrespondentBank = "0";
                                     }
 
-                                    if (uh.IsHolidayWorking.ToLower() == "yes")
+                                    if (uh.IsHolidayWorking != null && uh.IsHolidayWorking.ToLower() == "yes")
                                     {
                                         isHolidayWorking = "1";
                                     }
@@ -524,12 +531,12 @@ namespace LMSBankApi.Services
                                     if (branchDuplicate == 0)
                                     {
                                         xmlsb.Append("<Rows> <CorrespondentBank>" + isCorrespondentBank +
-                                          "</CorrespondentBank><BankName>" + uh.BankName + "</BankName><BranchCode>" + uh.BranchCode +
-                                          "</BranchCode><BranchName>" + uh.BranchName + "</BranchName><Leave>" + uh.Leave +
-                                          "</Leave><Date>" + DateTime.ParseExact(uh.Date, "dd/MM/yyyy", null).ToString() + "</Date><HolidayType>" + uh.HolidayType +
-                                          "</HolidayType><Holiday>" + uh.Holiday +
+                                          "</CorrespondentBank><BankName>" + SecurityElement.Escape(uh.BankName) + "</BankName><BranchCode>" + SecurityElement.Escape(uh.BranchCode) +
+                                          "</BranchCode><BranchName>" + SecurityElement.Escape(uh.BranchName) + "</BranchName><Leave>" + SecurityElement.Escape(uh.Leave) +
+                                          "</Leave><Date>" + ToXmlDate(uh.Date) + "</Date><HolidayType>" + SecurityElement.Escape(uh.HolidayType) +
+                                          "</HolidayType><Holiday>" + SecurityElement.Escape(uh.Holiday) +
                                           "</Holiday><NoDays>" + uh.NoDays + "</NoDays><IsHolidayWorking>" +
-                                          isHolidayWorking + "</IsHolidayWorking><Country>" + uh.Country + "</Country><State>" + uh.State + "</State><city>" + uh.City + "</city></Rows>");
+                                          isHolidayWorking + "</IsHolidayWorking><Country>" + SecurityElement.Escape(uh.Country) + "</Country><State>" + SecurityElement.Escape(uh.State) + "</State><city>" + SecurityElement.Escape(uh.City) + "</city></Rows>");
                                     }
 
 
@@ -556,7 +563,7 @@ namespace LMSBankApi.Services
                                     string isCorrespondentBank;
                                     string isHolidayWorking;
 
-                                    if (uh.CorrespondentBank.ToLower() == "yes")
+                                    if (uh.CorrespondentBank != null && uh.CorrespondentBank.ToLower() == "yes")
                                     {
                                         isCorrespondentBank = "1";
                                     }
@@ -565,7 +572,7 @@ namespace LMSBankApi.Services
                                         isCorrespondentBank = "0";
                                     }
 
-                                    if (uh.IsHolidayWorking.ToLower() == "yes")
+                                    if (uh.IsHolidayWorking != null && uh.IsHolidayWorking.ToLower() == "yes")
                                     {
                                         isHolidayWorking = "1";
                                     }
@@ -577,12 +584,12 @@ namespace LMSBankApi.Services
                                     if (branchDuplicate == 0)
                                     {
                                         xmlsb.Append("<Rows> <CorrespondentBank>" + isCorrespondentBank +
-                                          "</CorrespondentBank><BankName>" + uh.BankName + "</BankName><BranchCode>" + uh.BranchCode +
-                                          "</BranchCode><BranchName>" + uh.BranchName + "</BranchName><Leave>" + uh.Leave +
-                                          "</Leave><HolidayType>" + uh.HolidayType +
-                                          "</HolidayType><Holiday>" + uh.Holiday + "</Holiday><DateFrom>" + DateTime.ParseExact(uh.DateFrom, "dd/MM/yyyy", null) + "</DateFrom><DateTo>" + DateTime.ParseExact(uh.DateTo, "dd/MM/yyyy", null) +
+                                          "</CorrespondentBank><BankName>" + SecurityElement.Escape(uh.BankName) + "</BankName><BranchCode>" + SecurityElement.Escape(uh.BranchCode) +
+                                          "</BranchCode><BranchName>" + SecurityElement.Escape(uh.BranchName) + "</BranchName><Leave>" + SecurityElement.Escape(uh.Leave) +
+                                          "</Leave><HolidayType>" + SecurityElement.Escape(uh.HolidayType) +
+                                          "</HolidayType><Holiday>" + SecurityElement.Escape(uh.Holiday) + "</Holiday><DateFrom>" + ToXmlDate(uh.DateFrom) + "</DateFrom><DateTo>" + ToXmlDate(uh.DateTo) +
                                           "</DateTo><NoDays>" + uh.NoDays + "</NoDays><IsHolidayWorking>" +
-                                          isHolidayWorking + "</IsHolidayWorking><Country>" + uh.Country + "</Country><State>" + uh.State + "</State><city>" + uh.City + "</city></Rows>");
+                                          isHolidayWorking + "</IsHolidayWorking><Country>" + SecurityElement.Escape(uh.Country) + "</Country><State>" + SecurityElement.Escape(uh.State) + "</State><city>" + SecurityElement.Escape(uh.City) + "</city></Rows>");
                                     }
 
                                 }
@@ -595,6 +602,12 @@ namespace LMSBankApi.Services
 
             xmlsb.Append("</UploadHoliday>");
             return xmlsb.ToString();
+        }
+
+        private static string ToXmlDate(string value)
+        {
+            string normalized = value.Replace('-', '/').Replace('.', '/').Replace(' ', '/');
+            return DateTime.ParseExact(normalized, "dd/MM/yyyy", CultureInfo.InvariantCulture).ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
         }
 
 
