@@ -52,8 +52,8 @@ namespace LMSBankApi.Services
                 cmd.Parameters.Add("v_pageSize", Oracle.ManagedDataAccess.Client.OracleDbType.Int32).Value = PageSize == "" ? (object)null : PageSize;
                 cmd.Parameters.Add("v_PayeeName", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = PayeeName == "" ? (object)null : encryptDecrypt.Encrypt(PayeeName);
                 cmd.Parameters.Add("v_PayeeType", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = PayeeType == "" ? (object)null : PayeeType;
-                cmd.Parameters.Add("v_EmailId", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = EmailId == "" ? (object)null : EmailId;
-                cmd.Parameters.Add("v_MobileNumber", Oracle.ManagedDataAccess.Client.OracleDbType.Varchar2).Value = MobileNumber == "" ? (object)null : MobileNumber;
+                cmd.Parameters.Add("v_EmailId", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = EmailId == "" ? (object)null : encryptDecrypt.Encrypt(EmailId);
+                cmd.Parameters.Add("v_MobileNumber", Oracle.ManagedDataAccess.Client.OracleDbType.Varchar2).Value = MobileNumber == "" ? (object)null : encryptDecrypt.Encrypt(MobileNumber);
                 cmd.Parameters.Add("v_CreatedBy", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = CreatedBy == "" ? (object)null : encryptDecrypt.Encrypt(CreatedBy);
                 cmd.Parameters.Add("v_CreatedDate", Oracle.ManagedDataAccess.Client.OracleDbType.Date).Value = CreatedDate;
                 cmd.Parameters.Add("v_RequestType", Oracle.ManagedDataAccess.Client.OracleDbType.Int32).Value = RequestType == "" ? (object)null : RequestType;
@@ -83,7 +83,7 @@ namespace LMSBankApi.Services
                         RequestType = dr["RequestType"].ToString() == "" ? "" : dr["RequestType"].ToString(),
                         CreatedDate = dr["sortdate"].ToString() == "" ? "" : Convert.ToDateTime(dr["sortdate"]).ToString("dd-MM-yyyy hh:mm tt"),
                         UpdatedDate = dr["updateddate"].ToString() == "" ? "" : Convert.ToDateTime(dr["updateddate"]).ToString("dd-MM-yyyy hh:mm tt"),
-                        DateCreated = Convert.ToDateTime(dr["sortdate"]).ToString("yyyy-MM-dd"),
+                        DateCreated = dr["sortdate"].ToString() == "" ? "" : Convert.ToDateTime(dr["sortdate"]).ToString("yyyy-MM-dd"),
                         UpdatedBy = dr["UpdatedName"].ToString() == "" ? "" : encryptDecrypt.Decrypt(dr["UpdatedName"].ToString()),
                         PayeeListCount = Convert.ToInt32(dt1.Rows[0]["count"].ToString()),
                         Address = encryptDecrypt.Decrypt(dr["Address"].ToString() == "" ? "" : dr["Address"].ToString()),
@@ -186,15 +186,15 @@ namespace LMSBankApi.Services
                                 DataTable dt1 = ClsOracleDataBase.GetDataTable(s);
                                 foreach (DataRow dr in dt1.Rows)
                                 {
-                                    if(!isEncrypted(dr["OLDVALUE"].ToString()) && !isEncrypted(dr["NEWVALUE"].ToString()))
+                                    if(!isEncrypted(dr["OLDVALUE"].ToString()) || !isEncrypted(dr["NEWVALUE"].ToString()))
                                     {
                                         string s1 = "Update PayeeAuditHistory SET  OLDVALUE = :v_OldValue, NEWVALUE = :v_NewValue Where PayeeAuditID = :v_PayeeAuditId";
                                         using (Oracle.ManagedDataAccess.Client.OracleCommand updateCmd = new Oracle.ManagedDataAccess.Client.OracleCommand(s1))
                                         {
                                             updateCmd.CommandType = CommandType.Text;
                                             updateCmd.BindByName = true;
-                                            updateCmd.Parameters.Add("v_OldValue", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = encryptDecrypt.Encrypt(dr["OLDVALUE"].ToString());
-                                            updateCmd.Parameters.Add("v_NewValue", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = encryptDecrypt.Encrypt(dr["NEWVALUE"].ToString());
+                                            updateCmd.Parameters.Add("v_OldValue", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = isEncrypted(dr["OLDVALUE"].ToString()) ? dr["OLDVALUE"].ToString() : encryptDecrypt.Encrypt(dr["OLDVALUE"].ToString());
+                                            updateCmd.Parameters.Add("v_NewValue", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = isEncrypted(dr["NEWVALUE"].ToString()) ? dr["NEWVALUE"].ToString() : encryptDecrypt.Encrypt(dr["NEWVALUE"].ToString());
                                             updateCmd.Parameters.Add("v_PayeeAuditId", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = dr["PayeeAuditID"].ToString();
                                             ClsOracleDataBase.GetDataTable(updateCmd);
                                         }
@@ -663,7 +663,7 @@ namespace LMSBankApi.Services
 
                 cmd.Parameters.Add("v_PayeeId", Oracle.ManagedDataAccess.Client.OracleDbType.Int32).Value = Convert.ToInt32(PayeeIDs);
                 cmd.Parameters.Add("v_AccountNumber", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = encrypt.Encrypt(AccountNumber);
-                cmd.Parameters.Add("v_IFSCCode", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = encrypt.Encrypt(IFSCCode);
+                cmd.Parameters.Add("v_IFSCCode", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = IFSCCode;
                 cmd.Parameters.Add("v_Userid", Oracle.ManagedDataAccess.Client.OracleDbType.NVarchar2).Value = UserId;
                 cmd.Parameters.Add("v_cursor", Oracle.ManagedDataAccess.Client.OracleDbType.RefCursor).Direction = ParameterDirection.Output;
                 CommanCls.informationLog("PayeeMasterOrclBAL", "CheckPayeeDuplicateIfscAndAccountNumber", "SP CheckPayeeDuplicateData ", "Step 3");
