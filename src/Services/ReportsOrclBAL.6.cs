@@ -417,7 +417,7 @@ namespace LMSBankApi.Services
                         action = GetAuditActionNameByCode(dr["action"].ToString()),
                         createdDate = dr["createdDate"].ToString() == "" ? "" : Convert.ToDateTime(dr["createdDate"]).ToString("dd-MM-yyyy hh:mm tt"),
                         modifiedUser = dr["modifiedBy"].ToString(),
-                        DateCreated = Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd")
+                        DateCreated = dr["createdDate"].ToString() == "" ? "" : Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd")
                     }).ToList();
                 }
                 return users;
