@@ -73,7 +73,7 @@ namespace LMSBankApi.Services
                               action = GetAuditActionNameByCode(dr["action"].ToString()),
                               createdDate = dr["createdDate"].ToString() ==""? "": Convert.ToDateTime(dr["createdDate"]).ToString("dd-MM-yyyy hh:mm tt"),
                               modifiedUser = encryptDecrypt.Decrypt(dr["modifiedBy"].ToString()),
-                              DateCreated = Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd"),
+                              DateCreated = dr["createdDate"].ToString() == "" ? "" : Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd"),
                               TotalCount = Convert.ToInt32(dr["TotalCount"].ToString()),
                           }).ToList();
                 }
@@ -173,7 +173,7 @@ namespace LMSBankApi.Services
                               action = GetAuditActionNameByCode(dr["action"].ToString()),
                               createdDate = dr["createdDate"].ToString() == "" ? "" : Convert.ToDateTime(dr["createdDate"]).ToString("dd-MM-yyyy hh:mm tt"),
                               modifiedUser = encryptDecrypt.Decrypt(dr["modifiedBy"].ToString()),
-                              DateCreated = Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd"),
+                              DateCreated = dr["createdDate"].ToString() == "" ? "" : Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd"),
                               TotalCount = Convert.ToInt32(dr["TotalCount"].ToString()),
                           }).ToList();
                 }
@@ -241,7 +241,7 @@ namespace LMSBankApi.Services
                               action = GetAuditActionNameByCode(dr["action"].ToString()),
                               createdDate = dr["createdDate"].ToString() == "" ? "" : Convert.ToDateTime(dr["createdDate"]).ToString("dd-MM-yyyy hh:mm tt"),
                               modifiedUser = encryptDecrypt.Decrypt(dr["modifiedBy"].ToString()),
-                              DateCreated = Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd"),
+                              DateCreated = dr["createdDate"].ToString() == "" ? "" : Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd"),
                               TotalCount = Convert.ToInt32(dr["TotalCount"].ToString()),
                           }).ToList();
                 }
@@ -302,7 +302,7 @@ namespace LMSBankApi.Services
                               action = GetAuditActionNameByCode(dr["action"].ToString()),
                               createdDate = dr["createdDate"].ToString() == "" ? "": Convert.ToDateTime(dr["createdDate"]).ToString("dd-MM-yyyy hh:mm tt"),
                               modifiedUser = encryptDecrypt.Decrypt(dr["modifiedBy"].ToString()),
-                              DateCreated = Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd"),
+                              DateCreated = dr["createdDate"].ToString() == "" ? "" : Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd"),
                               TotalCount = Convert.ToInt32(dr["TotalCount"].ToString()),
                           }).ToList();
                 }
@@ -384,7 +384,7 @@ namespace LMSBankApi.Services
                               action = GetAuditActionNameByCode(dr["action"].ToString()),
                               createdDate = dr["createdDate"].ToString() == "" ? "": Convert.ToDateTime(dr["createdDate"]).ToString("dd-MM-yyyy hh:mm tt"),
                               modifiedUser = encryptDecrypt.Decrypt(dr["modifiedBy"].ToString()),
-                              DateCreated = Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd"),
+                              DateCreated = dr["createdDate"].ToString() == "" ? "" : Convert.ToDateTime(dr["createdDate"]).ToString("yyyy-MM-dd"),
                               TotalCount = Convert.ToInt32(dr["TotalCount"].ToString()),
                           }).ToList();
                 }
