@@ -441,7 +441,7 @@ namespace LMSBankApi.Tests
             Assert.Equal(2, Api.Get(Sm + "GetSubSchemeReport?userId=" + Q("1") + "&ULBAccount=").Count(r => (string)r["SchemeName"] == name));
             Assert.Empty(Api.Get(Sm + "GetSchemeReport?userId=" + Q("1") + "&ULBAccount=" + (-1 - id)));   // an account that no customer has
 
-            Assert.Equal("Action Executed Sucessfully.", (string)Api.Post(Sh + "DeleteHeadComp", new { HeadWiseLimitConfiguratonId = (int)comps[0]["HeadWiseLimitConfiguratonId"], SchemeId = id }));
+            Assert.Equal("Component deleted successfully", (string)Api.Post(Sh + "DeleteHeadComp", new { HeadWiseLimitConfiguratonId = (int)comps[0]["HeadWiseLimitConfiguratonId"], SchemeId = id }));
             Assert.Equal(new[] { "Civil Works" }, Api.Get(Sh + "GetHeadComp?SchemeHeadID=" + Q(id.ToString()) + "&sortOrder=" + Q("asc")).Select(c => (string)c["SchemeSubHead"]).ToArray());
 
             // the same code again is refused

@@ -452,6 +452,7 @@ namespace LMSBankApi.Services
                 // An empty result cursor makes Rows[0] throw, and that exception goes to the
                 // caller.
                 message = table.Rows[0][0].ToString();
+                return message;
             }
             catch (Exception ex)
             {
