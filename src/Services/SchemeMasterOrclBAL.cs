@@ -994,7 +994,7 @@ namespace LMSBankApi.Services
                                     // The balance is read again inside the transaction, after the
                                     // tracking row was written. It therefore reflects any
                                     // transfers already made in this run.
-                                    double childAccountWithdrawableBalance = GetSchemeParentAccountBalance(item.ParentId, SchemeId, scacLinkId, sqlConnection, transaction);
+                                    double childAccountWithdrawableBalance = GetSchemeParentAccountBalance(item.AccountId, SchemeId, scacLinkId, sqlConnection, transaction);
                                     double ParentAccountBalanceAfterSweep = childAccountWithdrawableBalance - item.FixedSweepAmount;
                                     if (ParentAccountBalanceAfterSweep >= 0)
                                     {
@@ -1055,7 +1055,7 @@ namespace LMSBankApi.Services
                                 if (ParentbalanceAmount < 0)
                                 {
                                     int debitSweepTransaction = UpdateSchemeSweepTracking(sweepId, item.ScAccountRelationId, item.ParentId, item.AccountId, lstAccounts[0], true, sqlConnection, transaction);
-                                    double childAccountWithdrawableBalance = GetSchemeParentAccountBalance(item.ParentId, SchemeId, scacLinkId, sqlConnection, transaction);
+                                    double childAccountWithdrawableBalance = GetSchemeParentAccountBalance(item.AccountId, SchemeId, scacLinkId, sqlConnection, transaction);
                                     double ParentAccountBalanceAfterSweep = childAccountWithdrawableBalance - SweepPercentAmount;
                                     if (ParentAccountBalanceAfterSweep >= 0)
                                     {
