@@ -187,7 +187,7 @@ namespace LMSBankApi.Services
                     talathi.Updateddate = dr["updateddate"].ToString();
                     talathi.CreatedBy = dr["createdby"].ToString();
                     talathi.Status = dr["Status"].ToString();
-                    talathi.Reviewstatus = Convert.ToInt32(dr["Reviewstatus"].ToString());
+                    talathi.Reviewstatus = dr["Reviewstatus"].ToString() == "" ? 0 : Convert.ToInt32(dr["Reviewstatus"].ToString());
                     lstTalathi.Add(talathi);
                 }
 
@@ -227,7 +227,7 @@ namespace LMSBankApi.Services
                     talathi.Updateddate = dr["updateddate"].ToString();
                     talathi.CreatedBy = dr["createdby"].ToString();
                     talathi.Status = dr["Status"].ToString();
-                    talathi.Reviewstatus = Convert.ToInt32(dr["Reviewstatus"].ToString());
+                    talathi.Reviewstatus = dr["Reviewstatus"].ToString() == "" ? 0 : Convert.ToInt32(dr["Reviewstatus"].ToString());
                     lstTalathi.Add(talathi);
                 }
 
