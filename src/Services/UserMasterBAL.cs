@@ -57,8 +57,8 @@ namespace LMSBankApi.Services
                         UserType = dr["UserType"].ToString(),
                         BankCorpUser = dr["BankCorpUser"].ToString(),
                         BranchUser = dr["BranchUser"].ToString(),
-                        Password = dr["Password"].ToString(),
-                        CnfrmPassword = dr["Password"].ToString(),
+                        Password = "",
+                        CnfrmPassword = "",
                         ErrorMsg=""
                     }).ToList();
                 }
@@ -121,6 +121,7 @@ namespace LMSBankApi.Services
                 {
                     CommanCls objcomm = new CommanCls();
                     errmsg = objcomm.ErrorFun();
+                    objuser.ErrorMsg = errmsg;
                 }
                 return objuser;
             }
