@@ -174,7 +174,7 @@ namespace LMSBankApi.Tests
 
             form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(new byte[] { 4, 5 }), "file", "mivivo.xlsx");
-            stored = JToken.Parse(Api.Send(HttpMethod.Post, Benef + "PostFile", null, form).Content.ReadAsStringAsync().Result).ToString();
+            stored = JToken.Parse(Api.Send(HttpMethod.Post, Benef + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
             Assert.Equal(stored, (string)Api.Get(Benef + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored)).First()["FileName"]);
 
             form = new MultipartFormDataContent();
@@ -345,7 +345,7 @@ namespace LMSBankApi.Tests
         {
             var form = new System.Net.Http.MultipartFormDataContent();
             form.Add(new System.Net.Http.ByteArrayContent(new byte[] { 1 }), "file", "upload.xlsx");
-            string stored = JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, controller + "PostFile", null, form).Content.ReadAsStringAsync().Result).ToString();
+            string stored = JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, controller + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
             return Api.Get(controller + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored));
         }
 

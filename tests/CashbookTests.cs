@@ -106,7 +106,7 @@ namespace LMSBankApi.Tests
         {
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes("BatchId\nPPA1\n")), "file", "ppa" + Run + ".csv");
-            string name = JToken.Parse(Api.Send(HttpMethod.Post, "/api/PPAVerification/PostFile", null, form).Content.ReadAsStringAsync().Result).ToString();
+            string name = JToken.Parse(Api.Send(HttpMethod.Post, "/api/PPAVerification/PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
             Assert.Matches("^ppa" + Run + "_[0-9a-f-]{36}_[0-9]{2}-[0-9]{2}-[0-9]{4}\\.csv$", name);
 
             Assert.Equal(1, (int)Api.Post(Cb + "valiDateIFSC?IFSC=LMSB0000001", null));

@@ -144,7 +144,7 @@ namespace LMSBankApi.Tests
             int id = (int)a.Save(3000)["LIMITCONFIGMASTERID"];
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(new byte[] { 37, 80, 68, 70 }), "file", "order" + seq + ".pdf");
-            string file = (string)JToken.Parse(Api.Send(HttpMethod.Post, Lm + "PostOfficeOrderFile", null, form).Content.ReadAsStringAsync().Result);
+            string file = (string)JToken.Parse(Api.Send(HttpMethod.Post, Lm + "PostOfficeOrderFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result);
             Assert.StartsWith("order" + seq + "_", file);
 
             Assert.Equal("File uploaded sucessfully.", (string)Api.Get(Lm + "UpdateFolderPathInLimitConfig?limitconfigid=" + id + "&filename=" + Uri.EscapeDataString(file)));
@@ -220,7 +220,7 @@ namespace LMSBankApi.Tests
             var a = new Agency();
             var form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(new byte[] { 80, 75, 3, 4 }), "file", "limits" + seq + ".xlsx");
-            string file = (string)JToken.Parse(Api.Send(HttpMethod.Post, Lm + "PostFile", null, form).Content.ReadAsStringAsync().Result);
+            string file = (string)JToken.Parse(Api.Send(HttpMethod.Post, Lm + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result);
             var import = Api.Get(Lm + "GetAndInsertImportFileData?userId=" + Q("1") + "&fileName=" + Q(file)).First(i => (string)i["FileName"] == file);
             Assert.Equal("Uploaded", (string)import["Status"]);
 

@@ -209,7 +209,7 @@ namespace LMSBankApi.Tests
             form.Add(new System.Net.Http.StringContent(batch), "BatchId");
             form.Add(new System.Net.Http.StringContent("1"), "LoginUserId");
             form.Add(new System.Net.Http.ByteArrayContent(new byte[] { 1, 2, 3 }), "file", "order.pdf");
-            var saved = JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, Ppa + "PostPPAOfficeOrderFile", null, form).Content.ReadAsStringAsync().Result);
+            var saved = JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, Ppa + "PostPPAOfficeOrderFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result);
             Assert.Equal("order.pdf", (string)saved.Single()["FileName"]);
             var kept = Api.Get(Ppa + "GetPPAOfficeOrderFileByBatchID?BatchId=" + batch).Single();
             Assert.Equal("order.pdf", (string)kept["FileName"]);

@@ -275,7 +275,7 @@ namespace LMSBankApi.Tests
             // an uploaded limit
             var form = new System.Net.Http.MultipartFormDataContent();
             form.Add(new System.Net.Http.ByteArrayContent(new byte[] { 80, 75, 3, 4 }), "file", "limits" + Run + ".xlsx");
-            string file = (string)JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, Lm + "PostFile", null, form).Content.ReadAsStringAsync().Result);
+            string file = (string)JToken.Parse(Api.Send(System.Net.Http.HttpMethod.Post, Lm + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result);
             int import = (int)Api.Get(Lm + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(file)).First(i => (string)i["FileName"] == file)["ImportId"];
             Assert.StartsWith("Green", Api.Post(Lm + "UploadLimitFromService?headerColumns=CustomerName,Frequency,FinancialYear,AccountNumber,ControlSum,TotalLimit," +
                 "ExpenditureLimit,AllocationForChildAgencyLimit,Remarks&UserId=1&FileName=limits.xlsx&importId=" + import, new[] { new { CustomerName = acc.Item2,

@@ -393,7 +393,7 @@ namespace LMSBankApi.Tests
         {
             var file = new MultipartFormDataContent();
             file.Add(new ByteArrayContent(new byte[] { 1, 2, 3 }), "file", "users.xlsx");
-            string name = (string)JToken.Parse(Api.Send(HttpMethod.Post, "/api/UserMasterApi/PostFile", null, file).Content.ReadAsStringAsync().Result);
+            string name = (string)JToken.Parse(Api.Send(HttpMethod.Post, "/api/UserMasterApi/PostFile", Api.AdminToken, file).Content.ReadAsStringAsync().Result);
             var imports = Api.Get(Job("GetAndInsertImportFileData", "userId", Admin, "fileName", F(name)));
             int importId = (int)imports.Single(i => (string)i["FileName"] == name)["ImportId"];
 
@@ -503,7 +503,7 @@ namespace LMSBankApi.Tests
         {
             var content = new MultipartFormDataContent();
             content.Add(new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes("user file")), "file", "idproof.txt");
-            var response = Api.Send(HttpMethod.Post, "/api/UserMasterApi/PostUserFile", null, content);
+            var response = Api.Send(HttpMethod.Post, "/api/UserMasterApi/PostUserFile", Api.AdminToken, content);
             string name = (string)JToken.Parse(response.Content.ReadAsStringAsync().Result);
             Assert.StartsWith("idproof_", name);
             var download = Api.Send(HttpMethod.Get, Job("DownloadUserFile", "filename", name), Api.AdminToken);

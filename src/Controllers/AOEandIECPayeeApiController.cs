@@ -1093,7 +1093,6 @@ namespace LMSBankApi.Controllers
         /// String to store file path
         /// </summary>
         /// <returns></returns>
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()

@@ -906,7 +906,6 @@ namespace LMSBankApi.Controllers
             }
         }
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()

@@ -802,7 +802,6 @@ namespace LMSBankApi.Controllers
         }
 
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()

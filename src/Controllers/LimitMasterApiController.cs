@@ -175,7 +175,6 @@ namespace LMSBankApi.Controllers
             }
         }
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()
@@ -600,7 +599,6 @@ namespace LMSBankApi.Controllers
         /// For postofficeorderfile file upload
         /// </summary>
         /// <returns></returns>
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostOfficeOrderFile")]
         public string PostOfficeOrderFile()

@@ -102,7 +102,6 @@ namespace LMSBankApi.Controllers
             }
         }
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()
@@ -153,7 +152,6 @@ namespace LMSBankApi.Controllers
         /// <summary>
         /// To Post Office order File on server 
         /// </summary>
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostPPAOfficeOrderFile")]
         public IHttpActionResult PostPPAOfficeOrderFile()

@@ -915,7 +915,6 @@ namespace LMSBankApi.Controllers
              Procedure Name : PostFile
              Purpose        : PostFile
         ************************************************************************************/
-            [AllowAnonymous]
             [HttpPost]
             [Route("PostFile")]
             public string PostFile()

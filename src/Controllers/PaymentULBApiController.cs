@@ -1085,7 +1085,6 @@ namespace LMSBankApi.Controllers
             return _fullPath;
         }
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()

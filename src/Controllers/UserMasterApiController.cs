@@ -148,7 +148,6 @@ namespace LMSBankApi.Controllers
             }
         }
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostUserFile")]
         public string PostUserFile()
@@ -1577,7 +1576,6 @@ namespace LMSBankApi.Controllers
             return resultantString.ToString();
         }
 
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()

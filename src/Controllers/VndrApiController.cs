@@ -759,7 +759,6 @@ namespace LMSBankApi.Controllers
                 return stringwriter.ToString().Replace("<CstmrTxInfloop>", "").Replace("</CstmrTxInfloop>", "").Replace("<FinInstnIdloop>", "").Replace("</FinInstnIdloop>", "").Replace("xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\"", "xmlns=\"http://cpsms.nic.in/VendorRegistrationRequest\"").Replace("xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"", "").Replace("<?xml version=\"1.0\" encoding=\"utf-16\"?>", "<?xml version=\"1.0\" encoding=\"utf-8\"?>");
             }
         }
-        [AllowAnonymous]
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()
