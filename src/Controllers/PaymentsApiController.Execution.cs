@@ -51,9 +51,8 @@ namespace LMSBankApi.Controllers
                     if (payment1.TDS > 0)
                     {
 
-                        Random rand = rand1;
                         int idNumber;
-                        idNumber = rand.Next(0, 9999);
+                        idNumber = rand1.Next(0, 9999);
                         tdsMatchIdID = DateTime.Now.ToString("yyyyMMddHHmmssfff") + idNumber.ToString();
 
 
