@@ -299,7 +299,7 @@ namespace LMSBankApi.Controllers
 
                         string filenameoriginal = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string extension = System.IO.Path.GetExtension(postedFile.FileName);
-                        if (IsServerExecutable(extension))
+                        if (CommanCls.IsServerExecutable(extension))
                             continue;
                         string filename = filenameoriginal + '_' + Guid.NewGuid().ToString() + '_' + DateTime.Now.ToString("dd-MM-yyyy") + extension;
 
@@ -365,7 +365,7 @@ namespace LMSBankApi.Controllers
 
                         string filenameoriginal = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string extension = System.IO.Path.GetExtension(postedFile.FileName);
-                        if (IsServerExecutable(extension))
+                        if (CommanCls.IsServerExecutable(extension))
                             continue;
                         string time = System.DateTime.Now.ToString("dd-MM-yyyy");
                         string guid = System.Guid.NewGuid().ToString();
@@ -389,12 +389,6 @@ namespace LMSBankApi.Controllers
                 throw ex;
             }
 
-        }
-
-        private static bool IsServerExecutable(string extension)
-        {
-            string[] blocked = { ".aspx", ".asp", ".ashx", ".asmx", ".axd", ".config", ".cshtml", ".vbhtml", ".svc", ".dll", ".exe", ".cs" };
-            return Array.IndexOf(blocked, (extension ?? string.Empty).ToLowerInvariant()) >= 0;
         }
 
         [Route("fnGetAccountDetails")]

@@ -20,13 +20,6 @@ namespace LMSBankApi.Controllers
 
         private clsEncr decrypt = new clsEncr();
 
-        private static readonly HashSet<string> BlockedUploadExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
-        {
-            ".asp", ".aspx", ".ashx", ".asmx", ".asax", ".ascx", ".asa", ".axd", ".cdx", ".cer", ".idc",
-            ".config", ".cshtml", ".vbhtml", ".master", ".svc", ".soap", ".rem", ".xamlx", ".xoml",
-            ".shtml", ".shtm", ".stm", ".php", ".cs", ".vb", ".exe", ".dll", ".bat", ".cmd", ".ps1"
-        };
-
         [HttpGet]
         [Route("GetSchemMasterList")]
         public IHttpActionResult GetSchemMasterList(string UserId)
@@ -564,7 +557,7 @@ namespace LMSBankApi.Controllers
                         var postedFile = httpRequest[file];
                         string fName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string fExt = Path.GetExtension(postedFile.FileName) ?? "";
-                        if (BlockedUploadExtensions.Contains(fExt.TrimEnd(' ', '.')))
+                        if (CommanCls.IsServerExecutable(fExt))
                         {
                             continue;
                         }

@@ -313,7 +313,7 @@ namespace LMSBankApi.Controllers
                         HttpPostedFile postedFile = request.Files[file];
                         string name = System.IO.Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string extension = System.IO.Path.GetExtension(postedFile.FileName);
-                        if (IsBlockedExtension(extension))
+                        if (CommanCls.IsServerExecutable(extension))
                         {
                             continue;
                         }
@@ -371,7 +371,7 @@ namespace LMSBankApi.Controllers
                         HttpPostedFile postedFile = request.Files[file];
                         string name = System.IO.Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string extension = System.IO.Path.GetExtension(postedFile.FileName);
-                        if (IsBlockedExtension(extension))
+                        if (CommanCls.IsServerExecutable(extension))
                         {
                             continue;
                         }
@@ -391,13 +391,6 @@ namespace LMSBankApi.Controllers
             }
         }
         #endregion
-
-        private static bool IsBlockedExtension(string extension)
-        {
-            string[] blocked = { ".aspx", ".asp", ".ashx", ".asmx", ".axd", ".svc", ".cshtml", ".vbhtml", ".config", ".asa", ".cer", ".shtml", ".stm", ".htm", ".html", ".js", ".exe", ".dll", ".bat", ".cmd", ".ps1", ".vbs", ".php" };
-            string ext = (extension ?? string.Empty).Trim().TrimEnd('.').ToLowerInvariant();
-            return Array.IndexOf(blocked, ext) >= 0;
-        }
 
         #region fnGetAccountDetails
         [HttpGet]

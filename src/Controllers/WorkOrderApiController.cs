@@ -26,12 +26,6 @@ namespace LMSBankApi.Controllers
     {
         private OracleCommand cmd = null;
 
-        private static readonly HashSet<string> BlockedUploadExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
-        {
-            ".aspx", ".asp", ".ashx", ".asmx", ".ascx", ".asax", ".axd", ".cshtml", ".vbhtml", ".config", ".svc",
-            ".exe", ".dll", ".bat", ".cmd", ".com", ".ps1", ".vbs", ".js", ".msi", ".scr", ".php", ".jsp", ".cgi", ".pl", ".sh", ".htm", ".html", ".hta"
-        };
-
         [HttpGet]
         [Route("GetWorkOrderData")]
         public IHttpActionResult GetWorkOrderData(string id, int WorkOrderId, string PageNo, string PageSize, string WorkOrderNumber,string SchemeName,string ULB,string Status ,DateTime? CreatedDate, string CreatedBy ,string RequestType ,string sortOrder,string flag)
@@ -402,7 +396,7 @@ namespace LMSBankApi.Controllers
                         string orginalfilename = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         OriginalCopy = postedFile.FileName;
                         string extension = Path.GetExtension(postedFile.FileName);
-                        if (BlockedUploadExtensions.Contains(extension.Trim()))
+                        if (CommanCls.IsServerExecutable(extension))
                         {
                             throw new HttpResponseException(HttpStatusCode.BadRequest);
                         }

@@ -104,6 +104,23 @@ namespace LMSBankApi.Services
         }
 
         /// <summary>
+        /// Tells whether an uploaded file's extension is one that the web server runs or serves as
+        /// code. The uploads that keep their files under the web root refuse these.
+        /// </summary>
+        public static bool IsServerExecutable(string extension)
+        {
+            return ServerExecutableExtensions.Contains((extension ?? "").Trim().TrimEnd('.'));
+        }
+
+        static readonly HashSet<string> ServerExecutableExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ".asp", ".aspx", ".ashx", ".asmx", ".asax", ".ascx", ".asa", ".axd", ".cdx", ".cer", ".idc",
+            ".config", ".cshtml", ".vbhtml", ".master", ".svc", ".soap", ".rem", ".xamlx", ".xoml",
+            ".shtml", ".shtm", ".stm", ".php", ".jsp", ".cgi", ".pl", ".sh", ".cs", ".vb", ".exe", ".dll",
+            ".com", ".msi", ".scr", ".bat", ".cmd", ".ps1", ".vbs", ".js", ".htm", ".html", ".hta"
+        };
+
+        /// <summary>
         /// This Function verify (data) is valid Phone Number Or Not .
         /// </summary>
         /// <param name="number"> Phone Number to validate</param>     
