@@ -1117,6 +1117,10 @@ namespace LMSBankApi.Controllers
                         var postedFile = request.Files[fileKeyName];
                         var originalFileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         var extension = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(extension))
+                        {
+                            continue;
+                        }
                         var uniqueFileName = originalFileName + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + extension;
                         var filePath = System.Web.HttpContext.Current.Server.MapPath("~/ImportFiles/" + uniqueFileName);
                         postedFile.SaveAs(filePath);

@@ -828,6 +828,10 @@ namespace LMSBankApi.Controllers
                         var postedFile = httpRequest.Files[file];
                         string filename = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string extension = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(extension))
+                        {
+                            continue;
+                        }
                         string firstName = filename + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + extension;
                         var postedFilePath = HttpContext.Current.Server.MapPath("~/ImportFiles/" + firstName);
                         postedFile.SaveAs(postedFilePath);

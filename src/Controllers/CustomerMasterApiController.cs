@@ -1309,6 +1309,10 @@ namespace LMSBankApi.Controllers
 
                         //file extension
                         string extension = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(extension))
+                        {
+                            continue;
+                        }
 
                         //new file path with date appended
                         string outputFileName1 = fileName + "_" + Guid.NewGuid().ToString() + "_" + (DateTime.Now.ToString("dd-MM-yyyy")) + extension;

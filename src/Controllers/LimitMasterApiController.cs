@@ -202,6 +202,10 @@ namespace LMSBankApi.Controllers
                         string oldFileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         // prefix additional info to avoid overrides
                         string fileExtension = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(fileExtension))
+                        {
+                            continue;
+                        }
                         string fileName = oldFileName + "_" + Guid.NewGuid().ToString() + "_"
                             + DateTime.Now.ToString("dd-MM-yyyy") + fileExtension;
 
@@ -617,6 +621,10 @@ namespace LMSBankApi.Controllers
                         var postedFile = httpRequest.Files[file];
                         string oldFileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string fileExtension = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(fileExtension))
+                        {
+                            continue;
+                        }
                         string fileName = oldFileName + "_" + Guid.NewGuid().ToString() + "_"
                             + DateTime.Now.ToString("dd-MM-yyyy") + fileExtension;
 

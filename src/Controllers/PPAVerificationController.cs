@@ -129,6 +129,10 @@ namespace LMSBankApi.Controllers
 
                         string actualFileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string extension = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(extension))
+                        {
+                            continue;
+                        }
                         string fileName = actualFileName + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + extension;
 
 
@@ -183,6 +187,10 @@ namespace LMSBankApi.Controllers
                         string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         actualFileName = postedFile.FileName;
                         string extension = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(extension))
+                        {
+                            continue;
+                        }
                         createdFileName = fileNameWithoutExtension + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + extension;
                         serverFilePath = Path.Combine(filepath, createdFileName);
                         postedFile.SaveAs(serverFilePath);

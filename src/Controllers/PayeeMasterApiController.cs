@@ -942,6 +942,10 @@ namespace LMSBankApi.Controllers
                             // Get original filename
                             var originalFileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                             var fileExtension = Path.GetExtension(postedFile.FileName);
+                            if (CommanCls.IsServerExecutable(fileExtension))
+                            {
+                                continue;
+                            }
 
                             // Add GUID and date to new filename
                             var newFileName = $"{originalFileName}_{Guid.NewGuid().ToString()}_{DateTime.Now.ToString("dd-MM-yyyy")}{fileExtension}";

@@ -1124,6 +1124,10 @@ namespace LMSBankApi.Controllers
                         var postedFile = httpRequest.Files[file];
                         string _name = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string _ext = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(_ext))
+                        {
+                            continue;
+                        }
 
                         // create a new file name every time a file is uploaded
                         string _date = _name + "_" + System.Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + _ext;

@@ -459,6 +459,10 @@ namespace LMSBankApi.Controllers
                         var postedFile = httpRequest.Files[file];
                         var fileName1 = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         var extension = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(extension))
+                        {
+                            continue;
+                        }
                         var fileName2 = (fileName1 + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + extension);
                         var filePath = ProcessingSourceFolder + fileName2;
                         postedFile.SaveAs(filePath);

@@ -168,6 +168,10 @@ namespace LMSBankApi.Controllers
                         string uploadedFileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         originalFilename = postedFile.FileName;
                         string extension = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(extension))
+                        {
+                            continue;
+                        }
                         filename = uploadedFileName + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + extension;
                         filepath = Path.Combine(System.Configuration.ConfigurationManager.AppSettings["UserFileUpload"], filename);
                         postedFile.SaveAs(filepath);
@@ -1599,6 +1603,10 @@ namespace LMSBankApi.Controllers
                         // Extract the filename from the posted file
                         string uploadedFileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string extension = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(extension))
+                        {
+                            continue;
+                        }
                         string savedFileName = uploadedFileName + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + extension;
                         string filepath = System.Web.HttpContext.Current.Server.MapPath("~/ImportFiles/" + savedFileName);
                         postedFile.SaveAs(filepath);

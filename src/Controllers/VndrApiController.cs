@@ -783,6 +783,10 @@ namespace LMSBankApi.Controllers
                         var postedFile = httpRequest.Files[file];
                         var fileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         var extension = Path.GetExtension(postedFile.FileName);
+                        if (CommanCls.IsServerExecutable(extension))
+                        {
+                            continue;
+                        }
 
                         var fName = fileName + "_" + Guid.NewGuid().ToString() + "_" + DateTime.Now.ToString("dd-MM-yyyy") + extension;
                         var filePath = HttpContext.Current.Server.MapPath("~/ImportFiles/" + fName);
