@@ -105,7 +105,6 @@ namespace LMSBankApi.OracleServices
                 }
                 if (dtAcLinkRelations.Rows.Count > 0)
                 {
-                    Random rnd = new Random();
                     objAccountlink.AccLinkDetails = (from dr in dtAcLinkRelations.Rows.Cast<DataRow>()
                                                      select new AccountRelation()
                                                      {

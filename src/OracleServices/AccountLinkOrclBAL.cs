@@ -310,7 +310,6 @@ namespace LMSBankApi.OracleServices
                 }
                 if (dtAccountsList.Rows.Count > 0)
                 {
-                    Random rnd = new Random();
                     objAccountlink.AccLinkDetails = (from dr in dtAccountsList.Rows.Cast<DataRow>()
                                                      select new AccountRelation
                                                      {
