@@ -345,7 +345,7 @@ namespace LMSBankApi.OracleServices
         public List<object> GetAssociatedAcnoforDashboard(string Userid, string customerid)
         {
 
-            string test;
+            string associatedAccountNumber;
             List<object> list = new List<object>();
 
             try
@@ -362,8 +362,8 @@ namespace LMSBankApi.OracleServices
                 DataSet table = ClsOracleDataBase.GetDataSet("GetAssociatedAcnoforDashboard", cmdlist);
                 // The indexing throws if the procedure returns no table or no row. The catch block
                 // then rethrows the exception.
-                test = table.Tables[0].Rows[0]["associatedaccountnumber"].ToString();
-                list.Add(test == "" ? "" : enobj.EncryptStringAES(test));
+                associatedAccountNumber = table.Tables[0].Rows[0]["associatedaccountnumber"].ToString();
+                list.Add(associatedAccountNumber == "" ? "" : enobj.EncryptStringAES(associatedAccountNumber));
             }
             catch (Exception e)
             {
