@@ -2090,7 +2090,7 @@ namespace LMSBankApi.Controllers
                         var postedFile = httpRequest.Files[file];
                         string orignalFileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string lFileExtension = Path.GetExtension(postedFile.FileName);
-                        if (!new[] { ".xls", ".xlsx", ".xlsb", ".csv" }.Contains(lFileExtension.ToLowerInvariant()))
+                        if (!CommanCls.IsSpreadsheet(lFileExtension))
                         {
                             continue;
                         }

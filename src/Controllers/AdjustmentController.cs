@@ -47,7 +47,7 @@ namespace LMSBankApi.Controllers
                 string ext = Path.GetRandomFileName().Replace(".", "");
                 string FileName = Path.GetFileNameWithoutExtension(file.FileName);
                 string FileExtension = Path.GetExtension(file.FileName);
-                if (!new[] { ".xls", ".xlsx", ".xlsb", ".csv" }.Contains(FileExtension, StringComparer.OrdinalIgnoreCase))
+                if (!CommanCls.IsSpreadsheet(FileExtension))
                 {
                     return null;
                 }

@@ -26,7 +26,6 @@ namespace LMSBankApi.Controllers
     {
         OracleCommand cmd;
         clsEncr decrypt = new clsEncr();
-        private static readonly HashSet<string> AllowedImportExtensions = new HashSet<string>(new[] { ".xls", ".xlsx", ".xlsb", ".csv" }, StringComparer.OrdinalIgnoreCase);
         [HttpPost]
         [Route("PostFile")]
         public string PostFile()
@@ -55,7 +54,7 @@ namespace LMSBankApi.Controllers
                         string fileOriginalLoc;
                         string fileName = Path.GetFileNameWithoutExtension(postedFile.FileName);  
                         string fileExtension = Path.GetExtension(postedFile.FileName);
-                        if (!AllowedImportExtensions.Contains(fileExtension))
+                        if (!CommanCls.IsSpreadsheet(fileExtension))
                         {
                             return "";
                         }

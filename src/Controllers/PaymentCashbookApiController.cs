@@ -48,7 +48,7 @@ namespace LMSBankApi.Controllers
                         var postedFile = httpRequest.Files[file];
                         string originalFileName = Path.GetFileNameWithoutExtension(postedFile.FileName);
                         string fileExtension = Path.GetExtension(postedFile.FileName);
-                        if (!new[] { ".xls", ".xlsx", ".xlsb", ".csv" }.Contains(fileExtension.ToLowerInvariant()))
+                        if (!CommanCls.IsSpreadsheet(fileExtension))
                         {
                             continue;
                         }

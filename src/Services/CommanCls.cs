@@ -121,6 +121,17 @@ namespace LMSBankApi.Services
         };
 
         /// <summary>
+        /// Tells whether an uploaded file's extension is a spreadsheet one, the only kind the
+        /// sheet imports keep.
+        /// </summary>
+        public static bool IsSpreadsheet(string extension)
+        {
+            return SpreadsheetExtensions.Contains(extension);
+        }
+
+        static readonly HashSet<string> SpreadsheetExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { ".xls", ".xlsx", ".xlsb", ".csv" };
+
+        /// <summary>
         /// This Function verify (data) is valid Phone Number Or Not .
         /// </summary>
         /// <param name="number"> Phone Number to validate</param>     
