@@ -458,7 +458,6 @@ namespace LMSBankApi.Services
             {
                 throw ex;
             }
-            return "Action Executed Sucessfully.";
         }
         #endregion
 
