@@ -850,8 +850,8 @@ declare
     n int := 0;
 begin
     for r in
-        select (xpath('/*/FirstName/text()', x))[1]::text as firstname, (xpath('/*/MiddleName/text()', x))[1]::text as middlename,
-               (xpath('/*/LastName/text()', x))[1]::text as lastname, (xpath('/*/Password/text()', x))[1]::text as password,
+        select lms_xmltext(x, 'FirstName') as firstname, lms_xmltext(x, 'MiddleName') as middlename,
+               lms_xmltext(x, 'LastName') as lastname, (xpath('/*/Password/text()', x))[1]::text as password,
                (xpath('/*/Gender/text()', x))[1]::text as gender, (xpath('/*/BirthDate/text()', x))[1]::text as birthdate,
                (xpath('/*/EmailId/text()', x))[1]::text as email, (xpath('/*/MobileNumber/text()', x))[1]::text as mobile,
                (xpath('/*/OtherNumber/text()', x))[1]::text as othernumber, (xpath('/*/Transaction/text()', x))[1]::text as txnlimit,
@@ -859,7 +859,7 @@ begin
                (xpath('/*/BankCorpUser/text()', x))[1]::text as bankcorpuser, (xpath('/*/BranchUser/text()', x))[1]::text as branchuser,
                (xpath('/*/FinacleUserID/text()', x))[1]::text as finacleuserid,
                (xpath('/*/AssociatedAccountNumber/text()', x))[1]::text as accountnumber,
-               (xpath('/*/Status/text()', x))[1]::text as status
+               lms_xmltext(x, 'Status') as status
         from unnest(xpath('/UploadUser/Rows', v_uploaduserxml::xml)) x
     loop
         if r.email is null or exists (select 1 from usermaster where email = lms_encrypt(trim(r.email)) and isdelete = 0) then

@@ -565,13 +565,6 @@ begin
           from lms57_agencyrows(v_agencyname, v_accountnumber, v_headcomponent, v_userid, false);
 end $$;
 
--- The same with no filter at all (fnGetAllList binds only the cursor).
-create or replace function getallagencywisedetails(v_cursor inout refcursor)
-language plpgsql as $$
-begin
-    v_cursor := getallagencywisedetails(null, null, null, null, v_cursor);
-end $$;
-
 create or replace function fngetreportsp(v_agencyname text, v_accountnumber text, v_headcomponent text,
     v_userid int, v_cursor inout refcursor)
 language plpgsql as $$

@@ -175,6 +175,8 @@ namespace LMSBankApi.Tests
             form = new MultipartFormDataContent();
             form.Add(new ByteArrayContent(new byte[] { 4, 5 }), "file", "mivivo.xlsx");
             stored = JToken.Parse(Api.Send(HttpMethod.Post, Benef + "PostFile", Api.AdminToken, form).Content.ReadAsStringAsync().Result).ToString();
+            Assert.Equal(HttpStatusCode.Unauthorized, Api.Send(HttpMethod.Post, Benef + "PostFile", null,
+                new MultipartFormDataContent { { new ByteArrayContent(new byte[] { 6 }), "file", "anon.xlsx" } }).StatusCode);
             Assert.Equal(stored, (string)Api.Get(Benef + "GetAndInsertImportFileData?userId=" + E("1") + "&fileName=" + E(stored)).First()["FileName"]);
 
             form = new MultipartFormDataContent();

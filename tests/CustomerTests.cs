@@ -263,7 +263,7 @@ namespace LMSBankApi.Tests
                 startDate = cert.NotBefore.ToString("MM-dd-yyyy"), endDate = cert.NotAfter.ToString("MM-dd-yyyy"),
                 partyName = cert.GetNameInfo(X509NameType.SimpleName, false), certificateNumber = cert.SerialNumber,
                 certificateIssuer = cert.GetNameInfo(X509NameType.SimpleName, true), certificateThumbPrint = cert.Thumbprint,
-                aadharNumber = "123412341234", panNumber = "ABCDE1234F", designation = "Officer", department = "Finance",
+                aadharNumber = "123412341234", panNumber = "ABCDE1234F", designation = "Officer", department = "Finance & Accounts",
                 postalCode = "411001", townName = "Pune", districtCensusCode = "519", stateCensusCode = "27",
                 mobileNumber = "9876543210", emailAddress = "signer@example.org", minAmtDbtTran = 0, maxAmtDbtTran = 500000 } });
         }
@@ -285,6 +285,7 @@ namespace LMSBankApi.Tests
 
             var signatory = Dsc(id).Single();
             Assert.Equal(cert.Thumbprint, (string)signatory["certificateThumbPrint"]);
+            Assert.Equal("Finance & Accounts", (string)signatory["department"]);
             Assert.Equal(cert.NotAfter.ToString("yyyy-MM-dd"), (string)signatory["endDate"]);
             Assert.Equal("Pending Approval", (string)signatory["DscStatus"]);
             var status = DscFileStatus(id);

@@ -104,6 +104,9 @@ namespace LMSBankApi.Tests
         static JToken Get(string path) { return Call(HttpMethod.Get, path, Api.AdminToken); }
         static JToken Post(string path) { return Call(HttpMethod.Post, path, Api.AdminToken); }
 
+        /// <summary>A bearer token of the fixture's own user.</summary>
+        string OwnToken() { return (string)JObject.Parse(Api.RequestToken(LoginUserFixture.Email, u.Password).Content.ReadAsStringAsync().Result)["access_token"]; }
+
         static string NewPassword() { return "Pw@" + Guid.NewGuid().ToString("N").Substring(0, 8) + "a1A"; }
 
         static string Wrong(string otp) { return otp == "111111" ? "222222" : "111111"; }
@@ -194,17 +197,19 @@ namespace LMSBankApi.Tests
         }
 
         [Fact]
-        public void UpdtePassword_ChangesWhatTokenAccepts()
+        public void UpdtePassword_ChangesWhatTokenAccepts_OnlyForTheSignedInUser()
         {
             string password = NewPassword();
-            Assert.Equal("Password updated successfully.", (string)Post(Job("UpdtePassword", "password", F(password), "userId", Id)));
+            string job = Job("UpdtePassword", "password", F(password), "userId", Id);
+            Assert.Equal(HttpStatusCode.Forbidden, Api.Send(HttpMethod.Post, job, Api.AdminToken, new StringContent("")).StatusCode);
+            Assert.Equal("Password updated successfully.", (string)Call(HttpMethod.Post, job, OwnToken()));
             AssertPasswordIsNow(password);
         }
 
         [Fact]
         public void UpdateMPin_SetsThePinThatTheAppValidates()
         {
-            Assert.Equal("mPin updated successfully.", (string)Post(Job("UpdateMPin", "mpin", "4826", "userId", Id, "deviceId", "logintests-device")));
+            Assert.Equal("mPin updated successfully.", (string)Call(HttpMethod.Post, Job("UpdateMPin", "mpin", "4826", "userId", Id, "deviceId", "logintests-device"), OwnToken()));
             dynamic right = new UserMasterOrclBAL().ValidateMpin("4826", "logintests-device", Id);
             dynamic wrong = new UserMasterOrclBAL().ValidateMpin("4827", "logintests-device", Id);
             Assert.Equal("TRUE", (string)right.status);

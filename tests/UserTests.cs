@@ -398,13 +398,13 @@ namespace LMSBankApi.Tests
             int importId = (int)imports.Single(i => (string)i["FileName"] == name)["ImportId"];
 
             var u = new User();
-            var rows = new[] { new { FirstName = u.First, MiddleName = "", LastName = "Imported", Password = u.Password, Gender = "Male",
+            var rows = new[] { new { FirstName = u.First, MiddleName = "", LastName = "Imported & Co", Password = u.Password, Gender = "Male",
                 BirthDate = "05-05-1990", EmailId = u.Email, MobileNumber = u.Mobile, OtherNumber = "", TransactionLimit = "100",
                 Role = "Administrator", UserType = "Bank User", BankCorpUser = "", BranchUser = "", AssociatedAccountNumber = "", Status = "Active" } };
             Api.Post(Job("UploadUserfromService", "headerColumns", "FirstName,MiddleName,LastName,Password,Gender,BirthDate,EmailId,MobileNumber," +
                 "OtherNumber,TransactionLimit,Role,UserType,Customer Name (Only for Government User),AssociatedAccountNumber",
                 "UserId", "1", "FileName", name, "importId", importId.ToString()), rows);
-            Assert.Equal(Stored(u.First), UserDb.Scalar("select firstname from usermaster where email = :0", Stored(u.Email)));
+            Assert.Equal(new object[] { Stored(u.First), Stored("Imported & Co") }, UserDb.Row("select firstname, lastname from usermaster where email = :0", Stored(u.Email)).ItemArray);
             Assert.Equal(new object[] { "Processed", 1 }, UserDb.Row("select status, totalcount from importdetails where importid = :0", importId).ItemArray);
         }
 

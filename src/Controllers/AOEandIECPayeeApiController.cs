@@ -1182,7 +1182,7 @@ namespace LMSBankApi.Controllers
                 DataTable dt = new DataTable();
                 List<string> invalidAccountNumbers = new List<string>();
                 string decryptUserId = encryptDecrypt.DecryptStringAES(userId);
-                string decryptFileName = encryptDecrypt.DecryptStringAES(fileName);
+                string decryptFileName = Path.GetFileName(encryptDecrypt.DecryptStringAES(fileName));
                 int importId = InsertImportData(fileName, userId, masterName);
                 string sourcePath1 = System.Configuration.ConfigurationManager.AppSettings["ProcessingSourceFolder"].ToString();
                 string errorPath2 = System.Configuration.ConfigurationManager.AppSettings["ErrorFile"].ToString();
@@ -1201,7 +1201,7 @@ namespace LMSBankApi.Controllers
                     {
                         ImportOracBAL import1 = new ImportOracBAL();
                         // decrypt fileName
-                        fileName = encryptDecrypt.DecryptStringAES(fileName);
+                        fileName = Path.GetFileName(encryptDecrypt.DecryptStringAES(fileName));
                         try
                         {
                             dt.Columns["Expense Payee Type"].ColumnName = "Payee Type";

@@ -69,6 +69,7 @@ namespace LMSBankApi.Controllers
         [HttpPost]
         public IHttpActionResult GetAndInsertImportFileData(string userId, string fileName, int pageNo, int pageSize, string paymentType)
         {
+            CommanCls.CheckSignedInUser(userId);
 
             try
             {
@@ -106,6 +107,7 @@ namespace LMSBankApi.Controllers
         [HttpPost]
         public IHttpActionResult ApproveRejectFile(int userId, int fileId, string rejectionRemark, string approveReject, int pageNo, int pageSize)
         {
+            CommanCls.CheckSignedInUser(userId.ToString());
 
             try
             {

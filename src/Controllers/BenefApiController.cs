@@ -798,6 +798,7 @@ namespace LMSBankApi.Controllers
 
 
         [HttpPost]
+        [Authorize]
         [Route("PostFile")]
         public string PostFile()
         {

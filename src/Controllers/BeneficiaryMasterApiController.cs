@@ -77,6 +77,7 @@ namespace LMSBankApi.Controllers
         [Route("BulkBeneficiaryAuthorize")]
         public IHttpActionResult BulkBeneficiaryAuthorize(List<BeneficiaryMaster> listBeneficiary, string UserID, string AuthorizeStatus)
         {
+            CommanCls.CheckSignedInUser(new DAL.clsEncr().DecryptStringAES(UserID));
             try
             {
                 _BenefAccountOrclBalObj = new BeneficiaryMasterOrclBAL();
@@ -95,6 +96,7 @@ namespace LMSBankApi.Controllers
         [Route("DeleteBeneficiaryMasterById")]
         public IHttpActionResult DeleteBeneficiaryMasterById(string id, string loggedinUserId)
         {
+            CommanCls.CheckSignedInUser(new DAL.clsEncr().DecryptStringAES(loggedinUserId));
             try
             {
                 BeneficiaryMasterOrclBAL _benfobj = new BeneficiaryMasterOrclBAL();

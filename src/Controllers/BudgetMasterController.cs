@@ -252,6 +252,7 @@ namespace LMSBankApi.Controllers
         [Route("ApproveOrReject")]
         public object ApproveOrReject(string Id, string status, string uid)
         {
+            CommanCls.CheckSignedInUser(new DAL.clsEncr().DecryptStringAES(uid));
             try
             {
                 CommanCls.informationLog("BudgetMasterController", "ApproveOrReject", "Approval or Rejection process for the budget request", "Step 1");

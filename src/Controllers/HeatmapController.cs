@@ -687,6 +687,7 @@ namespace LMSBankApi.Controllers
         [HttpGet, Route("GetAccountHierarchyDetails")]
         public IHttpActionResult GetAccountHierarchyDetails(string userId, string financialYear)
         {
+            CommanCls.CheckSignedInUser(new DAL.clsEncr().DecryptStringAES(userId));
             try
             {
                 CommanCls.informationLog("HeatmapController", "GetAccountHierarchyDetails", "Get Account Hierarchy Details", "Step 1");

@@ -1205,7 +1205,7 @@ namespace LMSBankApi.Controllers
                 bool isProcessInserted = false;
                 string userIdDecrypted = cleObj.DecryptStringAES(userId);
                 string folderAddress = ConfigurationManager.AppSettings["ProcessingSourceFolder"].ToString();
-                string filePath = cleObj.DecryptStringAES(fileName);
+                string filePath = Path.GetFileName(cleObj.DecryptStringAES(fileName));
                 DataTable dtImportdata = new DataTable();
                 List<string> invalidAccountNumbers = new List<string>();
 
@@ -1230,7 +1230,7 @@ namespace LMSBankApi.Controllers
                     if (importId != 0)
                     {
                         ImportOracBAL import1 = new ImportOracBAL();
-                        fileName = cleObj.DecryptStringAES(fileName);
+                        fileName = Path.GetFileName(cleObj.DecryptStringAES(fileName));
                         try
                         {
                             //Update with Bank Account Number

@@ -84,6 +84,11 @@ namespace LMSBankApi.Controllers
                     username = decrypt.Decrypt(username);
                     using (PrincipalContext context = new PrincipalContext(ContextType.Domain, domainName, username.ToString(), password.ToString()))
                     {
+                        if (!context.ValidateCredentials(username, password))
+                        {
+                            vmLogin.ErrorMsg = "Invalid Credentials";
+                            return Ok(vmLogin);
+                        }
                         Models.UserMasterRepository userMasterRepository = new Models.UserMasterRepository();
 
                         string userName = userMasterRepository.ValidateUserByEmailId(decrypt.Encrypt(username.ToString()), false, "", "", decrypt.Encrypt(username.ToString()));
@@ -405,6 +410,7 @@ namespace LMSBankApi.Controllers
             {
                 password = decrypt.DecryptStringAES(password);
                 userId = decrypt.DecryptStringAES(userId);
+                CommanCls.CheckSignedInUser(userId);
                 OrclCmd = new OracleCommand();
                 OrclCmd.Parameters.Add("v_password", OracleDbType.Varchar2).Value = clsEnc.Encrypt(password);
                 OrclCmd.Parameters.Add("v_userId", OracleDbType.Int32).Value = Convert.ToInt32(userId);
@@ -604,6 +610,7 @@ namespace LMSBankApi.Controllers
             try
             {
                 userId = decrypt.DecryptStringAES(userId);
+                CommanCls.CheckSignedInUser(userId);
                 OrclCmd = new OracleCommand();
 
                 OrclCmd.Parameters.Add("v_mpin", OracleDbType.Varchar2).Value = mpin;

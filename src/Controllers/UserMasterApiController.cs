@@ -16,6 +16,7 @@ using System.Net.Http.Headers;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using System.Security;
 using System.Web;
 using System.Web.Http;
 using System.Web.Http.Results;
@@ -1497,16 +1498,16 @@ namespace LMSBankApi.Controllers
                         {
                             resultantString.Append(
                                    "<Rows> <Status>" +
-                                   item.Status +
+                                   SecurityElement.Escape(item.Status) +
                                    "</Status>" +
                                "<FirstName>" +
-                               item.FirstName +
+                               SecurityElement.Escape(item.FirstName) +
                                "</FirstName>" +
                                "<MiddleName>" +
-                               item.MiddleName +
+                               SecurityElement.Escape(item.MiddleName) +
                                "</MiddleName>" +
                                "<LastName>" +
-                               item.LastName +
+                               SecurityElement.Escape(item.LastName) +
                                "</LastName>" +
                                "<Password>" +
                                password +

@@ -85,6 +85,7 @@ namespace LMSBankApi.Controllers
         [Route("BulkBeneficiaryAuthorize")]
         public IHttpActionResult BulkBeneficiaryAuthorize(List<VendorBeneficiaryMaster> listBeneficiary, string UserID, string AuthorizeStatus)
         {
+            CommanCls.CheckSignedInUser(new DAL.clsEncr().DecryptStringAES(UserID));
             try
             {
                 VendorBeneficiaryMasterOrclBAL beneficiaryMasterOrclBAL = new VendorBeneficiaryMasterOrclBAL();

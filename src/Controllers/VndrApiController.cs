@@ -760,6 +760,7 @@ namespace LMSBankApi.Controllers
             }
         }
         [HttpPost]
+        [Authorize]
         [Route("PostFile")]
         public string PostFile()
         {

@@ -240,11 +240,12 @@ namespace LMSBankApi.OracleServices
             {
                 cmd = new OracleCommand();
 
+                cmd.Parameters.Add("v_AgencyName", OracleDbType.NVarchar2).Value = DBNull.Value;
+                cmd.Parameters.Add("v_AccountNumber", OracleDbType.NVarchar2).Value = DBNull.Value;
+                cmd.Parameters.Add("v_HeadComponent", OracleDbType.NVarchar2).Value = DBNull.Value;
+                cmd.Parameters.Add("v_UserId", OracleDbType.Int32).Value = DBNull.Value;
                 cmd.Parameters.Add("v_cursor", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
 
-                // Only the cursor is bound here, while the other call to this same procedure binds
-                // four filters first; the procedure receives whatever parameters this command
-                // carries.
                 dtAgencyDetails = DAL.ClsOracleDataBase.GetDataTable("GetAllAgencyWiseDetails", cmd, "");
 
                 foreach (DataRow dr in dtAgencyDetails.Rows)

@@ -7,6 +7,7 @@ using System.Configuration;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Text;
 using Oracle.ManagedDataAccess.Client;
 using static System.Net.Mime.MediaTypeNames;
@@ -1128,7 +1129,7 @@ namespace LMSBankApi.OracleServices
                 {
                     i++;
 
-                    str.Append("<xmldata><DSCSIGNATORIESID>" + objCust.DSCsignatoriesId.ToString() + "</DSCSIGNATORIESID> <startDate>" + objCust.startDate + "</startDate> <endDate>" + objCust.endDate + "</endDate> <partyName>" + objCust.partyName + "</partyName> <certificateNumber>" + objCust.certificateNumber + "</certificateNumber> <certificateIssuer>" + objCust.certificateIssuer + "</certificateIssuer> <certificateThumbPrint>" + objCust.certificateThumbPrint + "</certificateThumbPrint> <aadharNumber>" + objCust.aadharNumber + "</aadharNumber> <panNumber>" + objCust.panNumber + "</panNumber> <designation>" + objCust.designation + "</designation> <department>" + objCust.department + "</department> <subDepartment>" + objCust.subDepartment + "</subDepartment> <streetName>" + objCust.streetName + "</streetName> <buildingNumber>" + objCust.buildingNumber + "</buildingNumber> <postalCode>" + objCust.postalCode + "</postalCode> <townName>" + objCust.townName + "</townName> <districtCensusCode>" + objCust.districtCensusCode + "</districtCensusCode> <stateCensusCode>" + objCust.stateCensusCode + "</stateCensusCode> <phoneNumber>" + objCust.phoneNumber + "</phoneNumber> <mobileNumber>" + objCust.mobileNumber + "</mobileNumber> <emailAddress>" + objCust.emailAddress + "</emailAddress> <minAmtDbtTran>" + objCust.minAmtDbtTran.ToString() + "</minAmtDbtTran> <maxAmtDbtTran>" + objCust.maxAmtDbtTran.ToString() + "</maxAmtDbtTran> <AddCanc>" + objCust.AddCanc + "</AddCanc> <ApprovalStatus>" + objCust.ApprovalStatus + "</ApprovalStatus> <canApproveRecord>" + objCust.canApproveRecord + "</canApproveRecord> </xmldata>");
+                    str.Append("<xmldata><DSCSIGNATORIESID>" + objCust.DSCsignatoriesId.ToString() + "</DSCSIGNATORIESID> <startDate>" + objCust.startDate + "</startDate> <endDate>" + objCust.endDate + "</endDate> <partyName>" + SecurityElement.Escape(objCust.partyName) + "</partyName> <certificateNumber>" + objCust.certificateNumber + "</certificateNumber> <certificateIssuer>" + SecurityElement.Escape(objCust.certificateIssuer) + "</certificateIssuer> <certificateThumbPrint>" + objCust.certificateThumbPrint + "</certificateThumbPrint> <aadharNumber>" + objCust.aadharNumber + "</aadharNumber> <panNumber>" + objCust.panNumber + "</panNumber> <designation>" + SecurityElement.Escape(objCust.designation) + "</designation> <department>" + SecurityElement.Escape(objCust.department) + "</department> <subDepartment>" + SecurityElement.Escape(objCust.subDepartment) + "</subDepartment> <streetName>" + SecurityElement.Escape(objCust.streetName) + "</streetName> <buildingNumber>" + SecurityElement.Escape(objCust.buildingNumber) + "</buildingNumber> <postalCode>" + objCust.postalCode + "</postalCode> <townName>" + SecurityElement.Escape(objCust.townName) + "</townName> <districtCensusCode>" + objCust.districtCensusCode + "</districtCensusCode> <stateCensusCode>" + objCust.stateCensusCode + "</stateCensusCode> <phoneNumber>" + objCust.phoneNumber + "</phoneNumber> <mobileNumber>" + objCust.mobileNumber + "</mobileNumber> <emailAddress>" + objCust.emailAddress + "</emailAddress> <minAmtDbtTran>" + objCust.minAmtDbtTran.ToString() + "</minAmtDbtTran> <maxAmtDbtTran>" + objCust.maxAmtDbtTran.ToString() + "</maxAmtDbtTran> <AddCanc>" + objCust.AddCanc + "</AddCanc> <ApprovalStatus>" + objCust.ApprovalStatus + "</ApprovalStatus> <canApproveRecord>" + objCust.canApproveRecord + "</canApproveRecord> </xmldata>");
 
 
 
@@ -1369,19 +1370,19 @@ namespace LMSBankApi.OracleServices
 
                         str1 = str1.Replace("[startDate]", varObjSign.startDate);
                         str1 = str1.Replace("[endDate]", varObjSign.endDate);
-                        str1 = str1.Replace("[partyName]", varObjSign.partyName);
+                        str1 = str1.Replace("[partyName]", SecurityElement.Escape(varObjSign.partyName));
                         str1 = str1.Replace("[certificateNumber]", varObjSign.certificateNumber);
                         str1 = str1.Replace("[certificateThumbPrint]", varObjSign.certificateThumbPrint);
-                        str1 = str1.Replace("[certificateIssuer]", varObjSign.certificateIssuer);
+                        str1 = str1.Replace("[certificateIssuer]", SecurityElement.Escape(varObjSign.certificateIssuer));
                         str1 = str1.Replace("[aadharNumber]", varObjSign.aadharNumber);
                         str1 = str1.Replace("[panNumber]", varObjSign.panNumber);
-                        str1 = str1.Replace("[designation]", varObjSign.designation);
-                        str1 = str1.Replace("[department]", varObjSign.department);
-                        str1 = str1.Replace("[subDepartment]", varObjSign.subDepartment);
-                        str1 = str1.Replace("[streetName]", varObjSign.streetName);
-                        str1 = str1.Replace("[buildingNumber]", varObjSign.buildingNumber);
+                        str1 = str1.Replace("[designation]", SecurityElement.Escape(varObjSign.designation));
+                        str1 = str1.Replace("[department]", SecurityElement.Escape(varObjSign.department));
+                        str1 = str1.Replace("[subDepartment]", SecurityElement.Escape(varObjSign.subDepartment));
+                        str1 = str1.Replace("[streetName]", SecurityElement.Escape(varObjSign.streetName));
+                        str1 = str1.Replace("[buildingNumber]", SecurityElement.Escape(varObjSign.buildingNumber));
                         str1 = str1.Replace("[postalCode]", varObjSign.postalCode);
-                        str1 = str1.Replace("[townName]", varObjSign.townName);
+                        str1 = str1.Replace("[townName]", SecurityElement.Escape(varObjSign.townName));
                         str1 = str1.Replace("[districtCensusCode]", varObjSign.districtCensusCode);
                         str1 = str1.Replace("[stateCensusCode]", varObjSign.stateCensusCode);
                         str1 = str1.Replace("[phoneNumber]", varObjSign.phoneNumber);
@@ -1534,19 +1535,19 @@ namespace LMSBankApi.OracleServices
                         str2.Append(File.ReadAllText(ConfigurationManager.AppSettings["SubDscXmlTemplate"]));
                         str2 = str2.Replace("[startDate]", varObjSign.startDate);
                         str2 = str2.Replace("[endDate]", varObjSign.endDate);
-                        str2 = str2.Replace("[partyName]", varObjSign.partyName);
+                        str2 = str2.Replace("[partyName]", SecurityElement.Escape(varObjSign.partyName));
                         str2 = str2.Replace("[certificateNumber]", varObjSign.certificateNumber);
                         str2 = str2.Replace("[certificateThumbPrint]", varObjSign.certificateThumbPrint);
-                        str2 = str2.Replace("[certificateIssuer]", varObjSign.certificateIssuer);
+                        str2 = str2.Replace("[certificateIssuer]", SecurityElement.Escape(varObjSign.certificateIssuer));
                         str2 = str2.Replace("[aadharNumber]", varObjSign.aadharNumber);
                         str2 = str2.Replace("[panNumber]", varObjSign.panNumber);
-                        str2 = str2.Replace("[designation]", varObjSign.designation);
-                        str2 = str2.Replace("[department]", varObjSign.department);
-                        str2 = str2.Replace("[subDepartment]", varObjSign.subDepartment);
-                        str2 = str2.Replace("[streetName]", varObjSign.streetName);
-                        str2 = str2.Replace("[buildingNumber]", varObjSign.buildingNumber);
+                        str2 = str2.Replace("[designation]", SecurityElement.Escape(varObjSign.designation));
+                        str2 = str2.Replace("[department]", SecurityElement.Escape(varObjSign.department));
+                        str2 = str2.Replace("[subDepartment]", SecurityElement.Escape(varObjSign.subDepartment));
+                        str2 = str2.Replace("[streetName]", SecurityElement.Escape(varObjSign.streetName));
+                        str2 = str2.Replace("[buildingNumber]", SecurityElement.Escape(varObjSign.buildingNumber));
                         str2 = str2.Replace("[postalCode]", varObjSign.postalCode);
-                        str2 = str2.Replace("[townName]", varObjSign.townName);
+                        str2 = str2.Replace("[townName]", SecurityElement.Escape(varObjSign.townName));
                         str2 = str2.Replace("[districtCensusCode]", varObjSign.districtCensusCode);
                         str2 = str2.Replace("[stateCensusCode]", varObjSign.stateCensusCode);
                         str2 = str2.Replace("[phoneNumber]", varObjSign.phoneNumber);

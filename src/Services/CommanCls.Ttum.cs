@@ -43,7 +43,7 @@ namespace LMSBankApi.Services
                 i++;
                 // A path is built for every record, but only the one built for the record that
                 // closes a file is used.
-                var path = "pathTTUMCLMS" + DateTime.Now.ToString("yyyyMMddhhmmsss" + i);
+                var path = Path.Combine(Path.GetTempPath(), "pathTTUMCLMS" + DateTime.Now.ToString("yyyyMMddHHmmsss" + i));
                 {
                     // Each line holds the debit leg then the credit leg, both with the same
                     // amount.

@@ -132,6 +132,24 @@ namespace LMSBankApi.Services
         static readonly HashSet<string> SpreadsheetExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { ".xls", ".xlsx", ".xlsb", ".csv" };
 
         /// <summary>
+        /// Refuses (403) a request that acts under a user id other than the signed-in user's own,
+        /// the user whose e-mail (or directory id) the bearer token carries.
+        /// </summary>
+        public static void CheckSignedInUser(string userId)
+        {
+            OracleCommand cmd = new OracleCommand();
+            cmd.Parameters.Add("v_Email", OracleDbType.Varchar2).Value = HttpContext.Current.User.Identity.Name;
+            cmd.Parameters.Add("v_isSSO", OracleDbType.Varchar2).Value = "0";
+            cmd.Parameters.Add("v_isAds", OracleDbType.Varchar2).Value = "1";
+            cmd.Parameters.Add("v_cursor", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
+            DataTable dt = ClsOracleDataBase.GetDataTable("UDPCHECKUSERFORAUTHENTICATION", cmd, "");
+            if (dt.Rows.Count == 0 || Convert.ToString(dt.Rows[0]["userid"]) != (userId ?? "").Trim())
+            {
+                throw new HttpResponseException(HttpStatusCode.Forbidden);
+            }
+        }
+
+        /// <summary>
         /// This Function verify (data) is valid Phone Number Or Not .
         /// </summary>
         /// <param name="number"> Phone Number to validate</param>     
