@@ -846,7 +846,7 @@ begin
                w.workorderletterpath as "WorkOrderLetterPath", w.subschemeid as "SubSchemeId", c.headcomponent as "SubSchemeName",
                w.shgid as "SHGId", lms55_shgname(w.shgid) as "SHGName", w.isshgapplicable as "IsSHGApplicable",
                coalesce(m.ulbname, w.ulb) as "ULBNAME", w.wardid as "WardId", w.worktype as "WorkType", w.womendays as "WOMenDays",
-               coalesce(w.startdate, w.createddate::date) as "StartDate", coalesce(w.enddate, w.createddate::date) as "EndDate",
+               w.startdate as "StartDate", w.enddate as "EndDate",
                w.createdby as "CreatedBy", w.closeworkorder as "CloseWorkOrder", w.remark as "Remark",
                w.workorderstatus as "WorkOrderStatus", case when v_issubwo = 1 then w.workorderid else w.parentid end as "ParentId",
                w.reason as "Reason", w.reviewstatus as "ReviewStatus", null::text as "SubWorkOrderNumber",
@@ -975,7 +975,7 @@ begin
 end $$;
 
 -- The branch export that the work orders' export route answers (GetBranchMasterExport).
-create or replace function getbranchmasdfdfdfterforexport(v_branchid int, v_bankname text, v_branchname text,
+create or replace function getbranchmasterforexport(v_branchid int, v_bankname text, v_branchname text,
     v_branchcode text, v_biccode text, v_createdby text, v_createddate timestamp, v_requesttype int, v_status int,
     v_corespondentbank text, v_sortorder text, v_userid int, v_cursor inout refcursor)
 language plpgsql as $$

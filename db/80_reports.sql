@@ -491,7 +491,7 @@ create or replace function isulbtransactionpending(v_acc text, v_id int, v_resul
 language plpgsql as $$
 begin
     open v_result for
-        select case when exists (select 1 from transactionqueue q where q.debitacctno in (v_acc, lms_encrypt(v_acc)) and q.transactionqueueid <> v_id
+        select case when exists (select 1 from transactionqueue q where q.debitacctno in (v_acc, lms_encrypt(v_acc))
                                    and q.transparticular is distinct from 'CLMS' || v_id and q.status in ('P', 'E'))
                     then 'Found' else 'Not Found' end as msg;
 end $$;

@@ -122,9 +122,11 @@ namespace LMSBankApi.Tests
             Assert.Equal(4, Review(id));
             Api.Post(Base + "BulkAuthorize1?userID=" + Q("1") + "&Authorizestatus=1", new[] { new { AccountId = id, reviewStatus = 4 } });
             Assert.Equal(5, Review(id));
+            UserDb.Scalar("update accountmaster set createddate = createddate - interval '2 days' where accountid = :0 returning 1", int.Parse(id));
             var row = One(id);
             Assert.Equal(name + " C", (string)row["AccountName"]);
             Assert.Equal("new@example.com", Plain((string)row["EmailId"]));
+            Assert.StartsWith(DateTime.Now.ToString("dd-MM-yyyy"), (string)row["UpdatedDate"]);  // the edit's date, not the creation's
         }
 
         [Fact]

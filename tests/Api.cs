@@ -42,10 +42,10 @@ namespace LMSBankApi.Tests
             }
         }
 
-        public static HttpResponseMessage Send(HttpMethod method, string path, string token, HttpContent body = null, string scheme = "Bearer")
+        public static HttpResponseMessage Send(HttpMethod method, string path, string token, HttpContent body = null)
         {
             var request = new HttpRequestMessage(method, path) { Content = body };
-            if (token != null) request.Headers.Authorization = new AuthenticationHeaderValue(scheme, token);
+            if (token != null) request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", token);
             return Client.SendAsync(request).Result;
         }
 

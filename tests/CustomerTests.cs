@@ -131,6 +131,10 @@ namespace LMSBankApi.Tests
             var listed = List(name).Single();
             Assert.Equal("Active", (string)listed["Status"]);
             Assert.Equal("Ahmedabad", (string)listed["City"]);
+
+            // a save the database refuses (a name longer than its column) comes back with the error
+            body["CustPkId"] = "0"; body["CustomerId"] = "Q" + Run; body["CustomerName"] = new string('N', 250); body["GSTIN"] = Gstin(901);
+            Assert.Equal("Error connecting to Server please try after sometime.", (string)Api.Post("/api/CustomerMasterApi/SaveCustomerMasterDetails", body)["ErrorMsg"]);
         }
 
         internal static string Id(JToken saved) { return Plain(saved["CustPkId"]); }
@@ -254,18 +258,23 @@ namespace LMSBankApi.Tests
             }
         }
 
-        internal static string SaveSignatory(string custId, X509Certificate2 cert, long signatoryId = 0, string addCanc = "Add")
+        internal static string SaveSignatory(string custId, X509Certificate2 cert)
         {
             // the enrolment file goes to the SFTP replica folder, which the host start makes
             Directory.CreateDirectory(Path.Combine(Root, "App_Data/sftp/LMS/DSCEnrollmentData/ToMIVIVO"));
-            return (string)Api.Post("/api/CustomerMasterApi/SaveDscDetails", new[] { new {
+            return (string)Api.Post("/api/CustomerMasterApi/SaveDscDetails", new[] { Signatory(custId, cert) });
+        }
+
+        static object Signatory(string custId, X509Certificate2 cert, long signatoryId = 0, string addCanc = "Add")
+        {
+            return new {
                 DSCsignatoriesId = signatoryId, CustIdForDsc = custId, UserId = Api.Field("1"), AddCanc = addCanc,
                 startDate = cert.NotBefore.ToString("MM-dd-yyyy"), endDate = cert.NotAfter.ToString("MM-dd-yyyy"),
                 partyName = cert.GetNameInfo(X509NameType.SimpleName, false), certificateNumber = cert.SerialNumber,
                 certificateIssuer = cert.GetNameInfo(X509NameType.SimpleName, true), certificateThumbPrint = cert.Thumbprint,
                 aadharNumber = "123412341234", panNumber = "ABCDE1234F", designation = "Officer", department = "Finance & Accounts",
                 postalCode = "411001", townName = "Pune", districtCensusCode = "519", stateCensusCode = "27",
-                mobileNumber = "9876543210", emailAddress = "signer@example.org", minAmtDbtTran = 0, maxAmtDbtTran = 500000 } });
+                mobileNumber = "9876543210", emailAddress = "signer@example.org", minAmtDbtTran = 0, maxAmtDbtTran = 500000 };
         }
 
         static JToken Dsc(string custId) { return Api.Get("/api/CustomerMasterApi/GetDsc?editedcustId=" + Q(custId)); }
@@ -307,6 +316,14 @@ namespace LMSBankApi.Tests
 
             // the token is used up
             Assert.Equal(0, Token(id));
+
+            // one save that adds a signatory and cancels the enrolled one asks for both
+            var added = MakeCertificate("Added " + Run);
+            Assert.Equal("Signataries saved successfully.", (string)Api.Post("/api/CustomerMasterApi/SaveDscDetails",
+                new[] { Signatory(id, added), Signatory(id, cert, (long)signatory["DSCsignatoriesId"], "Canc") }));
+            var requests = Directory.GetFiles(Path.Combine(Root, "App_Data"), "*DSCENRREQ*.xml", SearchOption.AllDirectories).Select(File.ReadAllText).ToList();
+            Assert.Contains(requests, x => x.Contains(">ADDN<") && x.Contains(added.Thumbprint));
+            Assert.Contains(requests, x => x.Contains(">CANC<") && x.Contains(cert.Thumbprint));
         }
 
         [Fact]

@@ -111,6 +111,7 @@ namespace LMSBankApi.Tests
             // an edit of an approved payee waits beside it until the checker approves it
             payee["PayeeName"] = name + "x";
             payee["BankName"] = "Other Bank";
+            payee["TAN"] = "MUMA12345B";
             Assert.Contains("updated successfully", Save(api, payee));
             row = Listed(api, id);
             Assert.Equal(4, (int)row["ReviewStatus"]);
@@ -130,6 +131,8 @@ namespace LMSBankApi.Tests
             string audit = api == Payee ? "select oldvalue, newvalue from payeeaudithistory where payeeid = :0 and fieldname = 'BankName' and action = 1"
                                         : "select oldvalue, newvalue from aeoandiecpayeeaudithistory where payeeid = :0 and fieldname = 'BankName' and action = 1";
             Assert.Equal(new clsEncr().Encrypt("Other Bank"), (string)UserDb.Row(audit, id)["newvalue"]);
+            // a field set for the first time has an empty old value; its new value is encrypted too
+            Assert.Equal(new clsEncr().Encrypt("MUMA12345B"), (string)UserDb.Row(audit.Replace("'BankName'", "'TAN'"), id)["newvalue"]);
         }
 
         [Theory]
@@ -310,6 +313,10 @@ namespace LMSBankApi.Tests
             UserDb.Scalar("delete from accountmaster where accountid = :0 returning accountid", account);
             Assert.Contains("Records 0/1 imported", refused);
             Assert.Contains(service ? "Payee Number is already exists" : "Payee Name is already exists", refused);
+            // a row whose IFSC the bank does not know is refused
+            string unknownIfsc = upload(new object[] { new { PayeeName = Name(), PayeeAccountNumber = Account(), PayeeAccountType = "Saving A/c", MobileOrIFSC = "ZZZZ0000009" } });
+            Assert.Contains("Records 0/1 imported", unknownIfsc);
+            Assert.Contains("Invalid Mobile Or IFSC", unknownIfsc);
         }
 
         static string PostFile(string api, string name, byte[] content)
@@ -418,6 +425,7 @@ namespace LMSBankApi.Tests
                 new[] { "Mr", n1, "IEC", "aoe@example.org", "9876543210", "Road 2", "ABCD Bank", a1, "ABCD0001001", "123412341234", "JC9" }));
             var answer = Api.Get(Aoe + "GetAndInsertImportFileData?userId=" + Enc(1) + "&fileName=" + Enc(stored) + "&pageNo=1");
             Assert.True((bool)answer["isSuccess"]);
+            Assert.True(File.Exists(Path.Combine(Root, "App_Data/files/archived", stored)));
             int import = (int)answer["importid"];
             Assert.Equal("Pending Approval", (string)answer["DataTable"].First(r => (int)r["IMPORTID"] == import)["STATUS"]);
 
@@ -433,6 +441,12 @@ namespace LMSBankApi.Tests
                          (string)Api.Post(Aoe + "ApprovalFileData?userId=" + Enc(1) + "&importid=" + import + "&approval=A", null)[0]["Message"]);
             int id = Convert.ToInt32(UserDb.Scalar("select payeeid from aeoandiecpayeemaster where fileid = :0", import));
             Assert.Equal(3, (int)Listed(Aoe, id)["ReviewStatus"]);
+
+            // a file without the payee type column goes to the error folder
+            string wrong = PostFile(Aoe, "aoewrong_" + Run + ".xlsx", PaymentFileTests.Xlsx(header.Where(h => h != "Expense Payee Type").ToArray(),
+                new[] { "Mr", Name(), "", "", "", "ABCD Bank", Account(), "ABCD0001001", "123412341234", "JC9" }));
+            Assert.False((bool)Api.Get(Aoe + "GetAndInsertImportFileData?userId=" + Enc(1) + "&fileName=" + Enc(wrong) + "&pageNo=1")["isSuccess"]);
+            Assert.True(File.Exists(Path.Combine(Root, "App_Data/files/error", wrong)));
         }
 
         [Fact]

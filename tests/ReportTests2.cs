@@ -95,15 +95,18 @@ namespace LMSBankApi.Tests
             string name = "Audited " + Run;
             string id = (string)Api.Post("/api/RoleMasterApi/CreateRole", new { roleID = "0", roleName = name, isActive = "1", userId = 1, roleModules = new object[0] })["roleID"];
             Api.Post("/api/RoleMasterApi/CreateRole", new { roleID = id, roleName = name + " B", isActive = "1", userId = 1, roleModules = new object[0] });
-            Func<string, JToken> audit = action => Api.Get(Rep + "fnGetRoleMasterAuditHistory?RoleId=" + Uri.EscapeDataString(id) + "&loginUserId=" + E("1") +
-                "&createdDate=" + DateTime.Now.ToString("yyyy-MM-dd") + "&pageNo=1&pageSize=10&roleName=&action=" + action + "&createdBy=");
+            Func<string, string, JToken> audit = (action, createdBy) => Api.Get(Rep + "fnGetRoleMasterAuditHistory?RoleId=" + Uri.EscapeDataString(id) + "&loginUserId=" + E("1") +
+                "&createdDate=" + DateTime.Now.ToString("yyyy-MM-dd") + "&pageNo=1&pageSize=10&roleName=&action=" + action + "&createdBy=" + createdBy);
 
-            var edits = audit("Edit");
+            var edits = audit("Edit", "");
             var rename = edits.Single(r => (string)r["fieldValue"] == "Role Name");
             Assert.Equal(new[] { name, name + " B", "Edit" }, new[] { (string)rename["oldValue"], (string)rename["newValue"], (string)rename["action"] });
             Assert.Equal(edits.Count(), (int)rename["TotalCount"]);
-            Assert.Equal(new[] { "Add", "Add" }, audit("Add").Select(r => (string)r["action"]).ToArray());
-            Assert.Equal(3, audit("").Count());
+            Assert.Equal(new[] { "Add", "Add" }, audit("Add", "").Select(r => (string)r["action"]).ToArray());
+            Assert.Equal(3, audit("", "").Count());
+            // the created-by filter takes the changing user's id
+            Assert.Equal(3, audit("", E("1")).Count());
+            Assert.Empty(audit("", E("2")));
         }
 
         [Fact]

@@ -93,9 +93,9 @@ namespace LMSBankApi.Tests
             return "/api/UserLoginAPi/" + job + "?" + string.Join("&", query);
         }
 
-        static JToken Call(HttpMethod method, string path, string token, string scheme = "Bearer")
+        static JToken Call(HttpMethod method, string path, string token)
         {
-            var response = Api.Send(method, path, token, method == HttpMethod.Post ? new StringContent("") : null, scheme);
+            var response = Api.Send(method, path, token, method == HttpMethod.Post ? new StringContent("") : null);
             var text = response.Content.ReadAsStringAsync().Result;
             Assert.True(response.StatusCode == HttpStatusCode.OK, path + " -> " + response.StatusCode + ": " + text);
             return text == "" ? JValue.CreateNull() : JToken.Parse(text);
@@ -220,7 +220,7 @@ namespace LMSBankApi.Tests
         public void SetDataForDashboard_KeepsTheHandOverRowWithIpAndToken()
         {
             string session = "logintests-" + Guid.NewGuid().ToString("N");
-            Call(HttpMethod.Get, Job("SetDataForDashboard", "user", F(LoginUserFixture.Email), "pass", F(u.Password), "userId", Id, "sessionId", session), Api.AdminToken, "bearer");
+            Get(Job("SetDataForDashboard", "user", F(LoginUserFixture.Email), "pass", F(u.Password), "userId", Id, "sessionId", session));
             var row = UserDb.Row("select username, useridenc, ip, token from userdashboardsession where sessionid = :0", session);
             Assert.Equal(new object[] { F(LoginUserFixture.Email), Id, "127.0.0.1", Api.AdminToken }, row.ItemArray);
         }

@@ -207,6 +207,8 @@ namespace LMSBankApi.Tests
             Assert.Equal(new[] { role2.ToString() }, roles("GetRoleByuserId"));
             Assert.Equal(new[] { "1" }, roles("GetOldRoleByuserId"));
             Assert.Equal(Stored("Tester"), UserDb.Scalar("select oldvalue from useraudithistory where userid = :0 and fieldname = 'LastName'", int.Parse(u.Id)));
+            // the roles given at creation (no old value) are kept encrypted too
+            Assert.Equal(Stored("Administrator"), UserDb.Scalar("select newvalue from useraudithistory where userid = :0 and fieldname = 'Role' and action = 3", int.Parse(u.Id)));
 
             Api.Post(Job("BulkUserAuthorize", "userID", Admin, "AuthorizeStatus", "3"),
                 new[] { new { UserId = F(u.Id), reviewStatus = 1 } });   // not the request the user has: left alone
@@ -400,7 +402,7 @@ namespace LMSBankApi.Tests
             var u = new User();
             var rows = new[] { new { FirstName = u.First, MiddleName = "", LastName = "Imported & Co", Password = u.Password, Gender = "Male",
                 BirthDate = "05-05-1990", EmailId = u.Email, MobileNumber = u.Mobile, OtherNumber = "", TransactionLimit = "100",
-                Role = "Administrator", UserType = "Bank User", BankCorpUser = "", BranchUser = "", AssociatedAccountNumber = "", Status = "Active" } };
+                Role = "Administrator", UserType = "Bank User", BankCorpUser = "", BranchUser = "", Status = "Active" } };  // no associated account
             Api.Post(Job("UploadUserfromService", "headerColumns", "FirstName,MiddleName,LastName,Password,Gender,BirthDate,EmailId,MobileNumber," +
                 "OtherNumber,TransactionLimit,Role,UserType,Customer Name (Only for Government User),AssociatedAccountNumber",
                 "UserId", "1", "FileName", name, "importId", importId.ToString()), rows);

@@ -92,6 +92,9 @@ namespace LMSBankApi.Tests
             int ulbId = UlbTests.ApprovedUlb("Ulb WOb " + Run);
             string number = "WOP-" + Run;
             int parent = (int)Save("0", number, "10000", ulbId)["CurrentWorkOrderId"];
+            // a work order kept without dates loads for editing with empty dates
+            UserDb.Scalar("update workordermaster set startdate = null, enddate = null where workorderid = :p0 returning 1", parent);
+            Assert.Equal("", (string)Api.Get("/api/WorkOrderApi/GetEditedWorkOrderId?WorkOrderId=" + Enc(parent.ToString()) + "&CreatedSubWO=false")["StartDate"]);
             var form = Api.Get("/api/WorkOrderApi/GetEditedWorkOrderId?WorkOrderId=" + Enc(parent.ToString()) + "&CreatedSubWO=true");
             Assert.Equal(parent, (int)form["ParentId"]);
 

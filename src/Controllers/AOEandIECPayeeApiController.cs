@@ -501,6 +501,7 @@ namespace LMSBankApi.Controllers
                     {
                         if (item.MMID == "")
                         {
+                            isValid = false;
                             returnResult.Append(lineNo.ToString() + " Invalid Mobile Or IFSC." + "<br>");
                         }
                     }
@@ -771,6 +772,7 @@ namespace LMSBankApi.Controllers
             catch (Exception ex)
             {
                 CommanCls.logerrors("AOEandIECPayeeController", "UploadAOEandIECPayee", ex);
+                throw;
             }
             CommanCls.informationLog("AOEandIECPayeeApiController", "UploadPayeeFromService", "Function End", "Step 3 End");
             return Ok(returnResult);
@@ -891,6 +893,7 @@ namespace LMSBankApi.Controllers
 
                         if (MMID == "")
                         {
+                            isValid = false;
                             returnResult.Append(lineNo.ToString() + " Invalid Mobile Or IFSC." + "<br>");
                         }
                     }
@@ -1235,9 +1238,9 @@ namespace LMSBankApi.Controllers
 
                                     string fullPath1 = Path.Combine(sourcePath1, fileName);
 
-                                    if (!File.Exists(fullPath1))
+                                    if (File.Exists(fullPath1))
                                     {
-                                        File.Move(sourcePath1 + "\\" + fileName, archivePath + "\\" + fileName);
+                                        File.Move(fullPath1, Path.Combine(archivePath, fileName));
                                     }
 
                                     if (outputSet != null)
@@ -1262,15 +1265,15 @@ namespace LMSBankApi.Controllers
                                     string fullPath1 = Path.Combine(sourcePath1, fileName);
                                     string fullPath2 = Path.Combine(archivePath, fileName);
 
-                                    if (!File.Exists(fullPath1))
+                                    if (File.Exists(fullPath1))
                                     {
-                                        File.Move(sourcePath1 + "\\" + fileName, errorPath1);
+                                        File.Move(fullPath1, Path.Combine(errorPath1, fileName));
                                     }
                                     else
                                     {
                                         if (File.Exists(fullPath2))
                                         {
-                                            File.Move(fullPath2, errorPath1);
+                                            File.Move(fullPath2, Path.Combine(errorPath1, fileName));
                                         }
                                     }
                                 }
@@ -1281,15 +1284,15 @@ namespace LMSBankApi.Controllers
                             string fullPath1 = Path.Combine(sourcePath1, fileName);
                             string fullPath2 = Path.Combine(archivePath, fileName);
 
-                            if (!File.Exists(fullPath1))
+                            if (File.Exists(fullPath1))
                             {
-                                File.Move(sourcePath1 + "\\" + fileName, errorPath1);
+                                File.Move(fullPath1, Path.Combine(errorPath1, fileName));
                             }
                             else
                             {
                                 if (File.Exists(fullPath2))
                                 {
-                                    File.Move(fullPath2, errorPath1);
+                                    File.Move(fullPath2, Path.Combine(errorPath1, fileName));
                                 }
                             }
                         }

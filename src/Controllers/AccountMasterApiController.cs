@@ -1582,7 +1582,7 @@ namespace LMSBankApi.Controllers
             catch (Exception ex)
             {
                 CommanCls.logerrors(nameof(AccountMasterApiController), nameof(UploadAccount), ex);
-
+                throw;
             }
             return Ok(dataBuilder);
         }

@@ -449,7 +449,7 @@ namespace LMSBankApi.Controllers
                             foreach (Beneficiary i1 in lstben.Where(o => o.status == "Approved"))
                             {
                                 i1.batchId = Convert.ToString(batchId);
-                                i1.status = i.modeltype != "9" ? "Pushed to mivivo queue" : "Approved";
+                                i1.status = i1.modeltype != "9" ? "Pushed to mivivo queue" : "Approved";
                             }
                         }
                         updateBenef(lstben);
@@ -474,7 +474,7 @@ namespace LMSBankApi.Controllers
         {
 
 
-            List<long> CustomerIds = benef.Select(o => o.CustomerId).Distinct().ToList();
+            List<long> CustomerIds = benef.Where(o => o.modeltype != "9").Select(o => o.CustomerId).Distinct().ToList();
             List<sftpFiles> lstSftpFiles = new List<sftpFiles>();
             DataTable dtFile = new DataTable();
             foreach (var customerId in CustomerIds)
@@ -1002,6 +1002,7 @@ namespace LMSBankApi.Controllers
             catch (Exception ex)
             {
                 CommanCls.logerrors("BenefApiController", "UploadBenef", ex);
+                throw;
             }
             return Ok(returnResult);
 

@@ -482,6 +482,7 @@ namespace LMSBankApi.Controllers
                     {
                         if (item.MMID == "")
                         {
+                            checkMmid = false;
                             returnResult.Append(count.ToString() + " Invalid Mobile Or IFSC.<br>");
                         }
                     }
@@ -737,6 +738,7 @@ namespace LMSBankApi.Controllers
             catch (Exception exe)
             {
                 CommanCls.logerrors("PayeeMasterApiController", "UploadPayee", exe);
+                throw;
             }
             CommanCls.informationLog("PayeeMasterApiController", "UploadPayeeFromService", "Fetch the data", "Step 4 End");
             return Ok(ErrorResult);
@@ -855,6 +857,7 @@ namespace LMSBankApi.Controllers
                         string mmid = ValidateAcNoIFSCMoNumber(item.PayeeName, item.PayeeAccountNumber, item.MobileOrIFSC);
                         if (mmid == "")
                         {
+                            checkMmid = false;
                             returnResult.Append(count.ToString() + " Invalid Mobile Or IFSC.<br>");
                         }
                     }

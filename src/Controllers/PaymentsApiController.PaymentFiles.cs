@@ -448,6 +448,7 @@ namespace LMSBankApi.Controllers
             catch (Exception ex)
             {
                 CommanCls.logerrors("PaymentsApiController", "UploadPayments", ex);
+                throw;
             }
             return Ok(strb);
         }

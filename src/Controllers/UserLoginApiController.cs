@@ -735,7 +735,7 @@ namespace LMSBankApi.Controllers
             if (request.Headers.Contains("Authorization"))
             {
                 var authorizationHeader = request.Headers.Authorization;
-                if (authorizationHeader != null && authorizationHeader.Scheme == "bearer")
+                if (authorizationHeader != null && string.Equals(authorizationHeader.Scheme, "bearer", StringComparison.OrdinalIgnoreCase))
                 {
                     return authorizationHeader.Parameter.Replace("bearer ", "");
                 }

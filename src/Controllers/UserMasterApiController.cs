@@ -947,7 +947,7 @@ namespace LMSBankApi.Controllers
                                     gender +
                                     "</Gender>" +
                                     "<BirthDate>" +
-                                    Convert.ToDateTime(item.BirthDate).ToString("yyyy-MM-dd") +
+                                    DateTime.ParseExact(item.BirthDate, "dd-MM-yyyy", new System.Globalization.CultureInfo("en-GB", true)).ToString("yyyy-MM-dd") +
                                     "</BirthDate>" +
                                     "<EmailId>" +
                                     item.EmailId +
@@ -1187,6 +1187,7 @@ namespace LMSBankApi.Controllers
             catch (Exception ex)
             {
                 CommanCls.logerrors("UserMasterApiController", "UploadUserfromService", ex);
+                throw;
             }
             return Ok(returnResult);
         }
@@ -1460,7 +1461,7 @@ namespace LMSBankApi.Controllers
                             validateData = false;
                             returnResult.Append(count.ToString() + " Please enter correct UserType. \r\n");
                         }
-                        if (!string.IsNullOrEmpty(item.AssociatedAccountNumber.Trim()))
+                        if (!string.IsNullOrEmpty(item.AssociatedAccountNumber?.Trim()))
                         {
                             if (!string.IsNullOrEmpty(item.AssociatedAccountNumber.Trim()))
                             {

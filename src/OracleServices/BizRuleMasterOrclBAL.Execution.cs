@@ -22,7 +22,7 @@ namespace LMSBankApi.OracleServices
         /// <summary>
         /// Runs one rule end to end and returns only the first report row as the summary. Its
         /// IsFailed is 0 or 1 as the procedure returned it, or 2 when the rows mix passes and
-        /// failures.
+        /// failures; a run that throws returns 1.
         /// </summary>
         public RuleSummaryReports SaveBizRuleExecuteMaster(BizRule objRule)
         {
@@ -380,14 +380,16 @@ namespace LMSBankApi.OracleServices
             }
             catch (Exception ex)
             {
-                // The error is recorded through ErrorFun, and the first report row, if any, is
-                // still returned, as on success.
+                // The first report row, if any, is returned marked failed, with the ErrorFun text.
                 if (ex.Message != "")
                 {
                     CommanCls objErr = new CommanCls();
                     result = objErr.ErrorFun();
                 }
-                return lstBizRuleExecutionReports.Count > 0 ? lstBizRuleExecutionReports[0] : ruleout;
+                RuleSummaryReports failed = lstBizRuleExecutionReports.Count > 0 ? lstBizRuleExecutionReports[0] : ruleout;
+                failed.IsFailed = 1;
+                failed.ExecutionDetail = result;
+                return failed;
             }
 
         }

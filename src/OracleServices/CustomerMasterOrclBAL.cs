@@ -208,7 +208,6 @@ namespace LMSBankApi.OracleServices
         }
         public CustomerModel SaveCustomerMasterDetails(CustomerModel objcustomer)
         {
-            string ErrorMsg;
             try
             {
                 objcustomer.LoggedInUser = decrypt.DecryptStringAES(objcustomer.LoggedInUser);
@@ -267,7 +266,7 @@ namespace LMSBankApi.OracleServices
                 if (ex.Message != "")
                 {
                     CommanCls objComm = new CommanCls();
-                    ErrorMsg = objComm.ErrorFun();
+                    objcustomer.ErrorMsg = objComm.ErrorFun();
                 }
                 return objcustomer;
             }
@@ -947,7 +946,6 @@ namespace LMSBankApi.OracleServices
 
         public CustomerModel SaveCustomerMasterDetailsGlms(CustomerModel objcustomer)
         {
-            string ErrorMsg;
             try
             {
 
@@ -1105,7 +1103,7 @@ namespace LMSBankApi.OracleServices
                 if (ex.Message != "")
                 {
                     CommanCls objComm = new CommanCls();
-                    ErrorMsg = objComm.ErrorFun();
+                    objcustomer.ErrorMsg = objComm.ErrorFun();
                 }
                 return objcustomer;
             }
@@ -1483,7 +1481,7 @@ namespace LMSBankApi.OracleServices
                     }
 
                 }
-                else if (objSign.Where(o => o.AddCanc == "Canc").Count() > 0)
+                if (objSign.Where(o => o.AddCanc == "Canc").Count() > 0)
                 {
                     List<signatories> objsign = objSign.Where(o => o.AddCanc == "Canc").ToList();
                     //ProcessFile
@@ -1502,7 +1500,7 @@ namespace LMSBankApi.OracleServices
                     string fileDate = DateTime.Now.ToString("yyyyMMdd");
                     string timeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
 
-                    strProcessId = sourceSystemId + "DSCENRREQ" + Date + strSeqOut;//This ProcessID will rise only one DscRequest and it will not rise separetly for add/cancel signatories
+                    strProcessId = sourceSystemId + "DSCENRREQ" + Date + strSeqOut;
 
                     StringBuilder sbrXML = new StringBuilder();
                     sbrXML.Append(File.ReadAllText(ConfigurationManager.AppSettings["DscXmlTemplate"]));

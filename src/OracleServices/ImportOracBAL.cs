@@ -1203,7 +1203,7 @@ namespace LMSBankApi.OracleServices
                 cmd.Parameters.Add("p_importId", OracleDbType.Int32).Value = importid;
                 cmd.Parameters.Add("p_errorFileName", OracleDbType.Varchar2).Value = errorFileName;
                 cmd.Parameters.Add("p_repaireFile", OracleDbType.Int32).Value = repaireFile;
-                cmd.Parameters.Add("p_paymentType", OracleDbType.Int32).Value = "SHG";
+                cmd.Parameters.Add("p_paymentType", OracleDbType.Varchar2).Value = "SHG";
                 return ClsOracleDataBase.GetDataTable("validateUpload" + moduleName, cmd);
             }
             catch (Exception e)

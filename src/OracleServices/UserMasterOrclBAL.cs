@@ -459,11 +459,11 @@ namespace LMSBankApi.OracleServices
                 DataTable dtx = ClsOracleDataBase.GetDataTable(str);
                 foreach (DataRow dr in dtx.Rows)
                 {
-                    if(!isEncrypted(dr["OLDVALUE"].ToString()) && !isEncrypted(dr["NEWVALUE"].ToString()))
+                    if(!isEncrypted(dr["OLDVALUE"].ToString()) || !isEncrypted(dr["NEWVALUE"].ToString()))
                     {
                         str = "Update useraudithistory SET  OLDVALUE = '" + 
-                            clsEncr.Encrypt(dr["OLDVALUE"].ToString()).Replace("'", "''") + 
-                            "', NEWVALUE ='" + clsEncr.Encrypt(dr["NEWVALUE"].ToString()).Replace("'", "''") + 
+                            (isEncrypted(dr["OLDVALUE"].ToString()) ? dr["OLDVALUE"].ToString() : clsEncr.Encrypt(dr["OLDVALUE"].ToString())).Replace("'", "''") + 
+                            "', NEWVALUE ='" + (isEncrypted(dr["NEWVALUE"].ToString()) ? dr["NEWVALUE"].ToString() : clsEncr.Encrypt(dr["NEWVALUE"].ToString())).Replace("'", "''") + 
                             "' Where userauditID = '" + dr["userauditID"].ToString().Replace("'", "''") + "'";
                         ClsOracleDataBase.ExecuteNonQuery(str);
                         str = "";
@@ -793,8 +793,7 @@ namespace LMSBankApi.OracleServices
                 cmd.Parameters.Add("@Email", OracleDbType.Varchar2).Value = emailId;
                 cmd.Parameters.Add("@EmailExists", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
             
-                ClsOracleDataBase.GetDataSet("", cmd);
-                flag = Convert.ToInt32(cmd.Parameters["@EmailExists"].Value);
+                flag = ClsOracleDataBase.GetDataSet("UDPCheckExistEmail", cmd).Tables[0].Rows.Count;
                
             }
             catch (Exception)

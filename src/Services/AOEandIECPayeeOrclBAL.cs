@@ -81,7 +81,7 @@ namespace LMSBankApi.Services
                     AOEandIECPayee.RequestType = dr["RequestType"].ToString() == "" ? "" : dr["RequestType"].ToString();
                     AOEandIECPayee.CreatedDate = dr["sortdate"].ToString() == "" ? "" : Convert.ToDateTime(dr["sortdate"]).ToString("dd-MM-yyyy hh:mm tt");
                     AOEandIECPayee.UpdatedDate = dr["updateddate"].ToString() == "" ? "" : Convert.ToDateTime(dr["updateddate"]).ToString("dd-MM-yyyy hh:mm tt");
-                    AOEandIECPayee.DateCreated = Convert.ToDateTime(dr["sortdate"]).ToString("yyyy-MM-dd");
+                    AOEandIECPayee.DateCreated = dr["sortdate"].ToString() == "" ? "" : Convert.ToDateTime(dr["sortdate"]).ToString("yyyy-MM-dd");
                     AOEandIECPayee.UpdatedBy = encryptDecrypt.Decrypt(dr["UpdatedName"].ToString()) == "" ? "" : encryptDecrypt.Decrypt(dr["UpdatedName"].ToString());
                     AOEandIECPayee.AOEandIECPayeeListCount = Convert.ToInt32(dtClientCountlist.Rows[0]["count"].ToString());
                     AOEandIECPayee.Address = encryptDecrypt.Decrypt((dr["Address"].ToString() == "") ? "" : dr["Address"].ToString());
@@ -217,9 +217,9 @@ namespace LMSBankApi.Services
                                 DataTable dt = ClsOracleDataBase.GetDataTable(sql);
                                 foreach (DataRow dr in dt.Rows)
                                 {
-                                    if (!isEncrypted(dr["OLDVALUE"].ToString()) && !isEncrypted(dr["NEWVALUE"].ToString()))
+                                    if (!isEncrypted(dr["OLDVALUE"].ToString()) || !isEncrypted(dr["NEWVALUE"].ToString()))
                                     {
-                                        sql = "Update aeoandiecpayeeaudithistory SET  OLDVALUE = '" + encr.Encrypt(dr["OLDVALUE"].ToString()) + "', NEWVALUE ='" + encr.Encrypt(dr["NEWVALUE"].ToString()) + "' Where aeoandiecpayeeauditID = '" + dr["aeoandiecpayeeauditID"].ToString() + "'";
+                                        sql = "Update aeoandiecpayeeaudithistory SET  OLDVALUE = '" + (isEncrypted(dr["OLDVALUE"].ToString()) ? dr["OLDVALUE"].ToString() : encr.Encrypt(dr["OLDVALUE"].ToString())) + "', NEWVALUE ='" + (isEncrypted(dr["NEWVALUE"].ToString()) ? dr["NEWVALUE"].ToString() : encr.Encrypt(dr["NEWVALUE"].ToString())) + "' Where aeoandiecpayeeauditID = '" + dr["aeoandiecpayeeauditID"].ToString() + "'";
                                         ClsOracleDataBase.ExecuteNonQuery(sql);
                                         sql = "";
                                     }

@@ -110,7 +110,7 @@ namespace LMSBankApi.Services
                             checkerAccess = dr["checkeraccess"] != DBNull.Value ? Convert.ToBoolean(dr["checkeraccess"]) : false,
                             adminAccess = Convert.ToBoolean(dr["Adminaccesss"]),
                             UpdatedName = dr["UpdatedName"].ToString(),
-                            UpdatedDate = dr["updatedate"].ToString().Equals("") ? "" : Convert.ToDateTime(dr["CreatedDate"]).ToString("dd-MM-yyyy hh:mm tt"),
+                            UpdatedDate = dr["updatedate"].ToString().Equals("") ? "" : Convert.ToDateTime(dr["updatedate"]).ToString("dd-MM-yyyy hh:mm tt"),
                             IsDisableAccount = false,
                             AccountlistCount = Convert.ToInt32(dt1.Rows[0]["count"].ToString()),
                             MappedAccountId = Convert.ToInt32(dr["MappedAccountId"].ToString()),
@@ -899,7 +899,7 @@ namespace LMSBankApi.Services
                             checkerAccess = Convert.ToBoolean(dr["checkeraccess"]),
                             adminAccess = Convert.ToBoolean(dr["Adminaccesss"]),
                             UpdatedName = dr["UpdatedName"].ToString(),
-                            UpdatedDate = dr["updatedate"].ToString().Equals("") ? "" : Convert.ToDateTime(dr["CreatedDate"]).ToString("dd-MM-yyyy hh:mm tt"),
+                            UpdatedDate = dr["updatedate"].ToString().Equals("") ? "" : Convert.ToDateTime(dr["updatedate"]).ToString("dd-MM-yyyy hh:mm tt"),
                             IsDisableAccount = false
                         }).ToList();
                     }
@@ -997,7 +997,7 @@ namespace LMSBankApi.Services
                         checkerAccess = Convert.ToBoolean(dr["checkeraccess"]),
                         adminAccess = Convert.ToBoolean(dr["Adminaccesss"]),
                         UpdatedName = dr["UpdatedName"].ToString(),
-                        UpdatedDate = dr["updatedate"].ToString().Equals("") ? "" : Convert.ToDateTime(dr["CreatedDate"]).ToString("dd-MM-yyyy hh:mm tt")
+                        UpdatedDate = dr["updatedate"].ToString().Equals("") ? "" : Convert.ToDateTime(dr["updatedate"]).ToString("dd-MM-yyyy hh:mm tt")
                     }).ToList();
                 }
                 CommanCls.informationLog("AccountMasterOrclBAL", "GetAccountListForExport", "Function End", "Step 4 End");

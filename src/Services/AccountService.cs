@@ -991,6 +991,7 @@ namespace LMSBankApi.Services
             catch (Exception ex)
             {
                 transaction.Rollback();
+                cn.Close();
                 throw ex;
             }
             cn.Close();

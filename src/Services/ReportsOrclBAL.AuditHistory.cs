@@ -222,9 +222,8 @@ namespace LMSBankApi.Services
                 cmd.Parameters.Add("v_pageSize", Oracle.ManagedDataAccess.Client.OracleDbType.Int32).Value = Convert.ToInt32(pageSize);
                 cmd.Parameters.Add("v_roleName", Oracle.ManagedDataAccess.Client.OracleDbType.Varchar2).Value = roleName;
                 cmd.Parameters.Add("v_Action", Oracle.ManagedDataAccess.Client.OracleDbType.Int32).Value = GetActionNumberByName(action);
-                // The createdBy filter goes through the action-name mapping, so only "Add",
-                // "Edit", "Delete" or "Upload" give a value; anything else sends null.
-                cmd.Parameters.Add("v_createdBy", Oracle.ManagedDataAccess.Client.OracleDbType.Int32).Value = GetActionNumberByName(createdBy);
+                // createdBy arrives AES-encrypted and is bound decrypted; empty sends null.
+                cmd.Parameters.Add("v_createdBy", Oracle.ManagedDataAccess.Client.OracleDbType.Int32).Value = string.IsNullOrEmpty(createdBy) ? (object)DBNull.Value : encryptDecrypt.DecryptStringAES(createdBy);
 
                 cmd.Parameters.Add("v_cursor", Oracle.ManagedDataAccess.Client.OracleDbType.RefCursor).Direction = System.Data.ParameterDirection.Output;
                 dt = ClsOracleDataBase.GetDataTable("UDPGETROLEMASTERAUDITHISTORY", cmd, "reports");

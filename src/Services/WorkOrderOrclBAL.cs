@@ -716,8 +716,8 @@ namespace LMSBankApi.Services
                     workorder.WardId = dt.Rows[0]["WardId"].ToString();
                     workorder.WorkType = dt.Rows[0]["WorkType"].ToString();
                     workorder.WOMenDays = dt.Rows[0]["WOMenDays"].ToString();
-                    workorder.StartDate = Convert.ToDateTime(dt.Rows[0]["StartDate"]).ToString("yyyy-MM-dd");
-                    workorder.EndDate = Convert.ToDateTime(dt.Rows[0]["EndDate"]).ToString("yyyy-MM-dd");
+                    workorder.StartDate = dt.Rows[0]["StartDate"].ToString() == "" ? "" : Convert.ToDateTime(dt.Rows[0]["StartDate"]).ToString("yyyy-MM-dd");
+                    workorder.EndDate = dt.Rows[0]["EndDate"].ToString() == "" ? "" : Convert.ToDateTime(dt.Rows[0]["EndDate"]).ToString("yyyy-MM-dd");
                     workorder.FormatedStartDate = dt.Rows[0]["StartDate"].ToString() == "" ? "" : Convert.ToDateTime(dt.Rows[0]["StartDate"]).ToString("dd-MM-yyyy");
                     workorder.FormatedEndDate = dt.Rows[0]["EndDate"].ToString() == "" ? "":Convert.ToDateTime(dt.Rows[0]["EndDate"]).ToString("dd-MM-yyyy");
                     workorder.CreatedBy = dt.Rows[0]["CreatedBy"].ToString();
@@ -805,7 +805,7 @@ namespace LMSBankApi.Services
                 cmd.Parameters.Add("v_sortOrder", OracleDbType.Varchar2).Value = sortOrder;
                 cmd.Parameters.Add("v_userId", OracleDbType.Int32).Value = UserId == "" ? 0 : Convert.ToInt32(UserId);
                 cmd.Parameters.Add("v_cursor", OracleDbType.RefCursor).Direction = ParameterDirection.Output;
-                dt = ClsOracleDataBase.GetDataTable("GetBranchMasdfdfdfterForExport", cmd, "");
+                dt = ClsOracleDataBase.GetDataTable("GetBranchMasterForExport", cmd, "");
                 if (dt.Rows.Count > 0)
                 {
                     list = (from DataRow dr in dt.Rows
