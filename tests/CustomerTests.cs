@@ -323,7 +323,7 @@ namespace LMSBankApi.Tests
                 new[] { Signatory(id, added), Signatory(id, cert, (long)signatory["DSCsignatoriesId"], "Canc") }));
             var requests = Directory.GetFiles(Path.Combine(Root, "App_Data"), "*DSCENRREQ*.xml", SearchOption.AllDirectories).Select(File.ReadAllText).ToList();
             Assert.Contains(requests, x => x.Contains(">ADDN<") && x.Contains(added.Thumbprint));
-            Assert.Contains(requests, x => x.Contains(">CANC<") && x.Contains(cert.Thumbprint));
+            Assert.Matches(@"<CreDtTm>\d{4}-\d\d-\d\dT\d\d:\d\d:\d\d</CreDtTm>", requests.Single(x => x.Contains(">CANC<") && x.Contains(cert.Thumbprint)));
         }
 
         [Fact]
@@ -482,9 +482,12 @@ namespace LMSBankApi.Tests
             Assert.Equal("Processed with errors", row["status"]);
             Assert.Contains("City Provided does not belong to the selected state.", File.ReadAllText(Path.Combine(Root, (string)row["failuredetail"])));
 
+            // the zip code is optional: a row without one is imported
             var next = Api.Get("/api/CustomerMasterApi/GetAndInsertImportFileData?userId=" + Q("1") + "&fileName=" + Q(fileName)).First();
+            var noZip = JObject.FromObject(Row(13));
+            noZip.Remove("ZipCode");
             answer = Api.Post("/api/CustomerMasterApi/UploadCustomerFromService?headerColumns=" + Uri.EscapeDataString(Header) +
-                              "&UserId=1&FileName=" + fileName + "&importId=" + (int)next["ImportId"], new[] { Row(13) });
+                              "&UserId=1&FileName=" + fileName + "&importId=" + (int)next["ImportId"], new[] { noZip });
             Assert.StartsWith("Green,@Records 1 / 1 imported", Summary(answer));
             Assert.Equal("Processed", UserDbRow((int)next["ImportId"])["status"]);
             Assert.Single(List("Upload " + Run + " 13"));

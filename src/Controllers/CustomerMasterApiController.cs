@@ -934,6 +934,7 @@ namespace LMSBankApi.Controllers
             catch (Exception ex1)
             {
                 CommanCls.logerrors("CustomerMasterApiController", "UploadCustomerFromService", ex1);
+                throw;
             }
             return Ok(validationMsg);
         }
@@ -1211,7 +1212,7 @@ namespace LMSBankApi.Controllers
                         }
                     }
 
-                    if (item.ZipCode.ToString() != "")
+                    if (!string.IsNullOrEmpty(item.ZipCode))
                     {
                         if (!CommanCls.IsValidZipCode(item.ZipCode) || item.ZipCode.Length != 6)
                         {

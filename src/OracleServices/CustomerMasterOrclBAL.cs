@@ -1498,7 +1498,7 @@ namespace LMSBankApi.OracleServices
 
                     string Date = DateTime.Now.ToString("ddMMyyyy");
                     string fileDate = DateTime.Now.ToString("yyyyMMdd");
-                    string timeStamp = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                    string timeStamp = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
 
                     strProcessId = sourceSystemId + "DSCENRREQ" + Date + strSeqOut;
 
