@@ -37,10 +37,10 @@ insert into financialyearmaster (id, name, startdate, enddate, iscurrentfy) valu
     (1, '2025-2026', '2025-04-01', '2026-03-31', 0),
     (2, '2026-2027', '2026-04-01', '2027-03-31', 1)
 on conflict do nothing;
-select setval('countrymaster_countryid_seq', greatest((select max(countryid) from countrymaster), 1));
-select setval('statemaster_stateid_seq', greatest((select max(stateid) from statemaster), 1));
-select setval('citymaster_cityid_seq', greatest((select max(cityid) from citymaster), 1));
-select setval('financialyearmaster_id_seq', greatest((select max(id) from financialyearmaster), 1));
+select setval('countrymaster_countryid_seq', greatest((select max(countryid) from countrymaster), (select last_value from countrymaster_countryid_seq), 1));
+select setval('statemaster_stateid_seq', greatest((select max(stateid) from statemaster), (select last_value from statemaster_stateid_seq), 1));
+select setval('citymaster_cityid_seq', greatest((select max(cityid) from citymaster), (select last_value from citymaster_cityid_seq), 1));
+select setval('financialyearmaster_id_seq', greatest((select max(id) from financialyearmaster), (select last_value from financialyearmaster_id_seq), 1));
 
 create or replace function udpgetcountry(v_cursor inout refcursor) language plpgsql as $$
 begin

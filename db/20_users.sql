@@ -167,8 +167,8 @@ select u.userid, u.password, coalesce(u.passcreationdate, localtimestamp) from u
 where u.userid in (1, 2)
   and not exists (select 1 from userpasswordhistory h where h.userid = u.userid);
 
-select setval('rolemaster_roleid_seq', greatest((select max(roleid) from rolemaster), 1));
-select setval('usermaster_userid_seq', greatest((select max(userid) from usermaster), 1));
+select setval('rolemaster_roleid_seq', greatest((select max(roleid) from rolemaster), (select last_value from rolemaster_roleid_seq), 1));
+select setval('usermaster_userid_seq', greatest((select max(userid) from usermaster), (select last_value from usermaster_userid_seq), 1));
 
 -- ---------------------------------------------------------------------------------------------
 -- Internal helpers (not called by the code)

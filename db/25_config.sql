@@ -99,7 +99,7 @@ insert into menumaster (menuid, menuname, sortorder) values
     (1, 'Administration', 1), (2, 'Masters', 2), (3, 'Payments', 3),
     (4, 'Sweeps and Charges', 4), (5, 'Reports', 5)
 on conflict do nothing;
-select setval('menumaster_menuid_seq', greatest((select max(menuid) from menumaster), 1));
+select setval('menumaster_menuid_seq', greatest((select max(menuid) from menumaster), (select last_value from menumaster_menuid_seq), 1));
 
 insert into modulemaster (moduleid, modulename, menuid, modulepath, sortorder, isworkflow) values
     (1,  'Role Master',                         1, 'role-master',                  1, 0),
@@ -142,7 +142,7 @@ insert into modulemaster (moduleid, modulename, menuid, modulepath, sortorder, i
     (38, 'Reports',                             5, 'reports',                      1, 0),
     (39, 'Dashboard',                           5, 'dashboard',                    2, 0)
 on conflict do nothing;
-select setval('modulemaster_moduleid_seq', greatest((select max(moduleid) from modulemaster), 1));
+select setval('modulemaster_moduleid_seq', greatest((select max(moduleid) from modulemaster), (select last_value from modulemaster_moduleid_seq), 1));
 
 -- The seeded administrator's role holds every privilege on every module.
 insert into rolemodulemapping (roleid, moduleid, add_, edit, view_, delete_, checker, import, export, sweepexecute, createdby)

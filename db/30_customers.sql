@@ -48,7 +48,7 @@ values
     (4, 'LMS Bank', 'LMS Bank', 'Bengaluru MG Road', '0004', 'LMSBINBB', 'LMSB0000004', '560240004', '0004',
      'MG Road, Bengaluru', 1, 3, 6, 'Bengaluru Urban', 1)
 on conflict do nothing;
-select setval('branchmaster_branchid_seq', greatest((select max(branchid) from branchmaster), 1));
+select setval('branchmaster_branchid_seq', greatest((select max(branchid) from branchmaster), (select last_value from branchmaster_branchid_seq), 1));
 
 create table if not exists customermaster (
     custpkid                 serial primary key,
@@ -906,8 +906,8 @@ insert into lgddistrictcode (districtlgdcodeid, districtname, districtlgdcode, s
     (1, 'Mumbai', 482, 27), (2, 'Pune', 519, 27), (3, 'Nagpur', 518, 27),
     (4, 'Ahmedabad', 438, 24), (5, 'Surat', 466, 24), (6, 'Bengaluru Urban', 572, 29)
 on conflict do nothing;
-select setval('lgdstatecode_statelgdcodeid_seq', greatest((select max(statelgdcodeid) from lgdstatecode), 1));
-select setval('lgddistrictcode_districtlgdcodeid_seq', greatest((select max(districtlgdcodeid) from lgddistrictcode), 1));
+select setval('lgdstatecode_statelgdcodeid_seq', greatest((select max(statelgdcodeid) from lgdstatecode), (select last_value from lgdstatecode_statelgdcodeid_seq), 1));
+select setval('lgddistrictcode_districtlgdcodeid_seq', greatest((select max(districtlgdcodeid) from lgddistrictcode), (select last_value from lgddistrictcode_districtlgdcodeid_seq), 1));
 
 create or replace function getstatecodelist(v_cursor inout refcursor)
 language plpgsql as $$

@@ -944,7 +944,7 @@ insert into modulemaster (moduleid, modulename, menuid, modulepath, sortorder, i
 select (select max(moduleid) from modulemaster) + 1, 'Upload Monitoring and Supervision Payments', 3,
        'upload-monitoring-supervision-payments', 9, 1
 where not exists (select 1 from modulemaster where modulename = 'Upload Monitoring and Supervision Payments');
-select setval('modulemaster_moduleid_seq', greatest((select max(moduleid) from modulemaster), 1));
+select setval('modulemaster_moduleid_seq', greatest((select max(moduleid) from modulemaster), (select last_value from modulemaster_moduleid_seq), 1));
 insert into rolemodulemapping (roleid, moduleid, add_, edit, view_, delete_, checker, import, export, sweepexecute, createdby)
 select 1, m.moduleid, 1, 1, 1, 1, 1, 1, 1, 1, 1 from modulemaster m
 where m.modulename = 'Upload Monitoring and Supervision Payments'
